@@ -1,0 +1,8 @@
+/// <summary>
+/// Increase is member zero, so an unset value reads as Increase.
+/// </summary>
+public enum AchievementUpdateType
+{
+	Increase,
+	Replace
+}

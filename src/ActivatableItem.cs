@@ -1,0 +1,6 @@
+/// <summary>
+/// Binds ActivatableItemComponent to the generic component wrapper.
+/// </summary>
+public class ActivatableItem : ItemComponentWrapper<ActivatableItemComponent>
+{
+}

@@ -1,0 +1,9 @@
+namespace BrandNewUI
+{
+	/// <summary>
+	/// Holds the equipment tab prefab.
+	/// </summary>
+	public class EquipmentTabHolder : PrefabHolder<EquipmentTabController>
+	{
+	}
+}

@@ -1,0 +1,8 @@
+namespace BrandNewUI {
+    /// <summary>
+    /// A class for holding prefabs <see cref="PrefabHolder"/>.
+    /// </summary>
+    public class GameInterfaceHolder : PrefabHolder<GameInterface> {
+
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace BrandNewUI
+{
+    /// <summary>
+    /// Picks the main bar colour in StatBarController.Init.
+    /// </summary>
+    public enum StatBarType
+    {
+        HealthBar,
+        StaminaBar,
+        CampfireBar
+    }
+}

@@ -1,0 +1,18 @@
+using BrandNewUI;
+using UnityEngine;
+
+public class ClickBuildShelterTutorialButton : MonoBehaviour
+{
+    private SelectablePlayerUIBehaviour m_Selectable;
+    void Awake()
+    { 
+        m_Selectable = GetComponent<SelectablePlayerUIBehaviour>();
+        m_Selectable.Selectable.Submited += CompleteStep;
+    }
+
+    void CompleteStep(CustomSelectable customSelectable)
+    {
+        m_Selectable.Player.Tutorial.ClickShelterIconStep.CmdComplete();
+    }
+
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Internal interface, visible only within this assembly.
+/// </summary>
+internal interface ICheckable
+{
+	bool Check();
+}

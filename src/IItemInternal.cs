@@ -1,0 +1,7 @@
+/// <summary>
+/// A single hook, OnChanged, with no arguments.
+/// </summary>
+public interface IItemInternal
+{
+	void OnChanged();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// LightFire has no Cmd prefix, unlike ICookable and IIgnitable.
+/// </summary>
+public interface ILightFire
+{
+	void LightFire();
+}

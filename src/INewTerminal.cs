@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Pairs the hint text with the Transform it belongs to.
+/// </summary>
+public interface INewTerminal
+{
+	string HintText { get; }
+
+	Transform HintTransform { get; }
+}

@@ -1,0 +1,49 @@
+using System;
+using Transport;
+using KeyValueStorage;
+using DS.Sound;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// Read-only view of a networked object with stats, used by attackers to build hit commands without
+/// knowing the concrete model type.
+/// </summary>
+[Obsolete("Owner system is outdated")]
+public interface IObjectModel : IStatHolder
+{
+    KeyValueStorage.UID uid { get; }
+
+    [Obsolete("Owner system is outdated")]
+    string id { get; }
+
+    string name { get; }
+
+    UnityEngine.Transform transform { get; }
+
+    [Obsolete]
+    Vector3 position { get; }
+
+    Stat Health { get; }
+
+    /// <summary>
+    /// When true, the hit is sent flagged as a miss and the receiver takes no health loss.
+    /// </summary>
+    bool HitMissed { get; }
+
+    Stat HealthMax { get; }
+
+    float healthPercent { get; }
+
+    bool Dead { get; }
+
+    bool Attackable { get; }
+
+    bool CanReceiveCriticalHit { get; }
+
+    bool IsLayer(string layerName);
+
+    T GetComponent<T>() where T : Component;
+
+    Sound Sound { get; }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Three values, with Unlocked as zero.
+/// </summary>
+public enum LockState
+{
+	Unlocked,
+	Locked,
+	TargetChanged
+}

@@ -1,0 +1,67 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Base for menu windows that start hidden and toggle with Open and Close.
+/// </summary>
+public abstract class MainMenuWindow : MonoBehaviour
+{
+    private bool isInit;
+    public bool IsOpen { get; private set; }
+
+    public event Action Closed = delegate {};
+    public event Action Opened = delegate {};
+
+    protected abstract void Init();
+
+    void Start()
+    {
+        if (!isInit)
+        {
+            Init();
+            isInit = true;
+        }
+        // Every window hides itself on its first Start, even one that was active in the scene.
+        gameObject.SetActive(false);
+    }
+
+    public void Switch()
+    {
+        if(IsOpen)
+        {
+            Close();
+        }
+        else
+        {
+            Open();
+        }
+    }
+
+    public virtual void Open()
+    {
+        if(IsOpen)
+        {
+            return;
+        }
+        // Open can come before Start, so initialisation happens here; isInit is not set, so Start
+        // calls Init again.
+        if(!isInit)
+        {
+            Init();
+        }
+        gameObject.SetActive(true);
+        IsOpen = true;
+        Opened();
+    }
+
+    public virtual void Close()
+    {
+        if(!IsOpen)
+        {
+            return;
+        }
+        gameObject.SetActive(false);
+        IsOpen = false;
+        Closed();
+    }
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+
+namespace NetObjects {
+	public class SmokeguyCreatureControl : CreatureControl {
+        ////////////////////
+        // NET (AUTH)
+        ////////////////////
+
+        public void AuthThrowBlob() {
+            Creature.Sound.CmdPlay(SoundType.SmokeguyThrow, stackPriority: false);
+            AuthSetTrigger("Throw");
+        }
+
+        /// <summary>
+        /// Attack and movement are blocked before the trigger, so the creature cannot act during
+        /// its death animation.
+        /// </summary>
+        public void AuthSetDeath() {
+            Creature.Sound.CmdPlay(SoundType.SmokeguyDeath, stackPriority: false);
+            AuthSetCanAttack(AttackBlocker.Death, false);
+            AuthSetCanMove(MoveBlocker.Death, false);
+            AuthSetTrigger("Death");
+        }
+    }
+}

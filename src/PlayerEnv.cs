@@ -1,0 +1,12 @@
+/// <summary>
+/// Byte-backed. Outside is zero and is the default environment value.
+/// </summary>
+public enum PlayerEnv : byte
+{
+	Outside,
+	Bunker,
+	Hub,
+	Summer,
+	Space,
+	Hawaii
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class PlayerQuestSystem : QuestSystem
+{
+    protected override void Awake()
+    {
+        // NOTE: Intentionally empty!!!
+    }
+
+    public override void OnInit(bool hasAuthority)
+    {
+        base.OnInit(hasAuthority);
+
+        AddQuestStorage(Locator.ObjectCreator.QuestStorage);
+        SetQuestItemStorage(Locator.ObjectCreator.QuestItemStorage);
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+
+public class ResurrectCommand : ConsoleCommand
+{
+    public ResurrectCommand(IConsole console) : base(console) {}
+
+    public override string Description
+    {
+        get { return "resurrect <UID> - ressurect player with <UID>. If there is no UID - respawns local player"; }
+    }
+
+    public override void Perform(string[] param)
+    {
+        uint uid;
+        // "me" or an empty argument selects the local player; param[1] must exist or indexing
+        // throws.
+        if (param[1].ToLower() == "me" || String.IsNullOrEmpty(param[1]))
+        {
+            uid = console.LocalPlayer.UID;
+        }
+        else if (!uint.TryParse(param[1], out uid))
+        {
+            console.Print("Can't parse UID");
+            return;
+        }
+
+        var pl = console.Locator.ObjectCreator.Get<Player>(uid);
+        if (pl == null)
+        {
+            console.Print("Can't get Player in UID: " + uid);
+            return;
+        }
+
+        // Only dead players can be resurrected.
+        if (!pl.Dead)
+        {
+            console.Print(String.Format("Can't ressurect Player with UID: {0} because it alive now", uid));
+            return;
+        }
+
+        // Tells the resurrect call whether the player is currently in NearDeathState.
+        var isNewDeath = pl.States.CurrentState is PlayerStateController.NearDeathState;
+        pl.CmdResurrect(KeyValueStorage.UID.Invalid, isNewDeath);
+    }
+}

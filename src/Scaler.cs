@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// This class has no members, so attaching it adds no behaviour to the object.
+/// </summary>
+public class Scaler : MonoBehaviour
+{
+
+
+
+}

@@ -1,0 +1,61 @@
+using System;
+
+/// <summary>
+/// Backed by a byte, so at most 256 stats fit. Values are positional: Health is 0 and
+/// DarkCrystalExctraction is 50.
+/// </summary>
+[Serializable]
+public enum StatType : byte
+{
+	Health,
+	HealthMax,
+	Speed,
+	DamageMin,
+	DamageMax,
+	Stamina,
+	Warm,
+	Satiety,
+	AttackSpeed,
+	DamageModifier,
+	CritChance,
+	CritModifier,
+	Armor,
+	ColdResistance,
+	StaminaRecovery,
+	SprintStamina,
+	BuildCost,
+	CraftCost,
+	SkillLearning,
+	CraftHealing,
+	ItemDurability,
+	WoodExtraction,
+	StoneExtraction,
+	WoodStore,
+	Detection,
+	AttackRange,
+	EscapeHealth,
+	SprintRange,
+	Experience,
+	Slots,
+	StoneStore,
+	BleedingResistence,
+	StunningResistence,
+	Evasion,
+	StaminaMax,
+	WarmMax,
+	SatietyMax,
+	RangeModifier,
+	ArmorCare,
+	BootsCare,
+	LeatherStore,
+	SecondBreath,
+	IronStore,
+	SteelStore,
+	StrongAttackStaminaCost,
+	StrongAttackStaminaCharge,
+	TargetLockDistance,
+	RegenMaxHealth,
+	LifeSteal,
+	CrystalExtraction,
+	DarkCrystalExctraction
+}

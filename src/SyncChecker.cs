@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+using UnityEngine.Networking;
+
+/// <summary>
+/// Marked obsolete and has no members.
+/// </summary>
+[Obsolete]
+public class SyncChecker : NetworkBehaviour
+{
+}

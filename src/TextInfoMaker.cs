@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class TextInfoMaker : MonoBehaviour
+{
+    void Start()
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace Transport
+{
+	/// <summary>
+	/// Holds a message name together with its channel, stored as a byte.
+	/// </summary>
+	internal struct CRCMessageEntry
+	{
+		public string name;
+
+		public byte channel;
+	}
+}

@@ -1,0 +1,9 @@
+namespace Transport;
+
+class LauraTurretShotRpc : RpcMsgBase
+{
+    /// <summary>
+    /// Only the inherited Receiver is sent, and MsgType identifies the call.
+    /// </summary>
+    public override CustomMsgType MsgType => CustomMsgType.LauraTurretShotRpc;
+}

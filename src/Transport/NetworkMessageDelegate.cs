@@ -1,0 +1,7 @@
+namespace Transport
+{
+	/// <summary>
+	/// Callback invoked for a received network message.
+	/// </summary>
+	public delegate void NetworkMessageDelegate(NetworkMessage netMsg);
+}

@@ -1,0 +1,9 @@
+namespace Transport;
+
+public class NewTerminalVisualExitRpc : NewTerminalVisualRpcAbstract
+{
+    /// <summary>
+    /// Adds no fields and differs from its siblings only in MsgType.
+    /// </summary>
+    public override CustomMsgType MsgType => CustomMsgType.NewTerminalVisualExitRpc;
+}

@@ -1,0 +1,12 @@
+using UnityEngine.Networking;
+
+namespace Transport
+{
+    public class NormalStateCmd : CmdMsgBase
+    {
+        /// <summary>
+        /// Carries only the base fields. The message type alone is the signal.
+        /// </summary>
+        public override CustomMsgType MsgType => CustomMsgType.NormalStateCmd;
+    }
+}

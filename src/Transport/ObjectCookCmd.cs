@@ -1,0 +1,10 @@
+namespace Transport
+{
+    /// <summary>
+    /// Carries only the base fields. The message type alone is the signal.
+    /// </summary>
+    public class ObjectCookCmd : CmdMsgBase
+    {
+        public override CustomMsgType MsgType => CustomMsgType.ObjectCook;
+    }
+}

@@ -1,0 +1,9 @@
+namespace Transport;
+
+class TerminalDisablePopupCmd : CmdMsgBase
+{
+    /// <summary>
+    /// No fields of its own, so MsgType alone tells this command apart.
+    /// </summary>
+    public override CustomMsgType MsgType => CustomMsgType.TerminalDisablePopupCmd;
+}

@@ -1,0 +1,75 @@
+using BrandNewUI;
+
+namespace TutorialUI
+{
+    public class RecipeTutorialButton : AbstractTutorialUIButton
+    {
+        WorkshopRecieptIcon m_Receipt;
+        private WorkshopRecieptIcon Receipt
+        {
+            get
+            {
+                if (m_Receipt == null)
+                {
+                    m_Receipt = GetComponent<WorkshopRecieptIcon>();
+                }
+
+                return m_Receipt;
+            }
+        }
+
+        /// <summary>
+        /// Only the StoneAxe recipe drives the tutorial. Any other recipe removes this component on
+        /// its first selection.
+        /// </summary>
+        protected override void OnSelected(CustomSelectable a)
+        {
+            var id = Receipt.RecieptId;
+            switch (id)
+            {
+                case "StoneAxe":
+                    Tutorial.ChooseStoneAxeStep.CmdComplete();
+                    break;
+                default:
+                    DeleteUnusedComponent();
+                    break;
+            }
+        }
+
+        protected override void OnSubmited(CustomSelectable a)
+        {
+            var id = Receipt.RecieptId;
+            switch (id)
+            {
+                case "StoneAxe":
+                    // Submit also completes the choose step, so it counts even if no selection
+                    // came first.
+                    Tutorial.ChooseStoneAxeStep.CmdComplete();
+                    Tutorial.ClickCraftAxeStep.CmdComplete();
+                    break;
+                default:
+                    DeleteUnusedComponent();
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Subscribes to the receipt's Selected event instead. base.Awake is not called, so the
+        /// selectable's events are not hooked here.
+        /// </summary>
+        protected override void Awake()
+        {
+            Receipt.Selected += OnSelected;
+        }
+
+        /// <summary>
+        /// The receipt handler is removed first, then the base unsubscribes and destroys this
+        /// component.
+        /// </summary>
+        protected override void DeleteUnusedComponent()
+        {
+            Receipt.Selected -= OnSelected;
+            base.DeleteUnusedComponent();
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using UnityEngine;
+
+namespace WorldGeneration
+{
+    public class GenerateRegionTest : MonoBehaviour
+    {
+        void Start()
+        {
+            BSonTest();
+        }
+
+        void Update()
+        {
+
+        }
+
+        void BSonTest()
+        {
+
+        }
+    }
+}
