@@ -1,0 +1,7 @@
+// Stand-in for the Unity engine's GameObject.
+namespace UnityEngine
+{
+    public class GameObject : Object
+    {
+    }
+}
