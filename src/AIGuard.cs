@@ -2,6 +2,7 @@ using NetObjects;
 using System.Collections;
 using Transport;
 using UnityEngine;
+using KeyValueStorage;
 
 /// <summary>
 /// Networked post position that the guard returns to.

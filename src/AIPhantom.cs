@@ -1,4 +1,3 @@
-using Localization;
 using NetObjects;
 using System.Collections.Generic;
 using Transport;

@@ -1,5 +1,4 @@
 using KeyValueStorage;
-using ResourceSystem;
 using UnityEngine;
 using NetObjects;
 

@@ -2,10 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using I2.Loc;
 using NetObjects;
 using UnityEngine;
 using UnityEngine.Serialization;
+using NewNetMsg;
 
 
 /// <summary>

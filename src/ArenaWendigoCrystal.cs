@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using NetObjects;
 using UnityEngine;
+using Transport;
 
 /// <summary>
 /// Quest crystal with states BeforeQuest, AfterWendigoFight, ReturnCrystals and AfterQuest,

@@ -1,5 +1,4 @@
 using NetObjects;
-using Patterns;
 using Transport;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using KeyValueStorage;
-using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using Optimisation.Updatable;
 using UnityEngine;
 
 public class AuraTrigger : AttackTrigger {

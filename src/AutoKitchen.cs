@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using I2.Loc;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Transport;
 using KeyValueStorage;
+using NetObjects;
 
 public class AutoKitchen : NetBehaviourWithoutData
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using I2.Loc;
 
 public class BackpackIcon : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using System;
-using RedBjorn.Utils;
 using Transport;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using ResourceSystem;
 using UnityEngine;
 
 class BlizzardCommand : ConsoleCommand {

@@ -1,8 +1,5 @@
-using ResourceSystem;
 using UnityEngine;
 using System;
-using Scripts.Code.Items;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 public class BluePrintsCommand : ConsoleCommand
 {

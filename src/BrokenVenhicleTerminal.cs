@@ -2,6 +2,7 @@ using KeyValueStorage;
 using NetObjects;
 using System;
 using UnityEngine;
+using Transport;
 
 /// <summary>
 /// Broken vehicle: usable only while NonActive. Using it asks for tinkering, and when that ends it

@@ -2,13 +2,8 @@ using UnityEngine;
 
 using BrandNewUI;
 
-using Building;
-using Hotkeys;
 using KeyValueStorage;
 using NetObjects;
-using ResourceSystem;
-using Scripts.Code;
-using Scripts.Code.Items;
 using Random = System.Random;
 
 internal class BuildIfPossibleCommand : ConsoleCommand

@@ -1,4 +1,5 @@
 using UnityEngine;
+using BrandNewUI;
 
 public class BuildingHintCreator : UIHintCreator<IBuildable>
 {
@@ -18,7 +19,7 @@ public class BuildingHintCreator : UIHintCreator<IBuildable>
 			// Signs always show the generic building title, even when they have a custom name.
 			if (!string.IsNullOrEmpty(base.Target.CustomName) && base.Target.id != "Sign")
 			{
-				return base.Target.CustomName.T(null, null).ToUpper();
+				return base.Target.CustomName.T().ToUpper();
 			}
 			// Falls back to the localised title keyed by building id.
 			return $"Building:{base.Target.Id}".T(null).ToUpper();

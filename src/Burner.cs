@@ -4,6 +4,7 @@ using KeyValueStorage;
 using NetObjects;
 using Transport;
 using UnityEngine;
+using NewNetMsg;
 
 public class BurnerData : BuildingData
 {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using BrandNewUI;
 
 public class BurnerHintCreator : UIHintCreator<Burner>
 {

@@ -1,5 +1,4 @@
 using NetObjects;
-using ResourceSystem;
 
 internal class CctCommand : ConsoleCommand
 {

@@ -2,8 +2,6 @@ using NetObjects;
 using Transport;
 using KeyValueStorage;
 
-using ResourceSystem;
-using CreatureTemplates;
 
 public class ChangeTerminalStateCommand : ConsoleCommand
 {

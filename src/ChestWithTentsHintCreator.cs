@@ -1,4 +1,5 @@
 using UnityEngine;
+using BrandNewUI;
 
 public class ChestWithTentsHintCreator : UIHintCreator<CompleteTutorialStep>
 {

@@ -1,5 +1,4 @@
 using System;
-using RedBjorn.ProtoTiles;
 using Transport;
 using UnityEngine;
 

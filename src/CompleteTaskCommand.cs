@@ -2,8 +2,6 @@ using System;
 
 using UnityEngine;
 
-using ResourceSystem;
-using ResourceSystem.Aspects.Misc;
 
 internal class CompleteTaskCommand : ConsoleCommand
 {

@@ -2,13 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using NetObjects.FitnessSystem;
 using Transport;
 using UnityEngine;
 using UnityEngine.AI;
 using NetObjects;
-using BomXml.GameStat;
-using Column = BomXml.GameStat.Column;
 using Debug = UnityEngine.Debug;
 
 
@@ -615,7 +612,7 @@ public class Creature : AIWalker<CreatureHolderData>
 
     #region State Logic
 
-    protected abstract class BaseStateFactory
+    protected internal abstract class BaseStateFactory
     {
         protected readonly Creature bct;
 
@@ -644,7 +641,7 @@ public class Creature : AIWalker<CreatureHolderData>
         }
     }
 
-    protected abstract class BaseState : IDisposable
+    protected internal abstract class BaseState : IDisposable
     {
         public readonly string name;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 
 /// <summary>
 /// Adds a trigger capsule on the player's layer. Enemy colliders inside it stop colliding with the

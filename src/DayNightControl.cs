@@ -5,6 +5,7 @@ using NetObjects;
 using Transport;
 using UnityEngine;
 using UnityEngine.Serialization;
+using NewNetMsg;
 
 public class DayNightControl : NetBehaviour<DayNightData>
 {

@@ -2,7 +2,6 @@ using NetObjects;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ResourceSystem.Utils;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using NewNetMsg;
 
 public class EndingCommand : ConsoleCommand
 {

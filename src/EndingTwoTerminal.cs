@@ -5,6 +5,7 @@ using KeyValueStorage;
 using NetObjects;
 using Transport;
 using UnityEngine;
+using NewNetMsg;
 
 class EndingTwoTerminal : Terminal
 {

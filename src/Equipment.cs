@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using NetObjects;
-using UnityEngine.Assertions;
 using System.Collections;
 using CodeStage.AntiCheat.ObscuredTypes;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.CompilerServices;
-using CodeStage.AntiCheat.ObscuredTypes;
 using NetObjects;
 using Transport;
 using UnityEngine;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using BrandNewUI;
 
 /// <summary>
 /// Only passes the mapping controller to its key hints during init; there is no per-frame work.

@@ -3,11 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using BrandNewUI;
-using Logic.Localization;
 using NetObjects;
 using Transport;
 using UnityEngine;
 using Random = UnityEngine.Random;
+using NewNetMsg;
 
 public class FetchQuestItemTakerData : NetData
 {

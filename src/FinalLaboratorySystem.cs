@@ -4,6 +4,7 @@ using System.Linq;
 using NetObjects;
 using Transport;
 using UnityEngine;
+using NewNetMsg;
 
 /// <summary>
 /// Synced flags for the three teleporter parts, which choose the ending, and the local end-of-game

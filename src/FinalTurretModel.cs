@@ -1,4 +1,3 @@
-using MonoCustomEffects;
 using NetObjects;
 using UnityEngine;
 

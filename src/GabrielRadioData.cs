@@ -1,10 +1,6 @@
-using Dialogs;
 using KeyValueStorage;
-using MusicBoxGame;
 using Transport;
-using UiExtensions;
 using UnityEngine;
-using Quest = MusicBoxGame.Quest;
 
 /// <summary>
 /// Radio dialogue timing values synced across the network.

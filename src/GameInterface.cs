@@ -69,7 +69,7 @@ public class GameInterface : MonoBehaviour
 	[HideInInspector]
 	public ResultsWindow ResultsWindow;
 
-	public BrandNewUI BrandNewUI => _brandNewUIHolder;
+	public BrandNewUI.BrandNewUI BrandNewUI => _brandNewUIHolder;
 
 	public Compas Compas => _compas;
 

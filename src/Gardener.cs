@@ -4,6 +4,7 @@ using BrandNewUI;
 using KeyValueStorage;
 using Transport;
 using UnityEngine;
+using NetObjects;
 
 /// <summary>
 /// Seed bed: uses the player's seed quest item to plant every Plants child with VegetableId and
@@ -160,9 +161,7 @@ public class Gardener : UsableCmdRpc<UsableData, GardenerPerformRpc>
             Successful = success
         };
 
-        this.SendRpc(rpc, reliable: true,
-            channel:Channel.ReliableSequenced,
-            limitRpcPerSecond:true);
+        this.SendRpc(rpc, true, Channel.ReliableSequenced);
     }
 
     protected override void ReceivePerformRpc(GardenerPerformRpc rpc)

@@ -17,6 +17,6 @@ public class GlobalQuestStorage : QuestStorage
     public override void OnInit(bool hasAuthority)
     {
         base.OnInit(hasAuthority);
-        Locator.QuestSystem.AddQuestStorage(this);
+        ((IQuestSystemConfig)Locator.QuestSystem).AddQuestStorage(this);
     }
 }

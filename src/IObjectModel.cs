@@ -1,7 +1,6 @@
 using System;
 using Transport;
 using KeyValueStorage;
-using DS.Sound;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -10,7 +9,7 @@ using Object = UnityEngine.Object;
 /// knowing the concrete model type.
 /// </summary>
 [Obsolete("Owner system is outdated")]
-public interface IObjectModel : IStatHolder
+public interface IObjectModel : IStatHolder, NetObjects.INetBahaviour
 {
     KeyValueStorage.UID uid { get; }
 
@@ -24,6 +23,8 @@ public interface IObjectModel : IStatHolder
     [Obsolete]
     Vector3 position { get; }
 
+    Vector3 Position { get; }
+
     Stat Health { get; }
 
     /// <summary>
@@ -35,6 +36,8 @@ public interface IObjectModel : IStatHolder
 
     float healthPercent { get; }
 
+    bool HasAuthority { get; }
+
     bool Dead { get; }
 
     bool Attackable { get; }
@@ -43,7 +46,20 @@ public interface IObjectModel : IStatHolder
 
     bool IsLayer(string layerName);
 
-    T GetComponent<T>() where T : Component;
+    T GetComponent<T>();
 
     Sound Sound { get; }
+
+    void CmdPlaySound(SoundType soundType);
+
+    void Remove();
+
+    void CommandDie();
+
+    void CmdGetHit(KeyValueStorage.UID attacker, Vector3 point, float damage, bool isCrit);
+
+    /// <summary>
+    /// Defaults are applyEffects true, strong false and initiateOwnEffect true.
+    /// </summary>
+    void Hit(IObjectModel reciever, Vector3 point, bool applyEffects = true, bool strong = false, bool initiateOwnEffect = true);
 }

@@ -1,14 +1,13 @@
 using System;
-using BRAVOTRO;
 using Transport;
 using System.Text;
 using System.Linq;
-using CodeStage.AntiCheat.ObscuredTypes;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using KeyValueStorage;
 using NetObjects;
+using NewNetMsg;
 
 public class Inventory : Inventory<InventoryData>, IInventory, IEnumerable<Item>, IEnumerable
 {

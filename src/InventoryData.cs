@@ -3,7 +3,6 @@ using NetObjects;
 using Transport;
 using System.Linq;
 using System.Collections.Generic;
-using BRAVOTRO;
 
 public class InventoryData : NetData
 {

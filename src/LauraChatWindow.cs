@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using TwilightZone;
 
 /// <summary>
 /// Drives a branching chat: each shown part id is appended to chatLog, and the id of the last

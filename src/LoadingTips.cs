@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using BrandNewUI;
 
 public class LoadingTips : MonoBehaviour {
     public Text tipText;

@@ -19,8 +19,8 @@ public class LocalQuestStorage : QuestStorage
         base.OnInit(hasAuthority);
         if (hasAuthority)
         {
-            Locator.QuestSystem.AddQuestStorageReadOnly(this);
+            ((IQuestSystemConfig)Locator.QuestSystem).AddQuestStorageReadOnly(this);
         }
-        GetComponent<QuestSystem>().AddQuestStorage(this);
+        ((IQuestSystemConfig)GetComponent<QuestSystem>()).AddQuestStorage(this);
     }
 }

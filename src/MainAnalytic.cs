@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Model.Runtime;
 using UnityEngine;
 using UnityEngine.Analytics;
 

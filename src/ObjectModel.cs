@@ -2,13 +2,9 @@ using KeyValueStorage;
 using System;
 using System.Collections;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Transport;
 using System.Collections.Generic;
 using System.Linq;
-using DS.Sound;
-using DS.ObjectPool;
-using NetObjects.Serialization;
 
 /// <summary>
 /// Networked object with health and death; hits, death and revival are applied where HasAuthority

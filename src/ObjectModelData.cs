@@ -1,7 +1,6 @@
 using KeyValueStorage;
 using NetObjects;
 using Transport;
-using BRAVOTRO;
 
 public class ObjectModelData : StatHolderData
 {

@@ -25,7 +25,7 @@ public class Pinger : MonoBehaviour
     /// </summary>
     public int Ping(string ipAddress)
     {
-        var pingSender = new Ping();
+        var pingSender = new System.Net.NetworkInformation.Ping();
         IPAddress[] Addresses = Dns.GetHostAddresses(ipAddress);
         PingReply reply = null;
         foreach (IPAddress Address in Addresses)

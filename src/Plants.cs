@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using BrandNewUI;
 using KeyValueStorage;
 using UnityEngine;
-using UnityEngine.UI;
+using NetObjects;
 
 /// <summary>
 /// One garden place; its key is vegetableId plus the sibling index.

@@ -5,7 +5,6 @@ using System.Linq;
 
 using BrandNewUI;
 
-using CodeStage.AntiCheat.ObscuredTypes;
 
 using Colorful;
 
@@ -13,7 +12,6 @@ using KeyValueStorage;
 
 using NetObjects;
 
-using Steamworks;
 
 using Transport;
 
@@ -21,6 +19,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
+using NewNetMsg;
 
 
 [RequireComponent(typeof(PlayerVisibilityUpdater))]

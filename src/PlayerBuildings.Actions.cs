@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using NewNetMsg;
 
 public partial class PlayerBuildings {
     /// <summary>

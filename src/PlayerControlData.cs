@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using NetObjects;
-using NetObjects.NetDataAuto;
 
 public sealed class PlayerControlData : ControlData {
 

@@ -1,16 +1,13 @@
 using System;
-using GameConvertion;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.UI._2D;
 using BrandNewUI;
 using KeyValueStorage;
 using NetObjects;
 using Transport;
 using UnityEngine;
-using Assets.Scripts.UI._2D.PlayerCreaturesInfo;
-using Environment;
+using NewNetMsg;
 
 public class PlayerCreaturesData : NetData
 {

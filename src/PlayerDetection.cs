@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Environment;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

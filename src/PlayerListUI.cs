@@ -1,7 +1,5 @@
-using MapMagic;
 using Transport;
 using UnityEngine;
-using UnityEngine.UI;
 
 
 /// <summary>

@@ -11,7 +11,7 @@ public class PlayerQuestSystem : QuestSystem
     {
         base.OnInit(hasAuthority);
 
-        AddQuestStorage(Locator.ObjectCreator.QuestStorage);
+        ((IQuestSystemConfig)this).AddQuestStorage(Locator.ObjectCreator.QuestStorage);
         SetQuestItemStorage(Locator.ObjectCreator.QuestItemStorage);
     }
 }

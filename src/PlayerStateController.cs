@@ -4,6 +4,7 @@ using System;
 using System.Linq;
 using Transport;
 using UnityEngine;
+using NewNetMsg;
 
 [RequireComponent(typeof(Player))]
 public class PlayerStateController : NetBehaviour<PlayerStateControllerData>

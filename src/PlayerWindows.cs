@@ -4,6 +4,7 @@ using NetObjects;
 using System;
 using System.Collections.Generic;
 using Transport;
+using NewNetMsg;
 
 public class PlayerWindows : NetBehaviourWithoutData
 {

@@ -6,6 +6,7 @@ using NetObjects;
 using Transport;
 using UnityEngine;
 using UnityStandardAssets.ImageEffects;
+using NewNetMsg;
 
 /// <summary>
 /// The refuelled jeep ride: EmptyTank, then FilledTank, then RidingCar, then ArrivedCar; passengers

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DayNightSystem;
 using KeyValueStorage;
 using Transport;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using DayNightSystem;
 using KeyValueStorage;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using KeyValueStorage;
 using NetObjects;
-using NetObjects.Extentions;
 using Transport;
 using UnityEngine;
 

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Transport;
 using UnityEngine;
-using Zenject;
 
 [System.Serializable]
 public class RespawnProb {

@@ -1,5 +1,4 @@
 using BrandNewUI;
-using Steamworks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

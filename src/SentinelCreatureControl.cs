@@ -1,4 +1,3 @@
-using Telegraph;
 using UnityEngine;
 using System.Collections;
 using NetObjects;

@@ -1,6 +1,7 @@
 using KeyValueStorage;
 using NetObjects;
 using UnityEngine;
+using NewNetMsg;
 
 public class SimpleTileWendigoCrystal : NewTerminal
 {

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Core.GizmosDebug;
-using Assets.Core.CustomEvents;
 using KeyValueStorage;
 using UnityEngine;
 using UnityEngine.Networking;
-using UnityEngine.Networking.NetworkSystem;
 using NetObjects;
 using Transport;
 

@@ -1,11 +1,8 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using HurricaneVR.Framework.Core.Bags;
 using UnityEngine;
 using Steamworks;
-using ZENBERA.Avatars;
-using ZENBERA.ExtensionMethods;
 using Random = UnityEngine.Random;
 
 public class SteamLobby

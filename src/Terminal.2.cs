@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using Transport;
 using UnityEngine;
-using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
 
 /// <summary>
@@ -320,7 +319,7 @@ public class Terminal<TData> : UsableCmdRpc<TData, Transport.TerminalPerformRpc>
             Sender = sender
         };
 
-        this.SendRpc(rpc, writeAuthorityOwner: true);
+        this.SendRpc(rpc);
 
         switch (State)
         {

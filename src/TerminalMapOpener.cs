@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using Transport;
 
 public class TerminalMapOpener : Terminal
 {

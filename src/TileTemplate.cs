@@ -4,9 +4,7 @@ using System.Linq;
 using KeyValueStorage;
 using NetObjects;
 using Transport;
-using Unity;
 using UnityEngine;
-using UnityEngine.Rendering;
 using Random = UnityEngine.Random;
 
 [RequireComponent(typeof(NetTransformBehaviour), typeof(NetSubIdentityManager))]

@@ -1,4 +1,3 @@
-using Logic;
 using NetObjects;
 using System.Collections.Generic;
 using Transport;

@@ -1,11 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
-using Bolt;
-using Dialogs;
-using Logic;
 using NetObjects;
 using Transport;
 using UnityEngine;
+using NewNetMsg;
 
 /// <summary>
 /// Networked turret terminal with two states: while empty and the electronics teleport part is

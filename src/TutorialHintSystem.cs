@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using NetObjects;
 using UnityEngine;
+using NewNetMsg;
 
 #pragma warning disable 108,114
 

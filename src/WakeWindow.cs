@@ -1,10 +1,8 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using DarkTonic.MasterAudio;
 using NetObjects;
 
-using UnityEngine.SceneManagement;
 
 public class WakeWindow : MonoBehaviour
 {

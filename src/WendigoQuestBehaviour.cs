@@ -2,6 +2,7 @@ using KeyValueStorage;
 using NetObjects;
 using Transport;
 using UnityEngine;
+using NewNetMsg;
 
 public class WendigoQuestBehaviourData : NetData
 {	

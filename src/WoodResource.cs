@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using NetObjects;
 using Transport;
-using Zenject;
 
 public class WoodResource : BaseResource
 {

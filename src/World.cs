@@ -5,6 +5,7 @@ using KeyValueStorage;
 using NetObjects;
 using Transport;
 using UnityEngine;
+using NewNetMsg;
 
 public class World : NetBehaviour<WorldStateData>
 {

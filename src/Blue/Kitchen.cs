@@ -1,6 +1,7 @@
 using BrandNewUI;
 using KeyValueStorage;
 using UnityEngine;
+using NetObjects;
 
 namespace Blue
 {

@@ -1,8 +1,6 @@
 using System;
-using TalvaRen.Map;
 using UnityEngine;
 using System.Collections.Generic;
-using KeyValueSystem;
 
 using System.Linq;
 

@@ -1,10 +1,8 @@
-using Cult;
-using Cult.Transport;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UI.Themes;
 using UnityEngine;
+using NewNetMsg;
 
 namespace BrandNewUI
 {

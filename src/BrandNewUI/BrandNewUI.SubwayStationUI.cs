@@ -1,5 +1,4 @@
 using System;
-using UI.Themes;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -79,7 +78,7 @@ namespace BrandNewUI
 			this.m_StationSubText.enabled = true;
 			this.m_StationSelector.enabled = false;
 			this.m_SelectedMark.enabled = false;
-			this.m_StationSubText.text = "Interface:Offline".T(null, null).ToUpper();
+			this.m_StationSubText.text = "Interface:Offline".T().ToUpper();
 			this.m_InfoBackground.color = this.m_OfflineColor;
 			this.m_Selectable.Interactable = false;
 		}
@@ -106,7 +105,7 @@ namespace BrandNewUI
 			this.m_Selectable.Interactable = false;
 			this.m_InfoBackground.color = this.m_DefaultBackColor;
 			this.m_StationSelector.color = this.m_SelectorPlayerIsHereColor;
-			this.m_StationSubText.text = "Interface:YouAreHere".T(null, null).ToUpper();
+			this.m_StationSubText.text = "Interface:YouAreHere".T().ToUpper();
 		}
 
 		/// <summary>

@@ -1,11 +1,7 @@
 using System;
-using Cult;
-using NetObjects.Creatures;
 using System.Collections.Generic;
-using UI.Themes;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace BrandNewUI
@@ -272,22 +268,22 @@ namespace BrandNewUI
 			if (this.m_Creature.id == "Deer")
 			{
 				this.m_CreatureImage.sprite = this.m_DeerImage;
-				this.m_CreautureInfo.text = "Interface:Tame:DeerInfo".T(null, null);
+				this.m_CreautureInfo.text = "Interface:Tame:DeerInfo".T();
 			}
 			else if (this.m_Creature.id == "Deer2")
 			{
 				this.m_CreatureImage.sprite = this.m_Deer2Image;
-				this.m_CreautureInfo.text = "Interface:Tame:DeerInfo".T(null, null);
+				this.m_CreautureInfo.text = "Interface:Tame:DeerInfo".T();
 			}
 			else if (this.m_Creature.id == "Wolf")
 			{
 				this.m_CreatureImage.sprite = this.m_WolfImage;
-				this.m_CreautureInfo.text = "Interface:Tame:WolfInfo".T(null, null);
+				this.m_CreautureInfo.text = "Interface:Tame:WolfInfo".T();
 			}
 			else if (this.m_Creature.id == "Wolf2")
 			{
 				this.m_CreatureImage.sprite = this.m_Wolf2Image;
-				this.m_CreautureInfo.text = "Interface:Tame:WolfInfo".T(null, null);
+				this.m_CreautureInfo.text = "Interface:Tame:WolfInfo".T();
 			}
 			this.Root.RegisterMapping();
 			// The icon reflects the text left from the last opening, before the current name is

@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using UI.Themes;
 using UnityEngine;
+using NewNetMsg;
 
 namespace BrandNewUI
 {

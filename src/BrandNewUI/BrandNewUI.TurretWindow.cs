@@ -1,6 +1,6 @@
-using Cult;
 using Transport;
 using UnityEngine;
+using NewNetMsg;
 
 namespace BrandNewUI
 {

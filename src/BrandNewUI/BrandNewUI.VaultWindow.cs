@@ -17,7 +17,7 @@ namespace BrandNewUI
 			Text vaultName = this.m_VaultName;
 			NetObjects.Vault vault = this.m_Vault;
 			// The title stays empty when the object is not a vault.
-			vaultName.text = ((vault != null) ? vault.VaultWindowTitle.T(null, null).ToUpper() : null);
+			vaultName.text = ((vault != null) ? vault.VaultWindowTitle.T().ToUpper() : null);
 		}
 
 		protected override void OnInit()

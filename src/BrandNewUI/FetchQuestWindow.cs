@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Nettle;
-using Nettle.Transport;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;

@@ -1,7 +1,4 @@
-using Rewired.UI.ControlMapper;
-using Steamworks;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace BrandNewUI 

@@ -1,12 +1,5 @@
 using System.Collections.Generic;
-using BrandNewUI.Controllers;
-using BrandNewUI.Controllers.Tinkering;
-using BrandNewUI.Hints;
-using BrandNewUI.Trinkets.Controllers;
-using CMF;
-using Enyim;
 using NetObjects;
-using Scripts.BrandNewUI.Quest;
 using UnityEngine;
 
 namespace BrandNewUI

@@ -4,6 +4,7 @@ using System.Linq;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.UI;
+using NewNetMsg;
 
 namespace BrandNewUI
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Steamworks;
 using Transport;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
-using PlayerStateController;
+using static PlayerStateController;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -135,7 +134,7 @@ namespace BrandNewUI
 		{
 			// Mouse clicks submit here only for keyboard or mouse input; other devices go through
 			// the button's onClick.
-			if (base.MappingController.CurrentInputDevice == InputModuleDispatcher.InputDevice.KeyboardOrMouse)
+			if (base.MappingController.CurrentInputDevice == InputDeviceType.Keyboard)
 			{
 				Submit();
 			}

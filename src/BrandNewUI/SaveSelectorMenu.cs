@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using KeyValueStorage;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace BrandNewUI
 {

@@ -1,8 +1,5 @@
 using System;
 using UnityEngine;
-using JetBrains.Annotations;
-using UnityEngine.UI;
-using UnityEngine.EventSystems;
 using System.Collections.Generic;
 
 namespace BrandNewUI

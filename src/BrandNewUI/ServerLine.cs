@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Networking.Match;
-using UniLinq;
 
 namespace BrandNewUI
 {

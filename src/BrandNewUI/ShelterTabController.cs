@@ -1,7 +1,5 @@
 namespace BrandNewUI
 {
-    using Buildings;
-    using CodeStage.AntiCheat.ObscuredTypes;
     using System;
     using System.Collections;
     using System.Linq;

@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
-using Nettle.Transport;
 using UnityEngine;
-using UnityEngine.Assertions;
-using UnityEngine.UI;
-using Nettle.NetObjects;
-using Nettle.Resources;
+using NetObjects;
 
 namespace BrandNewUI
 {

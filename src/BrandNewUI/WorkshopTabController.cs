@@ -1,9 +1,8 @@
-using I2.Loc;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
+using NewNetMsg;
 
 namespace BrandNewUI
 {

@@ -1,7 +1,6 @@
 using System.Linq;
 using NetObjects;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 namespace Hub
 {

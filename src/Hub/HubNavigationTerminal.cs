@@ -1,6 +1,5 @@
 namespace Hub
 {
-    using Logic;
     using UnityEngine;
 
     public class HubNavigationTerminal : Terminal

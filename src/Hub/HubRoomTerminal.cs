@@ -1,4 +1,3 @@
-using Logic;
 
 namespace Hub
 {

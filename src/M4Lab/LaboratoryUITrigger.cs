@@ -1,7 +1,5 @@
-using Garmetor;
 using UnityEngine;
 using BrandNewUI;
-using UnityEngine.Events;
 
 
 namespace M4Lab

@@ -1,4 +1,3 @@
-using Garmetor;
 using System.Collections.Generic;
 
 

@@ -2,9 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Garmetor;
 using Transport;
 using BrandNewUI;
+using NewNetMsg;
 
 
 namespace M4Lab

@@ -1,5 +1,6 @@
 using BrandNewUI;
 using UnityEngine;
+using NewNetMsg;
 
 namespace MainQuest
 {

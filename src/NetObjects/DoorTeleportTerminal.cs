@@ -1,8 +1,8 @@
-using Quests;
 using System.Collections.Generic;
 using KeyValueStorage;
 using Transport;
 using UnityEngine;
+using NewNetMsg;
 
 namespace NetObjects
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using JetBrains.Annotations;
 using Transport;
 using UnityEngine;
 using Random = UnityEngine.Random;

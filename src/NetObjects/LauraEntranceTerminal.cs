@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using KeyValueStorage;
-using Scripting;
 using Transport;
 using UnityEngine;
 

@@ -1,8 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Tile.TilePhysic;
 using Transport;
+using NewNetMsg;
 
 namespace NetObjects
 {

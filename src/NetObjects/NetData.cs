@@ -423,9 +423,9 @@ namespace NetObjects
             return new List<NetData>() { transformData, tileData, new NetSubIdentityManagerData(), new SoundData() };
         }
 
-        public static List<NetData> DayNightData(NetObjects.DayNightData dayNightControlData)
+        public static List<NetData> DayNightData(DayNightData dayNightControlData)
         {
-            return new List<NetData>() { dayNightControlData, new NetObjects.HubDayCounterData() };
+            return new List<NetData>() { dayNightControlData, new HubDayCounterData() };
         }
 
         public static List<NetData> BlobData(NetTransformData netTransformData, BlobData blobData)

@@ -4,9 +4,8 @@ using System.Linq;
 using KeyValueStorage;
 using Transport;
 using UnityEngine;
-using NetObjects.Profiling;
-using AOT;
 using System.Collections;
+using NewNetMsg;
 
 namespace NetObjects {
 	[DisallowMultipleComponent]

@@ -4,8 +4,8 @@ using KeyValueStorage;
 using UnityEngine;
 using UnityEngine.Networking;
 using Transport;
-using Utils;
 using System.Linq.Expressions;
+using NewNetMsg;
 
 namespace NetObjects
 {

@@ -572,7 +572,7 @@ namespace NetObjects
 				return;
 			}
 			Locator.QuestSystem.NotifyEvent(new QuestEvent.Custom("StartMainQuest"));
-			if (Player.QuestSystem.GetQuestById(TUTORIAL_QUEST_ID).QuestState == QuestState.NotStarted)
+			if (Player.QuestSystem.GetQuestById(TUTORIAL_QUEST_ID).QuestState == CompletionState.Inactive)
 			{
 				Player.Windows.OpenOrQueueWindow(WindowType.SkipTutorial);
 			}

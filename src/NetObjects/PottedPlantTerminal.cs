@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Transport;
 using UnityEngine;
+using NewNetMsg;
 
 namespace NetObjects
 {

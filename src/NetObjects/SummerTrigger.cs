@@ -1,11 +1,7 @@
 using System;
 using KeyValueStorage;
-using Assets.Scripts.Gameplay.Global;
-using Tile.Remote;
-using Tile.TilePhysic;
 using Transport;
 using UnityEngine;
-using Quests;
 using Random = UnityEngine.Random;
 using UID = KeyValueStorage.UID;
 

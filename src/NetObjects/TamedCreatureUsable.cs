@@ -1,4 +1,5 @@
 using UnityEngine;
+using NewNetMsg;
 
 namespace NetObjects {
     /// <summary>

@@ -4,6 +4,7 @@ using System.Linq;
 using BrandNewUI;
 using Transport;
 using UnityEngine;
+using NewNetMsg;
 
 namespace NetObjects
 {

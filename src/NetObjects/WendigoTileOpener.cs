@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Transport;
 using KeyValueStorage;
-using NetworkLib;
 
 namespace NetObjects
 {

@@ -1,6 +1,5 @@
 using BrandNewUI;
 using UnityEngine;
-using Client.Scenario.Execution;
 
 namespace SideQuest3
 {

@@ -1,5 +1,4 @@
 using System.Linq;
-using Controller;
 using KeyValueStorage;
 using NetObjects;
 using Transport;

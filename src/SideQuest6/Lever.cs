@@ -2,6 +2,7 @@ using Transport;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using KeyValueStorage;
 
 namespace SideQuest6
 {

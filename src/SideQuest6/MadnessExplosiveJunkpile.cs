@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using NetObjects;
 using Transport;
-using DecalSystem;
 
 namespace SideQuest6
 {

@@ -1,5 +1,6 @@
 using Transport;
 using UnityEngine;
+using KeyValueStorage;
 
 namespace SideQuest6
 {

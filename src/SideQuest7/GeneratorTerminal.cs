@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using KeyValueStorage;
-using StreetLamps;
 using Transport;
 using UnityEngine;
 

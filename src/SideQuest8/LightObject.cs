@@ -1,4 +1,3 @@
-using DecalSystem;
 using System.Collections;
 using Transport;
 using UnityEngine;

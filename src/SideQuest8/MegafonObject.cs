@@ -1,4 +1,3 @@
-using DecalSystem;
 using NetObjects;
 using Transport;
 using UnityEngine;

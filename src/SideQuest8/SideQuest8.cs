@@ -1,6 +1,5 @@
 using BrandNewUI;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace SideQuest8
 {

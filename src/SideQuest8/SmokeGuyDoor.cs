@@ -1,5 +1,3 @@
-using DecalSystem;
-using InteractivePlugs;
 using Transport;
 using UnityEngine;
 

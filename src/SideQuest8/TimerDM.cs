@@ -1,10 +1,9 @@
-using DecalSystem;
 using M4Lab;
-using pokemonStrik.scripts.formanimation;
 using System.Collections.Generic;
 using Transport;
 using UnityEngine;
 using KeyValueStorage;
+using NetObjects;
 
 namespace SideQuest8
 {

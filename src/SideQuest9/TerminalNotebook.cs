@@ -1,8 +1,5 @@
 using UnityEngine;
 using BrandNewUI;
-using UnityEngine.PostProcessing;
-using Client.Scenario.Execution;
-using Marker;
 
 namespace SideQuest9
 {

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Steamworks;
 using UnityEngine;
+using UnityEngine.Networking;
 using UnityEngine.Profiling;
+using NewNetMsg;
 
 namespace Transport
 {

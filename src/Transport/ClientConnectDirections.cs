@@ -1,6 +1,4 @@
-using Ggj.Lib;
 using UnityEngine;
-using UnityEngine.Networking.Match;
 
 namespace Transport
 {

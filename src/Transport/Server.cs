@@ -6,6 +6,7 @@ using Steamworks;
 using UnityEngine;
 using UnityEngine.Profiling;
 using UnityEngine.Networking;
+using NewNetMsg;
 
 namespace Transport {
     /// <summary>
@@ -137,7 +138,7 @@ namespace Transport {
         }
 
         public void Dispose() {
-            Stop(Transport.DisconnectReason.UserInput);
+            Stop(DisconnectReason.UserInput);
 
             m_Store.ObjectDeleted -= OnObjectDeleted;
             m_Store.ObjectChanged -= OnObjectChanged;
@@ -279,7 +280,7 @@ namespace Transport {
             }
         }
 
-        public void Stop(Transport.DisconnectReason reason) {
+        public void Stop(DisconnectReason reason) {
             if (Listening) {
                 Listening = false;
                 m_Server.Disconnect(reason);
@@ -509,7 +510,7 @@ namespace Transport {
                 return conn.SendByChannel(msgType, msg, (int)channel);
             } catch(Exception e) {
                 Debug.LogException(e);
-                m_Server.Disconnect(Transport.DisconnectReason.InternalUnityError);
+                m_Server.Disconnect(DisconnectReason.InternalUnityError);
                 return false;
             }
         }

@@ -1,4 +1,3 @@
-using Steamworks;
 
 namespace Transport
 {

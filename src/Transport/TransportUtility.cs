@@ -1,6 +1,4 @@
 using UnityEngine.Networking;
-using UnityEngine.Networking.Match;
-using UnityEngine.Networking.Types;
 using UnityEngine;
 
 namespace Transport

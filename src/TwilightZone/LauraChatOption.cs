@@ -12,7 +12,7 @@ namespace TwilightZone
 		public void SetData(string _id, string _locid)
 		{
 			this.id = _id;
-			this.myText.text = _locid.T(null, null);
+			this.myText.text = _locid.T();
 		}
 
 		public void OnClick()

@@ -1,6 +1,4 @@
 using BrandNewUI;
-using BrandNewUI.Windows.MapWindow;
-using Marker;
 using UnityEngine;
 using UnityEngine.UI;
 using QuestSys;

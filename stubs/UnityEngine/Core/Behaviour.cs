@@ -3,5 +3,21 @@ namespace UnityEngine
 {
     public class Behaviour : Component
     {
+        internal bool m_Enabled = true;
+
+        public bool enabled
+        {
+            get => m_Enabled;
+            set
+            {
+                if (m_Enabled == value)
+                    return;
+                m_Enabled = value;
+                if (this is MonoBehaviour mb)
+                    EngineLoop.EnabledChanged(mb);
+            }
+        }
+
+        public bool isActiveAndEnabled => m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy;
     }
 }

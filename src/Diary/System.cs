@@ -1,0 +1,9 @@
+namespace Diary
+{
+    /// <summary>
+    /// The diary's database, loaded and unloaded with the other databases by InitializeScene.
+    /// </summary>
+    public class System
+    {
+    }
+}

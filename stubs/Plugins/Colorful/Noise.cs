@@ -1,0 +1,9 @@
+// Stand-in for Colorful FX's Noise image effect: draws nothing.
+using UnityEngine;
+
+namespace Colorful
+{
+    public class Noise : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,85 @@
+// Stand-in for the Unity engine's Input: the start feeds keys, buttons, axes and the mouse between frames.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> s_ReleaseNext = new HashSet<KeyCode>();
+        static readonly HashSet<string> s_ButtonsHeld = new HashSet<string>(), s_ButtonsDown = new HashSet<string>(), s_ButtonsUp = new HashSet<string>();
+        static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
+
+        public static Vector3 mousePosition { get; private set; }
+
+        // For the start: a key goes down (GetKeyDown is true in the next frame) and stays held.
+        public static void PressKey(KeyCode key)
+        {
+            if (s_Held.Add(key))
+                s_Down.Add(key);
+        }
+
+        // For the start: a held key comes up (GetKeyUp is true in the next frame).
+        public static void ReleaseKey(KeyCode key)
+        {
+            if (s_Held.Remove(key))
+                s_Up.Add(key);
+        }
+
+        // For the start: a key pressed for one frame, released in the frame after.
+        public static void TapKey(KeyCode key)
+        {
+            PressKey(key);
+            s_ReleaseNext.Add(key);
+        }
+
+        // For the start: a virtual button (such as "Submit") held or let go.
+        public static void SetButton(string buttonName, bool held)
+        {
+            if (held ? s_ButtonsHeld.Add(buttonName) : s_ButtonsHeld.Remove(buttonName))
+                (held ? s_ButtonsDown : s_ButtonsUp).Add(buttonName);
+        }
+
+        // For the start: the value of a virtual axis (such as "Mouse X"), kept until changed.
+        public static void SetAxis(string axisName, float value) => s_Axes[axisName] = value;
+
+        // For the start: where the mouse is, in pixels.
+        public static void SetMousePosition(Vector3 position) => mousePosition = position;
+
+        internal static void EndFrame()
+        {
+            s_Down.Clear();
+            s_Up.Clear();
+            s_ButtonsDown.Clear();
+            s_ButtonsUp.Clear();
+            foreach (KeyCode key in s_ReleaseNext)
+                ReleaseKey(key);
+            s_ReleaseNext.Clear();
+        }
+
+        public static bool GetKey(KeyCode key) => s_Held.Contains(key);
+
+        public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
+
+        public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
+
+        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+
+        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+
+        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+
+        public static bool GetButton(string buttonName) => s_ButtonsHeld.Contains(buttonName);
+
+        public static bool GetButtonDown(string buttonName) => s_ButtonsDown.Contains(buttonName);
+
+        public static bool GetButtonUp(string buttonName) => s_ButtonsUp.Contains(buttonName);
+
+        public static float GetAxis(string axisName) => s_Axes.TryGetValue(axisName, out float v) ? v : 0f;
+
+        public static float GetAxisRaw(string axisName) => Math.Sign(GetAxis(axisName));
+
+        public static string[] GetJoystickNames() => Array.Empty<string>();
+    }
+}
