@@ -89,7 +89,7 @@ public class Attractor : MonoBehaviour
         // Seeds from both uids so the same pair always gets the same roll, then restores the
         // global random state so other code isn't affected.
         var state = UnityEngine.Random.state;
-        UnityEngine.Random.InitState((int)Model.uid + (int)enemy.uid);
+        UnityEngine.Random.InitState((int)(uint)Model.uid + (int)(uint)enemy.uid);
         var val = UnityEngine.Random.value;
         UnityEngine.Random.state = state;
 

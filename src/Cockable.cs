@@ -1,6 +1,7 @@
 using System;
 using Transport;
 using UnityEngine;
+using NetObjects;
 
 /// <summary>
 /// Lets an object be cooked by explosions: it is replaced with its burned result item.

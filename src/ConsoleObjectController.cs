@@ -139,7 +139,7 @@ public class ConsoleObjectController : PlayerUIBehaviour, IConsole
     private IEnumerator TooManyCharactersCooldown()
     {
         tooManyCharactersActive = true;
-        AddConsoleMessage("<i>* " + StringExtention.T("Message:TooManyCharacters", null, null) + "</i>", false, true);
+        AddConsoleMessage("<i>* " + StringExtention.T("Message:TooManyCharacters") + "</i>", false, true);
         yield return new WaitForSeconds(1f);
         tooManyCharactersActive = false;
     }

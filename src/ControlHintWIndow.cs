@@ -56,7 +56,7 @@ public class ControlHintWindow : MonoBehaviour
             Text hintText = Instantiate(hintObject, Vector3.zero, Quaternion.identity);
             hintText.transform.SetParent(transform, false);
             hintText.transform.localScale = Vector3.one;
-            hintText.text = StringExtention.T("Dialog:S12HomeSweetHome:StandUp", null, null);
+            hintText.text = StringExtention.T("Dialog:S12HomeSweetHome:StandUp");
             // The "[escape]" placeholder is replaced before upper-casing, so it has to match in
             // its lower-case form.
             hintText.text = hintText.text.Replace("[escape]", "ESCAPE").ToUpper();

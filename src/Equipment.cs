@@ -354,10 +354,10 @@ public class Equipment : NetBehaviour<EquipmentData>, IEquipment {
     var torch = WeaponTransfrom.GetComponent<TorchObject>();
     if (torch) {
       if (torch.Crystal) {
-        Player.Sound.CmdPlay("CrystalKindle", 10, looping:true);
+        Player.Sound.CmdPlay("CrystalKindle", 10, loop:true);
       }
       else {
-        Player.Sound.CmdPlay("Fire", 10, looping:true);
+        Player.Sound.CmdPlay("Fire", 10, loop:true);
       }
     }
 

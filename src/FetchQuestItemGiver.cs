@@ -71,6 +71,6 @@ public class FetchQuestItemGiver : NetBehaviourWithoutData
         string[] array = m_RewardsByTier[num];
         string inID = array[Random.Range(0, array.Length)];
         // Thrown half a unit above the giver with a small random sideways push.
-        ItemModel<ItemModelData>.Throw(Locator.ObjectCreator, new Item(inID, 1), base.transform.position + Vector3.up * 0.5f, Quaternion.identity, UID, parent: false, new Vector3(Random.Range(-0.25f, 0.25f), 0f, Random.Range(0.25f, 0.35f)));
+        ItemModel<ItemModelData>.Throw(Locator.ObjectCreator, new Item(inID, 1), base.transform.position + Vector3.up * 0.5f, Quaternion.identity, UID, false, new Vector3(Random.Range(-0.25f, 0.25f), 0f, Random.Range(0.25f, 0.35f)));
     }
 }

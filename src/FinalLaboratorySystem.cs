@@ -73,14 +73,14 @@ public class FinalLaboratorySystem : NetBehaviour<FinalLaboratorySystemData>
 		}
 	}
 
-	public void SetTeleportPartActive(TeleportPart part, bool active)
+	public void SetTeleportPartActive(TeleportPart part, bool isActive)
 	{
 		// Changes go through a command, so the flags change only in the handler and stay the same
 		// on all peers.
 		this.SendCommand<SetTeleportPartActiveCmd>(new SetTeleportPartActiveCmd
         {
             TeleportPart = part,
-            Active = active
+            Active = isActive
         });
 	}
 

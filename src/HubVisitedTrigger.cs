@@ -1,5 +1,6 @@
 using Transport;
 using UnityEngine;
+using NetObjects;
 
 /// <summary>
 /// Records a player's first visit to the hub; only the client owning that living player sends it.

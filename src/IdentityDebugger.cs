@@ -146,7 +146,7 @@ public class IdentityDebugger : MonoBehaviour
     void OnGUI()
     {
         var point = Camera.main.WorldToScreenPoint(transform.position);
-        GUILayout.Window((int)Identity.UID, 
+        GUILayout.Window((int)(uint)Identity.UID, 
             new Rect(new Vector2(point.x, Screen.height - point.y), new Vector2(300, 300)), 
             WindowContent, 
             Identity.UID.ToString() + " info", GUILayout.ExpandWidth(true), GUILayout.ExpandHeight(true));

@@ -1,5 +1,6 @@
 using NetObjects;
 using UnityEngine;
+using Transport;
 
 [RequireComponent(typeof(IItemModel))]
 public abstract class ItemComponentWrapper<T> : NetBehaviourWithoutData, IItemComponentWrapper where T : ItemComponent, new()

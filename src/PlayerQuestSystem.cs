@@ -12,6 +12,6 @@ public class PlayerQuestSystem : QuestSystem
         base.OnInit(hasAuthority);
 
         ((IQuestSystemConfig)this).AddQuestStorage(Locator.ObjectCreator.QuestStorage);
-        SetQuestItemStorage(Locator.ObjectCreator.QuestItemStorage);
+        ((IQuestSystemConfig)this).SetQuestItemStorage(Locator.ObjectCreator.QuestItemStorage);
     }
 }

@@ -33,8 +33,8 @@ public class Q17CaveBlockade : NewTerminal
 			if (Terminal.m_MindCollder != null)
 			{
 				// Only players inside the mind collider at that moment get the one-time thought.
-				Player[] objectsInArea = Terminal.m_MindCollder.GetObjectsInArea<Player>(LayerMask.GetMask("Player"));
-				Player[] array = objectsInArea;
+				var objectsInArea = Terminal.m_MindCollder.GetObjectsInArea<Player>(LayerMask.GetMask("Player"));
+				var array = objectsInArea;
 				foreach (Player player in array)
 				{
 					player.SendCommand(new ThinkCmdMsg

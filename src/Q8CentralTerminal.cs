@@ -54,7 +54,7 @@ public class Q8CentralTerminal : NewTerminal
 			}
 			else
 			{
-				this.Terminal.ShowPopupViaRpc(T("Dialog:Terminal:RequiresItem") + " " + T("Item:Floppydisk"));
+				this.Terminal.ShowPopupViaRpc("Dialog:Terminal:RequiresItem".T() + " " + "Item:Floppydisk".T());
 			}
 		}
 	}

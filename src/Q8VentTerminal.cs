@@ -59,7 +59,7 @@ public class Q8VentTerminal : NewTerminal
 			}
 			else
 			{
-				this.Terminal.ShowPopupViaRpc(T("Dialog:Terminal:RequiresItem") + " " + T("Item:KeyCardDM"));
+				this.Terminal.ShowPopupViaRpc("Dialog:Terminal:RequiresItem".T() + " " + "Item:KeyCardDM".T());
 			}
 		}
 	}

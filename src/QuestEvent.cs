@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using UnityEngine;
+using Transport;
 
 public abstract class QuestEvent
 {

@@ -104,7 +104,7 @@ public class QuestItemStorage : NetBehaviour<QuestItemStorageData>
         base.OnInit(hasAuthority);
         Identity.RegisterCommandHandler<QuestItemUpdateCmd>(QuestItemUpdateCmdHandler);
         Identity.RegisterRPCHandler<QuestItemUpdateRpc>(QuestItemReceivedRpcHandler);
-        Locator.QuestSystem.SetQuestItemStorage(this);
+        ((IQuestSystemConfig)Locator.QuestSystem).SetQuestItemStorage(this);
     }
 
     /// <summary>

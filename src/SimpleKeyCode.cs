@@ -30,5 +30,13 @@ public partial class SimpleKeyCode : VirtualKeyCode
 		return Input.GetKeyDown(KeyCode);
 	}
 
+	/// <summary>
+	/// The key's name, made once and kept.
+	/// </summary>
+	public override string Hint
+	{
+		get { return m_Hint ?? (m_Hint = KeyCode.ToString()); }
+	}
+
 	#endregion
 }

@@ -161,7 +161,7 @@ public class SmokeguyCreature : Creature
             else
             {
                 if (smokeguy.CanFind)
-                    yield return smokeguy.Finding(targetObj: smokeguy.Target);
+                    yield return smokeguy.Finding(smokeguy.Target);
             }
         }
     }

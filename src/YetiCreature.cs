@@ -252,7 +252,7 @@ public class YetiCreature : Creature
             else
             {
                 if (yeti.CanFind)
-                    yield return yeti.Finding(targetObj: yeti.Target);
+                    yield return yeti.Finding(yeti.Target);
             }
         }
     }

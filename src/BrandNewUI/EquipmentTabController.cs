@@ -19,7 +19,7 @@ namespace BrandNewUI
 		private void Awake()
 		{
 			// Starts hidden until the tab is selected.
-			SetActive(isActive: false);
+			SetActive(false);
 		}
 	}
 }

@@ -152,7 +152,7 @@ namespace BrandNewUI {
                         // they can show anything.
                         foreach(var playerUIBehaviour in Hint.GetComponentsInChildren<PlayerUIBehaviour>())
                         {
-                            playerUIBehaviour.Init(player:Player, mappingController:MappingController, locator:Locator, playerUIRoot:PlayerUIRoot);
+                            playerUIBehaviour.Init(player:Player, mappingController:MappingController, locator:Locator, root:PlayerUIRoot);
                         }
                         foreach(var keyHint in Hint.GetComponentsInChildren<KeyHint>())
                         {

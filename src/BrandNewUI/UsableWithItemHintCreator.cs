@@ -22,7 +22,7 @@ namespace BrandNewUI {
             if (Hint != null) {
                 var currentItem = Player.Inventory.Active;
                 Hint.SetUseWithItemText(text:Target.UseWithItemText(item:currentItem).T().ToUpper());
-                Hint.SetUseWithItemHintActive(isActive:Target.ShowUseWithItemHint);
+                Hint.SetUseWithItemHintActive(Target.ShowUseWithItemHint);
                 // The item hint is unfaded only when an item is held and the target requires it.
                 Hint.SetUseWithItemHintUnfaded(unfaded:currentItem != null && Target.IsRequiredItem(item:currentItem), animated:animated);
                 Hint.kostyl_SetUseHintRootActive(!(Target is NetObjects.TamedCreatureUsable));

@@ -49,7 +49,7 @@ namespace NetObjects
 			{
 				base.AuthPerformState(sender);
 				Terminal.m_AnimalDance.CmdSwitchToNextState();
-				Terminal.Sound.CmdPlay(Terminal.m_SelectSoundId, 10f, isLooped: true);
+				Terminal.Sound.CmdPlay(Terminal.m_SelectSoundId, 10f, loop: true);
 			}
 		}
 	}

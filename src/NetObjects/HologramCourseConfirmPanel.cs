@@ -138,7 +138,7 @@ namespace NetObjects
 			public override void AuthPerformState(UID sender)
 			{
 				base.AuthPerformState(sender);
-				Terminal.Sound.CmdPlay(Terminal.m_AccessDeniedSoundId, 10f, isLooped: true);
+				Terminal.Sound.CmdPlay(Terminal.m_AccessDeniedSoundId, 10f, loop: true);
 			}
 
 			public override void VisualPerformState(UID sender)
@@ -178,7 +178,7 @@ namespace NetObjects
 			public override void AuthPerformState(UID sender)
 			{
 				base.AuthPerformState(sender);
-				Terminal.Sound.CmdPlay(Terminal.m_AccessDeniedSoundId, 10f, isLooped: true);
+				Terminal.Sound.CmdPlay(Terminal.m_AccessDeniedSoundId, 10f, loop: true);
 			}
 
 			public override void VisualPerformState(UID sender)
@@ -215,7 +215,7 @@ namespace NetObjects
 			public override void AuthPerformState(UID sender)
 			{
 				base.AuthPerformState(sender);
-				Terminal.Sound.CmdPlay(Terminal.m_AccessGrantedSoundId, 10f, isLooped: true);
+				Terminal.Sound.CmdPlay(Terminal.m_AccessGrantedSoundId, 10f, loop: true);
 				Terminal.m_Course3Terminal.CmdStartCourse();
 			}
 

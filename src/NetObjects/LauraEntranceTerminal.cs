@@ -189,7 +189,7 @@ namespace NetObjects
 			public override void AuthEnterState()
 			{
 				base.AuthEnterState();
-				base.Terminal.m_ControlPanel.CmdSetLockState(isLocked: true);
+				base.Terminal.m_ControlPanel.CmdSetLockState(true);
 				base.Terminal.m_Door.CmdOpen();
 			}
 		}

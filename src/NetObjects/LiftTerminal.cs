@@ -144,7 +144,7 @@ namespace NetObjects
 			/// </summary>
 			private void Teleport(Player player)
 			{
-				player.Windows.OpenOrQueueWindow(WindowType.BlackScreen, (Action)null, (KeyValueStorage.UID)null);
+				player.Windows.OpenOrQueueWindow(WindowType.BlackScreen);
 				base.Terminal.StartCoroutine((IEnumerator)this.Teleporting(player));
 			}
 
@@ -170,7 +170,7 @@ namespace NetObjects
 				};
 				player.SendCommand(cmd);
 				yield return (object)new WaitForSeconds(0.8f);
-				player.Windows.CloseOrQueueWindow(WindowType.BlackScreen, (Action)null, (KeyValueStorage.UID)null);
+				player.Windows.CloseOrQueueWindow(WindowType.BlackScreen);
 			}
 		}
 

@@ -63,7 +63,7 @@ namespace NetObjects
                         // The empty prefab name and empty serialized object make a bare data
                         // holder; the child already exists in the scene and only needs a UID.
                         if(LocalClient.ObjectCreateHandler.TryCreateWithDataLocal(
-                            prefabName: string.Empty,
+                            prefabId: string.Empty,
                             Identity.TileCode,
                             NetData.SerializeEmptyObject(),
                             out var subObject))

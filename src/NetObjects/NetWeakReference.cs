@@ -43,7 +43,7 @@ namespace NetObjects
         /// </summary>
         public override int GetHashCode()
         {
-            return (int) UID;
+            return (int)(uint) UID;
         }
 
         public override bool Equals(object obj)

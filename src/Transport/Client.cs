@@ -1237,7 +1237,7 @@ namespace Transport
                     // The object is created locally with authority and visibility at once, right
                     // after the create message is sent, so the caller can use it without waiting
                     // for the server.
-                    Client.Store.CreateOrResync(uid, request.TileCode, request.Data, authority: true, visible: true, prefabId: request.PrefabId, formatVersion: KeyValueStorage.FormatVersion.v0_12_10);
+                    Client.Store.CreateOrResync(uid, request.TileCode, request.Data, authority: true, visible: true, prefabId: request.PrefabId, format: KeyValueStorage.FormatVersion.v0_12_10);
                     obj = Client.Store.GetDataReadOnly(uid);
                     return true;
                 }

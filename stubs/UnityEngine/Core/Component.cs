@@ -8,14 +8,17 @@ namespace UnityEngine
     {
         internal GameObject m_GameObject;
 
-        public GameObject gameObject => m_GameObject;
+        public GameObject gameObject => Live;
 
-        public Transform transform => m_GameObject?.transform;
+        public Transform transform => Live?.transform;
+
+        // The object this component is on; using a destroyed component throws, as in the engine.
+        GameObject Live => m_Destroyed ? throw Missing() : m_GameObject;
 
         public string tag
         {
-            get => m_GameObject.tag;
-            set => m_GameObject.tag = value;
+            get => Live.tag;
+            set => Live.tag = value;
         }
 
         internal override string GetName() => m_GameObject != null ? m_GameObject.name : base.GetName();
@@ -28,51 +31,51 @@ namespace UnityEngine
                 base.SetName(value);
         }
 
-        public bool CompareTag(string tag) => m_GameObject.CompareTag(tag);
+        public bool CompareTag(string tag) => Live.CompareTag(tag);
 
-        public T GetComponent<T>() => m_GameObject.GetComponent<T>();
+        public T GetComponent<T>() => Live.GetComponent<T>();
 
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
+        public Component GetComponent(Type type) => Live.GetComponent(type);
 
-        public bool TryGetComponent<T>(out T component) => m_GameObject.TryGetComponent(out component);
+        public bool TryGetComponent<T>(out T component) => Live.TryGetComponent(out component);
 
-        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
+        public T[] GetComponents<T>() => Live.GetComponents<T>();
 
-        public Component[] GetComponents(Type type) => m_GameObject.GetComponents(type);
+        public Component[] GetComponents(Type type) => Live.GetComponents(type);
 
-        public void GetComponents<T>(List<T> results) => m_GameObject.GetComponents(results);
+        public void GetComponents<T>(List<T> results) => Live.GetComponents(results);
 
-        public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>(false);
+        public T GetComponentInChildren<T>() => Live.GetComponentInChildren<T>(false);
 
-        public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
+        public T GetComponentInChildren<T>(bool includeInactive) => Live.GetComponentInChildren<T>(includeInactive);
 
-        public Component GetComponentInChildren(Type type) => m_GameObject.GetComponentInChildren(type, false);
+        public Component GetComponentInChildren(Type type) => Live.GetComponentInChildren(type, false);
 
-        public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>(false);
+        public T[] GetComponentsInChildren<T>() => Live.GetComponentsInChildren<T>(false);
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => Live.GetComponentsInChildren<T>(includeInactive);
 
-        public void GetComponentsInChildren<T>(List<T> results) => m_GameObject.GetComponentsInChildren(false, results);
+        public void GetComponentsInChildren<T>(List<T> results) => Live.GetComponentsInChildren(false, results);
 
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) =>
-            m_GameObject.GetComponentsInChildren(includeInactive, result);
+            Live.GetComponentsInChildren(includeInactive, result);
 
-        public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
+        public T GetComponentInParent<T>() => Live.GetComponentInParent<T>();
 
-        public Component GetComponentInParent(Type type) => m_GameObject.GetComponentInParent(type);
+        public Component GetComponentInParent(Type type) => Live.GetComponentInParent(type);
 
-        public T[] GetComponentsInParent<T>() => m_GameObject.GetComponentsInParent<T>(false);
+        public T[] GetComponentsInParent<T>() => Live.GetComponentsInParent<T>(false);
 
-        public T[] GetComponentsInParent<T>(bool includeInactive) => m_GameObject.GetComponentsInParent<T>(includeInactive);
+        public T[] GetComponentsInParent<T>(bool includeInactive) => Live.GetComponentsInParent<T>(includeInactive);
 
-        public void SendMessage(string methodName) => m_GameObject.SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName) => Live.SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
 
         public void SendMessage(string methodName, object value) =>
-            m_GameObject.SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+            Live.SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
 
-        public void SendMessage(string methodName, SendMessageOptions options) => m_GameObject.SendMessage(methodName, null, options);
+        public void SendMessage(string methodName, SendMessageOptions options) => Live.SendMessage(methodName, null, options);
 
         public void SendMessage(string methodName, object value, SendMessageOptions options) =>
-            m_GameObject.SendMessage(methodName, value, options);
+            Live.SendMessage(methodName, value, options);
     }
 }

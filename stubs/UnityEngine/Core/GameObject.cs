@@ -36,7 +36,7 @@ namespace UnityEngine
                     AddComponent(t);
         }
 
-        public Transform transform => m_Transform;
+        public Transform transform => m_Destroyed ? throw Missing() : m_Transform;
 
         public GameObject gameObject => this;
 
@@ -54,8 +54,11 @@ namespace UnityEngine
 
         public bool activeSelf => m_ActiveSelf;
 
-        public bool activeInHierarchy => !m_IsAsset && !m_Destroyed && m_ActiveSelf &&
-            (m_Transform.m_Parent == null || m_Transform.m_Parent.m_GameObject.activeInHierarchy);
+        public bool activeInHierarchy => !m_IsAsset && ActiveChain;
+
+        // Active itself and all its parents (a prefab's objects too, for the searches in its children and parents).
+        bool ActiveChain => !m_Destroyed && m_ActiveSelf &&
+            (m_Transform.m_Parent == null || m_Transform.m_Parent.m_GameObject.ActiveChain);
 
         public void SetActive(bool value)
         {
@@ -108,7 +111,8 @@ namespace UnityEngine
             return c;
         }
 
-        IEnumerable<Component> Matching(Type type) => m_Components.Where(c => !c.m_Destroyed && type.IsInstanceOfType(c));
+        IEnumerable<Component> Matching(Type type) =>
+            m_Destroyed ? throw Missing() : m_Components.Where(c => !c.m_Destroyed && type.IsInstanceOfType(c));
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 
@@ -133,7 +137,7 @@ namespace UnityEngine
         // This object and its descendants, depth first, skipping inactive ones unless asked.
         IEnumerable<GameObject> SelfAndDescendants(bool includeInactive)
         {
-            if (!includeInactive && !activeInHierarchy)
+            if (!includeInactive && !ActiveChain)
                 yield break;
             yield return this;
             foreach (Transform child in m_Transform.m_Children.ToArray())
@@ -144,7 +148,7 @@ namespace UnityEngine
         IEnumerable<GameObject> SelfAndAncestors(bool includeInactive)
         {
             for (Transform t = m_Transform; t != null; t = t.m_Parent)
-                if (includeInactive || t.m_GameObject.activeInHierarchy)
+                if (includeInactive || t.m_GameObject.ActiveChain)
                     yield return t.m_GameObject;
         }
 

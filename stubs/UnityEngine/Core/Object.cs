@@ -27,6 +27,9 @@ namespace UnityEngine
 
         internal void NewInstanceID() => m_InstanceID = ++s_NextInstanceID;
 
+        internal MissingReferenceException Missing() =>
+            new MissingReferenceException($"The object of type '{GetType().Name}' has been destroyed but you are still trying to access it.");
+
         public override string ToString() => $"{name} ({GetType().FullName})";
 
         public override bool Equals(object other) => other is Object o ? this == o : other == null && !this;

@@ -23,6 +23,7 @@ namespace UnityEngine
             name = source.name;
             shader = source.shader;
             mainTexture = source.mainTexture;
+            renderQueue = source.renderQueue;
             m_Colors = new Dictionary<int, Color>(source.m_Colors);
             m_Floats = new Dictionary<int, float>(source.m_Floats);
             m_Vectors = new Dictionary<int, Vector4>(source.m_Vectors);
@@ -30,6 +31,8 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
         public Texture mainTexture { get; set; }
+        // -1: the shader's own queue.
+        public int renderQueue { get; set; } = -1;
 
         public Color color
         {

@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Builds procedural meshes from vertex and triangle lists.
+/// </summary>
+public class MeshBuilder
+{
+    public readonly List<Vector3> Vertices = new List<Vector3>();
+    public readonly List<int> Triangles = new List<int>();
+
+    /// <summary>
+    /// A tube along +Z of the given radius and length, with radialSegments sides and
+    /// heightSegments rings; bendAngle (degrees) curves it in the YZ plane over its length.
+    /// </summary>
+    public Mesh CurveCylinder(MeshBuilder builder, float radius, float length, float bendAngle, int radialSegments, int heightSegments)
+    {
+        builder.Vertices.Clear();
+        builder.Triangles.Clear();
+
+        for (int ring = 0; ring <= heightSegments; ring++)
+        {
+            float t = (float)ring / heightSegments;
+            Quaternion bend = Quaternion.AngleAxis(-bendAngle * t, Vector3.right);
+            Vector3 centre = bend * new Vector3(0f, 0f, length * t);
+            for (int side = 0; side <= radialSegments; side++)
+            {
+                float angle = Mathf.PI * 2f * side / radialSegments;
+                builder.Vertices.Add(centre + bend * new Vector3(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius, 0f));
+                if (ring > 0 && side > 0)
+                {
+                    int current = builder.Vertices.Count - 1;
+                    int below = current - (radialSegments + 1);
+                    builder.Triangles.AddRange(new[] { below - 1, current, below, below - 1, current - 1, current });
+                }
+            }
+        }
+
+        Bounds bounds = new Bounds(builder.Vertices[0], Vector3.zero);
+        foreach (Vector3 vertex in builder.Vertices)
+            bounds.Encapsulate(vertex);
+        return new Mesh { bounds = bounds };
+    }
+}

@@ -1,0 +1,8 @@
+using BrandNewUI;
+
+/// <summary>
+/// Holds the options window prefab.
+/// </summary>
+public class OptionsWindowHolder : PrefabHolder<OptionsWindow>
+{
+}

@@ -1,0 +1,384 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// The player's controller. PlayerInputController writes the input fields each frame; with
+/// authority the control moves and turns the player, spends stamina on sprints and strong
+/// attacks, and drives the animator's states, each of which blocks moving or attacking while it
+/// lasts.
+/// </summary>
+public class PlayerControl : Control<PlayerControlData>
+{
+    [SerializeField]
+    private float m_SprintFactor = 1.5f;
+
+    [SerializeField]
+    private float m_ThrowForce = 10f;
+
+    [SerializeField]
+    private float m_FlareGunTime = 2f;
+
+    public Vector3 MoveDirection;
+    public float MoveAngle;
+    public float RotateAngle;
+    public Vector3 LookDirection;
+    public Vector3 AimPoint;
+    public float MoveIntensity;
+    public bool LeftActionInput;
+    public bool RightActionInput;
+    public bool Sprint;
+
+    public event Action<string> NotificationCalled = a => { };
+
+    private Player m_Player;
+    private Action m_ThrowAction;
+
+    public StaminaController StaminaController { get; private set; }
+
+    public bool Standing => Data.Standing;
+    public bool IsMoving => Data.IsMoving;
+    public bool InMeleeAttackNow => Data.Attacking;
+    public bool InAiming => Data.CanShoot;
+    public bool InSprint => StaminaController != null && StaminaController.InSprint;
+    public bool InStrongAttackCharge => StaminaController != null && StaminaController.InStrongAttackCharge;
+    public override bool IsSprint => InSprint;
+
+    private Player Player => m_Player ?? (m_Player = GetComponent<Player>());
+
+    public override void OnInit(bool hasAuthority)
+    {
+        base.OnInit(hasAuthority);
+        StaminaController = new StaminaController(transform,
+            () => CanMove && Standing && MoveDirection != Vector3.zero,
+            () => Player.equipment.WeaponItemModel,
+            Player.GetStat(StatType.Stamina),
+            Player.GetStat(StatType.StaminaRecovery),
+            Player.GetStat(StatType.StrongAttackStaminaCharge),
+            Player.GetStat(StatType.SprintStamina),
+            Player.GetStat(StatType.StaminaMax));
+        StaminaController.OnStartChargeStrongAttack = () => AuthSetBool("Charge", true);
+        StaminaController.OnFinishStrongAttack = OnFinishStrongAttack;
+    }
+
+    public override void OnUpdate()
+    {
+        base.OnUpdate();
+        if (!HasAuthority)
+            return;
+
+        StaminaController.WantsToSprint = Sprint;
+        StaminaController.WantsToThrowWeapon = LeftActionInput;
+        StaminaController.Update(Time.deltaTime);
+    }
+
+    /// <summary>
+    /// Moves along direction at the speed stat times intensity (more while sprinting), falling
+    /// while off the ground; returns the speed.
+    /// </summary>
+    public override float AuthMove(Vector3 direction, float intensity)
+    {
+        if (!HasAuthority)
+            return 0f;
+
+        float speed = CanMove && Standing ? SpeedStat.value * intensity * (InSprint ? m_SprintFactor : 1f) : 0f;
+        Data.FallVelocity = IsGrounded ? 0f : Data.FallVelocity + Physics.gravity.y * Time.deltaTime;
+        Controller.Move((direction * speed + Vector3.up * Data.FallVelocity) * Time.deltaTime);
+
+        Data.IsMoving = speed > 0f && direction != Vector3.zero;
+        Data.MoveIntensity = intensity;
+        SetDirty();
+        return speed;
+    }
+
+    /// <summary>
+    /// Faces angle (degrees around up); the legs keep the move angle relative to it.
+    /// </summary>
+    public override void AuthRotate(float angle, float moveAngle)
+    {
+        if (!HasAuthority || IsRotationBlocked)
+            return;
+
+        transform.rotation = Quaternion.Euler(0f, angle, 0f);
+        Data.LegOrientation = Mathf.DeltaAngle(angle, moveAngle);
+        SetDirty();
+    }
+
+    public override void AuthAttack()
+    {
+        base.AuthAttack();
+        Data.Attacking = true;
+        SetDirty();
+    }
+
+    protected override void AuthEndAttackState()
+    {
+        base.AuthEndAttackState();
+        Data.Attacking = false;
+        SetDirty();
+    }
+
+    /// <summary>
+    /// A regular attack waits for a strong attack's charge and cool-down.
+    /// </summary>
+    public void Input_OnAttack()
+    {
+        if (HasAuthority && CanAttack && Standing && StaminaController.AllowsRegularAttack)
+            AuthAttack();
+    }
+
+    public void Input_OnAttackCancel()
+    {
+        LeftActionInput = false;
+        SecondaryAttackUp();
+    }
+
+    public void SecondaryAttackDown()
+    {
+        StaminaController.WantsToChargeStrongAttack = CanAttack;
+    }
+
+    public void SecondaryAttackUp()
+    {
+        StaminaController.WantsToChargeStrongAttack = false;
+    }
+
+    private void OnFinishStrongAttack(StrongAttackResult result)
+    {
+        AuthSetBool("Charge", false);
+        if (result == StrongAttackResult.SuccessMelee)
+            AuthSetTrigger("StrongAttack");
+        else if (result == StrongAttackResult.SuccessThrow)
+            AuthSetTrigger("ThrowWeapon");
+    }
+
+    /// <summary>
+    /// Throws the equipped weapon forward as an attack (the strong attack's throw).
+    /// </summary>
+    public void ThrowCurrentWeaponAnimationComplete()
+    {
+        Item weapon = Player.equipment.EquippedWeapon;
+        if (!HasAuthority || weapon == null)
+            return;
+
+        if (weapon == Player.equipment.FirstWeapon)
+            Player.equipment.FirstWeapon = null;
+        else
+            Player.equipment.SecondWeapon = null;
+        ItemModel.Throw(Locator.ObjectCreator, weapon, Player.equipment.PalmLeft.position - transform.position, transform.forward * m_ThrowForce, this, true);
+    }
+
+    /// <summary>
+    /// Plays the throw; onThrown runs when the animation releases the item.
+    /// </summary>
+    public void AuthThrow(Action onThrown)
+    {
+        if (!HasAuthority || !CanAttack)
+            return;
+
+        m_ThrowAction = onThrown;
+        AuthSetCanAttack(AttackBlocker.Throw, false);
+        Data.CanThrow = true;
+        SetDirty();
+        AuthSetTrigger("Throw");
+    }
+
+    public void AuthThrowComplete()
+    {
+        Action thrown = m_ThrowAction;
+        m_ThrowAction = null;
+        AuthSetCanAttack(AttackBlocker.Throw, true);
+        Data.CanThrow = false;
+        SetDirty();
+        if (thrown != null)
+            thrown();
+    }
+
+    public void AuthAimingAnimationEnded()
+    {
+        SetAiming(true, false);
+    }
+
+    public void AuthBowStringReady()
+    {
+        SetAiming(true, false);
+    }
+
+    public void AuthShootRecoilAnimationComplete()
+    {
+        SetAiming(Data.CanShoot, true);
+    }
+
+    public void ShootProjectileAnimationComplete()
+    {
+        if (HasAuthority)
+            SetAiming(false, false);
+    }
+
+    public void AuthDisaimingAnimationComplete()
+    {
+        SetAiming(false, false);
+    }
+
+    private void SetAiming(bool canShoot, bool canShootTwice)
+    {
+        Data.CanShoot = canShoot;
+        Data.CanShootTwice = canShootTwice;
+        SetDirty();
+    }
+
+    public void AuthItemEquipped(float hitAnimation, float runAnimation)
+    {
+        AuthSetFloat("HitAnimation", hitAnimation);
+        AuthSetFloat("RunAnimation", runAnimation);
+    }
+
+    public void AuthSetDeath(bool value)
+    {
+        SetState("Death", value, MoveBlocker.Death, AttackBlocker.Death);
+    }
+
+    public void AuthSetNearDeath(bool value)
+    {
+        SetState("NearDeath", value, MoveBlocker.NearDeath, AttackBlocker.NearDeath);
+    }
+
+    public void AuthSetInBuilding(bool value)
+    {
+        SetState("InBuilding", value, MoveBlocker.InBuilding, AttackBlocker.InBuilding);
+    }
+
+    public void AuthSetInMedicalBed(bool value)
+    {
+        SetState("MedicalBed", value, MoveBlocker.MedicalBed, AttackBlocker.MedicalBed);
+    }
+
+    public void AuthSetTinkering(bool value)
+    {
+        SetState("Tinkering", value, MoveBlocker.Tinkering, AttackBlocker.Tinkering);
+    }
+
+    public void AuthSetInventoryMode(bool value)
+    {
+        SetState("InventoryMode", value, MoveBlocker.InventoryMode, AttackBlocker.InventoryOperations);
+    }
+
+    private void SetState(string animatorBool, bool value, MoveBlocker moveBlocker, AttackBlocker attackBlocker)
+    {
+        if (!HasAuthority)
+            return;
+
+        AuthSetBool(animatorBool, value);
+        AuthSetCanMove(moveBlocker, !value);
+        AuthSetCanAttack(attackBlocker, !value);
+    }
+
+    public void AuthCancel()
+    {
+        AuthSetTrigger("Cancel");
+    }
+
+    public void AuthBuildAction()
+    {
+        AuthSetTrigger("Build");
+    }
+
+    public void AuthTakeAction()
+    {
+        AuthSetTrigger("Take");
+    }
+
+    public void AuthSetEating()
+    {
+        AuthSetTrigger("Eat");
+    }
+
+    public void AuthDie()
+    {
+        AuthSetTrigger("Die");
+        SetStanding(false);
+    }
+
+    /// <summary>
+    /// Lies down; the animation's end stands the player up again (TrySetStanding).
+    /// </summary>
+    public void AuthSetLie()
+    {
+        AuthSetTrigger("Lie");
+        SetStanding(false);
+    }
+
+    public void TrySetLying()
+    {
+        SetStanding(false);
+    }
+
+    public void TrySetStanding()
+    {
+        SetStanding(true);
+    }
+
+    private void SetStanding(bool standing)
+    {
+        if (!HasAuthority)
+            return;
+
+        Data.Standing = standing;
+        SetDirty("Standing");
+    }
+
+    public void ResetFallVelocity()
+    {
+        Data.FallVelocity = 0f;
+    }
+
+    /// <summary>
+    /// Puts the player on the ground below it, if there is ground within reach.
+    /// </summary>
+    public void AuthTrySnapToGround()
+    {
+        RaycastHit hit;
+        if (HasAuthority && Physics.Raycast(transform.position + Vector3.up, Vector3.down, out hit, 100f))
+            transform.position = hit.point;
+    }
+
+    /// <summary>
+    /// Fires the flare gun: the player stands still and can't attack while it lasts.
+    /// </summary>
+    public IEnumerator SetFlareGunning(Item flareGun)
+    {
+        AuthSetTrigger("FlareGun");
+        AuthSetCanMove(MoveBlocker.Attack, false);
+        AuthSetCanAttack(AttackBlocker.Attack, false);
+        NotificationCalled(Item.Title(flareGun.id));
+        yield return new WaitForSeconds(m_FlareGunTime);
+        AuthSetCanMove(MoveBlocker.Attack, true);
+        AuthSetCanAttack(AttackBlocker.Attack, true);
+    }
+
+    public void AuthEndingTwoEnter()
+    {
+        AuthSetTrigger("EndingTwoEnter");
+        AuthSetCanMove(MoveBlocker.Ending, false);
+        AuthSetCanAttack(AttackBlocker.Ending, false);
+    }
+
+    public void AuthEndingTwoEye()
+    {
+        AuthSetTrigger("EndingTwoEye");
+    }
+
+    public void AuthEndingTwoExit()
+    {
+        AuthSetTrigger("EndingTwoExit");
+        AuthSetCanMove(MoveBlocker.Ending, true);
+        AuthSetCanAttack(AttackBlocker.Ending, true);
+    }
+
+    public void AuthEndingFour()
+    {
+        AuthSetTrigger("EndingFour");
+        AuthSetCanMove(MoveBlocker.Ending, false);
+        AuthSetCanAttack(AttackBlocker.Ending, false);
+    }
+}
