@@ -182,7 +182,7 @@ public class AIDetection : MonoBehaviour, IEnumerable<Attractor>
             return;
         }
 
-        if (Type != AIDetectionType.Player)
+        if (Type != AIDetectionType.Vision)
         {
             return;
         }

@@ -512,7 +512,7 @@ public abstract class Actor<T> : ObjectModel<T>, IActor
     }
     public IEnumerable<HitEffect> GetHitEffects(HitEffectActivation activation, HitEffectTarget target)
     {
-        if (activation == HitEffectActivation.Own)
+        if (activation == HitEffectActivation.OnHit)
         {
             if (target == HitEffectTarget.Self)
                 return Data.OwnMakeHitEffectsForSelf;
@@ -721,7 +721,7 @@ public abstract class Actor<T> : ObjectModel<T>, IActor
 
     protected void AuthAddOrRemoveHitEffect(HitEffect hitEffect, HitEffectActivation activation, HitEffectTarget target, bool add)
     {
-        if (activation == HitEffectActivation.Own)
+        if (activation == HitEffectActivation.OnHit)
         {
             if (add)
                 AuthAddOwnMakeHitEffect(hitEffect, target);

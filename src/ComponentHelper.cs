@@ -115,12 +115,12 @@ public static class ComponentHelper
 		return FindComponentsInSequence<T>(SeekSequence(gameObject.transform, priority));
 	}
 
-	public static T FindComponentInGameObject<T>(GameObject gameObject, SeekPriority priority) where T : Component
+	public static T FindComponentInGameObject<T>(this GameObject gameObject, SeekPriority priority) where T : Component
 	{
 		return FindComponentsInGameObject<T>(gameObject, priority).FirstOrDefault();
 	}
 
-	public static T FindInterfaceInGameObject<T>(GameObject gameObejct, SeekPriority priority)
+	public static T FindInterfaceInGameObject<T>(this GameObject gameObejct, SeekPriority priority)
 	{
 		return FindInterfacesInGameObject<T>(gameObejct, priority).FirstOrDefault();
 	}

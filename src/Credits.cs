@@ -26,7 +26,7 @@ public class Credits : MonoBehaviour
                         // Only the key-down phase leaves the credits; every other phase of Back is
                         // ignored, so a press fires the leave event once rather than again on
                         // release.
-                        if (t != BrandNewUI.InputKeyActionType.KeyDown)
+                        if (t != BrandNewUI.InputKeyActionType.Down)
                         {
                             return;
                         }

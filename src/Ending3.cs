@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using M4Lab;
+using NetObjects;
 
 /// <summary>
 /// Third ending: the local authority turns to face the trigger, plays the son and father dialogue,

@@ -8,5 +8,6 @@ public enum ExperienceType : byte
 	Mobility,
 	Attack,
 	Defence,
-	Economics
+	Economics,
+	Creation
 }

@@ -98,7 +98,7 @@ public class FootSteps : MonoBehaviour
         int start = forms.Count;
         for (int i = start; i < feet.Count; ++i)
         {
-            forms.Add(start > 0 ? forms [start - 1] : StepForm.Default);
+            forms.Add(start > 0 ? forms [start - 1] : StepForm.Small);
         }
     }
 

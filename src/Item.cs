@@ -190,11 +190,11 @@ public class Item : IItemInternal
 	{
 		get
 		{
-			if (type < ItemType.Head || type >= ItemType.EqCount)
+			if (type < ItemType.Helm || type >= ItemType.Quest)
 				return -1;
-			// Equipment slot is the offset from Head, for example Head gives 0. Types outside
-			// Head..EqCount give -1.
-			return (sbyte)type - (sbyte)ItemType.Head;
+			// Equipment slot is the offset from Helm, for example Helm gives 0. Types outside
+			// Helm..Quest (Quest excluded) give -1.
+			return (sbyte)type - (sbyte)ItemType.Helm;
 		}
 	}
 

@@ -232,7 +232,7 @@ public static class MainAnalytic
     {
         // When from equals to, or for any pair not listed below, the change is reported as "None".
         var direction = ServerVisibilityChangedDirection.None;
-        if (from == ServerVisibility.Solo)
+        if (from == ServerVisibility.Private)
         {
             if(to == ServerVisibility.Friends)
                 direction = ServerVisibilityChangedDirection.SoloToFriends;
@@ -240,13 +240,13 @@ public static class MainAnalytic
                 direction = ServerVisibilityChangedDirection.SoloToPublic;
         } else if (from == ServerVisibility.Friends)
         {
-            if(to == ServerVisibility.Solo)
+            if(to == ServerVisibility.Private)
                 direction = ServerVisibilityChangedDirection.FriendsToSolo;
             else if(to == ServerVisibility.Public)
                 direction = ServerVisibilityChangedDirection.FriendsToPublic;
         } else if (from == ServerVisibility.Public)
         {
-            if(to == ServerVisibility.Solo)
+            if(to == ServerVisibility.Private)
                 direction = ServerVisibilityChangedDirection.PublicToSolo;
             else if(to == ServerVisibility.Friends)
                 direction = ServerVisibilityChangedDirection.PublicToFriends;

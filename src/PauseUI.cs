@@ -1,3 +1,4 @@
+using BrandNewUI;
 using UnityEngine;
 
 /// <summary>

@@ -57,9 +57,9 @@ public class Player : Actor<PlayerData>
 	{
 		get
 		{
-			// Bug is the unresolved value. The first PlayerCharacter name found in the object name
+			// None is the unresolved value. The first PlayerCharacter name found in the object name
 			// or id is cached. If none matches, the search runs again on every read.
-			if (_character == PlayerCharacter.Bug)
+			if (_character == PlayerCharacter.None)
 			{
 				var name = gameObject.name;
 				var characters =  Enum.GetValues(typeof(PlayerCharacter)).Cast<PlayerCharacter>();
@@ -2382,10 +2382,10 @@ public class Player : Actor<PlayerData>
                 StringExtention.ToChat("Message:NewAbility".T() + ": " + ("Ability:" + skillName).T().ToUpper());
                 break;
             case BonusType.CreatureAura:
-                AuraHolder.AuthAddAura(skillName, GetStat(StatType.Detection).value, AuraTarget.Creatures);
+                AuraHolder.AuthAddAura(skillName, GetStat(StatType.Detection).value, AuraTarget.Creature);
                 break;
             case BonusType.PlayerAura:
-                AuraHolder.AuthAddAura(skillName, GetStat(StatType.Detection).value, AuraTarget.Players);
+                AuraHolder.AuthAddAura(skillName, GetStat(StatType.Detection).value, AuraTarget.Player);
                 break;
             case BonusType.WhenMakeHit:
                 // Checks the get-hit list for a make-hit skill, so an existing entry there gets

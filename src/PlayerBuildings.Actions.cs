@@ -339,7 +339,7 @@ public partial class PlayerBuildings {
             return false;
         }
 
-        if (Player.States.CurrentState != PlayerStateController.StateCode.BuildingState)
+        if (Player.States.CurrentState != PlayerStateController.StateCode.Building)
         {
             return false;
         }

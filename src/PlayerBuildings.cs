@@ -619,9 +619,9 @@ public partial class PlayerBuildings: NetBehaviour<PlayerBuildingsData>, IEnumer
         {
             // A damaged item carries its HP over to the building, e.g. an item at 40 of 100
             // produces a building with HP 40. A full-health item uses the designer's value.
-            if (stat.type == StatType.HP && CurrentBuildableItem != null && CurrentBuildableItem.health < CurrentBuildableItem.healthMax)
+            if (stat.type == StatType.Health && CurrentBuildableItem != null && CurrentBuildableItem.health < CurrentBuildableItem.healthMax)
             {
-                buildingData.Add(new Stat(StatType.HP) { value = CurrentBuildableItem.health });
+                buildingData.Add(new Stat(StatType.Health) { value = CurrentBuildableItem.health });
                 continue;
             }
 

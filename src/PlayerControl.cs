@@ -19,6 +19,9 @@ public class PlayerControl : Control<PlayerControlData>
     [SerializeField]
     private float m_FlareGunTime = 2f;
 
+    [SerializeField]
+    private float m_Gravity = -9.81f;
+
     public Vector3 MoveDirection;
     public float MoveAngle;
     public float RotateAngle;
@@ -29,37 +32,48 @@ public class PlayerControl : Control<PlayerControlData>
     public bool RightActionInput;
     public bool Sprint;
 
+    /// <summary>
+    /// Texts for the local player's notifications (PlayerNotifications shows them).
+    /// </summary>
     public event Action<string> NotificationCalled = a => { };
 
     private Player m_Player;
     private Action m_ThrowAction;
+    private StaminaController m_StaminaController;
 
-    public StaminaController StaminaController { get; private set; }
+    /// <summary>
+    /// Made on first use from the player's stamina stats.
+    /// </summary>
+    public StaminaController StaminaController
+    {
+        get
+        {
+            if (m_StaminaController == null)
+            {
+                m_StaminaController = new StaminaController(transform,
+                    () => CanMove && Standing && MoveDirection != Vector3.zero,
+                    () => Player.equipment.WeaponItemModel,
+                    Player.GetStat(StatType.Stamina),
+                    Player.GetStat(StatType.StaminaRecovery),
+                    Player.GetStat(StatType.StrongAttackStaminaCharge),
+                    Player.GetStat(StatType.SprintStamina),
+                    Player.GetStat(StatType.StaminaMax));
+                m_StaminaController.OnStartChargeStrongAttack = () => AuthSetBool("Charge", true);
+                m_StaminaController.OnFinishStrongAttack = OnFinishStrongAttack;
+            }
+            return m_StaminaController;
+        }
+    }
 
     public bool Standing => Data.Standing;
     public bool IsMoving => Data.IsMoving;
     public bool InMeleeAttackNow => Data.Attacking;
     public bool InAiming => Data.CanShoot;
-    public bool InSprint => StaminaController != null && StaminaController.InSprint;
-    public bool InStrongAttackCharge => StaminaController != null && StaminaController.InStrongAttackCharge;
+    public bool InSprint => StaminaController.InSprint;
+    public bool InStrongAttackCharge => StaminaController.InStrongAttackCharge;
     public override bool IsSprint => InSprint;
 
     private Player Player => m_Player ?? (m_Player = GetComponent<Player>());
-
-    public override void OnInit(bool hasAuthority)
-    {
-        base.OnInit(hasAuthority);
-        StaminaController = new StaminaController(transform,
-            () => CanMove && Standing && MoveDirection != Vector3.zero,
-            () => Player.equipment.WeaponItemModel,
-            Player.GetStat(StatType.Stamina),
-            Player.GetStat(StatType.StaminaRecovery),
-            Player.GetStat(StatType.StrongAttackStaminaCharge),
-            Player.GetStat(StatType.SprintStamina),
-            Player.GetStat(StatType.StaminaMax));
-        StaminaController.OnStartChargeStrongAttack = () => AuthSetBool("Charge", true);
-        StaminaController.OnFinishStrongAttack = OnFinishStrongAttack;
-    }
 
     public override void OnUpdate()
     {
@@ -82,7 +96,7 @@ public class PlayerControl : Control<PlayerControlData>
             return 0f;
 
         float speed = CanMove && Standing ? SpeedStat.value * intensity * (InSprint ? m_SprintFactor : 1f) : 0f;
-        Data.FallVelocity = IsGrounded ? 0f : Data.FallVelocity + Physics.gravity.y * Time.deltaTime;
+        Data.FallVelocity = IsGrounded ? 0f : Data.FallVelocity + m_Gravity * Time.deltaTime;
         Controller.Move((direction * speed + Vector3.up * Data.FallVelocity) * Time.deltaTime);
 
         Data.IsMoving = speed > 0f && direction != Vector3.zero;
@@ -350,7 +364,6 @@ public class PlayerControl : Control<PlayerControlData>
         AuthSetTrigger("FlareGun");
         AuthSetCanMove(MoveBlocker.Attack, false);
         AuthSetCanAttack(AttackBlocker.Attack, false);
-        NotificationCalled(Item.Title(flareGun.id));
         yield return new WaitForSeconds(m_FlareGunTime);
         AuthSetCanMove(MoveBlocker.Attack, true);
         AuthSetCanAttack(AttackBlocker.Attack, true);

@@ -92,7 +92,7 @@ public class PlayerDetection : MonoBehaviour
                 if (!isBattle)
                 {
                     isBattle = true;
-                    BackgroundSound.instance.PlayBattle(creature.id == "Wendigo" ? FightMusicType.Wendigo : FightMusicType.Wolf);
+                    BackgroundSound.instance.PlayBattle(creature.id == "Wendigo" ? FightMusicType.WendigoSuspence : FightMusicType.Classic);
                 }
 
                 return;

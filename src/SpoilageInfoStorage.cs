@@ -51,7 +51,7 @@ public class SpoilageInfoStorage
 		{
 			// An unknown or missing type falls back to inventory, so two such entries collide on
 			// Add.
-			ItemEnviromentType type = EnumExtensions.TryParseEnum<ItemEnviromentType>(XMLUtils.GetAttrValue(node, "type"), ItemEnviromentType.inventory);
+			ItemEnviromentType type = EnumExtensions.TryParseEnum<ItemEnviromentType>(XMLUtils.GetAttrValue(node, "type"), ItemEnviromentType.Inventory);
 			float temperature = float.Parse(XMLUtils.GetAttrValue(node, "temperature"));
 			bool isIsolate = bool.Parse(XMLUtils.GetAttrValue(node, "isolated"));
 

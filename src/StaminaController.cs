@@ -190,11 +190,11 @@ public class StaminaController
             }
             else if (!WantsToChargeStrongAttack)
             {
-                FinishStrongAttack(IsStrongAttackReady ? StrongAttackResult.Success : StrongAttackResult.Failure);
+                FinishStrongAttack(IsStrongAttackReady ? StrongAttackResult.SuccessMelee : StrongAttackResult.Failure);
             }
             else if (WantsToThrowWeapon && IsStrongAttackReady)
             {
-                FinishStrongAttack(IsStrongAttackReady ? StrongAttackResult.Weapon : StrongAttackResult.Failure);
+                FinishStrongAttack(IsStrongAttackReady ? StrongAttackResult.SuccessThrow : StrongAttackResult.Failure);
                 return;
             }
         }

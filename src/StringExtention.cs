@@ -10,7 +10,7 @@ public static class StringExtention
 
     private static readonly Dictionary<string, Func<string>> defaultReplacers = new Dictionary<string, Func<string>>();
 
-    public static string ColorOrangeDecorator(string keyHint)
+    public static string ColorOrangeDecorator(this string keyHint)
     {
         // Raises an exception or fails if ColorSystem has no "orange" entry, depending on
         // GetColor.
@@ -21,7 +21,7 @@ public static class StringExtention
     /// An empty or null Name returns an empty map, so even the username placeholder is left
     /// unreplaced. player must be non-null otherwise.
     /// </summary>
-    public static Dictionary<string, string> PlayersCreatureReplacer(string Name, Player player)
+    public static Dictionary<string, string> PlayersCreatureReplacer(this string Name, Player player)
     {
         if (string.IsNullOrEmpty(Name))
         {

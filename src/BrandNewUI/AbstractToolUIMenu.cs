@@ -114,7 +114,7 @@ namespace BrandNewUI
 		private System.Collections.IEnumerator ОйЕбалАналНадоЖдатьПокаВключитсяGameObject()
 		{
 			yield return null;
-			if (MappingController.CurrentInputDevice != InputDeviceType.KeyboardAndMouse)
+			if (MappingController.CurrentInputDevice != InputDeviceType.Keyboard)
 				Root.SelectFirst();
 		}
 

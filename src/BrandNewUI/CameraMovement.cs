@@ -182,7 +182,7 @@ namespace BrandNewUI
         {
             rotationTarget = angle;
             Player.NewTutorial.AuthNotifyEvent(new NetObjects.TutorialEvent(NetObjects.TutorialEventType.RotateCamera, ""));
-            Player.QuestSystem.NotifyEvent(new QuestEvent.Custom(nameof(QuestEvent.RotateCamera)));
+            Player.QuestSystem.NotifyEvent(new QuestEvent.Custom("RotateCamera"));
         }
 
         private void OnMouseScroll(Vector2 dir)
@@ -206,7 +206,7 @@ namespace BrandNewUI
 
         private void OnChangedZoomMode(InputKeyActionType type)
         {
-            if (type != InputKeyActionType.ActionDown) return;
+            if (type != InputKeyActionType.Down) return;
 
             // The mode is re-derived from the current zoom target, so cycling resumes from
             // wherever scrolling left it rather than from a stale mode.

@@ -292,7 +292,7 @@ namespace BrandNewUI
         void OnQuickStart(InputKeyActionType type) 
 		{
             // Only the Submited phase acts, so one press starts the game once.
-            if(type != InputKeyActionType.Submited) 
+            if(type != InputKeyActionType.Down) 
 				return;
 			
             CreateLobbyOrLoadGame();

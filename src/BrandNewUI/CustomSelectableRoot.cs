@@ -203,7 +203,7 @@ namespace BrandNewUI
 
         public void OnAccept(InputKeyActionType type)
         {
-            if (type == InputKeyActionType.Pressed)
+            if (type == InputKeyActionType.Down)
             {
                 // Submit runs only for gamepad input; AcceptEvent below is skipped as well in that
                 // case, because of the early return.
@@ -223,7 +223,7 @@ namespace BrandNewUI
 
         public void OnQuickSlotTransferAction(InputKeyActionType type)
         {
-            if (type == InputKeyActionType.Pressed)
+            if (type == InputKeyActionType.Down)
             {
                 if (MappingController.CurrentInputDevice != InputDeviceType.GamePad)
                 {

@@ -35,9 +35,9 @@ namespace BrandNewUI
 
         private void OnValidate()
         {
-            // The equipable item types are those from Boots up to but not including Unequipable,
+            // The equipable item types are those from Boots up to but not including Quest,
             // so this relies on the enum's declaration order.
-            if ((sbyte)m_ItemType < (sbyte)ItemType.Boots || (sbyte)m_ItemType >= (sbyte)ItemType.Unequipable)
+            if ((sbyte)m_ItemType < (sbyte)ItemType.Boots || (sbyte)m_ItemType >= (sbyte)ItemType.Quest)
                 Debug.LogError("Type of EquipmentSlotUI MUST be in equipabble range");
 
             // Weapon and tool slots come in pairs and need to know which side they are.

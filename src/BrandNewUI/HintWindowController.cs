@@ -220,7 +220,7 @@ namespace BrandNewUI
 
         private void Refresh()
         {
-            if (MappingController.CurrentInputDevice == InputDeviceType.MouseKeyboard)
+            if (MappingController.CurrentInputDevice == InputDeviceType.Keyboard)
             {
                 RefreshWithKey(m_KeyboardLocalizationKey);
             }

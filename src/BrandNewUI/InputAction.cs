@@ -62,6 +62,7 @@ namespace BrandNewUI
 		Slot7,
 		Slot8,
 		Slot9,
-		Slot10
+		Slot10,
+		IndicatorPanelInvoke
 	}
 }

@@ -160,7 +160,7 @@ namespace BrandNewUI
         private void OnQuickStart(InputKeyActionType type)
         {
             // Only the release fires, so one press does not start the match twice.
-            if (type != InputKeyActionType.Released) return;
+            if (type != InputKeyActionType.Up) return;
 
             LobbyStart();
         }
@@ -252,7 +252,7 @@ namespace BrandNewUI
 
         private void OnChat(InputKeyActionType type)
         {
-            if (type != InputKeyActionType.Released) return;
+            if (type != InputKeyActionType.Up) return;
 
             m_EditTextChat.Submit();
         }
@@ -348,7 +348,7 @@ namespace BrandNewUI
 
         private void OnBack(InputKeyActionType type)
         {
-            if (type != InputKeyActionType.Released) return;
+            if (type != InputKeyActionType.Up) return;
 
             TryToExit();
         }

@@ -115,7 +115,7 @@ namespace BrandNewUI
 
         private void OnChat(InputKeyActionType type)
         {
-            if (type != InputKeyActionType.Released) return;
+            if (type != InputKeyActionType.Up) return;
             // The chat key focuses the field and submits, so typing can start without pointing at
             // it.
             m_EditText.Select(false);
@@ -124,7 +124,7 @@ namespace BrandNewUI
 
         private void OnBack(InputKeyActionType type)
         {
-            if (type != InputKeyActionType.Released) return;
+            if (type != InputKeyActionType.Up) return;
 
             // Back acts as cancel, not as a plain close.
             BackAction();

@@ -47,7 +47,7 @@ namespace BrandNewUI
 		{
 			Action<InputKeyActionType> value = delegate (InputKeyActionType type)
 			{
-				if (type == InputKeyActionType.PRESSED)
+				if (type == InputKeyActionType.Down)
 				{
 					Close();
 				}

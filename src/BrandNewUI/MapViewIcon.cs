@@ -269,7 +269,7 @@ namespace BrandNewUI
 
       switch (data.ViewType)
       {
-        case MapObjectViewType.Icon:
+        case MapObjectViewType.IconMasked:
         case MapObjectViewType.IconClamped:
         case MapObjectViewType.IconClampedWithDistance:
           SetAsIcon();
@@ -330,7 +330,7 @@ namespace BrandNewUI
 
       switch(data.ViewType)
       {
-        case MapObjectViewType.Icon:
+        case MapObjectViewType.IconMasked:
         case MapObjectViewType.IconClamped:
         case MapObjectViewType.IconClampedWithDistance:
           SetAsIcon();

@@ -186,7 +186,7 @@ namespace BrandNewUI
           {
             // Right-click cancels only on keyboard and mouse, where RightAction is presumably the
             // right mouse button.
-            if (this.MappingController.CurrentInputDevice != InputDeviceType.KeyboardAndMouse)
+            if (this.MappingController.CurrentInputDevice != InputDeviceType.Keyboard)
               return;
             OnCancel(type);
           })

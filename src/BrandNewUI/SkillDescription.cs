@@ -316,7 +316,7 @@ namespace BrandNewUI
             // Canceled so listeners can register their own mappings without this one still active.
             Action<InputKeyActionType> onBack = type =>
             {
-                if (type != InputKeyActionType.Press)
+                if (type != InputKeyActionType.Down)
                 {
                     return;
                 }

@@ -25,6 +25,9 @@ namespace BrandNewUI
     /// </summary>
     public class TabType
     {
+        public static readonly TabType Equipment = new TabType("Equipment");
+        public static readonly TabType Map = new TabType("Map");
+
         public readonly string ID;
 
         public TabType(string id)

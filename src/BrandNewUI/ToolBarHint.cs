@@ -60,7 +60,7 @@ namespace BrandNewUI {
 
         void OnAction(InputKeyActionType type) {
             // Only the press fires; held and released events are ignored.
-            if (type != InputKeyActionType.OnButtonDown) {
+            if (type != InputKeyActionType.Down) {
                 return;
             }
             // The toolbar is opened first so the submitted button is visible.

@@ -144,7 +144,7 @@ namespace BrandNewUI
 			m_SquareButtonOutline.SetActive(false);
 			base.MappingController.UnregisterMapping(m_BackMappings);
 			// On keyboard and mouse, back both closes the toolbar and opens the pause menu.
-			if (base.MappingController.CurrentInputDevice == InputDeviceType.KeyboardAndMouse)
+			if (base.MappingController.CurrentInputDevice == InputDeviceType.Keyboard)
 			{
 				base.PlayerUIRoot.PauseMenu.IsActive = true;
 			}
@@ -219,7 +219,7 @@ namespace BrandNewUI
 
 		protected override void OnUpdate()
 		{
-			if (base.MappingController.CurrentInputDevice == InputDeviceType.KeyboardAndMouse)
+			if (base.MappingController.CurrentInputDevice == InputDeviceType.Keyboard)
 			{
 				UpdateKeyboardInput();
 			}

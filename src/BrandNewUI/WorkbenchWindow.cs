@@ -70,20 +70,20 @@ namespace BrandNewUI
       // only when the root has a current selectable.
       Action<InputKeyActionType> closeAction = (Action<InputKeyActionType>) (type =>
       {
-        if (type != InputKeyActionType.Pressed || this.BlockMoveSelection || (UnityEngine.Object) this.Root.CurrentSelectable == (UnityEngine.Object) null)
+        if (type != InputKeyActionType.Down || this.BlockMoveSelection || (UnityEngine.Object) this.Root.CurrentSelectable == (UnityEngine.Object) null)
           return;
         this.Window.Close();
       });
       // Tab switching is gamepad-only. On mouse and keyboard the tabs are clicked directly.
       Action<InputKeyActionType> previousTabAction = (Action<InputKeyActionType>) (type =>
       {
-        if (type != InputKeyActionType.Pressed || this.MappingController.CurrentInputDevice != InputDeviceType.GamePad)
+        if (type != InputKeyActionType.Down || this.MappingController.CurrentInputDevice != InputDeviceType.GamePad)
           return;
         this.m_RecieptsSection.PreviousTab();
       });
       Action<InputKeyActionType> nextTabAction = (Action<InputKeyActionType>) (type =>
       {
-        if (type != InputKeyActionType.Pressed || this.MappingController.CurrentInputDevice != InputDeviceType.GamePad)
+        if (type != InputKeyActionType.Down || this.MappingController.CurrentInputDevice != InputDeviceType.GamePad)
           return;
         this.m_RecieptsSection.NextTab();
       });

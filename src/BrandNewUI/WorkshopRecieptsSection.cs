@@ -116,7 +116,7 @@ namespace BrandNewUI
         {
             TabSelected(m_DefaultCraftingCategory,selectFirst);
         }
-        public void Refresh(bool selectFirst)
+        public void Refresh(bool selectFirst = false)
         {
             TabSelected(m_CurrentCraftingCategory,selectFirst);
         }

@@ -55,7 +55,7 @@ namespace SideQuest4
         protected override void AuthPerformBroken(KeyValueStorage.UID sender)
         {
             base.AuthPerformBroken(sender);
-            Broadcast(new LauraEnergyBlockCmd{Message = new LauraMessage(dmz[0],LauraEmotion.Normal)});
+            Broadcast(new LauraEnergyBlockCmd{Message = new LauraMessage(dmz[0],LauraEmotion.NoEmotion)});
             // The door is set to Error before Perform, the same pattern DoorGenerator uses to open
             // its door.
             m_Door.SendSetStateCmd(TerminalState.Error);

@@ -125,8 +125,8 @@ namespace SideQuest7
             if (Data.Active == currentTemp)
                 return;
 
-            // When night ends, the gate is set to Broken unless it is already Normal.
-            if (Data.Active && !currentTemp && gate.State != TerminalState.Normal)
+            // When night ends, the gate is set to Broken unless it is already Default.
+            if (Data.Active && !currentTemp && gate.State != TerminalState.Default)
             {
                 gate.SendSetStateCmd(TerminalState.Broken);
                 gate.AuthPerform();

@@ -759,7 +759,7 @@ namespace Transport {
                     };
 
                     cmd.CmdServerKey = m_CmdResultHandlers.StoreHandlerRandomKey(result => {
-                            if (result != CmdResult.Success) {
+                            if (result != CmdResult.OK) {
                                 cmdFailHandler();
                             }
                         });
@@ -1227,7 +1227,7 @@ namespace Transport {
                     if (receiver == null)
                     {
                         Debug.LogErrorFormat("Can't receive rollback command because there is no object with UID {0}", msg.Receiver);
-                        m_Server.SendToClient(msg.Sender, new Transport.RollbackCommandReply { UID = msg.Receiver, ID = msg.ID, Success = false, Target = msg.Sender });
+                        m_Server.SendToClient(msg.Sender, new RollbackCommandReply { UID = msg.Receiver, ID = msg.ID, Success = false, Target = msg.Sender });
                         return;
                     }
                     

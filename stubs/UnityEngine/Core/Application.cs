@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Application: paths settable by the start; Quit raises EngineLoop.QuitRequested.
 using System;
+using System.Globalization;
 using System.IO;
 
 namespace UnityEngine
@@ -38,7 +39,14 @@ namespace UnityEngine
 
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
 
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+        // The language of the user's culture (Unknown where it has none).
+        public static SystemLanguage systemLanguage { get; set; } = LanguageOf(CultureInfo.CurrentUICulture);
+
+        static SystemLanguage LanguageOf(CultureInfo culture)
+        {
+            string language = culture.EnglishName.Split(' ')[0];
+            return Enum.TryParse(language, out SystemLanguage result) ? result : SystemLanguage.Unknown;
+        }
 
         public static int targetFrameRate { get; set; } = -1;
 

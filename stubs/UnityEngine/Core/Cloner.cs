@@ -90,7 +90,6 @@ namespace UnityEngine
             {
                 layer = original.layer,
                 tag = original.tag,
-                isStatic = original.isStatic,
                 hideFlags = original.hideFlags
             };
             copy.m_ActiveSelf = original.m_ActiveSelf;
@@ -147,8 +146,8 @@ namespace UnityEngine
                 after.OnAfterDeserialize();
         }
 
-        static bool IsSerialized(FieldInfo f) =>
-            !f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
+        internal static bool IsSerialized(FieldInfo f) =>
+            !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
 
         // The value the copy gets: references into the copied hierarchy point at the copies, lists, arrays
         // and [Serializable] objects are copied; false for what the engine would not serialize.
@@ -188,7 +187,7 @@ namespace UnityEngine
                 copy = list;
                 return true;
             }
-            if ((type.Attributes & TypeAttributes.Serializable) != 0 && !(value is IEnumerable))
+            if (type.IsDefined(typeof(SerializableAttribute), false) && !(value is IEnumerable))
             {
                 object o = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                     ? Activator.CreateInstance(type, true)

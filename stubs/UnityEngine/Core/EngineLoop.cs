@@ -76,7 +76,7 @@ namespace UnityEngine
 
         static void Wake(MonoBehaviour mb)
         {
-            if (mb.m_Destroyed)
+            if (mb.m_Destroyed || !mb.m_GameObject.activeInHierarchy)
                 return;
             if (!mb.m_Awoken)
             {

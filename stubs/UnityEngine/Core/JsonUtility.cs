@@ -24,7 +24,7 @@ namespace UnityEngine
                 chain.Insert(0, t);
             foreach (Type t in chain)
                 foreach (FieldInfo f in t.GetFields(Fields))
-                    if (!f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+                    if (Cloner.IsSerialized(f))
                         yield return f;
         }
 

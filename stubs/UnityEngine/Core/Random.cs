@@ -65,7 +65,7 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 onUnitSphere
+        static Vector3 OnUnitSphere
         {
             get
             {
@@ -74,6 +74,6 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 insideUnitSphere => onUnitSphere * Mathf.Pow(value, 1f / 3f);
+        public static Vector3 insideUnitSphere => OnUnitSphere * Mathf.Pow(value, 1f / 3f);
     }
 }

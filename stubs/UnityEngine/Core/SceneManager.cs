@@ -18,17 +18,9 @@ namespace UnityEngine.SceneManagement
 
         internal Scene(int handle) => m_Handle = handle;
 
-        public int handle => m_Handle;
-
         public string name => SceneManager.Info(this)?.Name;
 
-        public int buildIndex => SceneManager.Info(this)?.BuildIndex ?? -1;
-
-        public bool isLoaded => SceneManager.Info(this)?.Loaded ?? false;
-
         public bool IsValid() => SceneManager.Info(this) != null;
-
-        public int rootCount => GetRootGameObjects().Length;
 
         public GameObject[] GetRootGameObjects()
         {
@@ -81,10 +73,6 @@ namespace UnityEngine.SceneManagement
         internal static Scene SceneForNewObjects => s_Building ?? s_Active;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-
-        public static event UnityAction<Scene> sceneUnloaded;
-
-        public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         // For the start: what loading the scene of that name builds (its objects); the order of
         // registration gives the build index.
@@ -144,7 +132,6 @@ namespace UnityEngine.SceneManagement
         {
             var scene = new Scene(s_NextHandle++);
             s_Scenes[scene.m_Handle] = new SceneInfo { Name = sceneName, BuildIndex = s_Registered.IndexOf(sceneName), Loaded = true };
-            Scene previous = s_Active;
             if (mode == LoadSceneMode.Single)
             {
                 foreach (KeyValuePair<int, SceneInfo> old in s_Scenes.Where(p => p.Value.Loaded && p.Key != 2 && p.Key != scene.m_Handle).ToArray())
@@ -153,7 +140,6 @@ namespace UnityEngine.SceneManagement
                     foreach (GameObject root in oldScene.GetRootGameObjects())
                         EngineLoop.DestroyNow(root);
                     old.Value.Loaded = false;
-                    sceneUnloaded?.Invoke(oldScene);
                 }
                 s_Active = scene;
                 Time.LevelLoaded();
@@ -167,8 +153,6 @@ namespace UnityEngine.SceneManagement
             {
                 s_Building = null;
             }
-            if (s_Active != previous)
-                activeSceneChanged?.Invoke(previous, s_Active);
             sceneLoaded?.Invoke(scene, mode);
         }
     }

@@ -7,14 +7,12 @@ namespace UnityEngine
 
         public int height { get; set; }
 
-        public int refreshRate { get; set; }
-
-        public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
+        public override string ToString() => $"{width} x {height}";
     }
 
     public static class Screen
     {
-        static Resolution s_Current = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+        static Resolution s_Current = new Resolution { width = 1920, height = 1080 };
 
         public static int width => s_Current.width;
 
@@ -24,15 +22,12 @@ namespace UnityEngine
 
         public static Resolution currentResolution => s_Current;
 
-        public static Resolution[] resolutions { get; set; } =
-        {
-            new Resolution { width = 1280, height = 720, refreshRate = 60 },
-            new Resolution { width = 1920, height = 1080, refreshRate = 60 },
-        };
+        // The modes the display offers: here only the current one, unless the start sets others.
+        public static Resolution[] resolutions { get; set; } = { s_Current };
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
-            s_Current = new Resolution { width = width, height = height, refreshRate = s_Current.refreshRate };
+            s_Current = new Resolution { width = width, height = height };
             fullScreen = fullscreen;
         }
     }

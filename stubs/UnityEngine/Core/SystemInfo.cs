@@ -8,8 +8,9 @@ namespace UnityEngine
 {
     public static class SystemInfo
     {
-        // Stable per machine: a hash of the machine's id (or its name where there is none).
-        public static string deviceUniqueIdentifier { get; } = ComputeDeviceId();
+        // Stable per machine: a hash of the machine's id (or its name where there is none). Two processes of
+        // one machine share it; the start may set another for one of them.
+        public static string deviceUniqueIdentifier { get; set; } = ComputeDeviceId();
 
         static string ComputeDeviceId()
         {

@@ -22,7 +22,8 @@ namespace UnityEngine
 
         public static float fixedDeltaTime { get; set; } = 0.02f;
 
-        public static float maximumDeltaTime { get; set; } = 1f / 3f;
+        // The longest frame the clocks advance by.
+        const float MaximumDeltaTime = 1f / 3f;
 
         public static float timeScale { get; set; } = 1f;
 
@@ -44,8 +45,8 @@ namespace UnityEngine
 
         internal static void BeginFrame(float unscaledDelta)
         {
-            if (unscaledDelta > maximumDeltaTime)
-                unscaledDelta = maximumDeltaTime;
+            if (unscaledDelta > MaximumDeltaTime)
+                unscaledDelta = MaximumDeltaTime;
             frameCount++;
             s_UnscaledDeltaTime = unscaledDelta;
             s_UnscaledTime += unscaledDelta;

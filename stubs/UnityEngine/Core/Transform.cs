@@ -32,7 +32,7 @@ namespace UnityEngine
             get => m_LocalRotation;
             set
             {
-                m_LocalRotation = value;
+                m_LocalRotation = NormalizeSafe(value);
                 hasChanged = true;
             }
         }
@@ -114,11 +114,16 @@ namespace UnityEngine
             return new Vector3(Divide(p.x, m_LocalScale.x), Divide(p.y, m_LocalScale.y), Divide(p.z, m_LocalScale.z));
         }
 
+        // A rotation of unit length; identity for one of no length, as the engine keeps it.
+        static Quaternion NormalizeSafe(Quaternion q)
+        {
+            float m = (float)System.Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
+            return m < 1e-6f ? Quaternion.identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
+        }
+
         static float Divide(float a, float b) => b == 0f ? 0f : a / b;
 
         public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
 
         public Vector3 TransformVector(Vector3 vector) => TransformPoint(vector) - TransformPoint(Vector3.zero);
 

@@ -15,25 +15,16 @@ namespace UnityEngine
         public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
         public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
 
-        public Vector3 min
-        {
-            get { return center - extents; }
-            set { SetMinMax(value, max); }
-        }
+        Vector3 min => center - extents;
+        Vector3 max => center + extents;
 
-        public Vector3 max
-        {
-            get { return center + extents; }
-            set { SetMinMax(min, value); }
-        }
-
-        public void SetMinMax(Vector3 min, Vector3 max)
+        void SetMinMax(Vector3 min, Vector3 max)
         {
             extents = (max - min) * 0.5f;
             center = min + extents;
         }
 
-        public void Encapsulate(Vector3 point)
+        void Encapsulate(Vector3 point)
         {
             Vector3 lo = min, hi = max;
             SetMinMax(new Vector3(Math.Min(lo.x, point.x), Math.Min(lo.y, point.y), Math.Min(lo.z, point.z)),
@@ -46,14 +37,11 @@ namespace UnityEngine
             Encapsulate(bounds.center + bounds.extents);
         }
 
-        public Vector3 ClosestPoint(Vector3 point)
+        internal Vector3 ClosestPoint(Vector3 point)
         {
             Vector3 lo = min, hi = max;
             return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
         }
-
-        public static bool operator ==(Bounds lhs, Bounds rhs) => lhs.center == rhs.center && lhs.extents == rhs.extents;
-        public static bool operator !=(Bounds lhs, Bounds rhs) => !(lhs == rhs);
 
         public bool Equals(Bounds other) => center.Equals(other.center) && extents.Equals(other.extents);
         public override bool Equals(object other) => other is Bounds b && Equals(b);

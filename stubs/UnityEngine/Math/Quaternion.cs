@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public struct Quaternion : IEquatable<Quaternion>
     {
-        public const float kEpsilon = 0.000001f;
+        const float kEpsilon = 0.000001f;
 
         public float x;
         public float y;
@@ -23,7 +23,7 @@ namespace UnityEngine
             set { this = Euler(value); }
         }
 
-        public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+        static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
         public static Quaternion Euler(float x, float y, float z)
         {

@@ -62,8 +62,7 @@ namespace UnityEngine
 
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
         public void SetTrigger(int id) => Current.triggers.Add(id);
-        public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
-        public void ResetTrigger(int id) => Current.triggers.Remove(id);
+        public void ResetTrigger(string name) => Current.triggers.Remove(StringToHash(name));
 
         public void SetBool(string name, bool value) => Current.bools[StringToHash(name)] = value;
         public bool GetBool(string name) => Current.bools.TryGetValue(StringToHash(name), out bool value) && value;

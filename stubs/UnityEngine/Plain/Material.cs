@@ -47,11 +47,11 @@ namespace UnityEngine
         }
 
         public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
-        public void SetColor(int nameID, Color value) => m_Colors[nameID] = value;
+        void SetColor(int nameID, Color value) => m_Colors[nameID] = value;
         public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
-        public Color GetColor(int nameID) => m_Colors.TryGetValue(nameID, out Color value) ? value : new Color(0f, 0f, 0f, 0f);
+        Color GetColor(int nameID) => m_Colors.TryGetValue(nameID, out Color value) ? value : new Color(0f, 0f, 0f, 0f);
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
-        public void SetFloat(int nameID, float value) => m_Floats[nameID] = value;
+        void SetFloat(int nameID, float value) => m_Floats[nameID] = value;
         public void SetVector(string name, Vector4 value) => m_Vectors[Shader.PropertyToID(name)] = value;
     }
 

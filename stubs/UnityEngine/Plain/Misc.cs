@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's scene furniture with no behaviour here: Tree, WindZone and MovieTexture.
-// Nothing is drawn, swayed or played; a movie is playing from Play until Stop.
+// Nothing is drawn, swayed or played; a movie is playing once played.
 namespace UnityEngine
 {
     public class Tree : Component
@@ -16,7 +16,5 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
 
         public void Play() => isPlaying = true;
-
-        public void Stop() => isPlaying = false;
     }
 }

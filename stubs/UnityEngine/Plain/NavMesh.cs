@@ -49,7 +49,6 @@ namespace UnityEngine.AI
         internal NavMeshDataInstance(NavMeshData data) { this.data = data; }
 
         internal NavMeshData data { get; }
-        public bool valid => data != null;
     }
 
     public struct NavMeshLinkData
@@ -58,8 +57,6 @@ namespace UnityEngine.AI
         public Vector3 endPosition { get; set; }
         public float width { get; set; }
         public bool bidirectional { get; set; }
-        public int area { get; set; }
-        public int agentTypeID { get; set; }
     }
 
     public struct NavMeshLinkInstance
@@ -67,7 +64,6 @@ namespace UnityEngine.AI
         internal NavMeshLinkInstance(int id) { this.id = id; }
 
         internal int id { get; }
-        public bool valid => id != 0 && NavMesh.links.ContainsKey(id);
     }
 
     public sealed class NavMeshPath

@@ -5,12 +5,8 @@ namespace UnityEngine
 {
     public class WWW : CustomYieldInstruction
     {
-        public WWW(string url)
-        {
-            this.url = url;
-        }
+        public WWW(string url) { }
 
-        public string url { get; }
         public bool isDone => true;
         public string error => "Cannot resolve destination host";
         public string text => "";
@@ -20,12 +16,8 @@ namespace UnityEngine
 
     public sealed class Ping
     {
-        public Ping(string address)
-        {
-            ip = address;
-        }
+        public Ping(string address) { }
 
-        public string ip { get; }
         public bool isDone => false;
         public int time => -1;
 

@@ -67,7 +67,6 @@ namespace UnityEngine
 
             public MinMaxCurve(float constant) { m_ConstantMax = constant; }
 
-            public float constant { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
             public float constantMax { get { return m_ConstantMax; } set { m_ConstantMax = value; } }
 
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
@@ -128,8 +127,8 @@ namespace UnityEngine
             public MinMaxCurve x { get { return m_System.m_ForceX; } set { m_System.m_ForceX = value; } }
             public MinMaxCurve y { get { return m_System.m_ForceY; } set { m_System.m_ForceY = value; } }
             public MinMaxCurve z { get { return m_System.m_ForceZ; } set { m_System.m_ForceZ = value; } }
-            public float xMultiplier { get { return m_System.m_ForceX.constant; } set { m_System.m_ForceX.constant = value; } }
-            public float zMultiplier { get { return m_System.m_ForceZ.constant; } set { m_System.m_ForceZ.constant = value; } }
+            public float xMultiplier { get { return m_System.m_ForceX.constantMax; } set { m_System.m_ForceX.constantMax = value; } }
+            public float zMultiplier { get { return m_System.m_ForceZ.constantMax; } set { m_System.m_ForceZ.constantMax = value; } }
             public ParticleSystemSimulationSpace space { get { return m_System.m_ForceSpace; } set { m_System.m_ForceSpace = value; } }
         }
     }

@@ -1,0 +1,287 @@
+// The first scene (the splash) and the main menu scene ("NewMainMenu"): the objects that the game's code expects in
+// them, with the serialized fields that it reads. What only holds other objects of the scene is filled by
+// SceneBuilder.Fill; what the code's logic reads (texts, ids, which screen is which) is set here.
+using System;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using static Host.SceneBuilder;
+
+namespace Host
+{
+    public static class MenuScenes
+    {
+        public const string First = "Splash";
+        public const string MainMenu = "NewMainMenu";
+        public const string Credits = "Credits";
+
+        // The languages in the order of the game's LocalizationSystem.Languages, each named in itself.
+        static readonly string[] s_Languages =
+        {
+            "English", "Français", "Deutsch", "Português (Brasil)", "中文", "한국어", "Русский", "日本語", "Español (México)", "Polski", "Türkçe"
+        };
+
+        public static void Register()
+        {
+            UnityEngine.SceneManagement.SceneManager.Register(First, BuildSplash);
+            UnityEngine.SceneManagement.SceneManager.Register(MainMenu, BuildMainMenu);
+            UnityEngine.SceneManagement.SceneManager.Register(Credits, BuildCredits);
+            Resources.Add("Prefabs/UI/LoadingCanvas", LoadingCanvas());
+        }
+
+        // The loading screen that SceneChanger puts over a scene change (a prefab, loaded from Resources).
+        static GameObject LoadingCanvas()
+        {
+            GameObject prefab = EngineLoop.NewPrefab("LoadingCanvas");
+            prefab.AddComponent<RectTransform>();
+            prefab.AddComponent<Animation>();
+            prefab.AddComponent<AudioSource>();
+            Component tips = Add(prefab, "LoadingTips");
+            Set(tips, "tipsCount", 1);
+            Component loading = Add(prefab, "LoadingController");
+            Set(loading, "loadingArts", new System.Collections.Generic.List<Sprite> { BlankSprite() });
+            Label(prefab.transform, "Loading", "Interface:Loading");
+            FillAll(prefab);
+            return prefab;
+        }
+
+        // The credits: Back returns to the menu.
+        static void BuildCredits()
+        {
+            ClearShared();
+            GameObject credits = Obj("Credits", null, "Credits");
+            Label(credits.transform, "Title", "MainMenu:Menu:Credits");
+            Set(Get(credits, "Credits"), "loaderPrefab", Resources.Load("Prefabs/UI/LoadingCanvas", GameType("LoadingController") ?? typeof(Object)));
+            Finish(EventSystemObject(), Input(), credits);
+        }
+
+        // The splash: MainLogoChanger loads the audio assets and then the main menu.
+        static void BuildSplash()
+        {
+            ClearShared();
+            Finish(Obj("Splash", null, "MainLogoChanger"));
+        }
+
+        static void BuildMainMenu()
+        {
+            ClearShared();
+            GameObject eventSystem = EventSystemObject();
+            GameObject sceneChanger = Obj("SceneChanger", null, "SceneChanger");
+            GameObject input = Input();
+            GameObject manager = Obj("MainMenuManager", null, "MainMenuManager");
+            Share(Get(manager, "MainMenuManager"));
+
+            GameObject canvas = Obj("Canvas", null, "BrandNewUI.MainMenuUI");
+            Component menuUI = Get(canvas, "BrandNewUI.MainMenuUI");
+            Share(menuUI);
+            Set(Get(manager, "MainMenuManager"), "m_MenuUI", menuUI);
+
+            Set(menuUI, "m_MainScreen", Screen(canvas.transform, "MainScreen", "BrandNewUI.MainScreen", MainScreen));
+            Set(menuUI, "m_StartGameMenu", Screen(canvas.transform, "StartGameMenu", "BrandNewUI.StartGameMenu", StartGameMenu));
+            Set(menuUI, "m_CreateGame", Screen(canvas.transform, "CreateGame", "BrandNewUI.CreateGame", CreateGame));
+            Set(menuUI, "m_Options", Screen(canvas.transform, "Options", "BrandNewUI.OptionsMainMenu", Options));
+            Set(menuUI, "m_PopUp", Screen(canvas.transform, "PopUp", "BrandNewUI.MainMenuPopUpWindow", PopUp));
+            Set(menuUI, "m_ServerBrowserMenu", Screen(canvas.transform, "ServerBrowser", "BrandNewUI.ServerBrowser", ServerBrowser));
+            Set(menuUI, "m_SaveSelectorMenu", Screen(canvas.transform, "SaveSelector", "BrandNewUI.SaveSelectorMenu"));
+            Set(menuUI, "m_SaveBrowser", Screen(canvas.transform, "SaveBrowser", "BrandNewUI.SaveBrowser"));
+            Set(menuUI, "m_Loading", Screen(canvas.transform, "Loading", "BrandNewUI.Loading"));
+            Set(menuUI, "m_Lobby", Screen(canvas.transform, "Lobby", "BrandNewUI.Lobby"));
+            Set(menuUI, "m_QuickJoin", Screen(canvas.transform, "QuickJoin", "BrandNewUI.QuickJoin"));
+
+            Finish(eventSystem, sceneChanger, input, manager, canvas);
+        }
+
+        static GameObject EventSystemObject()
+        {
+            GameObject go = Obj("EventSystem", null);
+            go.AddComponent<EventSystem>();
+            return go;
+        }
+
+        // The keyboard and gamepad bindings and the game's input routing, shared by the scene's UI.
+        static GameObject Input()
+        {
+            GameObject input = Obj("Input", null, "KeyBindManager", "BrandNewUI.MappingController");
+            Share(Get(input, "KeyBindManager"));
+            Share(Get(input, "BrandNewUI.MappingController"));
+            return input;
+        }
+
+        // A screen of the menu (or a tab of one), hidden until shown; build sets its contents. Fields of its type
+        // elsewhere in the scene refer to it.
+        static Component Screen(Transform parent, string name, string type, Action<Component, Transform> build = null)
+        {
+            GameObject go = Obj(name, parent, type);
+            go.SetActive(false);
+            Component screen = Get(go, type);
+            if (screen != null)
+                build?.Invoke(screen, go.transform);
+            Share(screen);
+            return screen;
+        }
+
+        // A button of the game's selectable type with its label: a localization id, or a fixed text when plain.
+        static Component Button(Transform parent, string name, string type, string label, bool plain = false)
+        {
+            GameObject go = Obj(name, parent, type);
+            Label(go.transform, "Label", label, plain);
+            return Get(go, type);
+        }
+
+        // A text: a localization id shown through the game's TextLocalizator, or a fixed text when plain.
+        static Text Label(Transform parent, string name, string label, bool plain = false)
+        {
+            GameObject go = Obj(name, parent);
+            Text text = go.AddComponent<Text>();
+            text.text = label;
+            if (!plain)
+                Set(Add(go, "TextLocalizator"), "textId", label);
+            return text;
+        }
+
+        static void MainScreen(Component screen, Transform t)
+        {
+            Set(screen, "m_StartGameButton", Button(t, "StartButton", "BrandNewUI.CustomSelectable", "MainMenu:Menu:StartGame"));
+            Set(screen, "m_SettingButton", Button(t, "OptionsButton", "BrandNewUI.CustomSelectable", "MainMenu:Menu:Options"));
+            Set(screen, "m_CreditsButton", Button(t, "CreditsButton", "BrandNewUI.CustomSelectable", "MainMenu:Menu:Credits"));
+            Set(screen, "m_QuitButton", Button(t, "QuitButton", "BrandNewUI.CustomSelectable", "MainMenu:Menu:Quit"));
+            Set(screen, "m_DiscordButton", Button(t, "DiscordButton", "BrandNewUI.CustomSelectable", "Discord", true));
+            Set(screen, "m_Facebook", Button(t, "FacebookButton", "BrandNewUI.CustomSelectable", "Facebook", true));
+            Set(screen, "m_SteamButton", Button(t, "SteamButton", "BrandNewUI.CustomSelectable", "Steam", true));
+
+            GameObject versionButton = Obj("VersionButton", t, "BrandNewUI.CustomSelectable");
+            Set(screen, "m_VersionButton", Get(versionButton, "BrandNewUI.CustomSelectable"));
+            Set(screen, "m_VersionText", Label(versionButton.transform, "Version", "", true));
+            GameObject news = Obj("News", t, "BrandNewUI.News");
+            news.SetActive(false);
+            Set(screen, "m_News", news.GetComponent<RectTransform>());
+
+            GameObject languageRoot = Obj("Language", t);
+            Set(screen, "m_LanguageRoot", languageRoot);
+            GameObject flag = Obj("Flag", languageRoot.transform);
+            Set(screen, "m_MainFlagImage", flag.AddComponent<Image>());
+            Set(screen, "m_LanguageSelectable", Button(languageRoot.transform, "LanguageButton", "BrandNewUI.CustomSelectable", "MainMenu:Menu:Language"));
+            GameObject dropDown = Obj("LanguageMenu", languageRoot.transform);
+            dropDown.SetActive(false);
+            Set(screen, "m_LanguageDropDownMenu", dropDown);
+            var lines = new Component[s_Languages.Length];
+            for (int i = 0; i < s_Languages.Length; i++)
+            {
+                Component line = Button(dropDown.transform, "Language" + i, "BrandNewUI.LanguageMenuLine", s_Languages[i], true);
+                Set(line, "m_LanguageID", i);
+                Image icon = Obj("Flag", line.transform).AddComponent<Image>();
+                icon.sprite = BlankSprite();
+                Set(line, "m_FlagIcon", icon);
+                lines[i] = line;
+            }
+            Set(screen, "m_LanguageLines", ArrayOf("BrandNewUI.LanguageMenuLine", lines));
+            Set(screen, "m_PrefabStorage", Assets.PrefabStorage);
+        }
+
+        static void StartGameMenu(Component screen, Transform t)
+        {
+            Label(t, "Title", "MainMenu:Menu:StartGame");
+            Set(screen, "m_NewGameButton", Button(t, "NewGameButton", "BrandNewUI.CustomSelectable", "MainMenu:StartGame:NewGame"));
+            Set(screen, "m_MultiplayerButton", Button(t, "MultiplayerButton", "BrandNewUI.CustomSelectable", "MainMenu:Multiplayer:FindServer"));
+            Set(screen, "m_LoadButton", Button(t, "LoadButton", "BrandNewUI.CustomSelectable", "MainMenu:StartGame:LoadGame"));
+        }
+
+        static void CreateGame(Component screen, Transform t)
+        {
+            Set(screen, "m_Header", Label(t, "Header", "", true));
+            Set(screen, "m_ServerNameInput", Input(t, "ServerNameInput", "MainMenu:StartGame:ServerName"));
+            Set(screen, "m_ServerPasswordInput", Input(t, "ServerPasswordInput", "MainMenu:StartGame:ServerPassword"));
+            Label(t, "ModeTitle", "MainMenu:StartGame:Mode");
+            Set(screen, "m_NormalModeSelectable", Button(t, "EasyModeButton", "BrandNewUI.OutlineSelectable", "MainMenu:Mode:Easy"));
+            Set(screen, "m_ExtremeModeSelectable", Button(t, "ClassicModeButton", "BrandNewUI.OutlineSelectable", "MainMenu:Mode:Classic"));
+            Label(t, "VisibilityTitle", "MainMenu:StartGame:NewGame:ServerPreferences");
+            Set(screen, "m_PrivateSelectable", Button(t, "PrivateButton", "BrandNewUI.OutlineSelectable", "MainMenu:Visibility:Private"));
+            Set(screen, "m_FriendsSelectable", Button(t, "FriendsButton", "BrandNewUI.OutlineSelectable", "MainMenu:Visibility:Friends"));
+            Set(screen, "m_PublicSelectable", Button(t, "PublicButton", "BrandNewUI.OutlineSelectable", "MainMenu:Visibility:Public"));
+            GameObject offline = Obj("NoConnection", t);
+            Label(offline.transform, "Label", "MainMenu:StartGame:NoConnection");
+            Set(screen, "m_NetworkConnectionErrorMessage", offline);
+            Set(screen, "m_FFToggle", Button(t, "FriendlyFireToggle", "BrandNewUI.Toggle", "MainMenu:StartGame:FriendlyFire"));
+            GameObject saveInfo = Obj("SaveInfo", t);
+            saveInfo.SetActive(false);
+            Set(screen, "m_SaveInfoRoot", saveInfo);
+            Set(screen, "m_SaveNameText", Label(saveInfo.transform, "SaveName", "", true));
+            Set(screen, "m_SaveTimeText", Label(saveInfo.transform, "SaveTime", "", true));
+            Set(screen, "m_SaveProgressText", Label(saveInfo.transform, "SaveProgress", "", true));
+            Set(screen, "m_StartButton", Button(t, "StartGameButton", "BrandNewUI.CustomSelectable", "", true));
+        }
+
+        // An input field of the game (EditableSelectable) with its hint.
+        static Component Input(Transform parent, string name, string hint)
+        {
+            GameObject go = Obj(name, parent, "BrandNewUI.EditableSelectable");
+            Component editable = Get(go, "BrandNewUI.EditableSelectable");
+            Set(editable, "m_HintText", Label(go.transform, "Hint", hint));
+            Set(editable, "m_InputField", Obj("InputField", go.transform).AddComponent<InputField>());
+            return editable;
+        }
+
+        static void Options(Component screen, Transform t)
+        {
+            Label(t, "Title", "MainMenu:Menu:Options");
+            Set(screen, "m_VideoButton", TabHeader(t, "VideoTabButton", "Options:Head:Video"));
+            Set(screen, "m_GameButton", TabHeader(t, "GameTabButton", "Options:Head:Game"));
+            Set(screen, "m_ControlsButton", TabHeader(t, "ControlsTabButton", "Options:Head:Controls"));
+            Set(screen, "m_VideoOptions", Tab(t, "VideoTab", "OptionsVideoTab"));
+            Component game = Tab(t, "GameTab", "OptionsGameTab");
+            Set(screen, "m_GameOptions", game);
+            if (game != null)
+            {
+                Set(game, "soundVolumeLine", OptionLine(game.transform, "SoundVolume", "BrandNewUI.PercentOptionLine"));
+                Set(game, "musicVolumeLine", OptionLine(game.transform, "MusicVolume", "BrandNewUI.PercentOptionLine"));
+                Set(game, "languageLine", OptionLine(game.transform, "LanguageOption", "BrandNewUI.MultichoiceOptionLine"));
+                Set(game, "showOutlineLine", OptionLine(game.transform, "Outline", "BrandNewUI.MultichoiceOptionLine"));
+            }
+            Set(screen, "m_ControlsOptions", Tab(t, "ControlsTab", "OptionsControlTab"));
+            Set(screen, "m_ApplyButton", Button(t, "ApplyButton", "BrandNewUI.CustomSelectable", "Simple:Apply"));
+        }
+
+        // The header of a tab: the game switches tabs through headers of this type.
+        static Component TabHeader(Transform parent, string name, string label)
+        {
+            Component c = Button(parent, name, "BrandNewUI.ChangeSpriteWithTextSubmitableSelectable", label);
+            Set(c, "Text", c?.GetComponentInChildren<Text>(true));
+            return c;
+        }
+
+        static Component Tab(Transform parent, string name, string type) => Screen(parent, name, type);
+
+        static void ServerBrowser(Component screen, Transform t)
+        {
+            Set(screen, "m_MainTitle", Label(t, "Title", "", true));
+            Set(screen, "m_FindServerButton", TabHeader(t, "FindServerTabButton", "MainMenu:Multiplayer:FindServer"));
+            Set(screen, "m_RecentServersButton", TabHeader(t, "RecentServersTabButton", "MainMenu:Multiplayer:RecentServers"));
+            Set(screen, "m_JoinFriendsButton", TabHeader(t, "FriendsServersTabButton", "MainMenu:StartGame:FriendsServer"));
+            Set(screen, "m_FindServer", Tab(t, "FindServerTab", "BrandNewUI.FindServer"));
+            Set(screen, "m_RecentServers", Tab(t, "RecentServersTab", "BrandNewUI.RecentServers"));
+            Set(screen, "m_JoinFriends", Tab(t, "FriendsServersTab", "BrandNewUI.JoinFriends"));
+            Set(screen, "m_JoinGameButton", Button(t, "JoinGameButton", "BrandNewUI.OutlineSelectable", "MainMenu:Multiplayer:Join"));
+        }
+
+        // A line of the options: the option writes its name and value into the line's texts.
+        static Component OptionLine(Transform parent, string name, string type)
+        {
+            GameObject go = Obj(name, parent, type);
+            Component line = Get(go, type);
+            Set(line, "nameText", Label(go.transform, "Name", "", true));
+            return line;
+        }
+
+        static void PopUp(Component screen, Transform t)
+        {
+            Set(screen, "m_MainText", Label(t, "Message", "", true));
+            Component positive = Button(t, "PositiveButton", "BrandNewUI.CustomSelectable", "", true);
+            Set(screen, "m_PositiveButton", positive);
+            Set(screen, "m_PositiveButtonText", positive?.GetComponentInChildren<Text>(true));
+            Component negative = Button(t, "NegativeButton", "BrandNewUI.CustomSelectable", "", true);
+            Set(screen, "m_NegativeButton", negative);
+            Set(screen, "m_NegativeButtonText", negative?.GetComponentInChildren<Text>(true));
+        }
+    }
+}

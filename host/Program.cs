@@ -1,0 +1,160 @@
+// The start: plays the engine's part. It sets the static assets, registers the scenes, loads the first one and runs
+// frames until the game quits. Standard input is the keyboard and mouse (one command a line), standard output the
+// screen (the texts of the active UI, on "show"); the game's log goes to standard error.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static class Program
+    {
+        // Each frame is this long in game time; a command is followed by SettleFrames frames.
+        public const float FrameTime = 1f / 60f;
+        public const int SettleFrames = 30;
+        const int StartFrames = 240;
+
+        const string Help =
+            "commands: show | click <object> | dclick <object> | type <text> | key <KeyCode> | frames <n> | help\n" +
+            "  the menu's buttons submit on a double click (dclick); a single click selects";
+
+        public static int Main(string[] args)
+        {
+            Debug.unityLogger.logHandler = new ErrorLog();
+            Start();
+            Show();
+            string line;
+            while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                if (Command(line.Trim()))
+                    Frames(SettleFrames);
+            }
+            EngineLoop.Shutdown();
+            return 0;
+        }
+
+        // Sets the assets, registers the scenes and runs the first scene until the main menu is up.
+        public static void Start()
+        {
+            Assets.Load();
+            MenuScenes.Register();
+            UnityEngine.SceneManagement.SceneManager.LoadScene(MenuScenes.First);
+            Frames(StartFrames);
+        }
+
+        public static void Frames(int count)
+        {
+            for (int i = 0; i < count && !EngineLoop.QuitRequested; i++)
+                EngineLoop.RunFrame(FrameTime);
+        }
+
+        // Runs one line of input; true when frames should follow.
+        public static bool Command(string line)
+        {
+            int space = line.IndexOf(' ');
+            string verb = space < 0 ? line : line.Substring(0, space);
+            string rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+            switch (verb)
+            {
+                case "":
+                    return false;
+                case "show":
+                    Show();
+                    return false;
+                case "click":
+                    return Click(rest, 1);
+                case "dclick":
+                    return Click(rest, 2);
+                case "type":
+                    return Type(rest);
+                case "key":
+                    if (!Enum.TryParse(rest, true, out KeyCode key))
+                        return Fail("no key " + rest);
+                    Input.TapKey(key);
+                    return true;
+                case "frames":
+                    if (!int.TryParse(rest, out int n))
+                        return Fail("frames takes a number");
+                    Frames(n);
+                    return false;
+                default:
+                    Console.WriteLine(Help);
+                    return false;
+            }
+        }
+
+        static bool Fail(string message)
+        {
+            Console.WriteLine(message);
+            return false;
+        }
+
+        // A left click (or a double click) on the active object of that name, as the engine's input module sends it.
+        public static bool Click(string name, int clicks)
+        {
+            GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+                .FirstOrDefault(go => go.name == name);
+            if (target == null)
+                return Fail("no active object " + name);
+            var data = new PointerEventData(EventSystem.current) { pointerId = -1, button = PointerEventData.InputButton.Left };
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerEnterHandler);
+            for (int i = 1; i <= clicks; i++)
+            {
+                data.clickCount = i;
+                ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
+                ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
+                ExecuteEvents.Execute(target, data, ExecuteEvents.pointerClickHandler);
+            }
+            return true;
+        }
+
+        // Types into the focused input field: its text becomes the given text.
+        public static bool Type(string text)
+        {
+            InputField field = UnityEngine.Object.FindObjectsOfType<InputField>().FirstOrDefault(f => f.isFocused);
+            if (field == null)
+                return Fail("no input field is being edited (dclick one first)");
+            field.text = text;
+            return true;
+        }
+
+        // The screen: the texts of the active UI in hierarchy order, each with the clickable object it belongs to.
+        public static void Show()
+        {
+            Console.WriteLine("----");
+            foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects())
+                foreach (Component c in root.GetComponentsInChildren<Component>())
+                {
+                    string text = c is Text t ? t.text : c is InputField f ? "\"" + Shown(f) + "\"" : null;
+                    if (string.IsNullOrEmpty(text))
+                        continue;
+                    GameObject clickable = Clickable(c.transform);
+                    Console.WriteLine(clickable == null ? text : "[" + clickable.name + "] " + text);
+                }
+        }
+
+        // A password field shows a star for each character.
+        static string Shown(InputField field) =>
+            field.contentType == InputField.ContentType.Password ? new string('*', field.text.Length) : field.text;
+
+        static GameObject Clickable(Transform t)
+        {
+            for (; t != null; t = t.parent)
+                if (t.GetComponents<Component>().Any(c => c is IPointerClickHandler))
+                    return t.gameObject;
+            return null;
+        }
+
+        // The game's log goes to standard error, so that standard output is the screen.
+        sealed class ErrorLog : ILogHandler
+        {
+            public void LogFormat(LogType logType, UnityEngine.Object context, string format, params object[] args) =>
+                Console.Error.WriteLine(logType + ": " + (args == null || args.Length == 0 ? format : string.Format(format, args)));
+
+            public void LogException(Exception exception, UnityEngine.Object context) =>
+                Console.Error.WriteLine("Exception: " + exception);
+        }
+    }
+}
