@@ -42,7 +42,7 @@ namespace Host
             Component loading = Add(prefab, "LoadingController");
             Set(loading, "loadingArts", new System.Collections.Generic.List<Sprite> { BlankSprite() });
             Label(prefab.transform, "Loading", "Interface:Loading");
-            FillAll(prefab);
+            FillTree(prefab);
             return prefab;
         }
 
@@ -53,7 +53,7 @@ namespace Host
             GameObject credits = Obj("Credits", null, "Credits");
             Label(credits.transform, "Title", "MainMenu:Menu:Credits");
             Set(Get(credits, "Credits"), "loaderPrefab", Resources.Load("Prefabs/UI/LoadingCanvas", GameType("LoadingController") ?? typeof(Object)));
-            Finish(EventSystemObject(), Input(), credits);
+            Finish(EventSystemObject(), InputObject(), credits);
         }
 
         // The splash: MainLogoChanger loads the audio assets and then the main menu.
@@ -68,7 +68,7 @@ namespace Host
             ClearShared();
             GameObject eventSystem = EventSystemObject();
             GameObject sceneChanger = Obj("SceneChanger", null, "SceneChanger");
-            GameObject input = Input();
+            GameObject input = InputObject();
             GameObject manager = Obj("MainMenuManager", null, "MainMenuManager");
             Share(Get(manager, "MainMenuManager"));
 
@@ -77,14 +77,17 @@ namespace Host
             Share(menuUI);
             Set(Get(manager, "MainMenuManager"), "m_MenuUI", menuUI);
 
-            Set(menuUI, "m_MainScreen", Screen(canvas.transform, "MainScreen", "BrandNewUI.MainScreen", MainScreen));
+            // The main screen is active in the scene: SceneChanger finds it (FindObjectOfType) when the scene has loaded.
+            Component mainScreen = Screen(canvas.transform, "MainScreen", "BrandNewUI.MainScreen", MainScreen);
+            mainScreen?.gameObject.SetActive(true);
+            Set(menuUI, "m_MainScreen", mainScreen);
             Set(menuUI, "m_StartGameMenu", Screen(canvas.transform, "StartGameMenu", "BrandNewUI.StartGameMenu", StartGameMenu));
             Set(menuUI, "m_CreateGame", Screen(canvas.transform, "CreateGame", "BrandNewUI.CreateGame", CreateGame));
             Set(menuUI, "m_Options", Screen(canvas.transform, "Options", "BrandNewUI.OptionsMainMenu", Options));
             Set(menuUI, "m_PopUp", Screen(canvas.transform, "PopUp", "BrandNewUI.MainMenuPopUpWindow", PopUp));
             Set(menuUI, "m_ServerBrowserMenu", Screen(canvas.transform, "ServerBrowser", "BrandNewUI.ServerBrowser", ServerBrowser));
             Set(menuUI, "m_SaveSelectorMenu", Screen(canvas.transform, "SaveSelector", "BrandNewUI.SaveSelectorMenu"));
-            Set(menuUI, "m_SaveBrowser", Screen(canvas.transform, "SaveBrowser", "BrandNewUI.SaveBrowser"));
+            Set(menuUI, "m_SaveBrowser", Screen(canvas.transform, "SaveBrowser", "BrandNewUI.SaveBrowser", SaveBrowser));
             Set(menuUI, "m_Loading", Screen(canvas.transform, "Loading", "BrandNewUI.Loading"));
             Set(menuUI, "m_Lobby", Screen(canvas.transform, "Lobby", "BrandNewUI.Lobby"));
             Set(menuUI, "m_QuickJoin", Screen(canvas.transform, "QuickJoin", "BrandNewUI.QuickJoin"));
@@ -100,7 +103,7 @@ namespace Host
         }
 
         // The keyboard and gamepad bindings and the game's input routing, shared by the scene's UI.
-        static GameObject Input()
+        static GameObject InputObject()
         {
             GameObject input = Obj("Input", null, "KeyBindManager", "BrandNewUI.MappingController");
             Share(Get(input, "KeyBindManager"));
@@ -190,8 +193,8 @@ namespace Host
         static void CreateGame(Component screen, Transform t)
         {
             Set(screen, "m_Header", Label(t, "Header", "", true));
-            Set(screen, "m_ServerNameInput", Input(t, "ServerNameInput", "MainMenu:StartGame:ServerName"));
-            Set(screen, "m_ServerPasswordInput", Input(t, "ServerPasswordInput", "MainMenu:StartGame:ServerPassword"));
+            Set(screen, "m_ServerNameInput", TextInput(t, "ServerNameInput", "MainMenu:StartGame:ServerName"));
+            Set(screen, "m_ServerPasswordInput", TextInput(t, "ServerPasswordInput", "MainMenu:StartGame:ServerPassword"));
             Label(t, "ModeTitle", "MainMenu:StartGame:Mode");
             Set(screen, "m_NormalModeSelectable", Button(t, "EasyModeButton", "BrandNewUI.OutlineSelectable", "MainMenu:Mode:Easy"));
             Set(screen, "m_ExtremeModeSelectable", Button(t, "ClassicModeButton", "BrandNewUI.OutlineSelectable", "MainMenu:Mode:Classic"));
@@ -213,7 +216,7 @@ namespace Host
         }
 
         // An input field of the game (EditableSelectable) with its hint.
-        static Component Input(Transform parent, string name, string hint)
+        static Component TextInput(Transform parent, string name, string hint)
         {
             GameObject go = Obj(name, parent, "BrandNewUI.EditableSelectable");
             Component editable = Get(go, "BrandNewUI.EditableSelectable");
@@ -271,6 +274,14 @@ namespace Host
             Component line = Get(go, type);
             Set(line, "nameText", Label(go.transform, "Name", "", true));
             return line;
+        }
+
+        static void SaveBrowser(Component screen, Transform t)
+        {
+            Label(t, "Title", "MainMenu:StartGame:LoadGame");
+            Set(screen, "m_NoSavesText", Label(t, "NoSaves", "MainMenu:LoadGame:NoSaves"));
+            Set(screen, "m_LoadButton", Button(t, "LoadSaveButton", "BrandNewUI.CustomSelectable", "MainMenu:LoadGame:Load"));
+            Set(screen, "m_DeleteButton", Button(t, "DeleteSaveButton", "BrandNewUI.CustomSelectable", "MainMenu:LoadGame:Delete"));
         }
 
         static void PopUp(Component screen, Transform t)

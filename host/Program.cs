@@ -44,10 +44,20 @@ namespace Host
             Frames(StartFrames);
         }
 
+        // Runs frames; as in the engine, an exception that escapes the game's code is logged and the game goes on.
         public static void Frames(int count)
         {
             for (int i = 0; i < count && !EngineLoop.QuitRequested; i++)
-                EngineLoop.RunFrame(FrameTime);
+            {
+                try
+                {
+                    EngineLoop.RunFrame(FrameTime);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
         }
 
         // Runs one line of input; true when frames should follow.
@@ -80,6 +90,8 @@ namespace Host
                     Frames(n);
                     return false;
                 default:
+                    if (verb != "help")
+                        Console.WriteLine("unknown command: " + verb);
                     Console.WriteLine(Help);
                     return false;
             }

@@ -105,10 +105,13 @@ namespace Host
             return null;
         }
 
-        // The fields the engine serializes (public or [SerializeField]), of the game's own classes.
+        // The fields the engine serializes (public or [SerializeField]) of the game's own classes, base class first.
         static IEnumerable<FieldInfo> SerializedFields(Type type)
         {
+            var chain = new List<Type>();
             for (Type t = type; t != null && t.Assembly == s_Game; t = t.BaseType)
+                chain.Insert(0, t);
+            foreach (Type t in chain)
                 foreach (FieldInfo f in t.GetFields(InstanceFields))
                     if (!f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
                         yield return f;
@@ -172,7 +175,7 @@ namespace Host
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
                 return null;
             bool prefab = fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-            GameObject go = prefab ? EngineLoop.NewPrefab(name) : Obj(name, owner.transform);
+            GameObject go = prefab ? EngineLoop.NewPrefab(type.Name) : Obj(name, owner.transform);
             if (prefab)
                 go.AddComponent<RectTransform>();
             Component c = go.GetComponent(type) ?? go.AddComponent(type);
@@ -190,16 +193,23 @@ namespace Host
         // Missing art: a blank sprite.
         public static Sprite BlankSprite() => Sprite.Create(new Texture2D(4, 4), new Rect(0f, 0f, 4f, 4f), new Vector2(0.5f, 0.5f));
 
-        // Fills every component of the game under the root (inactive ones too), after the hand-set fields.
-        public static void FillAll(GameObject root)
+        // Fills every component of the game under the object (inactive ones too), after the hand-set fields.
+        public static void FillTree(GameObject root)
         {
             foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>(true))
                 if (mb.GetType().Assembly == s_Game)
                     Fill(mb);
         }
 
-        // Puts the built root in play: its objects wake up as the engine wakes a loaded scene.
-        public static void Activate(GameObject root) => root.SetActive(true);
+        // Ends the build of a scene: fills the roots' fields, then puts them in play, so that their objects wake up
+        // as the engine wakes a loaded scene, every field already set.
+        public static void Finish(params GameObject[] roots)
+        {
+            foreach (GameObject root in roots)
+                FillTree(root);
+            foreach (GameObject root in roots)
+                root.SetActive(true);
+        }
 
         // Objects and components of a list in one array of the field's element type.
         public static Array ArrayOf(string gameType, IEnumerable items)

@@ -371,7 +371,7 @@ public class AIWalker<T> : Actor<T> where T : AIWalkerData, new()
                 }
             }
 
-            float targetSpeed = (Control.CanMove && m_NavMeshAgent.hasPath) ? this.Stat.baseSpeed * GetStat(StatType.Speed).value : 0;
+            float targetSpeed = (Control.CanMove && m_NavMeshAgent.hasPath) ? Stat.baseSpeed * GetStat(StatType.Speed).value : 0;
             m_Speed = Mathf.SmoothDamp(m_Speed, targetSpeed, ref m_Acceleration, 0.1f);
             Control.TrySetFloat("Speed", m_Speed);
             Vector3 forward = transform.forward.WithY(0).normalized;

@@ -66,6 +66,17 @@ public class CircleBuffer<T>
     }
 
     /// <summary>
+    /// Frees the slot: it goes back to its default value and to the free set. Freeing a slot that
+    /// is already free changes nothing.
+    /// </summary>
+    public void RemoveAt(int index)
+    {
+        if (!m_EmptyIndexes.Add(index)) return;
+        m_Buffer[index] = default(T);
+        --m_Length;
+    }
+
+    /// <summary>
     /// Returns the item under the pointer, not the oldest item.
     /// </summary>
     public T First()

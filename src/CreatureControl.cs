@@ -199,7 +199,7 @@ public class CreatureControl : Control
     {
         Creature.Sound.CmdPlay(SoundType.CreatureAttack, 10, false, true);
         AuthSetFloat("Rotation", rotation);
-        AuthSetCanAttack(Control.AttackBlocker.Attack, false);
+        AuthSetCanAttack(AttackBlocker.Attack, false);
         AuthSetTrigger("AttackSprint");
         transform.forward = target - Creature.Position;
         rotationVelocityX = 0f;

@@ -41,7 +41,7 @@ public class ElectricSparkController : MonoBehaviour
 		}
 		this.particles.Clear();
 		this.particles.Emit(UnityEngine.Random.Range(25, 50));
-		this.audioSource.PlayWithLog(null, false);
+		this.audioSource.PlayWithLog();
 		yield return new WaitForSeconds(this.lightWaitTime);
 		while (lerper != 0f)
 		{

@@ -161,7 +161,9 @@ public class Gardener : UsableCmdRpc<UsableData, GardenerPerformRpc>
             Successful = success
         };
 
-        this.SendRpc(rpc, true, Channel.ReliableSequenced);
+        this.SendRpc(rpc, reliable: true,
+            channel:Channel.ReliableSequenced,
+            limitRpcPerSecond:true);
     }
 
     protected override void ReceivePerformRpc(GardenerPerformRpc rpc)

@@ -56,7 +56,7 @@ public interface IObjectModel : IStatHolder, NetObjects.INetBahaviour
 
     void CommandDie();
 
-    void CmdGetHit(KeyValueStorage.UID attacker, Vector3 point, float damage, bool isCrit);
+    void CmdGetHit(KeyValueStorage.UID attacker, Vector3 point, float damage, bool isCrit = false);
 
     /// <summary>
     /// Defaults are applyEffects true, strong false and initiateOwnEffect true.

@@ -675,7 +675,7 @@ public class MapController : NetBehaviour<MapControllerData>
                 // The tile's sub-identity data is deserialized without being stored, only to map
                 // each child MapObject's SubId to its network UID. Children without an entry are
                 // skipped.
-                NetData.DeserializeObject(new List<NetData>() { netSubIdentityLogicData }, tile.Data, KeyValueStorage.FormatVersion.v0_12_10, store: false);
+                NetData.DeserializeObject(new List<NetData>() { netSubIdentityLogicData }, tile.Data, KeyValueStorage.FormatVersion.v0_12_10, warnAboutUnusedTypes: false);
 
                 foreach (MapObject mapObject in mapObjects)
                 {

@@ -1,5 +1,6 @@
 /// <summary>
-/// Byte-backed with values 0 to 21. Appending new members keeps existing numbers stable.
+/// Byte-backed with values 0 to 23. The map views compare ranges: types up to Town show on
+/// unexplored tiles, and so do types from Moon on, which also hide at another height.
 /// </summary>
 public enum MapObjectType : byte
 {
@@ -13,12 +14,14 @@ public enum MapObjectType : byte
 	DeathPlace,
 	MainQuest,
 	SideQuest,
+	Town,
 	Anomaly,
 	PowerLine,
 	RadioTower,
 	PointOfInterest,
 	Exit,
 	CustomMark,
+	Moon,
 	CompletedQuest,
 	HuntingCreature,
 	DomesticatedCreature,

@@ -36,9 +36,13 @@ public class MeshBuilder
             }
         }
 
-        Bounds bounds = new Bounds(builder.Vertices[0], Vector3.zero);
+        Vector3 min = builder.Vertices[0];
+        Vector3 max = builder.Vertices[0];
         foreach (Vector3 vertex in builder.Vertices)
-            bounds.Encapsulate(vertex);
-        return new Mesh { bounds = bounds };
+        {
+            min = new Vector3(Mathf.Min(min.x, vertex.x), Mathf.Min(min.y, vertex.y), Mathf.Min(min.z, vertex.z));
+            max = new Vector3(Mathf.Max(max.x, vertex.x), Mathf.Max(max.y, vertex.y), Mathf.Max(max.z, vertex.z));
+        }
+        return new Mesh { bounds = new Bounds((min + max) * 0.5f, max - min) };
     }
 }

@@ -345,11 +345,12 @@ public class ObjectModel<T> : StatHolder<T>, IObjectModel where T : ObjectModelD
         return rot < 40;
     }
 
-    public virtual void CmdGetHit(UID attacker, Vector3 point, float damage, bool isCrit)
+    public virtual void CmdGetHit(UID attacker, Vector3 point, float damage, bool isCrit = false)
     {
         this.SendCommand(new ObjModelGetHitCmd
         {
                 Receiver = (uint) UID,
+                Point = point,
                 Damage = damage,
                 IsCrit = isCrit,
                 IsMiss = HitMissed,

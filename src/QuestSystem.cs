@@ -244,6 +244,11 @@ public class QuestSystem : NetBehaviourWithoutData, IQuestSystemConfig
         }
     }
 
+    public void ForceChangeQuestState(string questID, CompletionState state)
+    {
+        ForceChangeQuestState(questID, state, UID.Invalid);
+    }
+
     public void ForceChangeQuestState(string questID, CompletionState state, UID sender)
     {
         foreach (IQuestStorage storage in m_QuestStorages)

@@ -178,7 +178,7 @@ public class SentinelCreature : Creature
         public override IEnumerator Updating()
         {
             SentinelCreature sentinel = (SentinelCreature)bcu;
-            sentinel.AuthSetTarget(sentinel.ClosestEasyEnemy, preferSprint: true);
+            sentinel.AuthSetTarget(sentinel.ClosestEasyEnemy);
             float distance = Vector3.Distance(sentinel.Position, sentinel.Target.Position);
 
             // Being hit by electricity halves the skill cooldown from 8 to 4 seconds and makes
@@ -216,7 +216,7 @@ public class SentinelCreature : Creature
                     sentinel.AuthAttackTarget();
                 }
             }
-            else if (sentinel.canAttack && sentinel.canSprint && distance > sentinel.sprintRange.value * 0.8f && distance < sentinel.sprintRange.value * 1.1f && sentinel.ClearToTarget(sentinel.sprintRange.value))
+            else if (sentinel.canAttack && sentinel.canSprint && distance > sentinel.sprintRange.value * 0.8f && distance < sentinel.sprintRange.value * 1.1f && sentinel.ClearToTarget(sentinel.sprintRange.value, 30, false))
             {
                 // A target that carries the warming effect is skipped.
                 if (!(sentinel.Target is Actor && (sentinel.Target as Actor).Effects.Any(e => e.Id == sentinel.warming)))

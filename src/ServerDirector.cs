@@ -467,6 +467,40 @@ public partial class ServerDirector : IDisposable {
     		ClientInfo clientInfo = m_Director.Server.ClientCollection.GetInfoByPlayer(player);
     		CheckClient(clientInfo);
     	}
+
+    	/// <summary>
+    	/// The client is active here while any of its players is active, inactive while any is
+    	/// inactive. A client that starts observing the tile observes its objects, an owner that is
+    	/// no longer active hands the tile to the first active client, and a client that stops
+    	/// observing leaves the objects it does not own, after the owner change.
+    	/// </summary>
+    	private void CheckClient(ClientInfo clientInfo) {
+    		if (clientInfo == null) return; // the client has already left
+    		ClientId client = clientInfo.Id;
+    		bool wasObserver = m_ActiveClients.Contains(client) || m_InactiveClients.Contains(client);
+    		bool active = clientInfo.Players.Any(m_ActivePlayers.Contains);
+    		bool inactive = clientInfo.Players.Any(m_InactivePlayers.Contains);
+    		m_ActiveClients.Remove(client);
+    		if (active) m_ActiveClients.Add(client);
+    		m_InactiveClients.Remove(client);
+    		if (inactive) m_InactiveClients.Add(client);
+
+    		KVStoreMaster store = m_Director.MasterStore;
+    		List<UID> objects = store.GetAtTile(TileCode).ToList();
+    		if (!wasObserver && (active || inactive)) {
+    			foreach (UID obj in objects) store.AddObserver(obj, client);
+    		}
+    		if (m_Owner == client && !active) {
+    			Owner = m_ActiveClients.Count > 0 ? m_ActiveClients[0] : ClientId.Invalid;
+    		} else if (!m_Owner.IsValid() && active) {
+    			Owner = client;
+    		}
+    		if (wasObserver && !active && !inactive) {
+    			foreach (UID obj in objects) {
+    				if (store.GetDataReadOnly(obj).OwnerId != client) store.RemoveObserver(obj, client);
+    			}
+    		}
+    	}
     
 	    /// <summary>
 	    /// Active clients come first, then inactive ones; a client in both lists is yielded twice.

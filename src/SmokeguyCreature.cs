@@ -74,7 +74,7 @@ public class SmokeguyCreature : Creature
         {
             Type = SentinelEffectType.Blob,
             Target = targetPosition
-        });
+        }, false);
     }
 
     void VisualThrowBlobRpcHandler(SentinelVisualEffectRpc rpc)

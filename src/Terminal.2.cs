@@ -319,7 +319,7 @@ public class Terminal<TData> : UsableCmdRpc<TData, Transport.TerminalPerformRpc>
             Sender = sender
         };
 
-        this.SendRpc(rpc);
+        this.SendRpc(rpc, writeAuthorityOwner: true);
 
         switch (State)
         {

@@ -32,7 +32,7 @@ public class TransformLinker : MonoBehaviour
         UpdatePosition(m_Smooth);
     }
 
-    public static void Link(Component ui, Transform target, Vector3 offset, bool autoDestroy, bool smooth = true)
+    public static void Link(Component ui, Transform target, Vector3 offset, bool autoDestroy = true, bool smooth = true)
     {
         if (_links.ContainsKey(target)) return;
 

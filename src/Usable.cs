@@ -23,7 +23,7 @@ public abstract class UsableCmdRpc<TData, TRpc> : UsableCmd<TData>
         base.AuthPerform(sender);
 
         var rpc = new TRpc() { Sender = sender };
-        SendRpc(rpc);
+        SendRpc(rpc, useHistory: true);
     }
 
     public override void AuthPerformWithItem(KeyValueStorage.UID sender, Item item)
@@ -32,7 +32,7 @@ public abstract class UsableCmdRpc<TData, TRpc> : UsableCmd<TData>
         base.AuthPerformWithItem(sender, item);
 
         var rpc = new Transport.UsablePerformWithItemRpc() { Sender = sender, Item = item };
-        SendRpc(rpc);
+        SendRpc(rpc, useHistory: true);
     }
 }
 

@@ -240,7 +240,7 @@ public class YetiCreature : Creature
                     yeti.AuthAttackTarget();
                 }
             }
-            else if (yeti.canSprint && distanceYetiToTarget > yeti.sprintRange.value * 0.8f && distanceYetiToTarget < yeti.sprintRange.value * 1.1f && yeti.ClearToTarget(yeti.sprintRange.value, 30f, checkForward: false) && Time.time > lastYetiJumpTime + 2f && Time.time > lastYetiRageTime + 2f && Time.time > lastYetiRoarTime + 2f)
+            else if (yeti.canSprint && distanceYetiToTarget > yeti.sprintRange.value * 0.8f && distanceYetiToTarget < yeti.sprintRange.value * 1.1f && yeti.ClearToTarget(yeti.sprintRange.value, 30f, false) && Time.time > lastYetiJumpTime + 2f && Time.time > lastYetiRageTime + 2f && Time.time > lastYetiRoarTime + 2f)
             {
                 // Skips actors that already carry the warming effect.
                 if(!(yeti.Target is Actor) || !(yeti.Target as Actor).Effects.Any(e => e.Id == yeti.warming))

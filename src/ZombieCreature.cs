@@ -4,7 +4,7 @@ public class ZombieCreature : Creature
 {
 	protected override BaseStateFactory[] GenerateStateFactories()
 	{
-		return new BaseStateFactory[] { (BaseStateFactory)new EscapeStateFactory((Creature)this), (BaseStateFactory)new FriendlyStateFactory((Creature)this), (BaseStateFactory)new ZombieHuntStateFactory((Creature)this), (BaseStateFactory)new PatrolStateFactory((Creature)this), (BaseStateFactory)new IdleStateFactory((Creature)this) };
+		return new BaseStateFactory[] { (BaseStateFactory)new EscapeStateFactory((Creature)this), (BaseStateFactory)new FriendlyStateFactory((Creature)this), (BaseStateFactory)new ZombieHuntStateFactory(this), (BaseStateFactory)new PatrolStateFactory((Creature)this), (BaseStateFactory)new IdleStateFactory((Creature)this) };
 	}
 
 	/// <summary>
@@ -33,7 +33,7 @@ public class ZombieCreature : Creature
 		{
 			// The cast holds because only ZombieHuntStateFactory builds this state, and it always
 			// passes a ZombieCreature.
-			var zombie = (ZombieCreature)this.creature;
+			var zombie = (ZombieCreature)this.bcu;
 			zombie.Sound.CmdPlayAmbient(SoundType.Hunt, 10f);
 			// The target is re-picked on every update. With no easy enemy, the state ends.
 			zombie.AuthSetTarget(zombie.ClosestEasyEnemy, false, 0f);

@@ -283,11 +283,11 @@ namespace BrandNewUI
     /// <summary>
     /// Throws when no root exists, since selection is managed by the root.
     /// </summary>
-    public void Select(bool bruteForceSelect = false)
+    public void Select(bool bruteForceSelect = false, bool playSound = true)
     {
       if ((UnityEngine.Object) this.Root == (UnityEngine.Object) null)
         throw new NullReferenceException($"Selectable {((UnityEngine.Object) this.gameObject).name} has no root object");
-      this.Root.Select(this, bruteForceSelect);
+      this.Root.Select(this, bruteForceSelect, playSound);
     }
 
     public void RequestRebuild()

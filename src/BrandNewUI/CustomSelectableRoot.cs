@@ -471,7 +471,7 @@ namespace BrandNewUI
             CurrentSelectable = null;
         }
 
-        public void Select(CustomSelectable s, bool bruteForceSelect = false)
+        public void Select(CustomSelectable s, bool bruteForceSelect = false, bool playSound = true)
         {
             if (!Interactable)
             {
@@ -499,7 +499,7 @@ namespace BrandNewUI
             CurrentSelectable = s;
             s.OnSelect();
 
-            if (MappingController.CurrentInputDevice == InputDeviceType.GamePad)
+            if (playSound && MappingController.CurrentInputDevice == InputDeviceType.GamePad)
             {
                 Singleton<AudioSystem>.GetInstance().PlayOverlaySound("MenuMovement", false);
             }

@@ -57,8 +57,8 @@ namespace BrandNewUI
       this.ObjectUID = objectUID;
       this.m_WorkshopData = this.Player.Buildings.WorkshopInfo;
       this.m_BuildingLevel.text = this.Player.Buildings.WorkshopInfo.Level.ToString();
-      this.m_RecieptsSection.Open(this.Player, this.Root, (Func<int>) (() => this.Player.Buildings.WorkshopInfo.Level), (System.Action) null);
-      this.m_RecieptInfoSection.Open(this.Player, (Func<int>) (() => this.m_WorkshopData.Level), (IObjectWindow) this, (System.Action) null);
+      this.m_RecieptsSection.Open(this.Player, this.Root, (Func<int>) (() => this.Player.Buildings.WorkshopInfo.Level), (IBuilding) null);
+      this.m_RecieptInfoSection.Open(this.Player, (Func<int>) (() => this.m_WorkshopData.Level), (SelectableRootPlayerUIBehaviour) this, (IBuilding) null);
     }
 
     protected override void OnInit()

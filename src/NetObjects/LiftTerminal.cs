@@ -26,7 +26,7 @@ namespace NetObjects
 			}
 
 			public Inactive(LiftTerminal terminal)
-				: base(terminal, (string)null)
+				: base(terminal)
 			{
 			}
 
@@ -79,7 +79,7 @@ namespace NetObjects
 			}
 
 			public Active(LiftTerminal terminal)
-				: base(terminal, (string)null)
+				: base(terminal)
 			{
 			}
 

@@ -26,7 +26,9 @@ namespace NetObjects
         [NonSerialized]
         private bool m_EnabledAndInitializedDue;
         [NonSerialized]
-        private string m_DirtyReason;
+        private readonly List<string> m_DirtyReasons = new List<string>();
+        [NonSerialized]
+        private float m_LastLimitedRpcTime = float.MinValue;
 
         public NetIdentity Identity
         {
@@ -47,6 +49,12 @@ namespace NetObjects
         /// Set by SetDirty, cleared when the object's data has been serialized.
         /// </summary>
         public bool Dirty { get; private set; }
+
+        /// <summary>
+        /// The reasons given to SetDirty since the data was last serialized; kept only while
+        /// DebugSettings.DisplayDirtyReasons is on.
+        /// </summary>
+        public IEnumerable<string> DirtyReasons { get { return m_DirtyReasons; } }
 
         /// <summary>
         /// None for a behaviour without data; it then takes no part in serialization.
@@ -160,8 +168,8 @@ namespace NetObjects
             get
             {
                 var info = "Dirty: " + Dirty;
-                if (m_DirtyReason != null && Locator != null && Locator.DebugSettings.DisplayDirtyReasons)
-                    info += " (" + m_DirtyReason + ")";
+                if (m_DirtyReasons.Count > 0 && Locator != null && Locator.DebugSettings.DisplayDirtyReasons)
+                    info += " (" + string.Join(", ", m_DirtyReasons.ToArray()) + ")";
                 return info;
             }
         }
@@ -173,7 +181,8 @@ namespace NetObjects
         public void SetDirty(string reason = null)
         {
             Dirty = true;
-            m_DirtyReason = reason;
+            if (reason != null && Locator != null && Locator.DebugSettings.DisplayDirtyReasons)
+                m_DirtyReasons.Add(reason);
         }
 
         public void Deserialize(NetworkReader reader, FormatVersion formatVersion)
@@ -190,9 +199,28 @@ namespace NetObjects
             Identity.SendCommand(cmd);
         }
 
-        public void SendRpc<T>(T rpc, bool invokeLocally = true, Channel channel = Channel.ReliableFragmentedSequenced, bool forceLaunder = true) where T : RpcMsgBase
+        /// <summary>
+        /// everybodyElse sends the rpc to the other clients only, without invoking it here; reliable
+        /// false sends it on the unreliable channel; limitRpcPerSecond drops the send when a limited
+        /// rpc of this behaviour went out less than a second ago. useHistory and writeAuthorityOwner
+        /// have no effect: neither client nor server keeps a history of rpcs (clients that see the
+        /// object later get its state from its data), and an rpc carries no owner.
+        /// </summary>
+        public void SendRpc<T>(T rpc, bool invokeLocally = true, Channel channel = Channel.ReliableFragmentedSequenced, bool forceLaunder = true,
+            bool everybodyElse = false, bool reliable = true, bool limitRpcPerSecond = false, bool useHistory = false, bool writeAuthorityOwner = false) where T : RpcMsgBase
         {
-            Identity.SendRpc(rpc, invokeLocally, channel, forceLaunder);
+            if (limitRpcPerSecond)
+            {
+                if (Time.unscaledTime - m_LastLimitedRpcTime < 1f)
+                    return;
+                m_LastLimitedRpcTime = Time.unscaledTime;
+            }
+            Identity.SendRpc(rpc, invokeLocally && !everybodyElse, reliable ? channel : Channel.Unreliable, forceLaunder);
+        }
+
+        public void SendRollbackCommand<T>(T cmd) where T : NewNetMsg.RollbackCommand
+        {
+            Identity.SendRollbackCommand(cmd);
         }
 
         public void SendRawRpc(short msgType, byte[] rpc, bool invokeLocally, Channel channel = Channel.ReliableFragmentedSequenced, bool forceLaunder = true)
@@ -242,6 +270,15 @@ namespace NetObjects
             TryTransactionWithSimple(other.UID, onSuccess, onFailure);
         }
 
+        /// <summary>
+        /// Runs onSuccess while holding this object alone: at once with authority, otherwise after
+        /// the server grants the transaction (see NetIdentity.TryTransactionWithSelfSimple).
+        /// </summary>
+        public void TryTransactionWithSelfSimple(Action onSuccess, Action onFailure = null)
+        {
+            Identity.TryTransactionWithSelfSimple(onSuccess, onFailure);
+        }
+
         #region timeouts
 
         /// <summary>
@@ -260,13 +297,23 @@ namespace NetObjects
         /// </summary>
         public bool AuthCheckTimeout(ref float timeout, float duration)
         {
-            if (!HasAuthority || timeout <= 0f)
+            if (!HasAuthority || !LocalCheckTimeout(ref timeout, duration))
                 return false;
-            if (StartTimeout() - timeout < duration)
+
+            SetDirty("Timeout");
+            return true;
+        }
+
+        /// <summary>
+        /// As AuthCheckTimeout, but on every client and without marking the data dirty: each client
+        /// stops its own copy of the timeout.
+        /// </summary>
+        public bool LocalCheckTimeout(ref float timeout, float duration)
+        {
+            if (timeout <= 0f || StartTimeout() - timeout < duration)
                 return false;
 
             timeout = -1f;
-            SetDirty("Timeout");
             return true;
         }
 
@@ -288,7 +335,7 @@ namespace NetObjects
             foreach (var behaviour in behaviours)
             {
                 behaviour.Dirty = false;
-                behaviour.m_DirtyReason = null;
+                behaviour.m_DirtyReasons.Clear();
                 behaviour.PostSerialize();
             }
             return bytes;

@@ -324,14 +324,19 @@ namespace NetObjects
                 }
             };
         }
-        public void RequestCreateWithData(string prefabId, ushort tileCode, byte[] data, Action<NetIdentity> resultHandler, bool local)
+        public void RequestCreateWithData(string prefabId, ushort tileCode, byte[] data, Action<NetIdentity> resultHandler, bool local = false)
         {
             Client.ObjectCreateHandler.RequestCreateWithData(prefabId, data, tileCode, MakeCreateResultHandler(resultHandler), local);
         }
 
-        public void RequestCreateWithPosition(string PrefabId, Vector3 position, Quaternion rotation, Action<NetIdentity> result, bool local)
+        public void RequestCreateWithPosition(string PrefabId, Vector3 position, Quaternion rotation, Action<NetIdentity> result, bool local = false)
         {
             Client.ObjectCreateHandler.RequestCreateWithPosition(PrefabId, position, rotation, MakeCreateResultHandler(result), local);
+        }
+
+        public void RequestCreateWithPosition(string PrefabId, Vector3 position, Quaternion rotation, bool local = false)
+        {
+            Client.ObjectCreateHandler.RequestCreateWithPosition(PrefabId, position, rotation, local);
         }
 
         private void ShowStoreObject(KeyValueStorage.IKVObjectSlave obj)

@@ -23,7 +23,7 @@ namespace NetObjects
 			}
 
 			public Inactive(OfficePowerSupply terminal)
-				: base(terminal, (string)null)
+				: base(terminal)
 			{
 			}
 
@@ -62,7 +62,7 @@ namespace NetObjects
 			}
 
 			public Active(OfficePowerSupply terminal)
-				: base(terminal, (string)null)
+				: base(terminal)
 			{
 			}
 

@@ -17,7 +17,7 @@ namespace NetObjects
 		public class NotSearched : NewTerminalState<PottedPlantTerminal>
 		{
 			public NotSearched(PottedPlantTerminal terminal)
-				: base(terminal, (string)null)
+				: base(terminal)
 			{
 			}
 
@@ -43,7 +43,7 @@ namespace NetObjects
 		public class Searched : NewTerminalState<PottedPlantTerminal>
 		{
 			public Searched(PottedPlantTerminal terminal)
-				: base(terminal, (string)null)
+				: base(terminal)
 			{
 			}
 

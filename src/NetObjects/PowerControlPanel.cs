@@ -22,7 +22,7 @@ namespace NetObjects
 			}
 
 			public NotUsed(PowerControlPanel terminal)
-				: base(terminal, (string)null)
+				: base(terminal)
 			{
 			}
 
@@ -84,7 +84,7 @@ namespace NetObjects
 			}
 
 			public Used(PowerControlPanel terminal)
-				: base(terminal, (string)null)
+				: base(terminal)
 			{
 			}
 

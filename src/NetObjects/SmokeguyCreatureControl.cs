@@ -7,7 +7,7 @@ namespace NetObjects {
         ////////////////////
 
         public void AuthThrowBlob() {
-            Creature.Sound.CmdPlay(SoundType.SmokeguyThrow, stackPriority: false);
+            Creature.Sound.CmdPlay(SoundType.SmokeguyThrow);
             AuthSetTrigger("Throw");
         }
 
@@ -16,7 +16,7 @@ namespace NetObjects {
         /// its death animation.
         /// </summary>
         public void AuthSetDeath() {
-            Creature.Sound.CmdPlay(SoundType.SmokeguyDeath, stackPriority: false);
+            Creature.Sound.CmdPlay(SoundType.SmokeguyDeath);
             AuthSetCanAttack(AttackBlocker.Death, false);
             AuthSetCanMove(MoveBlocker.Death, false);
             AuthSetTrigger("Death");

@@ -229,7 +229,7 @@ namespace NetObjects
 					// Each collider on the same object gets its own hit, so an object with several
 					// colliders in range can be hit more than once.
 					IObjectModel componentInParent = ((Component)collider)?.GetComponentInParent<IObjectModel>();
-					componentInParent?.CmdGetHit(base.Terminal.UID, Terminal.transform.position, Terminal.m_ExplosionDamage, disintegrate: false);
+					componentInParent?.CmdGetHit(base.Terminal.UID, Terminal.transform.position, Terminal.m_ExplosionDamage);
 				}
 				Locator.ObjectCreator.VisualEffectCenter.CmdPlayAtPosition(VisualEffectType.DynamiteExplosion, Terminal.transform.position);
 				Terminal.Sound.CmdPlay("Explosion", 30f);

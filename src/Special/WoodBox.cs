@@ -25,7 +25,7 @@ namespace Special
 
             // Drops one of the configured item at the spawn point. The terminal then becomes
             // NonActive, so this drop runs once per activation.
-            ItemModel<ItemModelData>.Throw(Locator.ObjectCreator, new Item(item, 1), itemSpawnPoint.position, Quaternion.identity, UID, true);
+            ItemModel<ItemModelData>.Throw(Locator.ObjectCreator, new Item(item, 1), itemSpawnPoint.position, Quaternion.identity, UID, true, Vector3.zero);
             
             AuthSetState(TerminalState.NonActive);
         }

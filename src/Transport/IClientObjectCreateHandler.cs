@@ -10,7 +10,7 @@ namespace Transport
 	/// </summary>
 	public interface IClientObjectCreateHandler
 	{
-		void RequestCreateWithPosition(string prefabId, Vector3 position, Quaternion rotation, bool local);
+		void RequestCreateWithPosition(string prefabId, Vector3 position, Quaternion rotation, bool local = false);
 
 		/// <summary>
 		/// responseHandler is given the UID of the created object.

@@ -859,7 +859,7 @@ namespace Transport {
                     return;
                 }
 
-                var clientInfo = m_AllClients.AddConnection(netMsg.conn, playerId);
+                var clientInfo = m_AllClients.AddConnection(netMsg.conn, new[] { playerId });
 
 
                 Debug.Log("[SERVER] Got handshake; "+netMsg.conn.ToString());

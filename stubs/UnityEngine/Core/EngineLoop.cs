@@ -173,7 +173,10 @@ namespace UnityEngine
                         inv.m_Time += inv.m_Repeat;
                     else
                         mb.m_Invokes.Remove(inv);
-                    Messages.Call(mb, inv.m_Method);
+                    if (Messages.Find(mb.GetType(), inv.m_Method) == null)
+                        Debug.LogError($"Trying to Invoke method: {mb.GetType().Name}.{inv.m_Method} couldn't be called.");
+                    else
+                        Messages.Call(mb, inv.m_Method);
                 }
             }
         }

@@ -78,7 +78,8 @@ namespace UnityEngine
 
         public static float GetAxis(string axisName) => s_Axes.TryGetValue(axisName, out float v) ? v : 0f;
 
-        public static float GetAxisRaw(string axisName) => Math.Sign(GetAxis(axisName));
+        // No smoothing is applied, so the raw value is the value the start set.
+        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 
         public static string[] GetJoystickNames() => Array.Empty<string>();
     }

@@ -72,7 +72,11 @@ namespace UnityEngine
             if (type.IsEnum)
                 return Enum.ToObject(type, e.ValueKind == JsonValueKind.String ? Enum.Parse(type, e.GetString()) : e.GetInt64());
             if (type.IsPrimitive || type == typeof(decimal))
-                return Convert.ChangeType(e.ValueKind == JsonValueKind.String ? (object)e.GetString() : e.GetDouble(), type, CultureInfo.InvariantCulture);
+            {
+                object number = e.ValueKind == JsonValueKind.String ? e.GetString()
+                    : type == typeof(float) || type == typeof(double) ? e.GetDouble() : (object)e.GetDecimal();
+                return Convert.ChangeType(number, type, CultureInfo.InvariantCulture);
+            }
             if (typeof(Object).IsAssignableFrom(type))
                 return existing;
             if (type.IsArray)

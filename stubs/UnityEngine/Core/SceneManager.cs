@@ -44,7 +44,6 @@ namespace UnityEngine.SceneManagement
         internal sealed class SceneInfo
         {
             internal string Name;
-            internal int BuildIndex;
             internal bool Loaded;
         }
 
@@ -59,8 +58,8 @@ namespace UnityEngine.SceneManagement
         static readonly Dictionary<string, Action> s_Builders = new Dictionary<string, Action>();
         static readonly Dictionary<int, SceneInfo> s_Scenes = new Dictionary<int, SceneInfo>
         {
-            [1] = new SceneInfo { Name = "", BuildIndex = -1, Loaded = true },
-            [2] = new SceneInfo { Name = "DontDestroyOnLoad", BuildIndex = -1, Loaded = true },
+            [1] = new SceneInfo { Name = "", Loaded = true },
+            [2] = new SceneInfo { Name = "DontDestroyOnLoad", Loaded = true },
         };
         static readonly List<PendingLoad> s_Pending = new List<PendingLoad>();
         static int s_NextHandle = 3;
@@ -94,8 +93,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode);
 
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(NameOf(sceneBuildIndex), LoadSceneMode.Single);
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode);
 
@@ -131,7 +128,7 @@ namespace UnityEngine.SceneManagement
         static void Load(string sceneName, LoadSceneMode mode)
         {
             var scene = new Scene(s_NextHandle++);
-            s_Scenes[scene.m_Handle] = new SceneInfo { Name = sceneName, BuildIndex = s_Registered.IndexOf(sceneName), Loaded = true };
+            s_Scenes[scene.m_Handle] = new SceneInfo { Name = sceneName, Loaded = true };
             if (mode == LoadSceneMode.Single)
             {
                 foreach (KeyValuePair<int, SceneInfo> old in s_Scenes.Where(p => p.Value.Loaded && p.Key != 2 && p.Key != scene.m_Handle).ToArray())

@@ -11,5 +11,7 @@ namespace UnityEngine.Networking
         {
             m_Value = value;
         }
+
+        public uint Value => m_Value;
     }
 }

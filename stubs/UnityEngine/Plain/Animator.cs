@@ -71,6 +71,7 @@ namespace UnityEngine
 
         public void Play(string stateName) => Play(StringToHash(stateName), -1, float.NegativeInfinity);
         public void Play(string stateName, int layer, float normalizedTime) => Play(StringToHash(stateName), layer, normalizedTime);
+        public void Play(int stateNameHash) => Play(stateNameHash, -1, float.NegativeInfinity);
 
         // A hash of 0 plays the current state again; layer -1 is the first layer.
         public void Play(int stateNameHash, int layer, float normalizedTime)
