@@ -143,13 +143,13 @@ namespace Host
             if (type.IsArray)
                 return Array.CreateInstance(type.GetElementType(), 0);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-                return Activator.CreateInstance(type);
+                return System.Activator.CreateInstance(type);
             if (!typeof(Object).IsAssignableFrom(type))
             {
                 if (!type.IsClass || type.IsAbstract || !type.IsDefined(typeof(SerializableAttribute), false) || typeof(Delegate).IsAssignableFrom(type)
                     || type.GetConstructor(Type.EmptyTypes) == null || depth >= FillDepth)
                     return null;
-                object plain = Activator.CreateInstance(type);
+                object plain = System.Activator.CreateInstance(type);
                 Fill(plain, owner, depth + 1);
                 return plain;
             }
