@@ -146,7 +146,7 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mb in s_Behaviours.ToArray())
             {
-                if (!mb.m_Live || mb.m_Started || mb.m_Destroyed)
+                if (!mb.m_Live || mb.m_Started || mb.m_Destroyed || Doomed(mb))
                     continue;
                 mb.m_Started = true;
                 if (Messages.Call(mb, "Start") is System.Collections.IEnumerator routine)
@@ -181,8 +181,23 @@ namespace UnityEngine
             }
         }
 
-        internal static void ScheduleDestroy(Object obj, float delay) =>
+        internal static void ScheduleDestroy(Object obj, float delay)
+        {
+            if (delay <= 0f)
+                obj.m_DestroyScheduled = true;
             s_PendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+        }
+
+        // Start is not sent to a behaviour that is to be destroyed at the end of this frame, nor on such an object.
+        static bool Doomed(MonoBehaviour mb)
+        {
+            if (mb.m_DestroyScheduled)
+                return true;
+            for (Transform t = mb.m_GameObject.m_Transform; t != null; t = t.m_Parent)
+                if (t.m_GameObject.m_DestroyScheduled)
+                    return true;
+            return false;
+        }
 
         static void ProcessDestroys()
         {

@@ -11,6 +11,8 @@ namespace UnityEngine
         int m_InstanceID = ++s_NextInstanceID;
         string m_Name = "";
         internal bool m_Destroyed;
+        // Destroy was called without a delay: the object goes at the end of the frame.
+        internal bool m_DestroyScheduled;
 
         public string name
         {

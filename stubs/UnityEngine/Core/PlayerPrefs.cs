@@ -33,45 +33,49 @@ namespace UnityEngine
             }
         }
 
-        public static bool HasKey(string key) => Data.Ints.ContainsKey(key) || Data.Floats.ContainsKey(key) || Data.Strings.ContainsKey(key);
+        // A null key is the empty key, as the engine passes it on.
+        static string Key(string key) => key ?? "";
+
+        public static bool HasKey(string key) =>
+            Data.Ints.ContainsKey(Key(key)) || Data.Floats.ContainsKey(Key(key)) || Data.Strings.ContainsKey(Key(key));
 
         public static void DeleteKey(string key)
         {
-            Data.Ints.Remove(key);
-            Data.Floats.Remove(key);
-            Data.Strings.Remove(key);
+            Data.Ints.Remove(Key(key));
+            Data.Floats.Remove(Key(key));
+            Data.Strings.Remove(Key(key));
         }
 
         public static void DeleteAll() => s_Store = new Store();
 
         public static int GetInt(string key) => GetInt(key, 0);
 
-        public static int GetInt(string key, int defaultValue) => Data.Ints.TryGetValue(key, out int v) ? v : defaultValue;
+        public static int GetInt(string key, int defaultValue) => Data.Ints.TryGetValue(Key(key), out int v) ? v : defaultValue;
 
         public static void SetInt(string key, int value)
         {
             DeleteKey(key);
-            Data.Ints[key] = value;
+            Data.Ints[Key(key)] = value;
         }
 
         public static float GetFloat(string key) => GetFloat(key, 0f);
 
-        public static float GetFloat(string key, float defaultValue) => Data.Floats.TryGetValue(key, out float v) ? v : defaultValue;
+        public static float GetFloat(string key, float defaultValue) => Data.Floats.TryGetValue(Key(key), out float v) ? v : defaultValue;
 
         public static void SetFloat(string key, float value)
         {
             DeleteKey(key);
-            Data.Floats[key] = value;
+            Data.Floats[Key(key)] = value;
         }
 
         public static string GetString(string key) => GetString(key, "");
 
-        public static string GetString(string key, string defaultValue) => Data.Strings.TryGetValue(key, out string v) ? v : defaultValue;
+        public static string GetString(string key, string defaultValue) => Data.Strings.TryGetValue(Key(key), out string v) ? v : defaultValue;
 
         public static void SetString(string key, string value)
         {
             DeleteKey(key);
-            Data.Strings[key] = value;
+            Data.Strings[Key(key)] = value;
         }
 
         public static void Save()
