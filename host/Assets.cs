@@ -1,8 +1,10 @@
 // The assets that the engine would have loaded into the game's statics before the first scene, read from the data
 // folder that Resources.Load reads; and the save folder that the main screen reads.
+using System;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace Host
 {
@@ -12,6 +14,7 @@ namespace Host
 
         public static void Load()
         {
+            UserFolders();
             PrefabStorage = Asset("PrefabStorage", "Data/PrefabStorage");
             SceneBuilder.SetStatic("PrefabStorage", "instance", PrefabStorage);
             SceneBuilder.SetStatic("SkillSystem", "Instance", Asset("SkillSystem", "Data/Skills"));
@@ -22,14 +25,22 @@ namespace Host
 
         static Object Asset(string gameType, string path)
         {
-            System.Type t = SceneBuilder.GameType(gameType);
+            Type t = SceneBuilder.GameType(gameType);
             return t == null ? null : Resources.Load(path, t);
+        }
+
+        // The user's folders exist, as on a desktop: .NET answers an empty path for a missing one, and the engine's
+        // data folder and the game's save folder would then land in the working folder or at the root.
+        static void UserFolders()
+        {
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
+            Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
         }
 
         // The folder of the game's saves (KeyValueStorage.KVSSaveLoad), which the main screen lists on start.
         static void CreateSaveFolder()
         {
-            System.Type t = SceneBuilder.GameType("KeyValueStorage.KVSSaveLoad");
+            Type t = SceneBuilder.GameType("KeyValueStorage.KVSSaveLoad");
             if (t == null)
                 return;
             object saveLoad = System.Activator.CreateInstance(t);

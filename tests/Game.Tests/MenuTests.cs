@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The main menu as the start brings it up, driven through its input as a user would: the game's own menu classes
+    // (MainMenuUI, MainScreen, StartGameMenu, CreateGame, OptionsMainMenu, LocalizationSystem) do the work.
+    public class MenuTests
+    {
+        static string Screen()
+        {
+            TextWriter old = Console.Out;
+            var screen = new StringWriter();
+            Console.SetOut(screen);
+            try
+            {
+                Program.Show();
+            }
+            finally
+            {
+                Console.SetOut(old);
+            }
+            return screen.ToString();
+        }
+
+        static void Do(string command)
+        {
+            Program.Command(command);
+            Program.Frames(Program.SettleFrames);
+        }
+
+        static bool Shown(string name) =>
+            UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name == name && t.gameObject.activeInHierarchy);
+
+        [Fact]
+        public void MenuGoesToNewGameAndOptionsChangesLanguageAndQuits()
+        {
+            string prefs = Path.Combine(Path.GetTempPath(), "menu-tests-" + Guid.NewGuid().ToString("N"));
+            Application.persistentDataPath = prefs;
+            try
+            {
+                Drive();
+            }
+            finally
+            {
+                EngineLoop.Shutdown();
+                if (Directory.Exists(prefs))
+                    Directory.Delete(prefs, true);
+            }
+        }
+
+        static void Drive()
+        {
+            Program.Start();
+            Assert.Contains("[StartButton] Start game", Screen());
+
+            Do("dclick StartButton");
+            Assert.True(Shown("StartGameMenu"));
+            Assert.False(Shown("MainScreen"));
+            Do("dclick NewGameButton");
+            Assert.True(Shown("CreateGame"));
+            string createGame = Screen();
+            Assert.Contains("New game", createGame);
+            Assert.Contains("[ServerNameInput] \"", createGame);
+
+            // Back twice (Escape) returns to the main screen through the menu's stack of screens.
+            Do("key Escape");
+            Do("key Escape");
+            Assert.True(Shown("MainScreen"));
+
+            Do("dclick OptionsButton");
+            Assert.True(Shown("Options"));
+            Assert.Contains("[GameTabButton] Game", Screen());
+            Do("key Escape");
+            Assert.True(Shown("MainScreen"));
+
+            Do("dclick LanguageButton");
+            Do("dclick Language6");
+            Assert.Equal(6, PlayerPrefs.GetInt("langID"));
+            Assert.Contains("[StartButton] Начать игру", Screen());
+
+            Do("dclick QuitButton");
+            Assert.True(EngineLoop.QuitRequested);
+        }
+    }
+}
