@@ -86,7 +86,7 @@ namespace Host
             Set(menuUI, "m_Options", Screen(canvas.transform, "Options", "BrandNewUI.OptionsMainMenu", Options));
             Set(menuUI, "m_PopUp", Screen(canvas.transform, "PopUp", "BrandNewUI.MainMenuPopUpWindow", PopUp));
             Set(menuUI, "m_ServerBrowserMenu", Screen(canvas.transform, "ServerBrowser", "BrandNewUI.ServerBrowser", ServerBrowser));
-            Set(menuUI, "m_SaveSelectorMenu", Screen(canvas.transform, "SaveSelector", "BrandNewUI.SaveSelectorMenu"));
+            Set(menuUI, "m_SaveSelectorMenu", Screen(canvas.transform, "SaveSelector", "BrandNewUI.SaveSelectorMenu", SaveSelector));
             Set(menuUI, "m_SaveBrowser", Screen(canvas.transform, "SaveBrowser", "BrandNewUI.SaveBrowser", SaveBrowser));
             Set(menuUI, "m_Loading", Screen(canvas.transform, "Loading", "BrandNewUI.Loading"));
             Set(menuUI, "m_Lobby", Screen(canvas.transform, "Lobby", "BrandNewUI.Lobby"));
@@ -95,7 +95,7 @@ namespace Host
             Finish(eventSystem, sceneChanger, input, manager, canvas);
         }
 
-        static GameObject EventSystemObject()
+        internal static GameObject EventSystemObject()
         {
             GameObject go = Obj("EventSystem", null);
             go.AddComponent<EventSystem>();
@@ -103,7 +103,7 @@ namespace Host
         }
 
         // The keyboard and gamepad bindings and the game's input routing, shared by the scene's UI.
-        static GameObject InputObject()
+        internal static GameObject InputObject()
         {
             GameObject input = Obj("Input", null, "KeyBindManager", "BrandNewUI.MappingController");
             Share(Get(input, "KeyBindManager"));
@@ -125,7 +125,7 @@ namespace Host
         }
 
         // A button of the game's selectable type with its label: a localization id, or a fixed text when plain.
-        static Component Button(Transform parent, string name, string type, string label, bool plain = false)
+        internal static Component Button(Transform parent, string name, string type, string label, bool plain = false)
         {
             GameObject go = Obj(name, parent, type);
             Label(go.transform, "Label", label, plain);
@@ -133,7 +133,7 @@ namespace Host
         }
 
         // A text: a localization id shown through the game's TextLocalizator, or a fixed text when plain.
-        static Text Label(Transform parent, string name, string label, bool plain = false)
+        internal static Text Label(Transform parent, string name, string label, bool plain = false)
         {
             GameObject go = Obj(name, parent);
             Text text = go.AddComponent<Text>();
@@ -282,6 +282,47 @@ namespace Host
             Set(screen, "m_NoSavesText", Label(t, "NoSaves", "MainMenu:LoadGame:NoSaves"));
             Set(screen, "m_LoadButton", Button(t, "LoadSaveButton", "BrandNewUI.CustomSelectable", "MainMenu:LoadGame:Load"));
             Set(screen, "m_DeleteButton", Button(t, "DeleteSaveButton", "BrandNewUI.CustomSelectable", "MainMenu:LoadGame:Delete"));
+            Set(screen, "m_SaveLinePrefab", SaveLine());
+            // The list scrolls: the lines go into the scroll view's content, which has a vertical scrollbar.
+            GameObject view = Obj("SaveList", t);
+            var scroll = view.AddComponent<ScrollRect>();
+            scroll.content = Obj("SaveLineContainer", view.transform).GetComponent<RectTransform>();
+            scroll.verticalScrollbar = Obj("Scrollbar", view.transform).AddComponent<Scrollbar>();
+            scroll.verticalScrollbar.targetGraphic = scroll.verticalScrollbar.gameObject.AddComponent<Image>();
+            Set(screen, "m_SaveLineContainer", scroll.content);
+            Set(screen, "m_ScrollToSelection", Add(view, "BrandNewUI.ScrollToSelection"));
+        }
+
+        // A line of the save list (a prefab): its texts show the save's name, visibility, version, days and progress.
+        static Component SaveLine()
+        {
+            GameObject prefab = EngineLoop.NewPrefab("SaveLine");
+            prefab.AddComponent<RectTransform>();
+            prefab.AddComponent<Image>();
+            Component line = Add(prefab, "BrandNewUI.SaveLine");
+            string[] texts = { "m_ServerName", "m_Visibility", "m_Version", "m_Days", "m_Progress" };
+            var labels = new Text[texts.Length];
+            for (int i = 0; i < texts.Length; i++)
+                Set(line, texts[i], labels[i] = Label(prefab.transform, ObjectName(texts[i]), "", true));
+            Set(Get(prefab, "BrandNewUI.BrowserLineSelectable"), "m_Texts", labels);
+            FillTree(prefab);
+            return line;
+        }
+
+        // The copies of one game's save (KVSSaveLoad keeps three), newest first: each label shows its date.
+        static void SaveSelector(Component screen, Transform t)
+        {
+            Label(t, "Title", "MainMenu:StartGame:LoadGame");
+            var labels = (System.Collections.IList)System.Activator.CreateInstance(typeof(System.Collections.Generic.List<>).MakeGenericType(GameType("BrandNewUI.SaveLabel")));
+            for (int i = 0; i < 3; i++)
+            {
+                GameObject go = Obj("SaveCopy" + i, t, "BrandNewUI.SaveLabel");
+                Component label = Get(go, "BrandNewUI.SaveLabel");
+                Set(label, "m_SaveBgImage", go.AddComponent<Image>());
+                Set(label, "m_SaveDateText", Label(go.transform, "Date", "", true));
+                labels.Add(label);
+            }
+            Set(screen, "m_SaveLabels", labels);
         }
 
         static void PopUp(Component screen, Transform t)

@@ -40,6 +40,7 @@ namespace Host
         {
             Assets.Load();
             MenuScenes.Register();
+            WorldScene.Register();
             UnityEngine.SceneManagement.SceneManager.LoadScene(MenuScenes.First);
             Frames(StartFrames);
         }
@@ -119,6 +120,10 @@ namespace Host
                 ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
                 ExecuteEvents.Execute(target, data, ExecuteEvents.pointerClickHandler);
             }
+            // A click on an object with a collider (a model in the world) sends it the engine's mouse messages.
+            if (target.GetComponent<Collider>() != null)
+                foreach (string message in new[] { "OnMouseDown", "OnMouseUp", "OnMouseUpAsButton" })
+                    target.SendMessage(message, SendMessageOptions.DontRequireReceiver);
             return true;
         }
 
@@ -154,7 +159,7 @@ namespace Host
         static GameObject Clickable(Transform t)
         {
             for (; t != null; t = t.parent)
-                if (t.GetComponents<Component>().Any(c => c is IPointerClickHandler))
+                if (t.GetComponents<Component>().Any(c => c is IPointerClickHandler || c is Collider))
                     return t.gameObject;
             return null;
         }

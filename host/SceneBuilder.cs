@@ -140,6 +140,8 @@ namespace Host
         {
             if (type == typeof(string))
                 return "";
+            if (type == typeof(AnimationCurve))
+                return new AnimationCurve();
             if (type.IsArray)
                 return Array.CreateInstance(type.GetElementType(), 0);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))

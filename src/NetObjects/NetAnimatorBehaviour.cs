@@ -14,11 +14,11 @@ namespace NetObjects
 
         /// <summary>
         /// The custom animator if one is set, otherwise the first Animator on the object or its
-        /// children.
+        /// children, inactive ones too: objects are initialized before their hierarchy is active.
         /// </summary>
         public Animator Animator
         {
-            get { return m_Animator != null ? m_Animator : (m_Animator = GetComponentInChildren<Animator>()); }
+            get { return m_Animator != null ? m_Animator : (m_Animator = GetComponentInChildren<Animator>(true)); }
         }
 
         public void SetCustomAnimator(Animator animator)

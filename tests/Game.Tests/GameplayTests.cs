@@ -16,10 +16,7 @@ namespace Game.Tests
     {
         private static WorldData LoadWorldData()
         {
-            string dir = System.AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "src", "Resources")))
-                dir = Path.GetDirectoryName(dir);
-            Resources.Root = Path.Combine(dir, "src", "Resources");
+            Resources.Root = Path.Combine(System.AppContext.BaseDirectory, "Resources");
             return Resources.Load<WorldData>("Data/WorldData");
         }
 

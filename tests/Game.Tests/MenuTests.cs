@@ -11,7 +11,7 @@ namespace Game.Tests
     // (MainMenuUI, MainScreen, StartGameMenu, CreateGame, OptionsMainMenu, LocalizationSystem) do the work.
     public class MenuTests
     {
-        static string Screen()
+        internal static string Screen()
         {
             TextWriter old = Console.Out;
             var screen = new StringWriter();
@@ -27,13 +27,13 @@ namespace Game.Tests
             return screen.ToString();
         }
 
-        static void Do(string command)
+        internal static void Do(string command)
         {
             Program.Command(command);
             Program.Frames(Program.SettleFrames);
         }
 
-        static bool Shown(string name) =>
+        internal static bool Shown(string name) =>
             UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name == name && t.gameObject.activeInHierarchy);
 
         [Fact]

@@ -41,7 +41,8 @@ namespace UnityEngine
             s_GameObjects.RemoveAll(go => go.m_Destroyed);
         }
 
-        // Sends OnApplicationQuit, then disables and destroys every object, as the engine does on exit.
+        // Sends OnApplicationQuit, then disables and destroys every object, as the engine does on exit; a later start
+        // (the next test) begins anew.
         public static void Shutdown()
         {
             foreach (MonoBehaviour mb in s_Behaviours.ToArray())
@@ -53,6 +54,8 @@ namespace UnityEngine
             foreach (ScriptableObject so in s_ScriptableObjects.ToArray())
                 DestroyNow(so);
             PlayerPrefs.Save();
+            SceneManagement.SceneManager.Shutdown();
+            QuitRequested = false;
         }
 
         // For the start: a prefab, kept as an asset (in no scene, never active, no messages). Objects parented
@@ -253,19 +256,18 @@ namespace UnityEngine
             mb.CancelInvoke();
             if (mb.m_Awoken && !mb.m_Destroyed)
                 Messages.Call(mb, "OnDestroy");
-            mb.m_Destroyed = true;
         }
 
         static void DestroyTree(GameObject go)
         {
             if (go.m_Destroyed)
                 return;
+            // As in the engine, the object's other components are still there while each one's OnDestroy runs.
             foreach (Component c in go.m_Components.ToArray())
-            {
                 if (c is MonoBehaviour mb)
                     Dismantle(mb);
+            foreach (Component c in go.m_Components)
                 c.m_Destroyed = true;
-            }
             go.m_Destroyed = true;
             foreach (Transform child in go.m_Transform.m_Children.ToArray())
                 DestroyTree(child.m_GameObject);

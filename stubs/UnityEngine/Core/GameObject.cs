@@ -99,9 +99,10 @@ namespace UnityEngine
                     m_Transform.ReplaceWith(new RectTransform());
                 return m_Transform;
             }
+            // A required interface or abstract class names no component to add: it is left to the object's other parts.
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null)
+                    if (t != null && !t.IsAbstract && GetComponent(t) == null)
                         AddComponent(t);
             var c = (Component)Activator.CreateInstance(componentType, true);
             Attach(c);

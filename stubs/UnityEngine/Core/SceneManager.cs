@@ -110,6 +110,13 @@ namespace UnityEngine.SceneManagement
             return load.Operation;
         }
 
+        // On exit: the loads still queued and the scripts' handlers go with the process (a later start begins anew).
+        internal static void Shutdown()
+        {
+            s_Pending.Clear();
+            sceneLoaded = null;
+        }
+
         // Called at the start of each frame: the first queued load reaches 0.9, and is made when its activation is allowed.
         internal static void ProcessPending()
         {

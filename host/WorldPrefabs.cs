@@ -1,0 +1,167 @@
+// The prefabs that a new game instantiates, registered in the game's PrefabStorage under their ids and groups as the
+// game registers them: the tile templates that world generation places, the characters, and the starting item. They
+// are the objects with the components and fields that the code expects; their art is missing.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using NetObjects;
+using UnityEngine;
+using static Host.SceneBuilder;
+
+namespace Host
+{
+    public static class WorldPrefabs
+    {
+        const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        public static void Register()
+        {
+            var storage = (PrefabStorage)Assets.PrefabStorage;
+            if (storage == null)
+                return;
+            // The custom tiles of the world settings (start, home, hub) and one simple tile that fills the rest.
+            AddToGroup(storage, "Tiles",
+                Tile("Start-2", TileType.Custom), Tile("HomeTutorial", TileType.Custom), Tile("Hub-1", TileType.Custom),
+                Tile("Simple-1", TileType.Simple));
+            AddToGroup(storage, "Items", Item("EnergyBar"));
+            AddToGroup(storage, "Buildables");
+            var players = new List<NetIdentity>();
+            foreach (PlayerCharacter character in WorldScene.Characters)
+                players.Add(Character(character.ToString()));
+            AddToGroup(storage, "Players", players.ToArray());
+            PrefabStorage.instance = storage;
+        }
+
+        static NetIdentity Tile(string id, TileType type)
+        {
+            GameObject go = EngineLoop.NewPrefab(id);
+            go.AddComponent<NetIdentity>();
+            var tile = go.AddComponent<TileTemplate>();
+            go.AddComponent<Sound>();
+            tile.id = id;
+            tile.trueId = id;
+            tile.type = type;
+            FillTree(go);
+            return go.GetComponent<NetIdentity>();
+        }
+
+        static NetIdentity Item(string id)
+        {
+            GameObject go = EngineLoop.NewPrefab(id);
+            go.AddComponent<NetIdentity>();
+            var model = go.AddComponent<ItemModel>();
+            model.id = id;
+            Set(model, "stats", Stats(new Dictionary<StatType, float> { { StatType.Health, 100f }, { StatType.HealthMax, 100f } }));
+            FillTree(go);
+            return go.GetComponent<NetIdentity>();
+        }
+
+        // A character: the player with its networked parts, and its inventory as a sub-identity (a child with its own
+        // record, which the player's NetSubIdentityManager creates).
+        static NetIdentity Character(string id)
+        {
+            GameObject go = EngineLoop.NewPrefab(id);
+            go.AddComponent<NetIdentity>();
+            var player = go.AddComponent<Player>();
+            Set(player, "stats", PlayerStats());
+            FirstOfItsKind(player, typeof(NetBehaviour));
+            foreach (Type part in new[]
+                     {
+                         typeof(NetTransformBehaviour), typeof(CharacterController), typeof(Animator), typeof(NetAnimatorBehaviour),
+                         typeof(PlayerControl), typeof(PlayerExperience), typeof(PlayerSkills), typeof(Equipment), typeof(PlayerCmdUsable),
+                         typeof(CraftSystem), typeof(NewTutorial), typeof(PlayerQuestSystem), typeof(LocalQuestStorage),
+                         typeof(QuestTracker), typeof(PlayerStateController), typeof(PlayerWindows), typeof(TutorialHintSystem),
+                         typeof(SteamAchievements), typeof(MindSystem), typeof(PlayerTinkeringController), typeof(PlayerBuildings),
+                         typeof(PlayerCreatures),
+                     })
+                go.AddComponent(part);
+            Set(go.GetComponent<MindSystem>(), "m_DataText", Resources.Load<TextAsset>("Data/Minds"));
+            Set(go.GetComponent<LocalQuestStorage>(), "m_QuestsXML", Resources.Load<TextAsset>("Data/LocalQuests"));
+            new GameObject("Model", typeof(AnimationHealper)).transform.SetParent(go.transform, false);
+            new GameObject("Detection", typeof(SphereCollider), typeof(PlayerDetection)).transform.SetParent(go.transform, false);
+            var subIdentities = go.AddComponent<NetSubIdentityManager>();
+
+            var inventory = new GameObject("Inventory", typeof(NetIdentity));
+            inventory.transform.SetParent(go.transform, false);
+            var subId = inventory.AddComponent<NetSubIdentityId>();
+            Set(subId, "m_SubId", (ushort)1);
+            inventory.AddComponent<PlayerInventory>();
+            Set(subIdentities, "m_SubIdentites", new List<NetSubIdentityId> { subId });
+            FillTree(go);
+            return go.GetComponent<NetIdentity>();
+        }
+
+        // Moves the component above the others of that kind on its object, as a designer orders them in the editor: the
+        // engine adds the parts that a component requires before it, and the code looks the player up as the first
+        // networked part of its object.
+        static void FirstOfItsKind(Component component, Type kind)
+        {
+            var components = (IList)typeof(GameObject).GetField("m_Components", Fields).GetValue(component.gameObject);
+            components.Remove(component);
+            int first = 0;
+            while (first < components.Count && !kind.IsInstanceOfType(components[first]))
+                first++;
+            components.Insert(first, component);
+        }
+
+        // The designers' stats of a character: every stat, the vitals full and eight inventory slots, the rest at 0.
+        static List<Stat> PlayerStats()
+        {
+            var values = new Dictionary<StatType, float>
+            {
+                { StatType.Health, 100f }, { StatType.HealthMax, 100f }, { StatType.Stamina, 100f }, { StatType.StaminaMax, 100f },
+                { StatType.Warm, 100f }, { StatType.WarmMax, 100f }, { StatType.Satiety, 100f }, { StatType.SatietyMax, 100f },
+                { StatType.Slots, 8f },
+            };
+            foreach (StatType type in Enum.GetValues(typeof(StatType)))
+                values.TryAdd(type, 0f);
+            return Stats(values);
+        }
+
+        static List<Stat> Stats(Dictionary<StatType, float> values)
+        {
+            var stats = new List<Stat>();
+            foreach (var pair in values)
+            {
+                var stat = new Stat(pair.Key);
+                stat.value = pair.Value;
+                // Loaded from the prefab, the value becomes the stat's default.
+                ((ISerializationCallbackReceiver)stat).OnAfterDeserialize();
+                stats.Add(stat);
+            }
+            return stats;
+        }
+
+        // Adds the prefabs to the group of that id (a new group when there is none) of the storage's serialized data.
+        static void AddToGroup(PrefabStorage storage, string groupId, params NetIdentity[] prefabs)
+        {
+            var groups = (IList)typeof(PrefabStorage).GetField("m_GroupData", Fields).GetValue(storage);
+            Type groupType = groups.GetType().GetGenericArguments()[0];
+            Type dataType = groupType.GetField("PrefabData").FieldType.GetElementType();
+            object group = null;
+            foreach (object g in groups)
+                if ((string)groupType.GetField("GroupId").GetValue(g) == groupId)
+                    group = g;
+            if (group == null)
+            {
+                group = System.Activator.CreateInstance(groupType, true);
+                groupType.GetField("GroupId").SetValue(group, groupId);
+                groupType.GetField("PrefabData").SetValue(group, Array.CreateInstance(dataType, 0));
+                groups.Add(group);
+            }
+            var old = (Array)groupType.GetField("PrefabData").GetValue(group);
+            Array data = Array.CreateInstance(dataType, old.Length + prefabs.Length);
+            Array.Copy(old, data, old.Length);
+            for (int i = 0; i < prefabs.Length; i++)
+            {
+                object entry = System.Activator.CreateInstance(dataType, true);
+                dataType.GetField("PrefabId").SetValue(entry, prefabs[i].name);
+                dataType.GetField("Prefab").SetValue(entry, prefabs[i]);
+                dataType.GetField("SubObjects").SetValue(entry, new GameObject[0]);
+                data.SetValue(entry, old.Length + i);
+            }
+            groupType.GetField("PrefabData").SetValue(group, data);
+        }
+    }
+}
