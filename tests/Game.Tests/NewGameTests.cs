@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.MenuTests;
+
+namespace Game.Tests
+{
+    // A new game from the menu, driven through the start's input as a user would: CreateGame's offline path, NetManager
+    // hosting over the loopback, the handshake, world generation, the character picker, PlayerSelector and
+    // ServerDirector creating the player, and the autosave at the end of the first day. The save folder is under the
+    // user's documents: HOME and the engine's persistentDataPath point at a folder of the test's own.
+    public class NewGameTests
+    {
+        // The first day lasts DayNightControl's 120 s; its end saves the game.
+        internal const int FramesPerDay = 120 * 60;
+
+        [Fact]
+        public void NewGameSpawnsThePlayerWithItsItemAndSavesAtTheEndOfTheDay()
+        {
+            string home = Path.Combine(Path.GetTempPath(), "newgame-tests-" + Guid.NewGuid().ToString("N"));
+            string oldHome = Environment.GetEnvironmentVariable("HOME");
+            string oldData = Application.persistentDataPath;
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", home);
+            Application.persistentDataPath = Path.Combine(home, "data");
+            try
+            {
+                Drive(Path.Combine(home, "Documents", "TheWildEight"));
+            }
+            finally
+            {
+                EngineLoop.Shutdown();
+                Environment.SetEnvironmentVariable("HOME", oldHome);
+                Application.persistentDataPath = oldData;
+                Directory.Delete(home, true);
+            }
+        }
+
+        // Starts the game and hosts a new game named Island from the menu, up to the character picker.
+        internal static void HostNewGame()
+        {
+            Program.Start();
+            Do("dclick StartButton");
+            Do("dclick NewGameButton");
+            Do("dclick ServerNameInput");
+            Do("type Island");
+            Do("dclick StartGameButton");
+            // The server and the client talk over the loopback, in real time: frames run until the answer is in.
+            Until(() => UnityEngine.Object.FindObjectOfType<BrandNewUI.PlayerSelectorUI>() != null);
+            Program.Frames(Program.SettleFrames);
+        }
+
+        static void Drive(string saveFolder)
+        {
+            HostNewGame();
+            Assert.Contains("[Anna]", Screen());
+
+            Do("dclick Anna");
+            Until(() => UnityEngine.Object.FindObjectOfType<PlayerSelectionController>().HasSelectedPlayer());
+            Do("dclick AcceptButton");
+            World world = UnityEngine.Object.FindObjectOfType<World>();
+            Until(() => world.Generated && Player.Players.Count > 0 && Player.Players[0].isActiveAndEnabled);
+
+            Assert.Equal("Start-2", world.GetTileId(world.WorldData.firstWorldCenter));
+            Player player = Player.Players.Single();
+            Assert.Equal(PlayerCharacter.Anna, player.Character);
+            // The first client starts on the start tile (12, 12), centred at (625, 0, 625), at the second start offset
+            // (3, 0, -6) turned to the second start direction (right).
+            Assert.Equal(new Vector3(619f, 0f, 622f), player.transform.position);
+            Assert.Equal(1, player.Inventory.GetTotalItemCount("EnergyBar"));
+            Assert.Empty(Directory.GetFiles(saveFolder));
+
+            Program.Frames(FramesPerDay);
+            Assert.Single(Directory.GetFiles(saveFolder, "*.save"));
+        }
+
+        internal static void Until(Func<bool> condition)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition() && clock.Elapsed < TimeSpan.FromSeconds(30))
+            {
+                Program.Frames(1);
+                System.Threading.Thread.Sleep(1);
+            }
+        }
+    }
+}
