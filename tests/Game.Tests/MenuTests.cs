@@ -39,18 +39,8 @@ namespace Game.Tests
         [Fact]
         public void MenuGoesToNewGameAndOptionsChangesLanguageAndQuits()
         {
-            string prefs = Path.Combine(Path.GetTempPath(), "menu-tests-" + Guid.NewGuid().ToString("N"));
-            Application.persistentDataPath = prefs;
-            try
-            {
+            using (new TempHome())
                 Drive();
-            }
-            finally
-            {
-                EngineLoop.Shutdown();
-                if (Directory.Exists(prefs))
-                    Directory.Delete(prefs, true);
-            }
         }
 
         static void Drive()

@@ -10,8 +10,7 @@ namespace Game.Tests
 {
     // A new game from the menu, driven through the start's input as a user would: CreateGame's offline path, NetManager
     // hosting over the loopback, the handshake, world generation, the character picker, PlayerSelector and
-    // ServerDirector creating the player, and the autosave at the end of the first day. The save folder is under the
-    // user's documents: HOME and the engine's persistentDataPath point at a folder of the test's own.
+    // ServerDirector creating the player, and the autosave at the end of the first day.
     public class NewGameTests
     {
         // The first day lasts DayNightControl's 120 s; its end saves the game.
@@ -20,23 +19,8 @@ namespace Game.Tests
         [Fact]
         public void NewGameSpawnsThePlayerWithItsItemAndSavesAtTheEndOfTheDay()
         {
-            string home = Path.Combine(Path.GetTempPath(), "newgame-tests-" + Guid.NewGuid().ToString("N"));
-            string oldHome = Environment.GetEnvironmentVariable("HOME");
-            string oldData = Application.persistentDataPath;
-            Directory.CreateDirectory(Path.Combine(home, "Documents"));
-            Environment.SetEnvironmentVariable("HOME", home);
-            Application.persistentDataPath = Path.Combine(home, "data");
-            try
-            {
-                Drive(Path.Combine(home, "Documents", "TheWildEight"));
-            }
-            finally
-            {
-                EngineLoop.Shutdown();
-                Environment.SetEnvironmentVariable("HOME", oldHome);
-                Application.persistentDataPath = oldData;
-                Directory.Delete(home, true);
-            }
+            using (var home = new TempHome())
+                Drive(home.SaveFolder);
         }
 
         // Starts the game and hosts a new game named Island from the menu, up to the character picker.

@@ -13,35 +13,25 @@ using static Game.Tests.MenuTests;
 namespace Game.Tests
 {
     // Saves as the game writes and reads them (KVSSaveLoad, an internal class of the game, reached by reflection), and
-    // saving, loading and deleting a game through the start. The save folder is under the user's documents: each test
-    // points HOME (which .NET reads each time it looks the folder up) and the engine's persistentDataPath at a folder
-    // of its own.
+    // saving, loading and deleting a game through the start, each test in a home of its own.
     public class SaveLoadTests : IDisposable
     {
         static readonly Type s_SaveLoad = typeof(KVSGameInfo).Assembly.GetType("KeyValueStorage.KVSSaveLoad");
 
-        readonly string m_Home = Path.Combine(Path.GetTempPath(), "saveload-tests-" + Guid.NewGuid().ToString("N"));
-        readonly string m_OldHome = Environment.GetEnvironmentVariable("HOME");
-        readonly string m_OldData = Application.persistentDataPath;
+        readonly TempHome m_Home = new TempHome();
         readonly object m_Saves;
 
         public SaveLoadTests()
         {
-            Directory.CreateDirectory(Path.Combine(m_Home, "Documents"));
-            Environment.SetEnvironmentVariable("HOME", m_Home);
-            Application.persistentDataPath = Path.Combine(m_Home, "data");
             m_Saves = System.Activator.CreateInstance(s_SaveLoad);
         }
 
         public void Dispose()
         {
-            EngineLoop.Shutdown();
-            Environment.SetEnvironmentVariable("HOME", m_OldHome);
-            Application.persistentDataPath = m_OldData;
-            Directory.Delete(m_Home, true);
+            m_Home.Dispose();
         }
 
-        string SaveFolder => Path.Combine(m_Home, "Documents", "TheWildEight");
+        string SaveFolder => m_Home.SaveFolder;
 
         object Call(string method, params object[] args) => s_SaveLoad.GetMethod(method).Invoke(m_Saves, args);
 

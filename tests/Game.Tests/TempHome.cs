@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    // The game keeps its saves under the user's documents and its settings under the engine's persistentDataPath: a
+    // test points HOME (which .NET reads each time it looks the documents up) and persistentDataPath at a folder of its
+    // own, and ends the engine's run when it is done.
+    internal sealed class TempHome : IDisposable
+    {
+        readonly string m_OldHome = Environment.GetEnvironmentVariable("HOME");
+        readonly string m_OldData = Application.persistentDataPath;
+
+        public string Path { get; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+        public string SaveFolder => System.IO.Path.Combine(Path, "Documents", "TheWildEight");
+
+        public TempHome()
+        {
+            Directory.CreateDirectory(System.IO.Path.Combine(Path, "Documents"));
+            Environment.SetEnvironmentVariable("HOME", Path);
+            Application.persistentDataPath = System.IO.Path.Combine(Path, "data");
+        }
+
+        public void Dispose()
+        {
+            EngineLoop.Shutdown();
+            Environment.SetEnvironmentVariable("HOME", m_OldHome);
+            Application.persistentDataPath = m_OldData;
+            Directory.Delete(Path, true);
+        }
+    }
+}
