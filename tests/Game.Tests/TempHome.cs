@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 namespace Game.Tests
@@ -14,7 +15,16 @@ namespace Game.Tests
 
         public string Path { get; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
-        public string SaveFolder => System.IO.Path.Combine(Path, "Documents", "TheWildEight");
+        // The game's save folder (KVSSaveLoad's, an internal class of the game) under this home.
+        public string SaveFolder
+        {
+            get
+            {
+                Type saveLoad = typeof(KeyValueStorage.KVSGameInfo).Assembly.GetType("KeyValueStorage.KVSSaveLoad");
+                object saves = System.Activator.CreateInstance(saveLoad);
+                return (string)saveLoad.GetField("SaveDirectory", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(saves);
+            }
+        }
 
         public TempHome()
         {
