@@ -262,14 +262,20 @@ public class PlayerControl : Control<PlayerControlData>
         SetState("InBuilding", value, MoveBlocker.InBuilding, AttackBlocker.InBuilding);
     }
 
+    /// <summary>
+    /// The caller plays the bed's animation with the MedicalBed and MedicalBedOver triggers.
+    /// </summary>
     public void AuthSetInMedicalBed(bool value)
     {
-        SetState("MedicalBed", value, MoveBlocker.MedicalBed, AttackBlocker.MedicalBed);
+        SetBlocked(value, MoveBlocker.MedicalBed, AttackBlocker.MedicalBed);
     }
 
+    /// <summary>
+    /// The caller plays the animation with the BuildAction and Cancel triggers.
+    /// </summary>
     public void AuthSetTinkering(bool value)
     {
-        SetState("Tinkering", value, MoveBlocker.Tinkering, AttackBlocker.Tinkering);
+        SetBlocked(value, MoveBlocker.Tinkering, AttackBlocker.Tinkering);
     }
 
     public void AuthSetInventoryMode(bool value)
@@ -283,6 +289,14 @@ public class PlayerControl : Control<PlayerControlData>
             return;
 
         AuthSetBool(animatorBool, value);
+        SetBlocked(value, moveBlocker, attackBlocker);
+    }
+
+    private void SetBlocked(bool value, MoveBlocker moveBlocker, AttackBlocker attackBlocker)
+    {
+        if (!HasAuthority)
+            return;
+
         AuthSetCanMove(moveBlocker, !value);
         AuthSetCanAttack(attackBlocker, !value);
     }
@@ -294,7 +308,7 @@ public class PlayerControl : Control<PlayerControlData>
 
     public void AuthBuildAction()
     {
-        AuthSetTrigger("Build");
+        AuthSetTrigger("BuildAction");
     }
 
     public void AuthTakeAction()
@@ -372,8 +386,6 @@ public class PlayerControl : Control<PlayerControlData>
     public void AuthEndingTwoEnter()
     {
         AuthSetTrigger("EndingTwoEnter");
-        AuthSetCanMove(MoveBlocker.Ending, false);
-        AuthSetCanAttack(AttackBlocker.Ending, false);
     }
 
     public void AuthEndingTwoEye()
@@ -384,8 +396,6 @@ public class PlayerControl : Control<PlayerControlData>
     public void AuthEndingTwoExit()
     {
         AuthSetTrigger("EndingTwoExit");
-        AuthSetCanMove(MoveBlocker.Ending, true);
-        AuthSetCanAttack(AttackBlocker.Ending, true);
     }
 
     public void AuthEndingFour()

@@ -48,8 +48,8 @@ public class PlayerSelector
     }
 
     /// <summary>
-    /// Gives a connecting player its character. A pick saved under the secondary id (saves made
-    /// before player ids) moves to the player id.
+    /// Gives a connecting player its character. A pick saved under the secondary id moves to the
+    /// player id.
     /// </summary>
     public void AssignPlayer(PlayerId playerId, PlayerId secondaryPlayerId)
     {

@@ -24,6 +24,10 @@ namespace BrandNewUI
         protected MapViewIcon m_MapViewIcon;
         [SerializeField]
         protected MapViewIcon m_MapCustomMarkIcon;
+        [SerializeField] protected RectTransform m_TilesRoot;
+        [SerializeField] protected MapTileUI m_MapTilePrefab;
+
+        protected MapTileUI[,] m_Tiles;
 
         protected Dictionary<KeyValueStorage.UID, MapViewIcon> m_CurrentIcons = new Dictionary<KeyValueStorage.UID, MapViewIcon>();
         protected Dictionary<PlayerCharacter, MapViewIcon> m_CurrentMarks = new Dictionary<PlayerCharacter, MapViewIcon>();
@@ -31,6 +35,29 @@ namespace BrandNewUI
         protected abstract void UpdateIcon(MapObjectData mapObject, MapViewIcon icon, PlayerCharacter character = PlayerCharacter.None);
         protected abstract void DismantleIcon(MapViewIcon icon);
         protected abstract void UpdateIconPosition(MapViewIcon icon);
+        protected abstract void CreateTiles();
+
+        /// <summary>
+        /// Returns an empty grid until the world is generated, then builds the tiles once on first
+        /// access.
+        /// </summary>
+        public MapTileUI[,] Tiles
+        {
+            get
+            {
+                if (m_Tiles == null)
+                {
+                    m_Tiles = new MapTileUI[0, 0];
+                }
+
+                if (Locator.World.Generated && m_Tiles.Length == 0)
+                {
+                    CreateTiles();
+                }
+
+                return m_Tiles;
+            }
+        }
 
         public Dictionary<KeyValueStorage.UID, MapViewIcon>.ValueCollection CurrentIcons
         {

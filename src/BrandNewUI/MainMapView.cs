@@ -9,30 +9,9 @@ namespace BrandNewUI
     /// </summary>
     public sealed class MainMapView : AbstractMapView
     {
-        [SerializeField] private RectTransform m_TilesRoot;
         [SerializeField] private RectTransform m_IconsRoot;
-        [SerializeField] private MapTileUI m_MapTilePrefab;
 
-        private MapTileUI[,] m_Tiles;
-
-        /// <summary>
-        /// Empty until the world is generated, then built once on first access.
-        /// </summary>
-        public MapTileUI[,] Tiles
-        {
-            get
-            {
-                if (m_Tiles == null)
-                    m_Tiles = new MapTileUI[0, 0];
-
-                if (Locator.World.Generated && m_Tiles.Length == 0)
-                    CreateTiles();
-
-                return m_Tiles;
-            }
-        }
-
-        private void CreateTiles()
+        protected override void CreateTiles()
         {
             World world = Locator.World;
             int size = Mathf.RoundToInt(TileTemplate.size);

@@ -35,35 +35,8 @@ namespace BrandNewUI
         
         [SerializeField] private RectTransform m_DottedLine;
         
-        [SerializeField] private RectTransform m_TilesRoot;
         [SerializeField] private RectTransform m_RotateTilesRoot;
-        [SerializeField] private MapTileUI m_MapTilePrefab;
-
-        private MapTileUI[,] m_Tiles;
-        
-        /// <summary>
-        /// Returns an empty grid until the world is generated, then builds the tiles once on first
-        /// access.
-        /// </summary>
-        public MapTileUI[,] Tiles
-        {
-            get
-            {
-                if (m_Tiles == null)
-                {
-                    m_Tiles = new MapTileUI[0, 0];
-                }
-
-                if (Locator.World.Generated && m_Tiles.Length == 0)
-                {
-                    CreateTiles();
-                }
-
-                return m_Tiles;
-            }
-        }
-
-        private void CreateTiles()
+        protected override void CreateTiles()
         {
             var world = Locator.World;
             

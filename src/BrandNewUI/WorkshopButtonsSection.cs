@@ -49,8 +49,8 @@ namespace BrandNewUI
 
             if (type == ButtonType.PackUpButton)
             {
-                m_Title.text = "Interface:Building:Packup".T().ToUpper();
-                m_Description.text = "Interface:Building:Packup_Desc".T();
+                m_Title.text = "Interface:Building:Fold".T().ToUpper();
+                m_Description.text = "Tip:06".T();
                 return;
             }
 

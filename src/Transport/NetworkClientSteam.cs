@@ -157,18 +157,7 @@ namespace Transport
             try
             {
                 if (m_DebugSettings.CollectClientNetStats)
-                {
-                    MessageStat msgStat;
-                    if (!MessageStats.TryGetValue(msgType, out msgStat))
-                        msgStat = new MessageStat();
-
-                    msgStat.Count += 1;
-                    m_CachedWriter.SeekZero();
-                    msg.Serialize(m_CachedWriter);
-                    msgStat.TotalSize += m_CachedWriter.Position;
-
-                    MessageStats[msgType] = msgStat;
-                }
+                    MessageStat.Add(MessageStats, m_CachedWriter, msgType, msg);
                 return m_Connection.SendByChannel(msgType, msg, (int)channel);
             }
             catch (Exception e)

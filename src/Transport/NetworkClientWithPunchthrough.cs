@@ -242,20 +242,9 @@ namespace Transport
             try
             {
                 // Stats serialize every message a second time into a shared writer only to measure
-                // its size; MessageStat is written back by key, so it may be a value type.
+                // its size.
                 if (m_Config.Locator.DebugSettings.CollectClientNetStats)
-                {
-                    MessageStat msgStat;
-                    if (!MessageStats.TryGetValue(msgType, out msgStat))
-                        msgStat = new MessageStat();
-
-                    msgStat.Count += 1;
-                    m_CachedWriter.SeekZero();
-                    msg.Serialize(m_CachedWriter);
-                    msgStat.TotalSize += m_CachedWriter.Position;
-
-                    MessageStats[msgType] = msgStat;
-                }
+                    MessageStat.Add(MessageStats, m_CachedWriter, msgType, msg);
 
                 // Send and stats errors are logged and turn into a full disconnect rather than
                 // propagating to the caller.

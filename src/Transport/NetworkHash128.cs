@@ -1,11 +1,9 @@
 namespace Transport
 {
     /// <summary>
-    /// A 16-byte asset id, as two 64-bit halves.
+    /// An asset id, as SpawnDelegate takes it.
     /// </summary>
     public struct NetworkHash128
     {
-        public ulong Low;
-        public ulong High;
     }
 }

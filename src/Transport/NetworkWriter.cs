@@ -143,19 +143,9 @@ namespace Transport
             WriteLittleEndian((ulong)value, 8);
         }
 
-        public void Write(ulong value)
-        {
-            WriteLittleEndian(value, 8);
-        }
-
         public void Write(float value)
         {
             WriteLittleEndian(new UIntFloat { floatValue = value }.intValue, 4);
-        }
-
-        public void Write(double value)
-        {
-            WriteLittleEndian(new UIntFloat { doubleValue = value }.longValue, 8);
         }
 
         /// <summary>
@@ -242,12 +232,6 @@ namespace Transport
                 Write((byte)(247 + count));
                 WriteLittleEndian(value, count);
             }
-        }
-
-        public void Write(Vector2 value)
-        {
-            Write(value.x);
-            Write(value.y);
         }
 
         public void Write(Vector3 value)

@@ -5,11 +5,6 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform
-    {
-        LinuxPlayer = 13
-    }
-
     public enum SystemLanguage
     {
         Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
@@ -25,19 +20,9 @@ namespace UnityEngine
         public static string persistentDataPath { get; set; } =
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "unity-standin");
 
-        public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-
         public static string version { get; set; } = "1.0";
 
-        public static string productName { get; set; } = "";
-
-        public static string companyName { get; set; } = "";
-
         public static bool isEditor => false;
-
-        public static bool isPlaying => true;
-
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
 
         // The language of the user's culture (Unknown where it has none).
         public static SystemLanguage systemLanguage { get; set; } = LanguageOf(CultureInfo.CurrentUICulture);
@@ -49,8 +34,6 @@ namespace UnityEngine
         }
 
         public static int targetFrameRate { get; set; } = -1;
-
-        public static bool runInBackground { get; set; }
 
         public static void Quit() => EngineLoop.QuitRequested = true;
 

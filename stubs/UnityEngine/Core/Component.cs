@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine's Component.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -35,13 +34,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() => Live.GetComponent<T>();
 
-        public Component GetComponent(Type type) => Live.GetComponent(type);
-
-        public bool TryGetComponent<T>(out T component) => Live.TryGetComponent(out component);
-
         public T[] GetComponents<T>() => Live.GetComponents<T>();
-
-        public Component[] GetComponents(Type type) => Live.GetComponents(type);
 
         public void GetComponents<T>(List<T> results) => Live.GetComponents(results);
 
@@ -49,33 +42,16 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>(bool includeInactive) => Live.GetComponentInChildren<T>(includeInactive);
 
-        public Component GetComponentInChildren(Type type) => Live.GetComponentInChildren(type, false);
-
         public T[] GetComponentsInChildren<T>() => Live.GetComponentsInChildren<T>(false);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Live.GetComponentsInChildren<T>(includeInactive);
 
         public void GetComponentsInChildren<T>(List<T> results) => Live.GetComponentsInChildren(false, results);
 
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) =>
-            Live.GetComponentsInChildren(includeInactive, result);
-
         public T GetComponentInParent<T>() => Live.GetComponentInParent<T>();
-
-        public Component GetComponentInParent(Type type) => Live.GetComponentInParent(type);
-
-        public T[] GetComponentsInParent<T>() => Live.GetComponentsInParent<T>(false);
 
         public T[] GetComponentsInParent<T>(bool includeInactive) => Live.GetComponentsInParent<T>(includeInactive);
 
-        public void SendMessage(string methodName) => Live.SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-
-        public void SendMessage(string methodName, object value) =>
-            Live.SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-
         public void SendMessage(string methodName, SendMessageOptions options) => Live.SendMessage(methodName, null, options);
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options) =>
-            Live.SendMessage(methodName, value, options);
     }
 }

@@ -81,15 +81,6 @@ namespace UnityEngine
         public override bool keepWaiting => !m_Predicate();
     }
 
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-
-        public WaitWhile(Func<bool> predicate) => m_Predicate = predicate;
-
-        public override bool keepWaiting => m_Predicate();
-    }
-
     // Runs the coroutines of every MonoBehaviour; EngineLoop calls Tick at each point of the frame.
     internal static class Coroutines
     {

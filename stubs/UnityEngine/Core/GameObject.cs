@@ -48,8 +48,6 @@ namespace UnityEngine
             set => m_Tag = value;
         }
 
-        public Scene scene => m_Scene;
-
         public bool activeSelf => m_ActiveSelf;
 
         public bool activeInHierarchy => !m_IsAsset && ActiveChain;
@@ -117,15 +115,7 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => Matching(type).FirstOrDefault();
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>() => Matching(typeof(T)).Cast<T>().ToArray();
-
-        public Component[] GetComponents(Type type) => Matching(type).ToArray();
 
         public void GetComponents<T>(List<T> results)
         {
@@ -179,10 +169,6 @@ namespace UnityEngine
         public T[] GetComponentsInParent<T>(bool includeInactive) =>
             SelfAndAncestors(includeInactive).SelectMany(go => go.Matching(typeof(T))).Cast<T>().ToArray();
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -193,30 +179,5 @@ namespace UnityEngine
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError($"SendMessage {methodName} has no receiver!");
         }
-
-        public static GameObject Find(string name)
-        {
-            string[] path = name.TrimStart('/').Split('/');
-            foreach (GameObject go in EngineLoop.AllGameObjects())
-            {
-                if (!go.activeInHierarchy || go.name != path[path.Length - 1])
-                    continue;
-                Transform t = go.m_Transform;
-                bool match = true;
-                for (int i = path.Length - 2; i >= 0 && match; i--)
-                {
-                    t = t.m_Parent;
-                    match = t != null && t.name == path[i];
-                }
-                if (match && (!name.StartsWith("/") || t.m_Parent == null))
-                    return go;
-            }
-            return null;
-        }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-
-        public static GameObject[] FindGameObjectsWithTag(string tag) =>
-            EngineLoop.AllGameObjects().Where(go => go.activeInHierarchy && go.m_Tag == tag).ToArray();
     }
 }

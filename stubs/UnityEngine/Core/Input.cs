@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's Input: the start feeds keys, buttons, axes and the mouse between frames.
+// Stand-in for the Unity engine's Input: the start feeds keys between frames; no virtual button, axis or mouse
+// movement is fed, so those stay at rest.
 using System;
 using System.Collections.Generic;
 
@@ -8,7 +9,7 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_ReleaseNext = new HashSet<KeyCode>();
-        static readonly HashSet<string> s_ButtonsHeld = new HashSet<string>(), s_ButtonsDown = new HashSet<string>(), s_ButtonsUp = new HashSet<string>();
+        static readonly HashSet<string> s_ButtonsDown = new HashSet<string>();
         static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get; private set; }
@@ -34,25 +35,11 @@ namespace UnityEngine
             s_ReleaseNext.Add(key);
         }
 
-        // For the start: a virtual button (such as "Submit") held or let go.
-        public static void SetButton(string buttonName, bool held)
-        {
-            if (held ? s_ButtonsHeld.Add(buttonName) : s_ButtonsHeld.Remove(buttonName))
-                (held ? s_ButtonsDown : s_ButtonsUp).Add(buttonName);
-        }
-
-        // For the start: the value of a virtual axis (such as "Mouse X"), kept until changed.
-        public static void SetAxis(string axisName, float value) => s_Axes[axisName] = value;
-
-        // For the start: where the mouse is, in pixels.
-        public static void SetMousePosition(Vector3 position) => mousePosition = position;
-
         internal static void EndFrame()
         {
             s_Down.Clear();
             s_Up.Clear();
             s_ButtonsDown.Clear();
-            s_ButtonsUp.Clear();
             foreach (KeyCode key in s_ReleaseNext)
                 ReleaseKey(key);
             s_ReleaseNext.Clear();
@@ -66,19 +53,13 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
 
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-
-        public static bool GetButton(string buttonName) => s_ButtonsHeld.Contains(buttonName);
 
         public static bool GetButtonDown(string buttonName) => s_ButtonsDown.Contains(buttonName);
 
-        public static bool GetButtonUp(string buttonName) => s_ButtonsUp.Contains(buttonName);
-
         public static float GetAxis(string axisName) => s_Axes.TryGetValue(axisName, out float v) ? v : 0f;
 
-        // No smoothing is applied, so the raw value is the value the start set.
+        // No smoothing is applied, so the raw value is the value.
         public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 
         public static string[] GetJoystickNames() => Array.Empty<string>();

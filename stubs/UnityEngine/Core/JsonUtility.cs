@@ -3,10 +3,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Text;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -102,75 +100,6 @@ namespace UnityEngine
             object obj = existing ?? Create(type);
             Populate(obj, e);
             return obj;
-        }
-
-        public static string ToJson(object obj) => ToJson(obj, false);
-
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            if (obj == null)
-                return "";
-            using (var stream = new MemoryStream())
-            {
-                using (var writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Indented = prettyPrint }))
-                    WriteObject(writer, obj);
-                return Encoding.UTF8.GetString(stream.ToArray());
-            }
-        }
-
-        static void WriteObject(Utf8JsonWriter w, object obj)
-        {
-            if (obj is ISerializationCallbackReceiver receiver)
-                receiver.OnBeforeSerialize();
-            w.WriteStartObject();
-            foreach (FieldInfo f in SerializedFields(obj.GetType()))
-            {
-                w.WritePropertyName(f.Name);
-                Write(w, f.GetValue(obj));
-            }
-            w.WriteEndObject();
-        }
-
-        static void Write(Utf8JsonWriter w, object value)
-        {
-            switch (value)
-            {
-                case null:
-                    w.WriteNullValue();
-                    break;
-                case string s:
-                    w.WriteStringValue(s);
-                    break;
-                case bool b:
-                    w.WriteBooleanValue(b);
-                    break;
-                case Enum en:
-                    w.WriteNumberValue(Convert.ToInt64(en, CultureInfo.InvariantCulture));
-                    break;
-                case float f:
-                    w.WriteNumberValue(f);
-                    break;
-                case double d:
-                    w.WriteNumberValue(d);
-                    break;
-                case Object o:
-                    w.WriteStartObject();
-                    w.WriteNumber("instanceID", o.GetInstanceID());
-                    w.WriteEndObject();
-                    break;
-                case IList list:
-                    w.WriteStartArray();
-                    foreach (object item in list)
-                        Write(w, item);
-                    w.WriteEndArray();
-                    break;
-                default:
-                    if (value.GetType().IsPrimitive || value is decimal)
-                        w.WriteRawValue(Convert.ToString(value, CultureInfo.InvariantCulture));
-                    else
-                        WriteObject(w, value);
-                    break;
-            }
         }
     }
 }

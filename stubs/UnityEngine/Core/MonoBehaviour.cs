@@ -49,12 +49,6 @@ namespace UnityEngine
 
         public void CancelInvoke() => m_Invokes.Clear();
 
-        public void CancelInvoke(string methodName) => m_Invokes.RemoveAll(i => i.m_Method == methodName);
-
-        public bool IsInvoking() => m_Invokes.Count > 0;
-
-        public bool IsInvoking(string methodName) => m_Invokes.Exists(i => i.m_Method == methodName);
-
         public static void print(object message) => Debug.Log(message);
     }
 }

@@ -25,8 +25,6 @@ namespace UnityEngine
 
         public HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID() => m_InstanceID;
-
         internal void NewInstanceID() => m_InstanceID = ++s_NextInstanceID;
 
         internal MissingReferenceException Missing() =>
@@ -49,13 +47,6 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object x, Object y) => !(x == y);
-
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, false);
-
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false);
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) =>
-            Cloner.Clone(original, parent, instantiateInWorldSpace);
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
             Cloner.Clone(original, null, false, position, rotation);

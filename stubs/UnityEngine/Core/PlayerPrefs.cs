@@ -46,8 +46,6 @@ namespace UnityEngine
             Data.Strings.Remove(Key(key));
         }
 
-        public static void DeleteAll() => s_Store = new Store();
-
         public static int GetInt(string key) => GetInt(key, 0);
 
         public static int GetInt(string key, int defaultValue) => Data.Ints.TryGetValue(Key(key), out int v) ? v : defaultValue;
@@ -66,16 +64,6 @@ namespace UnityEngine
         {
             DeleteKey(key);
             Data.Floats[Key(key)] = value;
-        }
-
-        public static string GetString(string key) => GetString(key, "");
-
-        public static string GetString(string key, string defaultValue) => Data.Strings.TryGetValue(Key(key), out string v) ? v : defaultValue;
-
-        public static void SetString(string key, string value)
-        {
-            DeleteKey(key);
-            Data.Strings[Key(key)] = value;
         }
 
         public static void Save()

@@ -79,9 +79,5 @@ namespace UnityEngine
         }
 
         public static ResourceRequest LoadAsync<T>(string path) where T : Object => new ResourceRequest(Load<T>(path));
-
-        public static ResourceRequest LoadAsync(string path) => new ResourceRequest(Load(path));
-
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
     }
 }

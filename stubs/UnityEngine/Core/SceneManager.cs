@@ -20,8 +20,6 @@ namespace UnityEngine.SceneManagement
 
         public string name => SceneManager.Info(this)?.Name;
 
-        public bool IsValid() => SceneManager.Info(this) != null;
-
         public GameObject[] GetRootGameObjects()
         {
             Scene self = this;
@@ -146,7 +144,6 @@ namespace UnityEngine.SceneManagement
                     old.Value.Loaded = false;
                 }
                 s_Active = scene;
-                Time.LevelLoaded();
             }
             s_Building = scene;
             try

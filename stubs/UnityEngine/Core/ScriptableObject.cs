@@ -5,8 +5,6 @@ namespace UnityEngine
 {
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-
         public static ScriptableObject CreateInstance(Type type) => Create(type, null);
 
         // Makes the object, lets the caller fill its fields (as loading an asset does), then sends Awake and OnEnable.

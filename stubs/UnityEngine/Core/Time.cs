@@ -7,7 +7,7 @@ namespace UnityEngine
     {
         static readonly Stopwatch s_Clock = Stopwatch.StartNew();
         static float s_LastFrameRealtime;
-        static float s_Time, s_DeltaTime, s_UnscaledTime, s_UnscaledDeltaTime, s_FixedTime, s_LevelLoadTime;
+        static float s_Time, s_DeltaTime, s_UnscaledTime, s_UnscaledDeltaTime, s_FixedTime;
         static bool s_InFixedStep;
 
         public static float time => s_InFixedStep ? s_FixedTime : s_Time;
@@ -30,10 +30,6 @@ namespace UnityEngine
         public static int frameCount { get; private set; }
 
         public static float realtimeSinceStartup => (float)s_Clock.Elapsed.TotalSeconds;
-
-        public static float timeSinceLevelLoad => s_Time - s_LevelLoadTime;
-
-        internal static void LevelLoaded() => s_LevelLoadTime = s_Time;
 
         internal static float RealtimeSinceLastFrame()
         {

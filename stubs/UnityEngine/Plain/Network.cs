@@ -8,7 +8,6 @@ namespace UnityEngine
         public WWW(string url) { }
 
         public bool isDone => true;
-        public string error => "Cannot resolve destination host";
         public string text => "";
 
         public override bool keepWaiting => !isDone;

@@ -1,11 +1,11 @@
-// Stand-in for Unity's UI: Button; a click or a submit runs its onClick listeners (UnityEngine.UI).
+// Stand-in for Unity's UI: Button; a click runs its onClick listeners (UnityEngine.UI).
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -25,11 +25,6 @@ namespace UnityEngine.UI
         {
             if (eventData.button != PointerEventData.InputButton.Left)
                 return;
-            Press();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
             Press();
         }
     }

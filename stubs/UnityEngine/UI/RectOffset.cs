@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         [SerializeField] private int m_Left;
         [SerializeField] private int m_Right;
-        [SerializeField] private int m_Top;
         [SerializeField] private int m_Bottom;
 
         public int left
@@ -21,12 +20,6 @@ namespace UnityEngine
         {
             get => m_Right;
             set => m_Right = value;
-        }
-
-        public int top
-        {
-            get => m_Top;
-            set => m_Top = value;
         }
 
         public int bottom

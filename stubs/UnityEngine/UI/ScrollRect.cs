@@ -16,8 +16,6 @@ namespace UnityEngine.UI
 
         public RectTransform viewport { get; set; }
 
-        public bool horizontal { get; set; } = true;
-
         public bool vertical { get; set; } = true;
 
         public Scrollbar verticalScrollbar

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UI: Slider; its value stays within minValue..maxValue and a change runs its onValueChanged
+// Stand-in for Unity's UI: Slider; its value stays within 0..1 and a change runs its onValueChanged
 // listeners (UnityEngine.UI).
 using System;
 using UnityEngine.Events;
@@ -13,31 +13,9 @@ namespace UnityEngine.UI
         {
         }
 
-        private float m_MinValue;
-        private float m_MaxValue = 1f;
         private float m_Value;
 
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-
-        public float minValue
-        {
-            get => m_MinValue;
-            set
-            {
-                m_MinValue = value;
-                Set(m_Value);
-            }
-        }
-
-        public float maxValue
-        {
-            get => m_MaxValue;
-            set
-            {
-                m_MaxValue = value;
-                Set(m_Value);
-            }
-        }
 
         public float value
         {
@@ -47,7 +25,7 @@ namespace UnityEngine.UI
 
         private void Set(float input)
         {
-            var newValue = Mathf.Clamp(input, m_MinValue, m_MaxValue);
+            var newValue = Mathf.Clamp01(input);
             if (m_Value == newValue)
                 return;
             m_Value = newValue;

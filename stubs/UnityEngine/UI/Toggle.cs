@@ -1,4 +1,4 @@
-// Stand-in for Unity's UI: Toggle; a click or a submit flips isOn, and a change runs its onValueChanged listeners
+// Stand-in for Unity's UI: Toggle; a click flips isOn, and a change runs its onValueChanged listeners
 // (UnityEngine.UI).
 using System;
 using UnityEngine.Events;
@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool>
@@ -40,11 +40,6 @@ namespace UnityEngine.UI
         {
             if (eventData.button != PointerEventData.InputButton.Left)
                 return;
-            InternalToggle();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
             InternalToggle();
         }
     }

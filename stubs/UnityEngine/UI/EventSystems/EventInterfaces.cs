@@ -42,9 +42,4 @@ namespace UnityEngine.EventSystems
     {
         void OnEndDrag(PointerEventData eventData);
     }
-
-    public interface ISubmitHandler : IEventSystemHandler
-    {
-        void OnSubmit(BaseEventData eventData);
-    }
 }

@@ -19,9 +19,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } =
             (handler, data) => handler.OnPointerEnter(ValidateEventData<PointerEventData>(data));
 
-        public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } =
-            (handler, data) => handler.OnPointerExit(ValidateEventData<PointerEventData>(data));
-
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } =
             (handler, data) => handler.OnPointerDown(ValidateEventData<PointerEventData>(data));
 
@@ -30,9 +27,6 @@ namespace UnityEngine.EventSystems
 
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } =
             (handler, data) => handler.OnPointerClick(ValidateEventData<PointerEventData>(data));
-
-        public static EventFunction<ISubmitHandler> submitHandler { get; } =
-            (handler, data) => handler.OnSubmit(data);
 
         /// <summary>
         /// Runs functor on every active and enabled component of target that handles T; true if there was one.
