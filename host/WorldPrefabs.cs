@@ -30,10 +30,11 @@ namespace Host
             foreach (PlayerCharacter character in WorldScene.Characters)
                 players.Add(Character(character.ToString()));
             AddToGroup(storage, "Players", players.ToArray());
+            WorldObjects.Register(storage);
             PrefabStorage.instance = storage;
         }
 
-        static NetIdentity Tile(string id, TileType type)
+        internal static NetIdentity Tile(string id, TileType type)
         {
             GameObject go = EngineLoop.NewPrefab(id);
             go.AddComponent<NetIdentity>();
@@ -46,7 +47,7 @@ namespace Host
             return go.GetComponent<NetIdentity>();
         }
 
-        static NetIdentity Item(string id)
+        internal static NetIdentity Item(string id)
         {
             GameObject go = EngineLoop.NewPrefab(id);
             go.AddComponent<NetIdentity>();
@@ -119,7 +120,7 @@ namespace Host
             return Stats(values);
         }
 
-        static List<Stat> Stats(Dictionary<StatType, float> values)
+        internal static List<Stat> Stats(Dictionary<StatType, float> values)
         {
             var stats = new List<Stat>();
             foreach (var pair in values)
@@ -133,8 +134,19 @@ namespace Host
             return stats;
         }
 
+        // The prefabs of the group of that id in the storage's serialized data.
+        internal static IEnumerable<NetIdentity> Group(PrefabStorage storage, string groupId)
+        {
+            var groups = (IList)typeof(PrefabStorage).GetField("m_GroupData", Fields).GetValue(storage);
+            Type groupType = groups.GetType().GetGenericArguments()[0];
+            foreach (object g in groups)
+                if ((string)groupType.GetField("GroupId").GetValue(g) == groupId)
+                    foreach (object entry in (Array)groupType.GetField("PrefabData").GetValue(g))
+                        yield return (NetIdentity)entry.GetType().GetField("Prefab").GetValue(entry);
+        }
+
         // Adds the prefabs to the group of that id (a new group when there is none) of the storage's serialized data.
-        static void AddToGroup(PrefabStorage storage, string groupId, params NetIdentity[] prefabs)
+        internal static void AddToGroup(PrefabStorage storage, string groupId, params NetIdentity[] prefabs)
         {
             var groups = (IList)typeof(PrefabStorage).GetField("m_GroupData", Fields).GetValue(storage);
             Type groupType = groups.GetType().GetGenericArguments()[0];

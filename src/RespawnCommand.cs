@@ -8,9 +8,16 @@ class RespawnCommand : ConsoleCommand
     }
 
     /// <summary>
-    /// Does nothing whatever the arguments.
+    /// Runs the daily object respawn now on every tile that this client holds; arguments are
+    /// ignored.
     /// </summary>
     public override void Perform(string[] param)
     {
+        foreach (var respawner in UnityEngine.Object.FindObjectsOfType<Respawner>())
+        {
+            if (respawner.HasAuthority)
+                respawner.StartCoroutine("RespawnObjects");
+        }
+        console.Print("Respawn: launched");
     }
 }

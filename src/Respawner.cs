@@ -144,8 +144,34 @@ public class Respawner : NetBehaviour<RespawnerData>
         SetDirty();
     }
 
+    /// <summary>
+    /// Every object of the tile's template that no longer stands at its place (same prefab id
+    /// within a metre) comes back with its daily probability.
+    /// </summary>
     private IEnumerator RespawnObjects() {
-        yield return null;
+        ushort tileCode = TileTemplate.Index.ToCode();
+        var transformData = new NetTransformData();
+        var standing = new List<KeyValuePair<string, Vector3>>();
+        foreach (IKVObjectSlave obj in LocalClient.Store.Where(o => o.TileCode == tileCode).ToList()) {
+            NetData.DeserializeObject(new List<NetData> { transformData }, obj.Data, obj.FormatVersion, false);
+            standing.Add(new KeyValuePair<string, Vector3>(obj.PrefabId, transformData.Position));
+        }
+
+        int count = 0;
+        foreach (ObjectTemplate temp in TileTemplate.objects) {
+            Vector3 position = transform.TransformPoint(temp.localPosition);
+            if (standing.Any(s => s.Key == temp.id && (s.Value - position).sqrMagnitude < 1f))
+                continue;
+            if (Random.value >= m_Data.GetDailyProbability(temp.id))
+                continue;
+
+            Debug.LogFormat("Respawned {0} at {1}", temp.id, TileTemplate.Index);
+            LocalClient.ObjectCreateHandler.RequestCreateWithPosition(temp.id, position,
+                                                                      transform.rotation * Quaternion.Euler(temp.localEulerAngles));
+            if (++count % tilesPerFrame == 0) {
+                yield return new WaitForEndOfFrame();
+            }
+        }
     }
 
     private IEnumerator RespawnCreatures() {

@@ -1,0 +1,207 @@
+// The world's objects: what the tile templates hold (trees and stones at their places, creature positions, the hub's
+// terminals and the transit stations), the resources and their items, the region that generation places, and the
+// creature that a blizzard leaves behind. Each is built with the components and fields that the code reads; the art
+// is missing.
+using System;
+using System.Collections.Generic;
+using Hub;
+using NetObjects;
+using UnityEngine;
+using static Host.SceneBuilder;
+
+namespace Host
+{
+    public static class WorldObjects
+    {
+        public const string Tree = "Tree-1", Rock = "Rock-1";
+
+        static RespawnData s_RespawnData;
+
+        public static void Register(PrefabStorage storage)
+        {
+            s_Storage = storage;
+            s_RespawnData = Resources.Load<RespawnData>("Data/RespawnData");
+            RespawnData.Instance = s_RespawnData;
+            WorldPrefabs.AddToGroup(storage, "Items", WorldPrefabs.Item("Wood"), WorldPrefabs.Item("Stone"));
+            WorldPrefabs.AddToGroup(storage, "Resources", TreePrefab(), RockPrefab());
+            WorldPrefabs.AddToGroup(storage, "Creatures", SmokeGuy());
+            WorldPrefabs.AddToGroup(storage, "Tiles", Region("Radiostation-1", TileType.Radiostation));
+
+            // The start tile: two trees and a stone near the player's start place (local (3, 0, -6)).
+            FillTile("Start-2", new[] { Obj(Tree, 0f, -3f), Obj(Tree, 8f, -8f), Obj(Rock, -6f, -3f) });
+            FillTile("HomeTutorial", new[] { Obj(Tree, -12f, 10f), Obj(Rock, 12f, 10f) });
+            FillTile("Simple-1", new[] { Obj(Tree, -10f, -10f), Obj(Tree, 10f, 5f), Obj(Tree, -5f, 15f), Obj(Rock, 15f, -12f) },
+                new Vector3(-15f, 0f, 0f), new Vector3(15f, 0f, 15f));
+            FillTile("Hub-1", new[] { Obj(Tree, -18f, -18f) });
+
+            // The hub: the power supply starts the main generator, whose activation turns the hub's day counter on and
+            // powers the hub's station; the station's lever powers a station, and a powered station opens transit.
+            TileTemplate hub = Template("Hub-1");
+            var mainGenerator = AddTerminal<HubMainGeneratorTerminal>(hub, "MainGenerator", new Vector3(0f, 0f, 10f));
+            Set(AddTerminal<HubPowerSuplyTerminal>(hub, "PowerSupply", new Vector3(-4f, 0f, 10f)), "mainTerminal", mainGenerator);
+            var hubStation = Station(hub, TransitStation.Hub, new Vector3(10f, 0f, 0f));
+            Set(mainGenerator, "m_hubStationGenerator", hubStation);
+            foreach (string room in new[] { "m_GreenHouse", "m_Transit", "m_Fitness", "m_Recreation", "m_Cafeteria" })
+                Set(mainGenerator, room, AddTerminal<HubRoomTerminal>(hub, ObjectName(room), new Vector3(-10f, 0f, -10f)));
+            Set(mainGenerator, "m_Administration", AddTerminal<global::Terminal>(hub, "Administration", new Vector3(-10f, 0f, -12f)));
+            Set(mainGenerator, "m_ScottyActivator", AddTerminal<global::Terminal>(hub, "ScottyActivator", new Vector3(-10f, 0f, -14f)));
+            var navigation = AddTerminal<HubNavigationTerminal>(hub, "Navigation", new Vector3(-12f, 0f, -10f));
+            Set(navigation, "m_MainGenerator", mainGenerator);
+            Set(mainGenerator, "nvterm", navigation);
+            Set(mainGenerator, "tv", AddTerminal<HubTV>(hub, "TV", new Vector3(-12f, 0f, -12f)));
+            Set(mainGenerator, "torchere", AddTerminal<HubTorchere>(hub, "Torchere", new Vector3(-12f, 0f, -14f)));
+            Set(mainGenerator, "lights", new[] { AddTerminal<HubLight>(hub, "Light", new Vector3(0f, 3f, 0f)) });
+            // The second station, a tile north of the start.
+            Station(Template("HomeTutorial"), TransitStation.Homing, new Vector3(-10f, 0f, 0f));
+            foreach (string id in new[] { "Start-2", "HomeTutorial", "Hub-1", "Simple-1", "Radiostation-1" })
+                FinishTile(Template(id));
+        }
+
+        static PrefabStorage s_Storage;
+
+        // A template of the storage's "Tiles" group by its id.
+        static TileTemplate Template(string id)
+        {
+            foreach (NetIdentity prefab in WorldPrefabs.Group(s_Storage, "Tiles"))
+                if (prefab.name == id)
+                    return prefab.GetComponent<TileTemplate>();
+            throw new ArgumentException("no tile template " + id);
+        }
+
+        static ObjectTemplate Obj(string id, float x, float z) =>
+            new ObjectTemplate { id = id, localPosition = new Vector3(x, 0f, z), localEulerAngles = Vector3.zero };
+
+        // The tile's objects and creature positions, and its Respawner.
+        static void FillTile(string id, ObjectTemplate[] objects, params Vector3[] creaturePositions)
+        {
+            TileTemplate tile = Template(id);
+            tile.objects = new List<ObjectTemplate>(objects);
+            tile.creaturesPositions = new List<Vector3>(creaturePositions);
+            Set(tile.gameObject.AddComponent<Respawner>(), "m_Data", s_RespawnData);
+        }
+
+        // A region: a tile that generation places once on the grid of its type, with the Harrington station.
+        static NetIdentity Region(string id, TileType type)
+        {
+            NetIdentity region = WorldPrefabs.Tile(id, type);
+            TileTemplate tile = region.GetComponent<TileTemplate>();
+            tile.count = 1;
+            FillTile(tile, new[] { Obj(Tree, 10f, 10f), Obj(Rock, -10f, 10f) });
+            Station(tile, TransitStation.Harrington, new Vector3(0f, 0f, -10f));
+            return region;
+        }
+
+        static void FillTile(TileTemplate tile, ObjectTemplate[] objects)
+        {
+            tile.objects = new List<ObjectTemplate>(objects);
+            tile.creaturesPositions = new List<Vector3>();
+            Set(tile.gameObject.AddComponent<Respawner>(), "m_Data", s_RespawnData);
+        }
+
+        // A transit station: the generator's lever and, beside it, the station terminal with the player's arrival place.
+        static HubStationGeneratorTerminal Station(TileTemplate tile, TransitStation station, Vector3 at)
+        {
+            var generator = AddTerminal<HubStationGeneratorTerminal>(tile, station + "Lever", at);
+            Set(generator, "lever", generator.gameObject.AddComponent<Animator>());
+            Set(generator, "light", generator.gameObject.AddComponent<Light>());
+            Set(generator, "thisDestination", station);
+            var terminal = AddTerminal<StationTerminal>(tile, station + "Station", at + new Vector3(0f, 0f, 3f));
+            terminal.gameObject.AddComponent<MaterialColorChanger>();
+            var mesh = terminal.gameObject.AddComponent<MeshRenderer>();
+            mesh.sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) };
+            Set(terminal, "m_VokzalMesh", mesh);
+            Set(terminal, "m_Station", station);
+            var arrival = new GameObject("PlayerSpawnPosition");
+            arrival.transform.SetParent(terminal.transform, false);
+            arrival.transform.localPosition = new Vector3(0f, 0f, 3f);
+            Set(terminal, "m_PlayerSpawnPosition", arrival.transform);
+            Set(generator, "stationTerminal", terminal);
+            return generator;
+        }
+
+        // A terminal in the tile: a child with its own record (a sub-identity of the tile) and a collider to aim at.
+        static T AddTerminal<T>(TileTemplate tile, string name, Vector3 at) where T : Component
+        {
+            var go = new GameObject(name, typeof(NetIdentity));
+            go.transform.SetParent(tile.transform, false);
+            go.transform.localPosition = at;
+            var subId = go.AddComponent<NetSubIdentityId>();
+            var manager = tile.GetComponent<NetSubIdentityManager>();
+            var subIds = (List<NetSubIdentityId>)typeof(NetSubIdentityManager)
+                .GetField("m_SubIdentites", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(manager)
+                ?? new List<NetSubIdentityId>();
+            Set(subId, "m_SubId", (ushort)(subIds.Count + 1));
+            subIds.Add(subId);
+            Set(manager, "m_SubIdentites", subIds);
+            go.AddComponent<BoxCollider>();
+            go.AddComponent<Sound>();
+            T terminal = go.AddComponent<T>();
+            if (terminal is global::Terminal usable)
+                tile.terminals.Add(usable);
+            return terminal;
+        }
+
+        // Fills the template's remaining fields once its objects are in place.
+        static void FinishTile(TileTemplate tile)
+        {
+            FillTree(tile.gameObject);
+        }
+
+        // A tree: hit by a player it gives Wood; dead, it falls under physics and goes.
+        static NetIdentity TreePrefab()
+        {
+            GameObject go = EngineLoop.NewPrefab(Tree);
+            go.AddComponent<NetIdentity>();
+            go.AddComponent<NetTransformBehaviour>();
+            var resource = go.AddComponent<WoodResource>();
+            resource.id = Tree;
+            Set(resource, "m_ResourceType", ResourceType.Wood);
+            Set(resource, "stats", WorldPrefabs.Stats(new Dictionary<StatType, float> { { StatType.Health, 10f }, { StatType.HealthMax, 10f } }));
+            var capsule = go.AddComponent<CapsuleCollider>();
+            capsule.center = new Vector3(0f, 2f, 0f);
+            capsule.radius = 0.5f;
+            capsule.height = 4f;
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            go.AddComponent<Shaker>();
+            go.AddComponent<Sound>();
+            new GameObject("Trunk", typeof(MeshRenderer)).transform.SetParent(go.transform, false);
+            FillTree(go);
+            return go.GetComponent<NetIdentity>();
+        }
+
+        // A stone: hit by a player it gives Stone and shrinks through its states (child renderers in name order).
+        static NetIdentity RockPrefab()
+        {
+            GameObject go = EngineLoop.NewPrefab(Rock);
+            go.AddComponent<NetIdentity>();
+            go.AddComponent<NetTransformBehaviour>();
+            var resource = go.AddComponent<StoneResource>();
+            resource.id = Rock;
+            Set(resource, "m_ResourceType", ResourceType.Stone);
+            Set(resource, "stats", WorldPrefabs.Stats(new Dictionary<StatType, float> { { StatType.Health, 500f }, { StatType.HealthMax, 500f } }));
+            var box = go.AddComponent<BoxCollider>();
+            box.size = new Vector3(2f, 1.5f, 2f);
+            box.center = new Vector3(0f, 0.75f, 0f);
+            go.AddComponent<Sound>();
+            for (int i = 0; i < 3; i++)
+                new GameObject("State" + i, typeof(MeshRenderer)).transform.SetParent(go.transform, false);
+            new GameObject("Dust", typeof(ParticleSystem)).transform.SetParent(go.transform, false);
+            FillTree(go);
+            return go.GetComponent<NetIdentity>();
+        }
+
+        // The creature that the blizzard spawner leaves after a blizzard: as much as the spawner reads of it.
+        static NetIdentity SmokeGuy()
+        {
+            GameObject go = EngineLoop.NewPrefab("SmokeGuy");
+            go.AddComponent<NetIdentity>();
+            go.AddComponent<NetTransformBehaviour>();
+            var creature = go.AddComponent<Creature>();
+            creature.id = "SmokeGuy";
+            Set(creature, "stats", WorldPrefabs.Stats(new Dictionary<StatType, float> { { StatType.Health, 50f }, { StatType.HealthMax, 50f } }));
+            go.AddComponent<Sound>();
+            FillTree(go);
+            return go.GetComponent<NetIdentity>();
+        }
+    }
+}
