@@ -72,6 +72,8 @@ namespace Host
             World world = globals.GetComponentInChildren<World>(true);
             Set(world, "m_Data", Resources.Load<WorldData>("Data/WorldData"));
             Set(globals.GetComponentInChildren<GlobalQuestStorage>(true), "m_QuestsXML", Resources.Load<TextAsset>("Data/GlobalQuests"));
+            // The night's cold comes with the night phase (23:00) and goes at dawn (6:00).
+            Set(globals.GetComponentInChildren<DayNightControl>(true), "m_StartCold", 23f);
 
             GameObject systems = Obj("Systems", null, "Compression", "AthmosphereController", "BackgroundSound", "BackgroundMusic");
             Share(Get(systems, "Compression"));
