@@ -53,6 +53,9 @@ namespace Host
             Set(mainGenerator, "lights", new[] { AddTerminal<HubLight>(hub, "Light", new Vector3(0f, 3f, 0f)) });
             // The second station, a tile north of the start.
             Station(Template("HomeTutorial"), TransitStation.Homing, new Vector3(-10f, 0f, 0f));
+            // Each character shows on the maps as a player's icon.
+            foreach (NetIdentity character in WorldPrefabs.Group(storage, "Players"))
+                MapIcon(character.gameObject, MapObjectType.Player);
             foreach (string id in new[] { "Start-2", "HomeTutorial", "Hub-1", "Simple-1", "Radiostation-1" })
                 FinishTile(Template(id));
         }
@@ -116,6 +119,7 @@ namespace Host
             arrival.transform.localPosition = new Vector3(0f, 0f, 3f);
             Set(terminal, "m_PlayerSpawnPosition", arrival.transform);
             Set(generator, "stationTerminal", terminal);
+            MapIcon(terminal.gameObject, MapObjectType.PointOfInterest);
             return generator;
         }
 
@@ -139,6 +143,15 @@ namespace Host
             if (terminal is global::Terminal usable)
                 tile.terminals.Add(usable);
             return terminal;
+        }
+
+        // An icon on the maps wherever the object is, on every tile.
+        static void MapIcon(GameObject go, MapObjectType type)
+        {
+            var icon = go.AddComponent<MapObject>();
+            Set(icon, "m_MapObjectType", type);
+            Set(icon, "m_MapObjectViewType", MapObjectViewType.IconClampedWithDistance);
+            Set(icon, "m_MapObjectTileDependency", MapObjectTileDependencyType.ShowAlways);
         }
 
         // Fills the template's remaining fields once its objects are in place.
