@@ -1,6 +1,9 @@
-// Stand-in for the Unity engine's Physics queries. There is no physics scene here: every raycast, cast and
-// overlap query finds nothing; the project's layer collision matrix is not here, so every layer collides
-// with every layer.
+// Stand-in for the Unity engine's Physics. The physics scene is every enabled collider of an active object, each
+// with its shape (Shape.cs); the project's layer collision matrix is not here, so every layer collides with every
+// layer.
+using System.Collections.Generic;
+using System.Linq;
+
 namespace UnityEngine
 {
     public enum QueryTriggerInteraction
@@ -16,9 +19,42 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
         public const int AllLayers = ~0;
 
+        static readonly List<Collider> s_Colliders = new List<Collider>();
+        static readonly HashSet<(Collider, Collider)> s_Ignored = new HashSet<(Collider, Collider)>();
+
         public static bool GetIgnoreLayerCollision(int layer1, int layer2) => false;
 
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore) { }
+        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore)
+        {
+            if (ignore)
+                s_Ignored.Add((collider1, collider2));
+            else
+                s_Ignored.Remove((collider1, collider2));
+        }
+
+        internal static void Track(Collider collider) => s_Colliders.Add(collider);
+
+        static bool Ignored(Collider a, Collider b) => s_Ignored.Contains((a, b)) || s_Ignored.Contains((b, a));
+
+        // The enabled colliders of active objects.
+        static Collider[] Live()
+        {
+            s_Colliders.RemoveAll(c => c.m_Destroyed);
+            s_Ignored.RemoveWhere(p => p.Item1.m_Destroyed || p.Item2.m_Destroyed);
+            return s_Colliders.Where(c => c.enabled && c.m_GameObject.activeInHierarchy).ToArray();
+        }
+
+        // Where a character controller's foot (a sphere of the radius) moving down meets the first solid collider
+        // that is not part of the controller's object, within reach.
+        internal static bool GroundBelow(CharacterController controller, Vector3 foot, float radius, float reach, out float distance)
+        {
+            distance = float.PositiveInfinity;
+            foreach (Collider c in Live())
+                if (!c.isTrigger && c != controller && !c.transform.IsChildOf(controller.transform) && !Ignored(c, controller) &&
+                    c.WorldShape.Sweep(foot, Vector3.down, radius, reach, out RaycastHit hit))
+                    distance = Mathf.Min(distance, hit.distance);
+            return distance < float.PositiveInfinity;
+        }
 
         public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers,
             QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) => false;
