@@ -42,6 +42,7 @@ namespace Host
             tile.id = id;
             tile.trueId = id;
             tile.type = type;
+            Navigation.Surface(go);
             FillTree(go);
             return go.GetComponent<NetIdentity>();
         }
@@ -68,17 +69,18 @@ namespace Host
             FirstOfItsKind(player, typeof(NetBehaviour));
             foreach (Type part in new[]
                      {
-                         typeof(NetTransformBehaviour), typeof(CharacterController), typeof(Animator), typeof(NetAnimatorBehaviour),
+                         typeof(NetTransformBehaviour), typeof(CharacterController), typeof(NetAnimatorBehaviour),
                          typeof(PlayerControl), typeof(PlayerExperience), typeof(PlayerSkills), typeof(Equipment), typeof(PlayerCmdUsable),
                          typeof(CraftSystem), typeof(NewTutorial), typeof(PlayerQuestSystem), typeof(LocalQuestStorage),
                          typeof(QuestTracker), typeof(PlayerStateController), typeof(PlayerWindows), typeof(TutorialHintSystem),
                          typeof(SteamAchievements), typeof(MindSystem), typeof(PlayerTinkeringController), typeof(PlayerBuildings),
-                         typeof(PlayerCreatures),
+                         typeof(PlayerCreatures), typeof(LocalNavMeshBuilder),
                      })
                 go.AddComponent(part);
             Set(go.GetComponent<MindSystem>(), "m_DataText", Resources.Load<TextAsset>("Data/Minds"));
             Set(go.GetComponent<LocalQuestStorage>(), "m_QuestsXML", Resources.Load<TextAsset>("Data/LocalQuests"));
-            new GameObject("Model", typeof(AnimationHealper)).transform.SetParent(go.transform, false);
+            new GameObject("Model", typeof(AnimationHealper), typeof(Animator)).transform.SetParent(go.transform, false);
+            Animators.Character(go);
             new GameObject("Detection", typeof(SphereCollider), typeof(PlayerDetection)).transform.SetParent(go.transform, false);
             var subIdentities = go.AddComponent<NetSubIdentityManager>();
 

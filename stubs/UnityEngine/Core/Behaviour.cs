@@ -15,8 +15,12 @@ namespace UnityEngine
                 m_Enabled = value;
                 if (this is MonoBehaviour mb)
                     EngineLoop.EnabledChanged(mb);
+                EnabledChanged();
             }
         }
+
+        // For the engine's own behaviours that act when they are switched on or off.
+        internal virtual void EnabledChanged() { }
 
         public bool isActiveAndEnabled => m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy;
     }

@@ -33,6 +33,7 @@ namespace UnityEngine
             Broadcast("Update");
             RunInvokes();
             Coroutines.Tick(Coroutines.Phase.Update);
+            FrameSteps.Run();
             Broadcast("LateUpdate");
             ProcessDestroys();
             Coroutines.Tick(Coroutines.Phase.EndOfFrame);
@@ -70,6 +71,7 @@ namespace UnityEngine
 
         internal static void ComponentAdded(Component c)
         {
+            FrameSteps.Added(c);
             if (!(c is MonoBehaviour mb))
                 return;
             s_Behaviours.Add(mb);

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's Time: advanced by EngineLoop.RunFrame.
+// Stand-in for the Unity engine's Time: advanced by EngineLoop.RunFrame. The real-time clock follows the frames that
+// run (their unscaled lengths), so that a run that goes faster than real time behaves as it would in real time.
 using System.Diagnostics;
 
 namespace UnityEngine
@@ -6,7 +7,7 @@ namespace UnityEngine
     public static class Time
     {
         static readonly Stopwatch s_Clock = Stopwatch.StartNew();
-        static float s_LastFrameRealtime;
+        static float s_LastFrameRealtime, s_Realtime;
         static float s_Time, s_DeltaTime, s_UnscaledTime, s_UnscaledDeltaTime, s_FixedTime;
         static bool s_InFixedStep;
 
@@ -29,11 +30,12 @@ namespace UnityEngine
 
         public static int frameCount { get; private set; }
 
-        public static float realtimeSinceStartup => (float)s_Clock.Elapsed.TotalSeconds;
+        public static float realtimeSinceStartup => s_Realtime;
 
+        // The wall clock's time since the last frame, for a frame that runs as long as real time has passed.
         internal static float RealtimeSinceLastFrame()
         {
-            float now = realtimeSinceStartup;
+            float now = (float)s_Clock.Elapsed.TotalSeconds;
             float delta = now - s_LastFrameRealtime;
             s_LastFrameRealtime = now;
             return delta;
@@ -41,6 +43,7 @@ namespace UnityEngine
 
         internal static void BeginFrame(float unscaledDelta)
         {
+            s_Realtime += unscaledDelta;
             if (unscaledDelta > MaximumDeltaTime)
                 unscaledDelta = MaximumDeltaTime;
             frameCount++;

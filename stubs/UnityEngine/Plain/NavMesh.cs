@@ -1,6 +1,9 @@
-// Stand-in for the Unity engine's navigation (UnityEngine.AI). No navigation mesh is baked: the builder keeps the
-// sources and bounds it is given, position queries find no mesh, and agents are never on a mesh, so they hold
-// their settings and destination and plan no path.
+// Stand-in for the Unity engine's navigation (UnityEngine.AI), in its plainest form. A bake makes the walkable
+// surfaces of the mesh sources it is given: the top face of each mesh's bounds (through the source's matrix), within
+// the bake's bounds; the data added with AddNavMeshData are the navigation mesh. An enabled agent stands on the mesh
+// when a surface is within its reach; SetDestination plans a straight path to the nearest point of the mesh (no
+// obstacles are avoided) and every frame the agent walks it at its speed.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.AI
@@ -42,6 +45,31 @@ namespace UnityEngine.AI
     {
         internal List<NavMeshBuildSource> sources = new List<NavMeshBuildSource>();
         internal Bounds bounds;
+        // The walkable surfaces baked: flat rectangles, as x and z from min to max at height y.
+        internal List<(float minX, float maxX, float minZ, float maxZ, float y)> surfaces = new List<(float, float, float, float, float)>();
+
+        internal void Bake()
+        {
+            surfaces.Clear();
+            Vector3 lo = bounds.center - bounds.extents, hi = bounds.center + bounds.extents;
+            foreach (NavMeshBuildSource source in sources)
+            {
+                if (source.shape != NavMeshBuildSourceShape.Mesh || !(source.sourceObject is Mesh mesh) || !mesh)
+                    continue;
+                Vector3 min = Vector3.one * float.MaxValue, max = Vector3.one * float.MinValue;
+                Bounds b = mesh.bounds;
+                for (int corner = 0; corner < 8; corner++)
+                {
+                    Vector3 local = b.center + Vector3.Scale(b.extents, new Vector3(corner & 1, (corner >> 1) & 1, (corner >> 2) & 1) * 2f - Vector3.one);
+                    Vector4 world = source.transform * new Vector4(local.x, local.y, local.z, 1f);
+                    min = new Vector3(Math.Min(min.x, world.x), Math.Min(min.y, world.y), Math.Min(min.z, world.z));
+                    max = new Vector3(Math.Max(max.x, world.x), Math.Max(max.y, world.y), Math.Max(max.z, world.z));
+                }
+                var surface = (Math.Max(min.x, lo.x), Math.Min(max.x, hi.x), Math.Max(min.z, lo.z), Math.Min(max.z, hi.z), max.y);
+                if (surface.Item1 <= surface.Item2 && surface.Item3 <= surface.Item4 && max.y >= lo.y && max.y <= hi.y)
+                    surfaces.Add(surface);
+            }
+        }
     }
 
     public struct NavMeshDataInstance
@@ -82,7 +110,13 @@ namespace UnityEngine.AI
 
         public static NavMeshBuildSettings GetSettingsByID(int agentTypeID) => new NavMeshBuildSettings { agentTypeID = agentTypeID };
 
-        public static NavMeshDataInstance AddNavMeshData(NavMeshData navMeshData) => new NavMeshDataInstance(navMeshData);
+        static readonly List<NavMeshData> s_Data = new List<NavMeshData>();
+
+        public static NavMeshDataInstance AddNavMeshData(NavMeshData navMeshData)
+        {
+            s_Data.Add(navMeshData);
+            return new NavMeshDataInstance(navMeshData);
+        }
 
         public static NavMeshLinkInstance AddLink(NavMeshLinkData link, Vector3 position, Quaternion rotation)
         {
@@ -95,21 +129,34 @@ namespace UnityEngine.AI
 
         public static void RemoveLink(NavMeshLinkInstance handle) => links.Remove(handle.id);
 
-        // No mesh is baked, so no point of one lies within reach.
+        // The nearest point of the mesh within maxDistance (all areas are walkable).
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
             hit = new NavMeshHit();
-            return false;
+            float best = maxDistance;
+            foreach (NavMeshData data in s_Data)
+                foreach (var s in data.surfaces)
+                {
+                    var point = new Vector3(Mathf.Clamp(sourcePosition.x, s.minX, s.maxX), s.y, Mathf.Clamp(sourcePosition.z, s.minZ, s.maxZ));
+                    float distance = Vector3.Distance(point, sourcePosition);
+                    if (distance <= best)
+                    {
+                        best = distance;
+                        hit = new NavMeshHit { position = point, hit = true };
+                    }
+                }
+            return hit.hit;
         }
     }
 
     public static class NavMeshBuilder
     {
-        // Keeps what the bake was given; nothing is baked.
+        // Bakes at once; the asynchronous bake is finished when it returns.
         public static bool UpdateNavMeshData(NavMeshData data, NavMeshBuildSettings buildSettings, List<NavMeshBuildSource> sources, Bounds localBounds)
         {
             data.sources = new List<NavMeshBuildSource>(sources);
             data.bounds = localBounds;
+            data.Bake();
             return true;
         }
 
@@ -120,8 +167,13 @@ namespace UnityEngine.AI
         }
     }
 
-    public class NavMeshAgent : Behaviour
+    public class NavMeshAgent : Behaviour, IFrameStep
     {
+        // How far from the mesh an agent that is enabled may stand to be put on it.
+        const float PlacingReach = 2f;
+
+        bool m_Placed, m_OnNavMesh;
+
         public float speed { get; set; } = 3.5f;
         public float angularSpeed { get; set; } = 120f;
         public float radius { get; set; } = 0.5f;
@@ -131,23 +183,59 @@ namespace UnityEngine.AI
         public Vector3 nextPosition { get; set; }
         public NavMeshPath path { get; } = new NavMeshPath();
 
-        // No mesh is baked to stand on.
-        public bool isOnNavMesh => false;
+        // Enabling the agent puts it on the nearest point of the mesh within its reach, if there is one.
+        public bool isOnNavMesh => m_OnNavMesh && isActiveAndEnabled;
 
-        public bool hasPath => path.corners.Length > 0;
+        public bool hasPath => isOnNavMesh && path.corners.Length > 0;
 
-        public Vector3 steeringTarget => hasPath ? path.corners[0] : nextPosition;
+        // The straight path's next corner is its end.
+        public Vector3 steeringTarget => hasPath ? path.corners[path.corners.Length - 1] : nextPosition;
 
         public Vector3 pathEndPosition => hasPath ? path.corners[path.corners.Length - 1] : nextPosition;
 
-        // The destination is kept; off a mesh no path is planned.
+        internal override void EnabledChanged()
+        {
+            m_Placed = true;
+            m_OnNavMesh = false;
+            ResetPath();
+            if (!isActiveAndEnabled || !NavMesh.SamplePosition(transform.position, out NavMeshHit hit, PlacingReach, NavMesh.AllAreas))
+                return;
+            m_OnNavMesh = true;
+            nextPosition = hit.position;
+            if (updatePosition)
+                transform.position = hit.position;
+        }
+
+        // A straight path from where the agent stands to the nearest point of the mesh to the target.
         public bool SetDestination(Vector3 target)
         {
             destination = target;
-            return false;
+            if (!isOnNavMesh || !NavMesh.SamplePosition(target, out NavMeshHit hit, float.MaxValue, NavMesh.AllAreas))
+                return false;
+            destination = hit.position;
+            path.corners = new[] { nextPosition, hit.position };
+            return true;
         }
 
         public void ResetPath() => path.corners = new Vector3[0];
+
+        // Walks the path at the agent's speed, turning towards the way it goes; at its end the path is done.
+        void IFrameStep.Step(float deltaTime)
+        {
+            if (!m_Placed)
+                EnabledChanged();
+            if (!hasPath)
+                return;
+            Vector3 end = pathEndPosition, from = nextPosition;
+            nextPosition = Vector3.MoveTowards(from, end, speed * deltaTime);
+            if (nextPosition == end)
+                ResetPath();
+            if (updatePosition)
+                transform.position = nextPosition;
+            var way = new Vector3(end.x - from.x, 0f, end.z - from.z);
+            if (updateRotation && way != Vector3.zero)
+                transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.LookRotation(way), angularSpeed * deltaTime);
+        }
     }
 
     public class NavMeshObstacle : Behaviour
