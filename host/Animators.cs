@@ -10,7 +10,8 @@ namespace Host
     {
         // The characters' controller, on the Animator of the model, whose AnimationHealper hears the events. Attacks open
         // and close the hand's hit trigger (slot 0) and end with AttackStateAnimation; throws release the item midway;
-        // dying lies the player down; lying down (at the start, after a respawn) stands it up at the end.
+        // the flare gun shoots; dying lies the player down; lying down (at the start, after a respawn) stands it up at
+        // the end. The bools hold their states while they are true.
         public static void Character(GameObject character)
         {
             var controller = new RuntimeAnimatorController { name = "Character", defaultState = "Idle" };

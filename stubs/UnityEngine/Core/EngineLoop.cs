@@ -56,6 +56,7 @@ namespace UnityEngine
                 DestroyNow(so);
             PlayerPrefs.Save();
             SceneManagement.SceneManager.Shutdown();
+            AI.NavMesh.Shutdown();
             QuitRequested = false;
         }
 

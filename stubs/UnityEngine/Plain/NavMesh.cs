@@ -118,6 +118,13 @@ namespace UnityEngine.AI
             return new NavMeshDataInstance(navMeshData);
         }
 
+        // The end of a run: the next start begins with no mesh.
+        internal static void Shutdown()
+        {
+            s_Data.Clear();
+            links.Clear();
+        }
+
         public static NavMeshLinkInstance AddLink(NavMeshLinkData link, Vector3 position, Quaternion rotation)
         {
             int id = ++s_NextLinkId;
