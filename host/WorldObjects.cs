@@ -27,8 +27,9 @@ namespace Host
             WorldPrefabs.AddToGroup(storage, "Creatures", SmokeGuy());
             WorldPrefabs.AddToGroup(storage, "Tiles", Region("Radiostation-1", TileType.Radiostation));
 
-            // The start tile: two trees and a stone near the player's start place (local (3, 0, -6)).
-            FillTile("Start-2", new[] { Obj(Tree, 0f, -3f), Obj(Tree, 8f, -8f), Obj(Rock, -6f, -3f) });
+            // The start tile: a tree between the players' start places (6 to 9 m from the centre, in the start
+            // direction), a tree and a stone further out.
+            FillTile("Start-2", new[] { Obj(Tree, 0f, -3f), Obj(Tree, 12f, 12f), Obj(Rock, -12f, 12f) });
             FillTile("HomeTutorial", new[] { Obj(Tree, -12f, 10f), Obj(Rock, 12f, 10f) });
             FillTile("Simple-1", new[] { Obj(Tree, -10f, -10f), Obj(Tree, 10f, 5f), Obj(Tree, -5f, 15f), Obj(Rock, 15f, -12f) },
                 new Vector3(-15f, 0f, 0f), new Vector3(15f, 0f, 15f));
