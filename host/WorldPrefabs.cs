@@ -24,7 +24,7 @@ namespace Host
             AddToGroup(storage, "Tiles",
                 Tile("Start-2", TileType.Custom), Tile("HomeTutorial", TileType.Custom), Tile("Hub-1", TileType.Custom),
                 Tile("Simple-1", TileType.Simple));
-            AddToGroup(storage, "Items", Item("EnergyBar"));
+            AddToGroup(storage, "Items", Item("EnergyBar", ItemType.Consumable));
             AddToGroup(storage, "Buildables");
             var players = new List<NetIdentity>();
             foreach (PlayerCharacter character in WorldScene.Characters)
@@ -46,12 +46,13 @@ namespace Host
             return go.GetComponent<NetIdentity>();
         }
 
-        static NetIdentity Item(string id)
+        static NetIdentity Item(string id, ItemType type)
         {
             GameObject go = EngineLoop.NewPrefab(id);
             go.AddComponent<NetIdentity>();
             var model = go.AddComponent<ItemModel>();
             model.id = id;
+            Set(model, "m_Type", type);
             Set(model, "stats", Stats(new Dictionary<StatType, float> { { StatType.Health, 100f }, { StatType.HealthMax, 100f } }));
             FillTree(go);
             return go.GetComponent<NetIdentity>();
@@ -73,9 +74,15 @@ namespace Host
                          typeof(CraftSystem), typeof(NewTutorial), typeof(PlayerQuestSystem), typeof(LocalQuestStorage),
                          typeof(QuestTracker), typeof(PlayerStateController), typeof(PlayerWindows), typeof(TutorialHintSystem),
                          typeof(SteamAchievements), typeof(MindSystem), typeof(PlayerTinkeringController), typeof(PlayerBuildings),
-                         typeof(PlayerCreatures),
+                         typeof(PlayerCreatures), typeof(Sound), typeof(Attractor), typeof(MapObject),
                      })
                 go.AddComponent(part);
+            // Hunger and cold are the character's base effects (Data/Effects.xml).
+            Set(player, "m_BaseEffects", new List<string> { "Starvation", "Cold" });
+            // The mounts of the equipment: the right arm, the palms and the chest.
+            var equipment = go.GetComponent<Equipment>();
+            foreach (string mount in new[] { "m_ArmRight", "m_PalmLeft", "m_PalmRight", "m_ChestGrip" })
+                Set(equipment, mount, Mount(go.transform, ObjectName(mount)));
             Set(go.GetComponent<MindSystem>(), "m_DataText", Resources.Load<TextAsset>("Data/Minds"));
             Set(go.GetComponent<LocalQuestStorage>(), "m_QuestsXML", Resources.Load<TextAsset>("Data/LocalQuests"));
             new GameObject("Model", typeof(AnimationHealper)).transform.SetParent(go.transform, false);
@@ -92,6 +99,15 @@ namespace Host
             return go.GetComponent<NetIdentity>();
         }
 
+        // An empty transform of the model at the height of a hand or the chest.
+        static Transform Mount(Transform model, string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(model, false);
+            go.transform.localPosition = new Vector3(0f, name == "ChestGrip" ? 1.3f : 1f, 0f);
+            return go.transform;
+        }
+
         // Moves the component above the others of that kind on its object, as a designer orders them in the editor: the
         // engine adds the parts that a component requires before it, and the code looks the player up as the first
         // networked part of its object.
@@ -105,14 +121,23 @@ namespace Host
             components.Insert(first, component);
         }
 
-        // The designers' stats of a character: every stat, the vitals full and eight inventory slots, the rest at 0.
+        // The designers' stats of a character: the vitals full, eight inventory slots, the percentages (damage, cost,
+        // durability, extraction, learning) at 100, working speeds and ranges; the bonuses that equipment and skills add
+        // (armour, resistances, stores, evasion, ...) at 0.
         static List<Stat> PlayerStats()
         {
             var values = new Dictionary<StatType, float>
             {
                 { StatType.Health, 100f }, { StatType.HealthMax, 100f }, { StatType.Stamina, 100f }, { StatType.StaminaMax, 100f },
                 { StatType.Warm, 100f }, { StatType.WarmMax, 100f }, { StatType.Satiety, 100f }, { StatType.SatietyMax, 100f },
-                { StatType.Slots, 8f },
+                { StatType.Slots, 8f }, { StatType.Speed, 5f }, { StatType.DamageMin, 5f }, { StatType.DamageMax, 10f },
+                { StatType.DamageModifier, 100f }, { StatType.RangeModifier, 100f }, { StatType.AttackSpeed, 100f },
+                { StatType.CritChance, 5f }, { StatType.CritModifier, 150f }, { StatType.StaminaRecovery, 10f },
+                { StatType.SprintStamina, 10f }, { StatType.StrongAttackStaminaCost, 40f }, { StatType.StrongAttackStaminaCharge, 60f },
+                { StatType.BuildCost, 100f }, { StatType.CraftCost, 100f }, { StatType.SkillLearning, 100f },
+                { StatType.ItemDurability, 100f }, { StatType.WoodExtraction, 100f }, { StatType.StoneExtraction, 100f },
+                { StatType.CrystalExtraction, 100f }, { StatType.DarkCrystalExctraction, 100f }, { StatType.Detection, 20f },
+                { StatType.TargetLockDistance, 10f }, { StatType.AttackRange, 2f },
             };
             foreach (StatType type in Enum.GetValues(typeof(StatType)))
                 values.TryAdd(type, 0f);

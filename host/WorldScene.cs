@@ -88,6 +88,7 @@ namespace Host
             GameObject rig = new GameObject("CameraRig");
             rig.transform.SetParent(uiRoot.transform, false);
             GameObject camera = new GameObject("Camera", typeof(Camera));
+            camera.tag = "MainCamera";
             camera.transform.SetParent(rig.transform, false);
             camera.transform.localPosition = new Vector3(0f, 20f, -20f);
             // The camera's image effects, which the atmosphere tunes.
@@ -101,7 +102,11 @@ namespace Host
             Set(Get(systems, "AthmosphereController"), "m_Bloom", camera.AddComponent<UnityStandardAssets.ImageEffects.BloomOptimized>());
             var cameraMovement = camera.AddComponent<CameraMovement>();
             Set(cameraMovement, "m_GlowController", camera.AddComponent<GlowController>());
-            Set(Get(uiRoot, "BrandNewUI.PlayerUIRoot"), "m_Childs", new List<PlayerUIBehaviour> { cameraMovement });
+            // The HUD is initialized before the windows, which register their inventories with the hot bar.
+            var uiChilds = new List<PlayerUIBehaviour> { cameraMovement };
+            uiChilds.AddRange(PlayerHud.Build(uiRoot.transform));
+            uiChilds.Add(Windows.Build(uiRoot.transform));
+            Set(Get(uiRoot, "BrandNewUI.PlayerUIRoot"), "m_Childs", uiChilds);
             GameObject characters = Obj("Characters", null);
             GameObject picker = Picker(canvas.transform, characters.transform);
 

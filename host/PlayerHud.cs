@@ -1,0 +1,104 @@
+// The player's HUD and input, children of the player's UI root (BrandNewUI.PlayerUIRoot lists them in m_Childs and
+// initializes them when the local player is ready): the input controller, the three stat bars, the clock, the hot bar
+// (the bag's row of slots), the effects and the notifications. Each part is built by its own method; a job adds its
+// part to Parts below. What a part's fields still lack (images, texts, prefabs) is filled by SceneBuilder.Fill.
+using System;
+using System.Collections.Generic;
+using BrandNewUI;
+using UnityEngine;
+using UnityEngine.UI;
+using static Host.SceneBuilder;
+
+namespace Host
+{
+    public static class PlayerHud
+    {
+        // The parts in the order of the scene; each builds its object under the root and returns its component.
+        static readonly List<Func<Transform, PlayerUIBehaviour>> Parts = new List<Func<Transform, PlayerUIBehaviour>>
+        {
+            InputController, LifeStats, Clock, HotBar, Effects, Notifications,
+        };
+
+        public static List<PlayerUIBehaviour> Build(Transform uiRoot)
+        {
+            var childs = new List<PlayerUIBehaviour>();
+            foreach (var part in Parts)
+                childs.Add(part(uiRoot));
+            return childs;
+        }
+
+        // Turns the keys and the mouse into the player's moves, aim and actions.
+        static PlayerUIBehaviour InputController(Transform uiRoot)
+        {
+            var input = Obj("PlayerInputController", uiRoot).AddComponent<PlayerInputController>();
+            Set(input, "m_InteracteMask", (LayerMask)LayerMask.GetMask("Player", "Enemy", "Usable", "Building", "QuestUsable"));
+            Set(input, "m_AimMask", (LayerMask)LayerMask.GetMask("Default", "Enemy", "Building", "Resource", "Obstacle", "Ground", "Terrain"));
+            return input;
+        }
+
+        // Health, satiety and warmth, a bar each with its value as a number.
+        static PlayerUIBehaviour LifeStats(Transform uiRoot)
+        {
+            GameObject go = Obj("LifeStats", uiRoot);
+            var stats = go.AddComponent<LifeStats>();
+            Set(stats, "m_HealthBar", Bar(go.transform, "HealthBar", StatType.Health));
+            Set(stats, "m_SatietyBar", Bar(go.transform, "SatietyBar", StatType.Satiety));
+            Set(stats, "m_WarmBar", Bar(go.transform, "WarmBar", StatType.Warm));
+            return stats;
+        }
+
+        static StatBarHUD Bar(Transform parent, string name, StatType type)
+        {
+            var bar = Obj(name, parent).AddComponent<StatBarHUD>();
+            Set(bar, "m_Type", type);
+            Set(bar, "m_ValueText", MenuScenes.Label(bar.transform, "Value", "", true));
+            return bar;
+        }
+
+        // The time of day, its phase and the days survived.
+        static PlayerUIBehaviour Clock(Transform uiRoot)
+        {
+            GameObject go = Obj("TimeHUD", uiRoot);
+            var clock = go.AddComponent<TimeHUD>();
+            Set(clock, "m_TimeText", MenuScenes.Label(go.transform, "Time", "", true));
+            Set(clock, "m_TimeDayPhasesText", MenuScenes.Label(go.transform, "DayPhase", "", true));
+            Set(clock, "m_DaySurvivedText", MenuScenes.Label(go.transform, "DaysSurvived", "", true));
+            return clock;
+        }
+
+        // The hot bar: the player's bag as a row of slots (keys 1 to 0 choose a slot, a second press uses it).
+        static PlayerUIBehaviour HotBar(Transform uiRoot)
+        {
+            GameObject go = Obj("InventoryRoot", uiRoot);
+            var root = go.AddComponent<InventoryRoot>();
+            GameObject bag = Obj("PlayerInventory", go.transform);
+            var ui = bag.AddComponent<PlayerInventoryUIController>();
+            Set(ui, "m_SlotsRoot", Obj("Slots", bag.transform).transform);
+            Set(ui, "m_SlotPrefab", Slot());
+            Set(root, "m_PlayerInventoryUI", ui);
+            // The chosen item's hint, with the keys that use, raise and lower it.
+            var hint = Obj("PlayerInventoryHint", go.transform).AddComponent<PlayerInventoryHint>();
+            foreach (string button in new[] { "m_AcceptButton", "m_UpButton", "m_DownButton" })
+                Set(hint, button, Obj(ObjectName(button), hint.transform, "BrandNewUI.KeyHint"));
+            Set(root, "m_PlayerInventoryHint", hint);
+            return root;
+        }
+
+        // A slot of the bag: the item's icon and its count.
+        static PlayerInventorySlotUI Slot()
+        {
+            GameObject go = EngineLoop.NewPrefab("InventorySlot");
+            go.AddComponent<RectTransform>();
+            var slot = go.AddComponent<PlayerInventorySlotUI>();
+            Set(slot, "m_ItemCountText", MenuScenes.Label(go.transform, "Count", "", true));
+            FillTree(go);
+            return slot;
+        }
+
+        // The effects on the player, an icon each.
+        static PlayerUIBehaviour Effects(Transform uiRoot) => Obj("EffectsRoot", uiRoot).AddComponent<EffectsRoot>();
+
+        // Notifications: items got, skills, thoughts and speech.
+        static PlayerUIBehaviour Notifications(Transform uiRoot) => Obj("PlayerNotifications", uiRoot).AddComponent<PlayerNotifications>();
+    }
+}
