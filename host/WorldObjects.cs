@@ -22,7 +22,7 @@ namespace Host
             s_Storage = storage;
             s_RespawnData = Resources.Load<RespawnData>("Data/RespawnData");
             RespawnData.Instance = s_RespawnData;
-            WorldPrefabs.AddToGroup(storage, "Items", WorldPrefabs.Item("Wood"), WorldPrefabs.Item("Stone"));
+            WorldPrefabs.AddToGroup(storage, "Items", WorldPrefabs.Item("Wood", ItemType.Resource), WorldPrefabs.Item("Stone", ItemType.Resource));
             WorldPrefabs.AddToGroup(storage, "Resources", TreePrefab(), RockPrefab());
             WorldPrefabs.AddToGroup(storage, "Creatures", SmokeGuy());
             WorldPrefabs.AddToGroup(storage, "Tiles", Region("Radiostation-1", TileType.Radiostation));
@@ -54,9 +54,6 @@ namespace Host
             Set(mainGenerator, "lights", new[] { AddTerminal<HubLight>(hub, "Light", new Vector3(0f, 3f, 0f)) });
             // The second station, a tile north of the start.
             Station(Template("HomeTutorial"), TransitStation.Homing, new Vector3(-10f, 0f, 0f));
-            // Each character shows on the maps as a player's icon.
-            foreach (NetIdentity character in WorldPrefabs.Group(storage, "Players"))
-                MapIcon(character.gameObject, MapObjectType.Player);
             foreach (string id in new[] { "Start-2", "HomeTutorial", "Hub-1", "Simple-1", "Radiostation-1" })
                 FinishTile(Template(id));
         }

@@ -1,7 +1,7 @@
 // The world's windows and the minimap: the map window (WindowType.Map) with its view, legend and marker placer, the
 // transit window of the stations, the hub reactor's window (BunkerActivator), and the minimap of the HUD. The map
 // views read the icon table (Data/MapIconStorage, its art blank). Each window is a prefab that WindowsRoot
-// instantiates on first use.
+// instantiates on first use (host/Windows.cs lists them); the minimap is a part of the HUD (host/PlayerHud.cs).
 using System.Collections.Generic;
 using BrandNewUI;
 using UnityEngine;
@@ -33,14 +33,6 @@ namespace Host
             }
         }
 
-        // The windows of the world by their types, for WindowsRoot's table.
-        public static Dictionary<WindowType, MovementableSimpleWindow> Windows() => new Dictionary<WindowType, MovementableSimpleWindow>
-        {
-            { WindowType.Map, MapWindow() },
-            { WindowType.TransitSystem, TransitWindow() },
-            { WindowType.BunkerActivator, BunkerActivatorWindow() },
-        };
-
         static GameObject Prefab(string name, params System.Type[] components)
         {
             GameObject go = EngineLoop.NewPrefab(name);
@@ -52,7 +44,7 @@ namespace Host
 
         // The world map: the tiles and icons laid out in world units (x, z) in the scroll's content, so that a right
         // click's local point there is a world position; the legend beside it.
-        static MovementableSimpleWindow MapWindow()
+        public static MovementableSimpleWindow MapWindow()
         {
             GameObject go = Prefab("MapWindow", typeof(MovementableSimpleWindow), typeof(MapWindow));
             GameObject map = Obj("Map", go.transform);
@@ -109,13 +101,16 @@ namespace Host
             Set(minimap, "m_RotateTilesRoot", rotate.transform);
             MapView(minimap, (RectTransform)Obj("Tiles", rotate.transform).transform);
             Set(minimap, "m_Scale", 1f);
+            GameObject mask = Obj("MinimapTileMask", go.transform);
+            Set(minimap, "m_MinimapTileMask", mask.AddComponent<MinimapTileMask>());
+            Set(mask.GetComponent<MinimapTileMask>(), "m_Background", mask.AddComponent<Image>());
             FillTree(go);
             return minimap;
         }
 
         // The transit window: a line a station (its name, and the state that the window writes under it) and the
         // button that calls the transit to the chosen one.
-        static MovementableSimpleWindow TransitWindow()
+        public static MovementableSimpleWindow TransitWindow()
         {
             GameObject go = Prefab("TransitSystemWindow", typeof(MovementableSimpleWindow), typeof(TransitSystemWindow));
             var window = go.GetComponent<TransitSystemWindow>();
@@ -141,7 +136,7 @@ namespace Host
 
         // The hub reactor's window, which the main generator opens: its state, the days left and the button that
         // turns the hub on.
-        static MovementableSimpleWindow BunkerActivatorWindow()
+        public static MovementableSimpleWindow BunkerActivatorWindow()
         {
             GameObject go = Prefab("BunkerActivatorWindow", typeof(MovementableSimpleWindow), typeof(CustomSelectableRoot), typeof(BunkerActivator));
             var window = go.GetComponent<BunkerActivator>();
