@@ -68,5 +68,26 @@ namespace Game.Tests
                         (start.transform.TransformPoint(o.localPosition) - t.transform.position).sqrMagnitude < 1f)));
             }
         }
+
+        // At 23:00 (the first day starts at 3:00) the night's cold comes: warmth falls by about its 0.2 a second beside the
+        // character's own cold (0.1).
+        [Fact]
+        public void NightColdLowersWarmth()
+        {
+            using (new TempHome())
+            {
+                Player player = EnterWorld();
+                DayNightControl clock = Object.FindObjectOfType<DayNightControl>();
+                while (!player.HasEffect("NightCold") && clock.DayCount == 1)
+                {
+                    Assert.True(clock.WorldTimeHour < 23 && clock.WorldTimeHour >= 3);
+                    Host.Program.Frames(30);
+                }
+                Assert.Equal(23, clock.WorldTimeHour);
+                float warm = player.GetStat(StatType.Warm).value;
+                Host.Program.Frames(10 * 60);
+                Assert.InRange(warm - player.GetStat(StatType.Warm).value, 2f, 3.5f);
+            }
+        }
     }
 }
