@@ -17,6 +17,7 @@ namespace Game.Tests
             Until(() => Object.FindObjectOfType<PlayerSelectionController>().HasSelectedPlayer());
             Do("dclick AcceptButton");
             Until(() => Player.Players.Count > 0 && Player.Players[0].isActiveAndEnabled);
+            Host.Program.Frames(Host.Program.SettleFrames);
             return Player.Players.Single();
         }
 
@@ -48,6 +49,30 @@ namespace Game.Tests
                 Assert.True(player.Control.IsGrounded);
                 Assert.Equal(start.y + 1f, player.transform.position.y, 3);
             }
+        }
+    
+        [Fact]
+        public void AnItemInReachIsUsableUnlessAWallStandsBetween()
+        {
+            using (new TempHome())
+            {
+                Player player = SpawnPlayer();
+                ItemUsable item = Item(player.transform.position + new Vector3(1.8f, 0f, 0f));
+                Assert.True(item.CanBeUsedBy(player));
+
+                var wall = new GameObject("Wall", typeof(BoxCollider)) { tag = "TheWall" };
+                wall.transform.position = player.transform.position + new Vector3(0.9f, 1f, 0f);
+                wall.GetComponent<BoxCollider>().size = new Vector3(0.2f, 3f, 3f);
+                Assert.False(item.CanBeUsedBy(player));
+            }
+        }
+
+        // An item lying in the world, usable by picking it up.
+        static ItemUsable Item(Vector3 position)
+        {
+            var go = new GameObject("Item", typeof(BoxCollider), typeof(ItemModel));
+            go.transform.position = position;
+            return go.AddComponent<ItemUsable>();
         }
     }
 }

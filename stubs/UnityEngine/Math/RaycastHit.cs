@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine's RaycastHit. The stand-in's physics queries find nothing, so a hit only
-// holds the values given to it.
+// Stand-in for the Unity engine's RaycastHit: what a physics query (Physics.cs) found.
 namespace UnityEngine
 {
     public struct RaycastHit
@@ -8,5 +7,6 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
+        public Transform transform => collider != null ? collider.transform : null;
     }
 }
