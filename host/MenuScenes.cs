@@ -92,7 +92,9 @@ namespace Host
             Set(menuUI, "m_Lobby", Screen(canvas.transform, "Lobby", "BrandNewUI.Lobby"));
             Set(menuUI, "m_QuickJoin", Screen(canvas.transform, "QuickJoin", "BrandNewUI.QuickJoin"));
 
-            Finish(eventSystem, sceneChanger, input, manager, canvas);
+            // The menu's sounds (clicks of the options' lines and arrows).
+            GameObject sound = Obj("BackgroundSound", null, "BackgroundSound");
+            Finish(eventSystem, sceneChanger, input, manager, sound, canvas);
         }
 
         internal static GameObject EventSystemObject()
@@ -228,10 +230,25 @@ namespace Host
         static void Options(Component screen, Transform t)
         {
             Label(t, "Title", "MainMenu:Menu:Options");
+            OptionsContent(screen, t);
+        }
+
+        // The tabs of the options (video, game, controls), their headers and Apply: the main menu's screen
+        // (OptionsMainMenu) and the pause menu's (OptionsPauseMenu) are built alike.
+        internal static void OptionsContent(Component screen, Transform t)
+        {
             Set(screen, "m_VideoButton", TabHeader(t, "VideoTabButton", "Options:Head:Video"));
             Set(screen, "m_GameButton", TabHeader(t, "GameTabButton", "Options:Head:Game"));
             Set(screen, "m_ControlsButton", TabHeader(t, "ControlsTabButton", "Options:Head:Controls"));
-            Set(screen, "m_VideoOptions", Tab(t, "VideoTab", "OptionsVideoTab"));
+            Component video = Tab(t, "VideoTab", "OptionsVideoTab");
+            Set(screen, "m_VideoOptions", video);
+            if (video != null)
+            {
+                GameObject prefab = EngineLoop.NewPrefab("MultichoiceOptionLine");
+                prefab.AddComponent<RectTransform>();
+                Set(video, "linePrefab", OptionLine(prefab.transform, null, "BrandNewUI.MultichoiceOptionLine"));
+                FillTree(prefab);
+            }
             Component game = Tab(t, "GameTab", "OptionsGameTab");
             Set(screen, "m_GameOptions", game);
             if (game != null)
@@ -241,7 +258,10 @@ namespace Host
                 Set(game, "languageLine", OptionLine(game.transform, "LanguageOption", "BrandNewUI.MultichoiceOptionLine"));
                 Set(game, "showOutlineLine", OptionLine(game.transform, "Outline", "BrandNewUI.MultichoiceOptionLine"));
             }
-            Set(screen, "m_ControlsOptions", Tab(t, "ControlsTab", "OptionsControlTab"));
+            Component controls = Tab(t, "ControlsTab", "OptionsControlTab");
+            Set(screen, "m_ControlsOptions", controls);
+            if (controls != null)
+                Set(controls, "m_RestoreDefaultButton", Button(controls.transform, "RestoreDefaultButton", "BrandNewUI.CustomSelectable", "Options:Controls:RestoreDefaults"));
             Set(screen, "m_ApplyButton", Button(t, "ApplyButton", "BrandNewUI.CustomSelectable", "Simple:Apply"));
         }
 
@@ -267,12 +287,30 @@ namespace Host
             Set(screen, "m_JoinGameButton", Button(t, "JoinGameButton", "BrandNewUI.OutlineSelectable", "MainMenu:Multiplayer:Join"));
         }
 
-        // A line of the options: the option writes its name and value into the line's texts.
+        // A line of the options: the option writes its name and value into the line's texts; its arrows step the
+        // value (a percent line also has its slider, 0 to 100 in whole steps). With no parent name, the line is
+        // the given object (a prefab).
         static Component OptionLine(Transform parent, string name, string type)
         {
-            GameObject go = Obj(name, parent, type);
-            Component line = Get(go, type);
+            GameObject go = name == null ? parent.gameObject : Obj(name, parent);
+            Component line = Add(go, type);
             Set(line, "nameText", Label(go.transform, "Name", "", true));
+            bool percent = type == "BrandNewUI.PercentOptionLine";
+            Component left = ClickCall.Make(go.transform, "LeftArrow", "<", line, "PreviousOption");
+            Set(line, percent ? "text" : "optionText", Label(go.transform, "Value", "", true));
+            Component right = ClickCall.Make(go.transform, "RightArrow", ">", line, "NextOption");
+            if (percent)
+            {
+                Slider slider = Obj("Slider", go.transform).AddComponent<Slider>();
+                slider.maxValue = 100f;
+                slider.wholeNumbers = true;
+                Set(line, "optionSlider", slider);
+            }
+            else
+            {
+                Set(line, "leftButton", left.gameObject.AddComponent<Image>());
+                Set(line, "rightButton", right.gameObject.AddComponent<Image>());
+            }
             return line;
         }
 

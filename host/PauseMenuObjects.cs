@@ -1,6 +1,6 @@
 // The pause menu of the world scene (BrandNewUI.PauseMenu, a child of the player's UI root): its title, buttons and
-// the confirm dialog that Save and exit asks through. Its other parts (player list, server preferences, options) are
-// filled by SceneBuilder.Fill.
+// the confirm dialog that Save and exit asks through, and the options (built as the main menu's). Its other parts
+// (player list, server preferences) are filled by SceneBuilder.Fill.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -42,6 +42,13 @@ namespace Host
             GameObject players = Obj("PlayerListRoot", go.transform);
             Set(menu, "m_PlayerListRoot", players);
             Set(menu, "m_PlayerLineRoot", Obj("PlayerLineRoot", players.transform).GetComponent<RectTransform>());
+            // The options, built as the main menu's; their content hides while the confirm dialog asks.
+            GameObject options = Obj("Options", go.transform, "BrandNewUI.OptionsPauseMenu");
+            var optionsMenu = options.GetComponent<OptionsPauseMenu>();
+            GameObject content = Obj("MainContent", options.transform);
+            Set(optionsMenu, "m_MainContent", content);
+            MenuScenes.OptionsContent(optionsMenu, content.transform);
+            Set(menu, "m_Options", optionsMenu);
             Fill(menu);
             foreach (string window in new[] { "ServerPrefs", "Options", "PlayerLineButtonsRoot" })
                 go.transform.Find(window).gameObject.SetActive(false);

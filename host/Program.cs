@@ -17,7 +17,7 @@ namespace Host
         const int StartFrames = 240;
 
         const string Help =
-            "commands: show | click <object> | dclick <object> | type <text> | key <KeyCode> | frames <n> | help\n" +
+            "commands: show | click <object>[#n] | dclick <object>[#n] | type <text> | key <KeyCode> | frames <n> | help\n" +
             "  the menu's buttons submit on a double click (dclick); a single click selects";
 
         public static int Main(string[] args)
@@ -104,11 +104,16 @@ namespace Host
             return false;
         }
 
-        // A left click (or a double click) on the active object of that name, as the engine's input module sends it.
+        // A left click (or a double click) on the active object of that name, as the engine's input module sends it;
+        // "name#n" is the n-th active object of that name (from 1).
         public static bool Click(string name, int clicks)
         {
+            int hash = name.LastIndexOf('#');
+            int nth = hash > 0 && int.TryParse(name.Substring(hash + 1), out int n) ? n : 1;
+            if (hash > 0)
+                name = name.Substring(0, hash);
             GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-                .FirstOrDefault(go => go.name == name);
+                .Where(go => go.name == name).Skip(nth - 1).FirstOrDefault();
             if (target == null)
                 return Fail("no active object " + name);
             var data = new PointerEventData(EventSystem.current) { pointerId = -1, button = PointerEventData.InputButton.Left };

@@ -181,8 +181,22 @@ namespace Host
             if (prefab)
                 go.AddComponent<RectTransform>();
             Component c = go.GetComponent(type) ?? go.AddComponent(type);
+            if (type.FullName == "BrandNewUI.KeyHint")
+                KeyHint(c, fieldName);
             Fill(c, c, depth + 1);
             return c;
+        }
+
+        // A key hint of a screen shows its action's key and a text: a back hint (m_BackHint) the Back action and
+        // "Back", another the Accept action and "Accept"; a hint named for the pad (m_PadStartHint) shows on a gamepad only.
+        static void KeyHint(Component hint, string fieldName)
+        {
+            bool back = fieldName.Contains("Back");
+            Type action = GameType("BrandNewUI.InputAction");
+            Set(hint, "m_Action", Enum.Parse(action, back ? "Back" : "Accept"));
+            Set(hint, "m_Hint", back ? "Simple:Back" : "Simple:Accept");
+            if (fieldName.Contains("Pad"))
+                Set(hint, "m_ShowingType", Enum.Parse(FindField(hint.GetType(), "m_ShowingType").FieldType, "OnlyGamePad"));
         }
 
         // "m_StartButton" names its object "StartButton".
