@@ -288,7 +288,7 @@ namespace Host
         }
 
         // A line of the options: the option writes its name and value into the line's texts; its arrows step the
-        // value (a percent line also has its slider, 0 to 100). With no parent name, the line is
+        // value (a percent line also has its slider, 0 to 100 in whole steps). With no parent name, the line is
         // the given object (a prefab).
         static Component OptionLine(Transform parent, string name, string type)
         {
@@ -303,6 +303,7 @@ namespace Host
             {
                 Slider slider = Obj("Slider", go.transform).AddComponent<Slider>();
                 slider.maxValue = 100f;
+                slider.wholeNumbers = true;
                 Set(line, "optionSlider", slider);
             }
             else

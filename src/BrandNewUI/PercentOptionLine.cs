@@ -43,7 +43,7 @@ namespace BrandNewUI
             var val = Option.Selected * 100f;
             optionSlider.value = val;
             // Truncated, not rounded: 0.999 shows as "99%".
-            text.text = ((int)val) + "%";
+            text.text = ((int)(Option.Selected * 100f)) + "%";
         }
 
         void OnDestroy()
