@@ -56,11 +56,13 @@ namespace Host
             Finish(EventSystemObject(), InputObject(), credits);
         }
 
-        // The splash: MainLogoChanger loads the audio assets and then the main menu.
+        // The splash: MainLogoChanger loads the audio assets and then the main menu; SteamManager starts Steam and lives on.
         static void BuildSplash()
         {
             ClearShared();
-            Finish(Obj("Splash", null, "MainLogoChanger"));
+            GameObject steam = Obj("SteamManager", null);
+            steam.AddComponent<SteamManager>();
+            Finish(Obj("Splash", null, "MainLogoChanger"), steam);
         }
 
         static void BuildMainMenu()

@@ -1,8 +1,12 @@
 // The start: plays the engine's part. It sets the static assets, registers the scenes, loads the first one and runs
 // frames until the game quits. Standard input is the keyboard and mouse (one command a line), standard output the
-// screen (the texts of the active UI, on "show"); the game's log goes to standard error.
+// screen (the texts of the active UI, on "show"); the game's log goes to standard error. While no input waits, the
+// game runs in real time, as a game does.
 using System;
+using System.Collections.Concurrent;
+using Stopwatch = System.Diagnostics.Stopwatch;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -17,7 +21,7 @@ namespace Host
         const int StartFrames = 240;
 
         const string Help =
-            "commands: show | click <object> | dclick <object> | type <text> | key <KeyCode> | frames <n> | help\n" +
+            "commands: show | click <object> | dclick <object> | type <text> | key <KeyCode> | frames <n> | wait <seconds> | help\n" +
             "  the menu's buttons submit on a double click (dclick); a single click selects";
 
         public static int Main(string[] args)
@@ -25,10 +29,18 @@ namespace Host
             Debug.unityLogger.logHandler = new ErrorLog();
             Start();
             Show();
-            string line;
-            while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
+            var input = new BlockingCollection<string>();
+            new Thread(() =>
             {
-                if (Command(line.Trim()))
+                for (string read; (read = Console.ReadLine()) != null;)
+                    input.Add(read);
+                input.CompleteAdding();
+            }) { IsBackground = true }.Start();
+            while (!EngineLoop.QuitRequested && !input.IsCompleted)
+            {
+                if (!input.TryTake(out string line))
+                    RealTimeFrame();
+                else if (Command(line.Trim()))
                     Frames(SettleFrames);
             }
             EngineLoop.Shutdown();
@@ -61,6 +73,18 @@ namespace Host
             }
         }
 
+        static readonly Stopwatch s_FrameClock = Stopwatch.StartNew();
+
+        // Runs one frame and waits out the rest of its time on the real clock.
+        static void RealTimeFrame()
+        {
+            Frames(1);
+            int rest = (int)(FrameTime * 1000 - s_FrameClock.ElapsedMilliseconds);
+            if (rest > 0)
+                Thread.Sleep(rest);
+            s_FrameClock.Restart();
+        }
+
         // Runs one line of input; true when frames should follow.
         public static bool Command(string line)
         {
@@ -89,6 +113,12 @@ namespace Host
                     if (!int.TryParse(rest, out int n))
                         return Fail("frames takes a number");
                     Frames(n);
+                    return false;
+                case "wait":
+                    if (!float.TryParse(rest, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float seconds))
+                        return Fail("wait takes a number of seconds");
+                    for (var clock = Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < seconds && !EngineLoop.QuitRequested;)
+                        RealTimeFrame();
                     return false;
                 default:
                     if (verb != "help")

@@ -6,20 +6,35 @@ namespace Steamworks
         private static bool s_Initialized;
 
         // The stand-in's client is always there, so the start succeeds.
+        // The users of the process become known on the machine (SteamStandInShared).
         public static bool Init()
         {
+            if (!s_Initialized)
+                SteamStandInShared.Start();
             s_Initialized = true;
             return true;
         }
 
-        public static void RunCallbacks()
+        internal static bool IsInitialized
         {
-            if (s_Initialized)
-                SteamCallbacks.Run();
+            get { return s_Initialized; }
         }
 
+        // Delivers what changed in the users' lobbies, the packets from other processes and what was posted.
+        public static void RunCallbacks()
+        {
+            if (!s_Initialized)
+                return;
+            SteamMatchmaking.PostChanges();
+            SteamNetworking.TakeReceived();
+            SteamCallbacks.Run();
+        }
+
+        // The users leave their lobbies and are no longer known on the machine.
         public static void Shutdown()
         {
+            if (s_Initialized)
+                SteamStandInShared.Stop();
             s_Initialized = false;
             SteamCallbacks.Clear();
         }

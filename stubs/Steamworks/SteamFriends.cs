@@ -1,5 +1,7 @@
-// Stand-in for Steamworks.NET: SteamFriends (persona names of the users of this process; no friends; no overlay).
+// Stand-in for Steamworks.NET: SteamFriends (persona names; the friends of a user are the other users up on this
+// machine, SteamStandInShared; no overlay).
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Steamworks
 {
@@ -14,29 +16,33 @@ namespace Steamworks
         public static string GetFriendPersonaName(CSteamID steamIDFriend)
         {
             SteamStandInUser user = SteamStandIn.Find(steamIDFriend);
-            return user != null ? user.Name : "";
+            if (user != null)
+                return user.Name;
+            SteamStandInUserRecord record = SteamStandInShared.FindUser(steamIDFriend.m_SteamID);
+            return record != null ? record.Name : "";
         }
 
-        // The stand-in's users have no friends.
         public static int GetFriendCount(EFriendFlags iFriendFlags)
         {
-            return 0;
+            return Friends().Count;
         }
 
         public static CSteamID GetFriendByIndex(int iFriend, EFriendFlags iFriendFlags)
         {
-            return CSteamID.Nil;
+            List<CSteamID> friends = Friends();
+            return iFriend >= 0 && iFriend < friends.Count ? friends[iFriend] : CSteamID.Nil;
         }
 
+        // A friend plays this game while it is in a lobby of it.
         public static bool GetFriendGamePlayed(CSteamID steamIDFriend, out FriendGameInfo_t pFriendGameInfo)
         {
-            pFriendGameInfo = default(FriendGameInfo_t);
-            return false;
+            pFriendGameInfo = new FriendGameInfo_t { m_steamIDLobby = SteamMatchmaking.LobbyOf(steamIDFriend.m_SteamID) };
+            return pFriendGameInfo.m_steamIDLobby.IsValid();
         }
 
         public static EFriendRelationship GetFriendRelationship(CSteamID steamIDFriend)
         {
-            return EFriendRelationship.k_EFriendRelationshipNone;
+            return Friends().Contains(steamIDFriend) ? EFriendRelationship.k_EFriendRelationshipFriend : EFriendRelationship.k_EFriendRelationshipNone;
         }
 
         // The Steam overlay is not there: these do nothing.
@@ -52,6 +58,15 @@ namespace Steamworks
         {
             SteamStandIn.Active.RichPresence[pchKey] = pchValue;
             return true;
+        }
+
+        // The other users that are up on this machine, when logged on to Steam.
+        private static List<CSteamID> Friends()
+        {
+            if (!SteamStandIn.LoggedOn || !SteamAPI.IsInitialized)
+                return new List<CSteamID>();
+            CSteamID self = SteamStandIn.Active.Id;
+            return SteamStandInShared.AllUsers().Select(user => new CSteamID(user.Id)).Where(id => id != self).OrderBy(id => id.m_SteamID).ToList();
         }
     }
 

@@ -1,5 +1,7 @@
-// Stand-in for Steamworks.NET: SteamMatchmaking (the lobbies of the users of this process: data, members, chat,
-// lobby lists and the game server). Steam's lobby servers are needed, so without logon the calls fail as offline.
+// Stand-in for Steamworks.NET: SteamMatchmaking (lobbies with their data, members and chat, lobby lists and the game
+// server), shared by the users of this machine through SteamStandInShared. Steam's lobby servers are needed, so
+// without logon the calls fail as offline. Each user of this process keeps the last state it saw of each lobby it is
+// in; SteamAPI.RunCallbacks compares it with the lobby's state and posts what changed (members, data, chat, game).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,57 +15,65 @@ namespace Steamworks
         private const uint ChatAccount = 8;
         private const uint LobbyInstanceFlags = 0x40000 | 0x20000;
 
-        private static readonly Dictionary<ulong, SteamStandInLobby> s_Lobbies = new Dictionary<ulong, SteamStandInLobby>();
-        private static uint s_LastLobby;
-
         public static SteamAPICall_t CreateLobby(ELobbyType eLobbyType, int cMaxMembers)
         {
             if (!SteamStandIn.LoggedOn)
                 return SteamCallbacks.PostResult(new LobbyCreated_t { m_eResult = EResult.k_EResultNoConnection });
-            SteamStandInLobby lobby = new SteamStandInLobby(CSteamID.Make(1, ChatAccount, LobbyInstanceFlags, ++s_LastLobby), eLobbyType, cMaxMembers);
-            s_Lobbies.Add(lobby.Id.m_SteamID, lobby);
-            SteamAPICall_t call = SteamCallbacks.PostResult(new LobbyCreated_t { m_eResult = EResult.k_EResultOK, m_ulSteamIDLobby = lobby.Id.m_SteamID });
-            Enter(lobby);
+            SteamStandInUser user = SteamStandIn.Active;
+            SteamStandInLobby lobby = SteamStandInShared.Create(account => new SteamStandInLobby {
+                Id = CSteamID.Make(1, ChatAccount, LobbyInstanceFlags, account).m_SteamID, Type = eLobbyType,
+                MaxMembers = cMaxMembers, Owner = user.Id.m_SteamID, Members = { user.Id.m_SteamID }
+            });
+            SteamAPICall_t call = SteamCallbacks.PostResult(new LobbyCreated_t { m_eResult = EResult.k_EResultOK, m_ulSteamIDLobby = lobby.Id });
+            Entered(user, lobby);
             return call;
         }
 
         public static SteamAPICall_t JoinLobby(CSteamID steamIDLobby)
         {
-            SteamStandInLobby lobby = Find(steamIDLobby);
-            EChatRoomEnterResponse response = EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess;
-            if (!SteamStandIn.LoggedOn)
-                response = EChatRoomEnterResponse.k_EChatRoomEnterResponseError;
-            else if (lobby == null)
+            SteamStandInUser user = SteamStandIn.Active;
+            EChatRoomEnterResponse response = EChatRoomEnterResponse.k_EChatRoomEnterResponseError;
+            SteamStandInLobby lobby = null;
+            if (SteamStandIn.LoggedOn)
+            {
                 response = EChatRoomEnterResponse.k_EChatRoomEnterResponseDoesntExist;
-            else if (!lobby.Members.Contains(SteamStandIn.Active) && lobby.Members.Count >= lobby.MaxMembers)
-                response = EChatRoomEnterResponse.k_EChatRoomEnterResponseFull;
-
+                lobby = SteamStandInShared.Change(steamIDLobby.m_SteamID, x =>
+                {
+                    if (x.Members.Contains(user.Id.m_SteamID))
+                        response = EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess;
+                    else if (x.Members.Count >= x.MaxMembers)
+                        response = EChatRoomEnterResponse.k_EChatRoomEnterResponseFull;
+                    else
+                    {
+                        x.Members.Add(user.Id.m_SteamID);
+                        response = EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess;
+                        return true;
+                    }
+                    return false;
+                });
+            }
             if (response == EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess)
-                Enter(lobby);
+                Entered(user, lobby);
             else
-                SteamCallbacks.Post(SteamStandIn.Active, EnterAnswer(steamIDLobby, response));
+                SteamCallbacks.Post(user, EnterAnswer(steamIDLobby, response));
             return SteamCallbacks.PostResult(EnterAnswer(steamIDLobby, response));
         }
 
+        // Steam hands the lobby to another member when its owner leaves; the last one out ends it.
         public static void LeaveLobby(CSteamID steamIDLobby)
         {
-            SteamStandInLobby lobby = Find(steamIDLobby);
             SteamStandInUser user = SteamStandIn.Active;
-            if (lobby == null || !lobby.Members.Remove(user))
+            if (!user.Lobbies.Remove(steamIDLobby.m_SteamID))
                 return;
-            lobby.MemberData.Remove(user.Id.m_SteamID);
-            if (lobby.Members.Count == 0)
+            ulong id = user.Id.m_SteamID;
+            SteamStandInShared.Change(steamIDLobby.m_SteamID, lobby =>
             {
-                s_Lobbies.Remove(lobby.Id.m_SteamID);
-                return;
-            }
-            // Steam hands the lobby to another member when its owner leaves.
-            if (lobby.Owner == user)
-                lobby.Owner = lobby.Members[0];
-            PostToMembers(lobby, new LobbyChatUpdate_t {
-                m_ulSteamIDLobby = lobby.Id.m_SteamID,
-                m_ulSteamIDUserChanged = user.Id.m_SteamID,
-                m_rgfChatMemberStateChange = (uint)EChatMemberStateChange.k_EChatMemberStateChangeLeft
+                if (!lobby.Members.Remove(id))
+                    return false;
+                lobby.MemberData.Remove(id);
+                if (lobby.Owner == id && lobby.Members.Count > 0)
+                    lobby.Owner = lobby.Members[0];
+                return true;
             });
         }
 
@@ -73,18 +83,16 @@ namespace Steamworks
             return lobby != null ? ValueOf(lobby.Data, pchKey) : "";
         }
 
-        // Only the owner sets the lobby's data; the members hear of a change.
+        // Only the owner sets the lobby's data.
         public static bool SetLobbyData(CSteamID steamIDLobby, string pchKey, string pchValue)
         {
-            SteamStandInLobby lobby = OwnedLobby(steamIDLobby);
-            if (lobby == null)
-                return false;
-            if (ValueOf(lobby.Data, pchKey) != pchValue)
+            return ChangeOwned(steamIDLobby, lobby =>
             {
+                if (ValueOf(lobby.Data, pchKey) == pchValue)
+                    return false;
                 lobby.Data[pchKey] = pchValue;
-                PostToMembers(lobby, DataUpdate(lobby.Id, lobby.Id, true));
-            }
-            return true;
+                return true;
+            });
         }
 
         public static string GetLobbyMemberData(CSteamID steamIDLobby, CSteamID steamIDUser, string pchKey)
@@ -97,18 +105,19 @@ namespace Steamworks
         // Sets the active user's own data in a lobby that it is a member of.
         public static void SetLobbyMemberData(CSteamID steamIDLobby, string pchKey, string pchValue)
         {
-            SteamStandInLobby lobby = Find(steamIDLobby);
-            SteamStandInUser user = SteamStandIn.Active;
-            if (lobby == null || !lobby.Members.Contains(user))
-                return;
-            Dictionary<string, string> data;
-            if (!lobby.MemberData.TryGetValue(user.Id.m_SteamID, out data))
-                lobby.MemberData.Add(user.Id.m_SteamID, data = new Dictionary<string, string>());
-            if (ValueOf(data, pchKey) != pchValue)
+            ulong user = SteamStandIn.Active.Id.m_SteamID;
+            SteamStandInShared.Change(steamIDLobby.m_SteamID, lobby =>
             {
+                Dictionary<string, string> data;
+                if (!lobby.Members.Contains(user))
+                    return false;
+                if (!lobby.MemberData.TryGetValue(user, out data))
+                    lobby.MemberData.Add(user, data = new Dictionary<string, string>());
+                if (ValueOf(data, pchKey) == pchValue)
+                    return false;
                 data[pchKey] = pchValue;
-                PostToMembers(lobby, DataUpdate(lobby.Id, user.Id, true));
-            }
+                return true;
+            });
         }
 
         public static int GetNumLobbyMembers(CSteamID steamIDLobby)
@@ -120,36 +129,39 @@ namespace Steamworks
         public static CSteamID GetLobbyMemberByIndex(CSteamID steamIDLobby, int iMember)
         {
             SteamStandInLobby lobby = Find(steamIDLobby);
-            return lobby != null && iMember >= 0 && iMember < lobby.Members.Count ? lobby.Members[iMember].Id : CSteamID.Nil;
+            return lobby != null && iMember >= 0 && iMember < lobby.Members.Count ? new CSteamID(lobby.Members[iMember]) : CSteamID.Nil;
         }
 
         public static CSteamID GetLobbyOwner(CSteamID steamIDLobby)
         {
             SteamStandInLobby lobby = Find(steamIDLobby);
-            return lobby != null ? lobby.Owner.Id : CSteamID.Nil;
+            return lobby != null ? new CSteamID(lobby.Owner) : CSteamID.Nil;
         }
 
         public static bool SetLobbyType(CSteamID steamIDLobby, ELobbyType eLobbyType)
         {
-            SteamStandInLobby lobby = OwnedLobby(steamIDLobby);
-            if (lobby == null)
-                return false;
-            lobby.Type = eLobbyType;
-            return true;
+            return ChangeOwned(steamIDLobby, lobby =>
+            {
+                lobby.Type = eLobbyType;
+                return true;
+            });
         }
 
         // Every member, the sender too, gets the message as LobbyChatMsg_t.
         public static bool SendLobbyChatMsg(CSteamID steamIDLobby, byte[] pvMsgBody, int cubMsgBody)
         {
-            SteamStandInLobby lobby = Find(steamIDLobby);
-            SteamStandInUser user = SteamStandIn.Active;
-            if (lobby == null || !lobby.Members.Contains(user) || cubMsgBody < 0 || cubMsgBody > MaxChatMessage || cubMsgBody > pvMsgBody.Length)
+            ulong user = SteamStandIn.Active.Id.m_SteamID;
+            if (cubMsgBody < 0 || cubMsgBody > MaxChatMessage || cubMsgBody > pvMsgBody.Length)
                 return false;
-            byte[] body = new byte[cubMsgBody];
-            Array.Copy(pvMsgBody, body, cubMsgBody);
-            lobby.Chat.Add(new SteamStandInChatEntry { Sender = user.Id, Body = body });
-            PostToMembers(lobby, new LobbyChatMsg_t { m_ulSteamIDLobby = lobby.Id.m_SteamID, m_iChatID = (uint)(lobby.Chat.Count - 1) });
-            return true;
+            bool sent = false;
+            SteamStandInShared.Change(steamIDLobby.m_SteamID, lobby =>
+            {
+                sent = lobby.Members.Contains(user);
+                if (sent)
+                    lobby.Chat.Add(new SteamStandInChatEntry { Sender = user, Body = pvMsgBody.Take(cubMsgBody).ToArray() });
+                return sent;
+            });
+            return sent;
         }
 
         // Copies the message into pvData (as much as fits) and gives the number of bytes copied.
@@ -161,7 +173,7 @@ namespace Steamworks
             if (lobby == null || iChatID < 0 || iChatID >= lobby.Chat.Count)
                 return 0;
             SteamStandInChatEntry entry = lobby.Chat[iChatID];
-            pSteamIDUser = entry.Sender;
+            pSteamIDUser = new CSteamID(entry.Sender);
             peChatEntryType = EChatEntryType.k_EChatEntryTypeChatMsg;
             int count = Math.Min(entry.Body.Length, Math.Min(cubData, pvData.Length));
             Array.Copy(entry.Body, pvData, count);
@@ -174,7 +186,7 @@ namespace Steamworks
             SteamStandIn.Active.LobbyListFilters.Add(new KeyValuePair<string, string>(pchKeyToMatch, pchValueToMatch));
         }
 
-        // The users of this process are all on this machine: every lobby is near enough.
+        // The users are all on this machine: every lobby is near enough.
         public static void AddRequestLobbyListDistanceFilter(ELobbyDistanceFilter eLobbyDistanceFilter)
         {
         }
@@ -186,10 +198,10 @@ namespace Steamworks
             user.LobbyList.Clear();
             if (SteamStandIn.LoggedOn)
             {
-                user.LobbyList.AddRange(s_Lobbies.Values
+                user.LobbyList.AddRange(SteamStandInShared.AllLobbies()
                     .Where(lobby => lobby.Type == ELobbyType.k_ELobbyTypePublic
                                     && user.LobbyListFilters.All(filter => ValueOf(lobby.Data, filter.Key) == filter.Value))
-                    .Select(lobby => lobby.Id));
+                    .Select(lobby => new CSteamID(lobby.Id)));
             }
             user.LobbyListFilters.Clear();
             return SteamCallbacks.PostResult(new LobbyMatchList_t { m_nLobbiesMatching = (uint)user.LobbyList.Count });
@@ -206,20 +218,21 @@ namespace Steamworks
         {
             if (!SteamStandIn.LoggedOn || !steamIDLobby.IsValid())
                 return false;
-            SteamCallbacks.Post(SteamStandIn.Active, DataUpdate(steamIDLobby, steamIDLobby, Find(steamIDLobby) != null));
+            SteamCallbacks.Post(SteamStandIn.Active, DataUpdate(steamIDLobby.m_SteamID, steamIDLobby.m_SteamID, Find(steamIDLobby) != null));
             return true;
         }
 
         public static void SetLobbyGameServer(CSteamID steamIDLobby, uint unGameServerIP, ushort unGameServerPort, CSteamID steamIDGameServer)
         {
-            SteamStandInLobby lobby = OwnedLobby(steamIDLobby);
-            if (lobby == null)
-                return;
-            lobby.GameServerSet = true;
-            lobby.GameServerIP = unGameServerIP;
-            lobby.GameServerPort = unGameServerPort;
-            lobby.GameServer = steamIDGameServer;
-            PostToMembers(lobby, new LobbyGameCreated_t { m_ulSteamIDGameServer = steamIDGameServer.m_SteamID });
+            ChangeOwned(steamIDLobby, lobby =>
+            {
+                lobby.GameServerSet = true;
+                lobby.GameServerIP = unGameServerIP;
+                lobby.GameServerPort = unGameServerPort;
+                lobby.GameServer = steamIDGameServer.m_SteamID;
+                lobby.GameServerCount++;
+                return true;
+            });
         }
 
         public static bool GetLobbyGameServer(CSteamID steamIDLobby, out uint punGameServerIP, out ushort punGameServerPort, out CSteamID psteamIDGameServer)
@@ -228,20 +241,62 @@ namespace Steamworks
             bool set = lobby != null && lobby.GameServerSet;
             punGameServerIP = set ? lobby.GameServerIP : 0;
             punGameServerPort = set ? lobby.GameServerPort : (ushort)0;
-            psteamIDGameServer = set ? lobby.GameServer : CSteamID.Nil;
+            psteamIDGameServer = set ? new CSteamID(lobby.GameServer) : CSteamID.Nil;
             return set;
+        }
+
+        // Posts to each user of this process what changed in its lobbies since it last looked.
+        internal static void PostChanges()
+        {
+            foreach (SteamStandInUser user in SteamStandIn.Users)
+                foreach (SteamStandInLobby seen in user.Lobbies.Values.ToList())
+                {
+                    SteamStandInLobby now = SteamStandInShared.FindLobby(seen.Id);
+                    if (now == null || !now.Members.Contains(user.Id.m_SteamID))
+                    {
+                        user.Lobbies.Remove(seen.Id);
+                        continue;
+                    }
+                    user.Lobbies[seen.Id] = now;
+                    foreach (ulong member in seen.Members.Except(now.Members))
+                        SteamCallbacks.Post(user, MemberChange(now.Id, member, EChatMemberStateChange.k_EChatMemberStateChangeLeft));
+                    foreach (ulong member in now.Members.Except(seen.Members))
+                        SteamCallbacks.Post(user, MemberChange(now.Id, member, EChatMemberStateChange.k_EChatMemberStateChangeEntered));
+                    if (!Same(seen.Data, now.Data))
+                        SteamCallbacks.Post(user, DataUpdate(now.Id, now.Id, true));
+                    foreach (ulong member in now.Members)
+                    {
+                        Dictionary<string, string> before, after;
+                        seen.MemberData.TryGetValue(member, out before);
+                        now.MemberData.TryGetValue(member, out after);
+                        if (!Same(before, after))
+                            SteamCallbacks.Post(user, DataUpdate(now.Id, member, true));
+                    }
+                    for (int i = seen.Chat.Count; i < now.Chat.Count; i++)
+                        SteamCallbacks.Post(user, new LobbyChatMsg_t { m_ulSteamIDLobby = now.Id, m_iChatID = (uint)i });
+                    if (now.GameServerCount != seen.GameServerCount)
+                        SteamCallbacks.Post(user, new LobbyGameCreated_t { m_ulSteamIDGameServer = now.GameServer });
+                }
+        }
+
+        // The lobby that a user (of any process) is in, or Nil.
+        internal static CSteamID LobbyOf(ulong user)
+        {
+            SteamStandInLobby lobby = SteamStandInShared.AllLobbies().FirstOrDefault(x => x.Members.Contains(user));
+            return lobby != null ? new CSteamID(lobby.Id) : CSteamID.Nil;
         }
 
         private static SteamStandInLobby Find(CSteamID steamIDLobby)
         {
-            SteamStandInLobby lobby;
-            return s_Lobbies.TryGetValue(steamIDLobby.m_SteamID, out lobby) ? lobby : null;
+            return SteamStandInShared.FindLobby(steamIDLobby.m_SteamID);
         }
 
-        private static SteamStandInLobby OwnedLobby(CSteamID steamIDLobby)
+        private static bool ChangeOwned(CSteamID steamIDLobby, Func<SteamStandInLobby, bool> change)
         {
-            SteamStandInLobby lobby = Find(steamIDLobby);
-            return lobby != null && lobby.Owner == SteamStandIn.Active ? lobby : null;
+            ulong user = SteamStandIn.Active.Id.m_SteamID;
+            bool owned = false;
+            SteamStandInShared.Change(steamIDLobby.m_SteamID, lobby => (owned = lobby.Owner == user) && change(lobby));
+            return owned;
         }
 
         private static string ValueOf(Dictionary<string, string> data, string key)
@@ -250,22 +305,18 @@ namespace Steamworks
             return data.TryGetValue(key, out value) ? value : "";
         }
 
-        // The active user enters the lobby (the first one owns it); the other members hear of it.
-        private static void Enter(SteamStandInLobby lobby)
+        private static bool Same(Dictionary<string, string> x, Dictionary<string, string> y)
         {
-            SteamStandInUser user = SteamStandIn.Active;
-            if (!lobby.Members.Contains(user))
-            {
-                PostToMembers(lobby, new LobbyChatUpdate_t {
-                    m_ulSteamIDLobby = lobby.Id.m_SteamID,
-                    m_ulSteamIDUserChanged = user.Id.m_SteamID,
-                    m_rgfChatMemberStateChange = (uint)EChatMemberStateChange.k_EChatMemberStateChangeEntered
-                });
-                lobby.Members.Add(user);
-                if (lobby.Owner == null)
-                    lobby.Owner = user;
-            }
-            SteamCallbacks.Post(user, EnterAnswer(lobby.Id, EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess));
+            x = x ?? new Dictionary<string, string>();
+            y = y ?? new Dictionary<string, string>();
+            return x.Count == y.Count && x.All(pair => ValueOf(y, pair.Key) == pair.Value && y.ContainsKey(pair.Key));
+        }
+
+        // The user is in the lobby: it sees it as it is now and hears of what changes from here on.
+        private static void Entered(SteamStandInUser user, SteamStandInLobby lobby)
+        {
+            user.Lobbies[lobby.Id] = lobby;
+            SteamCallbacks.Post(user, EnterAnswer(new CSteamID(lobby.Id), EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess));
         }
 
         private static LobbyEnter_t EnterAnswer(CSteamID steamIDLobby, EChatRoomEnterResponse response)
@@ -273,44 +324,39 @@ namespace Steamworks
             return new LobbyEnter_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID, m_EChatRoomEnterResponse = (uint)response };
         }
 
-        private static LobbyDataUpdate_t DataUpdate(CSteamID steamIDLobby, CSteamID member, bool success)
+        private static LobbyDataUpdate_t DataUpdate(ulong lobby, ulong member, bool success)
         {
-            return new LobbyDataUpdate_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID, m_ulSteamIDMember = member.m_SteamID, m_bSuccess = (byte)(success ? 1 : 0) };
+            return new LobbyDataUpdate_t { m_ulSteamIDLobby = lobby, m_ulSteamIDMember = member, m_bSuccess = (byte)(success ? 1 : 0) };
         }
 
-        private static void PostToMembers<T>(SteamStandInLobby lobby, T param)
+        private static LobbyChatUpdate_t MemberChange(ulong lobby, ulong member, EChatMemberStateChange change)
         {
-            foreach (SteamStandInUser member in lobby.Members)
-                SteamCallbacks.Post(member, param);
+            return new LobbyChatUpdate_t { m_ulSteamIDLobby = lobby, m_ulSteamIDUserChanged = member, m_rgfChatMemberStateChange = (uint)change };
         }
     }
 
+    // A lobby as Steam's servers keep it (the file of SteamStandInShared).
     internal class SteamStandInLobby
     {
-        public readonly CSteamID Id;
-        public readonly int MaxMembers;
+        public ulong Id;
+        public int MaxMembers;
         public ELobbyType Type;
-        public SteamStandInUser Owner;
-        public readonly List<SteamStandInUser> Members = new List<SteamStandInUser>();
-        public readonly Dictionary<string, string> Data = new Dictionary<string, string>();
-        public readonly Dictionary<ulong, Dictionary<string, string>> MemberData = new Dictionary<ulong, Dictionary<string, string>>();
-        public readonly List<SteamStandInChatEntry> Chat = new List<SteamStandInChatEntry>();
+        public ulong Owner;
+        public List<ulong> Members = new List<ulong>();
+        public Dictionary<string, string> Data = new Dictionary<string, string>();
+        public Dictionary<ulong, Dictionary<string, string>> MemberData = new Dictionary<ulong, Dictionary<string, string>>();
+        public List<SteamStandInChatEntry> Chat = new List<SteamStandInChatEntry>();
         public bool GameServerSet;
         public uint GameServerIP;
         public ushort GameServerPort;
-        public CSteamID GameServer;
-
-        public SteamStandInLobby(CSteamID id, ELobbyType type, int maxMembers)
-        {
-            Id = id;
-            Type = type;
-            MaxMembers = maxMembers;
-        }
+        public ulong GameServer;
+        // How many times the game server was set (each time the members hear of it).
+        public int GameServerCount;
     }
 
-    internal struct SteamStandInChatEntry
+    internal class SteamStandInChatEntry
     {
-        public CSteamID Sender;
+        public ulong Sender;
         public byte[] Body;
     }
 
@@ -319,5 +365,7 @@ namespace Steamworks
         // The string filters (key, value) for the next lobby list request, and the last list received.
         public readonly List<KeyValuePair<string, string>> LobbyListFilters = new List<KeyValuePair<string, string>>();
         public readonly List<CSteamID> LobbyList = new List<CSteamID>();
+        // The lobbies this user is in, as it last saw each.
+        public readonly Dictionary<ulong, SteamStandInLobby> Lobbies = new Dictionary<ulong, SteamStandInLobby>();
     }
 }

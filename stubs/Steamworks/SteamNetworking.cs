@@ -1,5 +1,6 @@
-// Stand-in for Steamworks.NET: SteamNetworking (P2P packets between the users of this process). A session with a
-// user that is not in this process, or without logon to Steam, fails as P2PSessionConnectFail_t.
+// Stand-in for Steamworks.NET: SteamNetworking (P2P packets between the users of this machine: straight to a user of
+// this process, over loopback UDP to one of another, SteamStandInShared). A session with a user that is not up on this
+// machine, or without logon to Steam, fails as P2PSessionConnectFail_t.
 using System;
 using System.Collections.Generic;
 
@@ -19,29 +20,47 @@ namespace Steamworks
             SteamStandInUser receiver = SteamStandIn.Find(steamIDRemote);
             // Sending to a user opens (and accepts) the session with it.
             bool newSession = sender.P2PAccepted.Add(steamIDRemote.m_SteamID);
-            if (!SteamStandIn.LoggedOn || receiver == null)
+            byte[] data = new byte[cubData];
+            Array.Copy(pubData, data, cubData);
+            SteamStandInPacket packet = new SteamStandInPacket { Sender = sender.Id, Channel = nChannel, Data = data };
+            if (!SteamStandIn.LoggedOn || (receiver == null && !SteamStandInShared.Send(steamIDRemote.m_SteamID, packet)))
             {
                 if (newSession)
                     SteamCallbacks.Post(sender, new P2PSessionConnectFail_t { m_steamIDRemote = steamIDRemote, m_eP2PSessionError = (byte)EP2PSessionError.k_EP2PSessionErrorTimeout });
                 return true;
             }
-            byte[] data = new byte[cubData];
-            Array.Copy(pubData, data, cubData);
-            SteamStandInPacket packet = new SteamStandInPacket { Sender = sender.Id, Channel = nChannel, Data = data };
-            if (receiver.P2PAccepted.Contains(sender.Id.m_SteamID))
+            if (receiver != null)
+                Deliver(receiver, packet);
+            return true;
+        }
+
+        // A packet reaches a user of this process: the user is asked once to accept the session; its packets wait till then.
+        internal static void Deliver(SteamStandInUser receiver, SteamStandInPacket packet)
+        {
+            if (receiver.P2PAccepted.Contains(packet.Sender.m_SteamID))
             {
                 receiver.P2PInbox.Add(packet);
-                return true;
+                return;
             }
-            // The receiver is asked once to accept the session; its packets wait till then.
-            if (!receiver.P2PWaiting.Exists(x => x.Sender == sender.Id))
-                SteamCallbacks.Post(receiver, new P2PSessionRequest_t { m_steamIDRemote = sender.Id });
+            if (!receiver.P2PWaiting.Exists(x => x.Sender == packet.Sender))
+                SteamCallbacks.Post(receiver, new P2PSessionRequest_t { m_steamIDRemote = packet.Sender });
             receiver.P2PWaiting.Add(packet);
-            return true;
+        }
+
+        // The packets from other processes reach their users.
+        internal static void TakeReceived()
+        {
+            foreach (KeyValuePair<ulong, SteamStandInPacket> received in SteamStandInShared.TakeReceived())
+            {
+                SteamStandInUser receiver = SteamStandIn.Find(new CSteamID(received.Key));
+                if (receiver != null)
+                    Deliver(receiver, received.Value);
+            }
         }
 
         public static bool IsP2PPacketAvailable(out uint pcubMsgSize, int nChannel = 0)
         {
+            TakeReceived();
             int index = SteamStandIn.Active.P2PInbox.FindIndex(x => x.Channel == nChannel);
             pcubMsgSize = index >= 0 ? (uint)SteamStandIn.Active.P2PInbox[index].Data.Length : 0;
             return index >= 0;

@@ -1,5 +1,6 @@
-// Stand-in for Steamworks.NET: the Steam client is not on this machine, so its state is kept in this process.
-// This class holds the stand-in's settings and the users of the process; the Steam API calls act for the active user.
+// Stand-in for Steamworks.NET: the Steam client is not on this machine. This class holds the stand-in's settings and
+// the users of this process; the Steam API calls act for the active user. What Steam's servers share between users
+// (who is on, lobbies) lives in a folder that the processes of this machine share (SteamStandInShared).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -9,11 +10,18 @@ namespace Steamworks
     public static class SteamStandIn
     {
         // Whether the users are logged on to Steam's servers (lobbies, lobby lists, P2P); off as on a machine
-        // without internet.
-        public static bool LoggedOn;
+        // without internet. STEAM_STANDIN_LOGGED_ON=1 turns it on.
+        public static bool LoggedOn = Environment.GetEnvironmentVariable("STEAM_STANDIN_LOGGED_ON") == "1";
 
-        // The local user's persona name; null takes the OS user name.
-        public static string PersonaName;
+        // The local user's persona name (STEAM_STANDIN_PERSONA); null takes the OS user name.
+        public static string PersonaName = Environment.GetEnvironmentVariable("STEAM_STANDIN_PERSONA");
+
+        // The local user's account number (STEAM_STANDIN_ACCOUNT); 0 takes a hash of its name.
+        public static uint Account = uint.TryParse(Environment.GetEnvironmentVariable("STEAM_STANDIN_ACCOUNT"), out uint account) ? account : 0;
+
+        // The folder that the processes of this machine share as Steam's servers (STEAM_STANDIN_DIR).
+        public static string Folder = Environment.GetEnvironmentVariable("STEAM_STANDIN_DIR")
+            ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "steam-standin");
 
         // The language of the Steam client's UI.
         public static string UILanguage = "english";
@@ -30,7 +38,10 @@ namespace Steamworks
         // Adds another user to this process (e.g. a client beside the host) and returns its id.
         public static CSteamID AddUser(string personaName)
         {
-            return CreateUser(personaName, personaName).Id;
+            SteamStandInUser user = CreateUser(personaName, personaName, 0);
+            if (SteamAPI.IsInitialized)
+                SteamStandInShared.Register(user);
+            return user.Id;
         }
 
         // The user that the Steam API calls act for; the local user unless a test switches to another one.
@@ -59,12 +70,23 @@ namespace Steamworks
             get { return s_Active ?? (s_Active = Local); }
         }
 
-        private static SteamStandInUser Local
+        // The users of this process.
+        internal static IEnumerable<SteamStandInUser> Users
         {
-            // The local user's id comes from the OS user name, so that it stays the same from one run to the next.
-            get { return s_Local ?? (s_Local = CreateUser(Environment.UserName, null)); }
+            get
+            {
+                _ = Local;
+                return s_Users.Values;
+            }
         }
 
+        private static SteamStandInUser Local
+        {
+            // The local user's id comes from the settings (or the OS user name), so that it stays the same from one run to the next.
+            get { return s_Local ?? (s_Local = CreateUser(PersonaName ?? Environment.UserName, null, Account)); }
+        }
+
+        // A user of this process, or null.
         internal static SteamStandInUser Find(CSteamID id)
         {
             _ = Local; // the local user exists before any id is looked up (ids of it may come from saves)
@@ -87,12 +109,15 @@ namespace Steamworks
             }
         }
 
-        private static SteamStandInUser CreateUser(string idSource, string name)
+        private static SteamStandInUser CreateUser(string idSource, string name, uint account)
         {
-            // FNV-1a hash of the name gives the account number; the next free one on a clash.
-            uint account = 2166136261;
-            foreach (byte b in Encoding.UTF8.GetBytes(idSource))
-                account = (account ^ b) * 16777619;
+            // Without a set account, the FNV-1a hash of the name gives the account number; the next free one on a clash.
+            if (account == 0)
+            {
+                account = 2166136261;
+                foreach (byte b in Encoding.UTF8.GetBytes(idSource))
+                    account = (account ^ b) * 16777619;
+            }
             CSteamID id;
             while (account == 0 || s_Users.ContainsKey((id = CSteamID.Make(PublicUniverse, IndividualAccount, DesktopInstance, account)).m_SteamID))
                 account++;
