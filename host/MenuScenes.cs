@@ -91,7 +91,7 @@ namespace Host
             Set(menuUI, "m_SaveSelectorMenu", Screen(canvas.transform, "SaveSelector", "BrandNewUI.SaveSelectorMenu", SaveSelector));
             Set(menuUI, "m_SaveBrowser", Screen(canvas.transform, "SaveBrowser", "BrandNewUI.SaveBrowser", SaveBrowser));
             Set(menuUI, "m_Loading", Screen(canvas.transform, "Loading", "BrandNewUI.Loading"));
-            Set(menuUI, "m_Lobby", Screen(canvas.transform, "Lobby", "BrandNewUI.Lobby"));
+            Set(menuUI, "m_Lobby", Screen(canvas.transform, "Lobby", "BrandNewUI.Lobby", SessionObjects.Lobby));
             Set(menuUI, "m_QuickJoin", Screen(canvas.transform, "QuickJoin", "BrandNewUI.QuickJoin"));
 
             Finish(eventSystem, sceneChanger, input, manager, canvas);
@@ -159,6 +159,7 @@ namespace Host
             Set(screen, "m_VersionButton", Get(versionButton, "BrandNewUI.CustomSelectable"));
             Set(screen, "m_VersionText", Label(versionButton.transform, "Version", "", true));
             GameObject news = Obj("News", t, "BrandNewUI.News");
+            SessionObjects.News(news);
             news.SetActive(false);
             Set(screen, "m_News", news.GetComponent<RectTransform>());
 
@@ -218,7 +219,7 @@ namespace Host
         }
 
         // An input field of the game (EditableSelectable) with its hint.
-        static Component TextInput(Transform parent, string name, string hint)
+        internal static Component TextInput(Transform parent, string name, string hint)
         {
             GameObject go = Obj(name, parent, "BrandNewUI.EditableSelectable");
             Component editable = Get(go, "BrandNewUI.EditableSelectable");
@@ -263,9 +264,9 @@ namespace Host
             Set(screen, "m_FindServerButton", TabHeader(t, "FindServerTabButton", "MainMenu:Multiplayer:FindServer"));
             Set(screen, "m_RecentServersButton", TabHeader(t, "RecentServersTabButton", "MainMenu:Multiplayer:RecentServers"));
             Set(screen, "m_JoinFriendsButton", TabHeader(t, "FriendsServersTabButton", "MainMenu:StartGame:FriendsServer"));
-            Set(screen, "m_FindServer", Tab(t, "FindServerTab", "BrandNewUI.FindServer"));
-            Set(screen, "m_RecentServers", Tab(t, "RecentServersTab", "BrandNewUI.RecentServers"));
-            Set(screen, "m_JoinFriends", Tab(t, "FriendsServersTab", "BrandNewUI.JoinFriends"));
+            Set(screen, "m_FindServer", Screen(t, "FindServerTab", "BrandNewUI.FindServer", SessionObjects.ServerTab));
+            Set(screen, "m_RecentServers", Screen(t, "RecentServersTab", "BrandNewUI.RecentServers", SessionObjects.ServerTab));
+            Set(screen, "m_JoinFriends", Screen(t, "FriendsServersTab", "BrandNewUI.JoinFriends", SessionObjects.ServerTab));
             Set(screen, "m_JoinGameButton", Button(t, "JoinGameButton", "BrandNewUI.OutlineSelectable", "MainMenu:Multiplayer:Join"));
         }
 

@@ -42,6 +42,7 @@ namespace Host
             GameObject players = Obj("PlayerListRoot", go.transform);
             Set(menu, "m_PlayerListRoot", players);
             Set(menu, "m_PlayerLineRoot", Obj("PlayerLineRoot", players.transform).GetComponent<RectTransform>());
+            SessionObjects.PauseMenuPlayers(menu, go.transform);
             Fill(menu);
             foreach (string window in new[] { "ServerPrefs", "Options", "PlayerLineButtonsRoot" })
                 go.transform.Find(window).gameObject.SetActive(false);
@@ -52,6 +53,7 @@ namespace Host
             if (childs == null)
                 Set(uiRoot, "m_Childs", childs = new List<PlayerUIBehaviour>());
             childs.Add(menu);
+            childs.Add(SessionObjects.ChatWindow(uiRoot.transform));
 
             // What the menu reaches through the root: the pointer's selector (its cursor cleared on open) and the
             // camera's blur (on while the menu is open).

@@ -22,7 +22,7 @@ namespace Host
 
         const string Help =
             "commands: show | click <object> | dclick <object> | type <text> | key <KeyCode> | frames <n> | wait <seconds> | help\n" +
-            "  the menu's buttons submit on a double click (dclick); a single click selects";
+            "  the menu's buttons submit on a double click (dclick); a single click selects; <object>#<n> is the n-th of that name";
 
         public static int Main(string[] args)
         {
@@ -134,11 +134,14 @@ namespace Host
             return false;
         }
 
-        // A left click (or a double click) on the active object of that name, as the engine's input module sends it.
+        // A left click (or a double click) on the active object of that name, as the engine's input module sends it;
+        // "<name>#<n>" is the n-th of the objects of that name (as a list's lines, in the order they were made).
         public static bool Click(string name, int clicks)
         {
+            string[] parts = name.Split('#');
+            int nth = parts.Length == 2 && int.TryParse(parts[1], out int n) && n > 0 ? n : 1;
             GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-                .FirstOrDefault(go => go.name == name);
+                .Where(go => go.name == (parts.Length == 2 ? parts[0] : name)).Skip(nth - 1).FirstOrDefault();
             if (target == null)
                 return Fail("no active object " + name);
             var data = new PointerEventData(EventSystem.current) { pointerId = -1, button = PointerEventData.InputButton.Left };
@@ -167,14 +170,16 @@ namespace Host
             return true;
         }
 
-        // The screen: the texts of the active UI in hierarchy order, each with the clickable object it belongs to.
+        // The screen: the texts of the active UI in hierarchy order, each with the clickable object it belongs to; an
+        // image shows as the name of its sprite (in brackets) when its sprite has one.
         public static void Show()
         {
             Console.WriteLine("----");
             foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects())
                 foreach (Component c in root.GetComponentsInChildren<Component>())
                 {
-                    string text = c is Text t ? t.text : c is InputField f ? "\"" + Shown(f) + "\"" : null;
+                    string text = c is Text t ? t.text : c is InputField f ? "\"" + Shown(f) + "\""
+                        : c is Image i && i.sprite != null && !string.IsNullOrEmpty(i.sprite.name) ? "(" + i.sprite.name + ")" : null;
                     if (string.IsNullOrEmpty(text))
                         continue;
                     GameObject clickable = Clickable(c.transform);

@@ -223,6 +223,7 @@ public class MainMenuManager : MonoBehaviour
     /// </summary>
     private void OnLobbyJoined(Action callback)
     {
+		m_SaveLoadManager.AddToRecentServers(Lobby.ID);
 		callback();
 		Lobby.CreateGameServerCallback(() => OnStartGame(Lobby.ClientConfig));
     }
