@@ -25,11 +25,11 @@ namespace Host
                 Tile("Start-2", TileType.Custom), Tile("HomeTutorial", TileType.Custom), Tile("Hub-1", TileType.Custom),
                 Tile("Simple-1", TileType.Simple));
             AddToGroup(storage, "Items", Item("EnergyBar"));
-            AddToGroup(storage, "Buildables");
             var players = new List<NetIdentity>();
             foreach (PlayerCharacter character in WorldScene.Characters)
                 players.Add(Character(character.ToString()));
             AddToGroup(storage, "Players", players.ToArray());
+            Buildables.Register(storage, (group, prefabs) => AddToGroup(storage, group, prefabs), players);
             PrefabStorage.instance = storage;
         }
 
@@ -112,14 +112,14 @@ namespace Host
             {
                 { StatType.Health, 100f }, { StatType.HealthMax, 100f }, { StatType.Stamina, 100f }, { StatType.StaminaMax, 100f },
                 { StatType.Warm, 100f }, { StatType.WarmMax, 100f }, { StatType.Satiety, 100f }, { StatType.SatietyMax, 100f },
-                { StatType.Slots, 8f },
+                { StatType.Slots, 8f }, { StatType.BuildCost, 100f }, { StatType.CraftCost, 100f }, { StatType.ItemDurability, 100f },
             };
             foreach (StatType type in Enum.GetValues(typeof(StatType)))
                 values.TryAdd(type, 0f);
             return Stats(values);
         }
 
-        static List<Stat> Stats(Dictionary<StatType, float> values)
+        internal static List<Stat> Stats(Dictionary<StatType, float> values)
         {
             var stats = new List<Stat>();
             foreach (var pair in values)

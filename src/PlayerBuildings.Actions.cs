@@ -339,7 +339,7 @@ public partial class PlayerBuildings {
             return false;
         }
 
-        if (Player.States.CurrentState != PlayerStateController.StateCode.Building)
+        if (Player.States.CurrentState != PlayerStateController.StateCode.Normal)
         {
             return false;
         }

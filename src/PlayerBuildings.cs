@@ -597,8 +597,9 @@ public partial class PlayerBuildings: NetBehaviour<PlayerBuildingsData>, IEnumer
     private byte[] CreateBuildableData(string id, KeyValueStorage.UID ownerUid, int level, Vector3 position, Quaternion rotation)
     {
         BuildingData buildingData;
-        // Burner buildings need the BurnerData subtype for their extra state.
-        if (id == "Campfire" || id == "Furnace")
+        // Burner buildings need the BurnerData subtype for their extra state; a campfire placed from its item is
+        // "CampfireActive".
+        if (id.StartsWith("Campfire") || id == "Furnace")
         {
             buildingData = new BurnerData
             {

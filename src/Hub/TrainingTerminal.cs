@@ -19,7 +19,7 @@ namespace Hub
 					LoopBubble("TrainingTerminal:Require");
 					return;
 				}
-				OpenWindowCmd openWindowCmd = default(OpenWindowCmd);
+				OpenWindowCmd openWindowCmd = new OpenWindowCmd();
 				openWindowCmd.WindowType = WindowType.TrainingTerminal;
 				openWindowCmd.WindowOwner = player.Buildings.ShelterInfo.UID;
 				player.Windows.SendCommand(openWindowCmd);

@@ -19,7 +19,7 @@ namespace Hub
 					LoopBubble("Workbench:Require");
 					return;
 				}
-				OpenWindowCmd openWindowCmd = default(OpenWindowCmd);
+				OpenWindowCmd openWindowCmd = new OpenWindowCmd();
 				openWindowCmd.WindowType = WindowType.Workbench;
 				openWindowCmd.WindowOwner = player.Buildings.WorkshopInfo.UID;
 				player.Windows.SendCommand(openWindowCmd);

@@ -1,0 +1,236 @@
+// The crafting part of the world as the designers' prefabs and assets would hold it: the buildings of the "Buildables"
+// group (with their costs per level, windows and storage), the campfire that its item places, the items that the
+// recipes, fires, garden and vaults name (group "Items"), the garden and the vaults that stand on the start tile, a
+// bag, and the data assets: the recipes in each character's CraftSystem, the garden's plants and the vaults' loot.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BrandNewUI;
+using CodeStage.AntiCheat.ObscuredTypes;
+using NetObjects;
+using UnityEngine;
+using static Host.SceneBuilder;
+
+namespace Host
+{
+    public static class Buildables
+    {
+        // The buildings of the build menu, with their window, storage slots and costs (wood, stone) by level.
+        static readonly (string Id, WindowType Window, int Slots, (int Wood, int Stone)[] Costs)[] s_Buildings =
+        {
+            ("Shelter", WindowType.Shelter, 6, new[] { (4, 0), (8, 4), (12, 8) }),
+            ("Workshop", WindowType.Workshop, 4, new[] { (3, 1), (6, 4), (10, 8) }),
+            ("Chest", WindowType.Chest, 6, new[] { (2, 0), (4, 2) }),
+            ("SimpleTrap", WindowType.None, 0, new[] { (2, 1) }),
+        };
+
+        // Items by id and type: the burners' fuel and the campfire kit, the recipe's resources and tool, the meat that
+        // roasts, the garden's seed (a quest item, lying by the garden) and vegetable, and the locked vault's key (in the
+        // open vault).
+        static readonly (string Id, ItemType Type, int Max)[] s_Items =
+        {
+            ("Wood", ItemType.Resource, 20), ("Stone", ItemType.Resource, 20), ("Campfire", ItemType.Buildable, 1),
+            ("StoneAxe", ItemType.Tool, 1), ("RawMeat", ItemType.Ingridient, 5), ("Meat", ItemType.Consumable, 5),
+            ("SeedCarrot", ItemType.Quest, 1), ("Carrot", ItemType.Consumable, 10), ("VaultKey", ItemType.Tool, 1),
+        };
+
+        public const string Vegetable = "Carrot";
+        const int Beds = 3;
+
+        // Adds the prefabs to the storage (items that another part already registered are left as they are), places
+        // the garden, the vaults and the bag on the start tile, and gives the characters their recipes.
+        public static void Register(PrefabStorage storage, Action<string, NetIdentity[]> addToGroup, IEnumerable<NetIdentity> characters)
+        {
+            var buildables = s_Buildings.Select(b => Building(b.Id, b.Id, b.Window, b.Slots, b.Costs)).ToList();
+            // The campfire is the building "CampfireActive" (as its item, "Campfire", places it: the item id and "Active");
+            // its own id is "Campfire", which the burner reads.
+            buildables.Add(Burner("CampfireActive", "Campfire"));
+            buildables.Add(Burner("Furnace", "Furnace"));
+            addToGroup("Buildables", buildables.ToArray());
+
+            var known = new HashSet<string>(ItemIds(storage));
+            addToGroup("Items", s_Items.Where(i => !known.Contains(i.Id)).Select(i => Item(i.Id, i.Type, i.Max)).ToArray());
+            addToGroup("Items", new[] { Bag() });
+            addToGroup("Objects", new[] { Garden(), Vault("Vault", false), Vault("LockedVault", true) });
+
+            var crafts = Resources.Load<CraftSystemData>("Data/CraftSystemData");
+            foreach (NetIdentity character in characters)
+                Set(character.GetComponent<CraftSystem>(), "m_Data", crafts);
+
+            TileTemplate start = PrefabsOf(storage, "Tiles").Select(p => p.GetComponent<TileTemplate>()).First(t => t.id == "Start-2");
+            start.objects ??= new List<ObjectTemplate>();
+            foreach (var (id, x, z) in new[] { ("Garden", -6f, 8f), ("SeedCarrot", -4f, 6f), ("Vault", 4f, 4f), ("LockedVault", 8f, 4f), ("Bag", 0f, 6f) })
+                start.objects.Add(new ObjectTemplate { id = id, localPosition = new Vector3(x, 0f, z), localEulerAngles = Vector3.zero });
+        }
+
+        static IEnumerable<string> ItemIds(PrefabStorage storage) => PrefabsOf(storage, "Items").Select(p => p.name);
+
+        // The prefabs of a group of the storage's serialized data.
+        static IEnumerable<NetIdentity> PrefabsOf(PrefabStorage storage, string groupId)
+        {
+            var groups = (System.Collections.IList)typeof(PrefabStorage).GetField("m_GroupData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(storage);
+            foreach (object group in groups)
+            {
+                Type type = group.GetType();
+                if ((string)type.GetField("GroupId").GetValue(group) != groupId)
+                    continue;
+                foreach (object data in (Array)type.GetField("PrefabData").GetValue(group))
+                    yield return (NetIdentity)data.GetType().GetField("Prefab").GetValue(data);
+            }
+        }
+
+        // A networked object of the world: its identity and its placement.
+        static GameObject NetObject(string prefabId)
+        {
+            GameObject go = EngineLoop.NewPrefab(prefabId);
+            go.AddComponent<NetIdentity>();
+            go.AddComponent<NetTransformBehaviour>();
+            go.AddComponent<Sound>();
+            return go;
+        }
+
+        // A building: its area, its model at each level (an animator each, the first one shown), its storage and the
+        // usable that opens its window.
+        static NetIdentity Building(string prefabId, string id, WindowType window, int slots, (int Wood, int Stone)[] costs, Type kind = null)
+        {
+            GameObject go = NetObject(prefabId);
+            go.AddComponent<CapsuleCollider>();
+            var building = (Component)go.AddComponent(kind ?? typeof(Building));
+            go.AddComponent<Inventory>();
+            Set(building, "id", id);
+            Set(building, "m_WindowType", window);
+            Set(building, "m_InventorySize", slots);
+            Set(building, "m_Costs", costs.Select(c => Cost(c.Wood, c.Stone)).ToArray());
+            Set(building, "m_Images", costs.Select(_ => BlankSprite()).ToArray());
+            var levels = new Animator[costs.Length];
+            for (int i = 0; i < costs.Length; i++)
+            {
+                var level = new GameObject("Level" + (i + 1), typeof(Animator), typeof(MeshRenderer));
+                level.transform.SetParent(go.transform, false);
+                level.SetActive(i == 0);
+                levels[i] = level.GetComponent<Animator>();
+            }
+            Set(building, "m_Levels", levels);
+            if (kind == null)
+                go.AddComponent<BuildingUsable>();
+            FillTree(go);
+            return go.GetComponent<NetIdentity>();
+        }
+
+        // A fire: a building that burns wood, warms those around it and roasts what is put on it.
+        static NetIdentity Burner(string prefabId, string id)
+        {
+            NetIdentity burner = Building(prefabId, id, WindowType.None, 0, new[] { (3, 2) }, typeof(Burner));
+            burner.gameObject.AddComponent<BurnerUsableCmd>();
+            FillTree(burner.gameObject);
+            return burner;
+        }
+
+        static Cost Cost(int wood, int stone)
+        {
+            var cost = new Cost();
+            Set(cost, "wood", (ObscuredInt)wood);
+            Set(cost, "stone", (ObscuredInt)stone);
+            return cost;
+        }
+
+        static NetIdentity Item(string id, ItemType type, int max)
+        {
+            GameObject go = NetObject(id);
+            var model = go.AddComponent<ItemModel>();
+            model.id = id;
+            Set(model, "m_Type", type);
+            Set(model, "m_Max", max);
+            Set(model, "stats", WorldPrefabs.Stats(new Dictionary<StatType, float> { { StatType.Health, 100f }, { StatType.HealthMax, 100f } }));
+            FillTree(go);
+            return go.GetComponent<NetIdentity>();
+        }
+
+        // The garden: its controller with the plants' growing times and the kitchen's recipes, the seed bed, and the
+        // beds where the vegetable grows (each its own sub-identity, named by the place id that the code reads).
+        static NetIdentity Garden()
+        {
+            GameObject go = NetObject("Garden");
+            var controller = go.AddComponent<GardenController>();
+            Set(controller, "m_GardenSystem", Resources.Load<GardenSystem>("Data/GardenSystem"));
+            var subIdentities = go.AddComponent<NetSubIdentityManager>();
+            var subIds = new List<NetSubIdentityId>();
+
+            GameObject bed = SubIdentity(go.transform, "Gardener", subIds);
+            var gardener = bed.AddComponent<Gardener>();
+            bed.AddComponent<Sound>();
+            Set(gardener, "VegetableId", Vegetable);
+            Set(gardener, "fCollider", bed.AddComponent<BoxCollider>());
+            Set(gardener, "sCollider", new GameObject("Planted", typeof(BoxCollider)) { transform = { parent = bed.transform } }.GetComponent<BoxCollider>());
+            var holder = new GameObject("Plants");
+            holder.transform.SetParent(go.transform, false);
+            Set(gardener, "plantsHolder", holder);
+            for (int i = 0; i < Beds; i++)
+            {
+                GameObject place = SubIdentity(holder.transform, Vegetable + i, subIds);
+                var plants = place.AddComponent<Plants>();
+                place.AddComponent<BoxCollider>();
+                plants.vegetableId = Vegetable;
+                plants.placeId = Vegetable + i;
+                plants.plantStates = new List<GameObject>();
+                for (int s = 0; s < 3; s++)
+                {
+                    var state = new GameObject("Stage" + s);
+                    state.transform.SetParent(place.transform, false);
+                    plants.plantStates.Add(state);
+                }
+                plants.GrowedItems = new List<GameObject> { new GameObject(Vegetable) { transform = { parent = plants.plantStates[2].transform } } };
+            }
+            Set(subIdentities, "m_SubIdentites", subIds);
+            FillTree(go);
+            return go.GetComponent<NetIdentity>();
+        }
+
+        static GameObject SubIdentity(Transform parent, string name, List<NetSubIdentityId> subIds)
+        {
+            var go = new GameObject(name, typeof(NetIdentity));
+            go.transform.SetParent(parent, false);
+            var subId = go.AddComponent<NetSubIdentityId>();
+            Set(subId, "m_SubId", (ushort)(subIds.Count + 1));
+            subIds.Add(subId);
+            return go;
+        }
+
+        // A vault: searched once (tinkering), then its window shows what its loot template rolled. The locked one opens
+        // with its key, dragged onto it.
+        static NetIdentity Vault(string prefabId, bool locked)
+        {
+            GameObject go = NetObject(prefabId);
+            go.AddComponent<BoxCollider>();
+            go.AddComponent<Inventory>();
+            go.AddComponent<TinkeringBehaviour>();
+            var lockable = go.AddComponent<LockableBehaviour>();
+            var vault = go.AddComponent<Vault>();
+            Set(vault, "m_InventorySize", 6);
+            Set(vault, "m_FixedItemsList", new List<ItemEntry> { new ItemEntry { ItemId = locked ? "Meat" : "VaultKey", SpawnCount = 1 } });
+            Set(vault, "m_LootTemplate", Resources.Load<VaultLootTemplate>("Data/VaultLootTemplate"));
+            Set(lockable, "m_IsLockedInit", locked);
+            Set(lockable, "m_UnlockConditions", new List<LockingCondition>
+            {
+                new LockingCondition { ItemInteractionType = LockerItemInteractionType.DragItemCheck, SearchMethod = LockerItemSearchMethod.ByID, RequiredItemId = "VaultKey", CountNeeded = 1 },
+            });
+            FillTree(go);
+            return go.GetComponent<NetIdentity>();
+        }
+
+        // A bag lying in the world: opened, it gives one of its items.
+        static NetIdentity Bag()
+        {
+            GameObject go = NetObject("Bag");
+            go.AddComponent<BoxCollider>();
+            go.AddComponent<Rigidbody>();
+            go.AddComponent<Animator>();
+            var bag = go.AddComponent<Bag>();
+            bag.id = "Bag";
+            Set(bag, "m_dropList", new List<string> { "RawMeat", "Wood" });
+            go.AddComponent<BagTerminal>();
+            FillTree(go);
+            return go.GetComponent<NetIdentity>();
+        }
+    }
+}
