@@ -1,8 +1,12 @@
 // The start: plays the engine's part. It sets the static assets, registers the scenes, loads the first one and runs
 // frames until the game quits. Standard input is the keyboard and mouse (one command a line), standard output the
-// screen (the texts of the active UI, on "show"); the game's log goes to standard error.
+// screen (the texts of the active UI, on "show"); the game's log goes to standard error. While no input waits, the
+// game runs in real time, as a game does.
 using System;
+using System.Collections.Concurrent;
+using Stopwatch = System.Diagnostics.Stopwatch;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -17,18 +21,26 @@ namespace Host
         const int StartFrames = 240;
 
         const string Help =
-            "commands: show | click <object> | dclick <object> | type <text> | key <KeyCode> | frames <n> | help\n" +
-            "  the menu's buttons submit on a double click (dclick); a single click selects";
+            "commands: show | click <object>[#n] | dclick <object>[#n] | type <text> | key <KeyCode> | frames <n> | wait <seconds> | help\n" +
+            "  the menu's buttons submit on a double click (dclick); a single click selects; <object>#<n> is the n-th of that name";
 
         public static int Main(string[] args)
         {
             Debug.unityLogger.logHandler = new ErrorLog();
             Start();
             Show();
-            string line;
-            while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
+            var input = new BlockingCollection<string>();
+            new Thread(() =>
             {
-                if (Command(line.Trim()))
+                for (string read; (read = Console.ReadLine()) != null;)
+                    input.Add(read);
+                input.CompleteAdding();
+            }) { IsBackground = true }.Start();
+            while (!EngineLoop.QuitRequested && !input.IsCompleted)
+            {
+                if (!input.TryTake(out string line))
+                    RealTimeFrame();
+                else if (Command(line.Trim()))
                     Frames(SettleFrames);
             }
             EngineLoop.Shutdown();
@@ -61,6 +73,18 @@ namespace Host
             }
         }
 
+        static readonly Stopwatch s_FrameClock = Stopwatch.StartNew();
+
+        // Runs one frame and waits out the rest of its time on the real clock.
+        static void RealTimeFrame()
+        {
+            Frames(1);
+            int rest = (int)(FrameTime * 1000 - s_FrameClock.ElapsedMilliseconds);
+            if (rest > 0)
+                Thread.Sleep(rest);
+            s_FrameClock.Restart();
+        }
+
         // Runs one line of input; true when frames should follow.
         public static bool Command(string line)
         {
@@ -90,6 +114,12 @@ namespace Host
                         return Fail("frames takes a number");
                     Frames(n);
                     return false;
+                case "wait":
+                    if (!float.TryParse(rest, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float seconds))
+                        return Fail("wait takes a number of seconds");
+                    for (var clock = Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < seconds && !EngineLoop.QuitRequested;)
+                        RealTimeFrame();
+                    return false;
                 default:
                     if (verb != "help")
                         Console.WriteLine("unknown command: " + verb);
@@ -104,11 +134,16 @@ namespace Host
             return false;
         }
 
-        // A left click (or a double click) on the active object of that name, as the engine's input module sends it.
+        // A left click (or a double click) on the active object of that name, as the engine's input module sends it;
+        // "name#n" is the n-th active object of that name (from 1).
         public static bool Click(string name, int clicks)
         {
+            int hash = name.LastIndexOf('#');
+            int nth = hash > 0 && int.TryParse(name.Substring(hash + 1), out int n) ? n : 1;
+            if (hash > 0)
+                name = name.Substring(0, hash);
             GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-                .FirstOrDefault(go => go.name == name);
+                .Where(go => go.name == name).Skip(nth - 1).FirstOrDefault();
             if (target == null)
                 return Fail("no active object " + name);
             var data = new PointerEventData(EventSystem.current) { pointerId = -1, button = PointerEventData.InputButton.Left };
@@ -137,14 +172,16 @@ namespace Host
             return true;
         }
 
-        // The screen: the texts of the active UI in hierarchy order, each with the clickable object it belongs to.
+        // The screen: the texts of the active UI in hierarchy order, each with the clickable object it belongs to; an
+        // image shows as the name of its sprite (in brackets) when its sprite has one.
         public static void Show()
         {
             Console.WriteLine("----");
             foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects())
                 foreach (Component c in root.GetComponentsInChildren<Component>())
                 {
-                    string text = c is Text t ? t.text : c is InputField f ? "\"" + Shown(f) + "\"" : null;
+                    string text = c is Text t ? t.text : c is InputField f ? "\"" + Shown(f) + "\""
+                        : c is Image i && i.sprite != null && !string.IsNullOrEmpty(i.sprite.name) ? "(" + i.sprite.name + ")" : null;
                     if (string.IsNullOrEmpty(text))
                         continue;
                     GameObject clickable = Clickable(c.transform);
