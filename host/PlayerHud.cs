@@ -51,6 +51,10 @@ namespace Host
         {
             var bar = Obj(name, parent).AddComponent<StatBarHUD>();
             Set(bar, "m_Type", type);
+            // The bar's icon (its art is missing: a blank sprite under the stat's name).
+            Sprite icon = BlankSprite();
+            icon.name = type.ToString();
+            Obj("Icon", bar.transform).AddComponent<Image>().sprite = icon;
             Set(bar, "m_ValueText", MenuScenes.Label(bar.transform, "Value", "", true));
             return bar;
         }
@@ -87,8 +91,7 @@ namespace Host
         // A slot of the bag: the item's icon and its count.
         static PlayerInventorySlotUI Slot()
         {
-            GameObject go = EngineLoop.NewPrefab("InventorySlot");
-            go.AddComponent<RectTransform>();
+            GameObject go = Prefab("InventorySlot");
             var slot = go.AddComponent<PlayerInventorySlotUI>();
             Set(slot, "m_ItemCountText", MenuScenes.Label(go.transform, "Count", "", true));
             FillTree(go);
@@ -98,7 +101,26 @@ namespace Host
         // The effects on the player, an icon each.
         static PlayerUIBehaviour Effects(Transform uiRoot) => Obj("EffectsRoot", uiRoot).AddComponent<EffectsRoot>();
 
-        // Notifications: items got, skills, thoughts and speech.
-        static PlayerUIBehaviour Notifications(Transform uiRoot) => Obj("PlayerNotifications", uiRoot).AddComponent<PlayerNotifications>();
+        // Notifications: items got, skills, thoughts and speech, and the bars of stamina and of actions in progress.
+        static PlayerUIBehaviour Notifications(Transform uiRoot)
+        {
+            var notifications = Obj("PlayerNotifications", uiRoot).AddComponent<PlayerNotifications>();
+            GameObject bar = Prefab("StatBar");
+            bar.AddComponent<CanvasGroup>();
+            var controller = bar.AddComponent<StatBarController>();
+            foreach (string part in new[] { "m_BgRect", "m_MainBarRect", "m_AllocateBarRect" })
+                Set(controller, part, Obj(ObjectName(part), bar.transform).AddComponent<Image>().rectTransform);
+            Set(notifications, "m_BarPrefab", controller);
+            FillTree(bar);
+            return notifications;
+        }
+
+        // A UI prefab: an object out of the scene, for the game to instantiate.
+        public static GameObject Prefab(string name)
+        {
+            GameObject go = EngineLoop.NewPrefab(name);
+            go.AddComponent<RectTransform>();
+            return go;
+        }
     }
 }

@@ -17,8 +17,10 @@ namespace Host
         const int StartFrames = 240;
 
         const string Help =
-            "commands: show | click <object> | dclick <object> | type <text> | key <KeyCode> | frames <n> | help\n" +
-            "  the menu's buttons submit on a double click (dclick); a single click selects";
+            "commands: show | look | click <object>[#n] | dclick <object>[#n] | type <text> | key <KeyCode> | hold <KeyCode> |\n" +
+            "  release <KeyCode> | aim <x> <z> | frames <n> | help\n" +
+            "  the menu's buttons submit on a double click (dclick); a single click selects; #n picks the n-th object of\n" +
+            "  that name (from 1); hold keeps a key down until release; aim puts the mouse on a world point";
 
         public static int Main(string[] args)
         {
@@ -81,10 +83,23 @@ namespace Host
                 case "type":
                     return Type(rest);
                 case "key":
+                case "hold":
+                case "release":
                     if (!Enum.TryParse(rest, true, out KeyCode key))
                         return Fail("no key " + rest);
-                    Input.TapKey(key);
+                    if (verb == "key")
+                        Input.TapKey(key);
+                    else if (verb == "hold")
+                        Input.PressKey(key);
+                    else
+                        Input.ReleaseKey(key);
                     return true;
+                case "aim":
+                    string[] point = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    return point.Length == 2 ? WorldView.Aim(point[0], point[1]) : Fail("aim takes two numbers: x z");
+                case "look":
+                    WorldView.Look();
+                    return false;
                 case "frames":
                     if (!int.TryParse(rest, out int n))
                         return Fail("frames takes a number");
@@ -104,13 +119,21 @@ namespace Host
             return false;
         }
 
-        // A left click (or a double click) on the active object of that name, as the engine's input module sends it.
+        // A left click (or a double click) on the active object of that name (name#n: the n-th of that name, from 1),
+        // as the engine's input module sends it.
         public static bool Click(string name, int clicks)
         {
+            int n = 1;
+            int hash = name.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out int nth) && nth > 0)
+            {
+                n = nth;
+                name = name.Substring(0, hash);
+            }
             GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-                .FirstOrDefault(go => go.name == name);
+                .Where(go => go.name == name).Skip(n - 1).FirstOrDefault();
             if (target == null)
-                return Fail("no active object " + name);
+                return Fail("no active object " + name + (n > 1 ? " #" + n : ""));
             var data = new PointerEventData(EventSystem.current) { pointerId = -1, button = PointerEventData.InputButton.Left };
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerEnterHandler);
             for (int i = 1; i <= clicks; i++)
@@ -137,20 +160,25 @@ namespace Host
             return true;
         }
 
-        // The screen: the texts of the active UI in hierarchy order, each with the clickable object it belongs to.
+        // The screen: the texts (and named icons) of the active UI in hierarchy order, each with the clickable object it
+        // belongs to.
         public static void Show()
         {
             Console.WriteLine("----");
             foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects())
                 foreach (Component c in root.GetComponentsInChildren<Component>())
                 {
-                    string text = c is Text t ? t.text : c is InputField f ? "\"" + Shown(f) + "\"" : null;
+                    string text = c is Text t ? t.text : c is InputField f ? "\"" + Shown(f) + "\"" : Icon(c);
                     if (string.IsNullOrEmpty(text))
                         continue;
                     GameObject clickable = Clickable(c.transform);
                     Console.WriteLine(clickable == null ? text : "[" + clickable.name + "] " + text);
                 }
         }
+
+        // An image that shows a named icon (an item's) shows as "icon <name>"; blank art shows nothing.
+        static string Icon(Component c) =>
+            c is Image image && image.sprite != null && !string.IsNullOrEmpty(image.sprite.name) ? "icon " + image.sprite.name : null;
 
         // A password field shows a star for each character.
         static string Shown(InputField field) =>

@@ -43,9 +43,7 @@ namespace Host
         // player's moving while it is open).
         public static T Window<T>(string name) where T : MovementableSimpleWindow
         {
-            GameObject go = EngineLoop.NewPrefab(name);
-            go.AddComponent<RectTransform>();
-            return go.AddComponent<T>();
+            return PlayerHud.Prefab(name).AddComponent<T>();
         }
 
         // Ends a window prefab: what its fields still lack is filled.

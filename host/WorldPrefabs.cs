@@ -53,6 +53,10 @@ namespace Host
             var model = go.AddComponent<ItemModel>();
             model.id = id;
             Set(model, "m_Type", type);
+            // The art is missing: a blank icon under the item's name.
+            Sprite icon = BlankSprite();
+            icon.name = id;
+            Set(model, "m_Icon", icon);
             Set(model, "stats", Stats(new Dictionary<StatType, float> { { StatType.Health, 100f }, { StatType.HealthMax, 100f } }));
             FillTree(go);
             return go.GetComponent<NetIdentity>();

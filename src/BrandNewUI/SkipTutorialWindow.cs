@@ -167,8 +167,8 @@ namespace BrandNewUI
 			if (Locator.World.Generated)
 			{
 				MainAnalytic.TutorialWindowUsed(base.Player, tutorialSkipped: true);
-				base.Player.NewTutorial.OnTutorialSkipped();
 				SimpleWindow.Close();
+				base.Player.NewTutorial.OnTutorialSkipped();
 			}
 		}
 
@@ -177,8 +177,8 @@ namespace BrandNewUI
 			if (Locator.World.Generated)
 			{
 				MainAnalytic.TutorialWindowUsed(base.Player, tutorialSkipped: false);
-				base.Player.NewTutorial.OnTutorialStarted();
 				SimpleWindow.Close();
+				base.Player.NewTutorial.OnTutorialStarted();
 			}
 		}
 

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine's Input: the start feeds keys between frames; no virtual button, axis or mouse
-// movement is fed, so those stay at rest.
+// Stand-in for the Unity engine's Input: the start feeds keys and the mouse's position between frames; a move of the
+// mouse gives the axes "Mouse X" and "Mouse Y" for one frame. No virtual button or other axis is fed, so those stay
+// at rest.
 using System;
 using System.Collections.Generic;
 
@@ -13,6 +14,17 @@ namespace UnityEngine
         static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get; private set; }
+
+        // Unity's default sensitivity of the mouse axes: an axis is the move in pixels times this.
+        const float MouseSensitivity = 0.1f;
+
+        // For the start: the mouse moves to that point of the screen (pixels from the bottom left).
+        public static void MoveMouse(Vector3 position)
+        {
+            s_Axes["Mouse X"] = (position.x - mousePosition.x) * MouseSensitivity;
+            s_Axes["Mouse Y"] = (position.y - mousePosition.y) * MouseSensitivity;
+            mousePosition = new Vector3(position.x, position.y, 0f);
+        }
 
         // For the start: a key goes down (GetKeyDown is true in the next frame) and stays held.
         public static void PressKey(KeyCode key)
@@ -40,6 +52,8 @@ namespace UnityEngine
             s_Down.Clear();
             s_Up.Clear();
             s_ButtonsDown.Clear();
+            s_Axes.Remove("Mouse X");
+            s_Axes.Remove("Mouse Y");
             foreach (KeyCode key in s_ReleaseNext)
                 ReleaseKey(key);
             s_ReleaseNext.Clear();
