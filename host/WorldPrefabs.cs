@@ -15,6 +15,9 @@ namespace Host
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
+        // The width of a tile of the world.
+        const float TileSize = 50f;
+
         public static void Register()
         {
             var storage = (PrefabStorage)Assets.PrefabStorage;
@@ -42,6 +45,13 @@ namespace Host
             tile.id = id;
             tile.trueId = id;
             tile.type = type;
+            // The ground: a box the tile's size whose top is at height 0, that the player stands on.
+            var ground = new GameObject("Ground", typeof(BoxCollider));
+            ground.layer = LayerMask.NameToLayer("Ground");
+            ground.transform.SetParent(go.transform, false);
+            var box = ground.GetComponent<BoxCollider>();
+            box.size = new Vector3(TileSize, 1f, TileSize);
+            box.center = new Vector3(0f, -0.5f, 0f);
             FillTree(go);
             return go.GetComponent<NetIdentity>();
         }

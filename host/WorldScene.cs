@@ -38,6 +38,14 @@ namespace Host
             (NetObjectCreator.FinalLaboratorySystemId, typeof(FinalLaboratorySystem), "m_FinalLaboratorySystem"),
         };
 
+        // The parts that share a global system's object (and its record): the hub's day counter beside the day and
+        // night, the blizzard's creature spawner beside the weather.
+        static readonly Dictionary<Type, Type> s_GlobalParts = new Dictionary<Type, Type>
+        {
+            { typeof(DayNightControl), typeof(HubDayCounter) },
+            { typeof(WeatherController), typeof(BlizzardSpawner) },
+        };
+
         public static void Register()
         {
             UnityEngine.SceneManagement.SceneManager.Register(Name, Build);
@@ -68,6 +76,8 @@ namespace Host
                 Component system = go.AddComponent(type);
                 Share(system);
                 Set(creator, field, system);
+                if (s_GlobalParts.TryGetValue(type, out Type part))
+                    go.AddComponent(part);
             }
             World world = globals.GetComponentInChildren<World>(true);
             Set(world, "m_Data", Resources.Load<WorldData>("Data/WorldData"));
