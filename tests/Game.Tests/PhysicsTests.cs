@@ -67,6 +67,35 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void TheHandsAttackTriggerHitsWhatItTouchesOnceItIsActive()
+        {
+            using (new TempHome())
+            {
+                Player player = SpawnPlayer();
+                // A target that moves as creatures do, with a character controller.
+                var target = new GameObject("Target", typeof(NetObjects.NetIdentity), typeof(CharacterController)).AddComponent<Dummy>();
+                target.transform.position = player.transform.position + new Vector3(0f, 0.5f, 1f);
+                var hand = new GameObject("Hand", typeof(BoxCollider));
+                hand.transform.SetParent(player.transform, false);
+                hand.transform.localPosition = new Vector3(0f, 1f, 0.6f);
+                hand.GetComponent<BoxCollider>().size = Vector3.one * 0.3f;
+                var attack = hand.AddComponent<AttackTrigger>();
+                // The hits that ObjectModel.Hit sends to the player's identity (its own handler needs the prefab's sound
+                // and skills, which are not part of this).
+                var hits = new System.Collections.Generic.List<Transport.ObjModelHitCmd>();
+                player.Identity.RegisterCommandHandler<Transport.ObjModelHitCmd>(hits.Add);
+
+                // Until the attack's animation enables it, the hand's collider touches nothing.
+                Host.Program.Frames(5);
+                Assert.Empty(hits);
+
+                attack.Active(true);
+                Host.Program.Frames(5);
+                Assert.Equal(target.uid, Assert.Single(hits).HitReceiver);
+            }
+        }
+
         // An item lying in the world, usable by picking it up.
         static ItemUsable Item(Vector3 position)
         {

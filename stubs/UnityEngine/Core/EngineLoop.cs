@@ -27,6 +27,7 @@ namespace UnityEngine
             while (Time.NextFixedStep())
             {
                 Broadcast("FixedUpdate");
+                Physics.Step();
                 Coroutines.Tick(Coroutines.Phase.FixedUpdate);
             }
             Time.EndFixedSteps();

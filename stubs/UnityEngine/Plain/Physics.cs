@@ -1,8 +1,10 @@
 // Stand-in for the Unity engine's Physics. The physics scene is every enabled collider of an active object, each
 // with its shape (Shape.cs); the project's layer collision matrix is not here, so every layer collides with every
 // layer.
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -21,6 +23,12 @@ namespace UnityEngine
 
         static readonly List<Collider> s_Colliders = new List<Collider>();
         static readonly HashSet<(Collider, Collider)> s_Ignored = new HashSet<(Collider, Collider)>();
+        // The pairs that touched at the last step.
+        static HashSet<(Collider, Collider)> s_Triggers = new HashSet<(Collider, Collider)>();
+        static HashSet<(Collider, Collider)> s_Collisions = new HashSet<(Collider, Collider)>();
+        static readonly Dictionary<(Type, string), bool> s_Receives = new Dictionary<(Type, string), bool>();
+        // Shapes this close count as touching: a body at rest lies on the collider below.
+        const float Contact = 1e-3f;
 
         public static bool GetIgnoreLayerCollision(int layer1, int layer2) => false;
 
@@ -54,6 +62,89 @@ namespace UnityEngine
                     c.WorldShape.Sweep(foot, Vector3.down, radius, reach, out RaycastHit hit))
                     distance = Mathf.Min(distance, hit.distance);
             return distance < float.PositiveInfinity;
+        }
+
+        // One fixed step of the physics scene: sends the trigger and collision messages of the pairs that touch.
+        internal static void Step()
+        {
+            Collider[] live = Live();
+            var triggers = new HashSet<(Collider, Collider)>();
+            var collisions = new HashSet<(Collider, Collider)>();
+            foreach (Collider a in live)
+            {
+                Component body = Body(a);
+                if (body == null)
+                    continue;
+                Shape shape = a.WorldShape;
+                foreach (Collider b in live)
+                {
+                    if (b == a || Body(b) == body || Ignored(a, b) || triggers.Contains((b, a)) || collisions.Contains((b, a)) ||
+                        Shape.Gap(shape, b.WorldShape) > Contact)
+                        continue;
+                    if (a.isTrigger || b.isTrigger)
+                        triggers.Add((a, b));
+                    else if (Moving(a) || Moving(b))
+                        collisions.Add((a, b));
+                }
+            }
+            s_Triggers = Send(triggers, s_Triggers, live, "OnTriggerEnter", "OnTriggerStay", "OnTriggerExit", other => other);
+            s_Collisions = Send(collisions, s_Collisions, live, "OnCollisionEnter", "OnCollisionStay", "OnCollisionExit",
+                other => new Collision { collider = other });
+        }
+
+        // The body a collider moves with: the Rigidbody on its object or above, or itself for a character controller.
+        static Component Body(Collider c) => (Component)c.GetComponentInParent<Rigidbody>() ?? c as CharacterController;
+
+        static bool Moving(Collider c)
+        {
+            Rigidbody body = c.GetComponentInParent<Rigidbody>();
+            return body != null && !body.isKinematic;
+        }
+
+        // Sends enter to the new pairs, stay to the kept ones and exit to those that parted while both are live, to
+        // the scripts of both colliders' objects and of their bodies' objects; the pairs that touch now.
+        static HashSet<(Collider, Collider)> Send(HashSet<(Collider, Collider)> now, HashSet<(Collider, Collider)> before, Collider[] live,
+            string enter, string stay, string exit, Func<Collider, object> argument)
+        {
+            foreach ((Collider a, Collider b) in now)
+            {
+                bool kept = before.Contains((a, b)) || before.Contains((b, a));
+                SendPair(a, b, kept ? stay : enter, argument);
+            }
+            foreach ((Collider a, Collider b) in before)
+                if (!now.Contains((a, b)) && !now.Contains((b, a)) && live.Contains(a) && live.Contains(b))
+                    SendPair(a, b, exit, argument);
+            return now;
+        }
+
+        static void SendPair(Collider a, Collider b, string message, Func<Collider, object> argument)
+        {
+            SendTo(a, message, argument(b));
+            SendTo(b, message, argument(a));
+        }
+
+        static void SendTo(Collider c, string message, object value)
+        {
+            Component body = Body(c);
+            var objects = new List<GameObject> { c.gameObject };
+            if (body != null && body.gameObject != c.gameObject)
+                objects.Add(body.gameObject);
+            foreach (GameObject go in objects)
+                foreach (MonoBehaviour mb in go.m_Components.OfType<MonoBehaviour>().ToArray())
+                    if (!mb.m_Destroyed && Receives(mb.GetType(), message))
+                        Messages.Send(mb, message, value);
+        }
+
+        // Whether the script has a method of that name (looked up once a type).
+        static bool Receives(Type type, string message)
+        {
+            if (!s_Receives.TryGetValue((type, message), out bool found))
+            {
+                for (Type t = type; t != null && t != typeof(MonoBehaviour) && !found; t = t.BaseType)
+                    found = t.GetMember(message, MemberTypes.Method, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Length > 0;
+                s_Receives[(type, message)] = found;
+            }
+            return found;
         }
 
         public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers,
