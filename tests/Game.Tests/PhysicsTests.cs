@@ -96,6 +96,30 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void AThrownItemFallsAndRestsOnTheGround()
+        {
+            using (new TempHome())
+            {
+                Player player = SpawnPlayer();
+                Vector3 start = player.transform.position;
+                Ground(start);
+                // The item's prefab as a thrown thing is made: a body with a box.
+                var item = new Item("EnergyBar", 1);
+                item.prefab.gameObject.AddComponent<Rigidbody>();
+                item.prefab.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.1f, 0.2f);
+
+                ItemModel.Throw(player.Locator.ObjectCreator, item, start + new Vector3(1f, 1.5f, 0f), Quaternion.identity, player.UID, false,
+                    new Vector3(2f, 1f, 0f));
+                Host.Program.Frames(120);
+
+                ItemModel thrown = Object.FindObjectsOfType<ItemModel>().Single(m => m.gameObject.activeInHierarchy);
+                Assert.Equal(start.y + 0.05f, thrown.transform.position.y, 3);
+                Assert.True(thrown.transform.position.x > start.x + 1.5f);
+                Assert.True(thrown.GetComponent<Rigidbody>().IsSleeping());
+            }
+        }
+
         // An item lying in the world, usable by picking it up.
         static ItemUsable Item(Vector3 position)
         {

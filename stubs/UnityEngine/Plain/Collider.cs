@@ -120,18 +120,13 @@ namespace UnityEngine
         internal override Shape WorldShape => CapsuleShape(center, radius, height, 1);
 
         // Sideways the motion is free. Downwards the controller stops on the first solid collider below and then
-        // stands on it: its foot (the capsule's lower sphere) is looked for from the capsule's upper sphere down, so
-        // that it steps onto what reaches into its body and stands up from ground it was placed in.
+        // stands on it; it steps onto what reaches up to its upper part and stands up from ground it was placed in.
         public void Move(Vector3 motion)
         {
             transform.position += new Vector3(motion.x, 0f, motion.z);
-            Bounds box = bounds;
-            float r = Mathf.Min(box.extents.x, box.extents.z);
-            float lift = Mathf.Max(0.01f, 2f * (box.extents.y - r));
-            Vector3 from = box.center + Vector3.down * (box.extents.y - r) + Vector3.up * lift;
-            float distance = 0f;
-            isGrounded = motion.y <= 0f && Physics.GroundBelow(this, from, r, lift - motion.y, out distance);
-            transform.position += Vector3.up * (isGrounded ? lift - distance : motion.y);
+            float drop = 0f;
+            isGrounded = motion.y <= 0f && Physics.GroundBelow(this, -motion.y, out drop);
+            transform.position += isGrounded ? Vector3.down * drop : Vector3.up * motion.y;
         }
     }
 

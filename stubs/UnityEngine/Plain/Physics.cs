@@ -22,6 +22,7 @@ namespace UnityEngine
         public const int AllLayers = ~0;
 
         static readonly List<Collider> s_Colliders = new List<Collider>();
+        static readonly List<Rigidbody> s_Bodies = new List<Rigidbody>();
         static readonly HashSet<(Collider, Collider)> s_Ignored = new HashSet<(Collider, Collider)>();
         // The pairs that touched at the last step.
         static HashSet<(Collider, Collider)> s_Triggers = new HashSet<(Collider, Collider)>();
@@ -52,21 +53,53 @@ namespace UnityEngine
             return s_Colliders.Where(c => c.enabled && c.m_GameObject.activeInHierarchy).ToArray();
         }
 
-        // Where a character controller's foot (a sphere of the radius) moving down meets the first solid collider
-        // that is not part of the controller's object, within reach.
-        internal static bool GroundBelow(CharacterController controller, Vector3 foot, float radius, float reach, out float distance)
+        internal static readonly Vector3 Gravity = new Vector3(0f, -9.81f, 0f);
+
+        internal static void Track(Rigidbody body) => s_Bodies.Add(body);
+
+        // How far a character controller can go down (up to fall) before it stands on a solid collider that is not
+        // part of its object; false when nothing is below within that.
+        internal static bool GroundBelow(CharacterController controller, float fall, out float drop) =>
+            GroundBelow(controller.bounds, fall, c => c == controller || c.transform.IsChildOf(controller.transform) || Ignored(c, controller), out drop);
+
+        // The same for a body, under its own solid colliders (its position when it has none).
+        internal static bool GroundBelow(Rigidbody body, float fall, out float drop)
         {
-            distance = float.PositiveInfinity;
+            Collider[] own = Live().Where(c => !c.isTrigger && c.GetComponentInParent<Rigidbody>() == body).ToArray();
+            Bounds box = new Bounds(body.transform.position, Vector3.zero);
+            if (own.Length > 0)
+            {
+                box = own[0].bounds;
+                foreach (Collider c in own)
+                    box.Encapsulate(c.bounds);
+            }
+            return GroundBelow(box, fall, c => own.Contains(c) || own.Any(o => Ignored(c, o)), out drop);
+        }
+
+        // Sweeps the bottom of the box (a sphere as wide as its narrowest side) down from as high as the box allows,
+        // so that what reaches up into the box is stood on too; the drop (negative: a climb) to the highest solid
+        // collider met within the fall.
+        static bool GroundBelow(Bounds box, float fall, Func<Collider, bool> own, out float drop)
+        {
+            float r = Mathf.Min(box.extents.x, Mathf.Min(box.extents.y, box.extents.z));
+            float lift = Mathf.Max(0.01f, 2f * (box.extents.y - r));
+            Vector3 from = box.center + Vector3.down * (box.extents.y - r) + Vector3.up * lift;
+            float distance = float.PositiveInfinity;
             foreach (Collider c in Live())
-                if (!c.isTrigger && c != controller && !c.transform.IsChildOf(controller.transform) && !Ignored(c, controller) &&
-                    c.WorldShape.Sweep(foot, Vector3.down, radius, reach, out RaycastHit hit))
+                if (!c.isTrigger && !own(c) && c.WorldShape.Sweep(from, Vector3.down, r, lift + fall, out RaycastHit hit))
                     distance = Mathf.Min(distance, hit.distance);
+            drop = distance - lift;
             return distance < float.PositiveInfinity;
         }
 
-        // One fixed step of the physics scene: sends the trigger and collision messages of the pairs that touch.
+        // One fixed step of the physics scene: moves the bodies, then sends the trigger and collision messages of the
+        // pairs that touch.
         internal static void Step()
         {
+            s_Bodies.RemoveAll(b => b.m_Destroyed);
+            foreach (Rigidbody body in s_Bodies.ToArray())
+                if (!body.isKinematic && body.m_GameObject.activeInHierarchy)
+                    body.Step(Time.fixedDeltaTime);
             Collider[] live = Live();
             var triggers = new HashSet<(Collider, Collider)>();
             var collisions = new HashSet<(Collider, Collider)>();
