@@ -128,6 +128,14 @@ namespace UnityEngine
                 Current.layerStates[layer < 0 ? 0 : layer] = stateNameHash;
         }
 
+        // As in the engine (whose animators keep no state on disable by default), a disabled animator starts again from
+        // its default state with its parameters cleared.
+        internal override void EnabledChanged()
+        {
+            if (!enabled)
+                m_State = null;
+        }
+
         public bool HasState(int layerIndex, int stateID) => layerIndex == 0 && runtimeAnimatorController?.Find(stateID) != null;
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
