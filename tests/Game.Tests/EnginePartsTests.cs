@@ -14,14 +14,17 @@ namespace Game.Tests
     // bakes from the tiles' NavMeshSourceTag, and ChannelBuffer's real-time delay.
     public class EnginePartsTests
     {
-        // A new game up to the spawned player, standing.
+        // A new game up to the spawned player, standing in the generated world.
         static PlayerControl SpawnedPlayer()
         {
             HostNewGame();
             Do("dclick Anna");
             Until(() => UnityEngine.Object.FindObjectOfType<PlayerSelectionController>().HasSelectedPlayer());
             Do("dclick AcceptButton");
-            Until(() => Player.Players.Count > 0 && Player.Players[0].isActiveAndEnabled && ((PlayerControl)Player.Players[0].Control).Standing);
+            World world = UnityEngine.Object.FindObjectOfType<World>();
+            Until(() => world.Generated && Player.Players.Count > 0 && Player.Players[0].isActiveAndEnabled
+                        && ((PlayerControl)Player.Players[0].Control).Standing);
+            Program.Frames(Program.SettleFrames);
             return (PlayerControl)Player.Players.Single().Control;
         }
 
@@ -31,8 +34,11 @@ namespace Game.Tests
             using (new TempHome())
             {
                 PlayerControl control = SpawnedPlayer();
+                Until(() => Shown("SkipButton"));
+                Do("dclick SkipButton");
 
-                control.Input_OnAttack();
+                Program.Command("key Mouse0");
+                Program.Frames(10);
                 Assert.False(control.CanMove);
                 Assert.False(control.CanAttack);
                 Program.Frames(60);
