@@ -60,14 +60,14 @@ public class MindSystemData : NetData
 		{
 			// Used lines travel as hash codes of their ids. Only the first key whose hash matches
 			// gets marked as used.
-			var think = Thinks.Where(t => t.Key.GetHashCode() == hash).Take(1).ToList();
+			var think = Thinks.Where(t => StableHash(t.Key) == hash).Take(1).ToList();
 			if (think.Count > 0)
 				think[0].Value.used = true;
 		}
 
 		foreach (var hash in usedSpeeches)
 		{
-			var speech = Speeches.Where(t => t.Key.GetHashCode() == hash).Take(1).ToList();
+			var speech = Speeches.Where(t => StableHash(t.Key) == hash).Take(1).ToList();
 			if (speech.Count > 0)
 				speech[0].Value.used = true;
 		}
@@ -81,10 +81,19 @@ public class MindSystemData : NetData
 			return;
 		}
 		
-		var usedThinks = Thinks.Where(t => t.Value.used).Select(t => t.Key.GetHashCode()).ToList();
+		var usedThinks = Thinks.Where(t => t.Value.used).Select(t => StableHash(t.Key)).ToList();
 		SerializeList(writer, usedThinks, (w, t) => { w.Write(t); });
 
-		var usedSpeeches = Speeches.Where(s => s.Value.used).Select(s => s.Key.GetHashCode()).ToList();
+		var usedSpeeches = Speeches.Where(s => s.Value.used).Select(s => StableHash(s.Key)).ToList();
 		SerializeList(writer, usedSpeeches, (w, s) => { w.Write(s); });
+	}
+
+	// The same in every process, unlike string.GetHashCode, so that used lines stay used after a load.
+	static int StableHash(string id)
+	{
+		int hash = 17;
+		foreach (char c in id)
+			hash = unchecked(hash * 31 + c);
+		return hash;
 	}
 }
