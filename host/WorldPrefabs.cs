@@ -30,10 +30,11 @@ namespace Host
             foreach (PlayerCharacter character in WorldScene.Characters)
                 players.Add(Character(character.ToString()));
             AddToGroup(storage, "Players", players.ToArray());
+            QuestObjects.Register(storage);
             PrefabStorage.instance = storage;
         }
 
-        static NetIdentity Tile(string id, TileType type)
+        internal static NetIdentity Tile(string id, TileType type)
         {
             GameObject go = EngineLoop.NewPrefab(id);
             go.AddComponent<NetIdentity>();
@@ -46,7 +47,7 @@ namespace Host
             return go.GetComponent<NetIdentity>();
         }
 
-        static NetIdentity Item(string id)
+        internal static NetIdentity Item(string id)
         {
             GameObject go = EngineLoop.NewPrefab(id);
             go.AddComponent<NetIdentity>();
@@ -134,7 +135,7 @@ namespace Host
         }
 
         // Adds the prefabs to the group of that id (a new group when there is none) of the storage's serialized data.
-        static void AddToGroup(PrefabStorage storage, string groupId, params NetIdentity[] prefabs)
+        internal static void AddToGroup(PrefabStorage storage, string groupId, params NetIdentity[] prefabs)
         {
             var groups = (IList)typeof(PrefabStorage).GetField("m_GroupData", Fields).GetValue(storage);
             Type groupType = groups.GetType().GetGenericArguments()[0];
