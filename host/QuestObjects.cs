@@ -29,12 +29,7 @@ namespace Host
                 QuestTile("MainQuest-8", typeof(TerminalGate), "Terminal:BridgeGate", TerminalState.NonActive));
         }
 
-        static NetIdentity QuestItem(string id)
-        {
-            NetIdentity item = WorldPrefabs.Item(id);
-            Set(item.GetComponent<ItemModel>(), "m_Type", ItemType.Quest);
-            return item;
-        }
+        static NetIdentity QuestItem(string id) => WorldPrefabs.Item(id, ItemType.Quest);
 
         // A tile whose terminal stands 4 units north of its centre, a sub-object of the tile with its own record.
         static NetIdentity QuestTile(string id, Type terminalType, string nameKey, TerminalState state)
@@ -73,15 +68,11 @@ namespace Host
             return go;
         }
 
-        // The root's quest parts (each added once) and the journal in the windows root's table.
+        // The root's quest parts; the thought bubbles go to the notifications of the HUD (added here if it has none).
         public static void Build(PlayerUIRoot uiRoot)
         {
             List<PlayerUIBehaviour> childs = Childs(uiRoot);
             Transform root = uiRoot.transform;
-            if (!childs.OfType<WindowsRoot>().Any())
-                childs.Add(Obj("WindowsRoot", root, "BrandNewUI.WindowsRoot").GetComponent<WindowsRoot>());
-            AddWindow(childs.OfType<WindowsRoot>().First(), WindowType.Journal, Journal());
-
             // The tips: the controller hides its parent until a step shows.
             GameObject hintRoot = Obj("HintWindowRoot", root);
             GameObject hint = Obj("HintWindow", hintRoot.transform);
@@ -161,28 +152,12 @@ namespace Host
             return bubble;
         }
 
-        // Adds a window prefab to the root's table (the one entry of its type).
-        public static void AddWindow(WindowsRoot windows, WindowType type, MovementableSimpleWindow prefab)
-        {
-            FieldInfo field = typeof(WindowsRoot).GetField("m_WindowData", Fields);
-            Type dataType = field.FieldType.GetElementType();
-            var old = (Array)field.GetValue(windows) ?? Array.CreateInstance(dataType, 0);
-            Array data = Array.CreateInstance(dataType, old.Length + 1);
-            Array.Copy(old, data, old.Length);
-            object entry = System.Activator.CreateInstance(dataType, true);
-            dataType.GetField("WindowType").SetValue(entry, type);
-            dataType.GetField("Prefab").SetValue(entry, prefab);
-            data.SetValue(entry, old.Length);
-            field.SetValue(windows, data);
-        }
-
         // The journal: the quests tab (quest lines, the chosen quest's steps, the track button) and the quest items tab
         // (a slot each), switched by their buttons or Q/E.
-        static MovementableSimpleWindow Journal()
+        public static MovementableSimpleWindow Journal()
         {
-            GameObject go = EngineLoop.NewPrefab("JournalWindow");
-            go.AddComponent<RectTransform>();
-            var window = go.AddComponent<MovementableSimpleWindow>();
+            var window = Windows.Window<MovementableSimpleWindow>("JournalWindow");
+            GameObject go = window.gameObject;
             var journal = go.AddComponent<JournalWindow>();
             go.AddComponent<CustomSelectableRoot>();
             MenuScenes.Label(go.transform, "Title", "Interface:Journal");
@@ -222,8 +197,7 @@ namespace Host
             Set(itemsTab, "m_ItemName", MenuScenes.Label(items.transform, "ItemName", "", true));
             Set(itemsTab, "m_ItemDescription", MenuScenes.Label(items.transform, "ItemDescription", "", true));
             Set(journal, "m_QuestItems", itemsTab);
-            FillTree(go);
-            return window;
+            return Windows.Finish(window);
         }
 
         static JournalWindowToggle Toggle(Transform parent, string name, string label)
