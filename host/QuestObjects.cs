@@ -73,11 +73,14 @@ namespace Host
         {
             List<PlayerUIBehaviour> childs = Childs(uiRoot);
             Transform root = uiRoot.transform;
+            Toolbar(root, childs);
+
             // The tips: the controller hides its parent until a step shows.
             GameObject hintRoot = Obj("HintWindowRoot", root);
             GameObject hint = Obj("HintWindow", hintRoot.transform);
             var hints = hint.AddComponent<HintWindowController>();
             Set(hints, "m_TextRoot", Obj("TextRoot", hint.transform).GetComponent<RectTransform>());
+            Set(hints, "m_HighlightColor", new Color(1f, 0.6f, 0f));
             Set(hints, "m_CustomIcons", System.Activator.CreateInstance(FieldType(hints, "m_CustomIcons")));
             childs.Add(hints);
 
@@ -124,6 +127,38 @@ namespace Host
                 childs.Add(bubbles = Obj("PlayerNotifications", root).AddComponent<PlayerNotifications>());
             Set(bubbles, "m_MindPrefab", BubblePrefab("MindBubble"));
             Set(bubbles, "m_SpeechPrefab", BubblePrefab("SpeechBubble"));
+        }
+
+        // The toolbar with the journal's button, which N submits; the building placement that the toolbar follows.
+        static void Toolbar(Transform root, List<PlayerUIBehaviour> childs)
+        {
+            if (!childs.OfType<PlayerBuildingUIController>().Any())
+                childs.Add(Obj("PlayerBuildingUI", root).AddComponent<PlayerBuildingUIController>());
+            ToolbarController toolbar = childs.OfType<ToolbarController>().FirstOrDefault();
+            if (toolbar == null)
+            {
+                childs.Add(toolbar = Obj("Toolbar", root).AddComponent<ToolbarController>());
+                Set(toolbar, "m_RootMenu", Obj("RootMenu", toolbar.transform).AddComponent<RootToolUIMenu>());
+            }
+            var menu = (AbstractToolUIMenu)typeof(ToolbarController).GetField("m_RootMenu", Fields).GetValue(toolbar);
+
+            // ToolbarAnimatedButton reports its clicks by its object's name ("Toolbar:Journal").
+            GameObject go = Obj("Journal", menu.transform);
+            go.AddComponent<Image>();
+            go.AddComponent<LayoutElement>();
+            go.AddComponent<HorizontalLayoutGroup>();
+            var button = go.AddComponent<WindowToolbarButton>();
+            Set(button, "m_WindowType", WindowType.Journal);
+            MenuScenes.Label(go.transform, "Title", "Interface:Journal");
+            var hint = Obj("JournalHint", go.transform).AddComponent<ToolBarHint>();
+            Set(hint, "m_Action", InputAction.Journal);
+            Set(hint, "m_HintText", MenuScenes.Label(hint.transform, "Key", "", true));
+            Set(hint, "m_Button", button.Selectable);
+            Set(hint, "m_Toolbar", toolbar);
+            Set(button, "m_Hint", hint);
+            var entries = new List<ChildMenu>((ChildMenu[])typeof(AbstractToolUIMenu).GetField("m_ChildMenus", Fields).GetValue(menu) ?? new ChildMenu[0]);
+            entries.Add(new ChildMenu { Button = button.Selectable });
+            Set(menu, "m_ChildMenus", entries.ToArray());
         }
 
         static List<PlayerUIBehaviour> Childs(PlayerUIRoot uiRoot)
