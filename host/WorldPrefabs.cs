@@ -43,6 +43,7 @@ namespace Host
             tile.id = id;
             tile.trueId = id;
             tile.type = type;
+            Navigation.Surface(go);
             FillTree(go);
             return go.GetComponent<NetIdentity>();
         }
@@ -70,12 +71,12 @@ namespace Host
             FirstOfItsKind(player, typeof(NetBehaviour));
             foreach (Type part in new[]
                      {
-                         typeof(NetTransformBehaviour), typeof(CharacterController), typeof(Animator), typeof(NetAnimatorBehaviour),
+                         typeof(NetTransformBehaviour), typeof(CharacterController), typeof(NetAnimatorBehaviour),
                          typeof(PlayerControl), typeof(PlayerExperience), typeof(PlayerSkills), typeof(Equipment), typeof(PlayerCmdUsable),
                          typeof(CraftSystem), typeof(NewTutorial), typeof(PlayerQuestSystem), typeof(LocalQuestStorage),
                          typeof(QuestTracker), typeof(PlayerStateController), typeof(PlayerWindows), typeof(TutorialHintSystem),
                          typeof(SteamAchievements), typeof(MindSystem), typeof(PlayerTinkeringController), typeof(PlayerBuildings),
-                         typeof(PlayerCreatures), typeof(Sound), typeof(Attractor), typeof(MapObject),
+                         typeof(PlayerCreatures), typeof(LocalNavMeshBuilder), typeof(Sound), typeof(Attractor), typeof(MapObject),
                      })
                 go.AddComponent(part);
             // Hunger and cold are the character's base effects (Data/Effects.xml).
@@ -86,7 +87,8 @@ namespace Host
                 Set(equipment, mount, Mount(go.transform, ObjectName(mount)));
             Set(go.GetComponent<MindSystem>(), "m_DataText", Resources.Load<TextAsset>("Data/Minds"));
             Set(go.GetComponent<LocalQuestStorage>(), "m_QuestsXML", Resources.Load<TextAsset>("Data/LocalQuests"));
-            new GameObject("Model", typeof(AnimationHealper)).transform.SetParent(go.transform, false);
+            new GameObject("Model", typeof(AnimationHealper), typeof(Animator)).transform.SetParent(go.transform, false);
+            Animators.Character(go);
             new GameObject("Detection", typeof(SphereCollider), typeof(PlayerDetection)).transform.SetParent(go.transform, false);
             var subIdentities = go.AddComponent<NetSubIdentityManager>();
 
