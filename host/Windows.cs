@@ -20,6 +20,7 @@ namespace Host
             (WindowType.Workshop, Workshop),
             (WindowType.Map, WorldWindows.MapWindow),
             (WindowType.TransitSystem, WorldWindows.TransitWindow),
+            (WindowType.Journal, QuestObjects.Journal),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.
