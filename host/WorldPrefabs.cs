@@ -25,15 +25,17 @@ namespace Host
                 Tile("Start-2", TileType.Custom), Tile("HomeTutorial", TileType.Custom), Tile("Hub-1", TileType.Custom),
                 Tile("Simple-1", TileType.Simple));
             AddToGroup(storage, "Items", Item("EnergyBar", ItemType.Consumable));
-            AddToGroup(storage, "Buildables");
             var players = new List<NetIdentity>();
             foreach (PlayerCharacter character in WorldScene.Characters)
                 players.Add(Character(character.ToString()));
             AddToGroup(storage, "Players", players.ToArray());
+            WorldObjects.Register(storage);
+            Buildables.Register(storage, (group, prefabs) => AddToGroup(storage, group, prefabs), players);
+            QuestObjects.Register(storage);
             PrefabStorage.instance = storage;
         }
 
-        static NetIdentity Tile(string id, TileType type)
+        internal static NetIdentity Tile(string id, TileType type)
         {
             GameObject go = EngineLoop.NewPrefab(id);
             go.AddComponent<NetIdentity>();
@@ -47,7 +49,7 @@ namespace Host
             return go.GetComponent<NetIdentity>();
         }
 
-        static NetIdentity Item(string id, ItemType type)
+        internal static NetIdentity Item(string id, ItemType type)
         {
             GameObject go = EngineLoop.NewPrefab(id);
             go.AddComponent<NetIdentity>();
@@ -146,7 +148,7 @@ namespace Host
             return Stats(values);
         }
 
-        static List<Stat> Stats(Dictionary<StatType, float> values)
+        internal static List<Stat> Stats(Dictionary<StatType, float> values)
         {
             var stats = new List<Stat>();
             foreach (var pair in values)
@@ -160,8 +162,19 @@ namespace Host
             return stats;
         }
 
+        // The prefabs of the group of that id in the storage's serialized data.
+        internal static IEnumerable<NetIdentity> Group(PrefabStorage storage, string groupId)
+        {
+            var groups = (IList)typeof(PrefabStorage).GetField("m_GroupData", Fields).GetValue(storage);
+            Type groupType = groups.GetType().GetGenericArguments()[0];
+            foreach (object g in groups)
+                if ((string)groupType.GetField("GroupId").GetValue(g) == groupId)
+                    foreach (object entry in (Array)groupType.GetField("PrefabData").GetValue(g))
+                        yield return (NetIdentity)entry.GetType().GetField("Prefab").GetValue(entry);
+        }
+
         // Adds the prefabs to the group of that id (a new group when there is none) of the storage's serialized data.
-        static void AddToGroup(PrefabStorage storage, string groupId, params NetIdentity[] prefabs)
+        internal static void AddToGroup(PrefabStorage storage, string groupId, params NetIdentity[] prefabs)
         {
             var groups = (IList)typeof(PrefabStorage).GetField("m_GroupData", Fields).GetValue(storage);
             Type groupType = groups.GetType().GetGenericArguments()[0];
