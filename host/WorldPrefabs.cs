@@ -34,6 +34,7 @@ namespace Host
             AddToGroup(storage, "Players", players.ToArray());
             WorldObjects.Register(storage);
             Buildables.Register(storage, (group, prefabs) => AddToGroup(storage, group, prefabs), players);
+            QuestObjects.Register(storage);
             PrefabStorage.instance = storage;
         }
 
