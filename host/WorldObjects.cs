@@ -22,7 +22,6 @@ namespace Host
             s_Storage = storage;
             s_RespawnData = Resources.Load<RespawnData>("Data/RespawnData");
             RespawnData.Instance = s_RespawnData;
-            WorldPrefabs.AddToGroup(storage, "Items", WorldPrefabs.Item("Wood", ItemType.Resource), WorldPrefabs.Item("Stone", ItemType.Resource));
             WorldPrefabs.AddToGroup(storage, "Resources", TreePrefab(), RockPrefab());
             WorldPrefabs.AddToGroup(storage, "Creatures", SmokeGuy());
             WorldPrefabs.AddToGroup(storage, "Tiles", Region("Radiostation-1", TileType.Radiostation));
