@@ -31,6 +31,7 @@ namespace Host
                 players.Add(Character(character.ToString()));
             AddToGroup(storage, "Players", players.ToArray());
             QuestObjects.Register(storage);
+            WorldObjects.Register(storage);
             PrefabStorage.instance = storage;
         }
 
@@ -147,7 +148,7 @@ namespace Host
             return Stats(values);
         }
 
-        static List<Stat> Stats(Dictionary<StatType, float> values)
+        internal static List<Stat> Stats(Dictionary<StatType, float> values)
         {
             var stats = new List<Stat>();
             foreach (var pair in values)
@@ -159,6 +160,17 @@ namespace Host
                 stats.Add(stat);
             }
             return stats;
+        }
+
+        // The prefabs of the group of that id in the storage's serialized data.
+        internal static IEnumerable<NetIdentity> Group(PrefabStorage storage, string groupId)
+        {
+            var groups = (IList)typeof(PrefabStorage).GetField("m_GroupData", Fields).GetValue(storage);
+            Type groupType = groups.GetType().GetGenericArguments()[0];
+            foreach (object g in groups)
+                if ((string)groupType.GetField("GroupId").GetValue(g) == groupId)
+                    foreach (object entry in (Array)groupType.GetField("PrefabData").GetValue(g))
+                        yield return (NetIdentity)entry.GetType().GetField("Prefab").GetValue(entry);
         }
 
         // Adds the prefabs to the group of that id (a new group when there is none) of the storage's serialized data.
