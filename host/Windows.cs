@@ -18,9 +18,9 @@ namespace Host
         {
             (WindowType.SkipTutorial, SkipTutorial),
             (WindowType.Workshop, Workshop),
-            (WindowType.Journal, QuestObjects.Journal),
             (WindowType.Map, WorldWindows.MapWindow),
             (WindowType.TransitSystem, WorldWindows.TransitWindow),
+            (WindowType.Journal, QuestObjects.Journal),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.
