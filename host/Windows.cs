@@ -18,6 +18,8 @@ namespace Host
         {
             (WindowType.SkipTutorial, SkipTutorial),
             (WindowType.Workshop, Workshop),
+            (WindowType.Map, WorldWindows.MapWindow),
+            (WindowType.TransitSystem, WorldWindows.TransitWindow),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.

@@ -15,9 +15,6 @@ namespace Host
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-        // The width of a tile of the world.
-        const float TileSize = 50f;
-
         public static void Register()
         {
             var storage = (PrefabStorage)Assets.PrefabStorage;
@@ -28,15 +25,16 @@ namespace Host
                 Tile("Start-2", TileType.Custom), Tile("HomeTutorial", TileType.Custom), Tile("Hub-1", TileType.Custom),
                 Tile("Simple-1", TileType.Simple));
             AddToGroup(storage, "Items", Item("EnergyBar", ItemType.Consumable));
-            AddToGroup(storage, "Buildables");
             var players = new List<NetIdentity>();
             foreach (PlayerCharacter character in WorldScene.Characters)
                 players.Add(Character(character.ToString()));
             AddToGroup(storage, "Players", players.ToArray());
+            WorldObjects.Register(storage);
+            Buildables.Register(storage, (group, prefabs) => AddToGroup(storage, group, prefabs), players);
             PrefabStorage.instance = storage;
         }
 
-        static NetIdentity Tile(string id, TileType type)
+        internal static NetIdentity Tile(string id, TileType type)
         {
             GameObject go = EngineLoop.NewPrefab(id);
             go.AddComponent<NetIdentity>();
@@ -50,13 +48,14 @@ namespace Host
             ground.layer = LayerMask.NameToLayer("Ground");
             ground.transform.SetParent(go.transform, false);
             var box = ground.GetComponent<BoxCollider>();
-            box.size = new Vector3(TileSize, 1f, TileSize);
+            box.size = new Vector3(TileTemplate.size, 1f, TileTemplate.size);
             box.center = new Vector3(0f, -0.5f, 0f);
+            Navigation.Surface(go);
             FillTree(go);
             return go.GetComponent<NetIdentity>();
         }
 
-        static NetIdentity Item(string id, ItemType type)
+        internal static NetIdentity Item(string id, ItemType type)
         {
             GameObject go = EngineLoop.NewPrefab(id);
             go.AddComponent<NetIdentity>();
@@ -83,12 +82,12 @@ namespace Host
             FirstOfItsKind(player, typeof(NetBehaviour));
             foreach (Type part in new[]
                      {
-                         typeof(NetTransformBehaviour), typeof(CharacterController), typeof(Animator), typeof(NetAnimatorBehaviour),
+                         typeof(NetTransformBehaviour), typeof(CharacterController), typeof(NetAnimatorBehaviour),
                          typeof(PlayerControl), typeof(PlayerExperience), typeof(PlayerSkills), typeof(Equipment), typeof(PlayerCmdUsable),
                          typeof(CraftSystem), typeof(NewTutorial), typeof(PlayerQuestSystem), typeof(LocalQuestStorage),
                          typeof(QuestTracker), typeof(PlayerStateController), typeof(PlayerWindows), typeof(TutorialHintSystem),
                          typeof(SteamAchievements), typeof(MindSystem), typeof(PlayerTinkeringController), typeof(PlayerBuildings),
-                         typeof(PlayerCreatures), typeof(Sound), typeof(Attractor), typeof(MapObject),
+                         typeof(PlayerCreatures), typeof(LocalNavMeshBuilder), typeof(Sound), typeof(Attractor), typeof(MapObject),
                      })
                 go.AddComponent(part);
             // Hunger and cold are the character's base effects (Data/Effects.xml).
@@ -99,7 +98,8 @@ namespace Host
                 Set(equipment, mount, Mount(go.transform, ObjectName(mount)));
             Set(go.GetComponent<MindSystem>(), "m_DataText", Resources.Load<TextAsset>("Data/Minds"));
             Set(go.GetComponent<LocalQuestStorage>(), "m_QuestsXML", Resources.Load<TextAsset>("Data/LocalQuests"));
-            new GameObject("Model", typeof(AnimationHealper)).transform.SetParent(go.transform, false);
+            new GameObject("Model", typeof(AnimationHealper), typeof(Animator)).transform.SetParent(go.transform, false);
+            Animators.Character(go);
             new GameObject("Detection", typeof(SphereCollider), typeof(PlayerDetection)).transform.SetParent(go.transform, false);
             var subIdentities = go.AddComponent<NetSubIdentityManager>();
 
@@ -158,7 +158,7 @@ namespace Host
             return Stats(values);
         }
 
-        static List<Stat> Stats(Dictionary<StatType, float> values)
+        internal static List<Stat> Stats(Dictionary<StatType, float> values)
         {
             var stats = new List<Stat>();
             foreach (var pair in values)
@@ -172,8 +172,19 @@ namespace Host
             return stats;
         }
 
+        // The prefabs of the group of that id in the storage's serialized data.
+        internal static IEnumerable<NetIdentity> Group(PrefabStorage storage, string groupId)
+        {
+            var groups = (IList)typeof(PrefabStorage).GetField("m_GroupData", Fields).GetValue(storage);
+            Type groupType = groups.GetType().GetGenericArguments()[0];
+            foreach (object g in groups)
+                if ((string)groupType.GetField("GroupId").GetValue(g) == groupId)
+                    foreach (object entry in (Array)groupType.GetField("PrefabData").GetValue(g))
+                        yield return (NetIdentity)entry.GetType().GetField("Prefab").GetValue(entry);
+        }
+
         // Adds the prefabs to the group of that id (a new group when there is none) of the storage's serialized data.
-        static void AddToGroup(PrefabStorage storage, string groupId, params NetIdentity[] prefabs)
+        internal static void AddToGroup(PrefabStorage storage, string groupId, params NetIdentity[] prefabs)
         {
             var groups = (IList)typeof(PrefabStorage).GetField("m_GroupData", Fields).GetValue(storage);
             Type groupType = groups.GetType().GetGenericArguments()[0];
