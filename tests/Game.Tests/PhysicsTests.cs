@@ -67,6 +67,59 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void TheHandsAttackTriggerHitsWhatItTouchesOnceItIsActive()
+        {
+            using (new TempHome())
+            {
+                Player player = SpawnPlayer();
+                // A target that moves as creatures do, with a character controller.
+                var target = new GameObject("Target", typeof(NetObjects.NetIdentity), typeof(CharacterController)).AddComponent<Dummy>();
+                target.transform.position = player.transform.position + new Vector3(0f, 0.5f, 1f);
+                var hand = new GameObject("Hand", typeof(BoxCollider));
+                hand.transform.SetParent(player.transform, false);
+                hand.transform.localPosition = new Vector3(0f, 1f, 0.6f);
+                hand.GetComponent<BoxCollider>().size = Vector3.one * 0.3f;
+                var attack = hand.AddComponent<AttackTrigger>();
+                // The hits that ObjectModel.Hit sends to the player's identity (its own handler needs the prefab's sound
+                // and skills, which are not part of this).
+                var hits = new System.Collections.Generic.List<Transport.ObjModelHitCmd>();
+                player.Identity.RegisterCommandHandler<Transport.ObjModelHitCmd>(hits.Add);
+
+                // Until the attack's animation enables it, the hand's collider touches nothing.
+                Host.Program.Frames(5);
+                Assert.Empty(hits);
+
+                attack.Active(true);
+                Host.Program.Frames(5);
+                Assert.Equal(target.uid, Assert.Single(hits).HitReceiver);
+            }
+        }
+
+        [Fact]
+        public void AThrownItemFallsAndRestsOnTheGround()
+        {
+            using (new TempHome())
+            {
+                Player player = SpawnPlayer();
+                Vector3 start = player.transform.position;
+                Ground(start);
+                // The item's prefab as a thrown thing is made: a body with a box.
+                var item = new Item("EnergyBar", 1);
+                item.prefab.gameObject.AddComponent<Rigidbody>();
+                item.prefab.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.1f, 0.2f);
+
+                ItemModel.Throw(player.Locator.ObjectCreator, item, start + new Vector3(1f, 1.5f, 0f), Quaternion.identity, player.UID, false,
+                    new Vector3(2f, 1f, 0f));
+                Host.Program.Frames(120);
+
+                ItemModel thrown = Object.FindObjectsOfType<ItemModel>().Single(m => m.gameObject.activeInHierarchy);
+                Assert.Equal(start.y + 0.05f, thrown.transform.position.y, 3);
+                Assert.True(thrown.transform.position.x > start.x + 1.5f);
+                Assert.True(thrown.GetComponent<Rigidbody>().IsSleeping());
+            }
+        }
+
         // An item lying in the world, usable by picking it up.
         static ItemUsable Item(Vector3 position)
         {
