@@ -121,7 +121,7 @@ namespace Host
         }
 
         // A terminal in the tile: a child with its own record (a sub-identity of the tile) and a collider to aim at.
-        static T AddTerminal<T>(TileTemplate tile, string name, Vector3 at) where T : Component
+        internal static T AddTerminal<T>(TileTemplate tile, string name, Vector3 at) where T : Component
         {
             var go = new GameObject(name, typeof(NetIdentity));
             go.transform.SetParent(tile.transform, false);
