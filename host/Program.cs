@@ -55,6 +55,8 @@ namespace Host
             Assets.Load();
             MenuScenes.Register();
             WorldScene.Register();
+            // The user's mouse rests in the middle of the game's window.
+            Input.MoveMouse(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f));
             UnityEngine.SceneManagement.SceneManager.LoadScene(MenuScenes.First);
             Frames(StartFrames);
         }
