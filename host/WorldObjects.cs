@@ -53,6 +53,17 @@ namespace Host
             Set(mainGenerator, "lights", new[] { AddTerminal<HubLight>(hub, "Light", new Vector3(0f, 3f, 0f)) });
             // The second station, a tile north of the start.
             Station(Template("HomeTutorial"), TransitStation.Homing, new Vector3(-10f, 0f, 0f));
+            // A character's bare hands hit what stands before it: a trigger at arm's length, which the attack's
+            // events arm (AnimationHealper.HitColliders, index 0).
+            foreach (NetIdentity character in WorldPrefabs.Group(storage, "Players"))
+            {
+                var model = character.GetComponentInChildren<AnimationHealper>(true);
+                var fist = new GameObject("Fist", typeof(SphereCollider));
+                fist.transform.SetParent(model.transform, false);
+                fist.transform.localPosition = new Vector3(0f, 1f, 1f);
+                fist.GetComponent<SphereCollider>().radius = 0.6f;
+                model.HitColliders = new List<Collider> { fist.GetComponent<SphereCollider>() };
+            }
             foreach (string id in new[] { "Start-2", "HomeTutorial", "Hub-1", "Simple-1", "Radiostation-1" })
                 FinishTile(Template(id));
         }
@@ -134,7 +145,8 @@ namespace Host
             Set(subId, "m_SubId", (ushort)(subIds.Count + 1));
             subIds.Add(subId);
             Set(manager, "m_SubIdentites", subIds);
-            go.AddComponent<BoxCollider>();
+            go.layer = LayerMask.NameToLayer("Usable");
+            go.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
             go.AddComponent<Sound>();
             T terminal = go.AddComponent<T>();
             if (terminal is global::Terminal usable)

@@ -37,6 +37,32 @@ namespace Game.Tests
         static WoodResource TreeAt(Vector3 position) =>
             Object.FindObjectsOfType<WoodResource>().FirstOrDefault(t => (t.transform.position - position).sqrMagnitude < 1f);
 
+        // Mouse0 aimed at a tree hits it with the bare hands: each hit gives Wood, the last throws the bonus, and the
+        // tree falls and goes.
+        [Fact]
+        public void ChoppingATreeGivesWoodUntilItFallsAndGoes()
+        {
+            using (new TempHome())
+            {
+                Player player = EnterWorld();
+                Until(() => Shown("SkipButton"));
+                Do("dclick SkipButton");
+                // The first tree of the start tile stands 6 m east of the start place (619, 622).
+                Vector3 place = new Vector3(625f, 0f, 622f);
+                WoodResource tree = TreeAt(place);
+                Do("hold D");
+                Host.Program.Frames(25);
+                Do("release D");
+                Do("aim 625 622");
+                for (int hit = 0; hit < 15 && !tree.Dead; hit++)
+                    Do("key Mouse0");
+                Assert.True(tree.Dead);
+                Assert.InRange(player.Inventory.GetTotalItemCount("Wood"), 5, 10);
+                Wait(() => TreeAt(place) == null, 15);
+                Assert.Null(TreeAt(place));
+            }
+        }
+
         // A tree of the start tile that is gone comes back through the tile's Respawner (RespawnObjects, which the day's
         // end starts), by its daily probability.
         [Fact]
