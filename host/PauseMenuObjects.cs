@@ -69,6 +69,9 @@ namespace Host
                 GameObject selector = Obj("Selector", uiRoot.transform);
                 Obj("Projector", selector.transform).AddComponent<Projector>();
                 childs.Add(selector.AddComponent<Selector>());
+                // The pointer aims at models and usables; F uses the usable within reach.
+                Set(selector.GetComponent<Selector>(), "m_RaycastMask", (LayerMask)LayerMask.GetMask("Default", "Usable", "QuestUsable", "Resource", "Enemy", "Building"));
+                Set(selector.GetComponent<Selector>(), "m_UsableOverlapMask", (LayerMask)LayerMask.GetMask("Usable", "QuestUsable", "Building"));
             }
             CameraMovement camera = childs.OfType<CameraMovement>().FirstOrDefault();
             if (camera != null && camera.GetComponent<UnityStandardAssets.ImageEffects.BlurOptimized>() == null)

@@ -20,6 +20,8 @@ namespace Host
             (WindowType.Workshop, Workshop),
             (WindowType.Map, WorldWindows.MapWindow),
             (WindowType.TransitSystem, WorldWindows.TransitWindow),
+            (WindowType.BunkerActivator, WorldWindows.BunkerActivatorWindow),
+            (WindowType.BlackScreen, WorldWindows.BlackScreenWindow),
             (WindowType.Journal, QuestObjects.Journal),
         };
 

@@ -14,6 +14,7 @@ namespace Host
     public static class WorldObjects
     {
         public const string Tree = "Tree-1", Rock = "Rock-1";
+        const int SimpleTiles = 16;
 
         static RespawnData s_RespawnData;
 
@@ -30,8 +31,22 @@ namespace Host
             // direction), a tree and a stone further out.
             FillTile("Start-2", new[] { Obj(Tree, 0f, -3f), Obj(Tree, 12f, 12f), Obj(Rock, -12f, 12f) });
             FillTile("HomeTutorial", new[] { Obj(Tree, -12f, 10f), Obj(Rock, 12f, 10f) });
-            FillTile("Simple-1", new[] { Obj(Tree, -10f, -10f), Obj(Tree, 10f, 5f), Obj(Tree, -5f, 15f), Obj(Rock, 15f, -12f) },
-                new Vector3(-15f, 0f, 0f), new Vector3(15f, 0f, 15f));
+            // The simple tiles: generation never repeats a simple id within a 4x4 window of tiles, so sixteen of them
+            // fill the world; each turns the same few trees, a stone and two creature places its own way.
+            var simple = new List<NetIdentity>();
+            for (int i = 2; i <= SimpleTiles; i++)
+                simple.Add(WorldPrefabs.Tile("Simple-" + i, TileType.Simple));
+            WorldPrefabs.AddToGroup(storage, "Tiles", simple.ToArray());
+            for (int i = 1; i <= SimpleTiles; i++)
+            {
+                Quaternion turn = Quaternion.Euler(0f, i * 360f / SimpleTiles, 0f);
+                Vector3[] trees = { new Vector3(-10f, 0f, -10f), new Vector3(10f, 0f, 5f), new Vector3(-5f, 0f, 15f) };
+                var objects = new List<ObjectTemplate>();
+                foreach (Vector3 tree in trees)
+                    objects.Add(Obj(Tree, turn * tree));
+                objects.Add(Obj(Rock, turn * new Vector3(15f, 0f, -12f)));
+                FillTile("Simple-" + i, objects.ToArray(), turn * new Vector3(-15f, 0f, 0f), turn * new Vector3(15f, 0f, 15f));
+            }
             FillTile("Hub-1", new[] { Obj(Tree, -18f, -18f) });
 
             // The hub: the power supply starts the main generator, whose activation turns the hub's day counter on and
@@ -41,18 +56,29 @@ namespace Host
             Set(AddTerminal<HubPowerSuplyTerminal>(hub, "PowerSupply", new Vector3(-4f, 0f, 10f)), "mainTerminal", mainGenerator);
             var hubStation = Station(hub, TransitStation.Hub, new Vector3(10f, 0f, 0f));
             Set(mainGenerator, "m_hubStationGenerator", hubStation);
+            // The rooms: a panel each by its door.
             foreach (string room in new[] { "m_GreenHouse", "m_Transit", "m_Fitness", "m_Recreation", "m_Cafeteria" })
-                Set(mainGenerator, room, AddTerminal<HubRoomTerminal>(hub, ObjectName(room), new Vector3(-10f, 0f, -10f)));
+            {
+                var panel = AddTerminal<HubRoomTerminal>(hub, ObjectName(room), new Vector3(-10f, 0f, -10f));
+                var door = AddTerminal<Door>(hub, ObjectName(room) + "Door", new Vector3(-10f, 0f, -12f));
+                door.gameObject.AddComponent<Animator>();
+                Set(panel, "door", door);
+                Set(mainGenerator, room, panel);
+            }
             Set(mainGenerator, "m_Administration", AddTerminal<global::Terminal>(hub, "Administration", new Vector3(-10f, 0f, -12f)));
             Set(mainGenerator, "m_ScottyActivator", AddTerminal<global::Terminal>(hub, "ScottyActivator", new Vector3(-10f, 0f, -14f)));
             var navigation = AddTerminal<HubNavigationTerminal>(hub, "Navigation", new Vector3(-12f, 0f, -10f));
             Set(navigation, "m_MainGenerator", mainGenerator);
             Set(mainGenerator, "nvterm", navigation);
-            Set(mainGenerator, "tv", AddTerminal<HubTV>(hub, "TV", new Vector3(-12f, 0f, -12f)));
+            var tv = AddTerminal<HubTV>(hub, "TV", new Vector3(-12f, 0f, -12f));
+            tv.gameObject.AddComponent<AudioSource>();
+            Set(mainGenerator, "tv", tv);
             Set(mainGenerator, "torchere", AddTerminal<HubTorchere>(hub, "Torchere", new Vector3(-12f, 0f, -14f)));
-            Set(mainGenerator, "lights", new[] { AddTerminal<HubLight>(hub, "Light", new Vector3(0f, 3f, 0f)) });
-            // The second station, a tile north of the start.
-            Station(Template("HomeTutorial"), TransitStation.Homing, new Vector3(-10f, 0f, 0f));
+            var light = AddTerminal<HubLight>(hub, "Light", new Vector3(0f, 3f, 0f));
+            light.gameObject.AddComponent<Light>();
+            Set(mainGenerator, "lights", new[] { light });
+            // The second station, a tile north of the start, on its side towards the hub.
+            Station(Template("HomeTutorial"), TransitStation.Homing, new Vector3(20f, 0f, -20f));
             // A character's bare hands hit what stands before it: a trigger at arm's length, which the attack's
             // events arm (AnimationHealper.HitColliders, index 0).
             foreach (NetIdentity character in WorldPrefabs.Group(storage, "Players"))
@@ -64,8 +90,10 @@ namespace Host
                 fist.GetComponent<SphereCollider>().radius = 0.6f;
                 model.HitColliders = new List<Collider> { fist.GetComponent<SphereCollider>() };
             }
-            foreach (string id in new[] { "Start-2", "HomeTutorial", "Hub-1", "Simple-1", "Radiostation-1" })
+            foreach (string id in new[] { "Start-2", "HomeTutorial", "Hub-1", "Radiostation-1" })
                 FinishTile(Template(id));
+            for (int i = 1; i <= SimpleTiles; i++)
+                FinishTile(Template("Simple-" + i));
         }
 
         static PrefabStorage s_Storage;
@@ -79,8 +107,9 @@ namespace Host
             throw new ArgumentException("no tile template " + id);
         }
 
-        static ObjectTemplate Obj(string id, float x, float z) =>
-            new ObjectTemplate { id = id, localPosition = new Vector3(x, 0f, z), localEulerAngles = Vector3.zero };
+        static ObjectTemplate Obj(string id, float x, float z) => Obj(id, new Vector3(x, 0f, z));
+
+        static ObjectTemplate Obj(string id, Vector3 at) => new ObjectTemplate { id = id, localPosition = at, localEulerAngles = Vector3.zero };
 
         // The tile's objects and creature positions, and its Respawner.
         static void FillTile(string id, ObjectTemplate[] objects, params Vector3[] creaturePositions)
@@ -117,9 +146,9 @@ namespace Host
             Set(generator, "light", generator.gameObject.AddComponent<Light>());
             Set(generator, "thisDestination", station);
             var terminal = AddTerminal<StationTerminal>(tile, station + "Station", at + new Vector3(0f, 0f, 3f));
-            terminal.gameObject.AddComponent<MaterialColorChanger>();
-            var mesh = terminal.gameObject.AddComponent<MeshRenderer>();
-            mesh.sharedMaterials = new[] { new Material((Shader)null), new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) };
+            // The station's building: its fourth material is the name board, lit when the station is powered.
+            var mesh = terminal.GetComponent<MeshRenderer>();
+            mesh.sharedMaterials = new[] { mesh.sharedMaterials[0], new Material((Shader)null), new Material((Shader)null), new Material((Shader)null) };
             Set(terminal, "m_VokzalMesh", mesh);
             Set(terminal, "m_Station", station);
             var arrival = new GameObject("PlayerSpawnPosition");
@@ -136,7 +165,8 @@ namespace Host
         {
             var go = new GameObject(name, typeof(NetIdentity));
             go.transform.SetParent(tile.transform, false);
-            go.transform.localPosition = at;
+            // Its panel at the height of a hand, within a player's reach.
+            go.transform.localPosition = at + Vector3.up;
             var subId = go.AddComponent<NetSubIdentityId>();
             var manager = tile.GetComponent<NetSubIdentityManager>();
             var subIds = (List<NetSubIdentityId>)typeof(NetSubIdentityManager)
@@ -148,6 +178,9 @@ namespace Host
             go.layer = LayerMask.NameToLayer("Usable");
             go.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
             go.AddComponent<Sound>();
+            // Its screen: the material whose colour tells the terminal's state.
+            go.AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material((Shader)null) { name = "TerminalRed" } };
+            go.AddComponent<MaterialColorChanger>();
             T terminal = go.AddComponent<T>();
             if (terminal is global::Terminal usable)
                 tile.terminals.Add(usable);

@@ -112,7 +112,7 @@ namespace Host
         // button that calls the transit to the chosen one.
         public static MovementableSimpleWindow TransitWindow()
         {
-            GameObject go = Prefab("TransitSystemWindow", typeof(MovementableSimpleWindow), typeof(TransitSystemWindow));
+            GameObject go = Prefab("TransitSystemWindow", typeof(MovementableObjectWindow), typeof(TransitSystemWindow));
             var window = go.GetComponent<TransitSystemWindow>();
             var subways = new List<SubwayStationUI>();
             foreach (TransitStation station in s_Stations)
@@ -134,11 +134,19 @@ namespace Host
             return go.GetComponent<MovementableSimpleWindow>();
         }
 
+        // The black screen that covers a transit's move.
+        public static MovementableSimpleWindow BlackScreenWindow()
+        {
+            GameObject go = Prefab("BlackScreen", typeof(Image), typeof(BlackScreen));
+            FillTree(go);
+            return go.GetComponent<MovementableSimpleWindow>();
+        }
+
         // The hub reactor's window, which the main generator opens: its state, the days left and the button that
         // turns the hub on.
         public static MovementableSimpleWindow BunkerActivatorWindow()
         {
-            GameObject go = Prefab("BunkerActivatorWindow", typeof(MovementableSimpleWindow), typeof(CustomSelectableRoot), typeof(BunkerActivator));
+            GameObject go = Prefab("BunkerActivatorWindow", typeof(MovementableObjectWindow), typeof(CustomSelectableRoot), typeof(BunkerActivator));
             var window = go.GetComponent<BunkerActivator>();
             foreach (string text in new[] { "m_MainTitle", "m_State", "m_DaysLeftTitle", "m_DaysLeftCount", "m_Info" })
                 Set(window, text, MenuScenes.Label(go.transform, ObjectName(text), "", true));

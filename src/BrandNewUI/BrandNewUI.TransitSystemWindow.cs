@@ -131,7 +131,7 @@ namespace BrandNewUI
 			{
 				return;
 			}
-			if (this.Player.equipment.EquippedWeapon.id == "Crowbar" && this.Player.equipment.GetItem(ItemType.Boots, DoubleSlotType.None).id == "Vapor3Boots" && this.Player.equipment.GetItem(ItemType.Armor, DoubleSlotType.None).id == "Vapor3Armor" && this.Player.equipment.GetItem(ItemType.Helm, DoubleSlotType.None).id == "Vapor3Helmet")
+			if (this.Player.equipment.EquippedWeapon?.id == "Crowbar" && this.Player.equipment.GetItem(ItemType.Boots, DoubleSlotType.None)?.id == "Vapor3Boots" && this.Player.equipment.GetItem(ItemType.Armor, DoubleSlotType.None)?.id == "Vapor3Armor" && this.Player.equipment.GetItem(ItemType.Helm, DoubleSlotType.None)?.id == "Vapor3Helmet")
 			{
 				this.Player.SteamAchievements.UpdateCounter(AchievementType.VAPOR3, 1, AchievementUpdateType.Increase);
 			}

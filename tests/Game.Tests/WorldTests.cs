@@ -63,6 +63,68 @@ namespace Game.Tests
             }
         }
 
+        // Walks the player with the keys (D/A east and west, then W/S north and south) until it is at (x, z).
+        static void WalkTo(Player player, float x, float z)
+        {
+            Walk(() => player.transform.position.x, x, "D", "A");
+            Walk(() => player.transform.position.z, z, "W", "S");
+        }
+
+        static void Walk(System.Func<float> at, float to, string up, string down)
+        {
+            string key = at() < to ? up : down;
+            Host.Program.Command("hold " + key);
+            for (int frame = 0; frame < 6000 && (key == up ? at() < to : at() > to); frame++)
+                Host.Program.Frames(1);
+            Host.Program.Command("release " + key);
+            Host.Program.Frames(1);
+        }
+
+        // The hub's power supply starts its main generator, whose window turns the hub on (and with it the hub's
+        // station); Space at the home tile's lever powers its station, Space at that station opens the transit window,
+        // and calling the transit to the hub puts the player at the hub's station.
+        [Fact]
+        public void TransitTakesThePlayerFromTheHomeStationToThePoweredHub()
+        {
+            using (new TempHome())
+            {
+                Player player = EnterWorld();
+                Until(() => Shown("SkipButton"));
+                Do("dclick SkipButton");
+                var hub = Object.FindObjectOfType<HubDayCounter>();
+
+                // The hub (tile (15, 12), centred at (775, 625)): the power supply at (771, 635), the generator at (775, 635).
+                WalkTo(player, 771f, 630f);
+                WalkTo(player, 771f, 633.8f);
+                Do("key Space");
+                var supply = Object.FindObjectOfType<Hub.HubPowerSuplyTerminal>();
+                Assert.True(supply.State.Id == "PowerOn", "at " + player.transform.position + " second " + player.SecondActiveUsable + " " + supply.State.Id);
+                WalkTo(player, 771f, 630f);
+                WalkTo(player, 775f, 630f);
+                WalkTo(player, 775f, 633.8f);
+                Do("key Space");
+                Assert.True(Screen().Contains("[ActivateButton] ACTIVATE"), "at " + player.transform.position + " second " + player.SecondActiveUsable + Screen());
+                Do("dclick ActivateButton");
+                Until(() => hub.Active);
+                Assert.True(hub.Active);
+                Do("key Escape");
+
+                // The home tile's station (its lever at (645, 655), the station at (645, 658)).
+                WalkTo(player, 645f, 653.8f);
+                Do("key Space");
+                WalkTo(player, 647f, 659.3f);
+                WalkTo(player, 645f, 659.3f);
+                Do("key Space");
+                string screen = Screen();
+                Assert.Contains("[Homing] YOU ARE HERE", screen);
+                Assert.Contains("[Harrington] OFFLINE", screen);
+                Do("dclick Hub");
+                Do("dclick CallTransitButton");
+                Until(() => (player.transform.position - new Vector3(785f, 1f, 631f)).magnitude < 0.5f);
+                Assert.Equal(new Vector3(785f, 1f, 631f), player.transform.position);
+            }
+        }
+
         // A tree of the start tile that is gone comes back through the tile's Respawner (RespawnObjects, which the day's
         // end starts), by its daily probability.
         [Fact]
