@@ -132,18 +132,24 @@ namespace Host
                 childs.Add(toolbar = Obj("Toolbar", root).AddComponent<ToolbarController>());
                 Set(toolbar, "m_RootMenu", Obj("RootMenu", toolbar.transform).AddComponent<RootToolUIMenu>());
             }
+            ToolbarButton(toolbar, "Journal", WindowType.Journal, InputAction.Journal, "Interface:Journal");
+        }
+
+        // A button of the toolbar's root menu that opens a window, with the hint of the key that submits it.
+        internal static WindowToolbarButton ToolbarButton(ToolbarController toolbar, string name, WindowType window, InputAction key, string title)
+        {
             var menu = (AbstractToolUIMenu)typeof(ToolbarController).GetField("m_RootMenu", Fields).GetValue(toolbar);
 
             // ToolbarAnimatedButton reports its clicks by its object's name ("Toolbar:Journal").
-            GameObject go = Obj("Journal", menu.transform);
+            GameObject go = Obj(name, menu.transform);
             go.AddComponent<Image>();
             go.AddComponent<LayoutElement>();
             go.AddComponent<HorizontalLayoutGroup>();
             var button = go.AddComponent<WindowToolbarButton>();
-            Set(button, "m_WindowType", WindowType.Journal);
-            MenuScenes.Label(go.transform, "Title", "Interface:Journal");
-            var hint = Obj("JournalHint", go.transform).AddComponent<ToolBarHint>();
-            Set(hint, "m_Action", InputAction.Journal);
+            Set(button, "m_WindowType", window);
+            MenuScenes.Label(go.transform, "Title", title);
+            var hint = Obj(name + "Hint", go.transform).AddComponent<ToolBarHint>();
+            Set(hint, "m_Action", key);
             Set(hint, "m_HintText", MenuScenes.Label(hint.transform, "Key", "", true));
             Set(hint, "m_Button", button.Selectable);
             Set(hint, "m_Toolbar", toolbar);
@@ -151,6 +157,7 @@ namespace Host
             var entries = new List<ChildMenu>((ChildMenu[])typeof(AbstractToolUIMenu).GetField("m_ChildMenus", Fields).GetValue(menu) ?? new ChildMenu[0]);
             entries.Add(new ChildMenu { Button = button.Selectable });
             Set(menu, "m_ChildMenus", entries.ToArray());
+            return button;
         }
 
         static List<PlayerUIBehaviour> Childs(PlayerUIRoot uiRoot)

@@ -33,6 +33,15 @@ namespace Host
             }
         }
 
+        // The toolbar's Map button (M submits it), shown once the player has learned the Map skill (the toolbar's map
+        // hider).
+        public static void MapButton(PlayerUIRoot uiRoot)
+        {
+            ToolbarController toolbar = uiRoot.GetComponentInChildren<ToolbarController>(true);
+            WindowToolbarButton button = QuestObjects.ToolbarButton(toolbar, "Map", WindowType.Map, InputAction.Map, "Options:Controls:Map");
+            Set(toolbar, "m_MapHider", button.gameObject.AddComponent<ToolbarButtonHider>());
+        }
+
         static GameObject Prefab(string name, params System.Type[] components)
         {
             GameObject go = EngineLoop.NewPrefab(name);
