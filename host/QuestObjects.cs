@@ -1,8 +1,8 @@
 // The quests' part of the world scene and its prefabs: the tips, the tracked quest, the new-quest notice, the subtitles
-// and the thought bubble on the player's UI root; the journal window for the windows root; the main quest's tiles
-// (the radio station, the Hydra station, the bridge gates) with their terminals; the quest items. Their art is missing.
+// and the thought bubble on the player's UI root, the toolbar's journal button; the journal window (in Windows' table);
+// the main quest's tiles (the radio station, the Hydra station, the bridge gates) with their terminals; the quest
+// items. Their art is missing.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -23,21 +23,30 @@ namespace Host
         public static void Register(PrefabStorage storage)
         {
             WorldPrefabs.AddToGroup(storage, "Items", QuestItem("KeyCardVapor3C"), QuestItem("Generator"));
-            var radio = QuestTile<HarringtonRadiostationTerminal>("MainQuest-5", "Terminal:HarringtonRadiostation", TerminalState.Active);
-            var hydra = QuestTile<TerminalHydra>("MainQuest-7", "Terminal:HydraRadiostation", TerminalState.NonActive);
-            var gate = QuestTile<TerminalGate>("MainQuest-8", "Terminal:BridgeGate", TerminalState.NonActive);
+            var radio = QuestTile<HarringtonRadiostationTerminal>("MainQuest-5", "Terminal:HarringtonRadiostation", TerminalState.Active,
+                "ActivateTheRadioStation");
+            // The room's thought, which turns on with the station: the player inside thinks it once.
+            var room = new GameObject("MindTrigger", typeof(BoxCollider), typeof(MindTrigger));
+            room.transform.SetParent(radio.transform, false);
+            room.GetComponent<BoxCollider>().isTrigger = true;
+            room.GetComponent<BoxCollider>().size = new Vector3(8f, 4f, 8f);
+            room.GetComponent<MindTrigger>().m_MindID = "M5KeyCard";
+            Set(radio, "m_MindTrigger", room);
+            var hydra = QuestTile<TerminalHydra>("MainQuest-7", "Terminal:HydraRadiostation", TerminalState.NonActive, "ActivateTheHydraRadioStation");
+            var gate = QuestTile<TerminalGate>("MainQuest-8", "Terminal:BridgeGate", TerminalState.NonActive, "GoOverTheBridge");
             // The bridge gates' door, which the gate terminal opens.
-            Set(gate, "m_Door", Usable(WorldObjects.AddTerminal<Door>(gate.GetComponentInParent<TileTemplate>(), "BridgeGateDoor", new Vector3(0f, 0f, 8f))));
+            TileTemplate gateTile = gate.GetComponentInParent<TileTemplate>();
+            Set(gate, "m_Door", Usable(WorldObjects.AddTerminal<Door>(gateTile, "BridgeGateDoor", new Vector3(0f, 0f, 8f)), "GoOverTheBridge"));
             WorldPrefabs.AddToGroup(storage, "Tiles", Finish(radio), Finish(hydra), Finish(gate));
         }
 
         static NetIdentity QuestItem(string id) => WorldPrefabs.Item(id, ItemType.Quest);
 
         // A tile whose terminal stands 4 m north of its centre.
-        static T QuestTile<T>(string id, string nameKey, TerminalState state) where T : Component
+        static T QuestTile<T>(string id, string nameKey, TerminalState state, string stepId) where T : Component
         {
             TileTemplate tile = WorldPrefabs.Tile(id, TileType.Custom).GetComponent<TileTemplate>();
-            T terminal = Usable(WorldObjects.AddTerminal<T>(tile, typeof(T).Name, new Vector3(0f, 0f, 4f)));
+            T terminal = Usable(WorldObjects.AddTerminal<T>(tile, typeof(T).Name, new Vector3(0f, 0f, 4f)), stepId);
             Set(terminal, "m_State", state);
             Set(terminal, "TerminalNameKey", nameKey);
             Set(terminal, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
@@ -45,11 +54,19 @@ namespace Host
         }
 
         // A usable on a tile: on the usable layer, with a record of its own (the tile's map objects get one each).
-        static T Usable<T>(T usable) where T : Component
+        static T Usable<T>(T usable, string stepId) where T : Component
         {
             usable.gameObject.layer = LayerMask.NameToLayer("Usable");
-            usable.GetComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
-            usable.gameObject.AddComponent<MapObject>();
+            // Reached from the player's eyes, 1.8 m up, at arm's length.
+            Set(usable, "usableDistance", 3f);
+            BoxCollider box = usable.GetComponent<BoxCollider>();
+            box.center = new Vector3(0f, 1f, 0f);
+            box.size = new Vector3(1f, 2f, 1f);
+            // On the maps as the place of the main quest's step (a map object is a player's marker unless told otherwise).
+            var icon = usable.gameObject.AddComponent<MapObject>();
+            Set(icon, "m_MapObjectType", MapObjectType.MainQuest);
+            Set(icon, "m_QuestID", "IRIS816Flight");
+            Set(icon, "m_QuestStepID", stepId);
             return usable;
         }
 
@@ -66,6 +83,9 @@ namespace Host
             List<PlayerUIBehaviour> childs = Childs(uiRoot);
             Transform root = uiRoot.transform;
             Toolbar(root, childs);
+            // The pointer's selector offers the usable nearest the player (Space or F) from the usable layers.
+            foreach (Selector selector in childs.OfType<Selector>())
+                Set(selector, "m_UsableOverlapMask", (LayerMask)LayerMask.GetMask("Usable", "QuestUsable"));
 
             // The tips: the controller hides its parent until a step shows.
             GameObject hintRoot = Obj("HintWindowRoot", root);
@@ -190,6 +210,8 @@ namespace Host
             MenuScenes.Label(go.transform, "Title", "Interface:Journal");
             Set(journal, "m_QuestsButton", Toggle(go.transform, "QuestsButton", "Interface:Journal:Quests"));
             Set(journal, "m_QuestItemsButton", Toggle(go.transform, "QuestItemsButton", "Interface:Journal:QuestItems"));
+            Set(journal, "m_SwitchLeftHint", SwitchHint(go.transform, "SwitchLeftHint", InputAction.RotateLeft));
+            Set(journal, "m_SwitchRightHint", SwitchHint(go.transform, "SwitchRightHint", InputAction.RotateRight));
 
             GameObject quests = Obj("QuestsTab", go.transform);
             var questsTab = quests.AddComponent<QuestsTab>();
@@ -235,6 +257,16 @@ namespace Host
             Set(toggle, "m_Background", go.AddComponent<Image>());
             MenuScenes.Label(go.transform, "Label", label);
             return toggle;
+        }
+
+        // The key that switches to the tab on that side (Q, E).
+        static KeyHint SwitchHint(Transform parent, string name, InputAction action)
+        {
+            var hint = Obj(name, parent).AddComponent<KeyHint>();
+            Set(hint, "m_Action", action);
+            Set(hint, "m_IsShowKeyHintText", true);
+            Set(hint, "m_HintText", MenuScenes.Label(hint.transform, "Key", "", true));
+            return hint;
         }
 
         static QuestLine QuestLinePrefab()

@@ -33,8 +33,18 @@ namespace BrandNewUI
             OpenTiles(Locator.ObjectCreator.MapController.TilesForPlayer(Player.UID));
         }
 
+        // The tiles are built while the map shows (a tile finds its image only in an active hierarchy); opened
+        // while it is closed, they open when it shows.
+        private void OnEnable()
+        {
+            if (Initialized)
+                OpenTiles(Locator.ObjectCreator.MapController.TilesForPlayer(Player.UID));
+        }
+
         private void OpenTiles(IEnumerable<Index> tiles)
         {
+            if (!isActiveAndEnabled)
+                return;
             MapTileUI[,] grid = Tiles;
             foreach (Index tile in tiles)
             {

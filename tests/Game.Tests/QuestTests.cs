@@ -20,25 +20,61 @@ namespace Game.Tests
                 Player player = NewGame();
                 Assert.Contains("[PlayButton] Play", Screen());
 
-                Do("dclick PlayButton");
+                Shows("dclick PlayButton", "WALK WITH", "LOOK AROUND");
                 Assert.Equal("Tutorial", player.QuestSystem.TrackedQuestID);
-                string screen = Screen();
-                Assert.Contains("WALK WITH", screen);
-                Assert.Contains("LOOK AROUND", screen);
-
                 // The camera turns (Q): the quest moves on to eating and its tip shows.
-                Do("key Q");
-                screen = Screen();
-                Assert.Contains("FROM YOUR INVENTORY", screen);
-                Assert.Contains("EAT THE ENERGY BAR", screen);
-
-                Do("key N");
-                screen = Screen();
-                Assert.Contains("[QuestLine(Clone)] Tutorial", screen);
-                Assert.Contains("[QuestLine(Clone)] Flight IRIS 816", screen);
-                Assert.Contains("Look around", screen);
-                Assert.Contains("[TrackQuestButton] Untrack", screen);
+                Shows("key Q", "FROM YOUR INVENTORY", "EAT THE ENERGY BAR");
+                Shows("key N", "[QuestLine(Clone)] Tutorial", "[QuestLine(Clone)] Flight IRIS 816", "Look around",
+                    "[TrackQuestButton] Stop tracking");
             }
+        }
+
+        // Skip tracks the main quest; the radio station's terminal, a tile east of the start, used with Space, raises
+        // its quest event and gives its key card; the thought of its room shows as a bubble.
+        [Fact]
+        public void SkipTracksTheMainQuestWhoseRadioStationGivesTheKeyCardAndAThought()
+        {
+            using (new TempHome())
+            {
+                Player player = NewGame();
+                Do("dclick SkipButton");
+                Assert.Equal("IRIS816Flight", player.QuestSystem.TrackedQuestID);
+                Assert.Contains("ACTIVATE THE RADIO STATION", Screen());
+
+                // From the start place (619, 622) to beside the terminal (675, 629).
+                Do("hold D");
+                Program.Frames(665);
+                Do("release D");
+                Do("hold W");
+                Program.Frames(48);
+                Do("release W");
+                Shows("key Space", "A key card for the Hydra radio station.", "BRING A GENERATOR TO A RADIO STATION");
+                Shows("key N", "Activate the radio station", "Bring a generator to a radio station");
+                Shows("dclick QuestItemsButton", "[QuestItemSlot0] (KeyCardVapor3C)");
+                Assert.True(player.QuestSystem.IsTaskCompleted("IRIS816Flight", "ActivateTheRadioStation"));
+            }
+        }
+
+        // The used lines travel and are saved as hashes of their ids, which must not change between processes.
+        [Fact]
+        public void UsedThoughtsAreSavedUnderTheSameHashInEveryProcess()
+        {
+            var data = new MindSystemData();
+            data.Load("{\"think\":[{\"id\":\"AfterCrash\",\"text\":\"Mind:AfterCrash\"}],\"speech\":[]}");
+            data.Thinks["AfterCrash"].used = true;
+            var writer = new Transport.NetworkWriter();
+            data.Serialize(writer);
+            var reader = new Transport.NetworkReader(writer.ToArray());
+            Assert.Equal(1u, reader.ReadPackedUInt32());
+            Assert.Equal(-1268420068, reader.ReadInt32());
+        }
+
+        static void Shows(string command, params string[] texts)
+        {
+            Do(command);
+            string screen = Screen();
+            foreach (string text in texts)
+                Assert.Contains(text, screen);
         }
 
         // A new game up to the player on the start tile with its UI, and the skip-tutorial window open.
