@@ -17,7 +17,8 @@ namespace Host
             GameObject go = Obj("PauseMenu", uiRoot.transform);
             var menu = go.AddComponent<PauseMenu>();
             Set(menu, "m_NetManager", netManager);
-            Set(menu, "m_Title", MenuScenes.Label(go.transform, "Title", "Interface:PauseMenu"));
+            // The menu sets its title's text (the pause menu's or its open window's, in the language shown).
+            Set(menu, "m_Title", MenuScenes.Label(go.transform, "Title", "", true));
 
             GameObject confirm = Obj("ConfirmWidget", go.transform);
             var widget = confirm.AddComponent<ConfirmWidget>();
