@@ -50,6 +50,7 @@ namespace Host
             Set(optionsMenu, "m_MainContent", content);
             MenuScenes.OptionsContent(optionsMenu, content.transform);
             Set(menu, "m_Options", optionsMenu);
+            SessionObjects.PauseMenuPlayers(menu, go.transform);
             Fill(menu);
             foreach (string window in new[] { "ServerPrefs", "Options", "PlayerLineButtonsRoot" })
                 go.transform.Find(window).gameObject.SetActive(false);
@@ -60,6 +61,7 @@ namespace Host
             if (childs == null)
                 Set(uiRoot, "m_Childs", childs = new List<PlayerUIBehaviour>());
             childs.Add(menu);
+            childs.Add(SessionObjects.ChatWindow(uiRoot.transform));
 
             // What the menu reaches through the root: the pointer's selector (its cursor cleared on open) and the
             // camera's blur (on while the menu is open).

@@ -33,6 +33,7 @@ namespace UnityEngine
             Broadcast("Update");
             RunInvokes();
             Coroutines.Tick(Coroutines.Phase.Update);
+            FrameSteps.Run();
             Broadcast("LateUpdate");
             ProcessDestroys();
             Coroutines.Tick(Coroutines.Phase.EndOfFrame);
@@ -55,6 +56,7 @@ namespace UnityEngine
                 DestroyNow(so);
             PlayerPrefs.Save();
             SceneManagement.SceneManager.Shutdown();
+            AI.NavMesh.Shutdown();
             QuitRequested = false;
         }
 
@@ -70,6 +72,7 @@ namespace UnityEngine
 
         internal static void ComponentAdded(Component c)
         {
+            FrameSteps.Added(c);
             if (!(c is MonoBehaviour mb))
                 return;
             s_Behaviours.Add(mb);
