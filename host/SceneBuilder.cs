@@ -125,6 +125,8 @@ namespace Host
 
         static void Fill(object target, Component owner, int depth)
         {
+            if (target is Component hint && hint.GetType().FullName == "BrandNewUI.KeyHint")
+                KeyHint(hint);
             foreach (FieldInfo f in SerializedFields(target.GetType()))
             {
                 object value = f.GetValue(target);
@@ -181,22 +183,30 @@ namespace Host
             if (prefab)
                 go.AddComponent<RectTransform>();
             Component c = go.GetComponent(type) ?? go.AddComponent(type);
-            if (type.FullName == "BrandNewUI.KeyHint")
-                KeyHint(c, fieldName);
             Fill(c, c, depth + 1);
             return c;
         }
 
-        // A key hint of a screen shows its action's key and a text: a back hint (m_BackHint) the Back action and
-        // "Back", another the Accept action and "Accept"; a hint named for the pad (m_PadStartHint) shows on a gamepad only.
-        static void KeyHint(Component hint, string fieldName)
+        // A key hint shows its action's key and a text (a localization id), or the key's name. What the start has not
+        // set follows from the hint's object name: a back hint (BackHint) shows the Back action and "Back"; another
+        // shows the name of its action's key (Accept until the code sets another); one named for the pad
+        // (PadStartHint) shows on a gamepad only.
+        static void KeyHint(Component hint)
         {
-            bool back = fieldName.Contains("Back");
-            Type action = GameType("BrandNewUI.InputAction");
-            Set(hint, "m_Action", Enum.Parse(action, back ? "Back" : "Accept"));
-            Set(hint, "m_Hint", back ? "Simple:Back" : "Simple:Accept");
-            if (fieldName.Contains("Pad"))
-                Set(hint, "m_ShowingType", Enum.Parse(FindField(hint.GetType(), "m_ShowingType").FieldType, "OnlyGamePad"));
+            Type type = hint.GetType();
+            if (!string.IsNullOrEmpty((string)FindField(type, "m_Hint").GetValue(hint)) || (bool)FindField(type, "m_IsShowKeyHintText").GetValue(hint))
+                return;
+            string name = hint.gameObject.name;
+            bool back = name.Contains("Back");
+            FieldInfo action = FindField(type, "m_Action");
+            if ((int)action.GetValue(hint) == 0)
+                action.SetValue(hint, Enum.Parse(action.FieldType, back ? "Back" : "Accept"));
+            if (back)
+                Set(hint, "m_Hint", "Simple:Back");
+            else
+                Set(hint, "m_IsShowKeyHintText", true);
+            if (name.Contains("Pad"))
+                Set(hint, "m_ShowingType", Enum.Parse(FindField(type, "m_ShowingType").FieldType, "OnlyGamePad"));
         }
 
         // "m_StartButton" names its object "StartButton".

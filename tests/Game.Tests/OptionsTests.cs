@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -78,7 +76,7 @@ namespace Game.Tests
         }
 
         // Every text the menus show (the main menu's in every language, a new game's up to the pause menu's options) is in
-        // the table: LocalizationSystem logs a missing id (once in its life, so the test starts a new one) and throws on
+        // the table: LocalizationSystem logs a missing id (once in its life: a new home starts a new one) and throws on
         // a language column that a row lacks.
         [Fact]
         public void EveryShownIdHasItsTextInEveryLanguage()
@@ -86,7 +84,6 @@ namespace Game.Tests
             var missing = new List<string>();
             ILogHandler old = Debug.unityLogger.logHandler;
             Debug.unityLogger.logHandler = new Catch(missing, old);
-            typeof(StringExtention).Assembly.GetType("LocalizationSystem").GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             try
             {
                 using (new TempHome())

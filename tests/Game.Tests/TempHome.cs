@@ -31,6 +31,8 @@ namespace Game.Tests
             Directory.CreateDirectory(System.IO.Path.Combine(Path, "Documents"));
             Environment.SetEnvironmentVariable("HOME", Path);
             Application.persistentDataPath = System.IO.Path.Combine(Path, "data");
+            // A new home is a new user's first start: the game's localization (a singleton) reads the language anew.
+            typeof(StringExtention).Assembly.GetType("LocalizationSystem").GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         }
 
         public void Dispose()
