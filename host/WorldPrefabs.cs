@@ -25,12 +25,13 @@ namespace Host
                 Tile("Start-2", TileType.Custom), Tile("HomeTutorial", TileType.Custom), Tile("Hub-1", TileType.Custom),
                 Tile("Simple-1", TileType.Simple));
             AddToGroup(storage, "Items", Item("EnergyBar", ItemType.Consumable));
-            AddToGroup(storage, "Buildables");
             var players = new List<NetIdentity>();
             foreach (PlayerCharacter character in WorldScene.Characters)
                 players.Add(Character(character.ToString()));
             AddToGroup(storage, "Players", players.ToArray());
             WorldObjects.Register(storage);
+            Buildables.Register(storage, (group, prefabs) => AddToGroup(storage, group, prefabs), players);
+            QuestObjects.Register(storage);
             PrefabStorage.instance = storage;
         }
 
