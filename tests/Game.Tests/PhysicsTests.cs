@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Reflection;
+using BrandNewUI;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.MenuTests;
@@ -52,18 +54,26 @@ namespace Game.Tests
         }
     
         [Fact]
-        public void AnItemInReachIsUsableUnlessAWallStandsBetween()
+        public void TheSelectorChoosesTheItemInReachUnlessAWallStandsBetween()
         {
             using (new TempHome())
             {
                 Player player = SpawnPlayer();
-                ItemUsable item = Item(player.transform.position + new Vector3(1.8f, 0f, 0f));
-                Assert.True(item.CanBeUsedBy(player));
+                // The pointer's selector as the HUD shows it (after the tutorial's choice), overlapping every layer.
+                Selector selector = Object.FindObjectOfType<PlayerUIRoot>().GetComponentInChildren<Selector>(true);
+                typeof(Selector).GetField("m_UsableOverlapMask", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(selector, (LayerMask)~0);
+                selector.gameObject.SetActive(true);
+                Vector3 at = player.transform.position;
+                Item(at + new Vector3(1.9f, 0f, 0f));
+                ItemUsable near = Item(at + new Vector3(0f, 0f, 1.2f));
+                Host.Program.Frames(10);
+                Assert.Same(near, player.SecondActiveUsable);
 
                 var wall = new GameObject("Wall", typeof(BoxCollider)) { tag = "TheWall" };
-                wall.transform.position = player.transform.position + new Vector3(0.9f, 1f, 0f);
-                wall.GetComponent<BoxCollider>().size = new Vector3(0.2f, 3f, 3f);
-                Assert.False(item.CanBeUsedBy(player));
+                wall.transform.position = at + new Vector3(0f, 1f, 0.7f);
+                wall.GetComponent<BoxCollider>().size = new Vector3(1f, 3f, 0.2f);
+                Host.Program.Frames(10);
+                Assert.NotSame(near, player.SecondActiveUsable);
             }
         }
 
