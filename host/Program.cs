@@ -21,8 +21,10 @@ namespace Host
         const int StartFrames = 240;
 
         const string Help =
-            "commands: show | click <object>[#n] | dclick <object>[#n] | type <text> | key <KeyCode> | frames <n> | wait <seconds> | help\n" +
-            "  the menu's buttons submit on a double click (dclick); a single click selects; <object>#<n> is the n-th of that name";
+            "commands: show | look | click <object>[#n] | dclick <object>[#n] | type <text> | key <KeyCode> | hold <KeyCode> |\n" +
+            "  release <KeyCode> | aim <x> <z> | frames <n> | wait <seconds> | help\n" +
+            "  the menu's buttons submit on a double click (dclick); a single click selects; <object>#<n> is the n-th of that\n" +
+            "  name; hold keeps a key down until release; aim puts the mouse on a world point";
 
         public static int Main(string[] args)
         {
@@ -105,10 +107,23 @@ namespace Host
                 case "type":
                     return Type(rest);
                 case "key":
+                case "hold":
+                case "release":
                     if (!Enum.TryParse(rest, true, out KeyCode key))
                         return Fail("no key " + rest);
-                    Input.TapKey(key);
+                    if (verb == "key")
+                        Input.TapKey(key);
+                    else if (verb == "hold")
+                        Input.PressKey(key);
+                    else
+                        Input.ReleaseKey(key);
                     return true;
+                case "aim":
+                    string[] point = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    return point.Length == 2 ? WorldView.Aim(point[0], point[1]) : Fail("aim takes two numbers: x z");
+                case "look":
+                    WorldView.Look();
+                    return false;
                 case "frames":
                     if (!int.TryParse(rest, out int n))
                         return Fail("frames takes a number");

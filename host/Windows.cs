@@ -20,6 +20,7 @@ namespace Host
             (WindowType.Workshop, Workshop),
             (WindowType.Map, WorldWindows.MapWindow),
             (WindowType.TransitSystem, WorldWindows.TransitWindow),
+            (WindowType.Journal, QuestObjects.Journal),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.
@@ -45,9 +46,7 @@ namespace Host
         // player's moving while it is open).
         public static T Window<T>(string name) where T : MovementableSimpleWindow
         {
-            GameObject go = EngineLoop.NewPrefab(name);
-            go.AddComponent<RectTransform>();
-            return go.AddComponent<T>();
+            return PlayerHud.Prefab(name).AddComponent<T>();
         }
 
         // Ends a window prefab: what its fields still lack is filled.

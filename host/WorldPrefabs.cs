@@ -25,12 +25,13 @@ namespace Host
                 Tile("Start-2", TileType.Custom), Tile("HomeTutorial", TileType.Custom), Tile("Hub-1", TileType.Custom),
                 Tile("Simple-1", TileType.Simple));
             AddToGroup(storage, "Items", Item("EnergyBar", ItemType.Consumable));
-            AddToGroup(storage, "Buildables");
             var players = new List<NetIdentity>();
             foreach (PlayerCharacter character in WorldScene.Characters)
                 players.Add(Character(character.ToString()));
             AddToGroup(storage, "Players", players.ToArray());
             WorldObjects.Register(storage);
+            Buildables.Register(storage, (group, prefabs) => AddToGroup(storage, group, prefabs), players);
+            QuestObjects.Register(storage);
             PrefabStorage.instance = storage;
         }
 
@@ -43,6 +44,13 @@ namespace Host
             tile.id = id;
             tile.trueId = id;
             tile.type = type;
+            // The ground: a box the tile's size whose top is at height 0, that the player stands on.
+            var ground = new GameObject("Ground", typeof(BoxCollider));
+            ground.layer = LayerMask.NameToLayer("Ground");
+            ground.transform.SetParent(go.transform, false);
+            var box = ground.GetComponent<BoxCollider>();
+            box.size = new Vector3(TileTemplate.size, 1f, TileTemplate.size);
+            box.center = new Vector3(0f, -0.5f, 0f);
             Navigation.Surface(go);
             FillTree(go);
             return go.GetComponent<NetIdentity>();
@@ -55,6 +63,10 @@ namespace Host
             var model = go.AddComponent<ItemModel>();
             model.id = id;
             Set(model, "m_Type", type);
+            // The art is missing: a blank icon under the item's name.
+            Sprite icon = BlankSprite();
+            icon.name = id;
+            Set(model, "m_Icon", icon);
             Set(model, "stats", Stats(new Dictionary<StatType, float> { { StatType.Health, 100f }, { StatType.HealthMax, 100f } }));
             FillTree(go);
             return go.GetComponent<NetIdentity>();
