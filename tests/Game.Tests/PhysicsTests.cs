@@ -52,7 +52,7 @@ namespace Game.Tests
                 Assert.Equal(start.y + 1f, player.transform.position.y, 3);
             }
         }
-    
+
         [Fact]
         public void TheSelectorChoosesTheItemInReachUnlessAWallStandsBetween()
         {
@@ -91,8 +91,8 @@ namespace Game.Tests
                 hand.transform.localPosition = new Vector3(0f, 1f, 0.6f);
                 hand.GetComponent<BoxCollider>().size = Vector3.one * 0.3f;
                 var attack = hand.AddComponent<AttackTrigger>();
-                // The hits that ObjectModel.Hit sends to the player's identity (its own handler needs the prefab's sound
-                // and skills, which are not part of this).
+                // The hits that ObjectModel.Hit sends to the player's identity, taken here in place of the player's own
+                // handler (the damage that follows is the fight's part).
                 var hits = new System.Collections.Generic.List<Transport.ObjModelHitCmd>();
                 player.Identity.RegisterCommandHandler<Transport.ObjModelHitCmd>(hits.Add);
 
