@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Reflection;
+using BrandNewUI;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.MenuTests;
@@ -50,20 +52,28 @@ namespace Game.Tests
                 Assert.Equal(start.y + 1f, player.transform.position.y, 3);
             }
         }
-    
+
         [Fact]
-        public void AnItemInReachIsUsableUnlessAWallStandsBetween()
+        public void TheSelectorChoosesTheItemInReachUnlessAWallStandsBetween()
         {
             using (new TempHome())
             {
                 Player player = SpawnPlayer();
-                ItemUsable item = Item(player.transform.position + new Vector3(1.8f, 0f, 0f));
-                Assert.True(item.CanBeUsedBy(player));
+                // The pointer's selector as the HUD shows it (after the tutorial's choice), overlapping every layer.
+                Selector selector = Object.FindObjectOfType<PlayerUIRoot>().GetComponentInChildren<Selector>(true);
+                typeof(Selector).GetField("m_UsableOverlapMask", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(selector, (LayerMask)~0);
+                selector.gameObject.SetActive(true);
+                Vector3 at = player.transform.position;
+                Item(at + new Vector3(1.9f, 0f, 0f));
+                ItemUsable near = Item(at + new Vector3(0f, 0f, 1.2f));
+                Host.Program.Frames(10);
+                Assert.Same(near, player.SecondActiveUsable);
 
                 var wall = new GameObject("Wall", typeof(BoxCollider)) { tag = "TheWall" };
-                wall.transform.position = player.transform.position + new Vector3(0.9f, 1f, 0f);
-                wall.GetComponent<BoxCollider>().size = new Vector3(0.2f, 3f, 3f);
-                Assert.False(item.CanBeUsedBy(player));
+                wall.transform.position = at + new Vector3(0f, 1f, 0.7f);
+                wall.GetComponent<BoxCollider>().size = new Vector3(1f, 3f, 0.2f);
+                Host.Program.Frames(10);
+                Assert.NotSame(near, player.SecondActiveUsable);
             }
         }
 
@@ -81,8 +91,8 @@ namespace Game.Tests
                 hand.transform.localPosition = new Vector3(0f, 1f, 0.6f);
                 hand.GetComponent<BoxCollider>().size = Vector3.one * 0.3f;
                 var attack = hand.AddComponent<AttackTrigger>();
-                // The hits that ObjectModel.Hit sends to the player's identity (its own handler needs the prefab's sound
-                // and skills, which are not part of this).
+                // The hits that ObjectModel.Hit sends to the player's identity, taken here in place of the player's own
+                // handler (the damage that follows is the fight's part).
                 var hits = new System.Collections.Generic.List<Transport.ObjModelHitCmd>();
                 player.Identity.RegisterCommandHandler<Transport.ObjModelHitCmd>(hits.Add);
 
@@ -113,7 +123,7 @@ namespace Game.Tests
                     new Vector3(2f, 1f, 0f));
                 Host.Program.Frames(120);
 
-                ItemModel thrown = Object.FindObjectsOfType<ItemModel>().Single(m => m.gameObject.activeInHierarchy);
+                ItemModel thrown = Object.FindObjectsOfType<ItemModel>().Single(m => m.gameObject.activeInHierarchy && m.GetComponent<Rigidbody>() != null);
                 Assert.Equal(start.y + 0.05f, thrown.transform.position.y, 3);
                 Assert.True(thrown.transform.position.x > start.x + 1.5f);
                 Assert.True(thrown.GetComponent<Rigidbody>().IsSleeping());
