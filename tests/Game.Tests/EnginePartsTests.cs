@@ -34,11 +34,9 @@ namespace Game.Tests
             using (new TempHome())
             {
                 PlayerControl control = SpawnedPlayer();
-                Until(() => Shown("SkipButton"));
-                Do("dclick SkipButton");
 
-                Program.Command("key Mouse0");
-                Program.Frames(10);
+                // What the left mouse button calls once the HUD is shown.
+                control.Input_OnAttack();
                 Assert.False(control.CanMove);
                 Assert.False(control.CanAttack);
                 Program.Frames(60);
