@@ -25,7 +25,7 @@ namespace Game.Tests
                 // The camera turns (Q): the quest moves on to eating and its tip shows.
                 Shows("key Q", "FROM YOUR INVENTORY", "EAT THE ENERGY BAR");
                 Shows("key N", "[QuestLine(Clone)] Tutorial", "[QuestLine(Clone)] Flight IRIS 816", "Look around",
-                    "[TrackQuestButton] Stop tracking");
+                    "[TrackQuestButton] Untrack");
             }
         }
 
