@@ -38,6 +38,20 @@ namespace Host
             TileTemplate gateTile = gate.GetComponentInParent<TileTemplate>();
             Set(gate, "m_Door", Usable(WorldObjects.AddTerminal<Door>(gateTile, "BridgeGateDoor", new Vector3(0f, 0f, 8f)), "GoOverTheBridge"));
             WorldPrefabs.AddToGroup(storage, "Tiles", Finish(radio), Finish(hydra), Finish(gate));
+
+            // The tutorial's objects on the home tile: the chest with the tents (its step TGrabShelter gives the Build
+            // skill) and the map (TFindMap), each usable while the tracked tutorial is at its step.
+            TileTemplate home = WorldPrefabs.Group(storage, "Tiles").First(t => t.name == "HomeTutorial").GetComponent<TileTemplate>();
+            TutorialObject(home, "ChestWithTents", "Build", new Vector3(4f, 0f, -10f));
+            TutorialObject(home, "AlaskaMap", "Map", new Vector3(-4f, 0f, -10f));
+            FillTree(home.gameObject);
+        }
+
+        static void TutorialObject(TileTemplate tile, string name, string skill, Vector3 at)
+        {
+            var step = Usable(WorldObjects.AddTerminal<CompleteTutorialStep>(tile, name, at), MapObjectType.PointOfInterest, null, null);
+            step.gameObject.AddComponent<Shining>();
+            Set(step, "_skillID", skill);
         }
 
         static NetIdentity QuestItem(string id) => WorldPrefabs.Item(id, ItemType.Quest);
@@ -54,7 +68,9 @@ namespace Host
         }
 
         // A usable on a tile: on the usable layer, with a record of its own (the tile's map objects get one each).
-        static T Usable<T>(T usable, string stepId) where T : Component
+        static T Usable<T>(T usable, string stepId) where T : Component => Usable(usable, MapObjectType.MainQuest, "IRIS816Flight", stepId);
+
+        static T Usable<T>(T usable, MapObjectType type, string questId, string stepId) where T : Component
         {
             usable.gameObject.layer = LayerMask.NameToLayer("Usable");
             // Reached from the player's eyes, 1.8 m up, at arm's length.
@@ -62,10 +78,10 @@ namespace Host
             BoxCollider box = usable.GetComponent<BoxCollider>();
             box.center = new Vector3(0f, 1f, 0f);
             box.size = new Vector3(1f, 2f, 1f);
-            // On the maps as the place of the main quest's step (a map object is a player's marker unless told otherwise).
+            // On the maps as a place (of a quest's step); a map object is a player's marker unless told otherwise.
             var icon = usable.gameObject.AddComponent<MapObject>();
-            Set(icon, "m_MapObjectType", MapObjectType.MainQuest);
-            Set(icon, "m_QuestID", "IRIS816Flight");
+            Set(icon, "m_MapObjectType", type);
+            Set(icon, "m_QuestID", questId);
             Set(icon, "m_QuestStepID", stepId);
             return usable;
         }
