@@ -22,7 +22,7 @@ namespace Host
         // The main quest's tiles by their ids in the world settings, each with its terminal; the quest items.
         public static void Register(PrefabStorage storage)
         {
-            WorldPrefabs.AddToGroup(storage, "Items", QuestItem("KeyCardVapor3C"), QuestItem("Generator"));
+            WorldPrefabs.AddToGroup(storage, "Items", QuestItem("KeyCardVapor3C"), QuestItem("Generator"), GeneratorToPickUp());
             var radio = QuestTile<HarringtonRadiostationTerminal>("MainQuest-5", "Terminal:HarringtonRadiostation", TerminalState.Active,
                 "ActivateTheRadioStation");
             // The room's thought, which turns on with the station: the player inside thinks it once.
@@ -33,10 +33,25 @@ namespace Host
             room.GetComponent<MindTrigger>().m_MindID = "M5KeyCard";
             Set(radio, "m_MindTrigger", room);
             var hydra = QuestTile<TerminalHydra>("MainQuest-7", "Terminal:HydraRadiostation", TerminalState.NonActive, "ActivateTheHydraRadioStation");
+            // Beside the Hydra station: the radio mast that a generator powers (the step UseGenerator) and two
+            // generators to pick up, one for the mast and one for the station.
+            TileTemplate hydraTile = hydra.GetComponentInParent<TileTemplate>();
+            var mast = Usable(WorldObjects.AddTerminal<TerminalMapOpener>(hydraTile, "RadioMast", new Vector3(-6f, 0f, 4f)), "UseGenerator");
+            Set(mast, "m_IsMainQuest", true);
+            Set(mast, "m_State", TerminalState.NonActive);
+            Set(mast, "TerminalNameKey", "Terminal:RadioMast");
+            Set(mast, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
+            hydraTile.objects = new List<ObjectTemplate>
+            {
+                new ObjectTemplate { id = "GeneratorMainQuest", localPosition = new Vector3(-3f, 0f, -6f), localEulerAngles = Vector3.zero },
+                new ObjectTemplate { id = "GeneratorMainQuest", localPosition = new Vector3(3f, 0f, -6f), localEulerAngles = Vector3.zero },
+            };
             var gate = QuestTile<TerminalGate>("MainQuest-8", "Terminal:BridgeGate", TerminalState.NonActive, "GoOverTheBridge");
             // The bridge gates' door, which the gate terminal opens.
             TileTemplate gateTile = gate.GetComponentInParent<TileTemplate>();
-            Set(gate, "m_Door", Usable(WorldObjects.AddTerminal<Door>(gateTile, "BridgeGateDoor", new Vector3(0f, 0f, 8f)), "GoOverTheBridge"));
+            var door = Usable(WorldObjects.AddTerminal<Door>(gateTile, "BridgeGateDoor", new Vector3(0f, 0f, 8f)), "GoOverTheBridge");
+            door.gameObject.AddComponent<Animator>();
+            Set(gate, "m_Door", door);
             WorldPrefabs.AddToGroup(storage, "Tiles", Finish(radio), Finish(hydra), Finish(gate));
 
             // The tutorial's objects on the home tile: the chest with the tents (its step TGrabShelter gives the Build
@@ -55,6 +70,17 @@ namespace Host
         }
 
         static NetIdentity QuestItem(string id) => WorldPrefabs.Item(id, ItemType.Quest);
+
+        // The generator lying in the world: picked up (Space or F) it gives the quest item Generator.
+        static NetIdentity GeneratorToPickUp()
+        {
+            NetIdentity model = QuestItem("GeneratorMainQuest");
+            model.gameObject.layer = LayerMask.NameToLayer("Usable");
+            model.gameObject.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
+            Set(model.gameObject.AddComponent<ItemUsable>(), "usableDistance", 2.5f);
+            FillTree(model.gameObject);
+            return model;
+        }
 
         // A tile whose terminal stands 4 m north of its centre.
         static T QuestTile<T>(string id, string nameKey, TerminalState state, string stepId) where T : Component
