@@ -36,11 +36,9 @@ namespace Host
             // Beside the Hydra station: the radio mast that a generator powers (the step UseGenerator) and two
             // generators to pick up, one for the mast and one for the station.
             TileTemplate hydraTile = hydra.GetComponentInParent<TileTemplate>();
-            var mast = Usable(WorldObjects.AddTerminal<TerminalMapOpener>(hydraTile, "RadioMast", new Vector3(-6f, 0f, 4f)), "UseGenerator");
+            var mast = QuestTerminal<TerminalMapOpener>(hydraTile, "RadioMast", new Vector3(-6f, 0f, 4f), "Terminal:RadioMast", TerminalState.NonActive,
+                "UseGenerator");
             Set(mast, "m_IsMainQuest", true);
-            Set(mast, "m_State", TerminalState.NonActive);
-            Set(mast, "TerminalNameKey", "Terminal:RadioMast");
-            Set(mast, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
             hydraTile.objects = new List<ObjectTemplate>
             {
                 new ObjectTemplate { id = "GeneratorMainQuest", localPosition = new Vector3(-3f, 0f, -6f), localEulerAngles = Vector3.zero },
@@ -83,10 +81,14 @@ namespace Host
         }
 
         // A tile whose terminal stands 4 m north of its centre.
-        static T QuestTile<T>(string id, string nameKey, TerminalState state, string stepId) where T : Component
+        static T QuestTile<T>(string id, string nameKey, TerminalState state, string stepId) where T : Component =>
+            QuestTerminal<T>(WorldPrefabs.Tile(id, TileType.Custom).GetComponent<TileTemplate>(), typeof(T).Name, new Vector3(0f, 0f, 4f), nameKey,
+                state, stepId);
+
+        // A quest's terminal at that place of the tile, in its first state, named on its hint and subtitles.
+        static T QuestTerminal<T>(TileTemplate tile, string name, Vector3 at, string nameKey, TerminalState state, string stepId) where T : Component
         {
-            TileTemplate tile = WorldPrefabs.Tile(id, TileType.Custom).GetComponent<TileTemplate>();
-            T terminal = Usable(WorldObjects.AddTerminal<T>(tile, typeof(T).Name, new Vector3(0f, 0f, 4f)), stepId);
+            T terminal = Usable(WorldObjects.AddTerminal<T>(tile, name, at), stepId);
             Set(terminal, "m_State", state);
             Set(terminal, "TerminalNameKey", nameKey);
             Set(terminal, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
