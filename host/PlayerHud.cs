@@ -94,6 +94,13 @@ namespace Host
             GameObject go = Prefab("InventorySlot");
             var slot = go.AddComponent<PlayerInventorySlotUI>();
             Set(slot, "m_ItemCountText", MenuScenes.Label(go.transform, "Count", "", true));
+            // The slot's key (1 to 0), shown by its name.
+            GameObject keyRoot = Obj("KeyHintRoot", go.transform);
+            var key = Obj("KeyHint", keyRoot.transform).AddComponent<KeyHint>();
+            Set(key, "m_IsShowKeyHintText", true);
+            Set(key, "m_HintText", MenuScenes.Label(key.transform, "Key", "", true));
+            Set(slot, "m_KeyHintRoot", keyRoot);
+            Set(slot, "m_KeyHint", key);
             FillTree(go);
             return slot;
         }

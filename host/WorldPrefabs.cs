@@ -91,6 +91,8 @@ namespace Host
                          typeof(PlayerCreatures), typeof(LocalNavMeshBuilder), typeof(Sound), typeof(Attractor), typeof(MapObject),
                      })
                 go.AddComponent(part);
+            // The body's capsule stands on the character's feet (its position).
+            go.GetComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
             // Hunger and cold are the character's base effects (Data/Effects.xml).
             Set(player, "m_BaseEffects", new List<string> { "Starvation", "Cold" });
             // The mounts of the equipment: the right arm, the palms and the chest.

@@ -44,9 +44,10 @@ namespace Game.Tests
             Do("release W");
 
             Vector3 end = player.transform.position;
-            // W walks forward (up the screen: +z) at the character's speed, and the ground holds the player up.
+            // W walks forward (up the screen: +z) at the character's speed, and the tile's ground (its top at height 0)
+            // holds the player up.
             Assert.True(end.z > start.z + 3f, "walked from " + start + " to " + end);
-            Assert.Equal(start.y, end.y, 2);
+            Assert.Equal(0f, end.y, 2);
         }
 
         [Fact]
