@@ -62,7 +62,8 @@ namespace Host
             var subId = go.AddComponent<NetSubIdentityId>();
             Set(subId, "m_SubId", (ushort)(subs.Count + 1));
             subs.Add(subId);
-            go.AddComponent<MapObject>();
+            // A quest's mark on the map (the type's default, Player, would look a player up for its colour).
+            Set(go.AddComponent<MapObject>(), "m_MapObjectType", MapObjectType.MainQuest);
             go.AddComponent<Sound>();
             go.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
             return go;
