@@ -83,9 +83,19 @@ namespace Host
             // The chosen item's hint, with the keys that use, raise and lower it.
             var hint = Obj("PlayerInventoryHint", go.transform).AddComponent<PlayerInventoryHint>();
             foreach (string button in new[] { "m_AcceptButton", "m_UpButton", "m_DownButton" })
-                Set(hint, button, Obj(ObjectName(button), hint.transform, "BrandNewUI.KeyHint"));
+                Set(hint, button, Key(Obj(ObjectName(button), hint.transform)).gameObject);
             Set(root, "m_PlayerInventoryHint", hint);
+            Set(root, "m_ToggleInventoryModeHint", Key(Obj("ToggleInventoryModeHint", go.transform)));
             return root;
+        }
+
+        // A key hint that shows the name of its action's key.
+        static KeyHint Key(GameObject go)
+        {
+            var key = go.AddComponent<KeyHint>();
+            Set(key, "m_IsShowKeyHintText", true);
+            Set(key, "m_HintText", MenuScenes.Label(go.transform, "Key", "", true));
+            return key;
         }
 
         // A slot of the bag: the item's icon and its count.
@@ -94,13 +104,10 @@ namespace Host
             GameObject go = Prefab("InventorySlot");
             var slot = go.AddComponent<PlayerInventorySlotUI>();
             Set(slot, "m_ItemCountText", MenuScenes.Label(go.transform, "Count", "", true));
-            // The slot's key (1 to 0), shown by its name.
+            // The slot's key (1 to 0).
             GameObject keyRoot = Obj("KeyHintRoot", go.transform);
-            var key = Obj("KeyHint", keyRoot.transform).AddComponent<KeyHint>();
-            Set(key, "m_IsShowKeyHintText", true);
-            Set(key, "m_HintText", MenuScenes.Label(key.transform, "Key", "", true));
             Set(slot, "m_KeyHintRoot", keyRoot);
-            Set(slot, "m_KeyHint", key);
+            Set(slot, "m_KeyHint", Key(Obj("KeyHint", keyRoot.transform)));
             FillTree(go);
             return slot;
         }

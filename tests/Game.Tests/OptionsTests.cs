@@ -73,6 +73,9 @@ namespace Game.Tests
             NewGameTests.Until(() => Object.FindObjectOfType<PlayerSelectionController>().HasSelectedPlayer());
             Do("dclick AcceptButton");
             NewGameTests.Until(() => Object.FindObjectOfType<NetManager>()?.LocalPlayerServiceLocator != null);
+            // The first choice (the skip-tutorial window, whose Back is Play) is taken once the world is generated.
+            NewGameTests.Until(() => Object.FindObjectOfType<World>().Generated && Shown("SkipButton"));
+            Do("dclick SkipButton");
             Do("key Escape");
             Do("dclick OptionsButton");
         }
