@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Concurrent;
 using Stopwatch = System.Diagnostics.Stopwatch;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
@@ -21,10 +22,11 @@ namespace Host
         const int StartFrames = 240;
 
         const string Help =
-            "commands: show | look | click <object>[#n] | dclick <object>[#n] | type <text> | key <KeyCode> | hold <KeyCode> |\n" +
-            "  release <KeyCode> | aim <x> <z> | frames <n> | wait <seconds> | help\n" +
+            "commands: show | look | click <object>[#n] | dclick <object>[#n] | rclick <object>[#n] <x> <y> | type <text> |\n" +
+            "  key <KeyCode> | hold <KeyCode> | release <KeyCode> | aim <x> <z> | frames <n> | wait <seconds> | help\n" +
             "  the menu's buttons submit on a double click (dclick); a single click selects; <object>#<n> is the n-th of that\n" +
-            "  name; hold keeps a key down until release; aim puts the mouse on a world point";
+            "  name; rclick is a right click at a screen point; hold keeps a key down until release; aim puts the mouse on a\n" +
+            "  world point";
 
         public static int Main(string[] args)
         {
@@ -106,6 +108,11 @@ namespace Host
                     return Click(rest, 1);
                 case "dclick":
                     return Click(rest, 2);
+                case "rclick":
+                    string[] at = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    return at.Length == 3 && float.TryParse(at[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float sx)
+                        && float.TryParse(at[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float sy)
+                        ? Click(at[0], 1, PointerEventData.InputButton.Right, new Vector2(sx, sy)) : Fail("rclick takes an object and a screen point: <object> <x> <y>");
                 case "type":
                     return Type(rest);
                 case "key":
@@ -153,7 +160,8 @@ namespace Host
 
         // A left click (or a double click) on the active object of that name, as the engine's input module sends it;
         // "name#n" is the n-th active object of that name (from 1).
-        public static bool Click(string name, int clicks)
+        public static bool Click(string name, int clicks, PointerEventData.InputButton button = PointerEventData.InputButton.Left,
+            Vector2 position = default)
         {
             int hash = name.LastIndexOf('#');
             int nth = hash > 0 && int.TryParse(name.Substring(hash + 1), out int n) ? n : 1;
@@ -163,7 +171,8 @@ namespace Host
                 .Where(go => go.name == name).Skip(nth - 1).FirstOrDefault();
             if (target == null)
                 return Fail("no active object " + name);
-            var data = new PointerEventData(EventSystem.current) { pointerId = -1, button = PointerEventData.InputButton.Left };
+            // The engine's pointer ids of the mouse buttons: -1 left, -2 right.
+            var data = new PointerEventData(EventSystem.current) { pointerId = -1 - (int)button, button = button, position = position };
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerEnterHandler);
             for (int i = 1; i <= clicks; i++)
             {

@@ -56,7 +56,7 @@ namespace Host
         public static MovementableSimpleWindow MapWindow()
         {
             GameObject go = Prefab("MapWindow", typeof(MovementableSimpleWindow), typeof(MapWindow));
-            GameObject map = Obj("Map", go.transform);
+            GameObject map = Obj("WorldMap", go.transform);
             var scroll = map.AddComponent<ScrollRect>();
             var placer = map.AddComponent<NewMarkerPlacer>();
             GameObject content = Obj("Content", map.transform);

@@ -125,6 +125,33 @@ namespace Game.Tests
             }
         }
 
+        // Once the tutorial is skipped (which teaches the Map skill and opens the tiles around the start), M opens the
+        // map with the icons of the opened tiles and its legend; a right click on the map marks the player's place
+        // there, which the MapController keeps and the minimap shows.
+        [Fact]
+        public void MapOpensOnMAndAMarkPlacedOnItShowsOnTheMinimap()
+        {
+            using (new TempHome())
+            {
+                Player player = EnterWorld();
+                Until(() => Shown("SkipButton"));
+                Do("dclick SkipButton");
+                Assert.Contains("[Map] M", Screen());
+                Do("key M");
+                string map = Screen();
+                Assert.Contains("[MapLegendLine(Clone)] Point of interest", map);
+                Assert.Contains("ID: PointOfInterest, POS: (645.0, 1.0, 658.0)]", map);
+
+                Do("rclick WorldMap 700 650");
+                MapController maps = Object.FindObjectOfType<MapController>();
+                Until(() => maps.GetCustomMarks().Any());
+                Assert.Equal(new Vector3(700f, 0f, 650f), maps.GetMark(PlayerCharacter.Anna).Position);
+                Do("key Escape");
+                Assert.False(Shown("WorldMap"));
+                Assert.Contains("ID: CustomMark, POS: (700.0, 0.0, 650.0)]", Screen());
+            }
+        }
+
         // A tree of the start tile that is gone comes back through the tile's Respawner (RespawnObjects, which the day's
         // end starts), by its daily probability.
         [Fact]
