@@ -117,10 +117,11 @@ namespace Host
             prefab.AddComponent<RectTransform>();
             Component line = Add(prefab, "BrandNewUI.PauseMenuPlayerLine");
             Set(line, "m_Background", prefab.AddComponent<Image>());
-            Set(line, "m_PlayerNickname", Label(prefab.transform, "Nickname", "", true));
-            Set(line, "m_DaysCountText", Label(prefab.transform, "Days", "", true));
-            Set(line, "m_PingText", Label(prefab.transform, "Ping", "", true));
-            Set(line, "m_Selectable", Add(Obj("PlayerLineSelectable", prefab.transform), "BrandNewUI.OutlineSelectable"));
+            GameObject selectable = Obj("PlayerLineSelectable", prefab.transform, "BrandNewUI.OutlineSelectable");
+            Set(line, "m_Selectable", Get(selectable, "BrandNewUI.OutlineSelectable"));
+            Set(line, "m_PlayerNickname", Label(selectable.transform, "Nickname", "", true));
+            Set(line, "m_DaysCountText", Label(selectable.transform, "Days", "", true));
+            Set(line, "m_PingText", Label(selectable.transform, "Ping", "", true));
             FillTree(prefab);
             Set(menu, "m_PlayerLinePrefab", line);
             GameObject buttons = Obj("PlayerLineButtonsRoot", t);

@@ -164,6 +164,12 @@ public class SteamLobby
     }
 
     private void OnLobbyEnter(LobbyEnter_t enter) {
+        if (enter.m_EChatRoomEnterResponse != (uint) EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess) {
+            Debug.Log($"[STEAM] Could not enter lobby {enter.m_ulSteamIDLobby}: {(EChatRoomEnterResponse) enter.m_EChatRoomEnterResponse}");
+            State = LobbyState.NoLobby;
+            ClearCallback(ref m_LobbyEnterCallback);
+            return;
+        }
         State = LobbyState.InLobby;
         ID = new CSteamID(enter.m_ulSteamIDLobby);
         

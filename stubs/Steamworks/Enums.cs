@@ -42,7 +42,7 @@ namespace Steamworks
     }
 
     // The answer of LobbyEnter_t.m_EChatRoomEnterResponse.
-    internal enum EChatRoomEnterResponse
+    public enum EChatRoomEnterResponse
     {
         k_EChatRoomEnterResponseSuccess = 1,
         k_EChatRoomEnterResponseDoesntExist = 2,

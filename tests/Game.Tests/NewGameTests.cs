@@ -59,6 +59,8 @@ namespace Game.Tests
 
             Program.Frames(FramesPerDay);
             Assert.Single(Directory.GetFiles(saveFolder, "*.save"));
+            // The first day survived unlocks its achievement through Steam's user stats.
+            Assert.True(Steamworks.SteamUserStats.GetAchievement("ACH_DAYS_1", out bool unlocked) && unlocked);
         }
 
         internal static void Until(Func<bool> condition)

@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using System.Text;
+using Host;
+using Steamworks;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.MenuTests;
+
+namespace Game.Tests
+{
+    // Games through Steam lobbies, driven through the start's input as a user would: the game's SteamLobby, Lobby,
+    // ServerBrowser and its tabs do the work. The other player is a second user of the Steam stand-in in this process,
+    // whose calls are those that its game would make.
+    public class SteamLobbyTests
+    {
+        // The user hosts a Public game through the lobby screen: another user finds it, joins, gets ready and
+        // chats; Start takes the lobby into the game over Steam's P2P.
+        [Fact]
+        public void HostedLobbyIsFoundAndJoinedAndStartsTheGame()
+        {
+            using (var home = new TempHome())
+                LoggedOn(home, () =>
+                {
+                    Program.Start();
+                    Do("dclick StartButton");
+                    Do("dclick NewGameButton");
+                    Do("dclick PublicButton");
+                    Do("dclick ServerNameInput");
+                    Do("type Island");
+                    Do("dclick StartGameButton");
+                    Assert.Contains("[StartButton] Start", Screen());
+
+                    CSteamID host = SteamStandIn.ActiveUser;
+                    SteamStandIn.ActiveUser = SteamStandIn.AddUser("Guest");
+                    SteamMatchmaking.AddRequestLobbyListStringFilter("name", "Island", ELobbyComparison.k_ELobbyComparisonEqual);
+                    SteamMatchmaking.RequestLobbyList();
+                    CSteamID lobby = SteamMatchmaking.GetLobbyByIndex(0);
+                    SteamMatchmaking.JoinLobby(lobby);
+                    SteamMatchmaking.SetLobbyMemberData(lobby, "ready", "true");
+                    byte[] hello = Encoding.UTF8.GetBytes("hello");
+                    SteamMatchmaking.SendLobbyChatMsg(lobby, hello, hello.Length);
+                    SteamStandIn.ActiveUser = host;
+                    Program.Frames(Program.SettleFrames);
+                    string screen = Screen();
+                    Assert.Contains("Guest\n(Ready)\n[KickButton] Kick", screen.Replace("\r", ""));
+                    Assert.Contains("Guest joined the lobby.", screen);
+                    Assert.Contains("Guest: </color>hello", screen);
+
+                    Do("dclick StartButton");
+                    NewGameTests.Until(() => UnityEngine.Object.FindObjectOfType<BrandNewUI.PlayerSelectorUI>() != null);
+                    Assert.True(SteamMatchmaking.GetLobbyGameServer(lobby, out _, out _, out CSteamID server));
+                    Assert.Equal(host, server);
+                });
+        }
+
+        // Another user hosts a Public game; the user finds it by name in the server browser and joins it, the lobby
+        // screen shows both, and the game is listed among the recent servers.
+        [Fact]
+        public void BrowserFindsAnotherUsersLobbyAndJoinsIt()
+        {
+            using (var home = new TempHome())
+                LoggedOn(home, () =>
+                {
+                    Program.Start();
+                    CSteamID user = SteamStandIn.ActiveUser;
+                    SteamStandIn.ActiveUser = SteamStandIn.AddUser("Other");
+                    SteamMatchmaking.CreateLobby(ELobbyType.k_ELobbyTypePublic, 8);
+                    SteamMatchmaking.RequestLobbyList();
+                    CSteamID lobby = SteamMatchmaking.GetLobbyByIndex(0);
+                    foreach (var (key, value) in new[] { ("name", "Harbour"), ("host_name", "Other"), ("version", Application.version),
+                                 ("lobby_type", "Public"), ("game_mode", "EZ"), ("password", ""), ("friendly_fire", "False"), ("region", "EU") })
+                        SteamMatchmaking.SetLobbyData(lobby, key, value);
+                    SteamMatchmaking.SetLobbyMemberData(lobby, "ready", "true");
+                    SteamStandIn.ActiveUser = user;
+
+                    Do("dclick StartButton");
+                    Do("dclick MultiplayerButton");
+                    Do("dclick EditSelectable");
+                    Do("type Harbour");
+                    Do("dclick FindButton");
+                    Assert.Contains("[ServerLine(Clone)] Harbour", Screen());
+                    Do("click ServerLine(Clone)");
+                    Do("dclick JoinGameButton");
+                    Assert.True(Shown("Lobby"));
+                    string screen = Screen();
+                    Assert.Contains("Other\n(Ready)", screen.Replace("\r", ""));
+                    Assert.Contains("[ReadyButton] Ready", screen);
+
+                    Do("key Escape");
+                    Do("dclick RecentServersTabButton");
+                    Program.Frames(Program.SettleFrames);
+                    Assert.Contains("[ServerLine(Clone)] Harbour", Screen());
+                });
+        }
+
+        // The stand-in's users are logged on to Steam, their machine's shared state in a folder of the test's home.
+        static void LoggedOn(TempHome home, Action drive)
+        {
+            string folder = SteamStandIn.Folder;
+            SteamStandIn.Folder = Path.Combine(home.Path, "steam");
+            SteamStandIn.LoggedOn = true;
+            try
+            {
+                drive();
+            }
+            finally
+            {
+                EngineLoop.Shutdown();
+                SteamStandIn.Folder = folder;
+                SteamStandIn.LoggedOn = false;
+            }
+        }
+    }
+}
