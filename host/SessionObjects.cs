@@ -110,7 +110,7 @@ namespace Host
         }
 
         // The pause menu's list of players: a line each (a prefab: name, days survived, ping, the line's selectable)
-        // and the buttons for the selected player (the host's kick, mute, profile).
+        // and the buttons for the selected player (the host's kick, mute, profile); the host's server access.
         public static void PauseMenuPlayers(Component menu, Transform t)
         {
             GameObject prefab = EngineLoop.NewPrefab("PlayerLine");
@@ -131,6 +131,20 @@ namespace Host
             Set(menu, "m_MuteButton", mute);
             Set(menu, "m_MuteButtonText", mute.GetComponentInChildren<Text>(true));
             Set(menu, "m_BanButton", MenuScenes.Button(buttons.transform, "BanButton", "BrandNewUI.OutlineSelectable", "Kick", true));
+
+            // The host's server access: private, friends or public, the current one marked.
+            GameObject prefs = Obj("ServerPrefs", t, "BrandNewUI.ServerPrefsWidget");
+            Component widget = Get(prefs, "BrandNewUI.ServerPrefsWidget");
+            GameObject content = Obj("MainContent", prefs.transform);
+            Set(widget, "m_MainContent", content);
+            foreach (string access in new[] { "Private", "Friends", "Public" })
+            {
+                Component option = MenuScenes.Button(content.transform, access + "Selectable", "BrandNewUI.OutlineSelectable", "MainMenu:Visibility:" + access);
+                Set(widget, "m_" + access + "Selectable", option);
+                Set(widget, "m_" + access + "Image", Obj("Mark", option.transform).AddComponent<Image>());
+                Set(widget, "m_" + access + "SelectedSprite", Mark("Selected"));
+            }
+            Set(menu, "m_ServerPrefs", widget);
         }
 
         // The chat window of the player's UI (Return opens it): its messages (a prefab each) in a list that scrolls,

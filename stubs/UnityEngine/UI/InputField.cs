@@ -1,6 +1,6 @@
 // Stand-in for Unity's UI: InputField, an editable text (UnityEngine.UI). Its text keeps to characterLimit, a change
-// runs its onValueChanged listeners, and it holds whether it is focused for typing; the start types into the focused
-// field by setting text.
+// runs its onValueChanged listeners, and it holds whether it is focused for typing (one field at a time has the
+// keyboard); the start types into the focused field by setting text.
 using System;
 using UnityEngine.Events;
 
@@ -66,16 +66,23 @@ namespace UnityEngine.UI
             set => m_CaretSelectPosition = Mathf.Clamp(value, 0, m_Text.Length);
         }
 
+        static InputField s_Focused;
+
         public void ActivateInputField()
         {
             if (!IsActive() || !IsInteractable())
                 return;
+            if (s_Focused != null && s_Focused != this)
+                s_Focused.DeactivateInputField();
             isFocused = true;
+            s_Focused = this;
         }
 
         public void DeactivateInputField()
         {
             isFocused = false;
+            if (s_Focused == this)
+                s_Focused = null;
         }
 
         /// <summary>Redraws the label; drawing does nothing here.</summary>
