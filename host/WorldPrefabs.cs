@@ -44,6 +44,13 @@ namespace Host
             tile.id = id;
             tile.trueId = id;
             tile.type = type;
+            // The ground: a box the tile's size whose top is at height 0, that the player stands on.
+            var ground = new GameObject("Ground", typeof(BoxCollider));
+            ground.layer = LayerMask.NameToLayer("Ground");
+            ground.transform.SetParent(go.transform, false);
+            var box = ground.GetComponent<BoxCollider>();
+            box.size = new Vector3(TileTemplate.size, 1f, TileTemplate.size);
+            box.center = new Vector3(0f, -0.5f, 0f);
             Navigation.Surface(go);
             FillTree(go);
             return go.GetComponent<NetIdentity>();
@@ -56,6 +63,10 @@ namespace Host
             var model = go.AddComponent<ItemModel>();
             model.id = id;
             Set(model, "m_Type", type);
+            // The art is missing: a blank icon under the item's name.
+            Sprite icon = BlankSprite();
+            icon.name = id;
+            Set(model, "m_Icon", icon);
             Set(model, "stats", Stats(new Dictionary<StatType, float> { { StatType.Health, 100f }, { StatType.HealthMax, 100f } }));
             FillTree(go);
             return go.GetComponent<NetIdentity>();
