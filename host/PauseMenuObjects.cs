@@ -70,6 +70,7 @@ namespace Host
                 GameObject selector = Obj("Selector", uiRoot.transform);
                 Obj("Projector", selector.transform).AddComponent<Projector>();
                 childs.Add(selector.AddComponent<Selector>());
+                Items.SelectorMasks(selector.GetComponent<Selector>());
             }
             CameraMovement camera = childs.OfType<CameraMovement>().FirstOrDefault();
             if (camera != null && camera.GetComponent<UnityStandardAssets.ImageEffects.BlurOptimized>() == null)

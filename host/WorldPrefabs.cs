@@ -30,6 +30,7 @@ namespace Host
                 players.Add(Character(character.ToString()));
             AddToGroup(storage, "Players", players.ToArray());
             WorldObjects.Register(storage);
+            Items.Register(storage);
             Buildables.Register(storage, (group, prefabs) => AddToGroup(storage, group, prefabs), players);
             QuestObjects.Register(storage);
             PrefabStorage.instance = storage;
@@ -109,6 +110,7 @@ namespace Host
             var subId = inventory.AddComponent<NetSubIdentityId>();
             Set(subId, "m_SubId", (ushort)1);
             inventory.AddComponent<PlayerInventory>();
+            Items.Spoilage<InventorySpoilageController>(inventory, ItemEnviromentType.Inventory);
             Set(subIdentities, "m_SubIdentites", new List<NetSubIdentityId> { subId });
             FillTree(go);
             return go.GetComponent<NetIdentity>();

@@ -28,6 +28,7 @@ namespace Host
             }
             Vector3 centre = player.transform.position;
             Console.WriteLine("player " + player.name + " at " + Format(centre));
+            Items.LookInHand(player);
             foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject))
             {
                 if (go == player.gameObject || go.transform is RectTransform || (go.transform.position - centre).magnitude > LookRange

@@ -11,7 +11,7 @@ namespace Game.Tests
     public class PlayerTests
     {
         // A new game with Anna, up to the first choice (the skip-tutorial window), which is taken.
-        static Player NewGameSkippingTheTutorial()
+        internal static Player NewGameSkippingTheTutorial()
         {
             NewGameTests.HostNewGame();
             Do("dclick Anna");
