@@ -73,7 +73,7 @@ namespace Host
         {
             List<PlayerUIBehaviour> childs = Childs(uiRoot);
             Transform root = uiRoot.transform;
-            Toolbar(root, childs);
+            ToolbarButton(root, childs, "Journal", WindowType.Journal, InputAction.Journal, "Interface:Journal");
 
             // The tips: the controller hides its parent until a step shows.
             GameObject hintRoot = Obj("HintWindowRoot", root);
@@ -129,8 +129,9 @@ namespace Host
             Set(bubbles, "m_SpeechPrefab", BubblePrefab("SpeechBubble"));
         }
 
-        // The toolbar with the journal's button, which N submits; the building placement that the toolbar follows.
-        static void Toolbar(Transform root, List<PlayerUIBehaviour> childs)
+        // A button of the toolbar that opens a window, with the hint of its key (the journal's button, which N submits);
+        // the toolbar and the building placement that it follows are made with the first.
+        internal static void ToolbarButton(Transform root, List<PlayerUIBehaviour> childs, string name, WindowType window, InputAction action, string title)
         {
             if (!childs.OfType<PlayerBuildingUIController>().Any())
                 childs.Add(Obj("PlayerBuildingUI", root).AddComponent<PlayerBuildingUIController>());
@@ -143,15 +144,15 @@ namespace Host
             var menu = (AbstractToolUIMenu)typeof(ToolbarController).GetField("m_RootMenu", Fields).GetValue(toolbar);
 
             // ToolbarAnimatedButton reports its clicks by its object's name ("Toolbar:Journal").
-            GameObject go = Obj("Journal", menu.transform);
+            GameObject go = Obj(name, menu.transform);
             go.AddComponent<Image>();
             go.AddComponent<LayoutElement>();
             go.AddComponent<HorizontalLayoutGroup>();
             var button = go.AddComponent<WindowToolbarButton>();
-            Set(button, "m_WindowType", WindowType.Journal);
-            MenuScenes.Label(go.transform, "Title", "Interface:Journal");
-            var hint = Obj("JournalHint", go.transform).AddComponent<ToolBarHint>();
-            Set(hint, "m_Action", InputAction.Journal);
+            Set(button, "m_WindowType", window);
+            MenuScenes.Label(go.transform, "Title", title);
+            var hint = Obj(name + "Hint", go.transform).AddComponent<ToolBarHint>();
+            Set(hint, "m_Action", action);
             Set(hint, "m_HintText", MenuScenes.Label(hint.transform, "Key", "", true));
             Set(hint, "m_Button", button.Selectable);
             Set(hint, "m_Toolbar", toolbar);
@@ -161,7 +162,7 @@ namespace Host
             Set(menu, "m_ChildMenus", entries.ToArray());
         }
 
-        static List<PlayerUIBehaviour> Childs(PlayerUIRoot uiRoot)
+        internal static List<PlayerUIBehaviour> Childs(PlayerUIRoot uiRoot)
         {
             var childs = (List<PlayerUIBehaviour>)typeof(PlayerUIRoot).GetField("m_Childs", Fields).GetValue(uiRoot);
             if (childs == null)

@@ -21,6 +21,9 @@ namespace Host
             (WindowType.Map, WorldWindows.MapWindow),
             (WindowType.TransitSystem, WorldWindows.TransitWindow),
             (WindowType.Journal, QuestObjects.Journal),
+            (WindowType.Equipment, InventoryWindows.Equipment),
+            (WindowType.NearDeathWindow, InventoryWindows.NearDeath),
+            (WindowType.DeathWindow, InventoryWindows.Death),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.

@@ -59,5 +59,21 @@ namespace Game.Tests
             // Dropped from the hand, the berries fall and rest on the ground (their box is 0.2 high).
             Assert.Matches(@"Berries\(Clone\) at \([0-9.]+, 0\.1, [0-9.]+\)", Look());
         }
+
+        [Fact]
+        public void TheKnifePickedUpIsEquippedInTheHandAndShownInTheEquipmentWindow()
+        {
+            using var home = new TempHome();
+            Player player = PlayerTests.NewGameSkippingTheTutorial();
+            Transform knife = UnityEngine.Object.FindObjectsOfType<ItemModel>().Single(m => m.id == "Knife").transform;
+            Walk("W", () => player.transform.position.z >= knife.position.z - 0.5f);
+
+            Do("key Space");
+            Assert.Contains("in the hand: Knife (KnifeFake(Clone) under PalmRight)", Look());
+            Assert.Equal("Knife", player.equipment.EquippedWeapon.id);
+
+            Do("key V");
+            Assert.Contains("[FirstWeaponSlotMain] (Knife)", Screen());
+        }
     }
 }
