@@ -128,6 +128,7 @@ namespace Host
             PauseMenuObjects.Build(uiRoot.GetComponent<PlayerUIRoot>(), manager.GetComponent<NetManager>());
             QuestObjects.Build(uiRoot.GetComponent<PlayerUIRoot>());
             WorldWindows.MapButton(uiRoot.GetComponent<PlayerUIRoot>());
+            InventoryWindows.Build(uiRoot.GetComponent<PlayerUIRoot>());
 
             Finish(eventSystem, input, objects, globals, creatorObject, systems, characters, canvas, manager);
         }
