@@ -32,6 +32,7 @@ namespace Host
             WorldObjects.Register(storage);
             Buildables.Register(storage, (group, prefabs) => AddToGroup(storage, group, prefabs), players);
             QuestObjects.Register(storage);
+            Creatures.Register(storage, players);
             PrefabStorage.instance = storage;
         }
 

@@ -113,6 +113,7 @@ namespace Host
             Set(Get(systems, "AthmosphereController"), "m_Fog", camera.AddComponent<UnityStandardAssets.ImageEffects.GlobalFog>());
             Set(Get(systems, "AthmosphereController"), "m_Bloom", camera.AddComponent<UnityStandardAssets.ImageEffects.BloomOptimized>());
             var cameraMovement = camera.AddComponent<CameraMovement>();
+            camera.AddComponent<CameraShake>();
             Set(cameraMovement, "m_GlowController", camera.AddComponent<GlowController>());
             // The HUD is initialized before the windows, which register their inventories with the hot bar.
             var uiChilds = new List<PlayerUIBehaviour> { cameraMovement };

@@ -1945,6 +1945,14 @@ public class Creature : AIWalker<CreatureHolderData>
         // logic.
         this.state = null;
         Locator.ObjectCreator.QuestSystem.NotifyEvent(new QuestEvent.Kill(this.id));
+        // The respawner of the tile that the creature was born on queues it to come back.
+        foreach (Respawner respawner in FindObjectsOfType<Respawner>())
+        {
+            if (respawner.Data.RegistredCreatures.Contains(this.uid))
+            {
+                respawner.AuthQueueForRespawn(this.id, this.uid);
+            }
+        }
         Player owner = this.Owner;
         if (owner != null)
         {

@@ -191,7 +191,7 @@ public class Respawner : NetBehaviour<RespawnerData>
                 continue;
             }
 
-            LocalClient.ObjectCreateHandler.RequestCreateWithPosition(creatureId, spawnPos, Quaternion.AngleAxis(Random.value * 360, Vector3.up), false);
+            LocalClient.ObjectCreateHandler.RequestCreateWithPosition(creatureId, spawnPos, Quaternion.AngleAxis(Random.value * 360, Vector3.up), AuthRegisterCreature, false);
 
             // The frame yield also happens after the very first spawn, because count starts at 0.
             if (count++ % creaturesPerFrame == 0) {

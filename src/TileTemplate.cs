@@ -111,9 +111,12 @@ public class TileTemplate : PoolObject<TileTemplateData> {
             }
 
             Vector3 relPos = transform.position + transform.rotation * creaturesPositions[startIndex + i];
+            // The tile's respawner brings the creature back after it dies.
+            Respawner respawner = GetComponent<Respawner>();
             LocalClient.ObjectCreateHandler.RequestCreateWithPosition(creatures[index].id,
                                                                       relPos,
-                                                                      Quaternion.AngleAxis(Random.Range(0, 360), Vector3.up));
+                                                                      Quaternion.AngleAxis(Random.Range(0, 360), Vector3.up),
+                                                                      uid => { if (respawner != null) respawner.AuthRegisterCreature(uid); }, false);
         }
     }
 

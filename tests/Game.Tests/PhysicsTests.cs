@@ -47,9 +47,9 @@ namespace Game.Tests
                     Host.Program.Frames(1);
                 }
 
-                // The character's capsule (2 m high, centred on its position) stands on the ground.
+                // The character's capsule (2 m high, rising from its position) stands on the ground.
                 Assert.True(player.Control.IsGrounded);
-                Assert.Equal(start.y + 1f, player.transform.position.y, 3);
+                Assert.Equal(start.y, player.transform.position.y, 3);
             }
         }
 

@@ -2,7 +2,7 @@
 // surfaces of the mesh sources it is given: the top face of each mesh's bounds (through the source's matrix), within
 // the bake's bounds; the data added with AddNavMeshData are the navigation mesh. An enabled agent stands on the mesh
 // when a surface is within its reach; SetDestination plans a straight path to the nearest point of the mesh (no
-// obstacles are avoided) and every frame the agent walks it at its speed.
+// obstacles are avoided) and every frame the agent walks it at its speed, up to its stopping distance from the end.
 using System;
 using System.Collections.Generic;
 
@@ -184,6 +184,8 @@ namespace UnityEngine.AI
         public float speed { get; set; } = 3.5f;
         public float angularSpeed { get; set; } = 120f;
         public float radius { get; set; } = 0.5f;
+        // The agent has arrived (its path is done) once the end of its path is this near.
+        public float stoppingDistance { get; set; }
         public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
         public Vector3 destination { get; set; }
@@ -234,6 +236,11 @@ namespace UnityEngine.AI
             if (!hasPath)
                 return;
             Vector3 end = pathEndPosition, from = nextPosition;
+            if (stoppingDistance > 0f && (end - from).magnitude <= stoppingDistance)
+            {
+                ResetPath();
+                return;
+            }
             nextPosition = Vector3.MoveTowards(from, end, speed * deltaTime);
             if (nextPosition == end)
                 ResetPath();

@@ -1,0 +1,117 @@
+// The fight's part of the world: the creature of the zones near the start ("MutantCrab", group "Creatures") with its
+// parts, its detection, its bite and its animator controller; its place on the tiles; what it drops; the players'
+// side of a fight (the hand that hits, and the Attractor that tells creatures how far they see the player and that
+// they hunt it). The art is missing.
+using System.Collections.Generic;
+using NetObjects;
+using UnityEngine;
+using UnityEngine.AI;
+using static Host.SceneBuilder;
+
+namespace Host
+{
+    public static class Creatures
+    {
+        public const string Crab = "MutantCrab";
+
+        public static void Register(PrefabStorage storage, IEnumerable<NetIdentity> players)
+        {
+            WorldPrefabs.AddToGroup(storage, "Creatures", Creature(Crab));
+            // The start tile's creature place, away from the players' start places.
+            foreach (NetIdentity tile in WorldPrefabs.Group(storage, "Tiles"))
+                if (tile.name == "Start-2")
+                    tile.GetComponent<TileTemplate>().creaturesPositions.Add(new Vector3(-12f, 0f, -10f));
+            foreach (NetIdentity player in players)
+                Fighter(player.gameObject);
+        }
+
+        // A creature: its stats, its walker (agent and controller), its animator and control, its eyes ("Detection"),
+        // its bite (the attack state's trigger) and its loot.
+        static NetIdentity Creature(string id)
+        {
+            GameObject go = EngineLoop.NewPrefab(id);
+            go.layer = LayerMask.NameToLayer("Enemy");
+            go.AddComponent<NetIdentity>();
+            var creature = go.AddComponent<Creature>();
+            creature.id = id;
+            Set(creature, "stats", WorldPrefabs.Stats(new Dictionary<StatType, float>
+            {
+                { StatType.Health, 60f }, { StatType.HealthMax, 60f }, { StatType.Speed, 4f }, { StatType.Detection, 15f },
+                { StatType.AttackRange, 2.5f }, { StatType.SprintRange, 0f }, { StatType.EscapeHealth, 10f },
+                { StatType.DamageMin, 4f }, { StatType.DamageMax, 6f }, { StatType.Satiety, 50f }, { StatType.SatietyMax, 100f },
+                { StatType.DamageModifier, 100f },
+            }));
+            // It bites back at what hits it.
+            Set(creature, "attacksTemporaryEnemies", true);
+            creature.drops = new List<ItemDrop> { new ItemDrop { id = "RawMeat", chance = 100 } };
+            go.AddComponent<NetTransformBehaviour>();
+            var agent = go.AddComponent<NavMeshAgent>();
+            agent.speed = 3f;
+            agent.radius = 0.5f;
+            agent.stoppingDistance = 1.5f;
+            var body = go.AddComponent<CharacterController>();
+            body.radius = 0.5f;
+            body.height = 1f;
+            body.center = new Vector3(0f, 0.5f, 0f);
+            go.AddComponent<Animator>();
+            go.AddComponent<NetAnimatorBehaviour>();
+            go.AddComponent<CreatureControl>();
+            go.AddComponent<Sound>();
+            go.AddComponent<Attractor>();
+            var eyes = new GameObject("Detection", typeof(SphereCollider), typeof(AIDetection));
+            eyes.transform.SetParent(go.transform, false);
+            eyes.GetComponent<SphereCollider>().isTrigger = true;
+            eyes.layer = LayerMask.NameToLayer("Ignore Raycast");
+            var bite = new GameObject("Bite", typeof(BoxCollider), typeof(AttackTrigger));
+            bite.transform.SetParent(go.transform, false);
+            bite.transform.localPosition = new Vector3(0f, 0.5f, 1.2f);
+            bite.GetComponent<BoxCollider>().size = new Vector3(1f, 1.5f, 2f);
+            Controller(go.GetComponent<Animator>(), "Bite");
+            FillTree(go);
+            // The follower is the code's to find (Creature.Follower): the prefab leaves it unset.
+            Object.DestroyImmediate(creature.m_Follower.gameObject);
+            creature.m_Follower = null;
+            return go.GetComponent<NetIdentity>();
+        }
+
+        // The creature's controller: it idles and walks (Speed), bites (its attack opens the bite's trigger for 0.2 s at
+        // 40% of the state), eats while Eat is set, is stunned.
+        static void Controller(Animator animator, string bite)
+        {
+            var controller = new RuntimeAnimatorController { name = "Creature", defaultState = "Idle" };
+            Animators.State(controller, "Idle", 1f);
+            foreach (string attack in new[] { "Attack", "AttackSprint" })
+                Animators.State(controller, attack, 1f, attack, Animators.Behaviour<AttackState>(s =>
+                {
+                    s.parameter = "AttackVariant";
+                    s.variants = 2;
+                    s.triggersNames = new List<string> { bite };
+                    s.variantsTrigger = new List<int> { 0, 0 };
+                    s.activateTimes = new List<float> { 0.4f, 0.4f };
+                }));
+            Animators.State(controller, "Eat", 1f, whileBool: "Eat");
+            Animators.State(controller, "Stun", 1f, "Stun");
+            animator.runtimeAnimatorController = controller;
+        }
+
+        // A player in a fight: the hand whose trigger the attack's events open (slot 0 of the model's AnimationHealper),
+        // and the Attractor that makes the player the creature's easy prey within its sight.
+        static void Fighter(GameObject player)
+        {
+            // The character stands on its position, as the creatures do: its capsule rises from its feet.
+            player.GetComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
+            // On the players' layer, its detection sphere out of the rays (a creature's view of its prey is clear).
+            player.layer = LayerMask.NameToLayer("Player");
+            player.transform.Find("Detection").gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
+            var hand = new GameObject("Hand", typeof(BoxCollider));
+            hand.transform.SetParent(player.transform, false);
+            hand.transform.localPosition = new Vector3(0f, 1f, 0.8f);
+            hand.GetComponent<BoxCollider>().size = new Vector3(1f, 1f, 1.2f);
+            player.GetComponentInChildren<AnimationHealper>(true).HitColliders.Add(hand.GetComponent<BoxCollider>());
+            Set(player.GetComponent<Attractor>(), "Enemies", new List<AttractorEnemy>
+            {
+                new AttractorEnemy { ID = Crab, Type = TargetType.EasyEnemy, VisionRadius = 15f, SmellRadius = 10f, TouchRadius = 2.5f },
+            });
+        }
+    }
+}
