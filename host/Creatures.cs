@@ -98,8 +98,6 @@ namespace Host
         // and the Attractor that makes the player the creature's easy prey within its sight.
         static void Fighter(GameObject player)
         {
-            // The character stands on its position, as the creatures do: its capsule rises from its feet.
-            player.GetComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
             // On the players' layer, its detection sphere out of the rays (a creature's view of its prey is clear).
             player.layer = LayerMask.NameToLayer("Player");
             player.transform.Find("Detection").gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
