@@ -30,6 +30,7 @@ namespace Host
                 players.Add(Character(character.ToString()));
             AddToGroup(storage, "Players", players.ToArray());
             WorldObjects.Register(storage);
+            Items.Register(storage);
             Buildables.Register(storage, (group, prefabs) => AddToGroup(storage, group, prefabs), players);
             QuestObjects.Register(storage);
             Creatures.Register(storage, players);
@@ -106,12 +107,14 @@ namespace Host
             Animators.Character(go);
             new GameObject("Detection", typeof(SphereCollider), typeof(PlayerDetection)).transform.SetParent(go.transform, false);
             var subIdentities = go.AddComponent<NetSubIdentityManager>();
+            InventoryWindows.Overview(go);
 
             var inventory = new GameObject("Inventory", typeof(NetIdentity));
             inventory.transform.SetParent(go.transform, false);
             var subId = inventory.AddComponent<NetSubIdentityId>();
             Set(subId, "m_SubId", (ushort)1);
             inventory.AddComponent<PlayerInventory>();
+            Items.Spoilage<InventorySpoilageController>(inventory, ItemEnviromentType.Inventory);
             Set(subIdentities, "m_SubIdentites", new List<NetSubIdentityId> { subId });
             FillTree(go);
             return go.GetComponent<NetIdentity>();
