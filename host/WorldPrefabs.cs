@@ -33,6 +33,7 @@ namespace Host
             Items.Register(storage);
             Buildables.Register(storage, (group, prefabs) => AddToGroup(storage, group, prefabs), players);
             QuestObjects.Register(storage);
+            Creatures.Register(storage, players);
             PrefabStorage.instance = storage;
         }
 
