@@ -127,9 +127,6 @@ namespace Host
             List<PlayerUIBehaviour> childs = Childs(uiRoot);
             Transform root = uiRoot.transform;
             Toolbar(root, childs);
-            // The pointer's selector offers the usable nearest the player (Space or F) from the usable layers.
-            foreach (Selector selector in childs.OfType<Selector>())
-                Set(selector, "m_UsableOverlapMask", (LayerMask)LayerMask.GetMask("Usable", "QuestUsable"));
 
             // The tips: the controller hides its parent until a step shows.
             GameObject hintRoot = Obj("HintWindowRoot", root);
@@ -224,7 +221,7 @@ namespace Host
             return button;
         }
 
-        static List<PlayerUIBehaviour> Childs(PlayerUIRoot uiRoot)
+        internal static List<PlayerUIBehaviour> Childs(PlayerUIRoot uiRoot)
         {
             var childs = (List<PlayerUIBehaviour>)typeof(PlayerUIRoot).GetField("m_Childs", Fields).GetValue(uiRoot);
             if (childs == null)

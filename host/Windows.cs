@@ -23,6 +23,9 @@ namespace Host
             (WindowType.BunkerActivator, WorldWindows.BunkerActivatorWindow),
             (WindowType.BlackScreen, WorldWindows.BlackScreenWindow),
             (WindowType.Journal, QuestObjects.Journal),
+            (WindowType.Equipment, InventoryWindows.Equipment),
+            (WindowType.NearDeathWindow, InventoryWindows.NearDeath),
+            (WindowType.DeathWindow, InventoryWindows.Death),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.
