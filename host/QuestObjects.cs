@@ -127,9 +127,6 @@ namespace Host
             List<PlayerUIBehaviour> childs = Childs(uiRoot);
             Transform root = uiRoot.transform;
             Toolbar(root, childs);
-            // The pointer's selector offers the usable nearest the player (Space or F) from the usable layers.
-            foreach (Selector selector in childs.OfType<Selector>())
-                Set(selector, "m_UsableOverlapMask", (LayerMask)LayerMask.GetMask("Usable", "QuestUsable"));
 
             // The tips: the controller hides its parent until a step shows.
             GameObject hintRoot = Obj("HintWindowRoot", root);
