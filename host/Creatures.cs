@@ -27,7 +27,7 @@ namespace Host
 
         // A creature: its stats, its walker (agent and controller), its animator and control, its eyes ("Detection"),
         // its bite (the attack state's trigger) and its loot.
-        static NetIdentity Creature(string id)
+        internal static NetIdentity Creature(string id)
         {
             GameObject go = EngineLoop.NewPrefab(id);
             go.layer = LayerMask.NameToLayer("Enemy");

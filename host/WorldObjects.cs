@@ -24,7 +24,8 @@ namespace Host
             s_RespawnData = Resources.Load<RespawnData>("Data/RespawnData");
             RespawnData.Instance = s_RespawnData;
             WorldPrefabs.AddToGroup(storage, "Resources", TreePrefab(), RockPrefab());
-            WorldPrefabs.AddToGroup(storage, "Creatures", SmokeGuy());
+            // The creature that the blizzard spawner leaves after a blizzard, built as the zones' creatures are.
+            WorldPrefabs.AddToGroup(storage, "Creatures", Creatures.Creature("SmokeGuy"));
             WorldPrefabs.AddToGroup(storage, "Tiles", Region("Radiostation-1", TileType.Radiostation));
 
             // The start tile: a tree between the players' start places (6 to 9 m from the centre, in the start
@@ -79,17 +80,6 @@ namespace Host
             Set(mainGenerator, "lights", new[] { light });
             // The second station, a tile north of the start, on its side towards the hub.
             Station(Template("HomeTutorial"), TransitStation.Homing, new Vector3(20f, 0f, -20f));
-            // A character's bare hands hit what stands before it: a trigger at arm's length, which the attack's
-            // events arm (AnimationHealper.HitColliders, index 0).
-            foreach (NetIdentity character in WorldPrefabs.Group(storage, "Players"))
-            {
-                var model = character.GetComponentInChildren<AnimationHealper>(true);
-                var fist = new GameObject("Fist", typeof(SphereCollider));
-                fist.transform.SetParent(model.transform, false);
-                fist.transform.localPosition = new Vector3(0f, 1f, 1f);
-                fist.GetComponent<SphereCollider>().radius = 0.6f;
-                model.HitColliders = new List<Collider> { fist.GetComponent<SphereCollider>() };
-            }
             foreach (string id in new[] { "Start-2", "HomeTutorial", "Hub-1", "Radiostation-1" })
                 FinishTile(Template(id));
             for (int i = 1; i <= SimpleTiles; i++)
@@ -241,20 +231,6 @@ namespace Host
             for (int i = 0; i < 3; i++)
                 new GameObject("State" + i, typeof(MeshRenderer)).transform.SetParent(go.transform, false);
             new GameObject("Dust", typeof(ParticleSystem)).transform.SetParent(go.transform, false);
-            FillTree(go);
-            return go.GetComponent<NetIdentity>();
-        }
-
-        // The creature that the blizzard spawner leaves after a blizzard: as much as the spawner reads of it.
-        static NetIdentity SmokeGuy()
-        {
-            GameObject go = EngineLoop.NewPrefab("SmokeGuy");
-            go.AddComponent<NetIdentity>();
-            go.AddComponent<NetTransformBehaviour>();
-            var creature = go.AddComponent<Creature>();
-            creature.id = "SmokeGuy";
-            Set(creature, "stats", WorldPrefabs.Stats(new Dictionary<StatType, float> { { StatType.Health, 50f }, { StatType.HealthMax, 50f } }));
-            go.AddComponent<Sound>();
             FillTree(go);
             return go.GetComponent<NetIdentity>();
         }

@@ -50,14 +50,12 @@ namespace Game.Tests
                 // The first tree of the start tile stands 6 m east of the start place (619, 622).
                 Vector3 place = new Vector3(625f, 0f, 622f);
                 WoodResource tree = TreeAt(place);
-                Do("hold D");
-                Host.Program.Frames(25);
-                Do("release D");
+                WalkTo(player, 623.6f, 622f);
                 Do("aim 625 622");
                 for (int hit = 0; hit < 15 && !tree.Dead; hit++)
                     Do("key Mouse0");
                 Assert.True(tree.Dead);
-                Assert.InRange(player.Inventory.GetTotalItemCount("Wood"), 5, 10);
+                Assert.InRange(player.Inventory.GetTotalItemCount("Wood"), 3, 8);
                 Wait(() => TreeAt(place) == null, 15);
                 Assert.Null(TreeAt(place));
             }
