@@ -150,6 +150,41 @@ namespace Game.Tests
             }
         }
 
+        // After day 3 the weather rolls for a blizzard each 40 hours (its chance here made certain): the Blizzard effect
+        // lowers warmth, and when the blizzard clears the spawner (its roll made certain too) leaves its creature.
+        [Fact]
+        public void BlizzardAfterDayThreeLowersWarmthAndLeavesItsCreature()
+        {
+            using (new TempHome())
+            {
+                Player player = EnterWorld();
+                Until(() => Shown("SkipButton"));
+                Do("dclick SkipButton");
+                WeatherController weather = Object.FindObjectOfType<WeatherController>();
+                weather.Data.Chance = 1f;
+                typeof(BlizzardSpawner).GetField("probRegular", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .SetValue(weather.GetComponent<BlizzardSpawner>(), 1f);
+                DayNightControl clock = Object.FindObjectOfType<DayNightControl>();
+                clock.AuthSetTime(3 * 120f + 1f);
+                for (int frame = 0; frame < 2000 && weather.CurrentWeather != WeatherState.Blizzard; frame++)
+                    Host.Program.Frames(1);
+                Assert.Equal(WeatherState.Blizzard, weather.CurrentWeather);
+                Assert.True(clock.DayCount > 3);
+                Host.Program.Frames(30);
+                Assert.True(player.HasEffect("Blizzard"));
+                float warm = player.GetStat(StatType.Warm).value;
+                Host.Program.Frames(5 * 60);
+                Assert.True(warm - player.GetStat(StatType.Warm).value > 2f);
+
+                for (int frame = 0; frame < 7000 && weather.CurrentWeather == WeatherState.Blizzard; frame++)
+                    Host.Program.Frames(1);
+                Assert.Equal(WeatherState.Clear, weather.CurrentWeather);
+                Until(() => Object.FindObjectsOfType<Creature>().Any(c => c.id == "SmokeGuy"));
+                Assert.Contains(Object.FindObjectsOfType<Creature>(), c => c.id == "SmokeGuy");
+                Assert.False(player.HasEffect("Blizzard"));
+            }
+        }
+
         // A tree of the start tile that is gone comes back through the tile's Respawner (RespawnObjects, which the day's
         // end starts), by its daily probability.
         [Fact]
