@@ -34,6 +34,15 @@ namespace Game.Tests
             }
         }
 
+        // The same, with the tutorial skipped (the choice that a new game offers first).
+        static Player EnterWorldSkippingTheTutorial()
+        {
+            Player player = EnterWorld();
+            Until(() => Shown("SkipButton"));
+            Do("dclick SkipButton");
+            return player;
+        }
+
         static WoodResource TreeAt(Vector3 position) =>
             Object.FindObjectsOfType<WoodResource>().FirstOrDefault(t => (t.transform.position - position).sqrMagnitude < 1f);
 
@@ -44,9 +53,7 @@ namespace Game.Tests
         {
             using (new TempHome())
             {
-                Player player = EnterWorld();
-                Until(() => Shown("SkipButton"));
-                Do("dclick SkipButton");
+                Player player = EnterWorldSkippingTheTutorial();
                 // The first tree of the start tile stands 6 m east of the start place (619, 622).
                 Vector3 place = new Vector3(625f, 0f, 622f);
                 WoodResource tree = TreeAt(place);
@@ -86,9 +93,7 @@ namespace Game.Tests
         {
             using (new TempHome())
             {
-                Player player = EnterWorld();
-                Until(() => Shown("SkipButton"));
-                Do("dclick SkipButton");
+                Player player = EnterWorldSkippingTheTutorial();
                 var hub = Object.FindObjectOfType<HubDayCounter>();
 
                 // The hub (tile (15, 12), centred at (775, 625)): the power supply at (771, 635), the generator at (775, 635).
@@ -131,9 +136,7 @@ namespace Game.Tests
         {
             using (new TempHome())
             {
-                Player player = EnterWorld();
-                Until(() => Shown("SkipButton"));
-                Do("dclick SkipButton");
+                Player player = EnterWorldSkippingTheTutorial();
                 Assert.Contains("[Map] M", Screen());
                 Do("key M");
                 string map = Screen();
@@ -157,9 +160,7 @@ namespace Game.Tests
         {
             using (new TempHome())
             {
-                Player player = EnterWorld();
-                Until(() => Shown("SkipButton"));
-                Do("dclick SkipButton");
+                Player player = EnterWorldSkippingTheTutorial();
                 WeatherController weather = Object.FindObjectOfType<WeatherController>();
                 weather.Data.Chance = 1f;
                 typeof(BlizzardSpawner).GetField("probRegular", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
