@@ -186,6 +186,46 @@ namespace Game.Tests
             }
         }
 
+        // The world as `look` prints it.
+        static string Look()
+        {
+            System.IO.TextWriter old = System.Console.Out;
+            var text = new System.IO.StringWriter();
+            System.Console.SetOut(text);
+            try
+            {
+                Do("look");
+            }
+            finally
+            {
+                System.Console.SetOut(old);
+            }
+            return text.ToString();
+        }
+
+        // Tiles stream in and out as the player walks: the hub's tree (local (-18, -18) of the tile centred at
+        // (775, 625)) is not in the world at the start, and `look` shows it once the player has walked two tiles east;
+        // the start tile's trees are gone from it then.
+        [Fact]
+        public void WalkingEastBringsTheHubTilesObjectsAndLeavesTheStartTiles()
+        {
+            using (new TempHome())
+            {
+                Player player = EnterWorldSkippingTheTutorial();
+                string start = Look();
+                Assert.Contains("Tree-1(Clone) at (625, 0, 622)", start);
+                Assert.DoesNotContain("Hub-1(Clone)", start);
+                Assert.Null(TreeAt(new Vector3(757f, 0f, 607f)));
+
+                WalkTo(player, 730f, 622f);
+                Until(() => TreeAt(new Vector3(757f, 0f, 607f)) != null);
+                string east = Look();
+                Assert.Contains("Hub-1(Clone) at (775, 0, 625)", east);
+                Assert.Contains("Tree-1(Clone) at (757, 0, 607)", east);
+                Assert.Null(TreeAt(new Vector3(625f, 0f, 622f)));
+            }
+        }
+
         // A tree of the start tile that is gone comes back through the tile's Respawner (RespawnObjects, which the day's
         // end starts), by its daily probability.
         [Fact]
