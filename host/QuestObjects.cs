@@ -326,10 +326,14 @@ namespace Host
             GameObject go = EngineLoop.NewPrefab("QuestObjective");
             go.AddComponent<RectTransform>();
             var objective = go.AddComponent<QuestObjective>();
-            Set(objective, "m_Text", MenuScenes.Label(go.transform, "Text", "", true));
             Set(objective, "m_Icon", Obj("Icon", go.transform).AddComponent<Image>());
-            Set(objective, "m_CompletedIcon", BlankSprite());
-            Set(objective, "m_NotCompletedIcon", BlankSprite());
+            Set(objective, "m_Text", MenuScenes.Label(go.transform, "Text", "", true));
+            // The step's mark, which the screen shows by its name.
+            Sprite done = BlankSprite(), toDo = BlankSprite();
+            done.name = "Done";
+            toDo.name = "ToDo";
+            Set(objective, "m_CompletedIcon", done);
+            Set(objective, "m_NotCompletedIcon", toDo);
             return objective;
         }
     }

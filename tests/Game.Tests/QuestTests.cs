@@ -49,7 +49,7 @@ namespace Game.Tests
                 Program.Frames(48);
                 Do("release W");
                 Shows("key Space", "A key card for the Hydra radio station.", "BRING A GENERATOR TO A RADIO STATION");
-                Shows("key N", "Activate the radio station", "Bring a generator to a radio station");
+                Shows("key N", "(Done)\nActivate the radio station", "(ToDo)\nBring a generator to a radio station");
                 Shows("dclick QuestItemsButton", "[QuestItemSlot0] (KeyCardVapor3C)");
                 Assert.True(player.QuestSystem.IsTaskCompleted("IRIS816Flight", "ActivateTheRadioStation"));
             }
