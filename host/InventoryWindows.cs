@@ -22,7 +22,7 @@ namespace Host
         };
 
         // The toolbar's equipment button, which V submits, and the toolbar's building menu that the equipment window
-        // follows (hidden: the building menu is not part of this).
+        // follows (hidden: the building menu is not part of this); the camera's grey of near death.
         public static void Build(PlayerUIRoot uiRoot)
         {
             List<PlayerUIBehaviour> childs = QuestObjects.Childs(uiRoot);
@@ -30,23 +30,33 @@ namespace Host
             ToolbarController toolbar = childs.OfType<ToolbarController>().First();
             if (toolbar.GetComponentInChildren<BuildingToolUIMenu>(true) == null)
                 Obj("BuildingMenu", toolbar.transform).AddComponent<BuildingToolUIMenu>().gameObject.SetActive(false);
+            // Near death the camera's picture turns grey.
+            CameraMovement camera = childs.OfType<CameraMovement>().FirstOrDefault();
+            if (camera != null && camera.GetComponent<Colorful.Grayscale>() == null)
+                camera.gameObject.AddComponent<Colorful.Grayscale>();
         }
 
-        // The equipment window: a slot for each piece (its item's icon), the player's stats and name.
+        // The equipment window: a slot for each piece (its item's icon), the player's stats and name in the main window,
+        // which opens and closes; the two weapons' slots below, shown with the toolbar.
         public static MovementableSimpleWindow Equipment()
         {
             var window = Windows.Window<MovementableSimpleWindow>("EquipmentWindow");
             var equipment = window.gameObject.AddComponent<EquipmentUIController>();
-            MenuScenes.Label(window.transform, "Title", "Options:Controls:Equipment");
+            Transform main = Obj("MainWindow", window.transform).transform;
+            Transform bottom = Obj("BottomWeapons", window.transform).transform;
+            Set(equipment, "m_MainWindowObject", main.gameObject);
+            Set(equipment, "m_BottomWeaponsRoot", bottom.gameObject);
+            MenuScenes.Label(main, "Title", "Options:Controls:Equipment");
             foreach (var (field, type, slot) in s_Slots)
             {
-                var ui = Obj(ObjectName(field), window.transform).AddComponent<EquipmentSlotUI>();
+                var ui = Obj(ObjectName(field), field.StartsWith("m_Bottom") ? bottom : main).AddComponent<EquipmentSlotUI>();
                 Set(ui, "m_ItemType", type);
                 Set(ui, "m_SlotType", slot);
                 Set(equipment, field, ui);
             }
             foreach (string stat in new[] { "m_AttackStatText", "m_ColdStatText", "m_DeffenceStatText", "m_SpeedStatText", "m_PlayerCharacter", "m_PlayerNickname" })
-                Set(equipment, stat, MenuScenes.Label(window.transform, ObjectName(stat), "", true));
+                Set(equipment, stat, MenuScenes.Label(main, ObjectName(stat), "", true));
+            Set(equipment, "m_SwapWeaponsHint", MenuScenes.Label(bottom, "SwapWeaponsHint", "X", true));
             return Windows.Finish(window);
         }
 
@@ -67,6 +77,14 @@ namespace Host
             MenuScenes.Label(window.transform, "Title", "Interface:NearDeath");
             MenuScenes.Label(window.transform, "Description", "Interface:giveupdesc");
             Set(nearDeath, "m_GiveUpButton", MenuScenes.Button(window.transform, "GiveUpButton", "BrandNewUI.OutlineSelectable", "Interface:giveup"));
+            return Windows.Finish(window);
+        }
+
+        // The black screen that covers the respawn: an image that fades to black and back.
+        public static MovementableSimpleWindow BlackScreen()
+        {
+            var window = Windows.Window<BlackScreen>("BlackScreen");
+            window.gameObject.AddComponent<UnityEngine.UI.Image>().color = Color.clear;
             return Windows.Finish(window);
         }
 

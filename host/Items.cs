@@ -25,7 +25,7 @@ namespace Host
 
         static readonly (string Id, float X, float Z)[] s_OnTheStartTile =
         {
-            ("Knife", -6f, 2f), ("Berries", -9f, 4f), ("RawMeat", -3f, 4f), ("Jacket", -6f, 7f),
+            ("Knife", -4.5f, 3f), ("Berries", -9f, 4f), ("RawMeat", -3f, 6f), ("Jacket", -9f, 8f),
         };
 
         public static void Register(PrefabStorage storage)
@@ -34,9 +34,21 @@ namespace Host
             foreach (var item in s_Items)
                 prefabs.Add(Item(item.Id, item.Type, item.Max, item.Tags));
             WorldPrefabs.AddToGroup(storage, "Items", prefabs.ToArray());
+            // The player's first item is one of them too: dropped at death, it lies in the world.
+            foreach (NetIdentity energyBar in WorldPrefabs.Group(storage, "Items"))
+                if (energyBar.name == "EnergyBar" && energyBar.GetComponent<ItemUsable>() == null)
+                    Pickable(energyBar.gameObject);
             SetFakeObject(storage, "Knife", Fake("Knife"));
             WorldPrefabs.AddToGroup(storage, "Objects", DeathPlace());
             PlaceOnStartTile(storage);
+        }
+
+        // The character's parts for its things: the overview that the equipment window shows, and the dropper that
+        // keeps the places where the player stood (its things drop there when it dies).
+        public static void Character(GameObject go)
+        {
+            InventoryWindows.Overview(go);
+            go.AddComponent<HoleEdgeItemDropper>();
         }
 
         // The layers that the pointer's selector looks at: the mouse's ray and the overlap of things in reach.
@@ -60,26 +72,32 @@ namespace Host
             }
         }
 
-        // An item lying in the world: its model, the usable that picks it up (a box on the "Usable" layer), a body that
-        // falls and rests, its throw trigger and its sound.
+        // An item lying in the world: its model, and the parts of a thing that can be picked up.
         static NetIdentity Item(string id, ItemType type, int max, ItemTag[] tags)
         {
             NetIdentity identity = WorldPrefabs.Item(id, type);
-            GameObject go = identity.gameObject;
-            var model = go.GetComponent<ItemModel>();
+            var model = identity.GetComponent<ItemModel>();
             Set(model, "m_Max", max);
             Set(model, "m_ItemTags", new List<ItemTag>(tags));
+            Pickable(identity.gameObject);
+            if (Array.IndexOf(tags, ItemTag.Spoilable) >= 0)
+                Spoilage<ItemModelSpoilageController>(identity.gameObject, ItemEnviromentType.Ground);
+            FillTree(identity.gameObject);
+            return identity;
+        }
+
+        // The usable that picks the item up (a box on the "Usable" layer), a body that falls and rests, its throw
+        // trigger with its trail, and its sound.
+        static void Pickable(GameObject go)
+        {
             go.layer = LayerMask.NameToLayer("Usable");
             go.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.2f, 0.4f);
             go.AddComponent<Rigidbody>();
             go.AddComponent<TrailRenderer>();
             go.AddComponent<ThrowTrigger>();
-            go.AddComponent<Sound>();
+            if (go.GetComponent<Sound>() == null)
+                go.AddComponent<Sound>();
             go.AddComponent<ItemUsable>();
-            if (Array.IndexOf(tags, ItemTag.Spoilable) >= 0)
-                Spoilage<ItemModelSpoilageController>(go, ItemEnviromentType.Ground);
-            FillTree(go);
-            return identity;
         }
 
         // The spoilage of the items on the object, in the surroundings of that temperature (SpoilageInfo.xml).

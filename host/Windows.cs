@@ -24,6 +24,7 @@ namespace Host
             (WindowType.Equipment, InventoryWindows.Equipment),
             (WindowType.NearDeathWindow, InventoryWindows.NearDeath),
             (WindowType.DeathWindow, InventoryWindows.Death),
+            (WindowType.BlackScreen, InventoryWindows.BlackScreen),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.

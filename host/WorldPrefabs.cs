@@ -104,7 +104,7 @@ namespace Host
             Animators.Character(go);
             new GameObject("Detection", typeof(SphereCollider), typeof(PlayerDetection)).transform.SetParent(go.transform, false);
             var subIdentities = go.AddComponent<NetSubIdentityManager>();
-            InventoryWindows.Overview(go);
+            Items.Character(go);
 
             var inventory = new GameObject("Inventory", typeof(NetIdentity));
             inventory.transform.SetParent(go.transform, false);

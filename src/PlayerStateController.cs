@@ -483,7 +483,7 @@ public class PlayerStateController : NetBehaviour<PlayerStateControllerData>
 		protected override void OnAuthEnter()
 		{
 			base.OnAuthEnter();
-			m_WindowOpened = false;
+			m_WindowOpened = true;
 			SC.Player.AuthDropAfterDeath();
 			SC.Player.Control.AuthSetDeath(true);
 			SC.Player.Creatures.CmdUntameCurrent();

@@ -38,20 +38,29 @@ namespace Game.Tests
             Program.Frames(10);
         }
 
+        // Walks to the start tile's item of that id (sideways, then up the screen) and picks it up with Space; the number
+        // key of its slot in the bag (none when it went elsewhere).
+        static int PickUp(Player player, string id)
+        {
+            Vector3 item = UnityEngine.Object.FindObjectsOfType<ItemModel>().Single(m => m.id == id).transform.position;
+            if (item.x < player.transform.position.x)
+                Walk("A", () => player.transform.position.x <= item.x + 0.5f);
+            else
+                Walk("D", () => player.transform.position.x >= item.x - 0.5f);
+            Walk("W", () => player.transform.position.z >= item.z - 1f);
+            Do("key Space");
+            return Enumerable.Range(0, 8).FirstOrDefault(i => player.Inventory.GetItem(i)?.id == id, -1) + 1;
+        }
+
         [Fact]
         public void BerriesPickedUpWithSpaceFillASlotAndDroppedWithTRestOnTheGround()
         {
             using var home = new TempHome();
             Player player = PlayerTests.NewGameSkippingTheTutorial();
-            Transform berries = UnityEngine.Object.FindObjectsOfType<ItemModel>().Single(m => m.id == "Berries").transform;
-            Walk("W", () => player.transform.position.z >= berries.position.z - 0.5f);
-            Walk("A", () => player.transform.position.x <= berries.position.x + 0.5f);
-
-            Do("key Space");
+            int slot = PickUp(player, "Berries");
             Assert.Contains("[InventorySlot(Clone)] (Berries)", Screen());
             Assert.DoesNotContain("Berries(Clone)", Look());
 
-            int slot = Enumerable.Range(0, 8).First(i => player.Inventory.GetItem(i)?.id == "Berries") + 1;
             Do("key Alpha" + slot);
             Do("key T");
             Program.Frames(60);
@@ -65,15 +74,60 @@ namespace Game.Tests
         {
             using var home = new TempHome();
             Player player = PlayerTests.NewGameSkippingTheTutorial();
-            Transform knife = UnityEngine.Object.FindObjectsOfType<ItemModel>().Single(m => m.id == "Knife").transform;
-            Walk("W", () => player.transform.position.z >= knife.position.z - 0.5f);
-
-            Do("key Space");
+            PickUp(player, "Knife");
             Assert.Contains("in the hand: Knife (KnifeFake(Clone) under PalmRight)", Look());
             Assert.Equal("Knife", player.equipment.EquippedWeapon.id);
 
             Do("key V");
             Assert.Contains("[FirstWeaponSlotMain] (Knife)", Screen());
+        }
+
+        [Fact]
+        public void StarvedToDeathThePlayerDropsHumanMeatAndRespawnsAtItsStartWithItsHealth()
+        {
+            using var home = new TempHome();
+            Player player = PlayerTests.NewGameSkippingTheTutorial();
+            Vector3 start = player.transform.position;
+            Walk("W", () => player.transform.position.z >= start.z + 3f);
+            // Hunger has nearly run its course: satiety is out, and DieProcess takes the last health.
+            player.satiety.value = 0.5f;
+            player.Health.value = 3f;
+
+            NewGameTests.Until(() => Shown("GiveUpButton"));
+            Program.Frames(2);
+            Assert.Contains("Interface:NearDeath".T(), Screen());
+            NewGameTests.Until(() => Shown("RespawnButton"));
+            Program.Frames(2);
+            Assert.Contains("[RespawnButton] " + "Interface:Respawn".T(), Screen());
+            // What the player leaves falls where it died.
+            NewGameTests.Until(() => Look().Contains("HumanMeat(Clone) at"));
+            Assert.Contains("HumanMeat(Clone) at", Look());
+            Assert.Contains("PlayerDeathPlace(Clone) at", Look());
+
+            Do("dclick RespawnButton");
+            NewGameTests.Until(() => !player.Dead && !Shown("RespawnButton"));
+            Program.Frames(120);
+            Assert.StartsWith("player Anna(Clone) at (619, 1, 622)", Look());
+            Assert.Equal(100f, player.Health.value);
+        }
+
+        [Fact]
+        public void RawMeatCarriedForADaySpoilsAndEatenGivesTheSpoiledEffect()
+        {
+            using var home = new TempHome();
+            Player player = PlayerTests.NewGameSkippingTheTutorial();
+            int slot = PickUp(player, "RawMeat");
+            Assert.Contains("[InventorySlot(Clone)] (RawMeat)", Screen());
+            Assert.Equal(SpoilageState.Normal, player.Inventory.GetItem(slot - 1).ItemSpoilageState);
+
+            // Raw meat keeps fresh for a day (SpoilageInfo.xml: two days to rot); in the bag it is spoiled after that.
+            Program.Frames(NewGameTests.FramesPerDay + 600);
+            Assert.Equal(SpoilageState.Spoiled, player.Inventory.GetItem(slot - 1).ItemSpoilageState);
+
+            Do("key Alpha" + slot);
+            Do("key F");
+            Assert.True(player.HasEffect("Spoiled"));
+            Assert.DoesNotContain("[InventorySlot(Clone)] (RawMeat)", Screen());
         }
     }
 }

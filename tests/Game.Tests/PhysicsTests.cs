@@ -114,17 +114,15 @@ namespace Game.Tests
                 Player player = SpawnPlayer();
                 Vector3 start = player.transform.position;
                 Ground(start);
-                // The item's prefab as a thrown thing is made: a body with a box.
+                // The item's prefab is a thrown thing: a body with a box 0.2 high.
                 var item = new Item("EnergyBar", 1);
-                item.prefab.gameObject.AddComponent<Rigidbody>();
-                item.prefab.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.1f, 0.2f);
 
                 ItemModel.Throw(player.Locator.ObjectCreator, item, start + new Vector3(1f, 1.5f, 0f), Quaternion.identity, player.UID, false,
                     new Vector3(2f, 1f, 0f));
                 Host.Program.Frames(120);
 
-                ItemModel thrown = Object.FindObjectsOfType<ItemModel>().Single(m => m.gameObject.activeInHierarchy && m.GetComponent<Rigidbody>() != null);
-                Assert.Equal(start.y + 0.05f, thrown.transform.position.y, 3);
+                ItemModel thrown = Object.FindObjectsOfType<ItemModel>().Single(m => m.gameObject.activeInHierarchy && m.id == "EnergyBar");
+                Assert.Equal(start.y + 0.1f, thrown.transform.position.y, 3);
                 Assert.True(thrown.transform.position.x > start.x + 1.5f);
                 Assert.True(thrown.GetComponent<Rigidbody>().IsSleeping());
             }
