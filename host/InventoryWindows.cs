@@ -26,8 +26,8 @@ namespace Host
         public static void Build(PlayerUIRoot uiRoot)
         {
             List<PlayerUIBehaviour> childs = QuestObjects.Childs(uiRoot);
-            QuestObjects.ToolbarButton(uiRoot.transform, childs, "Equipment", WindowType.Equipment, InputAction.Equipment, "Options:Controls:Equipment");
             ToolbarController toolbar = childs.OfType<ToolbarController>().First();
+            QuestObjects.ToolbarButton(toolbar, "Equipment", WindowType.Equipment, InputAction.Equipment, "Options:Controls:Equipment");
             if (toolbar.GetComponentInChildren<BuildingToolUIMenu>(true) == null)
                 Obj("BuildingMenu", toolbar.transform).AddComponent<BuildingToolUIMenu>().gameObject.SetActive(false);
             // Near death the camera's picture turns grey.
@@ -77,14 +77,6 @@ namespace Host
             MenuScenes.Label(window.transform, "Title", "Interface:NearDeath");
             MenuScenes.Label(window.transform, "Description", "Interface:giveupdesc");
             Set(nearDeath, "m_GiveUpButton", MenuScenes.Button(window.transform, "GiveUpButton", "BrandNewUI.OutlineSelectable", "Interface:giveup"));
-            return Windows.Finish(window);
-        }
-
-        // The black screen that covers the respawn: an image that fades to black and back.
-        public static MovementableSimpleWindow BlackScreen()
-        {
-            var window = Windows.Window<BlackScreen>("BlackScreen");
-            window.gameObject.AddComponent<UnityEngine.UI.Image>().color = Color.clear;
             return Windows.Finish(window);
         }
 

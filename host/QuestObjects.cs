@@ -1,8 +1,8 @@
 // The quests' part of the world scene and its prefabs: the tips, the tracked quest, the new-quest notice, the subtitles
-// and the thought bubble on the player's UI root; the journal window for the windows root; the main quest's tiles
-// (the radio station, the Hydra station, the bridge gates) with their terminals; the quest items. Their art is missing.
+// and the thought bubble on the player's UI root, the toolbar's journal button; the journal window (in Windows' table);
+// the main quest's tiles (the radio station, the Hydra station, the bridge gates) with their terminals; the quest
+// items. Their art is missing.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -19,53 +19,106 @@ namespace Host
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 
-        // The main quest's tiles by their ids in the world settings, each with its terminal.
+        // The main quest's tiles by their ids in the world settings, each with its terminal; the quest items.
         public static void Register(PrefabStorage storage)
         {
-            WorldPrefabs.AddToGroup(storage, "Items", QuestItem("KeyCardVapor3C"), QuestItem("Generator"));
-            WorldPrefabs.AddToGroup(storage, "Tiles",
-                QuestTile("MainQuest-5", typeof(HarringtonRadiostationTerminal), "Terminal:HarringtonRadiostation", TerminalState.Active),
-                QuestTile("MainQuest-7", typeof(TerminalHydra), "Terminal:HydraRadiostation", TerminalState.NonActive),
-                QuestTile("MainQuest-8", typeof(TerminalGate), "Terminal:BridgeGate", TerminalState.NonActive));
+            WorldPrefabs.AddToGroup(storage, "Items", QuestItem("KeyCardVapor3C"), QuestItem("Generator"), GeneratorToPickUp());
+            var radio = QuestTile<HarringtonRadiostationTerminal>("MainQuest-5", "Terminal:HarringtonRadiostation", TerminalState.Active,
+                "ActivateTheRadioStation");
+            // The room's thought, which turns on with the station: the player inside thinks it once.
+            var room = new GameObject("MindTrigger", typeof(BoxCollider), typeof(MindTrigger));
+            room.transform.SetParent(radio.transform, false);
+            room.GetComponent<BoxCollider>().isTrigger = true;
+            room.GetComponent<BoxCollider>().size = new Vector3(8f, 4f, 8f);
+            room.GetComponent<MindTrigger>().m_MindID = "M5KeyCard";
+            Set(radio, "m_MindTrigger", room);
+            var hydra = QuestTile<TerminalHydra>("MainQuest-7", "Terminal:HydraRadiostation", TerminalState.NonActive, "ActivateTheHydraRadioStation");
+            // Beside the Hydra station: the radio mast that a generator powers (the step UseGenerator) and two
+            // generators to pick up, one for the mast and one for the station.
+            TileTemplate hydraTile = hydra.GetComponentInParent<TileTemplate>();
+            var mast = QuestTerminal<TerminalMapOpener>(hydraTile, "RadioMast", new Vector3(-6f, 0f, 4f), "Terminal:RadioMast", TerminalState.NonActive,
+                "UseGenerator");
+            Set(mast, "m_IsMainQuest", true);
+            hydraTile.objects = new List<ObjectTemplate>
+            {
+                new ObjectTemplate { id = "GeneratorMainQuest", localPosition = new Vector3(-3f, 0f, -6f), localEulerAngles = Vector3.zero },
+                new ObjectTemplate { id = "GeneratorMainQuest", localPosition = new Vector3(3f, 0f, -6f), localEulerAngles = Vector3.zero },
+            };
+            var gate = QuestTile<TerminalGate>("MainQuest-8", "Terminal:BridgeGate", TerminalState.NonActive, "GoOverTheBridge");
+            // The bridge gates' door, which the gate terminal opens.
+            TileTemplate gateTile = gate.GetComponentInParent<TileTemplate>();
+            var door = Usable(WorldObjects.AddTerminal<Door>(gateTile, "BridgeGateDoor", new Vector3(0f, 0f, 8f)), "GoOverTheBridge");
+            door.gameObject.AddComponent<Animator>();
+            Set(gate, "m_Door", door);
+            WorldPrefabs.AddToGroup(storage, "Tiles", Finish(radio), Finish(hydra), Finish(gate));
+
+            // The tutorial's objects on the home tile: the chest with the tents (its step TGrabShelter gives the Build
+            // skill) and the map (TFindMap), each usable while the tracked tutorial is at its step.
+            TileTemplate home = WorldPrefabs.Group(storage, "Tiles").First(t => t.name == "HomeTutorial").GetComponent<TileTemplate>();
+            TutorialObject(home, "ChestWithTents", "Build", new Vector3(4f, 0f, -10f));
+            TutorialObject(home, "AlaskaMap", "Map", new Vector3(-4f, 0f, -10f));
+            FillTree(home.gameObject);
+        }
+
+        static void TutorialObject(TileTemplate tile, string name, string skill, Vector3 at)
+        {
+            var step = Usable(WorldObjects.AddTerminal<CompleteTutorialStep>(tile, name, at), MapObjectType.PointOfInterest, null, null);
+            step.gameObject.AddComponent<Shining>();
+            Set(step, "_skillID", skill);
         }
 
         static NetIdentity QuestItem(string id) => WorldPrefabs.Item(id, ItemType.Quest);
 
-        // A tile whose terminal stands 4 units north of its centre, a sub-object of the tile with its own record.
-        static NetIdentity QuestTile(string id, Type terminalType, string nameKey, TerminalState state)
+        // The generator lying in the world: picked up (Space or F) it gives the quest item Generator.
+        static NetIdentity GeneratorToPickUp()
         {
-            NetIdentity tile = WorldPrefabs.Tile(id, TileType.Custom);
-            var subs = new List<NetSubIdentityId>();
-            GameObject terminal = SubObject(tile.transform, terminalType.Name, subs);
-            terminal.transform.localPosition = new Vector3(0f, 0f, 4f);
-            var component = (Component)terminal.AddComponent(terminalType);
-            Set(component, "m_State", state);
-            Set(component, "TerminalNameKey", nameKey);
-            Set(component, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
-            if (component is TerminalGate)
-            {
-                GameObject door = SubObject(tile.transform, "BridgeGateDoor", subs);
-                door.transform.localPosition = new Vector3(0f, 0f, 8f);
-                Set(component, "m_Door", door.AddComponent<Door>());
-            }
-            Set(tile.GetComponent<NetSubIdentityManager>(), "m_SubIdentites", subs);
-            FillTree(tile.gameObject);
-            return tile;
+            NetIdentity model = QuestItem("GeneratorMainQuest");
+            model.gameObject.layer = LayerMask.NameToLayer("Usable");
+            model.gameObject.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
+            Set(model.gameObject.AddComponent<ItemUsable>(), "usableDistance", 2.5f);
+            FillTree(model.gameObject);
+            return model;
         }
 
-        // A usable object on a tile: its identity, sub id, map object and sound, and a collider on the usable layer.
-        static GameObject SubObject(Transform tile, string name, List<NetSubIdentityId> subs)
+        // A tile whose terminal stands 4 m north of its centre.
+        static T QuestTile<T>(string id, string nameKey, TerminalState state, string stepId) where T : Component =>
+            QuestTerminal<T>(WorldPrefabs.Tile(id, TileType.Custom).GetComponent<TileTemplate>(), typeof(T).Name, new Vector3(0f, 0f, 4f), nameKey,
+                state, stepId);
+
+        // A quest's terminal at that place of the tile, in its first state, named on its hint and subtitles.
+        static T QuestTerminal<T>(TileTemplate tile, string name, Vector3 at, string nameKey, TerminalState state, string stepId) where T : Component
         {
-            var go = new GameObject(name, typeof(NetIdentity));
-            go.transform.SetParent(tile, false);
-            go.layer = LayerMask.NameToLayer("Usable");
-            var subId = go.AddComponent<NetSubIdentityId>();
-            Set(subId, "m_SubId", (ushort)(subs.Count + 1));
-            subs.Add(subId);
-            go.AddComponent<MapObject>();
-            go.AddComponent<Sound>();
-            go.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
-            return go;
+            T terminal = Usable(WorldObjects.AddTerminal<T>(tile, name, at), stepId);
+            Set(terminal, "m_State", state);
+            Set(terminal, "TerminalNameKey", nameKey);
+            Set(terminal, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
+            return terminal;
+        }
+
+        // A usable on a tile: on the usable layer, with a record of its own (the tile's map objects get one each).
+        static T Usable<T>(T usable, string stepId) where T : Component => Usable(usable, MapObjectType.MainQuest, "IRIS816Flight", stepId);
+
+        static T Usable<T>(T usable, MapObjectType type, string questId, string stepId) where T : Component
+        {
+            usable.gameObject.layer = LayerMask.NameToLayer("Usable");
+            // Reached from the player's eyes, 1.8 m up, at arm's length.
+            Set(usable, "usableDistance", 3f);
+            BoxCollider box = usable.GetComponent<BoxCollider>();
+            box.center = new Vector3(0f, 1f, 0f);
+            box.size = new Vector3(1f, 2f, 1f);
+            // On the maps as a place (of a quest's step); a map object is a player's marker unless told otherwise.
+            var icon = usable.gameObject.AddComponent<MapObject>();
+            Set(icon, "m_MapObjectType", type);
+            Set(icon, "m_QuestID", questId);
+            Set(icon, "m_QuestStepID", stepId);
+            return usable;
+        }
+
+        static NetIdentity Finish(Component terminal)
+        {
+            GameObject tile = terminal.GetComponentInParent<TileTemplate>().gameObject;
+            FillTree(tile);
+            return tile.GetComponent<NetIdentity>();
         }
 
         // The root's quest parts; the thought bubbles go to the notifications of the HUD (added here if it has none).
@@ -73,7 +126,7 @@ namespace Host
         {
             List<PlayerUIBehaviour> childs = Childs(uiRoot);
             Transform root = uiRoot.transform;
-            ToolbarButton(root, childs, "Journal", WindowType.Journal, InputAction.Journal, "Interface:Journal");
+            Toolbar(root, childs);
 
             // The tips: the controller hides its parent until a step shows.
             GameObject hintRoot = Obj("HintWindowRoot", root);
@@ -129,9 +182,8 @@ namespace Host
             Set(bubbles, "m_SpeechPrefab", BubblePrefab("SpeechBubble"));
         }
 
-        // A button of the toolbar that opens a window, with the hint of its key (the journal's button, which N submits);
-        // the toolbar and the building placement that it follows are made with the first.
-        internal static void ToolbarButton(Transform root, List<PlayerUIBehaviour> childs, string name, WindowType window, InputAction action, string title)
+        // The toolbar with the journal's button, which N submits; the building placement that the toolbar follows.
+        static void Toolbar(Transform root, List<PlayerUIBehaviour> childs)
         {
             if (!childs.OfType<PlayerBuildingUIController>().Any())
                 childs.Add(Obj("PlayerBuildingUI", root).AddComponent<PlayerBuildingUIController>());
@@ -141,6 +193,12 @@ namespace Host
                 childs.Add(toolbar = Obj("Toolbar", root).AddComponent<ToolbarController>());
                 Set(toolbar, "m_RootMenu", Obj("RootMenu", toolbar.transform).AddComponent<RootToolUIMenu>());
             }
+            ToolbarButton(toolbar, "Journal", WindowType.Journal, InputAction.Journal, "Interface:Journal");
+        }
+
+        // A button of the toolbar's root menu that opens a window, with the hint of the key that submits it.
+        internal static WindowToolbarButton ToolbarButton(ToolbarController toolbar, string name, WindowType window, InputAction key, string title)
+        {
             var menu = (AbstractToolUIMenu)typeof(ToolbarController).GetField("m_RootMenu", Fields).GetValue(toolbar);
 
             // ToolbarAnimatedButton reports its clicks by its object's name ("Toolbar:Journal").
@@ -152,7 +210,7 @@ namespace Host
             Set(button, "m_WindowType", window);
             MenuScenes.Label(go.transform, "Title", title);
             var hint = Obj(name + "Hint", go.transform).AddComponent<ToolBarHint>();
-            Set(hint, "m_Action", action);
+            Set(hint, "m_Action", key);
             Set(hint, "m_HintText", MenuScenes.Label(hint.transform, "Key", "", true));
             Set(hint, "m_Button", button.Selectable);
             Set(hint, "m_Toolbar", toolbar);
@@ -160,6 +218,7 @@ namespace Host
             var entries = new List<ChildMenu>((ChildMenu[])typeof(AbstractToolUIMenu).GetField("m_ChildMenus", Fields).GetValue(menu) ?? new ChildMenu[0]);
             entries.Add(new ChildMenu { Button = button.Selectable });
             Set(menu, "m_ChildMenus", entries.ToArray());
+            return button;
         }
 
         internal static List<PlayerUIBehaviour> Childs(PlayerUIRoot uiRoot)
@@ -199,6 +258,8 @@ namespace Host
             MenuScenes.Label(go.transform, "Title", "Interface:Journal");
             Set(journal, "m_QuestsButton", Toggle(go.transform, "QuestsButton", "Interface:Journal:Quests"));
             Set(journal, "m_QuestItemsButton", Toggle(go.transform, "QuestItemsButton", "Interface:Journal:QuestItems"));
+            Set(journal, "m_SwitchLeftHint", SwitchHint(go.transform, "SwitchLeftHint", InputAction.RotateLeft));
+            Set(journal, "m_SwitchRightHint", SwitchHint(go.transform, "SwitchRightHint", InputAction.RotateRight));
 
             GameObject quests = Obj("QuestsTab", go.transform);
             var questsTab = quests.AddComponent<QuestsTab>();
@@ -244,6 +305,16 @@ namespace Host
             Set(toggle, "m_Background", go.AddComponent<Image>());
             MenuScenes.Label(go.transform, "Label", label);
             return toggle;
+        }
+
+        // The key that switches to the tab on that side (Q, E).
+        static KeyHint SwitchHint(Transform parent, string name, InputAction action)
+        {
+            var hint = Obj(name, parent).AddComponent<KeyHint>();
+            Set(hint, "m_Action", action);
+            Set(hint, "m_IsShowKeyHintText", true);
+            Set(hint, "m_HintText", MenuScenes.Label(hint.transform, "Key", "", true));
+            return hint;
         }
 
         static QuestLine QuestLinePrefab()

@@ -20,11 +20,12 @@ namespace Host
             (WindowType.Workshop, Workshop),
             (WindowType.Map, WorldWindows.MapWindow),
             (WindowType.TransitSystem, WorldWindows.TransitWindow),
+            (WindowType.BunkerActivator, WorldWindows.BunkerActivatorWindow),
+            (WindowType.BlackScreen, WorldWindows.BlackScreenWindow),
             (WindowType.Journal, QuestObjects.Journal),
             (WindowType.Equipment, InventoryWindows.Equipment),
             (WindowType.NearDeathWindow, InventoryWindows.NearDeath),
             (WindowType.DeathWindow, InventoryWindows.Death),
-            (WindowType.BlackScreen, InventoryWindows.BlackScreen),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.

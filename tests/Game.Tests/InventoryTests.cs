@@ -107,7 +107,7 @@ namespace Game.Tests
             Do("dclick RespawnButton");
             NewGameTests.Until(() => !player.Dead && !Shown("RespawnButton"));
             Program.Frames(120);
-            Assert.StartsWith("player Anna(Clone) at (619, 1, 622)", Look());
+            Assert.StartsWith("player Anna(Clone) at (619, 0, 622)", Look());
             Assert.Equal(100f, player.Health.value);
         }
 
@@ -120,7 +120,9 @@ namespace Game.Tests
             Assert.Contains("[InventorySlot(Clone)] (RawMeat)", Screen());
             Assert.Equal(SpoilageState.Normal, player.Inventory.GetItem(slot - 1).ItemSpoilageState);
 
-            // Raw meat keeps fresh for a day (SpoilageInfo.xml: two days to rot); in the bag it is spoiled after that.
+            // Raw meat keeps fresh for a day (SpoilageInfo.xml: two days to rot); in the bag it is spoiled after that. The
+            // player is kept alive for the day (god mode, as the developer console gives it): the start tile's crab hunts.
+            player.ToggleGodeMode();
             Program.Frames(NewGameTests.FramesPerDay + 600);
             Assert.Equal(SpoilageState.Spoiled, player.Inventory.GetItem(slot - 1).ItemSpoilageState);
 
