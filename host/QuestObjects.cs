@@ -19,53 +19,45 @@ namespace Host
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 
-        // The main quest's tiles by their ids in the world settings, each with its terminal.
+        // The main quest's tiles by their ids in the world settings, each with its terminal; the quest items.
         public static void Register(PrefabStorage storage)
         {
             WorldPrefabs.AddToGroup(storage, "Items", QuestItem("KeyCardVapor3C"), QuestItem("Generator"));
-            WorldPrefabs.AddToGroup(storage, "Tiles",
-                QuestTile("MainQuest-5", typeof(HarringtonRadiostationTerminal), "Terminal:HarringtonRadiostation", TerminalState.Active),
-                QuestTile("MainQuest-7", typeof(TerminalHydra), "Terminal:HydraRadiostation", TerminalState.NonActive),
-                QuestTile("MainQuest-8", typeof(TerminalGate), "Terminal:BridgeGate", TerminalState.NonActive));
+            var radio = QuestTile<HarringtonRadiostationTerminal>("MainQuest-5", "Terminal:HarringtonRadiostation", TerminalState.Active);
+            var hydra = QuestTile<TerminalHydra>("MainQuest-7", "Terminal:HydraRadiostation", TerminalState.NonActive);
+            var gate = QuestTile<TerminalGate>("MainQuest-8", "Terminal:BridgeGate", TerminalState.NonActive);
+            // The bridge gates' door, which the gate terminal opens.
+            Set(gate, "m_Door", Usable(WorldObjects.AddTerminal<Door>(gate.GetComponentInParent<TileTemplate>(), "BridgeGateDoor", new Vector3(0f, 0f, 8f))));
+            WorldPrefabs.AddToGroup(storage, "Tiles", Finish(radio), Finish(hydra), Finish(gate));
         }
 
         static NetIdentity QuestItem(string id) => WorldPrefabs.Item(id, ItemType.Quest);
 
-        // A tile whose terminal stands 4 units north of its centre, a sub-object of the tile with its own record.
-        static NetIdentity QuestTile(string id, Type terminalType, string nameKey, TerminalState state)
+        // A tile whose terminal stands 4 m north of its centre.
+        static T QuestTile<T>(string id, string nameKey, TerminalState state) where T : Component
         {
-            NetIdentity tile = WorldPrefabs.Tile(id, TileType.Custom);
-            var subs = new List<NetSubIdentityId>();
-            GameObject terminal = SubObject(tile.transform, terminalType.Name, subs);
-            terminal.transform.localPosition = new Vector3(0f, 0f, 4f);
-            var component = (Component)terminal.AddComponent(terminalType);
-            Set(component, "m_State", state);
-            Set(component, "TerminalNameKey", nameKey);
-            Set(component, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
-            if (component is TerminalGate)
-            {
-                GameObject door = SubObject(tile.transform, "BridgeGateDoor", subs);
-                door.transform.localPosition = new Vector3(0f, 0f, 8f);
-                Set(component, "m_Door", door.AddComponent<Door>());
-            }
-            Set(tile.GetComponent<NetSubIdentityManager>(), "m_SubIdentites", subs);
-            FillTree(tile.gameObject);
-            return tile;
+            TileTemplate tile = WorldPrefabs.Tile(id, TileType.Custom).GetComponent<TileTemplate>();
+            T terminal = Usable(WorldObjects.AddTerminal<T>(tile, typeof(T).Name, new Vector3(0f, 0f, 4f)));
+            Set(terminal, "m_State", state);
+            Set(terminal, "TerminalNameKey", nameKey);
+            Set(terminal, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
+            return terminal;
         }
 
-        // A usable object on a tile: its identity, sub id, map object and sound, and a collider on the usable layer.
-        static GameObject SubObject(Transform tile, string name, List<NetSubIdentityId> subs)
+        // A usable on a tile: on the usable layer, with a record of its own (the tile's map objects get one each).
+        static T Usable<T>(T usable) where T : Component
         {
-            var go = new GameObject(name, typeof(NetIdentity));
-            go.transform.SetParent(tile, false);
-            go.layer = LayerMask.NameToLayer("Usable");
-            var subId = go.AddComponent<NetSubIdentityId>();
-            Set(subId, "m_SubId", (ushort)(subs.Count + 1));
-            subs.Add(subId);
-            go.AddComponent<MapObject>();
-            go.AddComponent<Sound>();
-            go.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
-            return go;
+            usable.gameObject.layer = LayerMask.NameToLayer("Usable");
+            usable.GetComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
+            usable.gameObject.AddComponent<MapObject>();
+            return usable;
+        }
+
+        static NetIdentity Finish(Component terminal)
+        {
+            GameObject tile = terminal.GetComponentInParent<TileTemplate>().gameObject;
+            FillTree(tile);
+            return tile.GetComponent<NetIdentity>();
         }
 
         // The root's quest parts; the thought bubbles go to the notifications of the HUD (added here if it has none).

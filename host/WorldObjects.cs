@@ -22,7 +22,6 @@ namespace Host
             s_Storage = storage;
             s_RespawnData = Resources.Load<RespawnData>("Data/RespawnData");
             RespawnData.Instance = s_RespawnData;
-            WorldPrefabs.AddToGroup(storage, "Items", WorldPrefabs.Item("Wood", ItemType.Resource), WorldPrefabs.Item("Stone", ItemType.Resource));
             WorldPrefabs.AddToGroup(storage, "Resources", TreePrefab(), RockPrefab());
             WorldPrefabs.AddToGroup(storage, "Creatures", SmokeGuy());
             WorldPrefabs.AddToGroup(storage, "Tiles", Region("Radiostation-1", TileType.Radiostation));
@@ -122,7 +121,7 @@ namespace Host
         }
 
         // A terminal in the tile: a child with its own record (a sub-identity of the tile) and a collider to aim at.
-        static T AddTerminal<T>(TileTemplate tile, string name, Vector3 at) where T : Component
+        internal static T AddTerminal<T>(TileTemplate tile, string name, Vector3 at) where T : Component
         {
             var go = new GameObject(name, typeof(NetIdentity));
             go.transform.SetParent(tile.transform, false);
