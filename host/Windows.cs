@@ -21,6 +21,9 @@ namespace Host
             (WindowType.Map, WorldWindows.MapWindow),
             (WindowType.TransitSystem, WorldWindows.TransitWindow),
             (WindowType.Journal, QuestObjects.Journal),
+            (WindowType.LaboratoryTeleporterWindow, EndingObjects.TeleporterWindow),
+            (WindowType.BlackScreen, EndingObjects.BlackScreen),
+            (WindowType.FinalTeleportWindow, EndingObjects.FinalTeleport),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.

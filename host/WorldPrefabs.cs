@@ -32,6 +32,7 @@ namespace Host
             WorldObjects.Register(storage);
             Buildables.Register(storage, (group, prefabs) => AddToGroup(storage, group, prefabs), players);
             QuestObjects.Register(storage);
+            EndingObjects.Register(storage);
             PrefabStorage.instance = storage;
         }
 

@@ -108,6 +108,7 @@ namespace Host
             camera.AddComponent<Colorful.FastVignette>().Color = new Color(0.49f, 0f, 0.86f);
             camera.AddComponent<Colorful.DynamicLookup>();
             camera.AddComponent<Colorful.Noise>();
+            camera.AddComponent<Colorful.GaussianBlur>().enabled = false;
             camera.AddComponent<Colorful.VintageFast>().Filter = Colorful.Vintage.InstragramFilter.Earlybird;
             camera.AddComponent<UnityStandardAssets.CinematicEffects.DepthOfField>();
             Set(Get(systems, "AthmosphereController"), "m_Fog", camera.AddComponent<UnityStandardAssets.ImageEffects.GlobalFog>());
@@ -127,6 +128,7 @@ namespace Host
             Set(Get(manager, "NetManager"), "m_PlayerSelectionController", picker.GetComponent<PlayerSelectionController>());
             PauseMenuObjects.Build(uiRoot.GetComponent<PlayerUIRoot>(), manager.GetComponent<NetManager>());
             QuestObjects.Build(uiRoot.GetComponent<PlayerUIRoot>());
+            SideQuestObjects.Build(uiRoot.GetComponent<PlayerUIRoot>());
 
             Finish(eventSystem, input, objects, globals, creatorObject, systems, characters, canvas, manager);
         }

@@ -449,7 +449,7 @@ public class Player : Actor<PlayerData>
             SetDirty(null);
         }
 
-		breath = GetComponentsInChildren<ParticleSystem>().FirstOrDefault(p => p.name.Contains("Dihanie"));
+		breath = GetComponentsInChildren<ParticleSystem>(true).FirstOrDefault(p => p.name.Contains("Dihanie"));
 		Players.Add(this);
 
 	    if (this.GetComponent<HoleEdgeItemDropper>() == null)

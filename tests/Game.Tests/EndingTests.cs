@@ -1,0 +1,82 @@
+using System.Linq;
+using Host;
+using NetObjects;
+using M4Lab;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.MenuTests;
+using static Game.Tests.NewGameTests;
+
+namespace Game.Tests
+{
+    // The laboratory and the endings: the lab's door lets a holder of its key card in beside the teleporter; the parts
+    // repaired with their quest items choose the ending (FinalLaboratorySystem.EndingID); the teleporter's window
+    // sends everyone to the "Ending-n" tile, whose own code plays it out and ends in the credits, then the main menu.
+    public class EndingTests
+    {
+        [Fact]
+        public void NoPartRepairedFloatsAwayInEndingOne() => Ending(1, player => { });
+
+        [Fact]
+        public void OnePartRepairedEndsAtTheTowerOfEndingTwo() => Ending(2, player =>
+        {
+            StandBy(player, Object.FindObjectsOfType<Terminal>().Single(t => t.GetType().Name == "EndingTwoTerminal"));
+            Do("key Space");
+        });
+
+        [Fact]
+        public void TwoPartsRepairedMeetFatherAndSonInEndingThree() => Ending(3, player => { });
+
+        [Fact]
+        public void AllPartsRepairedLeaveInThePickUpOfEndingFour() => Ending(4, player => { });
+
+        static readonly string[] Parts = { "PortalCrystalSample", "Floppydisk", "LauraDiskIntellect" };
+
+        static void Ending(int id, System.Action<Player> atTheEnding)
+        {
+            using (new TempHome())
+            {
+                Player player = QuestTests.NewGame();
+                Do("dclick SkipButton");
+                // What the side quests give: the lab's key card and the parts' items.
+                player.Locator.QuestSystem.AddQuestItem(new Item("LaboratoryKeyCard", 1));
+                foreach (string part in Parts.Take(id - 1))
+                    player.Locator.QuestSystem.AddQuestItem(new Item(part, 1));
+                Program.Frames(10);
+                player.Locator.FinalLaboratorySystem.TeleportToLaboratory(player.UID);
+                Program.Frames(120);
+                Assert.Equal("Laboratory", player.Locator.World.GetTileId(Index.FromCode(player.Identity.TileCode)));
+
+                foreach (var part in new NetObjects.NetBehaviour[] { Object.FindObjectOfType<CrystalTerminal>(), Object.FindObjectOfType<GeneratorTerminal>(), Object.FindObjectOfType<LauraDiskHolderTerminal>() }.Take(id - 1))
+                {
+                    StandBy(player, part);
+                    Do("key Space");
+                }
+                Assert.Equal(id, player.Locator.FinalLaboratorySystem.EndingID);
+
+                StandBy(player, Object.FindObjectOfType<TeleportTerminal>());
+                Do("key Space");
+                Assert.Contains("[YesButton]", Screen());
+                Do("dclick YesButton");
+                Program.Frames(60 * 8);
+                Assert.Equal("Ending-" + id, player.Locator.World.GetTileId(Index.FromCode(player.Identity.TileCode)));
+                atTheEnding(player);
+
+                // The ending plays for up to 80 s of game time.
+                for (int i = 0; i < 80 && !Screen().Contains("Credits"); i++)
+                    Program.Frames(60);
+                Assert.Contains("Credits", Screen());
+                Do("key Escape");
+                Until(() => Screen().Contains("[StartButton]"));
+                Assert.Contains("[StartButton]", Screen());
+            }
+        }
+
+        // The player steps 1 m south of the object, within its use range.
+        static void StandBy(Player player, Component target)
+        {
+            player.transform.position = target.transform.position + new Vector3(0f, 0f, -1f);
+            Program.Frames(10);
+        }
+    }
+}
