@@ -80,8 +80,13 @@ namespace Host
             TileTemplate lab = Tile("Laboratory");
             Usable<TeleportTerminal>(lab, "TeleportTerminal", LabArrival + new Vector3(0f, 0f, 3f));
             Usable<CrystalTerminal>(lab, "CrystalTerminal", LabArrival + new Vector3(-3f, 0f, 0f));
-            Usable<GeneratorTerminal>(lab, "GeneratorTerminal", LabArrival + new Vector3(3f, 0f, 0f));
-            Usable<LauraDiskHolderTerminal>(lab, "LauraDiskHolderTerminal", LabArrival + new Vector3(0f, 0f, -3f));
+            var generator = Usable<GeneratorTerminal>(lab, "GeneratorTerminal", LabArrival + new Vector3(3f, 0f, 0f));
+            var glow = Obj("GenEmis", generator.transform).AddComponent<MeshRenderer>();
+            glow.sharedMaterials = new[] { new Material((Shader)null) };
+            Set(generator, "genEmis", glow);
+            var laura = Usable<LauraDiskHolderTerminal>(lab, "LauraDiskHolderTerminal", LabArrival + new Vector3(0f, 0f, -3f));
+            // The turret that Laura's disk gives to the player who installs it.
+            Set(laura, "turret", WorldObjects.AddTerminal<TurretFinal>(lab, "TurretFinal", LabArrival + new Vector3(0f, 0f, -8f)));
             return Finish(lab);
         }
 
@@ -99,9 +104,10 @@ namespace Host
         {
             TileTemplate tile = Tile("Ending-2");
             // The ending's classes are internal to the game: added by their names.
-            var terminal = Usable((Terminal)Internal(tile, "EndingTwoTerminal", "EndingTwoTerminal", new Vector3(2f, 0f, -13.5f)));
+            var terminal = Usable((Terminal)Internal(tile, "EndingTwoTerminal", "EndingTwoTerminal", new Vector3(2f, 1.5f, -13.5f)));
             Set(terminal, "m_State", TerminalState.Active);
             Set(terminal, "TerminalNameKey", "Terminal:EndingTwo");
+            Set(terminal, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
             var walk = AsTrigger(Internal(tile, "EndingTwo", "EndingTwoWalk", new Vector3(2f, 0f, -8f)), new Vector3(4f, 4f, 6f));
             Set(terminal, "walkCollider", walk.GetComponent<BoxCollider>());
             GameObject holder = Obj("CameraHolder", terminal.transform);
@@ -119,9 +125,10 @@ namespace Host
             var ending = Trigger<Ending3>(tile, "Ending3", new Vector3(0f, 0f, 10f), new Vector3(8f, 4f, 8f));
             ending.sonAndFather = Obj("SonAndFather", ending.transform).AddComponent<Animator>();
             ending.cameraHolder = Obj("CameraHolder", ending.transform).transform;
-            ending.dad = Obj("Dad", ending.transform).AddComponent<M4LabMegafon>();
-            ending.son = Obj("Son", ending.transform).AddComponent<M4LabMegafon>();
-            ending.player = Obj("PlayerSpeech", ending.transform).AddComponent<M4LabMegafon>();
+            // Who speaks: the popups of the father, the son and the player.
+            ending.dad = WorldObjects.AddTerminal<M4LabMegafon>(tile, "Dad", new Vector3(-2f, 0f, 14f));
+            ending.son = WorldObjects.AddTerminal<M4LabMegafon>(tile, "Son", new Vector3(2f, 0f, 14f));
+            ending.player = WorldObjects.AddTerminal<M4LabMegafon>(tile, "PlayerSpeech", new Vector3(0f, 2f, 10f));
             return Finish(tile);
         }
 

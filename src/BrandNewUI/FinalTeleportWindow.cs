@@ -34,10 +34,10 @@ namespace BrandNewUI
 		protected override void OnInit()
 		{
 			var actions = new Dictionary<InputAction, Action<InputKeyActionType>>();
-			// Every action except IndicatorPanelInvoke gets a no-op handler first, so this mapping
+			// Every action except IndicatorPanelInvoke (and None, which has no stack) gets a no-op handler first, so this mapping
 			// set swallows all other input while registered.
 			foreach (InputAction a in Enum.GetValues(typeof(InputAction)))
-				if (a != InputAction.IndicatorPanelInvoke)
+				if (a != InputAction.IndicatorPanelInvoke && a != InputAction.None)
 					actions.Add(a, m_EmptyDelegate);
 
 			actions[InputAction.QuickAction] = type =>

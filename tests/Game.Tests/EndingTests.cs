@@ -72,10 +72,11 @@ namespace Game.Tests
             }
         }
 
-        // The player steps 1 m south of the object, within its use range.
+        // The player steps onto the ground 1.5 m south of the object, within its use range.
         static void StandBy(Player player, Component target)
         {
-            player.transform.position = target.transform.position + new Vector3(0f, 0f, -1f);
+            Vector3 at = target.transform.position;
+            player.transform.position = new Vector3(at.x, 0f, at.z - 1.5f);
             Program.Frames(10);
         }
     }
