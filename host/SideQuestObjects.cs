@@ -3,6 +3,7 @@
 // which finds the usable things in reach on their layers. Their art is missing.
 using System.Linq;
 using BrandNewUI;
+using NetObjects;
 using UnityEngine;
 using static Host.SceneBuilder;
 
@@ -10,6 +11,58 @@ namespace Host
 {
     public static class SideQuestObjects
     {
+        // The side quests' tiles by their ids in the world settings.
+        public static void Register(PrefabStorage storage)
+        {
+            WorldPrefabs.AddToGroup(storage, "Tiles", SideQuest7(), SideQuest10());
+        }
+
+        static TileTemplate Tile(string id) => WorldPrefabs.Tile(id, TileType.Custom).GetComponent<TileTemplate>();
+
+        // A terminal on the tile: on the usable layer, its ray looking for usables, at chest height.
+        static T Terminal<T>(TileTemplate tile, string name, Vector3 at, TerminalState state) where T : Component
+        {
+            T terminal = WorldObjects.AddTerminal<T>(tile, name, at + new Vector3(0f, 1.5f, 0f));
+            terminal.gameObject.layer = LayerMask.NameToLayer("Usable");
+            terminal.GetComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
+            terminal.gameObject.AddComponent<MapObject>();
+            // Its animator (a door's wings).
+            terminal.gameObject.AddComponent<Animator>();
+            Set(terminal, "m_State", state);
+            Set(terminal, "TerminalNameKey", "Terminal:" + name);
+            Set(terminal, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
+            return terminal;
+        }
+
+        static NetIdentity Finish(TileTemplate tile)
+        {
+            FillTree(tile.gameObject);
+            return tile.GetComponent<NetIdentity>();
+        }
+
+        // The shadows' town (S7Shadows): the generator restarts the town's lights and shuts both gates of the yard.
+        static NetIdentity SideQuest7()
+        {
+            TileTemplate tile = Tile("SideQuest-7");
+            var generator = Terminal<SideQuest7.GeneratorTerminal>(tile, "GeneratorTerminal", new Vector3(0f, 0f, 4f), TerminalState.Active);
+            Set(generator, "outerTerminal", Terminal<SideQuest7.GateTerminal>(tile, "OuterGate", new Vector3(-10f, 0f, -10f), TerminalState.Active));
+            Set(generator, "innerTerminal", Terminal<SideQuest7.GateTerminal>(tile, "InnerGate", new Vector3(10f, 0f, -10f), TerminalState.Active));
+            return Finish(tile);
+        }
+
+        // The treasures' yard (S10Treasures): the gates' lock, broken, opens its two gates.
+        static NetIdentity SideQuest10()
+        {
+            TileTemplate tile = Tile("SideQuest-10");
+            var gateLock = Terminal<SideQuest10.GateLock>(tile, "GateLock", new Vector3(0f, 0f, 4f), TerminalState.Active);
+            Set(gateLock, "doors", new[]
+            {
+                Terminal<Door>(tile, "LeftGate", new Vector3(-3f, 0f, 8f), TerminalState.NonActive),
+                Terminal<Door>(tile, "RightGate", new Vector3(3f, 0f, 8f), TerminalState.NonActive),
+            });
+            return Finish(tile);
+        }
+
         // The selector under the player's UI root looks for usables on the layers that the world's usables are on.
         public static void Build(PlayerUIRoot uiRoot)
         {

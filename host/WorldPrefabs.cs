@@ -33,6 +33,7 @@ namespace Host
             Buildables.Register(storage, (group, prefabs) => AddToGroup(storage, group, prefabs), players);
             QuestObjects.Register(storage);
             EndingObjects.Register(storage);
+            SideQuestObjects.Register(storage);
             PrefabStorage.instance = storage;
         }
 

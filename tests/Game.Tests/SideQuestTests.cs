@@ -1,0 +1,47 @@
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.MenuTests;
+using static Game.Tests.NewGameTests;
+
+namespace Game.Tests
+{
+    // The side quests' tiles as a player meets them: at each tile the first terminal, used (Space), sends the event
+    // that its quest in GlobalQuests.xml waits for, and the journal (N) lists the quest with its step.
+    public class SideQuestTests
+    {
+        [Fact]
+        public void EachSideQuestsTerminalMovesItsQuestInTheJournal()
+        {
+            using (new TempHome())
+            {
+                Player player = QuestTests.NewGame();
+                Do("dclick SkipButton");
+
+                Use<SideQuest7.GeneratorTerminal>(player, "SideQuest-7");
+                Use<SideQuest10.GateLock>(player, "SideQuest-10");
+                Assert.Equal(TerminalState.Error, Object.FindObjectsOfType<Door>().First(d => d.name == "LeftGate").State);
+
+                Do("key N");
+                string journal = Screen();
+                Assert.Contains("[QuestLine(Clone)] Shadows", journal);
+                Assert.Contains("[QuestLine(Clone)] Treasures", journal);
+            }
+        }
+
+        // The player goes to the tile and uses its terminal (1.5 m south of it); the terminal's quest completes.
+        static void Use<T>(Player player, string tileId) where T : Terminal
+        {
+            Vector3 centre = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId(tileId));
+            player.transform.position = centre;
+            Until(() => Object.FindObjectOfType<T>() != null);
+            Program.Frames(30);
+            Vector3 at = Object.FindObjectOfType<T>().transform.position;
+            player.transform.position = new Vector3(at.x, 0f, at.z - 1.5f);
+            Program.Frames(10);
+            Do("key Space");
+            Assert.Equal(TerminalState.NonActive, Object.FindObjectOfType<T>().State);
+        }
+    }
+}
