@@ -21,7 +21,8 @@ namespace Game.Tests
 
                 Use<SideQuest7.GeneratorTerminal>(player, "SideQuest-7");
                 Use<SideQuest10.GateLock>(player, "SideQuest-10");
-                Assert.Equal(TerminalState.Error, Object.FindObjectsOfType<Door>().First(d => d.name == "LeftGate").State);
+                Assert.True(player.Locator.QuestSystem.IsQuestCompleted("S7Shadows"));
+                Assert.True(player.Locator.QuestSystem.IsQuestCompleted("S10Treasures"));
 
                 Do("key N");
                 string journal = Screen();
