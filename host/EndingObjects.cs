@@ -20,9 +20,8 @@ namespace Host
 
         public static void Register(PrefabStorage storage)
         {
-            WorldPrefabs.AddToGroup(storage, "Items",
-                WorldPrefabs.Item("PortalCrystalSample", ItemType.Quest), WorldPrefabs.Item("Floppydisk", ItemType.Quest),
-                WorldPrefabs.Item("LauraDiskIntellect", ItemType.Quest), WorldPrefabs.Item("LaboratoryKeyCard", ItemType.Quest));
+            WorldPrefabs.AddToGroup(storage, "Items", QuestItem("PortalCrystalSample"), QuestItem("Floppydisk"),
+                QuestItem("LauraDiskIntellect"), QuestItem("LaboratoryKeyCard"));
             WorldPrefabs.AddToGroup(storage, "Tiles", Laboratory(), EndingOne(), EndingTwo(), EndingThree(), EndingFour());
             foreach (NetIdentity character in WorldPrefabs.Group(storage, "Players"))
                 CharacterParts(character.GetComponent<Player>());
@@ -38,6 +37,16 @@ namespace Host
             var fx = (GameObject)typeof(Player).GetField("m_TeleporterFXParticles", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(player);
             if (fx.GetComponent<Animator>() == null)
                 fx.AddComponent<Animator>();
+        }
+
+        // A quest item that lies in the world until a player picks it up (into the quest items, not the inventory).
+        internal static NetIdentity QuestItem(string id)
+        {
+            NetIdentity item = WorldPrefabs.Item(id, ItemType.Quest);
+            item.gameObject.layer = LayerMask.NameToLayer("Usable");
+            item.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.5f, 0.5f);
+            item.gameObject.AddComponent<ItemUsable>();
+            return item;
         }
 
         static TileTemplate Tile(string id) => WorldPrefabs.Tile(id, TileType.Custom).GetComponent<TileTemplate>();

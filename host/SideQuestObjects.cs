@@ -1,6 +1,7 @@
 // The side quests' part of the world: their tiles ("SideQuest-n" and the other regions that generation places) with
 // the terminals, levers, gates, notes and recorders that their quests' steps wait for; and the player's selector,
 // which finds the usable things in reach on their layers. Their art is missing.
+using System.Collections.Generic;
 using System.Linq;
 using BrandNewUI;
 using NetObjects;
@@ -54,6 +55,8 @@ namespace Host
         static NetIdentity SideQuest10()
         {
             TileTemplate tile = Tile("SideQuest-10");
+            // Behind the gates lies the key card of the laboratory.
+            tile.objects = new List<ObjectTemplate> { new ObjectTemplate { id = "LaboratoryKeyCard", localPosition = new Vector3(0f, 0f, 12f), localEulerAngles = Vector3.zero } };
             var gateLock = Terminal<SideQuest10.GateLock>(tile, "GateLock", new Vector3(0f, 0f, 4f), TerminalState.Active);
             Set(gateLock, "doors", new[]
             {

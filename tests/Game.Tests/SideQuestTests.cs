@@ -8,7 +8,8 @@ using static Game.Tests.NewGameTests;
 namespace Game.Tests
 {
     // The side quests' tiles as a player meets them: at each tile the first terminal, used (Space), sends the event
-    // that its quest in GlobalQuests.xml waits for, and the journal (N) lists the quest with its step.
+    // that its quest in GlobalQuests.xml waits for, and the journal (N) lists the quest; a quest item picked up goes
+    // into the journal's quest items.
     public class SideQuestTests
     {
         [Fact]
@@ -24,10 +25,19 @@ namespace Game.Tests
                 Assert.True(player.Locator.QuestSystem.IsQuestCompleted("S7Shadows"));
                 Assert.True(player.Locator.QuestSystem.IsQuestCompleted("S10Treasures"));
 
+                // Behind the gates lies the lab's key card: picked up, it goes into the quest items.
+                ItemModel card = Object.FindObjectsOfType<ItemModel>().Single(i => i.id == "LaboratoryKeyCard");
+                player.transform.position = card.transform.position + new Vector3(0f, 0f, -1f);
+                Program.Frames(10);
+                Do("key Space");
+                Assert.True(player.Locator.QuestSystem.CheckQuestItem("LaboratoryKeyCard"));
+
                 Do("key N");
                 string journal = Screen();
                 Assert.Contains("[QuestLine(Clone)] Shadows", journal);
                 Assert.Contains("[QuestLine(Clone)] Treasures", journal);
+                Do("dclick QuestItemsButton");
+                Assert.Contains("Laboratory key card", Screen());
             }
         }
 
