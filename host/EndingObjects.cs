@@ -61,7 +61,7 @@ namespace Host
             return usable;
         }
 
-        // A trigger box on the tile that the player walks or falls into.
+        // A trigger box on the tile that the player walks or falls into (tall: the player lands from above).
         static T Trigger<T>(TileTemplate tile, string name, Vector3 at, Vector3 size) where T : Component =>
             AsTrigger(WorldObjects.AddTerminal<T>(tile, name, at), size);
 
@@ -83,10 +83,12 @@ namespace Host
             return tile.GetComponent<NetIdentity>();
         }
 
-        // The lab: the teleporter 3 m north of the arrival, its three parts west, east and south of it.
+        // The lab: its door; the teleporter 3 m north of the arrival, its three parts west, east and south of it.
         static NetIdentity Laboratory()
         {
             TileTemplate lab = Tile("Laboratory");
+            // The complex's door, 20 m north of the centre: a holder of the key card is let in beside the teleporter.
+            Usable<TwilightZone.DoorLabTerminal>(lab, "DoorLabTerminal", new Vector3(0f, 0f, 20f));
             Usable<TeleportTerminal>(lab, "TeleportTerminal", LabArrival + new Vector3(0f, 0f, 3f));
             Usable<CrystalTerminal>(lab, "CrystalTerminal", LabArrival + new Vector3(-3f, 0f, 0f));
             var generator = Usable<GeneratorTerminal>(lab, "GeneratorTerminal", LabArrival + new Vector3(3f, 0f, 0f));
@@ -103,7 +105,7 @@ namespace Host
         static NetIdentity EndingOne()
         {
             TileTemplate tile = Tile("Ending-1");
-            Trigger<Ending1>(tile, "Ending1", Vector3.zero, new Vector3(8f, 4f, 8f));
+            Trigger<Ending1>(tile, "Ending1", Vector3.zero, new Vector3(8f, 30f, 8f));
             return Finish(tile);
         }
 
@@ -131,7 +133,7 @@ namespace Host
         static NetIdentity EndingThree()
         {
             TileTemplate tile = Tile("Ending-3");
-            var ending = Trigger<Ending3>(tile, "Ending3", new Vector3(0f, 0f, 10f), new Vector3(8f, 4f, 8f));
+            var ending = Trigger<Ending3>(tile, "Ending3", new Vector3(0f, 0f, 10f), new Vector3(8f, 30f, 8f));
             ending.sonAndFather = Obj("SonAndFather", ending.transform).AddComponent<Animator>();
             ending.cameraHolder = Obj("CameraHolder", ending.transform).transform;
             // Who speaks: the popups of the father, the son and the player.
@@ -146,7 +148,7 @@ namespace Host
         static NetIdentity EndingFour()
         {
             TileTemplate tile = Tile("Ending-4");
-            var ending = Trigger<global::EndingFour>(tile, "EndingFour", Vector3.zero, new Vector3(8f, 4f, 8f));
+            var ending = Trigger<global::EndingFour>(tile, "EndingFour", Vector3.zero, new Vector3(8f, 30f, 8f));
             ending.gameObject.AddComponent<Animator>();
             ending.places = new List<Transform>();
             for (int i = 0; i < 4; i++)

@@ -38,12 +38,16 @@ namespace Game.Tests
             {
                 Player player = QuestTests.NewGame();
                 Do("dclick SkipButton");
-                // What the side quests give: the lab's key card and the parts' items.
+                // What the side quests give: the lab's key card (behind the treasures' gates) and the parts' items.
                 player.Locator.QuestSystem.AddQuestItem(new Item("LaboratoryKeyCard", 1));
                 foreach (string part in Parts.Take(id - 1))
                     player.Locator.QuestSystem.AddQuestItem(new Item(part, 1));
                 Program.Frames(10);
-                player.Locator.FinalLaboratorySystem.TeleportToLaboratory(player.UID);
+                // The player goes to the lab's door and uses it.
+                player.transform.position = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId("Laboratory"));
+                Until(() => Object.FindObjectOfType<TwilightZone.DoorLabTerminal>() != null);
+                StandBy(player, Object.FindObjectOfType<TwilightZone.DoorLabTerminal>());
+                Do("key Space");
                 Program.Frames(120);
                 Assert.Equal("Laboratory", player.Locator.World.GetTileId(Index.FromCode(player.Identity.TileCode)));
 
