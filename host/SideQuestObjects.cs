@@ -15,7 +15,7 @@ namespace Host
         // The side quests' tiles by their ids in the world settings.
         public static void Register(PrefabStorage storage)
         {
-            WorldPrefabs.AddToGroup(storage, "Tiles", SideQuest7(), SideQuest10());
+            WorldPrefabs.AddToGroup(storage, "Tiles", SideQuest7(), SideQuest10(), MilitaryTown());
         }
 
         static TileTemplate Tile(string id) => WorldPrefabs.Tile(id, TileType.Custom).GetComponent<TileTemplate>();
@@ -48,6 +48,24 @@ namespace Host
             var generator = Terminal<SideQuest7.GeneratorTerminal>(tile, "GeneratorTerminal", new Vector3(0f, 0f, 4f), TerminalState.Active);
             Set(generator, "outerTerminal", Terminal<SideQuest7.GateTerminal>(tile, "OuterGate", new Vector3(-10f, 0f, -10f), TerminalState.Active));
             Set(generator, "innerTerminal", Terminal<SideQuest7.GateTerminal>(tile, "InnerGate", new Vector3(10f, 0f, -10f), TerminalState.Active));
+            return Finish(tile);
+        }
+
+        // The military town (M2MilitaryTown): walking in at its gate turns on Gabriel's radio, whose speech shows as
+        // popups and as subtitles to the players within 10 m of it.
+        static NetIdentity MilitaryTown()
+        {
+            TileTemplate tile = Tile("MilitaryTown");
+            var radio = WorldObjects.AddTerminal<GabrielRadio>(tile, "GabrielRadio", new Vector3(0f, 1.5f, 4f));
+            var area = Obj("RadioArea", radio.transform).AddComponent<BoxCollider>();
+            area.isTrigger = true;
+            area.size = new Vector3(20f, 6f, 20f);
+            Set(radio, "m_Collider", area);
+            var gate = WorldObjects.AddTerminal<GabrielActivateTrigger>(tile, "GabrielActivateTrigger", new Vector3(0f, 0f, -6f));
+            var box = gate.GetComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(6f, 6f, 2f);
+            Set(gate, "m_GabrielRadio", radio);
             return Finish(tile);
         }
 

@@ -32,6 +32,17 @@ namespace Game.Tests
                 Do("key Space");
                 Assert.True(player.Locator.QuestSystem.CheckQuestItem("LaboratoryKeyCard"));
 
+                // Walking in at the military town's gate turns on Gabriel's radio: its speech shows as subtitles.
+                Vector3 town = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId("MilitaryTown"));
+                player.transform.position = town + new Vector3(0f, 0f, -20f);
+                Until(() => Object.FindObjectOfType<GabrielActivateTrigger>() != null);
+                Program.Frames(30);
+                player.transform.position = town + new Vector3(0f, 0f, -6f);
+                Program.Frames(30);
+                string radio = Screen();
+                Assert.Contains("Gabriel", radio);
+                Assert.Contains("IS ANYONE THERE", radio.ToUpper());
+
                 Do("key N");
                 string journal = Screen();
                 Assert.Contains("[QuestLine(Clone)] Shadows", journal);
