@@ -15,7 +15,7 @@ namespace Host
         // The side quests' tiles by their ids in the world settings.
         public static void Register(PrefabStorage storage)
         {
-            WorldPrefabs.AddToGroup(storage, "Tiles", SideQuest7(), SideQuest10(), MilitaryTown());
+            WorldPrefabs.AddToGroup(storage, "Tiles", SideQuest4(), SideQuest7(), SideQuest10(), MilitaryTown());
         }
 
         static TileTemplate Tile(string id) => WorldPrefabs.Tile(id, TileType.Custom).GetComponent<TileTemplate>();
@@ -39,6 +39,14 @@ namespace Host
         {
             FillTree(tile.gameObject);
             return tile.GetComponent<NetIdentity>();
+        }
+
+        // Laura's bunker (S4Laura): its core's terminal, used, shuts Laura down after her last words.
+        static NetIdentity SideQuest4()
+        {
+            TileTemplate tile = Tile("SideQuest-4");
+            Terminal<SideQuest4.LauraCoreTerminal>(tile, "LauraCoreTerminal", new Vector3(0f, 0f, 4f), TerminalState.Active);
+            return Finish(tile);
         }
 
         // The shadows' town (S7Shadows): the generator restarts the town's lights and shuts both gates of the yard.

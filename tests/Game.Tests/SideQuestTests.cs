@@ -20,8 +20,13 @@ namespace Game.Tests
                 Player player = QuestTests.NewGame();
                 Do("dclick SkipButton");
 
+                // Laura's core takes a use only once 15 s have passed since the last, and shuts down 15 s after it.
+                Program.Frames(60 * 15);
+                Use<SideQuest4.LauraCoreTerminal>(player, "SideQuest-4", TerminalState.Error);
+                Program.Frames(60 * 15 + 30);
                 Use<SideQuest7.GeneratorTerminal>(player, "SideQuest-7");
                 Use<SideQuest10.GateLock>(player, "SideQuest-10");
+                Assert.True(player.Locator.QuestSystem.IsQuestCompleted("S4Laura"));
                 Assert.True(player.Locator.QuestSystem.IsQuestCompleted("S7Shadows"));
                 Assert.True(player.Locator.QuestSystem.IsQuestCompleted("S10Treasures"));
 
@@ -52,8 +57,8 @@ namespace Game.Tests
             }
         }
 
-        // The player goes to the tile and uses its terminal (1.5 m south of it); the terminal's quest completes.
-        static void Use<T>(Player player, string tileId) where T : Terminal
+        // The player goes to the tile and uses its terminal (1.5 m south of it), which turns to the state after its use.
+        static void Use<T>(Player player, string tileId, TerminalState after = TerminalState.NonActive) where T : Component
         {
             Vector3 centre = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId(tileId));
             player.transform.position = centre;
@@ -63,7 +68,7 @@ namespace Game.Tests
             player.transform.position = new Vector3(at.x, 0f, at.z - 1.5f);
             Program.Frames(10);
             Do("key Space");
-            Assert.Equal(TerminalState.NonActive, Object.FindObjectOfType<T>().State);
+            Assert.Equal(after, typeof(T).GetProperty("State").GetValue(Object.FindObjectOfType<T>()));
         }
     }
 }
