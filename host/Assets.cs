@@ -35,6 +35,7 @@ namespace Host
         {
             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
             Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
+            Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory, Environment.SpecialFolderOption.Create);
         }
 
         // The folder of the game's saves (KeyValueStorage.KVSSaveLoad), which the main screen lists on start.

@@ -15,7 +15,8 @@ namespace Host
         // The side quests' tiles by their ids in the world settings.
         public static void Register(PrefabStorage storage)
         {
-            WorldPrefabs.AddToGroup(storage, "Tiles", SideQuest4(), SideQuest7(), SideQuest10(), MilitaryTown());
+            WorldPrefabs.AddToGroup(storage, "Tiles", SideQuest4(), SideQuest7(), SideQuest10(), SideQuest11(), MilitaryTown());
+            WorldPrefabs.AddToGroup(storage, "Items", WorldPrefabs.Item("PhotoMemory", ItemType.Quest));
         }
 
         static TileTemplate Tile(string id) => WorldPrefabs.Tile(id, TileType.Custom).GetComponent<TileTemplate>();
@@ -57,6 +58,35 @@ namespace Host
             Set(generator, "outerTerminal", Terminal<SideQuest7.GateTerminal>(tile, "OuterGate", new Vector3(-10f, 0f, -10f), TerminalState.Active));
             Set(generator, "innerTerminal", Terminal<SideQuest7.GateTerminal>(tile, "InnerGate", new Vector3(10f, 0f, -10f), TerminalState.Active));
             return Finish(tile);
+        }
+
+        // The door's town (S11TheDoor): the old camera on its tripod, whose window takes the one photo it allows.
+        static NetIdentity SideQuest11()
+        {
+            TileTemplate tile = Tile("SideQuest-11-1");
+            var camera = Terminal<SideQuest11.Lowralralia>(tile, "Lowralralia", new Vector3(0f, 0f, 4f), TerminalState.Active);
+            Obj("PolyCamera", camera.transform).AddComponent<Camera>();
+            var capture = Obj("ScreenCapture", camera.transform).AddComponent<ScreenCapture>();
+            capture.screenShotCamera = Obj("ScreenShotCamera", capture.transform).AddComponent<Camera>();
+            capture.ramkaImage = Obj("Frame", capture.transform).AddComponent<UnityEngine.UI.Image>();
+            capture.psText = Obj("PS", capture.transform).AddComponent<UnityEngine.UI.Text>();
+            Set(camera, "screenCapture", capture);
+            return Finish(tile);
+        }
+
+        // The camera's window: the view, the take-photo button, the photo taken.
+        public static MovementableSimpleWindow CameraWindow()
+        {
+            var window = Windows.Window<ObjectWindow>("LowralraliaWindow");
+            var view = window.gameObject.AddComponent<LowralraliaWindow>();
+            window.gameObject.AddComponent<CustomSelectableRoot>();
+            Set(view, "m_TakePhotoButton", MenuScenes.Button(window.transform, "TakePhotoButton", "BrandNewUI.OutlineSelectable", "Interface:TakePhoto"));
+            Set(view, "m_TakePhotoText", MenuScenes.Label(window.transform, "TakePhotoText", "Interface:TakePhoto"));
+            GameObject saved = Obj("SavedPhotoText", window.transform);
+            MenuScenes.Label(saved.transform, "Text", "Interface:PhotoSaved");
+            saved.SetActive(false);
+            Set(view, "m_SavedPhotoText", saved);
+            return Windows.Finish(window);
         }
 
         // The military town (M2MilitaryTown): walking in at its gate turns on Gabriel's radio, whose speech shows as

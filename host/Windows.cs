@@ -24,6 +24,7 @@ namespace Host
             (WindowType.LaboratoryTeleporterWindow, EndingObjects.TeleporterWindow),
             (WindowType.BlackScreen, EndingObjects.BlackScreen),
             (WindowType.FinalTeleportWindow, EndingObjects.FinalTeleport),
+            (WindowType.Lowralralia, SideQuestObjects.CameraWindow),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.

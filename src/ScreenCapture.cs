@@ -50,8 +50,8 @@ public class ScreenCapture : MonoBehaviour
 
         DestroyImmediate(rt_);
         var png = output.EncodeToPNG();
-        // WriteAllBytes does not create the folder, so the desktop folder must already exist.
         // Names differ only by the second, so two shots in one second overwrite each other.
+        Directory.CreateDirectory(SaveDirectory);
         File.WriteAllBytes(ScreenShotName, png);
 
         ramkaImage.sprite = ramka;

@@ -37,6 +37,13 @@ namespace Game.Tests
                 Do("key Space");
                 Assert.True(player.Locator.QuestSystem.CheckQuestItem("LaboratoryKeyCard"));
 
+                // The old camera's window takes one photo: saved on the desktop, and kept among the quest items.
+                Use<SideQuest11.Lowralralia>(player, "SideQuest-11-1", TerminalState.Active);
+                Do("dclick TakePhotoButton");
+                Assert.True(player.Locator.QuestSystem.CheckQuestItem("PhotoMemory"));
+                Assert.Single(System.IO.Directory.GetFiles(System.Environment.GetFolderPath(System.Environment.SpecialFolder.DesktopDirectory), "*.png", System.IO.SearchOption.AllDirectories));
+                Do("key Escape");
+
                 // Walking in at the military town's gate turns on Gabriel's radio: its speech shows as subtitles.
                 Vector3 town = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId("MilitaryTown"));
                 player.transform.position = town + new Vector3(0f, 0f, -20f);
