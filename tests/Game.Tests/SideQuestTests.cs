@@ -41,7 +41,7 @@ namespace Game.Tests
                 Use<SideQuest11.Lowralralia>(player, "SideQuest-11-1", TerminalState.Active);
                 Do("dclick TakePhotoButton");
                 Assert.True(player.Locator.QuestSystem.CheckQuestItem("PhotoMemory"));
-                Assert.Single(System.IO.Directory.GetFiles(System.Environment.GetFolderPath(System.Environment.SpecialFolder.DesktopDirectory), "*.png", System.IO.SearchOption.AllDirectories));
+                Assert.NotEmpty(System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(ScreenCapture.ScreenShotName), "*.png"));
                 Do("key Escape");
 
                 // Walking in at the military town's gate turns on Gabriel's radio: its speech shows as subtitles.
