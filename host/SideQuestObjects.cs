@@ -1,6 +1,5 @@
 // The side quests' part of the world: their tiles ("SideQuest-n" and the other regions that generation places) with
-// the terminals, levers, gates, notes and recorders that their quests' steps wait for; and the player's selector,
-// which finds the usable things in reach on their layers. Their art is missing.
+// the terminals, gates, radios and cameras that their quests' steps wait for. Their art is missing.
 using System.Collections.Generic;
 using System.Linq;
 using BrandNewUI;
@@ -120,17 +119,6 @@ namespace Host
                 Terminal<Door>(tile, "RightGate", new Vector3(3f, 0f, 8f), TerminalState.NonActive),
             });
             return Finish(tile);
-        }
-
-        // The selector under the player's UI root looks for usables on the layers that the world's usables are on.
-        public static void Build(PlayerUIRoot uiRoot)
-        {
-            Selector selector = uiRoot.GetComponentsInChildren<Selector>(true).FirstOrDefault();
-            if (selector == null)
-                return;
-            LayerMask usables = LayerMask.GetMask("Usable", "QuestUsable", "Building");
-            Set(selector, "m_UsableOverlapMask", usables);
-            Set(selector, "m_RaycastMask", usables);
         }
     }
 }

@@ -30,8 +30,10 @@ namespace Host
                 players.Add(Character(character.ToString()));
             AddToGroup(storage, "Players", players.ToArray());
             WorldObjects.Register(storage);
+            Items.Register(storage);
             Buildables.Register(storage, (group, prefabs) => AddToGroup(storage, group, prefabs), players);
             QuestObjects.Register(storage);
+            Creatures.Register(storage, players);
             EndingObjects.Register(storage);
             SideQuestObjects.Register(storage);
             PrefabStorage.instance = storage;
@@ -93,6 +95,8 @@ namespace Host
                          typeof(PlayerCreatures), typeof(LocalNavMeshBuilder), typeof(Sound), typeof(Attractor), typeof(MapObject),
                      })
                 go.AddComponent(part);
+            // The body's capsule stands on the character's feet (its position).
+            go.GetComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
             // Hunger and cold are the character's base effects (Data/Effects.xml).
             Set(player, "m_BaseEffects", new List<string> { "Starvation", "Cold" });
             // The mounts of the equipment: the right arm, the palms and the chest.
@@ -105,12 +109,14 @@ namespace Host
             Animators.Character(go);
             new GameObject("Detection", typeof(SphereCollider), typeof(PlayerDetection)).transform.SetParent(go.transform, false);
             var subIdentities = go.AddComponent<NetSubIdentityManager>();
+            InventoryWindows.Overview(go);
 
             var inventory = new GameObject("Inventory", typeof(NetIdentity));
             inventory.transform.SetParent(go.transform, false);
             var subId = inventory.AddComponent<NetSubIdentityId>();
             Set(subId, "m_SubId", (ushort)1);
             inventory.AddComponent<PlayerInventory>();
+            Items.Spoilage<InventorySpoilageController>(inventory, ItemEnviromentType.Inventory);
             Set(subIdentities, "m_SubIdentites", new List<NetSubIdentityId> { subId });
             FillTree(go);
             return go.GetComponent<NetIdentity>();
