@@ -115,7 +115,7 @@ namespace Host
         {
             TileTemplate tile = Tile("Ending-2");
             // The ending's classes are internal to the game: added by their names.
-            var terminal = Usable((Terminal)Internal(tile, "EndingTwoTerminal", "EndingTwoTerminal", new Vector3(2f, 1.5f, -13.5f)));
+            var terminal = Usable((Terminal)Internal(tile, "EndingTwoTerminal", "EndingTwoTerminal", new Vector3(2f, 0f, -13.5f)));
             Set(terminal, "m_State", TerminalState.Active);
             Set(terminal, "TerminalNameKey", "Terminal:EndingTwo");
             Set(terminal, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));

@@ -20,10 +20,10 @@ namespace Host
 
         static TileTemplate Tile(string id) => WorldPrefabs.Tile(id, TileType.Custom).GetComponent<TileTemplate>();
 
-        // A terminal on the tile: on the usable layer, its ray looking for usables, at chest height.
+        // A terminal on the tile: on the usable layer, its ray looking for usables.
         static T Terminal<T>(TileTemplate tile, string name, Vector3 at, TerminalState state) where T : Component
         {
-            T terminal = WorldObjects.AddTerminal<T>(tile, name, at + new Vector3(0f, 1.5f, 0f));
+            T terminal = WorldObjects.AddTerminal<T>(tile, name, at);
             terminal.gameObject.layer = LayerMask.NameToLayer("Usable");
             terminal.GetComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
             terminal.gameObject.AddComponent<MapObject>();
