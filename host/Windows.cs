@@ -26,6 +26,10 @@ namespace Host
             (WindowType.Equipment, InventoryWindows.Equipment),
             (WindowType.NearDeathWindow, InventoryWindows.NearDeath),
             (WindowType.DeathWindow, InventoryWindows.Death),
+            (WindowType.LaboratoryTeleporterWindow, EndingObjects.TeleporterWindow),
+            (WindowType.BlackScreen, EndingObjects.BlackScreen),
+            (WindowType.FinalTeleportWindow, EndingObjects.FinalTeleport),
+            (WindowType.Lowralralia, SideQuestObjects.CameraWindow),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.

@@ -34,6 +34,8 @@ namespace Host
             Buildables.Register(storage, (group, prefabs) => AddToGroup(storage, group, prefabs), players);
             QuestObjects.Register(storage);
             Creatures.Register(storage, players);
+            EndingObjects.Register(storage);
+            SideQuestObjects.Register(storage);
             PrefabStorage.instance = storage;
         }
 

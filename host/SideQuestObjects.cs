@@ -1,0 +1,124 @@
+// The side quests' part of the world: their tiles ("SideQuest-n" and the other regions that generation places) with
+// the terminals, gates, radios and cameras that their quests' steps wait for. Their art is missing.
+using System.Collections.Generic;
+using System.Linq;
+using BrandNewUI;
+using NetObjects;
+using UnityEngine;
+using static Host.SceneBuilder;
+
+namespace Host
+{
+    public static class SideQuestObjects
+    {
+        // The side quests' tiles by their ids in the world settings.
+        public static void Register(PrefabStorage storage)
+        {
+            WorldPrefabs.AddToGroup(storage, "Tiles", SideQuest4(), SideQuest7(), SideQuest10(), SideQuest11(), MilitaryTown());
+            WorldPrefabs.AddToGroup(storage, "Items", WorldPrefabs.Item("PhotoMemory", ItemType.Quest));
+        }
+
+        static TileTemplate Tile(string id) => WorldPrefabs.Tile(id, TileType.Custom).GetComponent<TileTemplate>();
+
+        // A terminal on the tile: on the usable layer, its ray looking for usables.
+        static T Terminal<T>(TileTemplate tile, string name, Vector3 at, TerminalState state) where T : Component
+        {
+            T terminal = WorldObjects.AddTerminal<T>(tile, name, at);
+            terminal.gameObject.layer = LayerMask.NameToLayer("Usable");
+            terminal.GetComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
+            terminal.gameObject.AddComponent<MapObject>();
+            // Its animator (a door's wings).
+            terminal.gameObject.AddComponent<Animator>();
+            Set(terminal, "m_State", state);
+            Set(terminal, "TerminalNameKey", "Terminal:" + name);
+            Set(terminal, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
+            return terminal;
+        }
+
+        static NetIdentity Finish(TileTemplate tile)
+        {
+            FillTree(tile.gameObject);
+            return tile.GetComponent<NetIdentity>();
+        }
+
+        // Laura's bunker (S4Laura): its core's terminal, used, shuts Laura down after her last words.
+        static NetIdentity SideQuest4()
+        {
+            TileTemplate tile = Tile("SideQuest-4");
+            Terminal<SideQuest4.LauraCoreTerminal>(tile, "LauraCoreTerminal", new Vector3(0f, 0f, 4f), TerminalState.Active);
+            return Finish(tile);
+        }
+
+        // The shadows' town (S7Shadows): the generator restarts the town's lights and shuts both gates of the yard.
+        static NetIdentity SideQuest7()
+        {
+            TileTemplate tile = Tile("SideQuest-7");
+            var generator = Terminal<SideQuest7.GeneratorTerminal>(tile, "GeneratorTerminal", new Vector3(0f, 0f, 4f), TerminalState.Active);
+            Set(generator, "outerTerminal", Terminal<SideQuest7.GateTerminal>(tile, "OuterGate", new Vector3(-10f, 0f, -10f), TerminalState.Active));
+            Set(generator, "innerTerminal", Terminal<SideQuest7.GateTerminal>(tile, "InnerGate", new Vector3(10f, 0f, -10f), TerminalState.Active));
+            return Finish(tile);
+        }
+
+        // The door's town (S11TheDoor): the old camera on its tripod, whose window takes the one photo it allows.
+        static NetIdentity SideQuest11()
+        {
+            TileTemplate tile = Tile("SideQuest-11-1");
+            var camera = Terminal<SideQuest11.Lowralralia>(tile, "Lowralralia", new Vector3(0f, 0f, 4f), TerminalState.Active);
+            Obj("PolyCamera", camera.transform).AddComponent<Camera>();
+            var capture = Obj("ScreenCapture", camera.transform).AddComponent<ScreenCapture>();
+            capture.screenShotCamera = Obj("ScreenShotCamera", capture.transform).AddComponent<Camera>();
+            capture.ramkaImage = Obj("Frame", capture.transform).AddComponent<UnityEngine.UI.Image>();
+            capture.psText = Obj("PS", capture.transform).AddComponent<UnityEngine.UI.Text>();
+            Set(camera, "screenCapture", capture);
+            return Finish(tile);
+        }
+
+        // The camera's window: the view, the take-photo button, the photo taken.
+        public static MovementableSimpleWindow CameraWindow()
+        {
+            var window = Windows.Window<ObjectWindow>("LowralraliaWindow");
+            var view = window.gameObject.AddComponent<LowralraliaWindow>();
+            window.gameObject.AddComponent<CustomSelectableRoot>();
+            Set(view, "m_TakePhotoButton", MenuScenes.Button(window.transform, "TakePhotoButton", "BrandNewUI.OutlineSelectable", "Interface:TakePhoto"));
+            Set(view, "m_TakePhotoText", MenuScenes.Label(window.transform, "TakePhotoText", "Interface:TakePhoto"));
+            GameObject saved = Obj("SavedPhotoText", window.transform);
+            MenuScenes.Label(saved.transform, "Text", "Interface:PhotoSaved");
+            saved.SetActive(false);
+            Set(view, "m_SavedPhotoText", saved);
+            return Windows.Finish(window);
+        }
+
+        // The military town (M2MilitaryTown): walking in at its gate turns on Gabriel's radio, whose speech shows as
+        // popups and as subtitles to the players within 10 m of it.
+        static NetIdentity MilitaryTown()
+        {
+            TileTemplate tile = Tile("MilitaryTown");
+            var radio = WorldObjects.AddTerminal<GabrielRadio>(tile, "GabrielRadio", new Vector3(0f, 1.5f, 4f));
+            var area = Obj("RadioArea", radio.transform).AddComponent<BoxCollider>();
+            area.isTrigger = true;
+            area.size = new Vector3(20f, 6f, 20f);
+            Set(radio, "m_Collider", area);
+            var gate = WorldObjects.AddTerminal<GabrielActivateTrigger>(tile, "GabrielActivateTrigger", new Vector3(0f, 0f, -6f));
+            var box = gate.GetComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(6f, 6f, 2f);
+            Set(gate, "m_GabrielRadio", radio);
+            return Finish(tile);
+        }
+
+        // The treasures' yard (S10Treasures): the gates' lock, broken, opens its two gates.
+        static NetIdentity SideQuest10()
+        {
+            TileTemplate tile = Tile("SideQuest-10");
+            // Behind the gates lies the key card of the laboratory.
+            tile.objects = new List<ObjectTemplate> { new ObjectTemplate { id = "LaboratoryKeyCard", localPosition = new Vector3(0f, 0f, 12f), localEulerAngles = Vector3.zero } };
+            var gateLock = Terminal<SideQuest10.GateLock>(tile, "GateLock", new Vector3(0f, 0f, 4f), TerminalState.Active);
+            Set(gateLock, "doors", new[]
+            {
+                Terminal<Door>(tile, "LeftGate", new Vector3(-3f, 0f, 8f), TerminalState.NonActive),
+                Terminal<Door>(tile, "RightGate", new Vector3(3f, 0f, 8f), TerminalState.NonActive),
+            });
+            return Finish(tile);
+        }
+    }
+}

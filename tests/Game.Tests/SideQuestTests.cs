@@ -1,0 +1,81 @@
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.MenuTests;
+using static Game.Tests.NewGameTests;
+
+namespace Game.Tests
+{
+    // The side quests' tiles as a player meets them: at each tile the first terminal, used (Space), sends the event
+    // that its quest in GlobalQuests.xml waits for, and the journal (N) lists the quest; a quest item picked up goes
+    // into the journal's quest items.
+    public class SideQuestTests
+    {
+        [Fact]
+        public void EachSideQuestsTerminalMovesItsQuestInTheJournal()
+        {
+            using (new TempHome())
+            {
+                Player player = QuestTests.NewGame();
+                Do("dclick SkipButton");
+
+                // Laura's core takes a use only once 15 s have passed since the last, and shuts down 15 s after it.
+                Program.Frames(60 * 15);
+                Use<SideQuest4.LauraCoreTerminal>(player, "SideQuest-4", TerminalState.Error);
+                Program.Frames(60 * 15 + 30);
+                Use<SideQuest7.GeneratorTerminal>(player, "SideQuest-7");
+                Use<SideQuest10.GateLock>(player, "SideQuest-10");
+                Assert.True(player.Locator.QuestSystem.IsQuestCompleted("S4Laura"));
+                Assert.True(player.Locator.QuestSystem.IsQuestCompleted("S7Shadows"));
+                Assert.True(player.Locator.QuestSystem.IsQuestCompleted("S10Treasures"));
+
+                // Behind the gates lies the lab's key card: picked up, it goes into the quest items.
+                ItemModel card = Object.FindObjectsOfType<ItemModel>().Single(i => i.id == "LaboratoryKeyCard");
+                player.transform.position = card.transform.position + new Vector3(0f, 0f, -1f);
+                Program.Frames(10);
+                Do("key Space");
+                Assert.True(player.Locator.QuestSystem.CheckQuestItem("LaboratoryKeyCard"));
+
+                // The old camera's window takes one photo: saved on the desktop, and kept among the quest items.
+                Use<SideQuest11.Lowralralia>(player, "SideQuest-11-1", TerminalState.Active);
+                Do("dclick TakePhotoButton");
+                Assert.True(player.Locator.QuestSystem.CheckQuestItem("PhotoMemory"));
+                Assert.NotEmpty(System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(ScreenCapture.ScreenShotName), "*.png"));
+                Do("key Escape");
+
+                // Walking in at the military town's gate turns on Gabriel's radio: its speech shows as subtitles.
+                Vector3 town = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId("MilitaryTown"));
+                player.transform.position = town + new Vector3(0f, 0f, -20f);
+                Until(() => Object.FindObjectOfType<GabrielActivateTrigger>() != null);
+                Program.Frames(30);
+                player.transform.position = town + new Vector3(0f, 0f, -6f);
+                Program.Frames(30);
+                string radio = Screen();
+                Assert.Contains("Gabriel", radio);
+                Assert.Contains("IS ANYONE THERE", radio.ToUpper());
+
+                Do("key N");
+                string journal = Screen();
+                Assert.Contains("[QuestLine(Clone)] Shadows", journal);
+                Assert.Contains("[QuestLine(Clone)] Treasures", journal);
+                Do("dclick QuestItemsButton");
+                Assert.Contains("Laboratory key card", Screen());
+            }
+        }
+
+        // The player goes to the tile and uses its terminal (1.5 m south of it), which turns to the state after its use.
+        static void Use<T>(Player player, string tileId, TerminalState after = TerminalState.NonActive) where T : Component
+        {
+            Vector3 centre = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId(tileId));
+            player.transform.position = centre;
+            Until(() => Object.FindObjectOfType<T>() != null);
+            Program.Frames(30);
+            Vector3 at = Object.FindObjectOfType<T>().transform.position;
+            player.transform.position = new Vector3(at.x, 0f, at.z - 1.5f);
+            Program.Frames(10);
+            Do("key Space");
+            Assert.Equal(after, typeof(T).GetProperty("State").GetValue(Object.FindObjectOfType<T>()));
+        }
+    }
+}
