@@ -107,7 +107,10 @@ namespace Host
             Set(go.GetComponent<LocalQuestStorage>(), "m_QuestsXML", Resources.Load<TextAsset>("Data/LocalQuests"));
             new GameObject("Model", typeof(AnimationHealper), typeof(Animator)).transform.SetParent(go.transform, false);
             Animators.Character(go);
-            new GameObject("Detection", typeof(SphereCollider), typeof(PlayerDetection)).transform.SetParent(go.transform, false);
+            // The eyes: a trigger sphere of the vision radius, not a solid body part.
+            var eyes = new GameObject("Detection", typeof(SphereCollider), typeof(PlayerDetection));
+            eyes.transform.SetParent(go.transform, false);
+            eyes.GetComponent<SphereCollider>().isTrigger = true;
             var subIdentities = go.AddComponent<NetSubIdentityManager>();
             Items.Character(go);
 
