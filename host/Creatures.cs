@@ -23,6 +23,9 @@ namespace Host
                     tile.GetComponent<TileTemplate>().creaturesPositions.Add(new Vector3(-12f, 0f, -10f));
             foreach (NetIdentity player in players)
                 Fighter(player.gameObject);
+            // The project's layer collision matrix: items (on the "Usable" layer) pass through the players, so that a
+            // throw leaves the thrower's hand.
+            Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Usable"), LayerMask.NameToLayer("Player"));
         }
 
         // A creature: its stats, its walker (agent and controller), its animator and control, its eyes ("Detection"),
@@ -31,6 +34,7 @@ namespace Host
         {
             GameObject go = EngineLoop.NewPrefab(id);
             go.layer = LayerMask.NameToLayer("Enemy");
+            go.tag = "Enemy";
             go.AddComponent<NetIdentity>();
             var creature = go.AddComponent<Creature>();
             creature.id = id;
@@ -51,8 +55,8 @@ namespace Host
             agent.stoppingDistance = 1.5f;
             var body = go.AddComponent<CharacterController>();
             body.radius = 0.5f;
-            body.height = 1f;
-            body.center = new Vector3(0f, 0.5f, 0f);
+            body.height = 1.4f;
+            body.center = new Vector3(0f, 0.7f, 0f);
             go.AddComponent<Animator>();
             go.AddComponent<NetAnimatorBehaviour>();
             go.AddComponent<CreatureControl>();
@@ -64,8 +68,8 @@ namespace Host
             eyes.layer = LayerMask.NameToLayer("Ignore Raycast");
             var bite = new GameObject("Bite", typeof(BoxCollider), typeof(AttackTrigger));
             bite.transform.SetParent(go.transform, false);
-            bite.transform.localPosition = new Vector3(0f, 0.5f, 1.2f);
-            bite.GetComponent<BoxCollider>().size = new Vector3(1f, 1.5f, 2f);
+            bite.transform.localPosition = new Vector3(0f, 0.4f, 1.2f);
+            bite.GetComponent<BoxCollider>().size = new Vector3(1f, 0.8f, 2f);
             Controller(go.GetComponent<Animator>(), "Bite");
             FillTree(go);
             // The follower is the code's to find (Creature.Follower): the prefab leaves it unset.

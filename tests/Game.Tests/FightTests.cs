@@ -110,5 +110,41 @@ namespace Game.Tests
             Program.Frames(60);
             Assert.Equal(crabs + 1, UnityEngine.Object.FindObjectsOfType<Creature>().Length);
         }
+
+        // Aims at the creature (where it stands now).
+        static void AimAt(Component target) =>
+            Program.Command(string.Format(CultureInfo.InvariantCulture, "aim {0} {1}", target.transform.position.x, target.transform.position.z));
+
+        static Creature Nearest(Player player) =>
+            UnityEngine.Object.FindObjectsOfType<Creature>().OrderBy(c => (c.transform.position - player.transform.position).sqrMagnitude).First();
+
+        [Fact]
+        public void TheKnifeThrownWithTheRightButtonHeldAndALeftClickFliesAndHurtsTheCreature()
+        {
+            using var home = new TempHome();
+            Player player = NewGameSkippingTheTutorial();
+            // The knife that lies on the start tile, picked up into the hand.
+            Transform knife = UnityEngine.Object.FindObjectsOfType<ItemModel>().Single(m => m.id == "Knife").transform;
+            Program.Command("hold W");
+            NewGameTests.Until(() => player.transform.position.z >= knife.position.z - 0.5f);
+            Program.Command("release W");
+            Do("key Space");
+            Assert.Equal("Knife", player.equipment.EquippedWeapon.id);
+
+            NewGameTests.Until(() => player.Health.value < 100f);
+            Creature crab = Nearest(player);
+            float health = crab.Health.value;
+            // The right button held charges the throw; a left click lets the knife go at the creature.
+            Program.Command("hold Mouse1");
+            Program.Frames(60);
+            AimAt(crab);
+            Do("key Mouse0");
+            Program.Command("release Mouse1");
+            Program.Frames(60);
+
+            Assert.Null(player.equipment.EquippedWeapon);
+            Assert.True(crab.Health.value < health, "health " + crab.Health.value);
+            Assert.Contains(Look(), l => l.StartsWith("Knife(Clone)") && (At(l) - crab.transform.position).magnitude < 3f);
+        }
     }
 }

@@ -123,7 +123,7 @@ namespace Game.Tests
                     new Vector3(2f, 1f, 0f));
                 Host.Program.Frames(120);
 
-                ItemModel thrown = Object.FindObjectsOfType<ItemModel>().Single(m => m.gameObject.activeInHierarchy && m.GetComponent<Rigidbody>() != null);
+                ItemModel thrown = Object.FindObjectsOfType<ItemModel>().Single(m => m.id == "EnergyBar" && m.gameObject.activeInHierarchy && m.GetComponent<Rigidbody>() != null);
                 Assert.Equal(start.y + 0.05f, thrown.transform.position.y, 3);
                 Assert.True(thrown.transform.position.x > start.x + 1.5f);
                 Assert.True(thrown.GetComponent<Rigidbody>().IsSleeping());

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's Physics. The physics scene is every enabled collider of an active object, each
-// with its shape (Shape.cs); the project's layer collision matrix is not here, so every layer collides with every
-// layer.
+// with its shape (Shape.cs). Every layer collides with every layer until the start sets the project's layer
+// collision matrix (IgnoreLayerCollision); colliders of layers that ignore each other neither stand on, touch nor
+// trigger each other.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,7 +32,18 @@ namespace UnityEngine
         // Shapes this close count as touching: a body at rest lies on the collider below.
         const float Contact = 1e-3f;
 
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => false;
+        static readonly HashSet<(int, int)> s_IgnoredLayers = new HashSet<(int, int)>();
+
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) =>
+            s_IgnoredLayers.Contains((layer1, layer2)) || s_IgnoredLayers.Contains((layer2, layer1));
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore)
+                s_IgnoredLayers.Add((layer1, layer2));
+            else
+                s_IgnoredLayers.RemoveWhere(p => p == (layer1, layer2) || p == (layer2, layer1));
+        }
 
         public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore)
         {
@@ -43,7 +55,8 @@ namespace UnityEngine
 
         internal static void Track(Collider collider) => s_Colliders.Add(collider);
 
-        static bool Ignored(Collider a, Collider b) => s_Ignored.Contains((a, b)) || s_Ignored.Contains((b, a));
+        static bool Ignored(Collider a, Collider b) =>
+            s_Ignored.Contains((a, b)) || s_Ignored.Contains((b, a)) || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer);
 
         // The enabled colliders of active objects.
         static Collider[] Live()
