@@ -62,7 +62,7 @@ namespace Host
 
         // An item lying in the world: its model, the usable that picks it up (a box on the "Usable" layer), a body that
         // falls and rests, its throw trigger and its sound.
-        static NetIdentity Item(string id, ItemType type, int max, ItemTag[] tags)
+        internal static NetIdentity Item(string id, ItemType type, int max, ItemTag[] tags)
         {
             NetIdentity identity = WorldPrefabs.Item(id, type);
             GameObject go = identity.gameObject;
@@ -90,7 +90,7 @@ namespace Host
 
         // The model that the hand holds: an ItemModelFake with the collider of its hits, whose first child has the
         // model's own collider (both off while held).
-        static ItemModelFake Fake(string id)
+        internal static ItemModelFake Fake(string id)
         {
             GameObject go = EngineLoop.NewPrefab(id + "Fake");
             var fake = go.AddComponent<ItemModelFake>();
@@ -120,7 +120,7 @@ namespace Host
         }
 
         // Sets the fake object of a prefab of the storage's serialized data.
-        static void SetFakeObject(PrefabStorage storage, string prefabId, ItemModelFake fake)
+        internal static void SetFakeObject(PrefabStorage storage, string prefabId, ItemModelFake fake)
         {
             const BindingFlags fields = BindingFlags.Instance | BindingFlags.NonPublic;
             foreach (object group in (IList)typeof(PrefabStorage).GetField("m_GroupData", fields).GetValue(storage))

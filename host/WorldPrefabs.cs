@@ -34,6 +34,7 @@ namespace Host
             Buildables.Register(storage, (group, prefabs) => AddToGroup(storage, group, prefabs), players);
             QuestObjects.Register(storage);
             Creatures.Register(storage, players);
+            Weapons.Register(storage);
             PrefabStorage.instance = storage;
         }
 

@@ -122,29 +122,61 @@ namespace Game.Tests
         public void TheKnifeThrownWithTheRightButtonHeldAndALeftClickFliesAndHurtsTheCreature()
         {
             using var home = new TempHome();
-            Player player = NewGameSkippingTheTutorial();
-            // The knife that lies on the start tile, picked up into the hand.
-            Transform knife = UnityEngine.Object.FindObjectsOfType<ItemModel>().Single(m => m.id == "Knife").transform;
-            Program.Command("hold W");
-            NewGameTests.Until(() => player.transform.position.z >= knife.position.z - 0.5f);
-            Program.Command("release W");
-            Do("key Space");
-            Assert.Equal("Knife", player.equipment.EquippedWeapon.id);
-
-            NewGameTests.Until(() => player.Health.value < 100f);
-            Creature crab = Nearest(player);
-            float health = crab.Health.value;
-            // The right button held charges the throw; a left click lets the knife go at the creature.
-            Program.Command("hold Mouse1");
-            Program.Frames(60);
-            AimAt(crab);
-            Do("key Mouse0");
-            Program.Command("release Mouse1");
-            Program.Frames(60);
-
+            // The knife that lies on the start tile, picked up into the hand, goes at the creature that bites.
+            (Player player, Creature crab, float health) = ThrownAtTheBiter("Knife", "W");
             Assert.Null(player.equipment.EquippedWeapon);
             Assert.True(crab.Health.value < health, "health " + crab.Health.value);
             Assert.Contains(Look(), l => l.StartsWith("Knife(Clone)") && (At(l) - crab.transform.position).magnitude < 3f);
+        }
+
+        // Walks with a key held until the condition holds.
+        static void Walk(string key, Func<bool> until)
+        {
+            Program.Command("hold " + key);
+            NewGameTests.Until(until);
+            Program.Command("release " + key);
+        }
+
+        // A new game whose player takes the item that lies on the start tile into the hand (walks to it along z with
+        // the key and picks it up) and throws it at the creature that comes and bites; the creature's health before.
+        static (Player, Creature, float) ThrownAtTheBiter(string id, string key)
+        {
+            Player player = NewGameSkippingTheTutorial();
+            Transform item = UnityEngine.Object.FindObjectsOfType<ItemModel>().Single(m => m.id == id).transform;
+            Walk(key, () => Math.Abs(player.transform.position.z - item.position.z) < 0.5f);
+            Do("key Space");
+            Assert.Equal(id, player.equipment.EquippedWeapon.id);
+            NewGameTests.Until(() => player.Health.value < 100f);
+            Creature crab = Nearest(player);
+            float health = crab.Health.value;
+            ThrowAt(crab);
+            return (player, crab, health);
+        }
+
+        // The right button held charges the throw; a left click lets the weapon go at the target.
+        static void ThrowAt(Component target)
+        {
+            Program.Command("hold Mouse1");
+            Program.Frames(60);
+            AimAt(target);
+            Do("key Mouse0");
+            Program.Command("release Mouse1");
+            Program.Frames(60);
+        }
+
+        [Fact]
+        public void TheDynamiteThrownBlowsUpAfterItsDelayAndHurtsTheCreatureBesideIt()
+        {
+            using var home = new TempHome();
+            // The throw lights the fuse; it lies burning beside the creature.
+            (Player player, Creature crab, float health) = ThrownAtTheBiter("Dynamite", "S");
+            Assert.Contains(Look(), l => l.StartsWith("Dynamite(Clone)"));
+            Assert.True(crab.Health.value > health - 50f);
+
+            // Eight seconds after the throw it blows up and is gone.
+            Program.Frames(8 * 60);
+            Assert.DoesNotContain(Look(), l => l.StartsWith("Dynamite(Clone)"));
+            Assert.True(crab.Health.value <= health - 50f, "health " + crab.Health.value);
         }
     }
 }

@@ -1,0 +1,45 @@
+// The fight's items that lie on the start tile: a dynamite (a throwable weapon whose throw lights its fuse; it blows
+// up after its delay and hurts what is within its radius). Each is an item of the "Items" group as Items builds them,
+// with its held model and its line in Data/Weapons.xml; the art is missing.
+using System.Collections.Generic;
+using NetObjects;
+using UnityEngine;
+using static Host.SceneBuilder;
+
+namespace Host
+{
+    public static class Weapons
+    {
+        // Id, type, stack, tags, and the place on the start tile (south of the players' start places).
+        static readonly (string Id, ItemType Type, int Max, ItemTag[] Tags, float X, float Z)[] s_Items =
+        {
+            ("Dynamite", ItemType.Weapon, 1, new[] { ItemTag.Throwable }, -6f, -8f),
+        };
+
+        public static void Register(PrefabStorage storage)
+        {
+            var prefabs = new List<NetIdentity>();
+            foreach (var item in s_Items)
+                prefabs.Add(Items.Item(item.Id, item.Type, item.Max, item.Tags));
+            Explosive(prefabs[0].gameObject);
+            WorldPrefabs.AddToGroup(storage, "Items", prefabs.ToArray());
+            foreach (var item in s_Items)
+                Items.SetFakeObject(storage, item.Id, Items.Fake(item.Id));
+            foreach (NetIdentity tile in WorldPrefabs.Group(storage, "Tiles"))
+                if (tile.name == "Start-2")
+                    foreach (var item in s_Items)
+                        tile.GetComponent<TileTemplate>().objects.Add(new ObjectTemplate { id = item.Id, localPosition = new Vector3(item.X, 0f, item.Z), localEulerAngles = Vector3.zero });
+        }
+
+        // The explosive: its fuse (the item's health) burns for 8 s once lit, then the blast hurts everything within 6 m
+        // by 50 and pushes the bodies around.
+        static void Explosive(GameObject dynamite)
+        {
+            var explosive = dynamite.AddComponent<ExplosiveItem>();
+            var data = new ExplosiveItemComponent();
+            Set(data, "m_Damage", 50f);
+            Set(explosive, "m_Data", data);
+            FillTree(dynamite);
+        }
+    }
+}
