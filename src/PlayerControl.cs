@@ -20,6 +20,9 @@ public class PlayerControl : Control<PlayerControlData>
     private float m_FlareGunTime = 2f;
 
     [SerializeField]
+    private float m_ShotForce = 30f;
+
+    [SerializeField]
     private float m_Gravity = -9.81f;
 
     public Vector3 MoveDirection;
@@ -84,6 +87,66 @@ public class PlayerControl : Control<PlayerControlData>
         StaminaController.WantsToSprint = Sprint;
         StaminaController.WantsToThrowWeapon = LeftActionInput;
         StaminaController.Update(Time.deltaTime);
+        AuthUpdateAiming();
+    }
+
+    private bool HoldsRangeWeapon => Player.equipment.WeaponData != null && Player.equipment.WeaponData.isRange;
+
+    /// <summary>
+    /// A ranged weapon aims while the right button is held (the "Aim" bool); the aiming animation's
+    /// event allows the shot (CanShoot). Letting go lowers it.
+    /// </summary>
+    private void AuthUpdateAiming()
+    {
+        bool aiming = HoldsRangeWeapon && RightActionInput && CanAttack && Standing;
+        if (GetBool("Aim") != aiming)
+            AuthSetBool("Aim", aiming);
+        if (!aiming && Data.CanShoot)
+            SetAiming(false, false);
+    }
+
+    /// <summary>
+    /// The ammunition of the ranged weapon: the equipped arrows if the weapon takes them, else the
+    /// first of its ammunition in the inventory; null when there is none.
+    /// </summary>
+    private Item FindAmmo(Weapon weapon)
+    {
+        Item arrows = Player.equipment.GetItem(ItemType.Arrow);
+        if (arrows != null && Array.IndexOf(weapon.ammos, arrows.id) >= 0)
+            return arrows;
+        foreach (string ammo in weapon.ammos)
+        {
+            if (Player.Inventory.GetTotalItemCount(ammo) > 0)
+                return new Item(ammo, 1);
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Shoots one ammunition forward as a thrown attack (its hit deals the ammunition's throw damage
+    /// times the range modifier); without ammunition nothing happens.
+    /// </summary>
+    private void AuthShoot()
+    {
+        Weapon weapon = Player.equipment.WeaponData;
+        Item ammo = FindAmmo(weapon);
+        if (ammo == null)
+            return;
+        Item arrows = Player.equipment.GetItem(ItemType.Arrow);
+        if (ammo == arrows)
+        {
+            if (--arrows.Count > 0)
+                Player.equipment.AuthEquip(arrows, DoubleSlotType.None);
+            else
+                Player.equipment.AuthPop(ItemType.Arrow);
+        }
+        else
+        {
+            Player.Inventory.AuthRemoveSingleSlot(ammo.id, 1);
+        }
+        SetAiming(false, false);
+        AuthSetTrigger("Shoot");
+        ItemModel.Throw(Locator.ObjectCreator, new Item(ammo.id, 1), Player.equipment.PalmLeft.position - transform.position, transform.forward * m_ShotForce, this, true);
     }
 
     /// <summary>
@@ -137,7 +200,9 @@ public class PlayerControl : Control<PlayerControlData>
     /// </summary>
     public void Input_OnAttack()
     {
-        if (HasAuthority && CanAttack && Standing && StaminaController.AllowsRegularAttack)
+        if (HasAuthority && InAiming)
+            AuthShoot();
+        else if (HasAuthority && CanAttack && Standing && StaminaController.AllowsRegularAttack)
             AuthAttack();
     }
 
@@ -147,9 +212,12 @@ public class PlayerControl : Control<PlayerControlData>
         SecondaryAttackUp();
     }
 
+    /// <summary>
+    /// The right button charges a strong attack, but a ranged weapon aims instead.
+    /// </summary>
     public void SecondaryAttackDown()
     {
-        StaminaController.WantsToChargeStrongAttack = CanAttack;
+        StaminaController.WantsToChargeStrongAttack = CanAttack && !HoldsRangeWeapon;
     }
 
     public void SecondaryAttackUp()

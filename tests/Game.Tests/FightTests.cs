@@ -178,5 +178,37 @@ namespace Game.Tests
             Assert.DoesNotContain(Look(), l => l.StartsWith("Dynamite(Clone)"));
             Assert.True(crab.Health.value <= health - 50f, "health " + crab.Health.value);
         }
+
+        [Fact]
+        public void TheBowAimedWithTheRightButtonShootsAnArrowThatHurtsTheCreature()
+        {
+            using var home = new TempHome();
+            Player player = NewGameSkippingTheTutorial();
+            // The bow and, further on, its arrow, picked up from the start tile.
+            foreach (string id in new[] { "Bow", "Arrow" })
+            {
+                Transform item = UnityEngine.Object.FindObjectsOfType<ItemModel>().Single(m => m.id == id).transform;
+                Walk("S", () => player.transform.position.z <= item.position.z + 0.3f);
+                Do("key Space");
+            }
+            Assert.Equal("Bow", player.equipment.EquippedWeapon.id);
+            NewGameTests.Until(() => player.Health.value < 100f);
+            Creature crab = Nearest(player);
+            float health = crab.Health.value;
+
+            // The right button held aims; once the bow is drawn a left click shoots.
+            Program.Command("hold Mouse1");
+            AimAt(crab);
+            Program.Frames(60);
+            Assert.True(player.Control.InAiming);
+            Do("key Mouse0");
+            Program.Command("release Mouse1");
+            Program.Frames(30);
+
+            Assert.True(crab.Health.value < health, "health " + crab.Health.value);
+            Assert.Equal("Bow", player.equipment.EquippedWeapon.id);
+            Assert.Null(player.equipment.GetItem(ItemType.Arrow));
+            Assert.Equal(0, player.Inventory.GetTotalItemCount("Arrow"));
+        }
     }
 }
