@@ -21,7 +21,6 @@ namespace Host
             ("Shelter", WindowType.Shelter, 6, new[] { (4, 0), (8, 4), (12, 8) }),
             ("Workshop", WindowType.Workshop, 4, new[] { (3, 1), (6, 4), (10, 8) }),
             ("Chest", WindowType.Chest, 6, new[] { (2, 0), (4, 2) }),
-            ("SimpleTrap", WindowType.None, 0, new[] { (2, 1) }),
         };
 
         // Items by id and type: the burners' fuel and the campfire kit, the recipe's resources and tool, the meat that
@@ -126,7 +125,7 @@ namespace Host
             return burner;
         }
 
-        static Cost Cost(int wood, int stone)
+        internal static Cost Cost(int wood, int stone)
         {
             var cost = new Cost();
             Set(cost, "wood", (ObscuredInt)wood);

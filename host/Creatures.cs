@@ -17,6 +17,7 @@ namespace Host
         public static void Register(PrefabStorage storage, IEnumerable<NetIdentity> players)
         {
             WorldPrefabs.AddToGroup(storage, "Creatures", Creature(Crab));
+            WorldPrefabs.AddToGroup(storage, "Buildables", Trap("SimpleTrap"));
             // The start tile's creature place, away from the players' start places.
             foreach (NetIdentity tile in WorldPrefabs.Group(storage, "Tiles"))
                 if (tile.name == "Start-2")
@@ -96,6 +97,34 @@ namespace Host
             Animators.State(controller, "Eat", 1f, whileBool: "Eat");
             Animators.State(controller, "Stun", 1f, "Stun");
             animator.runtimeAnimatorController = controller;
+        }
+
+        // A trap that the build menu places: its area is the trigger that catches what walks in (the trap's effect of
+        // its id, Data/Effects.xml), its one level's model, its cost (2 wood, 1 stone); it springs (Attack) and goes.
+        static NetIdentity Trap(string id)
+        {
+            GameObject go = EngineLoop.NewPrefab(id);
+            go.AddComponent<NetIdentity>();
+            go.AddComponent<NetTransformBehaviour>();
+            go.AddComponent<Sound>();
+            var springs = new RuntimeAnimatorController { name = "Trap", defaultState = "Idle" };
+            Animators.State(springs, "Idle", 1f);
+            Animators.State(springs, "Attack", 0.5f, "Attack");
+            go.AddComponent<Animator>().runtimeAnimatorController = springs;
+            go.AddComponent<NetAnimatorBehaviour>();
+            var area = go.AddComponent<CapsuleCollider>();
+            area.isTrigger = true;
+            area.radius = 1f;
+            area.height = 2f;
+            area.center = new Vector3(0f, 1f, 0f);
+            var trap = go.AddComponent<Trap>();
+            trap.id = id;
+            Set(trap, "m_Costs", new[] { Buildables.Cost(2, 1) });
+            var level = new GameObject("Level1", typeof(Animator), typeof(MeshRenderer));
+            level.transform.SetParent(go.transform, false);
+            Set(trap, "m_Levels", new[] { level.GetComponent<Animator>() });
+            FillTree(go);
+            return go.GetComponent<NetIdentity>();
         }
 
         // A player in a fight: the hand whose trigger the attack's events open (slot 0 of the model's AnimationHealper),

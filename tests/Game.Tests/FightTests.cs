@@ -210,5 +210,27 @@ namespace Game.Tests
             Assert.Null(player.equipment.GetItem(ItemType.Arrow));
             Assert.Equal(0, player.Inventory.GetTotalItemCount("Arrow"));
         }
+
+        [Fact]
+        public void TheTrapBuiltInTheCreaturesWayCatchesAndHurtsIt()
+        {
+            using var home = new TempHome();
+            Player player = NewGameSkippingTheTutorial();
+            player.Inventory.AuthAdd(new Item("Wood", 2));
+            player.Inventory.AuthAdd(new Item("Stone", 1));
+            // The trap is built three metres out, in the way of the creature that comes.
+            Creature crab = Nearest(player);
+            float health = crab.Health.value;
+            Vector3 way = (crab.transform.position - player.transform.position).normalized;
+            Assert.True(player.Buildings.CanBuild("SimpleTrap"));
+            player.Buildings.AuthStartBuildingProcess("SimpleTrap", player.transform.position + way * 3f, Quaternion.identity);
+            NewGameTests.Until(() => UnityEngine.Object.FindObjectOfType<Trap>() != null);
+            Assert.Contains(Look(), l => l.StartsWith("SimpleTrap(Clone)"));
+
+            // The creature walks in: caught, it bleeds, and the sprung trap goes.
+            NewGameTests.Until(() => crab.Health.value < health - 20f);
+            Program.Frames(4 * 60);
+            Assert.DoesNotContain(Look(), l => l.StartsWith("SimpleTrap(Clone)"));
+        }
     }
 }
