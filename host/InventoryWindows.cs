@@ -26,8 +26,8 @@ namespace Host
         public static void Build(PlayerUIRoot uiRoot)
         {
             List<PlayerUIBehaviour> childs = QuestObjects.Childs(uiRoot);
-            QuestObjects.ToolbarButton(uiRoot.transform, childs, "Equipment", WindowType.Equipment, InputAction.Equipment, "Options:Controls:Equipment");
             ToolbarController toolbar = childs.OfType<ToolbarController>().First();
+            QuestObjects.ToolbarButton(toolbar, "Equipment", WindowType.Equipment, InputAction.Equipment, "Options:Controls:Equipment");
             if (toolbar.GetComponentInChildren<BuildingToolUIMenu>(true) == null)
                 Obj("BuildingMenu", toolbar.transform).AddComponent<BuildingToolUIMenu>().gameObject.SetActive(false);
         }

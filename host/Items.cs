@@ -42,8 +42,8 @@ namespace Host
         // The layers that the pointer's selector looks at: the mouse's ray and the overlap of things in reach.
         public static void SelectorMasks(BrandNewUI.Selector selector)
         {
-            Set(selector, "m_UsableOverlapMask", (LayerMask)LayerMask.GetMask("Usable", "QuestUsable"));
-            Set(selector, "m_RaycastMask", (LayerMask)LayerMask.GetMask("Usable", "QuestUsable", "Enemy", "Resource", "Building", "Player"));
+            Set(selector, "m_UsableOverlapMask", (LayerMask)LayerMask.GetMask("Usable", "QuestUsable", "Building"));
+            Set(selector, "m_RaycastMask", (LayerMask)LayerMask.GetMask("Default", "Usable", "QuestUsable", "Enemy", "Resource", "Building", "Player"));
         }
 
         // Places the start tile's items among its objects (after the tile's own objects are set).
