@@ -73,10 +73,15 @@ namespace Host
             bite.GetComponent<BoxCollider>().size = new Vector3(1f, 0.8f, 2f);
             Controller(go.GetComponent<Animator>(), "Bite");
             FillTree(go);
-            // The follower is the code's to find (Creature.Follower): the prefab leaves it unset.
+            LeaveFollowerUnset(creature);
+            return go.GetComponent<NetIdentity>();
+        }
+
+        // The follower is the code's to find (Creature.Follower): a creature's prefab leaves it unset.
+        internal static void LeaveFollowerUnset(Creature creature)
+        {
             Object.DestroyImmediate(creature.m_Follower.gameObject);
             creature.m_Follower = null;
-            return go.GetComponent<NetIdentity>();
         }
 
         // The creature's controller: it idles and walks (Speed), bites (its attack opens the bite's trigger for 0.2 s at

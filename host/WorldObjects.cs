@@ -256,6 +256,7 @@ namespace Host
             Set(creature, "stats", WorldPrefabs.Stats(new Dictionary<StatType, float> { { StatType.Health, 50f }, { StatType.HealthMax, 50f } }));
             go.AddComponent<Sound>();
             FillTree(go);
+            Creatures.LeaveFollowerUnset(creature);
             return go.GetComponent<NetIdentity>();
         }
     }

@@ -199,7 +199,9 @@ namespace Game.Tests
             // The right button held aims; once the bow is drawn a left click shoots.
             Program.Command("hold Mouse1");
             AimAt(crab);
-            Program.Frames(60);
+            Program.Frames(50);
+            AimAt(crab);
+            Program.Frames(10);
             Assert.True(player.Control.InAiming);
             Do("key Mouse0");
             Program.Command("release Mouse1");
