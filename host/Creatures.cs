@@ -17,12 +17,16 @@ namespace Host
         public static void Register(PrefabStorage storage, IEnumerable<NetIdentity> players)
         {
             WorldPrefabs.AddToGroup(storage, "Creatures", Creature(Crab));
+            WorldPrefabs.AddToGroup(storage, "Buildables", Trap("SimpleTrap"));
             // The start tile's creature place, away from the players' start places.
             foreach (NetIdentity tile in WorldPrefabs.Group(storage, "Tiles"))
                 if (tile.name == "Start-2")
                     tile.GetComponent<TileTemplate>().creaturesPositions.Add(new Vector3(-12f, 0f, -10f));
             foreach (NetIdentity player in players)
                 Fighter(player.gameObject);
+            // The project's layer collision matrix: items (on the "Usable" layer) pass through the players, so that a
+            // throw leaves the thrower's hand.
+            Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Usable"), LayerMask.NameToLayer("Player"));
         }
 
         // A creature: its stats, its walker (agent and controller), its animator and control, its eyes ("Detection"),
@@ -31,6 +35,7 @@ namespace Host
         {
             GameObject go = EngineLoop.NewPrefab(id);
             go.layer = LayerMask.NameToLayer("Enemy");
+            go.tag = "Enemy";
             go.AddComponent<NetIdentity>();
             var creature = go.AddComponent<Creature>();
             creature.id = id;
@@ -51,8 +56,8 @@ namespace Host
             agent.stoppingDistance = 1.5f;
             var body = go.AddComponent<CharacterController>();
             body.radius = 0.5f;
-            body.height = 1f;
-            body.center = new Vector3(0f, 0.5f, 0f);
+            body.height = 1.4f;
+            body.center = new Vector3(0f, 0.7f, 0f);
             go.AddComponent<Animator>();
             go.AddComponent<NetAnimatorBehaviour>();
             go.AddComponent<CreatureControl>();
@@ -64,14 +69,19 @@ namespace Host
             eyes.layer = LayerMask.NameToLayer("Ignore Raycast");
             var bite = new GameObject("Bite", typeof(BoxCollider), typeof(AttackTrigger));
             bite.transform.SetParent(go.transform, false);
-            bite.transform.localPosition = new Vector3(0f, 0.5f, 1.2f);
-            bite.GetComponent<BoxCollider>().size = new Vector3(1f, 1.5f, 2f);
+            bite.transform.localPosition = new Vector3(0f, 0.4f, 1.2f);
+            bite.GetComponent<BoxCollider>().size = new Vector3(1f, 0.8f, 2f);
             Controller(go.GetComponent<Animator>(), "Bite");
             FillTree(go);
-            // The follower is the code's to find (Creature.Follower): the prefab leaves it unset.
+            LeaveFollowerUnset(creature);
+            return go.GetComponent<NetIdentity>();
+        }
+
+        // The follower is the code's to find (Creature.Follower): a creature's prefab leaves it unset.
+        internal static void LeaveFollowerUnset(Creature creature)
+        {
             Object.DestroyImmediate(creature.m_Follower.gameObject);
             creature.m_Follower = null;
-            return go.GetComponent<NetIdentity>();
         }
 
         // The creature's controller: it idles and walks (Speed), bites (its attack opens the bite's trigger for 0.2 s at
@@ -92,6 +102,34 @@ namespace Host
             Animators.State(controller, "Eat", 1f, whileBool: "Eat");
             Animators.State(controller, "Stun", 1f, "Stun");
             animator.runtimeAnimatorController = controller;
+        }
+
+        // A trap that the build menu places: its area is the trigger that catches what walks in (the trap's effect of
+        // its id, Data/Effects.xml), its one level's model, its cost (2 wood, 1 stone); it springs (Attack) and goes.
+        static NetIdentity Trap(string id)
+        {
+            GameObject go = EngineLoop.NewPrefab(id);
+            go.AddComponent<NetIdentity>();
+            go.AddComponent<NetTransformBehaviour>();
+            go.AddComponent<Sound>();
+            var springs = new RuntimeAnimatorController { name = "Trap", defaultState = "Idle" };
+            Animators.State(springs, "Idle", 1f);
+            Animators.State(springs, "Attack", 0.5f, "Attack");
+            go.AddComponent<Animator>().runtimeAnimatorController = springs;
+            go.AddComponent<NetAnimatorBehaviour>();
+            var area = go.AddComponent<CapsuleCollider>();
+            area.isTrigger = true;
+            area.radius = 1f;
+            area.height = 2f;
+            area.center = new Vector3(0f, 1f, 0f);
+            var trap = go.AddComponent<Trap>();
+            trap.id = id;
+            Set(trap, "m_Costs", new[] { Buildables.Cost(2, 1) });
+            var level = new GameObject("Level1", typeof(Animator), typeof(MeshRenderer));
+            level.transform.SetParent(go.transform, false);
+            Set(trap, "m_Levels", new[] { level.GetComponent<Animator>() });
+            FillTree(go);
+            return go.GetComponent<NetIdentity>();
         }
 
         // A player in a fight: the hand whose trigger the attack's events open (slot 0 of the model's AnimationHealper),

@@ -36,6 +36,7 @@ namespace Host
             Creatures.Register(storage, players);
             EndingObjects.Register(storage);
             SideQuestObjects.Register(storage);
+            Weapons.Register(storage);
             PrefabStorage.instance = storage;
         }
 

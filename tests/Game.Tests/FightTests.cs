@@ -110,5 +110,129 @@ namespace Game.Tests
             Program.Frames(60);
             Assert.Equal(crabs + 1, UnityEngine.Object.FindObjectsOfType<Creature>().Length);
         }
+
+        // Aims at the creature (where it stands now).
+        static void AimAt(Component target) =>
+            Program.Command(string.Format(CultureInfo.InvariantCulture, "aim {0} {1}", target.transform.position.x, target.transform.position.z));
+
+        static Creature Nearest(Player player) =>
+            UnityEngine.Object.FindObjectsOfType<Creature>().OrderBy(c => (c.transform.position - player.transform.position).sqrMagnitude).First();
+
+        [Fact]
+        public void TheKnifeThrownWithTheRightButtonHeldAndALeftClickFliesAndHurtsTheCreature()
+        {
+            using var home = new TempHome();
+            // The knife that lies on the start tile, picked up into the hand, goes at the creature that bites.
+            (Player player, Creature crab, float health) = ThrownAtTheBiter("Knife", "W");
+            Assert.Null(player.equipment.EquippedWeapon);
+            Assert.True(crab.Health.value < health, "health " + crab.Health.value);
+            Assert.Contains(Look(), l => l.StartsWith("Knife(Clone)") && (At(l) - crab.transform.position).magnitude < 3f);
+        }
+
+        // Walks with a key held until the condition holds.
+        static void Walk(string key, Func<bool> until)
+        {
+            Program.Command("hold " + key);
+            NewGameTests.Until(until);
+            Program.Command("release " + key);
+        }
+
+        // A new game whose player takes the item that lies on the start tile into the hand (walks to it along z with
+        // the key and picks it up) and throws it at the creature that comes and bites; the creature's health before.
+        static (Player, Creature, float) ThrownAtTheBiter(string id, string key)
+        {
+            Player player = NewGameSkippingTheTutorial();
+            Transform item = UnityEngine.Object.FindObjectsOfType<ItemModel>().Single(m => m.id == id).transform;
+            Walk(key, () => Math.Abs(player.transform.position.z - item.position.z) < 0.5f);
+            Do("key Space");
+            Assert.Equal(id, player.equipment.EquippedWeapon.id);
+            NewGameTests.Until(() => player.Health.value < 100f);
+            Creature crab = Nearest(player);
+            float health = crab.Health.value;
+            ThrowAt(crab);
+            return (player, crab, health);
+        }
+
+        // The right button held charges the throw; a left click lets the weapon go at the target.
+        static void ThrowAt(Component target)
+        {
+            Program.Command("hold Mouse1");
+            Program.Frames(60);
+            AimAt(target);
+            Do("key Mouse0");
+            Program.Command("release Mouse1");
+            Program.Frames(60);
+        }
+
+        [Fact]
+        public void TheDynamiteThrownBlowsUpAfterItsDelayAndHurtsTheCreatureBesideIt()
+        {
+            using var home = new TempHome();
+            // The throw lights the fuse; it lies burning beside the creature.
+            (Player player, Creature crab, float health) = ThrownAtTheBiter("Dynamite", "S");
+            Assert.Contains(Look(), l => l.StartsWith("Dynamite(Clone)"));
+            Assert.True(crab.Health.value > health - 50f);
+
+            // Eight seconds after the throw it blows up and is gone.
+            Program.Frames(8 * 60);
+            Assert.DoesNotContain(Look(), l => l.StartsWith("Dynamite(Clone)"));
+            Assert.True(crab.Health.value <= health - 50f, "health " + crab.Health.value);
+        }
+
+        [Fact]
+        public void TheBowAimedWithTheRightButtonShootsAnArrowThatHurtsTheCreature()
+        {
+            using var home = new TempHome();
+            Player player = NewGameSkippingTheTutorial();
+            // The bow and, further on, its arrow, picked up from the start tile.
+            foreach (string id in new[] { "Bow", "Arrow" })
+            {
+                Transform item = UnityEngine.Object.FindObjectsOfType<ItemModel>().Single(m => m.id == id).transform;
+                Walk("S", () => player.transform.position.z <= item.position.z + 0.3f);
+                Do("key Space");
+            }
+            Assert.Equal("Bow", player.equipment.EquippedWeapon.id);
+            NewGameTests.Until(() => player.Health.value < 100f);
+            Creature crab = Nearest(player);
+            float health = crab.Health.value;
+
+            // The right button held aims; once the bow is drawn a left click shoots.
+            Program.Command("hold Mouse1");
+            AimAt(crab);
+            Program.Frames(50);
+            AimAt(crab);
+            Program.Frames(10);
+            Assert.True(player.Control.InAiming);
+            Do("key Mouse0");
+            Program.Command("release Mouse1");
+            Program.Frames(30);
+
+            Assert.True(crab.Health.value < health, "health " + crab.Health.value);
+            Assert.Equal("Bow", player.equipment.EquippedWeapon.id);
+            Assert.Null(player.equipment.GetItem(ItemType.Arrow));
+            Assert.Equal(0, player.Inventory.GetTotalItemCount("Arrow"));
+        }
+
+        [Fact]
+        public void TheTrapBuiltInTheCreaturesWayCatchesAndHurtsIt()
+        {
+            using var home = new TempHome();
+            Player player = NewGameSkippingTheTutorial();
+            player.Inventory.AuthAdd(new Item("Wood", 2));
+            player.Inventory.AuthAdd(new Item("Stone", 1));
+            // The trap is built three metres out, in the way of the creature that comes.
+            Creature crab = Nearest(player);
+            float health = crab.Health.value;
+            Vector3 way = (crab.transform.position - player.transform.position).normalized;
+            Assert.True(player.Buildings.CanBuild("SimpleTrap"));
+            player.Buildings.AuthStartBuildingProcess("SimpleTrap", player.transform.position + way * 3f, Quaternion.identity);
+            NewGameTests.Until(() => UnityEngine.Object.FindObjectOfType<Trap>() != null);
+            Assert.Contains(Look(), l => l.StartsWith("SimpleTrap(Clone)"));
+
+            // The creature walks in: caught, it bleeds, and the sprung trap goes.
+            NewGameTests.Until(() => crab.Health.value < health - 20f);
+            Program.Frames(4 * 60);
+            Assert.DoesNotContain(Look(), l => l.StartsWith("SimpleTrap(Clone)"));
+        }
     }
 }
