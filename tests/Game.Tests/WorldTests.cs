@@ -57,7 +57,7 @@ namespace Game.Tests
                 // The first tree of the start tile stands 6 m east of the start place (619, 622).
                 Vector3 place = new Vector3(625f, 0f, 622f);
                 WoodResource tree = TreeAt(place);
-                WalkTo(player, 623.6f, 622f);
+                WalkTo(player, 624f, 622f);
                 Do("aim 625 622");
                 for (int hit = 0; hit < 15 && !tree.Dead; hit++)
                     Do("key Mouse0");
@@ -65,6 +65,26 @@ namespace Game.Tests
                 Assert.InRange(player.Inventory.GetTotalItemCount("Wood"), 3, 8);
                 Wait(() => TreeAt(place) == null, 15);
                 Assert.Null(TreeAt(place));
+            }
+        }
+
+        // A tree felled while the player's capsule reaches into its trunk falls where it stands: the trunk does not
+        // climb onto the player's character controller, nor the player onto the trunk.
+        [Fact]
+        public void AFelledTreeTouchingThePlayerStaysOnTheGround()
+        {
+            using (new TempHome())
+            {
+                Player player = EnterWorld();
+                // The trunk's capsule and the player's are 0.5 m in radius, their axes 0.9 m apart.
+                player.transform.position = new Vector3(624.1f, 0f, 622f);
+                WoodResource tree = TreeAt(new Vector3(625f, 0f, 622f));
+                tree.CmdGetHit(player.UID, tree.transform.position + Vector3.up, 10f);
+                Wait(() => tree.Dead, 5);
+                Host.Program.Frames(60);
+                Assert.True(tree.Dead);
+                Assert.Equal(0f, tree.transform.position.y, 3);
+                Assert.Equal(0f, player.transform.position.y, 3);
             }
         }
 
