@@ -20,7 +20,7 @@ namespace Transport
         /// <summary>
         /// Framing of a fragment: message size and type, state byte and piece length.
         /// </summary>
-        const int FragmentHeaderSize = 7;
+        const int FragmentHeaderSize = 9;
 
         static readonly NetworkWriter s_FragmentWriter = new NetworkWriter();
 

@@ -112,7 +112,7 @@ namespace Transport
             var reader = new NetworkReader(bytes);
             while (reader.Position < numBytes)
             {
-                var size = reader.ReadUInt16();
+                var size = (int)reader.ReadUInt32();
                 var msgType = reader.ReadInt16();
                 if (reader.Position + size > numBytes)
                     throw new IndexOutOfRangeException("Message " + msgType + " of " + size + " bytes runs past the packet end " + numBytes);

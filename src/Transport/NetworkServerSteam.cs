@@ -131,10 +131,10 @@ namespace Transport
         /// </summary>
         internal static bool IsDisconnectPacket(byte[] packet, int size)
         {
-            if (size != 4)
+            if (size != 6)
                 return false;
             var reader = new NetworkReader(packet);
-            return reader.ReadUInt16() == 0 && reader.ReadInt16() == MsgType.Disconnect;
+            return reader.ReadUInt32() == 0 && reader.ReadInt16() == MsgType.Disconnect;
         }
 
         public void DropConnection(NetworkConnection conn)

@@ -63,23 +63,20 @@ namespace Transport
         }
 
         /// <summary>
-        /// Begins a framed message at the start of the buffer: a 16-bit body size, filled in by
-        /// FinishMessage, then the message type.
+        /// Begins a framed message at the start of the buffer: a 32-bit body size, filled in by
+        /// FinishMessage, then the message type (a message may be larger than 64 KB, as a game's save).
         /// </summary>
         public void StartMessage(short msgType)
         {
             SeekZero();
-            Write((ushort)0);
+            Write((uint)0);
             Write(msgType);
         }
 
         public void FinishMessage()
         {
-            var bodySize = m_Position - 4;
-            if (bodySize > MaxLength)
-                throw new IndexOutOfRangeException("NetworkWriter: message body of " + bodySize + " bytes is too long");
-            m_Buffer[0] = (byte)bodySize;
-            m_Buffer[1] = (byte)(bodySize >> 8);
+            var bodySize = m_Position - 6;
+            BitConverter.TryWriteBytes(new Span<byte>(m_Buffer, 0, 4), bodySize);
         }
 
         void Reserve(uint position, int count)

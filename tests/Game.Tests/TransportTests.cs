@@ -108,6 +108,39 @@ namespace Game.Tests
             Assert.Equal(payload, msg.Rpc);
         }
 
+        // A message may be larger than 64 KB (the host sends a guest the game's save in one): its size is framed whole.
+        [Fact]
+        public void MessageLargerThan64KilobytesArrivesWhole()
+        {
+            var (sender, received) = ConnectedPair((short)CustomMsgType.ResponseSaveLoadData);
+            var part = new byte[40000];
+            new System.Random(2).NextBytes(part);
+
+            Assert.True(sender.SendByChannel((short)CustomMsgType.ResponseSaveLoadData, new TwoParts { First = part, Second = part },
+                (int)Channel.ReliableFragmentedSequenced));
+
+            var msg = Assert.Single(received).ReadMessage<TwoParts>();
+            Assert.Equal(part, msg.First);
+            Assert.Equal(part, msg.Second);
+        }
+
+        class TwoParts : MessageBase
+        {
+            public byte[] First, Second;
+
+            public override void Serialize(NetworkWriter writer)
+            {
+                writer.WriteBytesFull(First);
+                writer.WriteBytesFull(Second);
+            }
+
+            public override void Deserialize(NetworkReader reader)
+            {
+                First = reader.ReadBytesAndSize();
+                Second = reader.ReadBytesAndSize();
+            }
+        }
+
         /// <summary>
         /// Two connections whose packets go straight to each other; the second one's handler for
         /// msgType records what arrives.
