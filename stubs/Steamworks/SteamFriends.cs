@@ -1,5 +1,5 @@
 // Stand-in for Steamworks.NET: SteamFriends (persona names; the friends of a user are the other users up on this
-// machine, SteamStandInShared; no overlay).
+// machine, SteamStandInShared; no overlay: its invite dialog invites every friend).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -45,10 +45,14 @@ namespace Steamworks
             return Friends().Contains(steamIDFriend) ? EFriendRelationship.k_EFriendRelationshipFriend : EFriendRelationship.k_EFriendRelationshipNone;
         }
 
-        // The Steam overlay is not there: these do nothing.
+        // The overlay's invite dialog: there is no overlay to choose in, so every friend is invited to the lobby.
         public static void ActivateGameOverlayInviteDialog(CSteamID steamIDLobby)
         {
+            foreach (CSteamID friend in Friends())
+                SteamMatchmaking.InviteUserToLobby(steamIDLobby, friend);
         }
+
+        // The Steam overlay is not there: this does nothing.
 
         public static void ActivateGameOverlayToUser(string pchDialog, CSteamID steamID)
         {

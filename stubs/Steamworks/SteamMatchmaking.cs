@@ -222,6 +222,29 @@ namespace Steamworks
             return true;
         }
 
+        // The channel on which an invite goes to a user of another process (the game's P2P channels are not negative).
+        internal const int InviteChannel = -1;
+
+        // Invites a user to a lobby the active user is in. The invite reaches the user, who accepts it as in Steam's
+        // overlay: GameLobbyJoinRequested_t is posted to it.
+        public static bool InviteUserToLobby(CSteamID steamIDLobby, CSteamID steamIDInvitee)
+        {
+            SteamStandInUser user = SteamStandIn.Active;
+            if (!SteamStandIn.LoggedOn || !user.Lobbies.ContainsKey(steamIDLobby.m_SteamID))
+                return false;
+            SteamStandInUser invitee = SteamStandIn.Find(steamIDInvitee);
+            if (invitee == null)
+                return SteamStandInShared.Send(steamIDInvitee.m_SteamID, new SteamStandInPacket {
+                    Sender = user.Id, Channel = InviteChannel, Data = BitConverter.GetBytes(steamIDLobby.m_SteamID) });
+            Invited(invitee, steamIDLobby.m_SteamID);
+            return true;
+        }
+
+        internal static void Invited(SteamStandInUser invitee, ulong lobby)
+        {
+            SteamCallbacks.Post(invitee, new GameLobbyJoinRequested_t { m_steamIDLobby = new CSteamID(lobby) });
+        }
+
         public static void SetLobbyGameServer(CSteamID steamIDLobby, uint unGameServerIP, ushort unGameServerPort, CSteamID steamIDGameServer)
         {
             ChangeOwned(steamIDLobby, lobby =>

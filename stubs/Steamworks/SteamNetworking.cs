@@ -47,13 +47,15 @@ namespace Steamworks
             receiver.P2PWaiting.Add(packet);
         }
 
-        // The packets from other processes reach their users.
+        // The packets from other processes reach their users (an invite is posted as one).
         internal static void TakeReceived()
         {
             foreach (KeyValuePair<ulong, SteamStandInPacket> received in SteamStandInShared.TakeReceived())
             {
                 SteamStandInUser receiver = SteamStandIn.Find(new CSteamID(received.Key));
-                if (receiver != null)
+                if (receiver != null && received.Value.Channel == SteamMatchmaking.InviteChannel)
+                    SteamMatchmaking.Invited(receiver, BitConverter.ToUInt64(received.Value.Data, 0));
+                else if (receiver != null)
                     Deliver(receiver, received.Value);
             }
         }

@@ -63,16 +63,7 @@ namespace Game.Tests
                 LoggedOn(home, () =>
                 {
                     Program.Start();
-                    CSteamID user = SteamStandIn.ActiveUser;
-                    SteamStandIn.ActiveUser = SteamStandIn.AddUser("Other");
-                    SteamMatchmaking.CreateLobby(ELobbyType.k_ELobbyTypePublic, 8);
-                    SteamMatchmaking.RequestLobbyList();
-                    CSteamID lobby = SteamMatchmaking.GetLobbyByIndex(0);
-                    foreach (var (key, value) in new[] { ("name", "Harbour"), ("host_name", "Other"), ("version", Application.version),
-                                 ("lobby_type", "Public"), ("game_mode", "EZ"), ("password", ""), ("friendly_fire", "False"), ("region", "EU") })
-                        SteamMatchmaking.SetLobbyData(lobby, key, value);
-                    SteamMatchmaking.SetLobbyMemberData(lobby, "ready", "true");
-                    SteamStandIn.ActiveUser = user;
+                    OthersLobby();
 
                     Do("dclick StartButton");
                     Do("dclick MultiplayerButton");
@@ -92,6 +83,42 @@ namespace Game.Tests
                     Program.Frames(Program.SettleFrames);
                     Assert.Contains("[ServerLine(Clone)] Harbour", Screen());
                 });
+        }
+
+        // A friend in a lobby invites the user through Steam's overlay: the user's game joins the lobby and shows it.
+        [Fact]
+        public void OverlayInviteTakesTheUserIntoTheFriendsLobby()
+        {
+            using (var home = new TempHome())
+                LoggedOn(home, () =>
+                {
+                    Program.Start();
+                    CSteamID user = SteamStandIn.ActiveUser;
+                    CSteamID lobby = OthersLobby();
+                    SteamStandIn.ActiveUser = SteamMatchmaking.GetLobbyOwner(lobby);
+                    SteamFriends.ActivateGameOverlayInviteDialog(lobby);
+                    SteamStandIn.ActiveUser = user;
+                    Program.Frames(Program.SettleFrames);
+                    Assert.True(Shown("Lobby"));
+                    Assert.Contains("Other\n(Ready)", Screen().Replace("\r", ""));
+                    Assert.Equal(2, SteamMatchmaking.GetNumLobbyMembers(lobby));
+                });
+        }
+
+        // Another user of this process hosts the Public game "Harbour" in a lobby, ready; its game's lobby data.
+        static CSteamID OthersLobby()
+        {
+            CSteamID user = SteamStandIn.ActiveUser;
+            SteamStandIn.ActiveUser = SteamStandIn.AddUser("Other");
+            SteamMatchmaking.CreateLobby(ELobbyType.k_ELobbyTypePublic, 8);
+            SteamMatchmaking.RequestLobbyList();
+            CSteamID lobby = SteamMatchmaking.GetLobbyByIndex(0);
+            foreach (var (key, value) in new[] { ("name", "Harbour"), ("host_name", "Other"), ("version", Application.version),
+                         ("lobby_type", "Public"), ("game_mode", "EZ"), ("password", ""), ("friendly_fire", "False"), ("region", "EU") })
+                SteamMatchmaking.SetLobbyData(lobby, key, value);
+            SteamMatchmaking.SetLobbyMemberData(lobby, "ready", "true");
+            SteamStandIn.ActiveUser = user;
+            return lobby;
         }
 
         // The stand-in's users are logged on to Steam, their machine's shared state in a folder of the test's home.
