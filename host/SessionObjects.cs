@@ -14,7 +14,7 @@ namespace Host
         // name, host and mode, and Start (the host's) or Ready (a guest's).
         public static void Lobby(Component screen, Transform t)
         {
-            Label(t, "Title", "MainMenu:StartGame:CreateLobby");
+            Label(t, "Title", "MainMenu:Lobby");
             Set(screen, "m_ServerName", Label(t, "ServerName", "", true));
             Set(screen, "m_HostName", Label(t, "HostName", "", true));
             Set(screen, "m_GameMode", Label(t, "GameMode", "", true));
