@@ -12,6 +12,9 @@ namespace Steamworks
             return SteamStandIn.Active.Name;
         }
 
+        // The names of the users of other processes seen so far: Steam still knows a user that went.
+        private static readonly Dictionary<ulong, string> s_Names = new Dictionary<ulong, string>();
+
         // Steam gives "" for a user it knows nothing of.
         public static string GetFriendPersonaName(CSteamID steamIDFriend)
         {
@@ -19,7 +22,9 @@ namespace Steamworks
             if (user != null)
                 return user.Name;
             SteamStandInUserRecord record = SteamStandInShared.FindUser(steamIDFriend.m_SteamID);
-            return record != null ? record.Name : "";
+            if (record != null)
+                s_Names[record.Id] = record.Name;
+            return s_Names.TryGetValue(steamIDFriend.m_SteamID, out string name) ? name : "";
         }
 
         public static int GetFriendCount(EFriendFlags iFriendFlags)
