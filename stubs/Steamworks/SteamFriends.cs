@@ -1,5 +1,5 @@
 // Stand-in for Steamworks.NET: SteamFriends (persona names; the friends of a user are the other users up on this
-// machine, SteamStandInShared; no overlay).
+// machine, SteamStandInShared; no overlay: its invite dialog invites every friend).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -12,6 +12,9 @@ namespace Steamworks
             return SteamStandIn.Active.Name;
         }
 
+        // The names of the users of other processes seen so far: Steam still knows a user that went.
+        private static readonly Dictionary<ulong, string> s_Names = new Dictionary<ulong, string>();
+
         // Steam gives "" for a user it knows nothing of.
         public static string GetFriendPersonaName(CSteamID steamIDFriend)
         {
@@ -19,7 +22,9 @@ namespace Steamworks
             if (user != null)
                 return user.Name;
             SteamStandInUserRecord record = SteamStandInShared.FindUser(steamIDFriend.m_SteamID);
-            return record != null ? record.Name : "";
+            if (record != null)
+                s_Names[record.Id] = record.Name;
+            return s_Names.TryGetValue(steamIDFriend.m_SteamID, out string name) ? name : "";
         }
 
         public static int GetFriendCount(EFriendFlags iFriendFlags)
@@ -45,10 +50,14 @@ namespace Steamworks
             return Friends().Contains(steamIDFriend) ? EFriendRelationship.k_EFriendRelationshipFriend : EFriendRelationship.k_EFriendRelationshipNone;
         }
 
-        // The Steam overlay is not there: these do nothing.
+        // The overlay's invite dialog: there is no overlay to choose in, so every friend is invited to the lobby.
         public static void ActivateGameOverlayInviteDialog(CSteamID steamIDLobby)
         {
+            foreach (CSteamID friend in Friends())
+                SteamMatchmaking.InviteUserToLobby(steamIDLobby, friend);
         }
+
+        // The Steam overlay is not there: this does nothing.
 
         public static void ActivateGameOverlayToUser(string pchDialog, CSteamID steamID)
         {
