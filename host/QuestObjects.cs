@@ -1,7 +1,7 @@
-// The quests' part of the world scene and its prefabs: the tips, the tracked quest, the new-quest notice, the subtitles
-// and the thought bubble on the player's UI root, the toolbar's journal button; the journal window (in Windows' table);
-// the main quest's tiles (the radio station, the Hydra station, the bridge gates) with their terminals; the quest
-// items. Their art is missing.
+// The quests' part of the world scene and its prefabs: the tips, the tracked quest, the new-quest notice, the subtitles,
+// the thought bubble and the hints and popups over the world's objects on the player's UI root, the toolbar's journal
+// button; the journal window (in Windows' table); the main quest's tiles (the radio station, the Hydra station, the
+// bridge gates) with their terminals; the quest items. Their art is missing.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,6 +32,15 @@ namespace Host
             room.GetComponent<BoxCollider>().size = new Vector3(8f, 4f, 8f);
             room.GetComponent<MindTrigger>().m_MindID = "M5KeyCard";
             Set(radio, "m_MindTrigger", room);
+            // Its message once used (it turns NonActive as it gives the card), shown as a popup and, to the player in
+            // the room, as subtitles under the terminal's name.
+            Set(radio, "m_NonActive", new[] { "Dialog:M5Harrington:Msg3" });
+            var area = new GameObject("SubtitlesArea", typeof(BoxCollider), typeof(SubtitlesArea));
+            area.transform.SetParent(radio.transform, false);
+            area.GetComponent<BoxCollider>().isTrigger = true;
+            area.GetComponent<BoxCollider>().size = new Vector3(8f, 4f, 8f);
+            Set(radio, "SubtitlesArea", area.GetComponent<SubtitlesArea>());
+            Set(radio, "ShowSubtitlesForDialog", true);
             var hydra = QuestTile<TerminalHydra>("MainQuest-7", "Terminal:HydraRadiostation", TerminalState.NonActive, "ActivateTheHydraRadioStation");
             // Beside the Hydra station: the radio mast that a generator powers (the step UseGenerator) and two
             // generators to pick up, one for the mast and one for the station.
@@ -91,6 +100,8 @@ namespace Host
             T terminal = Usable(WorldObjects.AddTerminal<T>(tile, name, at), stepId);
             Set(terminal, "m_State", state);
             Set(terminal, "TerminalNameKey", nameKey);
+            // Its hint, while no state of its own names another, is its name.
+            Set(terminal, "m_Popup", nameKey);
             Set(terminal, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
             return terminal;
         }
@@ -171,6 +182,7 @@ namespace Host
             var subtitlesController = subtitles.AddComponent<SubtitlesController>();
             GameObject subtitlesContent = Obj("Content", subtitles.transform);
             Set(subtitlesController, "m_ContentRoot", subtitlesContent);
+            Set(subtitlesController, "m_NameColor", new Color(1f, 0.6f, 0f));
             Set(subtitlesController, "m_MainText", MenuScenes.Label(subtitlesContent.transform, "SubtitlesText", "", true));
             childs.Add(subtitlesController);
 
@@ -178,8 +190,22 @@ namespace Host
             PlayerNotifications bubbles = childs.OfType<PlayerNotifications>().FirstOrDefault();
             if (bubbles == null)
                 childs.Add(bubbles = Obj("PlayerNotifications", root).AddComponent<PlayerNotifications>());
-            Set(bubbles, "m_MindPrefab", BubblePrefab("MindBubble"));
-            Set(bubbles, "m_SpeechPrefab", BubblePrefab("SpeechBubble"));
+            Set(bubbles, "m_MindPrefab", LabelPrefab<Bubble>("MindBubble"));
+            Set(bubbles, "m_SpeechPrefab", LabelPrefab<Bubble>("SpeechBubble"));
+
+            // The hints over the world's objects (added here if the root has none): each terminal gets its hint creator,
+            // whose popup shows the terminal's messages; each creature its panel.
+            OtherUIRoot others = childs.OfType<OtherUIRoot>().FirstOrDefault();
+            if (others == null)
+                childs.Add(others = Obj("OtherUIRoot", root).AddComponent<OtherUIRoot>());
+            Set(others, "m_UIHintPrefab", LabelPrefab<UIHint>("UIHint"));
+            Set(others, "m_HintsWithPopupRootPrefab", HintsRootPrefab());
+            Set(others, "m_PopupPrefab", LabelPrefab<PopupMessage>("PopupMessage", "m_MessageText"));
+            // A creature's panel, with its health on a bar as the player's notifications draw it.
+            GameObject creature = PlayerHud.Prefab("CreatureUI");
+            Set(creature.AddComponent<CreatureUI>(), "m_BarPrefab", typeof(PlayerNotifications).GetField("m_BarPrefab", Fields).GetValue(bubbles));
+            FillTree(creature);
+            Set(others, "m_CreatureUI", creature.GetComponent<CreatureUI>());
         }
 
         // The toolbar with the journal's button, which N submits; the building placement that the toolbar follows.
@@ -238,13 +264,22 @@ namespace Host
             return go.AddComponent<Text>();
         }
 
-        static Bubble BubblePrefab(string name)
+        static HintsWithPopupRoot HintsRootPrefab()
         {
-            GameObject go = EngineLoop.NewPrefab(name);
-            go.AddComponent<RectTransform>();
-            var bubble = go.AddComponent<Bubble>();
-            Set(bubble, "m_Text", MenuScenes.Label(go.transform, "BubbleText", "", true));
-            return bubble;
+            GameObject go = PlayerHud.Prefab("HintsWithPopupRoot");
+            var hints = go.AddComponent<HintsWithPopupRoot>();
+            Set(hints, "m_HintsRoot", Obj("Hints", go.transform).transform);
+            Set(hints, "m_PopupRoot", Obj("Popups", go.transform).transform);
+            return hints;
+        }
+
+        // A prefab of a part that shows one text (a bubble, a hint, a popup), in the field of that name.
+        static T LabelPrefab<T>(string name, string textField = "m_Text") where T : Component
+        {
+            GameObject go = PlayerHud.Prefab(name);
+            var part = go.AddComponent<T>();
+            Set(part, textField, MenuScenes.Label(go.transform, "Text", "", true));
+            return part;
         }
 
         // The journal: the quests tab (quest lines, the chosen quest's steps, the track button) and the quest items tab

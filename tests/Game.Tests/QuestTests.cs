@@ -30,7 +30,8 @@ namespace Game.Tests
         }
 
         // Skip tracks the main quest; the radio station's terminal, a tile east of the start, used with Space, raises
-        // its quest event and gives its key card; the thought of its room shows as a bubble.
+        // its quest event and gives its key card; its message shows as a popup and subtitles, the thought of its room
+        // as a bubble.
         [Fact]
         public void SkipTracksTheMainQuestWhoseRadioStationGivesTheKeyCardAndAThought()
         {
@@ -48,7 +49,9 @@ namespace Game.Tests
                 Do("hold W");
                 Program.Frames(48);
                 Do("release W");
-                Shows("key Space", "A key card for the Hydra radio station.", "BRING A GENERATOR TO A RADIO STATION");
+                // Its message shows over it and, to the player in its room, as subtitles under its name.
+                Shows("key Space", "A key card for the Hydra radio station.", "BRING A GENERATOR TO A RADIO STATION",
+                    "THE KEY CARD OF THE HYDRA STATION IS IN THE TERMINAL.", "Harrington radio station:</color>   The key card");
                 Shows("key N", "(Done)\nActivate the radio station", "(ToDo)\nBring a generator to a radio station");
                 Shows("dclick QuestItemsButton", "[QuestItemSlot0] (KeyCardVapor3C)");
                 Assert.True(player.QuestSystem.IsTaskCompleted("IRIS816Flight", "ActivateTheRadioStation"));
