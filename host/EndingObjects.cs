@@ -65,8 +65,10 @@ namespace Host
         static T Trigger<T>(TileTemplate tile, string name, Vector3 at, Vector3 size) where T : Component =>
             AsTrigger(WorldObjects.AddTerminal<T>(tile, name, at), size);
 
+        // On the default layer: the players pass through the usable layer (the layer matrix) and would never enter it.
         static T AsTrigger<T>(T trigger, Vector3 size) where T : Component
         {
+            trigger.gameObject.layer = LayerMask.NameToLayer("Default");
             var box = trigger.GetComponent<BoxCollider>();
             box.isTrigger = true;
             box.size = size;

@@ -99,6 +99,8 @@ namespace Host
             area.size = new Vector3(20f, 6f, 20f);
             Set(radio, "m_Collider", area);
             var gate = WorldObjects.AddTerminal<GabrielActivateTrigger>(tile, "GabrielActivateTrigger", new Vector3(0f, 0f, -6f));
+            // On the default layer, which the players enter (they pass through the usable layer).
+            gate.gameObject.layer = LayerMask.NameToLayer("Default");
             var box = gate.GetComponent<BoxCollider>();
             box.isTrigger = true;
             box.size = new Vector3(6f, 6f, 2f);
