@@ -25,8 +25,8 @@ namespace Host
         };
 
         // Items by id and type: the burners' fuel and the campfire kit, the recipe's resources and tool, the meat that
-        // roasts, the garden's seed (a quest item, lying by the garden) and vegetable, and the locked vault's key (in the
-        // open vault).
+        // roasts, the garden's seed (a quest item, given by the box beside the garden) and vegetable, and the locked
+        // vault's key (in the open vault).
         static readonly (string Id, ItemType Type, int Max)[] s_Items =
         {
             ("Wood", ItemType.Resource, 20), ("Stone", ItemType.Resource, 20), ("Campfire", ItemType.Buildable, 1),
@@ -39,19 +39,25 @@ namespace Host
 
         // Adds the prefabs to the storage (items that another part already registered are left as they are), places
         // the garden, the vaults and the bag on the start tile, and gives the characters their recipes.
-        public static void Register(PrefabStorage storage, Action<string, NetIdentity[]> addToGroup, IEnumerable<NetIdentity> characters)
+        public static void Register(PrefabStorage storage, IEnumerable<NetIdentity> characters)
         {
             var buildables = s_Buildings.Select(b => Building(b.Id, b.Id, b.Window, b.Slots, b.Costs)).ToList();
             // The campfire is the building "CampfireActive" (as its item, "Campfire", places it: the item id and "Active");
             // its own id is "Campfire", which the burner reads.
             buildables.Add(Burner("CampfireActive", "Campfire"));
             buildables.Add(Burner("Furnace", "Furnace"));
-            addToGroup("Buildables", buildables.ToArray());
+            WorldPrefabs.AddToGroup(storage, "Buildables", buildables.ToArray());
 
-            var known = new HashSet<string>(ItemIds(storage));
-            addToGroup("Items", s_Items.Where(i => !known.Contains(i.Id)).Select(i => Item(i.Id, i.Type, i.Max)).ToArray());
-            addToGroup("Items", new[] { Bag() });
-            addToGroup("Objects", new[] { Garden(), Vault("Vault", false), Vault("LockedVault", true) });
+            // The items that the world already has (the trees' wood, the stones') stack as the recipes and costs count them.
+            var known = PrefabsOf(storage, "Items").ToDictionary(p => p.name);
+            foreach (var item in s_Items.Where(i => known.ContainsKey(i.Id)))
+                Set(known[item.Id].GetComponent<ItemModel>(), "m_Max", item.Max);
+            WorldPrefabs.AddToGroup(storage, "Items", s_Items.Where(i => !known.ContainsKey(i.Id)).Select(i => Item(i.Id, i.Type, i.Max)).ToArray());
+            WorldPrefabs.AddToGroup(storage, "Items", new[] { Bag() });
+            // The fire's warmth: the aura object that an AuraHolder takes from the pool.
+            if (!PrefabsOf(storage, "Pool").Any(p => p.name == "Aura"))
+                WorldPrefabs.AddToGroup(storage, "Pool", new[] { Aura() });
+            WorldPrefabs.AddToGroup(storage, "Objects", new[] { Garden(), SeedBox(), Vault("Vault", false), Vault("LockedVault", true) });
 
             var crafts = Resources.Load<CraftSystemData>("Data/CraftSystemData");
             foreach (NetIdentity character in characters)
@@ -59,11 +65,9 @@ namespace Host
 
             TileTemplate start = PrefabsOf(storage, "Tiles").Select(p => p.GetComponent<TileTemplate>()).First(t => t.id == "Start-2");
             start.objects ??= new List<ObjectTemplate>();
-            foreach (var (id, x, z) in new[] { ("Garden", -6f, 8f), ("SeedCarrot", -4f, 6f), ("Vault", 4f, 4f), ("LockedVault", 8f, 4f), ("Bag", 0f, 6f) })
+            foreach (var (id, x, z) in new[] { ("Garden", -6f, 8f), ("SeedBox", -4f, 6f), ("Vault", 4f, 4f), ("LockedVault", 8f, 4f), ("Bag", 0f, 6f) })
                 start.objects.Add(new ObjectTemplate { id = id, localPosition = new Vector3(x, 0f, z), localEulerAngles = Vector3.zero });
         }
-
-        static IEnumerable<string> ItemIds(PrefabStorage storage) => PrefabsOf(storage, "Items").Select(p => p.name);
 
         // The prefabs of a group of the storage's serialized data.
         static IEnumerable<NetIdentity> PrefabsOf(PrefabStorage storage, string groupId)
@@ -101,6 +105,10 @@ namespace Host
             Set(building, "m_WindowType", window);
             Set(building, "m_InventorySize", slots);
             Set(building, "m_Costs", costs.Select(c => Cost(c.Wood, c.Stone)).ToArray());
+            Set(building, "stats", WorldPrefabs.Stats(new Dictionary<StatType, float>
+            {
+                { StatType.Health, 100f }, { StatType.HealthMax, 100f }, { StatType.Experience, 0f },
+            }));
             Set(building, "m_Images", costs.Select(_ => BlankSprite()).ToArray());
             var levels = new Animator[costs.Length];
             for (int i = 0; i < costs.Length; i++)
@@ -120,7 +128,7 @@ namespace Host
         // A fire: a building that burns wood, warms those around it and roasts what is put on it.
         static NetIdentity Burner(string prefabId, string id)
         {
-            NetIdentity burner = Building(prefabId, id, WindowType.None, 0, new[] { (3, 2) }, typeof(Burner));
+            NetIdentity burner = Building(prefabId, id, WindowType.None, 0, new[] { (3, 0) }, typeof(Burner));
             burner.gameObject.AddComponent<BurnerUsableCmd>();
             FillTree(burner.gameObject);
             return burner;
@@ -136,14 +144,13 @@ namespace Host
 
         static NetIdentity Item(string id, ItemType type, int max)
         {
-            GameObject go = NetObject(id);
-            var model = go.AddComponent<ItemModel>();
-            model.id = id;
-            Set(model, "m_Type", type);
-            Set(model, "m_Max", max);
-            Set(model, "stats", WorldPrefabs.Stats(new Dictionary<StatType, float> { { StatType.Health, 100f }, { StatType.HealthMax, 100f } }));
-            FillTree(go);
-            return go.GetComponent<NetIdentity>();
+            NetIdentity item = WorldPrefabs.Item(id, type);
+            // Thrown (as a roasted item is), it flies as a body with its trail.
+            item.gameObject.AddComponent<Rigidbody>();
+            item.gameObject.AddComponent<TrailRenderer>();
+            item.gameObject.AddComponent<ThrowTrigger>();
+            Set(item.GetComponent<ItemModel>(), "m_Max", max);
+            return item;
         }
 
         // The garden: its controller with the plants' growing times and the kitchen's recipes, the seed bed, and the
@@ -182,6 +189,26 @@ namespace Host
                 plants.GrowedItems = new List<GameObject> { new GameObject(Vegetable) { transform = { parent = plants.plantStates[2].transform } } };
             }
             Set(subIdentities, "m_SubIdentites", subIds);
+            FillTree(go);
+            return go.GetComponent<NetIdentity>();
+        }
+
+        static NetIdentity Aura()
+        {
+            GameObject go = EngineLoop.NewPrefab("Aura");
+            go.AddComponent<NetIdentity>();
+            go.AddComponent<SphereCollider>().isTrigger = true;
+            go.AddComponent<EffectAura>().id = "Aura";
+            FillTree(go);
+            return go.GetComponent<NetIdentity>();
+        }
+
+        // The box of seeds beside the garden: using it gives the seed.
+        static NetIdentity SeedBox()
+        {
+            GameObject go = NetObject("SeedBox");
+            go.AddComponent<BoxCollider>();
+            Set(go.AddComponent<ItemGiver>(), "itemId", "Seed" + Vegetable);
             FillTree(go);
             return go.GetComponent<NetIdentity>();
         }
@@ -227,6 +254,7 @@ namespace Host
             go.AddComponent<Animator>();
             var bag = go.AddComponent<Bag>();
             bag.id = "Bag";
+            Set(bag, "stats", WorldPrefabs.Stats(new Dictionary<StatType, float> { { StatType.Health, 100f }, { StatType.HealthMax, 100f } }));
             Set(bag, "m_dropList", new List<string> { "RawMeat", "Wood" });
             go.AddComponent<BagTerminal>();
             FillTree(go);

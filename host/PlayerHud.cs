@@ -105,14 +105,20 @@ namespace Host
         static PlayerUIBehaviour Notifications(Transform uiRoot)
         {
             var notifications = Obj("PlayerNotifications", uiRoot).AddComponent<PlayerNotifications>();
+            Set(notifications, "m_BarPrefab", StatBar());
+            return notifications;
+        }
+
+        // A bar's prefab: its background, its value and the part it is about to lose.
+        internal static StatBarController StatBar()
+        {
             GameObject bar = Prefab("StatBar");
             bar.AddComponent<CanvasGroup>();
             var controller = bar.AddComponent<StatBarController>();
             foreach (string part in new[] { "m_BgRect", "m_MainBarRect", "m_AllocateBarRect" })
                 Set(controller, part, Obj(ObjectName(part), bar.transform).AddComponent<Image>().rectTransform);
-            Set(notifications, "m_BarPrefab", controller);
             FillTree(bar);
-            return notifications;
+            return controller;
         }
 
         // A UI prefab: an object out of the scene, for the game to instantiate.

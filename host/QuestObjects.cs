@@ -62,7 +62,8 @@ namespace Host
             var subId = go.AddComponent<NetSubIdentityId>();
             Set(subId, "m_SubId", (ushort)(subs.Count + 1));
             subs.Add(subId);
-            go.AddComponent<MapObject>();
+            // A quest's task on the maps (the default type would be a player's icon, which needs the player's info).
+            Set(go.AddComponent<MapObject>(), "m_MapObjectType", MapObjectType.MainQuestTask);
             go.AddComponent<Sound>();
             go.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
             return go;
@@ -142,23 +143,30 @@ namespace Host
             }
             var menu = (AbstractToolUIMenu)typeof(ToolbarController).GetField("m_RootMenu", Fields).GetValue(toolbar);
 
-            // ToolbarAnimatedButton reports its clicks by its object's name ("Toolbar:Journal").
-            GameObject go = Obj("Journal", menu.transform);
+            var button = ToolbarButton<WindowToolbarButton>(toolbar, menu, "Journal", InputAction.Journal);
+            Set(button, "m_WindowType", WindowType.Journal);
+            var entries = new List<ChildMenu>((ChildMenu[])typeof(AbstractToolUIMenu).GetField("m_ChildMenus", Fields).GetValue(menu) ?? new ChildMenu[0]);
+            entries.Add(new ChildMenu { Button = button.Selectable });
+            Set(menu, "m_ChildMenus", entries.ToArray());
+        }
+
+        // A button of the toolbar's menu with its title and the hint of the key that submits it (ToolbarAnimatedButton
+        // reports its clicks by its object's name, "Toolbar:<name>").
+        internal static T ToolbarButton<T>(ToolbarController toolbar, AbstractToolUIMenu menu, string name, InputAction action) where T : ToolbarAnimatedButton
+        {
+            GameObject go = Obj(name, menu.transform);
             go.AddComponent<Image>();
             go.AddComponent<LayoutElement>();
             go.AddComponent<HorizontalLayoutGroup>();
-            var button = go.AddComponent<WindowToolbarButton>();
-            Set(button, "m_WindowType", WindowType.Journal);
-            MenuScenes.Label(go.transform, "Title", "Interface:Journal");
-            var hint = Obj("JournalHint", go.transform).AddComponent<ToolBarHint>();
-            Set(hint, "m_Action", InputAction.Journal);
+            var button = go.AddComponent<T>();
+            MenuScenes.Label(go.transform, "Title", "Interface:" + name);
+            var hint = Obj(name + "Hint", go.transform).AddComponent<ToolBarHint>();
+            Set(hint, "m_Action", action);
             Set(hint, "m_HintText", MenuScenes.Label(hint.transform, "Key", "", true));
             Set(hint, "m_Button", button.Selectable);
             Set(hint, "m_Toolbar", toolbar);
             Set(button, "m_Hint", hint);
-            var entries = new List<ChildMenu>((ChildMenu[])typeof(AbstractToolUIMenu).GetField("m_ChildMenus", Fields).GetValue(menu) ?? new ChildMenu[0]);
-            entries.Add(new ChildMenu { Button = button.Selectable });
-            Set(menu, "m_ChildMenus", entries.ToArray());
+            return button;
         }
 
         static List<PlayerUIBehaviour> Childs(PlayerUIRoot uiRoot)

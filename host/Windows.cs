@@ -18,6 +18,10 @@ namespace Host
         {
             (WindowType.SkipTutorial, SkipTutorial),
             (WindowType.Workshop, Workshop),
+            (WindowType.Chest, CraftWindows.Chest),
+            (WindowType.Vault, CraftWindows.Vault),
+            (WindowType.AutoKitchen, CraftWindows.Kitchen),
+            (WindowType.Workbench, CraftWindows.Workbench),
             (WindowType.Map, WorldWindows.MapWindow),
             (WindowType.TransitSystem, WorldWindows.TransitWindow),
             (WindowType.Journal, QuestObjects.Journal),
@@ -70,8 +74,10 @@ namespace Host
         // The workshop's window: its recipes, the recipe's ingredients, its buttons and the workshop's storage.
         static MovementableSimpleWindow Workshop()
         {
-            var window = Window<MovementableSimpleWindow>("WorkshopWindow");
-            window.gameObject.AddComponent<WorkshopTabController>();
+            var window = Window<ObjectWindow>("WorkshopWindow");
+            var workshop = window.gameObject.AddComponent<WorkshopTabController>();
+            Set(workshop, "m_SlotsRoot", Obj("Slots", window.transform).transform);
+            Set(workshop, "m_SlotPrefab", CraftWindows.Slot());
             return Finish(window);
         }
     }

@@ -33,7 +33,7 @@ namespace Host
                 players.Add(Character(character.ToString()));
             AddToGroup(storage, "Players", players.ToArray());
             WorldObjects.Register(storage);
-            Buildables.Register(storage, (group, prefabs) => AddToGroup(storage, group, prefabs), players);
+            Buildables.Register(storage, players);
             QuestObjects.Register(storage);
             PrefabStorage.instance = storage;
         }
@@ -104,7 +104,10 @@ namespace Host
             Set(go.GetComponent<LocalQuestStorage>(), "m_QuestsXML", Resources.Load<TextAsset>("Data/LocalQuests"));
             new GameObject("Model", typeof(AnimationHealper), typeof(Animator)).transform.SetParent(go.transform, false);
             Animators.Character(go);
-            new GameObject("Detection", typeof(SphereCollider), typeof(PlayerDetection)).transform.SetParent(go.transform, false);
+            // The detection sphere is a trigger that the aim's and the placement's rays pass through.
+            var detection = new GameObject("Detection", typeof(SphereCollider), typeof(PlayerDetection)) { layer = LayerMask.NameToLayer("Ignore Raycast") };
+            detection.GetComponent<SphereCollider>().isTrigger = true;
+            detection.transform.SetParent(go.transform, false);
             var subIdentities = go.AddComponent<NetSubIdentityManager>();
 
             var inventory = new GameObject("Inventory", typeof(NetIdentity));

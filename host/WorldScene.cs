@@ -127,6 +127,7 @@ namespace Host
             Set(Get(manager, "NetManager"), "m_PlayerSelectionController", picker.GetComponent<PlayerSelectionController>());
             PauseMenuObjects.Build(uiRoot.GetComponent<PlayerUIRoot>(), manager.GetComponent<NetManager>());
             QuestObjects.Build(uiRoot.GetComponent<PlayerUIRoot>());
+            BuildMenu.Build(uiRoot.GetComponent<PlayerUIRoot>());
 
             Finish(eventSystem, input, objects, globals, creatorObject, systems, characters, canvas, manager);
         }

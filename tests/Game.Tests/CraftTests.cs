@@ -1,8 +1,11 @@
+using System;
 using System.Linq;
 using Host;
 using NetObjects;
+using Transport;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 using static Game.Tests.MenuTests;
 using static Game.Tests.NewGameTests;
 
@@ -12,23 +15,46 @@ namespace Game.Tests
     // where the garden, the vaults and the bag stand, and the build menu offers the buildings of the "Buildables" group.
     public class CraftTests
     {
-        // A new game as Anna, up to the moment she stands on the start tile.
+        // A new game as Anna who skips the tutorial and can build, with the start tile's objects in place.
         static Player NewGameAsAnna()
         {
-            HostNewGame();
-            Do("dclick Anna");
-            Until(() => Object.FindObjectOfType<PlayerSelectionController>().HasSelectedPlayer());
-            Do("dclick AcceptButton");
-            World world = Object.FindObjectOfType<World>();
-            Until(() => world.Generated && Player.Players.Count > 0 && Player.Players[0].isActiveAndEnabled);
-            Program.Frames(Program.SettleFrames);
-            return Player.Players.Single();
+            Player player = QuestTests.NewGame();
+            Do("dclick SkipButton");
+            // Skipping teaches Build (NewTutorial.OnTutorialSkipped), but the map's views throw on the tiles it opens
+            // first, so the skill is given here as the skip would.
+            if (!player.Skills.Learned("Build"))
+                player.Skills.AuthAddSkill("Build");
+            Until(() => Object.FindObjectsOfType<Vault>().Length == 2 && player.Skills.Learned("Build"));
+            return player;
         }
 
-        static void Wait(System.Func<bool> condition)
+        static void Wait(Func<bool> condition)
         {
             Until(condition);
             Assert.True(condition());
+        }
+
+        // Builds the building beside the player (as the build menu's placement does) and waits until it stands.
+        static Building Build(Player player, string id, float x) => Build<Building>(player, id, x);
+
+        static T Build<T>(Player player, string id, float x) where T : Component
+        {
+            bool built = false;
+            player.Buildings.AuthStartBuildingProcess(id, player.transform.position + new Vector3(x, 0f, 1f), Quaternion.identity, finished: () => built = true);
+            Wait(() => built && player.States.CurrentState == PlayerStateController.StateCode.Normal);
+            return Object.FindObjectsOfType<T>().Single(b => b.name.StartsWith(id));
+        }
+
+        // Places a building from the build menu (B) at the aimed point beside the player.
+        static Building BuildFromMenu(Player player, string id, float x)
+        {
+            Do("key B");
+            Do("dclick " + id);
+            Vector3 at = player.transform.position + new Vector3(x, 0f, 0f);
+            Do(FormattableString.Invariant($"aim {at.x} {at.z}"));
+            Do("key Mouse0");
+            Wait(() => Object.FindObjectsOfType<Building>().Any(b => b.id == id) && player.States.CurrentState == PlayerStateController.StateCode.Normal);
+            return Object.FindObjectsOfType<Building>().Single(b => b.id == id);
         }
 
         [Fact]
@@ -36,13 +62,117 @@ namespace Game.Tests
         {
             using var home = new TempHome();
             Player player = NewGameAsAnna();
+            // What the player gathered from the trees and stones.
             player.Inventory.AuthAdd(new Item("Wood", 10));
             player.Inventory.AuthAdd(new Item("Stone", 5));
-            Assert.True(player.Buildings.CanBuild("Workshop"));
 
-            player.Buildings.AuthStartBuildingProcess("Workshop", player.transform.position + new Vector3(3f, 0f, 0f), Quaternion.identity);
-            Wait(() => player.Buildings.GetById("Workshop") != null);
+            Building workshop = BuildFromMenu(player, "Workshop", 1.5f);
             Assert.Equal(7, player.Inventory.GetTotalItemCount("Wood"));
+            Building chest = BuildFromMenu(player, "Chest", -1.5f);
+            Assert.Equal(5, player.Inventory.GetTotalItemCount("Wood"));
+
+            Assert.True(chest.GetComponent<BuildingUsable>().Use(player));
+            Wait(() => player.Buildings.InBuilding);
+            player.SendCommand(new LockBuildingCmd { Receiver = (uint)chest.uid, Locked = true });
+            player.SendCommand(new ChangeCustomNameCmd { Receiver = (uint)chest.uid, Name = "Home" });
+            player.SendCommand(new UpgradeBuildingCmd { Receiver = (uint)chest.uid, VisitorUID = player.UID });
+            Wait(() => chest.Level == 2);
+            Assert.True(chest.LockedForOrherPlayers);
+            Assert.Equal("Home", chest.CustomName);
+            Assert.Equal(1, player.Inventory.GetTotalItemCount("Wood"));
+            player.Buildings.AuthCloseCurrentBuilding();
+
+            Assert.True(workshop.GetComponent<BuildingUsable>().Use(player));
+            Wait(() => player.Buildings.InBuilding);
+            player.Buildings.AuthPackupCurrentBuilding();
+            Wait(() => player.Buildings.GetById("Workshop").IsPacked);
+        }
+
+        // Stands the player beside an object of the world (within reach of its use).
+        static T Reach<T>(Player player, Func<T, bool> which = null) where T : Component
+        {
+            T target = Object.FindObjectsOfType<T>().First(t => which == null || which(t));
+            player.transform.position = target.transform.position + new Vector3(1f, 0f, 0f);
+            return target;
+        }
+
+        [Fact]
+        public void CraftsAStoneAxeAtTheWorkshop()
+        {
+            using var home = new TempHome();
+            Player player = NewGameAsAnna();
+            player.Inventory.AuthAdd(new Item("Wood", 6));
+            player.Inventory.AuthAdd(new Item("Stone", 3));
+            Build(player, "Workshop", 1f);
+            Assert.True(player.CraftSystem.CanCraft("StoneAxe"));
+
+            player.CraftSystem.AuthCraft("StoneAxe");
+            Assert.Equal(1, player.Inventory.GetTotalItemCount("StoneAxe"));
+            Assert.Equal(1, player.Inventory.GetTotalItemCount("Wood"));
+            Assert.Equal(1, player.Inventory.GetTotalItemCount("Stone"));
+        }
+
+        [Fact]
+        public void LightsACampfirePlacedFromItsItemAndRoastsMeat()
+        {
+            using var home = new TempHome();
+            Player player = NewGameAsAnna();
+            player.Inventory.AuthAdd(new Item("Campfire", 1));
+            player.Inventory.AuthAdd(new Item("Wood", 12));
+            player.Inventory.AuthAdd(new Item("RawMeat", 1));
+            player.Buildings.AuthBuildWithItem(new Item("Campfire", 1));
+            Burner fire = Build<Burner>(player, "CampfireActive", 1f);
+            Wait(() => player.Inventory.GetTotalItemCount("Campfire") == 0);
+            Reach<Burner>(player);
+            var usable = fire.GetComponent<BurnerUsableCmd>();
+            for (int i = 0; i < 6 && !fire.IsBurning; i++)
+            {
+                usable.Use(player);
+                Program.Frames(Program.SettleFrames);
+            }
+            Assert.True(fire.IsBurning);
+
+            // The meat dragged from its slot onto the fire.
+            player.Inventory.AuthRemove("RawMeat");
+            Assert.True(usable.UseWithItem(player, new Item("RawMeat", 1)));
+            Wait(() => fire.IsRoasting);
+            Wait(() => Object.FindObjectsOfType<ItemModel>().Any(m => m.id == "Meat"));
+        }
+
+        [Fact]
+        public void PlantsTheSeedAndHarvestsCarrotsTheNextDay()
+        {
+            using var home = new TempHome();
+            Player player = NewGameAsAnna();
+            Reach<ItemGiver>(player).Use(player);
+            Wait(() => QuestSystem.GetInstance().CheckQuestItem("SeedCarrot"));
+
+            Reach<Gardener>(player).Use(player);
+            Wait(() => !QuestSystem.GetInstance().CheckQuestItem("SeedCarrot"));
+            Plants bed = Reach<Plants>(player, p => p.placeId == "Carrot0");
+            Assert.Equal(VegetableStatus.Planted, bed.GardenController.GetStatus("Carrot0"));
+
+            Program.Frames(FramesPerDay);
+            Assert.Equal(VegetableStatus.Growed, bed.GardenController.GetStatus("Carrot0"));
+            bed.Use(player);
+            Wait(() => player.Inventory.GetTotalItemCount("Carrot") == 3);
+        }
+
+        [Fact]
+        public void SearchesTheVaultAndOpensTheLockedOneWithItsKey()
+        {
+            using var home = new TempHome();
+            Player player = NewGameAsAnna();
+            Vault vault = Reach<Vault>(player, v => v.name.StartsWith("Vault"));
+            Assert.True(vault.Use(player));
+            Wait(() => player.States.CurrentState == PlayerStateController.StateCode.Tinkering);
+            Wait(() => vault.HintText == "Interface:VaultSearched");
+            Assert.Equal(1, vault.Inventory.CountTotal("VaultKey"));
+
+            Vault locked = Reach<Vault>(player, v => v.name.StartsWith("LockedVault"));
+            Assert.Equal("Interface:VaultLocked", locked.HintText);
+            Assert.True(locked.UseWithItem(player, new Item("VaultKey", 1)));
+            Wait(() => locked.HintText == "Interface:VaultSearched");
         }
     }
 }
