@@ -35,26 +35,28 @@ namespace Game.Tests
         }
 
         // Builds the building beside the player (as the build menu's placement does) and waits until it stands.
-        static Building Build(Player player, string id, float x) => Build<Building>(player, id, x);
-
-        static T Build<T>(Player player, string id, float x) where T : Component
+        // Places the building whose ghost is shown at the aimed point beside the player (Mouse0), and waits until it stands.
+        static T Place<T>(Player player, string id, float x) where T : Component
         {
-            bool built = false;
-            player.Buildings.AuthStartBuildingProcess(id, player.transform.position + new Vector3(x, 0f, 1f), Quaternion.identity, finished: () => built = true);
-            Wait(() => built && player.States.CurrentState == PlayerStateController.StateCode.Normal);
+            // As a user moves the mouse until the ghost shows that it fits.
+            var ghost = Object.FindObjectOfType<BrandNewUI.FakeBuildable>();
+            for (int i = 0; i < 8 && !ghost.IsCorrect; i++)
+            {
+                Vector3 at = player.transform.position + new Vector3(x, 0f, 0.2f * i);
+                Do(FormattableString.Invariant($"aim {at.x} {at.z}"));
+            }
+            Do("key Mouse0");
+            Wait(() => Object.FindObjectsOfType<T>().Any(b => b.name.StartsWith(id)) && player.States.CurrentState == PlayerStateController.StateCode.Normal
+                && !player.Buildings.IsInBuildingProcess);
             return Object.FindObjectsOfType<T>().Single(b => b.name.StartsWith(id));
         }
 
-        // Places a building from the build menu (B) at the aimed point beside the player.
+        // Places a building from the build menu (B).
         static Building BuildFromMenu(Player player, string id, float x)
         {
             Do("key B");
             Do("dclick " + id);
-            Vector3 at = player.transform.position + new Vector3(x, 0f, 0f);
-            Do(FormattableString.Invariant($"aim {at.x} {at.z}"));
-            Do("key Mouse0");
-            Wait(() => Object.FindObjectsOfType<Building>().Any(b => b.id == id) && player.States.CurrentState == PlayerStateController.StateCode.Normal);
-            return Object.FindObjectsOfType<Building>().Single(b => b.id == id);
+            return Place<Building>(player, id, x);
         }
 
         [Fact]
@@ -68,7 +70,7 @@ namespace Game.Tests
 
             Building workshop = BuildFromMenu(player, "Workshop", 1.5f);
             Assert.Equal(7, player.Inventory.GetTotalItemCount("Wood"));
-            Building chest = BuildFromMenu(player, "Chest", -1.5f);
+            Building chest = BuildFromMenu(player, "Chest", -1f);
             Assert.Equal(5, player.Inventory.GetTotalItemCount("Wood"));
 
             Assert.True(chest.GetComponent<BuildingUsable>().Use(player));
@@ -103,7 +105,7 @@ namespace Game.Tests
             Player player = NewGameAsAnna();
             player.Inventory.AuthAdd(new Item("Wood", 6));
             player.Inventory.AuthAdd(new Item("Stone", 3));
-            Build(player, "Workshop", 1f);
+            BuildFromMenu(player, "Workshop", 1.5f);
             Assert.True(player.CraftSystem.CanCraft("StoneAxe"));
 
             player.CraftSystem.AuthCraft("StoneAxe");
@@ -120,8 +122,9 @@ namespace Game.Tests
             player.Inventory.AuthAdd(new Item("Campfire", 1));
             player.Inventory.AuthAdd(new Item("Wood", 12));
             player.Inventory.AuthAdd(new Item("RawMeat", 1));
-            player.Buildings.AuthBuildWithItem(new Item("Campfire", 1));
-            Burner fire = Build<Burner>(player, "CampfireActive", 1f);
+            // The campfire kit used from the hot bar shows the campfire's ghost.
+            player.Buildings.AuthBuildWithItem(player.Inventory.GetItem(player.Inventory.FindSlot(i => i != null && i.id == "Campfire")));
+            Burner fire = Place<Burner>(player, "CampfireActive", 1.5f);
             Wait(() => player.Inventory.GetTotalItemCount("Campfire") == 0);
             Reach<Burner>(player);
             var usable = fire.GetComponent<BurnerUsableCmd>();
