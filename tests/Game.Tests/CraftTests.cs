@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Host;
 using NetObjects;
-using Transport;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -75,9 +74,14 @@ namespace Game.Tests
 
             Assert.True(chest.GetComponent<BuildingUsable>().Use(player));
             Wait(() => player.Buildings.InBuilding);
-            player.SendCommand(new LockBuildingCmd { Receiver = (uint)chest.uid, Locked = true });
-            player.SendCommand(new ChangeCustomNameCmd { Receiver = (uint)chest.uid, Name = "Home" });
-            player.SendCommand(new UpgradeBuildingCmd { Receiver = (uint)chest.uid, VisitorUID = player.UID });
+            // The chest's window: its lock, its name field and its upgrade button, each through its command.
+            Wait(() => Shown("ChestWindow(Clone)"));
+            Do("dclick LockToggle");
+            Do("dclick InputFieldSelectable");
+            Do("dclick InputField");
+            Do("type Home");
+            Do("key Return");
+            Do("dclick UpgradeButton");
             Wait(() => chest.Level == 2);
             Assert.True(chest.LockedForOrherPlayers);
             Assert.Equal("Home", chest.CustomName);
@@ -86,7 +90,9 @@ namespace Game.Tests
 
             Assert.True(workshop.GetComponent<BuildingUsable>().Use(player));
             Wait(() => player.Buildings.InBuilding);
-            player.Buildings.AuthPackupCurrentBuilding();
+            // The workshop's window packs it up.
+            Wait(() => Shown("WorkshopWindow(Clone)"));
+            Do("dclick PackupButton");
             Wait(() => player.Buildings.GetById("Workshop").IsPacked);
         }
 
@@ -105,11 +111,14 @@ namespace Game.Tests
             Player player = NewGameAsAnna();
             player.Inventory.AuthAdd(new Item("Wood", 6));
             player.Inventory.AuthAdd(new Item("Stone", 3));
-            BuildFromMenu(player, "Workshop", 1.5f);
-            Assert.True(player.CraftSystem.CanCraft("StoneAxe"));
+            Building workshop = BuildFromMenu(player, "Workshop", 1.5f);
 
-            player.CraftSystem.AuthCraft("StoneAxe");
-            Assert.Equal(1, player.Inventory.GetTotalItemCount("StoneAxe"));
+            // Using the workshop opens its window with the recipes of its level; a double click on one crafts it.
+            Assert.True(workshop.GetComponent<BuildingUsable>().Use(player));
+            Wait(() => Shown("WorkshopWindow(Clone)"));
+            Assert.Contains("[WorkshopRecieptIcon(Clone)] icon StoneAxe", Screen());
+            Do("dclick WorkshopRecieptIcon(Clone)");
+            Wait(() => player.Inventory.GetTotalItemCount("StoneAxe") == 1);
             Assert.Equal(1, player.Inventory.GetTotalItemCount("Wood"));
             Assert.Equal(1, player.Inventory.GetTotalItemCount("Stone"));
         }
@@ -169,11 +178,20 @@ namespace Game.Tests
             Vault vault = Reach<Vault>(player, v => v.name.StartsWith("Vault"));
             Assert.True(vault.Use(player));
             Wait(() => player.States.CurrentState == PlayerStateController.StateCode.Tinkering);
-            Wait(() => vault.HintText == "Interface:VaultSearched");
-            Assert.Equal(1, vault.Inventory.CountTotal("VaultKey"));
+            // After the search, the vault's window shows what it holds; a shift-click takes an item into the bag.
+            Wait(() => Shown("VaultWindow(Clone)"));
+            Assert.Equal("Interface:VaultSearched", vault.HintText);
+            Assert.Contains("[StorageSlot(Clone)] icon VaultKey", Screen());
+            Do("hold LeftShift");
+            Do("click StorageSlot(Clone)");
+            Do("release LeftShift");
+            Wait(() => player.Inventory.GetTotalItemCount("VaultKey") == 1);
+            Assert.Equal(0, vault.Inventory.CountTotal("VaultKey"));
 
+            // The key dragged from the bag onto the locked vault opens it.
             Vault locked = Reach<Vault>(player, v => v.name.StartsWith("LockedVault"));
             Assert.Equal("Interface:VaultLocked", locked.HintText);
+            player.Inventory.AuthRemove("VaultKey");
             Assert.True(locked.UseWithItem(player, new Item("VaultKey", 1)));
             Wait(() => locked.HintText == "Interface:VaultSearched");
         }
