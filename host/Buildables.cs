@@ -249,14 +249,20 @@ namespace Host
         static NetIdentity Bag()
         {
             GameObject go = NetObject("Bag");
-            go.AddComponent<BoxCollider>();
+            // On the usable layer, as tall as the terminals' sight line from the player's eyes reaches it.
+            go.layer = LayerMask.NameToLayer("Usable");
+            var box = go.AddComponent<BoxCollider>();
+            box.size = new Vector3(1f, 2f, 1f);
+            box.center = new Vector3(0f, 1f, 0f);
             go.AddComponent<Rigidbody>();
             go.AddComponent<Animator>();
             var bag = go.AddComponent<Bag>();
             bag.id = "Bag";
             Set(bag, "stats", WorldPrefabs.Stats(new Dictionary<StatType, float> { { StatType.Health, 100f }, { StatType.HealthMax, 100f } }));
             Set(bag, "m_dropList", new List<string> { "RawMeat", "Wood" });
-            go.AddComponent<BagTerminal>();
+            var terminal = go.AddComponent<BagTerminal>();
+            Set(terminal, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
+            Set(terminal, "m_State", TerminalState.Active);
             FillTree(go);
             return go.GetComponent<NetIdentity>();
         }

@@ -194,6 +194,12 @@ namespace Game.Tests
             player.Inventory.AuthRemove("VaultKey");
             Assert.True(locked.UseWithItem(player, new Item("VaultKey", 1)));
             Wait(() => locked.HintText == "Interface:VaultSearched");
+
+            // The bag lying by the vaults, opened, throws out one of its items.
+            BagTerminal bag = Reach<BagTerminal>(player);
+            int items = Object.FindObjectsOfType<ItemModel>().Count(m => m.id == "RawMeat" || m.id == "Wood");
+            Assert.True(bag.Use(player));
+            Wait(() => Object.FindObjectsOfType<ItemModel>().Count(m => m.id == "RawMeat" || m.id == "Wood") > items);
         }
     }
 }
