@@ -1,9 +1,11 @@
 // The windows of the buildings, the kitchen and the vaults, prefabs of WindowsRoot's table (host/Windows.cs): the
-// chest's storage with its lock, upgrade and name field, the vault's loot, the
-// kitchen's recipes and the hub workbench's recipes. Their parts that the code only reads are filled by
+// chest's storage with its lock, upgrade and name field, the shelter's storage, sleep and skill points, the vault's
+// loot, the kitchen's recipes and the hub workbench's recipes. Their parts that the code only reads are filled by
 // SceneBuilder.Fill.
+using System;
 using BrandNewUI;
 using UnityEngine;
+using UnityEngine.UI;
 using static Host.SceneBuilder;
 
 namespace Host
@@ -11,6 +13,41 @@ namespace Host
     public static class CraftWindows
     {
         public static MovementableSimpleWindow Chest() => Storage<ChestWindow>("ChestWindow", "Building:Chest");
+
+        public static MovementableSimpleWindow Shelter()
+        {
+            MovementableSimpleWindow window = Storage<ShelterTabController>("ShelterWindow", "Building:Shelter");
+            Set(window.GetComponent<ShelterTabController>(), "m_SkillBranchPrefab", SkillBranch());
+            return window;
+        }
+
+        // A branch of the shelter's skill tree: a button per skill, each with an image per level it can reach (for each
+        // number of levels a skill can have, 1 to 4: its levels and the unlearned one).
+        static SkillBranchUI SkillBranch()
+        {
+            GameObject go = EngineLoop.NewPrefab("SkillBranch");
+            go.AddComponent<RectTransform>();
+            var branch = go.AddComponent<SkillBranchUI>();
+            GameObject skillObject = EngineLoop.NewPrefab("Skill");
+            skillObject.AddComponent<RectTransform>();
+            var skill = skillObject.AddComponent<SkillSelectable>();
+            Type groupType = typeof(SkillSelectable).GetNestedType("SkillsLevels", System.Reflection.BindingFlags.NonPublic);
+            Array groups = Array.CreateInstance(groupType, 4);
+            for (int levels = 1; levels <= 4; levels++)
+            {
+                object group = System.Activator.CreateInstance(groupType);
+                var images = new Image[levels + 1];
+                for (int i = 0; i <= levels; i++)
+                    images[i] = Obj("Level" + levels + "_" + i, skillObject.transform).AddComponent<Image>();
+                groupType.GetField("Levels").SetValue(group, images);
+                groups.SetValue(group, levels - 1);
+            }
+            Set(skill, "m_Levels", groups);
+            FillTree(skillObject);
+            Set(branch, "m_SkillPrefab", skill);
+            FillTree(go);
+            return branch;
+        }
 
         public static MovementableSimpleWindow Vault() => Storage<VaultWindow>("VaultWindow", "Interface:Vault");
 

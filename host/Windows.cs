@@ -19,6 +19,7 @@ namespace Host
             (WindowType.SkipTutorial, SkipTutorial),
             (WindowType.Workshop, Workshop),
             (WindowType.Chest, CraftWindows.Chest),
+            (WindowType.Shelter, CraftWindows.Shelter),
             (WindowType.Vault, CraftWindows.Vault),
             (WindowType.AutoKitchen, CraftWindows.Kitchen),
             (WindowType.Workbench, CraftWindows.Workbench),

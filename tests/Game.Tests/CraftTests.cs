@@ -94,6 +94,14 @@ namespace Game.Tests
             Wait(() => Shown("WorkshopWindow(Clone)"));
             Do("dclick PackupButton");
             Wait(() => player.Buildings.GetById("Workshop").IsPacked);
+
+            // The shelter's window puts the player to sleep in it.
+            player.Inventory.AuthAdd(new Item("Wood", 4));
+            Building shelter = BuildFromMenu(player, "Shelter", 1.5f);
+            Assert.True(shelter.GetComponent<BuildingUsable>().Use(player));
+            Wait(() => Shown("ShelterWindow(Clone)"));
+            Do("dclick SleepButton");
+            Wait(() => player.States.CurrentState == PlayerStateController.StateCode.Sleeping);
         }
 
         // Stands the player beside an object of the world (within reach of its use).
