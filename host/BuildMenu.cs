@@ -41,8 +41,8 @@ namespace Host
             ToolbarController toolbar = childs.OfType<ToolbarController>().First();
             var root = (AbstractToolUIMenu)typeof(ToolbarController).GetField("m_RootMenu", Fields).GetValue(toolbar);
 
-            // The Build button of the toolbar.
-            var button = QuestObjects.ToolbarButton<ToolbarAnimatedButton>(toolbar, root, "Build", InputAction.Build);
+            // The Build button of the toolbar: it opens the menu of buildings (it names no window).
+            var button = QuestObjects.ToolbarButton(toolbar, "Build", WindowType.None, InputAction.Build, "Interface:Build");
 
             // The menu of buildings, closed until the Build button opens it.
             GameObject menuObject = Obj("BuildingMenu", root.transform);
@@ -67,9 +67,9 @@ namespace Host
             FillTree(menuObject);
             menuObject.SetActive(false);
 
-            var rootEntries = new List<ChildMenu>((ChildMenu[])typeof(AbstractToolUIMenu).GetField("m_ChildMenus", Fields).GetValue(root) ?? new ChildMenu[0]);
-            rootEntries.Add(new ChildMenu { Button = button.Selectable, Menu = menu });
-            Set(root, "m_ChildMenus", rootEntries.ToArray());
+            foreach (ChildMenu entry in (ChildMenu[])typeof(AbstractToolUIMenu).GetField("m_ChildMenus", Fields).GetValue(root))
+                if (entry.Button == button.Selectable)
+                    entry.Menu = menu;
         }
 
         // A building's ghost: its footprint, its model at each level and the icon that tells whether it fits.

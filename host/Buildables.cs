@@ -49,13 +49,13 @@ namespace Host
             WorldPrefabs.AddToGroup(storage, "Buildables", buildables.ToArray());
 
             // The items that the world already has (the trees' wood, the stones') stack as the recipes and costs count them.
-            var known = PrefabsOf(storage, "Items").ToDictionary(p => p.name);
+            var known = WorldPrefabs.Group(storage, "Items").ToDictionary(p => p.name);
             foreach (var item in s_Items.Where(i => known.ContainsKey(i.Id)))
                 Set(known[item.Id].GetComponent<ItemModel>(), "m_Max", item.Max);
             WorldPrefabs.AddToGroup(storage, "Items", s_Items.Where(i => !known.ContainsKey(i.Id)).Select(i => Item(i.Id, i.Type, i.Max)).ToArray());
             WorldPrefabs.AddToGroup(storage, "Items", new[] { Bag() });
             // The fire's warmth: the aura object that an AuraHolder takes from the pool.
-            if (!PrefabsOf(storage, "Pool").Any(p => p.name == "Aura"))
+            if (!WorldPrefabs.Group(storage, "Pool").Any(p => p.name == "Aura"))
                 WorldPrefabs.AddToGroup(storage, "Pool", new[] { Aura() });
             WorldPrefabs.AddToGroup(storage, "Objects", new[] { Garden(), SeedBox(), Vault("Vault", false), Vault("LockedVault", true) });
 
@@ -63,24 +63,10 @@ namespace Host
             foreach (NetIdentity character in characters)
                 Set(character.GetComponent<CraftSystem>(), "m_Data", crafts);
 
-            TileTemplate start = PrefabsOf(storage, "Tiles").Select(p => p.GetComponent<TileTemplate>()).First(t => t.id == "Start-2");
+            TileTemplate start = WorldPrefabs.Group(storage, "Tiles").Select(p => p.GetComponent<TileTemplate>()).First(t => t.id == "Start-2");
             start.objects ??= new List<ObjectTemplate>();
             foreach (var (id, x, z) in new[] { ("Garden", -6f, 8f), ("SeedBox", -4f, 6f), ("Vault", 4f, 4f), ("LockedVault", 8f, 4f), ("Bag", 0f, 6f) })
                 start.objects.Add(new ObjectTemplate { id = id, localPosition = new Vector3(x, 0f, z), localEulerAngles = Vector3.zero });
-        }
-
-        // The prefabs of a group of the storage's serialized data.
-        static IEnumerable<NetIdentity> PrefabsOf(PrefabStorage storage, string groupId)
-        {
-            var groups = (System.Collections.IList)typeof(PrefabStorage).GetField("m_GroupData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(storage);
-            foreach (object group in groups)
-            {
-                Type type = group.GetType();
-                if ((string)type.GetField("GroupId").GetValue(group) != groupId)
-                    continue;
-                foreach (object data in (Array)type.GetField("PrefabData").GetValue(group))
-                    yield return (NetIdentity)data.GetType().GetField("Prefab").GetValue(data);
-            }
         }
 
         // A networked object of the world: its identity and its placement.

@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Concurrent;
 using Stopwatch = System.Diagnostics.Stopwatch;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
@@ -21,10 +22,11 @@ namespace Host
         const int StartFrames = 240;
 
         const string Help =
-            "commands: show | look | click <object>[#n] | dclick <object>[#n] | type <text> | key <KeyCode> | hold <KeyCode> |\n" +
-            "  release <KeyCode> | aim <x> <z> | frames <n> | wait <seconds> | help\n" +
-            "  the menu's buttons submit on a double click (dclick); a single click selects; #n picks the n-th object of\n" +
-            "  that name (from 1); hold keeps a key down until release; aim puts the mouse on a world point";
+            "commands: show | look | click <object>[#n] | dclick <object>[#n] | rclick <object>[#n] <x> <y> | type <text> |\n" +
+            "  key <KeyCode> | hold <KeyCode> | release <KeyCode> | aim <x> <z> | frames <n> | wait <seconds> | help\n" +
+            "  the menu's buttons submit on a double click (dclick); a single click selects; <object>#<n> is the n-th of that\n" +
+            "  name; rclick is a right click at a screen point; hold keeps a key down until release; aim puts the mouse on a\n" +
+            "  world point";
 
         public static int Main(string[] args)
         {
@@ -55,6 +57,8 @@ namespace Host
             Assets.Load();
             MenuScenes.Register();
             WorldScene.Register();
+            // The user's mouse rests in the middle of the game's window.
+            Input.MoveMouse(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f));
             UnityEngine.SceneManagement.SceneManager.LoadScene(MenuScenes.First);
             Frames(StartFrames);
         }
@@ -104,6 +108,11 @@ namespace Host
                     return Click(rest, 1);
                 case "dclick":
                     return Click(rest, 2);
+                case "rclick":
+                    string[] at = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    return at.Length == 3 && float.TryParse(at[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float sx)
+                        && float.TryParse(at[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float sy)
+                        ? Click(at[0], 1, PointerEventData.InputButton.Right, new Vector2(sx, sy)) : Fail("rclick takes an object and a screen point: <object> <x> <y>");
                 case "type":
                     return Type(rest);
                 case "key":
@@ -149,22 +158,21 @@ namespace Host
             return false;
         }
 
-        // A left click (or a double click) on the active object of that name (name#n: the n-th of that name, from 1),
-        // as the engine's input module sends it.
-        public static bool Click(string name, int clicks)
+        // A left click (or a double click) on the active object of that name, as the engine's input module sends it;
+        // "name#n" is the n-th active object of that name (from 1).
+        public static bool Click(string name, int clicks, PointerEventData.InputButton button = PointerEventData.InputButton.Left,
+            Vector2 position = default)
         {
-            int n = 1;
             int hash = name.LastIndexOf('#');
-            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out int nth) && nth > 0)
-            {
-                n = nth;
+            int nth = hash > 0 && int.TryParse(name.Substring(hash + 1), out int n) ? n : 1;
+            if (hash > 0)
                 name = name.Substring(0, hash);
-            }
             GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-                .Where(go => go.name == name).Skip(n - 1).FirstOrDefault();
+                .Where(go => go.name == name).Skip(nth - 1).FirstOrDefault();
             if (target == null)
-                return Fail("no active object " + name + (n > 1 ? " #" + n : ""));
-            var data = new PointerEventData(EventSystem.current) { pointerId = -1, button = PointerEventData.InputButton.Left };
+                return Fail("no active object " + name);
+            // The engine's pointer ids of the mouse buttons: -1 left, -2 right.
+            var data = new PointerEventData(EventSystem.current) { pointerId = -1 - (int)button, button = button, position = position };
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerEnterHandler);
             for (int i = 1; i <= clicks; i++)
             {
@@ -190,25 +198,22 @@ namespace Host
             return true;
         }
 
-        // The screen: the texts (and named icons) of the active UI in hierarchy order, each with the clickable object it
-        // belongs to.
+        // The screen: the texts of the active UI in hierarchy order, each with the clickable object it belongs to; an
+        // image shows as the name of its sprite (in brackets) when its sprite has one.
         public static void Show()
         {
             Console.WriteLine("----");
             foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects())
                 foreach (Component c in root.GetComponentsInChildren<Component>())
                 {
-                    string text = c is Text t ? t.text : c is InputField f ? "\"" + Shown(f) + "\"" : Icon(c);
+                    string text = c is Text t ? t.text : c is InputField f ? "\"" + Shown(f) + "\""
+                        : c is Image i && i.sprite != null && !string.IsNullOrEmpty(i.sprite.name) ? "(" + i.sprite.name + ")" : null;
                     if (string.IsNullOrEmpty(text))
                         continue;
                     GameObject clickable = Clickable(c.transform);
                     Console.WriteLine(clickable == null ? text : "[" + clickable.name + "] " + text);
                 }
         }
-
-        // An image that shows a named icon (an item's) shows as "icon <name>"; blank art shows nothing.
-        static string Icon(Component c) =>
-            c is Image image && image.sprite != null && !string.IsNullOrEmpty(image.sprite.name) ? "icon " + image.sprite.name : null;
 
         // A password field shows a star for each character.
         static string Shown(InputField field) =>

@@ -25,7 +25,12 @@ namespace Host
             (WindowType.Workbench, CraftWindows.Workbench),
             (WindowType.Map, WorldWindows.MapWindow),
             (WindowType.TransitSystem, WorldWindows.TransitWindow),
+            (WindowType.BunkerActivator, WorldWindows.BunkerActivatorWindow),
+            (WindowType.BlackScreen, WorldWindows.BlackScreenWindow),
             (WindowType.Journal, QuestObjects.Journal),
+            (WindowType.Equipment, InventoryWindows.Equipment),
+            (WindowType.NearDeathWindow, InventoryWindows.NearDeath),
+            (WindowType.DeathWindow, InventoryWindows.Death),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.

@@ -15,9 +15,6 @@ namespace Host
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-        // The width of a tile of the world.
-        const float TileSize = 50f;
-
         public static void Register()
         {
             var storage = (PrefabStorage)Assets.PrefabStorage;
@@ -33,8 +30,10 @@ namespace Host
                 players.Add(Character(character.ToString()));
             AddToGroup(storage, "Players", players.ToArray());
             WorldObjects.Register(storage);
+            Items.Register(storage);
             Buildables.Register(storage, players);
             QuestObjects.Register(storage);
+            Creatures.Register(storage, players);
             PrefabStorage.instance = storage;
         }
 
@@ -47,14 +46,14 @@ namespace Host
             tile.id = id;
             tile.trueId = id;
             tile.type = type;
-            Navigation.Surface(go);
             // The ground: a box the tile's size whose top is at height 0, that the player stands on.
             var ground = new GameObject("Ground", typeof(BoxCollider));
             ground.layer = LayerMask.NameToLayer("Ground");
             ground.transform.SetParent(go.transform, false);
             var box = ground.GetComponent<BoxCollider>();
-            box.size = new Vector3(TileSize, 1f, TileSize);
+            box.size = new Vector3(TileTemplate.size, 1f, TileTemplate.size);
             box.center = new Vector3(0f, -0.5f, 0f);
+            Navigation.Surface(go);
             FillTree(go);
             return go.GetComponent<NetIdentity>();
         }
@@ -94,6 +93,8 @@ namespace Host
                          typeof(PlayerCreatures), typeof(LocalNavMeshBuilder), typeof(Sound), typeof(Attractor), typeof(MapObject),
                      })
                 go.AddComponent(part);
+            // The body's capsule stands on the character's feet (its position).
+            go.GetComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
             // Hunger and cold are the character's base effects (Data/Effects.xml).
             Set(player, "m_BaseEffects", new List<string> { "Starvation", "Cold" });
             // The mounts of the equipment: the right arm, the palms and the chest.
@@ -109,12 +110,14 @@ namespace Host
             detection.GetComponent<SphereCollider>().isTrigger = true;
             detection.transform.SetParent(go.transform, false);
             var subIdentities = go.AddComponent<NetSubIdentityManager>();
+            Items.Character(go);
 
             var inventory = new GameObject("Inventory", typeof(NetIdentity));
             inventory.transform.SetParent(go.transform, false);
             var subId = inventory.AddComponent<NetSubIdentityId>();
             Set(subId, "m_SubId", (ushort)1);
             inventory.AddComponent<PlayerInventory>();
+            Items.Spoilage<InventorySpoilageController>(inventory, ItemEnviromentType.Inventory);
             Set(subIdentities, "m_SubIdentites", new List<NetSubIdentityId> { subId });
             FillTree(go);
             return go.GetComponent<NetIdentity>();

@@ -124,7 +124,7 @@ namespace Game.Tests
             // Using the workshop opens its window with the recipes of its level; a double click on one crafts it.
             Assert.True(workshop.GetComponent<BuildingUsable>().Use(player));
             Wait(() => Shown("WorkshopWindow(Clone)"));
-            Assert.Contains("[WorkshopRecieptIcon(Clone)] icon StoneAxe", Screen());
+            Assert.Contains("[WorkshopRecieptIcon(Clone)] (StoneAxe)", Screen());
             Do("dclick WorkshopRecieptIcon(Clone)");
             Wait(() => player.Inventory.GetTotalItemCount("StoneAxe") == 1);
             Assert.Equal(1, player.Inventory.GetTotalItemCount("Wood"));
@@ -172,9 +172,17 @@ namespace Game.Tests
             Plants bed = Reach<Plants>(player, p => p.placeId == "Carrot0");
             Assert.Equal(VegetableStatus.Planted, bed.GardenController.GetStatus("Carrot0"));
 
-            Program.Frames(FramesPerDay);
+            // A day passes; the player eats and warms up now and then, as a player does.
+            for (int frames = 0; frames < FramesPerDay; frames += 600)
+            {
+                Program.Frames(600);
+                player.satiety.value = player.satietyMax.value;
+                player.warm.value = player.warmMax.value;
+                player.Health.value = player.HealthMax.value;
+            }
             Assert.Equal(VegetableStatus.Growed, bed.GardenController.GetStatus("Carrot0"));
-            bed.Use(player);
+            Reach<Plants>(player, p => p.placeId == "Carrot0");
+            Assert.True(bed.Use(player));
             Wait(() => player.Inventory.GetTotalItemCount("Carrot") == 3);
         }
 
@@ -189,7 +197,7 @@ namespace Game.Tests
             // After the search, the vault's window shows what it holds; a shift-click takes an item into the bag.
             Wait(() => Shown("VaultWindow(Clone)"));
             Assert.Equal("Interface:VaultSearched", vault.HintText);
-            Assert.Contains("[StorageSlot(Clone)] icon VaultKey", Screen());
+            Assert.Contains("[StorageSlot(Clone)] (VaultKey)", Screen());
             Do("hold LeftShift");
             Do("click StorageSlot(Clone)");
             Do("release LeftShift");
