@@ -31,7 +31,7 @@ namespace Host
             AddToGroup(storage, "Players", players.ToArray());
             WorldObjects.Register(storage);
             Items.Register(storage);
-            Buildables.Register(storage, (group, prefabs) => AddToGroup(storage, group, prefabs), players);
+            Buildables.Register(storage, players);
             QuestObjects.Register(storage);
             Creatures.Register(storage, players);
             EndingObjects.Register(storage);
@@ -108,10 +108,10 @@ namespace Host
             Set(go.GetComponent<LocalQuestStorage>(), "m_QuestsXML", Resources.Load<TextAsset>("Data/LocalQuests"));
             new GameObject("Model", typeof(AnimationHealper), typeof(Animator)).transform.SetParent(go.transform, false);
             Animators.Character(go);
-            // The eyes: a trigger sphere of the vision radius, not a solid body part.
-            var eyes = new GameObject("Detection", typeof(SphereCollider), typeof(PlayerDetection));
-            eyes.transform.SetParent(go.transform, false);
-            eyes.GetComponent<SphereCollider>().isTrigger = true;
+            // The detection sphere is a trigger that the aim's and the placement's rays pass through.
+            var detection = new GameObject("Detection", typeof(SphereCollider), typeof(PlayerDetection)) { layer = LayerMask.NameToLayer("Ignore Raycast") };
+            detection.GetComponent<SphereCollider>().isTrigger = true;
+            detection.transform.SetParent(go.transform, false);
             var subIdentities = go.AddComponent<NetSubIdentityManager>();
             Items.Character(go);
 

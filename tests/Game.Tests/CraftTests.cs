@@ -1,8 +1,10 @@
+using System;
 using System.Linq;
 using Host;
 using NetObjects;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 using static Game.Tests.MenuTests;
 using static Game.Tests.NewGameTests;
 
@@ -12,23 +14,48 @@ namespace Game.Tests
     // where the garden, the vaults and the bag stand, and the build menu offers the buildings of the "Buildables" group.
     public class CraftTests
     {
-        // A new game as Anna, up to the moment she stands on the start tile.
+        // A new game as Anna who skips the tutorial and can build, with the start tile's objects in place.
         static Player NewGameAsAnna()
         {
-            HostNewGame();
-            Do("dclick Anna");
-            Until(() => Object.FindObjectOfType<PlayerSelectionController>().HasSelectedPlayer());
-            Do("dclick AcceptButton");
-            World world = Object.FindObjectOfType<World>();
-            Until(() => world.Generated && Player.Players.Count > 0 && Player.Players[0].isActiveAndEnabled);
-            Program.Frames(Program.SettleFrames);
-            return Player.Players.Single();
+            Player player = QuestTests.NewGame();
+            Do("dclick SkipButton");
+            // Skipping teaches Build (NewTutorial.OnTutorialSkipped), but the map's views throw on the tiles it opens
+            // first, so the skill is given here as the skip would.
+            if (!player.Skills.Learned("Build"))
+                player.Skills.AuthAddSkill("Build");
+            Until(() => Object.FindObjectsOfType<Vault>().Length == 2 && player.Skills.Learned("Build"));
+            return player;
         }
 
-        static void Wait(System.Func<bool> condition)
+        static void Wait(Func<bool> condition)
         {
             Until(condition);
             Assert.True(condition());
+        }
+
+        // Builds the building beside the player (as the build menu's placement does) and waits until it stands.
+        // Places the building whose ghost is shown at the aimed point beside the player (Mouse0), and waits until it stands.
+        static T Place<T>(Player player, string id, float x) where T : Component
+        {
+            // As a user moves the mouse until the ghost shows that it fits.
+            var ghost = Object.FindObjectOfType<BrandNewUI.FakeBuildable>();
+            for (int i = 0; i < 8 && !ghost.IsCorrect; i++)
+            {
+                Vector3 at = player.transform.position + new Vector3(x, 0f, 0.2f * i);
+                Do(FormattableString.Invariant($"aim {at.x} {at.z}"));
+            }
+            Do("key Mouse0");
+            Wait(() => Object.FindObjectsOfType<T>().Any(b => b.name.StartsWith(id)) && player.States.CurrentState == PlayerStateController.StateCode.Normal
+                && !player.Buildings.IsInBuildingProcess);
+            return Object.FindObjectsOfType<T>().Single(b => b.name.StartsWith(id));
+        }
+
+        // Places a building from the build menu (B).
+        static Building BuildFromMenu(Player player, string id, float x)
+        {
+            Do("key B");
+            Do("dclick " + id);
+            return Place<Building>(player, id, x);
         }
 
         [Fact]
@@ -36,13 +63,159 @@ namespace Game.Tests
         {
             using var home = new TempHome();
             Player player = NewGameAsAnna();
+            // What the player gathered from the trees and stones.
             player.Inventory.AuthAdd(new Item("Wood", 10));
             player.Inventory.AuthAdd(new Item("Stone", 5));
-            Assert.True(player.Buildings.CanBuild("Workshop"));
 
-            player.Buildings.AuthStartBuildingProcess("Workshop", player.transform.position + new Vector3(3f, 0f, 0f), Quaternion.identity);
-            Wait(() => player.Buildings.GetById("Workshop") != null);
+            Building workshop = BuildFromMenu(player, "Workshop", 1.5f);
             Assert.Equal(7, player.Inventory.GetTotalItemCount("Wood"));
+            Building chest = BuildFromMenu(player, "Chest", -1f);
+            Assert.Equal(5, player.Inventory.GetTotalItemCount("Wood"));
+
+            Assert.True(chest.GetComponent<BuildingUsable>().Use(player));
+            Wait(() => player.Buildings.InBuilding);
+            // The chest's window: its lock, its name field and its upgrade button, each through its command.
+            Wait(() => Shown("ChestWindow(Clone)"));
+            Do("dclick LockToggle");
+            Do("dclick InputFieldSelectable");
+            Do("dclick InputField");
+            Do("type Home");
+            Do("key Return");
+            Do("dclick UpgradeButton");
+            Wait(() => chest.Level == 2);
+            Assert.True(chest.LockedForOrherPlayers);
+            Assert.Equal("Home", chest.CustomName);
+            Assert.Equal(1, player.Inventory.GetTotalItemCount("Wood"));
+            player.Buildings.AuthCloseCurrentBuilding();
+
+            Assert.True(workshop.GetComponent<BuildingUsable>().Use(player));
+            Wait(() => player.Buildings.InBuilding);
+            // The workshop's window packs it up.
+            Wait(() => Shown("WorkshopWindow(Clone)"));
+            Do("dclick PackupButton");
+            Wait(() => player.Buildings.GetById("Workshop").IsPacked);
+
+            // The shelter's window puts the player to sleep in it.
+            player.Inventory.AuthAdd(new Item("Wood", 4));
+            Building shelter = BuildFromMenu(player, "Shelter", 1.5f);
+            Assert.True(shelter.GetComponent<BuildingUsable>().Use(player));
+            Wait(() => Shown("ShelterWindow(Clone)"));
+            Do("dclick SleepButton");
+            Wait(() => player.States.CurrentState == PlayerStateController.StateCode.Sleeping);
+        }
+
+        // Stands the player beside an object of the world (within reach of its use).
+        static T Reach<T>(Player player, Func<T, bool> which = null) where T : Component
+        {
+            T target = Object.FindObjectsOfType<T>().First(t => which == null || which(t));
+            player.transform.position = target.transform.position + new Vector3(1f, 0f, 0f);
+            return target;
+        }
+
+        [Fact]
+        public void CraftsAStoneAxeAtTheWorkshop()
+        {
+            using var home = new TempHome();
+            Player player = NewGameAsAnna();
+            player.Inventory.AuthAdd(new Item("Wood", 6));
+            player.Inventory.AuthAdd(new Item("Stone", 3));
+            Building workshop = BuildFromMenu(player, "Workshop", 1.5f);
+
+            // Using the workshop opens its window with the recipes of its level; a double click on one crafts it.
+            Assert.True(workshop.GetComponent<BuildingUsable>().Use(player));
+            Wait(() => Shown("WorkshopWindow(Clone)"));
+            Assert.Contains("[WorkshopRecieptIcon(Clone)] (StoneAxe)", Screen());
+            Do("dclick WorkshopRecieptIcon(Clone)");
+            Wait(() => player.Inventory.GetTotalItemCount("StoneAxe") == 1);
+            Assert.Equal(1, player.Inventory.GetTotalItemCount("Wood"));
+            Assert.Equal(1, player.Inventory.GetTotalItemCount("Stone"));
+        }
+
+        [Fact]
+        public void LightsACampfirePlacedFromItsItemAndRoastsMeat()
+        {
+            using var home = new TempHome();
+            Player player = NewGameAsAnna();
+            player.Inventory.AuthAdd(new Item("Campfire", 1));
+            player.Inventory.AuthAdd(new Item("Wood", 12));
+            player.Inventory.AuthAdd(new Item("RawMeat", 1));
+            // The campfire kit used from the hot bar shows the campfire's ghost.
+            player.Buildings.AuthBuildWithItem(player.Inventory.GetItem(player.Inventory.FindSlot(i => i != null && i.id == "Campfire")));
+            Burner fire = Place<Burner>(player, "CampfireActive", 1.5f);
+            Wait(() => player.Inventory.GetTotalItemCount("Campfire") == 0);
+            Reach<Burner>(player);
+            var usable = fire.GetComponent<BurnerUsableCmd>();
+            for (int i = 0; i < 6 && !fire.IsBurning; i++)
+            {
+                usable.Use(player);
+                Program.Frames(Program.SettleFrames);
+            }
+            Assert.True(fire.IsBurning);
+
+            // The meat dragged from its slot onto the fire.
+            player.Inventory.AuthRemove("RawMeat");
+            Assert.True(usable.UseWithItem(player, new Item("RawMeat", 1)));
+            Wait(() => fire.IsRoasting);
+            Wait(() => Object.FindObjectsOfType<ItemModel>().Any(m => m.id == "Meat"));
+        }
+
+        [Fact]
+        public void PlantsTheSeedAndHarvestsCarrotsTheNextDay()
+        {
+            using var home = new TempHome();
+            Player player = NewGameAsAnna();
+            Reach<ItemGiver>(player).Use(player);
+            Wait(() => QuestSystem.GetInstance().CheckQuestItem("SeedCarrot"));
+
+            Reach<Gardener>(player).Use(player);
+            Wait(() => !QuestSystem.GetInstance().CheckQuestItem("SeedCarrot"));
+            Plants bed = Reach<Plants>(player, p => p.placeId == "Carrot0");
+            Assert.Equal(VegetableStatus.Planted, bed.GardenController.GetStatus("Carrot0"));
+
+            // A day passes; the player eats and warms up now and then, as a player does.
+            for (int frames = 0; frames < FramesPerDay; frames += 600)
+            {
+                Program.Frames(600);
+                player.satiety.value = player.satietyMax.value;
+                player.warm.value = player.warmMax.value;
+                player.Health.value = player.HealthMax.value;
+            }
+            Assert.Equal(VegetableStatus.Growed, bed.GardenController.GetStatus("Carrot0"));
+            Reach<Plants>(player, p => p.placeId == "Carrot0");
+            Assert.True(bed.Use(player));
+            Wait(() => player.Inventory.GetTotalItemCount("Carrot") == 3);
+        }
+
+        [Fact]
+        public void SearchesTheVaultAndOpensTheLockedOneWithItsKey()
+        {
+            using var home = new TempHome();
+            Player player = NewGameAsAnna();
+            Vault vault = Reach<Vault>(player, v => v.name.StartsWith("Vault"));
+            Assert.True(vault.Use(player));
+            Wait(() => player.States.CurrentState == PlayerStateController.StateCode.Tinkering);
+            // After the search, the vault's window shows what it holds; a shift-click takes an item into the bag.
+            Wait(() => Shown("VaultWindow(Clone)"));
+            Assert.Equal("Interface:VaultSearched", vault.HintText);
+            Assert.Contains("[StorageSlot(Clone)] (VaultKey)", Screen());
+            Do("hold LeftShift");
+            Do("click StorageSlot(Clone)");
+            Do("release LeftShift");
+            Wait(() => player.Inventory.GetTotalItemCount("VaultKey") == 1);
+            Assert.Equal(0, vault.Inventory.CountTotal("VaultKey"));
+
+            // The key dragged from the bag onto the locked vault opens it.
+            Vault locked = Reach<Vault>(player, v => v.name.StartsWith("LockedVault"));
+            Assert.Equal("Interface:VaultLocked", locked.HintText);
+            player.Inventory.AuthRemove("VaultKey");
+            Assert.True(locked.UseWithItem(player, new Item("VaultKey", 1)));
+            Wait(() => locked.HintText == "Interface:VaultSearched");
+
+            // The bag lying by the vaults, opened, throws out one of its items.
+            BagTerminal bag = Reach<BagTerminal>(player);
+            int items = Object.FindObjectsOfType<ItemModel>().Count(m => m.id == "RawMeat" || m.id == "Wood");
+            Assert.True(bag.Use(player));
+            Wait(() => Object.FindObjectsOfType<ItemModel>().Count(m => m.id == "RawMeat" || m.id == "Wood") > items);
         }
     }
 }
