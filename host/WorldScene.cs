@@ -131,6 +131,7 @@ namespace Host
             QuestObjects.Build(uiRoot.GetComponent<PlayerUIRoot>());
             WorldWindows.MapButton(uiRoot.GetComponent<PlayerUIRoot>());
             InventoryWindows.Build(uiRoot.GetComponent<PlayerUIRoot>());
+            BuildMenu.Build(uiRoot.GetComponent<PlayerUIRoot>());
 
             Finish(eventSystem, input, objects, globals, creatorObject, systems, characters, canvas, manager);
         }
