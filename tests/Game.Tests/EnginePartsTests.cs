@@ -15,18 +15,8 @@ namespace Game.Tests
     public class EnginePartsTests
     {
         // A new game up to the spawned player, standing in the generated world.
-        static PlayerControl SpawnedPlayer()
-        {
-            HostNewGame();
-            Do("dclick Anna");
-            Until(() => UnityEngine.Object.FindObjectOfType<PlayerSelectionController>().HasSelectedPlayer());
-            Do("dclick AcceptButton");
-            World world = UnityEngine.Object.FindObjectOfType<World>();
-            Until(() => world.Generated && Player.Players.Count > 0 && Player.Players[0].isActiveAndEnabled
-                        && ((PlayerControl)Player.Players[0].Control).Standing);
-            Program.Frames(Program.SettleFrames);
-            return (PlayerControl)Player.Players.Single().Control;
-        }
+        static PlayerControl SpawnedPlayer() =>
+            (PlayerControl)EnterWorld(() => ((PlayerControl)Player.Players[0].Control).Standing, settle: true).Control;
 
         [Fact]
         public void AnAttackEndsSoThePlayerMovesAndAttacksAgainAndAThrowCompletes()

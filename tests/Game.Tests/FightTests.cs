@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Host;
@@ -17,35 +16,8 @@ namespace Game.Tests
     {
         const string Crab = "MutantCrab(Clone)";
 
-        // A new game with Anna, the tutorial skipped, the HUD shown.
-        internal static Player NewGameSkippingTheTutorial()
-        {
-            NewGameTests.HostNewGame();
-            Do("dclick Anna");
-            NewGameTests.Until(() => UnityEngine.Object.FindObjectOfType<PlayerSelectionController>().HasSelectedPlayer());
-            Do("dclick AcceptButton");
-            World world = UnityEngine.Object.FindObjectOfType<World>();
-            NewGameTests.Until(() => world.Generated && Shown("SkipButton"));
-            Do("dclick SkipButton");
-            return Player.Players.Single();
-        }
-
-        // What `look` prints: the player's line, then a line per object ("name at (x, y, z) health h").
-        internal static string[] Look()
-        {
-            TextWriter old = Console.Out;
-            var text = new StringWriter();
-            Console.SetOut(text);
-            try
-            {
-                Program.Command("look");
-            }
-            finally
-            {
-                Console.SetOut(old);
-            }
-            return text.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(l => l.Trim()).ToArray();
-        }
+        // What `look` prints, a line each.
+        static string[] Seen() => Look().Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(l => l.Trim()).ToArray();
 
         // The position that a line of `look` gives.
         internal static Vector3 At(string line)
@@ -72,12 +44,12 @@ namespace Game.Tests
         public void TheCreatureBitesThePlayerWhoKillsItForItsLootAndItComesBack()
         {
             using var home = new TempHome();
-            Player player = NewGameSkippingTheTutorial();
+            Player player = NewGameTests.EnterWorld(skipTutorial: true);
 
             // The start tile's creature sees the player, comes and bites.
             NewGameTests.Until(() => player.Health.value < 100f);
             Creature crab = UnityEngine.Object.FindObjectsOfType<Creature>().OrderBy(c => (c.transform.position - player.transform.position).sqrMagnitude).First();
-            Assert.Contains(Look(), l => l.StartsWith(Crab) && (At(l) - player.transform.position).magnitude < 3f);
+            Assert.Contains(Seen(), l => l.StartsWith(Crab) && (At(l) - player.transform.position).magnitude < 3f);
 
             // The player aims at it and hits it until it dies (closing in when it runs).
             for (int i = 0; i < 300 && !crab.Dead; i++)
@@ -97,7 +69,7 @@ namespace Game.Tests
 
             // Its loot falls on the ground beside it; its body goes.
             Program.Frames(8 * 60);
-            string[] seen = Look();
+            string[] seen = Seen();
             Assert.Contains(seen, l => l.StartsWith("RawMeat(Clone)") && (At(l) - died).magnitude < 3f);
             Assert.True(crab == null);
 
@@ -126,7 +98,7 @@ namespace Game.Tests
             (Player player, Creature crab, float health) = ThrownAtTheBiter("Knife", "W");
             Assert.Null(player.equipment.EquippedWeapon);
             Assert.True(crab.Health.value < health, "health " + crab.Health.value);
-            Assert.Contains(Look(), l => l.StartsWith("Knife(Clone)") && (At(l) - crab.transform.position).magnitude < 3f);
+            Assert.Contains(Seen(), l => l.StartsWith("Knife(Clone)") && (At(l) - crab.transform.position).magnitude < 3f);
         }
 
         // Walks with a key held until the condition holds.
@@ -141,7 +113,7 @@ namespace Game.Tests
         // the key and picks it up) and throws it at the creature that comes and bites; the creature's health before.
         static (Player, Creature, float) ThrownAtTheBiter(string id, string key)
         {
-            Player player = NewGameSkippingTheTutorial();
+            Player player = NewGameTests.EnterWorld(skipTutorial: true);
             Transform item = UnityEngine.Object.FindObjectsOfType<ItemModel>().Single(m => m.id == id).transform;
             Walk(key, () => Math.Abs(player.transform.position.z - item.position.z) < 0.5f);
             Do("key Space");
@@ -170,12 +142,12 @@ namespace Game.Tests
             using var home = new TempHome();
             // The throw lights the fuse; it lies burning beside the creature.
             (Player player, Creature crab, float health) = ThrownAtTheBiter("Dynamite", "S");
-            Assert.Contains(Look(), l => l.StartsWith("Dynamite(Clone)"));
+            Assert.Contains(Seen(), l => l.StartsWith("Dynamite(Clone)"));
             Assert.True(crab.Health.value > health - 50f);
 
             // Eight seconds after the throw it blows up and is gone.
             Program.Frames(8 * 60);
-            Assert.DoesNotContain(Look(), l => l.StartsWith("Dynamite(Clone)"));
+            Assert.DoesNotContain(Seen(), l => l.StartsWith("Dynamite(Clone)"));
             Assert.True(crab.Health.value <= health - 50f, "health " + crab.Health.value);
         }
 
@@ -183,7 +155,7 @@ namespace Game.Tests
         public void TheBowAimedWithTheRightButtonShootsAnArrowThatHurtsTheCreature()
         {
             using var home = new TempHome();
-            Player player = NewGameSkippingTheTutorial();
+            Player player = NewGameTests.EnterWorld(skipTutorial: true);
             // The bow and, further on, its arrow, picked up from the start tile.
             foreach (string id in new[] { "Bow", "Arrow" })
             {
@@ -217,7 +189,7 @@ namespace Game.Tests
         public void TheTrapBuiltInTheCreaturesWayCatchesAndHurtsIt()
         {
             using var home = new TempHome();
-            Player player = NewGameSkippingTheTutorial();
+            Player player = NewGameTests.EnterWorld(skipTutorial: true);
             player.Inventory.AuthAdd(new Item("Wood", 2));
             player.Inventory.AuthAdd(new Item("Stone", 1));
             // The trap is built three metres out, in the way of the creature that comes.
@@ -227,12 +199,12 @@ namespace Game.Tests
             Assert.True(player.Buildings.CanBuild("SimpleTrap"));
             player.Buildings.AuthStartBuildingProcess("SimpleTrap", player.transform.position + way * 3f, Quaternion.identity);
             NewGameTests.Until(() => UnityEngine.Object.FindObjectOfType<Trap>() != null);
-            Assert.Contains(Look(), l => l.StartsWith("SimpleTrap(Clone)"));
+            Assert.Contains(Seen(), l => l.StartsWith("SimpleTrap(Clone)"));
 
             // The creature walks in: caught, it bleeds, and the sprung trap goes.
             NewGameTests.Until(() => crab.Health.value < health - 20f);
             Program.Frames(4 * 60);
-            Assert.DoesNotContain(Look(), l => l.StartsWith("SimpleTrap(Clone)"));
+            Assert.DoesNotContain(Seen(), l => l.StartsWith("SimpleTrap(Clone)"));
         }
     }
 }

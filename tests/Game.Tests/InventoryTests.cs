@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -12,23 +11,6 @@ namespace Game.Tests
     // spoilage of food, and death and respawn.
     public class InventoryTests
     {
-        // What `look` prints.
-        static string Look()
-        {
-            TextWriter old = Console.Out;
-            var seen = new StringWriter();
-            Console.SetOut(seen);
-            try
-            {
-                Program.Command("look");
-            }
-            finally
-            {
-                Console.SetOut(old);
-            }
-            return seen.ToString();
-        }
-
         // Walks with a key held until the condition holds.
         static void Walk(string key, Func<bool> until)
         {
@@ -56,7 +38,7 @@ namespace Game.Tests
         public void BerriesPickedUpWithSpaceFillASlotAndDroppedWithTRestOnTheGround()
         {
             using var home = new TempHome();
-            Player player = PlayerTests.NewGameSkippingTheTutorial();
+            Player player = NewGameTests.EnterWorld(skipTutorial: true);
             int slot = PickUp(player, "Berries");
             Assert.Contains("[InventorySlot(Clone)] (Berries)", Screen());
             Assert.DoesNotContain("Berries(Clone)", Look());
@@ -73,7 +55,7 @@ namespace Game.Tests
         public void TheKnifePickedUpIsEquippedInTheHandAndShownInTheEquipmentWindow()
         {
             using var home = new TempHome();
-            Player player = PlayerTests.NewGameSkippingTheTutorial();
+            Player player = NewGameTests.EnterWorld(skipTutorial: true);
             PickUp(player, "Knife");
             Assert.Contains("in the hand: Knife (KnifeFake(Clone) under PalmRight)", Look());
             Assert.Equal("Knife", player.equipment.EquippedWeapon.id);
@@ -86,7 +68,7 @@ namespace Game.Tests
         public void StarvedToDeathThePlayerDropsHumanMeatAndRespawnsAtItsStartWithItsHealth()
         {
             using var home = new TempHome();
-            Player player = PlayerTests.NewGameSkippingTheTutorial();
+            Player player = NewGameTests.EnterWorld(skipTutorial: true);
             Vector3 start = player.transform.position;
             Walk("W", () => player.transform.position.z >= start.z + 3f);
             // Hunger has nearly run its course: satiety is out, and DieProcess takes the last health.
@@ -115,7 +97,7 @@ namespace Game.Tests
         public void RawMeatCarriedForADaySpoilsAndEatenGivesTheSpoiledEffect()
         {
             using var home = new TempHome();
-            Player player = PlayerTests.NewGameSkippingTheTutorial();
+            Player player = NewGameTests.EnterWorld(skipTutorial: true);
             int slot = PickUp(player, "RawMeat");
             Assert.Contains("[InventorySlot(Clone)] (RawMeat)", Screen());
             Assert.Equal(SpoilageState.Normal, player.Inventory.GetItem(slot - 1).ItemSpoilageState);

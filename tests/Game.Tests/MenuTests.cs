@@ -11,14 +11,25 @@ namespace Game.Tests
     // (MainMenuUI, MainScreen, StartGameMenu, CreateGame, OptionsMainMenu, LocalizationSystem) do the work.
     public class MenuTests
     {
-        internal static string Screen()
+        internal static string Screen() => Printed(Program.Show);
+
+        // What `look` prints: the player's line, then a line per object ("name at (x, y, z) health h"); with settle,
+        // the frames that follow a command run before it is read.
+        internal static string Look(bool settle = false) => Printed(() =>
+        {
+            Program.Command("look");
+            if (settle)
+                Program.Frames(Program.SettleFrames);
+        });
+
+        static string Printed(Action print)
         {
             TextWriter old = Console.Out;
             var screen = new StringWriter();
             Console.SetOut(screen);
             try
             {
-                Program.Show();
+                print();
             }
             finally
             {

@@ -37,6 +37,30 @@ namespace Game.Tests
             Program.Frames(Program.SettleFrames);
         }
 
+        // Hosts a new game and picks Anna, up to the world generated and her player spawned, then until the condition
+        // holds, if given. With skipTutorial, then takes the skip-tutorial choice once it is shown (SkipTutorialWindow
+        // ignores it before the world is generated); with settle, runs the frames that follow a command at the end.
+        internal static Player EnterWorld(Func<bool> until = null, bool skipTutorial = false, bool settle = false)
+        {
+            HostNewGame();
+            Do("dclick Anna");
+            Until(() => UnityEngine.Object.FindObjectOfType<PlayerSelectionController>().HasSelectedPlayer());
+            Do("dclick AcceptButton");
+            World world = UnityEngine.Object.FindObjectOfType<World>();
+            Until(() => world.Generated && Player.Players.Count > 0 && Player.Players[0].isActiveAndEnabled);
+            if (until != null)
+                Until(until);
+            if (skipTutorial)
+            {
+                Until(() => world.Generated && Shown("SkipButton"));
+                Assert.Contains("[SkipButton]", Screen());
+                Do("dclick SkipButton");
+            }
+            if (settle)
+                Program.Frames(Program.SettleFrames);
+            return Player.Players.Single();
+        }
+
         static void Drive(string saveFolder)
         {
             HostNewGame();

@@ -12,16 +12,7 @@ namespace Game.Tests
     public class PhysicsTests
     {
         // Hosts a new game and picks Anna, up to her spawn.
-        static Player SpawnPlayer()
-        {
-            HostNewGame();
-            Do("dclick Anna");
-            Until(() => Object.FindObjectOfType<PlayerSelectionController>().HasSelectedPlayer());
-            Do("dclick AcceptButton");
-            Until(() => Player.Players.Count > 0 && Player.Players[0].isActiveAndEnabled);
-            Host.Program.Frames(Host.Program.SettleFrames);
-            return Player.Players.Single();
-        }
+        static Player SpawnPlayer() => EnterWorld(settle: true);
 
         static GameObject Ground(Vector3 top)
         {

@@ -10,21 +10,6 @@ namespace Game.Tests
     // HUD it shows, walking with a key held, and eating from the hot bar.
     public class PlayerTests
     {
-        // A new game with Anna, up to the first choice (the skip-tutorial window), which is taken.
-        internal static Player NewGameSkippingTheTutorial()
-        {
-            NewGameTests.HostNewGame();
-            Do("dclick Anna");
-            NewGameTests.Until(() => Object.FindObjectOfType<PlayerSelectionController>().HasSelectedPlayer());
-            Do("dclick AcceptButton");
-            // The choice is taken once the world is generated (SkipTutorialWindow ignores it before).
-            World world = Object.FindObjectOfType<World>();
-            NewGameTests.Until(() => world.Generated && Shown("SkipButton"));
-            Assert.Contains("[SkipButton]", Screen());
-            Do("dclick SkipButton");
-            return Player.Players.Single();
-        }
-
         // The number that the screen shows after the named icon (a stat bar's value follows its icon).
         static int ValueAfter(string screen, string icon)
         {
@@ -36,7 +21,7 @@ namespace Game.Tests
         public void HeldKeyWalksThePlayerOnTheGround()
         {
             using var home = new TempHome();
-            Player player = NewGameSkippingTheTutorial();
+            Player player = NewGameTests.EnterWorld(skipTutorial: true);
             Vector3 start = player.transform.position;
 
             Do("hold W");
@@ -54,7 +39,7 @@ namespace Game.Tests
         public void HudShowsTheStatsAfterTheChoiceAndEatingFromTheHotBarFeeds()
         {
             using var home = new TempHome();
-            Player player = NewGameSkippingTheTutorial();
+            Player player = NewGameTests.EnterWorld(skipTutorial: true);
             string screen = Screen();
             Assert.DoesNotContain("[SkipButton]", screen);
             int satiety = ValueAfter(screen, "Satiety");

@@ -83,13 +83,9 @@ namespace Game.Tests
         // A new game up to the player on the start tile with its UI, and the skip-tutorial window open.
         internal static Player NewGame()
         {
-            HostNewGame();
-            Do("dclick Anna");
-            Until(() => Object.FindObjectOfType<PlayerSelectionController>().HasSelectedPlayer());
-            Do("dclick AcceptButton");
-            Until(() => Object.FindObjectOfType<BrandNewUI.SkipTutorialWindow>() != null);
+            Player player = EnterWorld(() => Object.FindObjectOfType<BrandNewUI.SkipTutorialWindow>() != null);
             Program.Frames(120);
-            return Player.Players.Single();
+            return player;
         }
     }
 }

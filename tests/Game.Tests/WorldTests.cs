@@ -9,18 +9,10 @@ namespace Game.Tests
     // The world's own systems in a new game: the tiles' objects and their respawn, the night's cold.
     public class WorldTests
     {
-        // A new game up to the spawned player (Anna), with the tiles around it and their objects in place.
-        static Player EnterWorld()
-        {
-            HostNewGame();
-            Do("dclick Anna");
-            Until(() => Object.FindObjectOfType<PlayerSelectionController>().HasSelectedPlayer());
-            Do("dclick AcceptButton");
-            World world = Object.FindObjectOfType<World>();
-            Until(() => world.Generated && Player.Players.Count > 0 && Player.Players[0].isActiveAndEnabled);
-            Until(() => Object.FindObjectsOfType<WoodResource>().Length > 0);
-            return Player.Players.Single();
-        }
+        // A new game up to the spawned player (Anna), with the tiles around it and their objects in place; with
+        // skipTutorial, the tutorial skipped (the choice that a new game offers first).
+        static Player EnterWorld(bool skipTutorial = false) =>
+            NewGameTests.EnterWorld(() => Object.FindObjectsOfType<WoodResource>().Length > 0, skipTutorial);
 
         // Runs frames until the condition holds or the seconds (of real time: the server and the client talk over the
         // loopback) have passed.
@@ -34,15 +26,6 @@ namespace Game.Tests
             }
         }
 
-        // The same, with the tutorial skipped (the choice that a new game offers first).
-        static Player EnterWorldSkippingTheTutorial()
-        {
-            Player player = EnterWorld();
-            Until(() => Shown("SkipButton"));
-            Do("dclick SkipButton");
-            return player;
-        }
-
         static WoodResource TreeAt(Vector3 position) =>
             Object.FindObjectsOfType<WoodResource>().FirstOrDefault(t => (t.transform.position - position).sqrMagnitude < 1f);
 
@@ -53,7 +36,7 @@ namespace Game.Tests
         {
             using (new TempHome())
             {
-                Player player = EnterWorldSkippingTheTutorial();
+                Player player = EnterWorld(skipTutorial: true);
                 // The first tree of the start tile stands 6 m east of the start place (619, 622).
                 Vector3 place = new Vector3(625f, 0f, 622f);
                 WoodResource tree = TreeAt(place);
@@ -113,7 +96,7 @@ namespace Game.Tests
         {
             using (new TempHome())
             {
-                Player player = EnterWorldSkippingTheTutorial();
+                Player player = EnterWorld(skipTutorial: true);
                 var hub = Object.FindObjectOfType<HubDayCounter>();
 
                 // The hub (tile (15, 12), centred at (775, 625)): the power supply at (771, 635), the generator at (775, 635).
@@ -156,7 +139,7 @@ namespace Game.Tests
         {
             using (new TempHome())
             {
-                Player player = EnterWorldSkippingTheTutorial();
+                Player player = EnterWorld(skipTutorial: true);
                 Assert.Contains("[Map] M", Screen());
                 Do("key M");
                 string map = Screen();
@@ -180,7 +163,7 @@ namespace Game.Tests
         {
             using (new TempHome())
             {
-                Player player = EnterWorldSkippingTheTutorial();
+                Player player = EnterWorld(skipTutorial: true);
                 WeatherController weather = Object.FindObjectOfType<WeatherController>();
                 weather.Data.Chance = 1f;
                 typeof(BlizzardSpawner).GetField("probRegular", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
@@ -206,23 +189,6 @@ namespace Game.Tests
             }
         }
 
-        // The world as `look` prints it.
-        static string Look()
-        {
-            System.IO.TextWriter old = System.Console.Out;
-            var text = new System.IO.StringWriter();
-            System.Console.SetOut(text);
-            try
-            {
-                Do("look");
-            }
-            finally
-            {
-                System.Console.SetOut(old);
-            }
-            return text.ToString();
-        }
-
         // Tiles stream in and out as the player walks: the hub's tree (local (-18, -18) of the tile centred at
         // (775, 625)) is not in the world at the start, and `look` shows it once the player has walked two tiles east;
         // the start tile's trees are gone from it then.
@@ -231,15 +197,15 @@ namespace Game.Tests
         {
             using (new TempHome())
             {
-                Player player = EnterWorldSkippingTheTutorial();
-                string start = Look();
+                Player player = EnterWorld(skipTutorial: true);
+                string start = Look(settle: true);
                 Assert.Contains("Tree-1(Clone) at (625, 0, 622)", start);
                 Assert.DoesNotContain("Hub-1(Clone)", start);
                 Assert.Null(TreeAt(new Vector3(757f, 0f, 607f)));
 
                 WalkTo(player, 730f, 622f);
                 Until(() => TreeAt(new Vector3(757f, 0f, 607f)) != null);
-                string east = Look();
+                string east = Look(settle: true);
                 Assert.Contains("Hub-1(Clone) at (775, 0, 625)", east);
                 Assert.Contains("Tree-1(Clone) at (757, 0, 607)", east);
                 Assert.Null(TreeAt(new Vector3(625f, 0f, 622f)));
