@@ -325,13 +325,20 @@ namespace Host
             Set(screen, "m_DeleteButton", Button(t, "DeleteSaveButton", "BrandNewUI.CustomSelectable", "MainMenu:LoadGame:Delete"));
             Set(screen, "m_SaveLinePrefab", SaveLine());
             // The list scrolls: the lines go into the scroll view's content, which has a vertical scrollbar.
-            GameObject view = Obj("SaveList", t);
+            ScrollRect scroll = ScrollView(t, "SaveList", "SaveLineContainer");
+            Set(screen, "m_SaveLineContainer", scroll.content);
+            Set(screen, "m_ScrollToSelection", Add(scroll.gameObject, "BrandNewUI.ScrollToSelection"));
+        }
+
+        // A view that scrolls its content (named contentName) with a vertical scrollbar.
+        internal static ScrollRect ScrollView(Transform parent, string name, string contentName)
+        {
+            GameObject view = Obj(name, parent);
             var scroll = view.AddComponent<ScrollRect>();
-            scroll.content = Obj("SaveLineContainer", view.transform).GetComponent<RectTransform>();
+            scroll.content = Obj(contentName, view.transform).GetComponent<RectTransform>();
             scroll.verticalScrollbar = Obj("Scrollbar", view.transform).AddComponent<Scrollbar>();
             scroll.verticalScrollbar.targetGraphic = scroll.verticalScrollbar.gameObject.AddComponent<Image>();
-            Set(screen, "m_SaveLineContainer", scroll.content);
-            Set(screen, "m_ScrollToSelection", Add(view, "BrandNewUI.ScrollToSelection"));
+            return scroll;
         }
 
         // A line of the save list (a prefab): its texts show the save's name, visibility, version, days and progress.

@@ -79,13 +79,9 @@ namespace Host
         {
             Set(tab, "m_NoServersText", Label(t, "NoServers", "No servers", true));
             Set(tab, "m_ServerLinePrefab", ServerLine());
-            GameObject view = Obj("ServerList", t);
-            var scroll = view.AddComponent<ScrollRect>();
-            scroll.content = Obj("ServerLineContainer", view.transform).GetComponent<RectTransform>();
-            scroll.verticalScrollbar = Obj("Scrollbar", view.transform).AddComponent<Scrollbar>();
-            scroll.verticalScrollbar.targetGraphic = scroll.verticalScrollbar.gameObject.AddComponent<Image>();
+            ScrollRect scroll = MenuScenes.ScrollView(t, "ServerList", "ServerLineContainer");
             Set(tab, "m_ServerLineContainer", scroll.content);
-            Set(tab, "m_ScrollToSelection", Add(view, "BrandNewUI.ScrollToSelection"));
+            Set(tab, "m_ScrollToSelection", Add(scroll.gameObject, "BrandNewUI.ScrollToSelection"));
             if (tab.GetType().Name != "FindServer")
                 return;
             Set(tab, "m_EditSelectable", MenuScenes.TextInput(t, "EditSelectable", "MainMenu:StartGame:ServerName"));
@@ -160,11 +156,7 @@ namespace Host
             Set(message, "m_MessageText", Label(prefab.transform, "Message", "", true));
             FillTree(prefab);
             Set(window, "m_ChatMessageByPlayer", message);
-            GameObject view = Obj("Messages", go.transform);
-            var scroll = view.AddComponent<ScrollRect>();
-            scroll.content = Obj("MessagesRoot", view.transform).GetComponent<RectTransform>();
-            scroll.verticalScrollbar = Obj("Scrollbar", view.transform).AddComponent<Scrollbar>();
-            scroll.verticalScrollbar.targetGraphic = scroll.verticalScrollbar.gameObject.AddComponent<Image>();
+            ScrollRect scroll = MenuScenes.ScrollView(go.transform, "Messages", "MessagesRoot");
             Set(window, "m_Scroll", scroll);
             Set(window, "m_MessagesRoot", scroll.content);
             GameObject input = Obj("ChatInput", go.transform);
