@@ -31,6 +31,7 @@ namespace Host
             AddToGroup(storage, "Players", players.ToArray());
             WorldObjects.Register(storage);
             Items.Register(storage);
+            TamingObjects.Register(storage);
             Buildables.Register(storage, players);
             QuestObjects.Register(storage);
             Creatures.Register(storage, players);

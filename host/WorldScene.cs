@@ -129,6 +129,7 @@ namespace Host
             Set(Get(manager, "NetManager"), "m_PlayerSelectionController", picker.GetComponent<PlayerSelectionController>());
             PauseMenuObjects.Build(uiRoot.GetComponent<PlayerUIRoot>(), manager.GetComponent<NetManager>());
             QuestObjects.Build(uiRoot.GetComponent<PlayerUIRoot>());
+            TamingObjects.Build(uiRoot.GetComponent<PlayerUIRoot>());
             WorldWindows.MapButton(uiRoot.GetComponent<PlayerUIRoot>());
             InventoryWindows.Build(uiRoot.GetComponent<PlayerUIRoot>());
             BuildMenu.Build(uiRoot.GetComponent<PlayerUIRoot>());

@@ -1,0 +1,78 @@
+// Taming: the bait and the UI of a creature that took it. The raw meat (the start tile's and the crab's loot) is bait: its
+// Attractor shows it to the crab as food that tames (Domesticate, CanBeEaten), so a crab that comes within reach of it
+// eats it and is friendly for a while. The creature's panel (CreatureUI, under OtherUIRoot) then shows the tame button
+// (a single click tames, within 2 m), and the taming window (WindowType.RenameCreature) names the tamed creature. The
+// art is missing: the button's icons are blank sprites named for their state.
+using System.Collections.Generic;
+using System.Linq;
+using BrandNewUI;
+using NetObjects;
+using UnityEngine;
+using UnityEngine.UI;
+using static Host.SceneBuilder;
+
+namespace Host
+{
+    public static class TamingObjects
+    {
+        public const string Bait = "RawMeat";
+
+        public static void Register(PrefabStorage storage)
+        {
+            foreach (NetIdentity item in WorldPrefabs.Group(storage, "Items"))
+                if (item.name == Bait)
+                {
+                    var attractor = item.gameObject.AddComponent<Attractor>();
+                    attractor.Domesticate = true;
+                    attractor.CanBeEaten = true;
+                    Set(attractor, "Enemies", new List<AttractorEnemy>
+                    {
+                        new AttractorEnemy { ID = Creatures.Crab, Type = TargetType.EasyEnemy, VisionRadius = 4f, SmellRadius = 4f, TouchRadius = 2.5f },
+                    });
+                }
+        }
+
+        // The creature panel's tame button, under a selectable root of its own.
+        public static void Build(PlayerUIRoot uiRoot)
+        {
+            OtherUIRoot others = QuestObjects.Childs(uiRoot).OfType<OtherUIRoot>().First();
+            var panel = (CreatureUI)typeof(OtherUIRoot).GetField("m_CreatureUI", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(others);
+            GameObject root = panel.transform.Find("DomesticateButtonRoot").gameObject;
+            if (root.GetComponent<CustomSelectableRoot>() == null)
+                root.AddComponent<CustomSelectableRoot>();
+            Set(panel, "m_DomesticateButtonPrefab", TameButton());
+        }
+
+        static DomesticateButton TameButton()
+        {
+            GameObject go = PlayerHud.Prefab("DomesticateButton");
+            var selectable = go.AddComponent<CustomSelectable>();
+            Set(selectable, "m_DoubleClickToSubmit", false);
+            var button = go.AddComponent<DomesticateButton>();
+            var icon = Obj("MainIcon", go.transform).AddComponent<Image>();
+            Set(button, "m_MainIcon", icon);
+            foreach (string state in new[] { "Default", "Selected", "Disabled" })
+            {
+                Sprite sprite = BlankSprite();
+                sprite.name = state == "Default" ? "Tame" : "Tame" + state;
+                Set(button, "m_" + state + "Sprite", sprite);
+            }
+            icon.sprite = (Sprite)typeof(DomesticateButton).GetField("m_DisabledSprite", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(button);
+            FillTree(go);
+            return button;
+        }
+
+        // The taming window: the tamed creature's name (InputFieldSelectable starts the editing), friendly fire, OK.
+        public static MovementableSimpleWindow TamingWindow()
+        {
+            var window = Windows.Window<ObjectWindow>("TamingWindow");
+            var taming = window.gameObject.AddComponent<TamingWindow>();
+            // The name's field inside the selectable that starts its editing.
+            GameObject field = Obj("InputFieldSelectable", window.transform, "BrandNewUI.OutlineSelectable");
+            Set(taming, "m_InputFieldSelectable", Get(field, "BrandNewUI.OutlineSelectable"));
+            Set(taming, "m_InputField", Obj("InputField", field.transform).AddComponent<InputField>());
+            Set(taming, "m_OkButton", MenuScenes.Button(window.transform, "OkButton", "BrandNewUI.OutlineSelectable", "Simple:OK"));
+            return Windows.Finish(window);
+        }
+    }
+}
