@@ -2,7 +2,8 @@
 // Attractor shows it to the crab as food that tames (Domesticate, CanBeEaten), so a crab that comes within reach of it
 // eats it and is friendly for a while. The creature's panel (CreatureUI, under OtherUIRoot) then shows the tame button
 // (a single click tames, within 2 m), and the taming window (WindowType.RenameCreature) names the tamed creature. The
-// art is missing: the button's icons are blank sprites named for their state.
+// art is missing: the button's icons are blank sprites named for their state. The panel's mark of the player's target
+// lock (Mouse2) is here too.
 using System.Collections.Generic;
 using System.Linq;
 using BrandNewUI;
@@ -41,6 +42,18 @@ namespace Host
             if (root.GetComponent<CustomSelectableRoot>() == null)
                 root.AddComponent<CustomSelectableRoot>();
             Set(panel, "m_DomesticateButtonPrefab", TameButton());
+            // The mark over the creature that the player's target lock holds.
+            GameObject mark = PlayerHud.Prefab("LockOnIcon");
+            mark.AddComponent<Image>().sprite = Named("LockOn");
+            Set(panel, "m_LockOnPrefab", mark.AddComponent<LockOnIcon>());
+            FillTree(mark);
+        }
+
+        static Sprite Named(string name)
+        {
+            Sprite sprite = BlankSprite();
+            sprite.name = name;
+            return sprite;
         }
 
         static DomesticateButton TameButton()
@@ -52,11 +65,7 @@ namespace Host
             var icon = Obj("MainIcon", go.transform).AddComponent<Image>();
             Set(button, "m_MainIcon", icon);
             foreach (string state in new[] { "Default", "Selected", "Disabled" })
-            {
-                Sprite sprite = BlankSprite();
-                sprite.name = state == "Default" ? "Tame" : "Tame" + state;
-                Set(button, "m_" + state + "Sprite", sprite);
-            }
+                Set(button, "m_" + state + "Sprite", Named(state == "Default" ? "Tame" : "Tame" + state));
             icon.sprite = (Sprite)typeof(DomesticateButton).GetField("m_DisabledSprite", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(button);
             FillTree(go);
             return button;

@@ -103,6 +103,8 @@ namespace Host
             camera.tag = "MainCamera";
             camera.transform.SetParent(rig.transform, false);
             camera.transform.localPosition = new Vector3(0f, 20f, -20f);
+            // It looks down at the rig (the player) from above and behind, as the scene's camera is set.
+            camera.transform.localRotation = Quaternion.Euler(45f, 0f, 0f);
             // The camera's image effects, which the atmosphere tunes.
             camera.AddComponent<Colorful.FastVignette>();
             camera.AddComponent<Colorful.FastVignette>().Color = new Color(0.49f, 0f, 0.86f);

@@ -22,7 +22,7 @@ namespace Game.Tests
 
         // Walks to the start tile's item of that id (sideways, then up the screen) and picks it up with Space; the number
         // key of its slot in the bag (none when it went elsewhere).
-        static int PickUp(Player player, string id)
+        internal static int PickUp(Player player, string id)
         {
             Vector3 item = UnityEngine.Object.FindObjectsOfType<ItemModel>().Single(m => m.id == id).transform.position;
             if (item.x < player.transform.position.x)
