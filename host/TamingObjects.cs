@@ -6,6 +6,7 @@
 // lock (Mouse2) is here too.
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using BrandNewUI;
 using NetObjects;
 using UnityEngine;
@@ -26,6 +27,7 @@ namespace Host
                     var attractor = item.gameObject.AddComponent<Attractor>();
                     attractor.Domesticate = true;
                     attractor.CanBeEaten = true;
+                    // The crab notices it within 4 m (and comes for it as it comes for its prey).
                     Set(attractor, "Enemies", new List<AttractorEnemy>
                     {
                         new AttractorEnemy { ID = Creatures.Crab, Type = TargetType.EasyEnemy, VisionRadius = 4f, SmellRadius = 4f, TouchRadius = 2.5f },
@@ -33,11 +35,11 @@ namespace Host
                 }
         }
 
-        // The creature panel's tame button, under a selectable root of its own.
+        // The creature panel's tame button, under a selectable root of its own, and its lock mark.
         public static void Build(PlayerUIRoot uiRoot)
         {
             OtherUIRoot others = QuestObjects.Childs(uiRoot).OfType<OtherUIRoot>().First();
-            var panel = (CreatureUI)typeof(OtherUIRoot).GetField("m_CreatureUI", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(others);
+            var panel = (CreatureUI)typeof(OtherUIRoot).GetField("m_CreatureUI", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(others);
             GameObject root = panel.transform.Find("DomesticateButtonRoot").gameObject;
             if (root.GetComponent<CustomSelectableRoot>() == null)
                 root.AddComponent<CustomSelectableRoot>();
@@ -62,11 +64,14 @@ namespace Host
             var selectable = go.AddComponent<CustomSelectable>();
             Set(selectable, "m_DoubleClickToSubmit", false);
             var button = go.AddComponent<DomesticateButton>();
+            // Its icon: disabled until the player stands within reach.
+            Sprite disabled = Named("TameDisabled");
             var icon = Obj("MainIcon", go.transform).AddComponent<Image>();
+            icon.sprite = disabled;
             Set(button, "m_MainIcon", icon);
-            foreach (string state in new[] { "Default", "Selected", "Disabled" })
-                Set(button, "m_" + state + "Sprite", Named(state == "Default" ? "Tame" : "Tame" + state));
-            icon.sprite = (Sprite)typeof(DomesticateButton).GetField("m_DisabledSprite", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(button);
+            Set(button, "m_DefaultSprite", Named("Tame"));
+            Set(button, "m_SelectedSprite", Named("TameSelected"));
+            Set(button, "m_DisabledSprite", disabled);
             FillTree(go);
             return button;
         }
