@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using NetObjects;
+using Transport;
 using UnityEngine;
 
 namespace SideQuest1
@@ -31,20 +32,32 @@ namespace SideQuest1
 			projectile.Throw(velocity);
 		}
 
+		// The hit names the projectile (ObjModelGetHitCmd.ItemId): a collapse falls only to a missile
+		// (CollapseGetHitHandler), an object model takes the damage.
 		private void OnTargetHitted(ProjectileHitInfo hit, LocalProjectile projectile)
 		{
 			IEnumerable<GameObject> reached = projectile.HitType == ProjectileHitType.AreaOfEffect
 				? Physics.OverlapSphere(hit.HitPoint, projectile.AreaRadius).Select(c => c.gameObject)
 				: new[] { hit.HitReciever };
 
-			IEnumerable<IObjectModel> targets = reached
+			IEnumerable<NetIdentity> targets = reached
 				.Where(o => o != null && projectile.TargetTags.Contains(o.tag))
-				.Select(o => o.GetComponentInParent<IObjectModel>())
-				.Where(m => m != null && !m.Dead)
+				.Select(o => o.GetComponentInParent<NetIdentity>())
+				.Where(t => t != null && !(t.GetComponent<IObjectModel>()?.Dead ?? false))
 				.Distinct();
 
-			foreach (IObjectModel target in targets)
-				target.CmdGetHit(GetComponent<NetIdentity>().UID, hit.HitPoint, m_Damage, false);
+			NetIdentity identity = GetComponent<NetIdentity>();
+			foreach (NetIdentity target in targets)
+				identity.SendCommand(new ObjModelGetHitCmd
+				{
+					Receiver = (uint)target.UID,
+					Point = hit.HitPoint,
+					Damage = m_Damage,
+					Attacker = identity.UID,
+					ApplyEffects = true,
+					InitiateOwnEffect = true,
+					ItemId = projectile.PrefabId
+				});
 		}
 	}
 }

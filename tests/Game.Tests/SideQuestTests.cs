@@ -67,7 +67,7 @@ namespace Game.Tests
         }
 
         // The player goes to the tile and uses its terminal (1.5 m south of it), which turns to the state after its use.
-        static void Use<T>(Player player, string tileId, TerminalState after = TerminalState.NonActive) where T : Component
+        internal static void Use<T>(Player player, string tileId, TerminalState after = TerminalState.NonActive) where T : Component
         {
             Vector3 centre = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId(tileId));
             player.transform.position = centre;
