@@ -124,16 +124,16 @@ namespace Host
         static NetIdentity SideQuest3()
         {
             TileTemplate tile = Tile("SideQuest-3");
-            Note(tile, "FirstNote", new Vector3(-2f, 0f, 4f), "S3FirstNoteRead");
-            Note(tile, "LastNote", new Vector3(2f, 0f, 4f), "S3LastNoteRead");
-            return Finish(tile);
+            Note(tile, "S3FirstNote", new Vector3(-2f, 0f, 4f), "S3FirstNoteRead");
+            Note(tile, "S3LastNote", new Vector3(2f, 0f, 4f), "S3LastNoteRead");
+            return WithoutScotty(Finish(tile));
         }
 
         static void Note(TileTemplate tile, string name, Vector3 at, string questEvent)
         {
             var note = Terminal<SideQuest3.Notes>(tile, name, at, TerminalState.Active);
-            Set(note, "m_Popup", "Terminal:S3" + name);
-            Set(note, "m_MessageID", "Note:S3" + name);
+            Set(note, "m_Popup", "Terminal:" + name);
+            Set(note, "m_MessageID", "Note:" + name);
             Set(note, "m_Event", questEvent);
         }
 
@@ -157,7 +157,21 @@ namespace Host
             Set(generator, "m_Door", Terminal<Door>(tile, "GeneratorDoor", new Vector3(3f, 0f, 8f), TerminalState.NonActive));
             var artefact = Terminal<TerminalCustomQuestEvent>(tile, "Artefact", new Vector3(3f, 0f, 12f), TerminalState.Active);
             Set(artefact, "m_Event", "S5ArtefactFound");
-            return Finish(tile);
+            return WithoutScotty(Finish(tile));
+        }
+
+        // Their quest-event terminals activate no Scotty (the hub's item taker): the field that the fill gave them stays
+        // empty.
+        static NetIdentity WithoutScotty(NetIdentity tile)
+        {
+            foreach (TerminalCustomQuestEvent terminal in tile.GetComponentsInChildren<TerminalCustomQuestEvent>(true))
+            {
+                var taker = (Component)typeof(TerminalCustomQuestEvent).GetField("m_ScottyItemTaker",
+                    System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(terminal);
+                Object.DestroyImmediate(taker.gameObject);
+                Set(terminal, "m_ScottyItemTaker", null);
+            }
+            return tile;
         }
 
         // A door's panel beside its door; used while Active, it opens the door.
