@@ -15,7 +15,7 @@ namespace Host
         public static void Register(PrefabStorage storage)
         {
             WorldPrefabs.AddToGroup(storage, "Tiles", SideQuest4(), SideQuest7(), SideQuest10(), SideQuest11(), MilitaryTown());
-            WorldPrefabs.AddToGroup(storage, "Tiles", SideQuest1(), SideQuest3(), SideQuest5(), SideQuest6());
+            RegisterMore(storage);
             WorldPrefabs.AddToGroup(storage, "Items", WorldPrefabs.Item("PhotoMemory", ItemType.Quest));
         }
 

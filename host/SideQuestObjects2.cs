@@ -11,6 +11,16 @@ namespace Host
 {
     public static partial class SideQuestObjects
     {
+        // These tiles, and the range's target that its conveyor brings.
+        static void RegisterMore(PrefabStorage storage)
+        {
+            WorldPrefabs.AddToGroup(storage, "Tiles", SideQuest1(), SideQuest3(), SideQuest5(), SideQuest6());
+            WorldPrefabs.AddToGroup(storage, "Buildables", Target());
+            // The torch that sets the madness house's junk pile on fire.
+            WorldPrefabs.AddToGroup(storage, "Items", Items.Item("Torch", ItemType.Weapon, 1, new[] { ItemTag.Incendiary }));
+            Items.SetFakeObject(storage, "Torch", Items.Fake("Torch"));
+        }
+
         // The shooting range (S1Prisoners): its generator powers the range's terminals; the turret, raised at its
         // terminal, fires at the collapse in the corridor (a missile once the weapon's terminal chose missiles); the
         // collapse falls, its fall cuts the generator, and the way to the prisoners' cell is free.
@@ -25,7 +35,8 @@ namespace Host
             Set(changer, "m_Rocketmode", new[] { "Dialog:S1Prisoners:Missiles" });
             Set(changer, "m_Machingunmode", new[] { "Dialog:S1Prisoners:Machinegun" });
             var conveyor = Terminal<SideQuest1.TargetConveyor>(tile, "TargetConveyor", new Vector3(6f, 0f, 4f), TerminalState.NonActive);
-            Obj("TargetPosition", conveyor.transform).transform.localPosition = new Vector3(0f, 0f, 6f);
+            // It brings its targets out before the turret, on the ground.
+            Set(conveyor, "m_TargetPosition", Point(conveyor.transform, "TargetPosition", new Vector3(0f, -1f, 8f)));
             // The prisoners call from their cell until the generator fails.
             var speaker = Terminal<SideQuest1.PrisonersSpeaker>(tile, "PrisonersSpeaker", new Vector3(0f, 0f, 20f), TerminalState.Active);
             Set(speaker, "dmz", new[] { "Dialog:S1Prisoners:Msg1", "Dialog:S1Prisoners:Msg2" });
@@ -89,6 +100,34 @@ namespace Host
                 Projectile("Missile"),
             });
             return turret;
+        }
+
+        // The range's target: a building of one level that the turret aims at (tagged Enemy) and shoots down; dead, it
+        // plays its Destroy and fades.
+        static NetIdentity Target()
+        {
+            GameObject go = EngineLoop.NewPrefab("Target");
+            go.tag = "Enemy";
+            go.AddComponent<NetIdentity>();
+            go.AddComponent<NetTransformBehaviour>();
+            go.AddComponent<Sound>();
+            var body = go.AddComponent<CapsuleCollider>();
+            body.radius = 0.5f;
+            body.height = 2f;
+            body.center = new Vector3(0f, 1f, 0f);
+            var target = go.AddComponent<SideQuest1.Target>();
+            target.id = "Target";
+            Set(target, "stats", WorldPrefabs.Stats(new Dictionary<StatType, float> { { StatType.Health, 20f }, { StatType.HealthMax, 20f } }));
+            Set(target, "m_Costs", new[] { Buildables.Cost(0, 0) });
+            var falls = new RuntimeAnimatorController { name = "Target", defaultState = "Idle" };
+            Animators.State(falls, "Idle", 1f);
+            Animators.State(falls, "Destroy", 1f, "Destroy");
+            var level = new GameObject("Level1", typeof(Animator), typeof(MeshRenderer));
+            level.transform.SetParent(go.transform, false);
+            level.GetComponent<Animator>().runtimeAnimatorController = falls;
+            Set(target, "m_Levels", new[] { level.GetComponent<Animator>() });
+            FillTree(go);
+            return go.GetComponent<NetIdentity>();
         }
 
         static Transform Point(Transform parent, string name, Vector3 at)
@@ -187,6 +226,7 @@ namespace Host
         static NetIdentity SideQuest6()
         {
             TileTemplate tile = Tile("SideQuest-6");
+            tile.objects = new List<ObjectTemplate> { new ObjectTemplate { id = "Torch", localPosition = new Vector3(-3f, 0f, 10f), localEulerAngles = Vector3.zero } };
             // The lever and the junk pile start in the first of their states (PowerOff, Unbroken).
             var lever = WorldObjects.AddTerminal<SideQuest6.Lever>(tile, "Lever", new Vector3(0f, 0f, 4f));
             lever.gameObject.AddComponent<Animator>();
