@@ -40,6 +40,12 @@ namespace Host
             // The prisoners call from their cell until the generator fails.
             var speaker = Terminal<SideQuest1.PrisonersSpeaker>(tile, "PrisonersSpeaker", new Vector3(0f, 0f, 20f), TerminalState.Active);
             Set(speaker, "dmz", new[] { "Dialog:S1Prisoners:Msg1", "Dialog:S1Prisoners:Msg2" });
+            // Heard as subtitles by the player in the corridor and the cell.
+            var corridor = new GameObject("SubtitlesArea", typeof(BoxCollider), typeof(SubtitlesArea));
+            corridor.transform.SetParent(speaker.transform, false);
+            corridor.GetComponent<BoxCollider>().isTrigger = true;
+            corridor.GetComponent<BoxCollider>().size = new Vector3(10f, 4f, 16f);
+            Set(speaker, "SubtitlesArea", corridor.GetComponent<SubtitlesArea>());
             Set(generator, "m_Terminals", new global::Terminal[]
             {
                 Terminal<SideQuest1.TurretControllerTerminal>(tile, "TurretController", new Vector3(-3f, 0f, 4f), TerminalState.NonActive),
