@@ -112,7 +112,8 @@ namespace Host
             var detection = new GameObject("Detection", typeof(SphereCollider), typeof(PlayerDetection)) { layer = LayerMask.NameToLayer("Ignore Raycast") };
             detection.GetComponent<SphereCollider>().isTrigger = true;
             detection.transform.SetParent(go.transform, false);
-            var subIdentities = go.AddComponent<NetSubIdentityManager>();
+            // The player's own manager, which moves its records (the inventory's) to the player's tile as it walks.
+            var subIdentities = (NetSubIdentityManager)Add(go, "NetObjects.PlayerSubIdentityManager");
             Items.Character(go);
 
             var inventory = new GameObject("Inventory", typeof(NetIdentity));

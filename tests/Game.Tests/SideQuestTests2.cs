@@ -28,7 +28,7 @@ namespace Game.Tests
 
                 // The door's generator wants a generator: the one lying on the tile, picked up, opens the door.
                 SideQuestTests.Use<SideQuest5.DoorGenerator>(player, "SideQuest-5", TerminalState.Active);
-                UseAt(player, Object.FindObjectsOfType<ItemModel>().Single(i => i.id == "GeneratorMainQuest"));
+                UseAt(player, Object.FindObjectsOfType<ItemModel>().Single(i => i.id == "GeneratorMainQuest"), 1f);
                 Assert.True(quests.CheckQuestItem("Generator"));
                 // A terminal takes no use for 2 s after the last.
                 Program.Frames(120);
@@ -43,6 +43,12 @@ namespace Game.Tests
                 Until(() => Object.FindObjectOfType<SideQuest6.Lever>() != null);
                 UseAt(player, Object.FindObjectOfType<SideQuest6.Lever>());
                 Assert.True(quests.IsTaskCompleted("S6Madness", "S6RestoreThePower"));
+                // The torch lying there, picked up into the hand, sets the junk pile on fire; it blows the way open.
+                UseAt(player, Object.FindObjectsOfType<ItemModel>().Single(i => i.id == "Torch"), 1f);
+                Assert.Equal("Torch", player.equipment.EquippedWeapon?.id);
+                UseAt(player, Object.FindObjectOfType<SideQuest6.MadnessExplosiveJunkpile>());
+                Program.Frames(60 * 4);
+                Assert.True(quests.IsQuestCompleted("S6Madness"));
 
                 // The range: its generator powers the turret's terminals; with missiles chosen the raised turret
                 // breaks the collapse, whose fall cuts the generator; the prisoners' cell is free.
@@ -62,11 +68,11 @@ namespace Game.Tests
             }
         }
 
-        // The player stands 1.5 m south of the thing and uses it.
-        static void UseAt(Player player, Component usable)
+        // The player stands south of the thing (1.5 m by default) and uses it.
+        static void UseAt(Player player, Component usable, float away = 1.5f)
         {
             Vector3 at = usable.transform.position;
-            player.transform.position = new Vector3(at.x, 0f, at.z - 1.5f);
+            player.transform.position = new Vector3(at.x, 0f, at.z - away);
             Program.Frames(10);
             Do("key Space");
         }
