@@ -36,6 +36,7 @@ namespace Host
             (WindowType.FinalTeleportWindow, EndingObjects.FinalTeleport),
             (WindowType.Lowralralia, SideQuestObjects.CameraWindow),
             (WindowType.RenameCreature, TamingObjects.TamingWindow),
+            (WindowType.Note, SideQuestObjects.NoteWindow),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.
