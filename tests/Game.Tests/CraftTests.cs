@@ -19,10 +19,6 @@ namespace Game.Tests
         {
             Player player = QuestTests.NewGame();
             Do("dclick SkipButton");
-            // Skipping teaches Build (NewTutorial.OnTutorialSkipped), but the map's views throw on the tiles it opens
-            // first, so the skill is given here as the skip would.
-            if (!player.Skills.Learned("Build"))
-                player.Skills.AuthAddSkill("Build");
             Until(() => Object.FindObjectsOfType<Vault>().Length == 2 && player.Skills.Learned("Build"));
             return player;
         }
