@@ -24,13 +24,14 @@ namespace Host
         };
 
         // Items by id and type: the burners' fuel and the campfire kit, the recipe's resources and tool, the meat that
-        // roasts, the garden's seed (a quest item, given by the box beside the garden) and vegetable, and the locked
-        // vault's key (in the open vault).
+        // roasts, the garden's seed (a quest item, given by the box beside the garden) and vegetable, the locked
+        // vault's key (in the open vault), and the iron that the furnace smelts into steel.
         static readonly (string Id, ItemType Type, int Max)[] s_Items =
         {
             ("Wood", ItemType.Resource, 20), ("Stone", ItemType.Resource, 20), ("Campfire", ItemType.Buildable, 1),
             ("StoneAxe", ItemType.Tool, 1), ("RawMeat", ItemType.Ingridient, 5), ("Meat", ItemType.Consumable, 5),
             ("SeedCarrot", ItemType.Quest, 1), ("Carrot", ItemType.Consumable, 10), ("VaultKey", ItemType.Tool, 1),
+            ("Iron", ItemType.Resource, 20), ("Steel", ItemType.Resource, 20),
         };
 
         public const string Vegetable = "Carrot";

@@ -47,11 +47,11 @@ namespace Game.Tests
         }
 
         // Places a building from the build menu (B).
-        static Building BuildFromMenu(Player player, string id, float x)
+        static T BuildFromMenu<T>(Player player, string id, float x) where T : Component
         {
             Do("key B");
             Do("dclick " + id);
-            return Place<Building>(player, id, x);
+            return Place<T>(player, id, x);
         }
 
         [Fact]
@@ -63,9 +63,9 @@ namespace Game.Tests
             player.Inventory.AuthAdd(new Item("Wood", 10));
             player.Inventory.AuthAdd(new Item("Stone", 5));
 
-            Building workshop = BuildFromMenu(player, "Workshop", 1.5f);
+            Building workshop = BuildFromMenu<Building>(player, "Workshop", 1.5f);
             Assert.Equal(7, player.Inventory.GetTotalItemCount("Wood"));
-            Building chest = BuildFromMenu(player, "Chest", -1f);
+            Building chest = BuildFromMenu<Building>(player, "Chest", -1f);
             Assert.Equal(5, player.Inventory.GetTotalItemCount("Wood"));
 
             Assert.True(chest.GetComponent<BuildingUsable>().Use(player));
@@ -93,7 +93,7 @@ namespace Game.Tests
 
             // The shelter's window puts the player to sleep in it.
             player.Inventory.AuthAdd(new Item("Wood", 4));
-            Building shelter = BuildFromMenu(player, "Shelter", 1.5f);
+            Building shelter = BuildFromMenu<Building>(player, "Shelter", 1.5f);
             Assert.True(shelter.GetComponent<BuildingUsable>().Use(player));
             Wait(() => Shown("ShelterWindow(Clone)"));
             Do("dclick SleepButton");
@@ -115,7 +115,7 @@ namespace Game.Tests
             Player player = NewGameAsAnna();
             player.Inventory.AuthAdd(new Item("Wood", 6));
             player.Inventory.AuthAdd(new Item("Stone", 3));
-            Building workshop = BuildFromMenu(player, "Workshop", 1.5f);
+            Building workshop = BuildFromMenu<Building>(player, "Workshop", 1.5f);
 
             // Using the workshop opens its window with the recipes of its level; a double click on one crafts it.
             Assert.True(workshop.GetComponent<BuildingUsable>().Use(player));
@@ -127,32 +127,48 @@ namespace Game.Tests
             Assert.Equal(1, player.Inventory.GetTotalItemCount("Stone"));
         }
 
+        // Uses the fire with wood from the bag until it burns (each try takes a wood and raises the chance).
+        static void Light(Player player, Burner fire)
+        {
+            Reach<Burner>(player, b => b == fire);
+            for (int i = 0; i < 6 && !fire.IsBurning; i++)
+            {
+                fire.GetComponent<BurnerUsableCmd>().Use(player);
+                Program.Frames(Program.SettleFrames);
+            }
+            Assert.True(fire.IsBurning);
+        }
+
         [Fact]
-        public void LightsACampfirePlacedFromItsItemAndRoastsMeat()
+        public void LightsACampfirePlacedFromItsItemAndRoastsMeatThenSmeltsIronInTheFurnace()
         {
             using var home = new TempHome();
             Player player = NewGameAsAnna();
             player.Inventory.AuthAdd(new Item("Campfire", 1));
-            player.Inventory.AuthAdd(new Item("Wood", 12));
+            player.Inventory.AuthAdd(new Item("Wood", 20));
             player.Inventory.AuthAdd(new Item("RawMeat", 1));
+            player.Inventory.AuthAdd(new Item("Iron", 1));
             // The campfire kit used from the hot bar shows the campfire's ghost.
             player.Buildings.AuthBuildWithItem(player.Inventory.GetItem(player.Inventory.FindSlot(i => i != null && i.id == "Campfire")));
             Burner fire = Place<Burner>(player, "CampfireActive", 1.5f);
             Wait(() => player.Inventory.GetTotalItemCount("Campfire") == 0);
-            Reach<Burner>(player);
+            Burner furnace = BuildFromMenu<Burner>(player, "Furnace", -1.5f);
+            Light(player, fire);
             var usable = fire.GetComponent<BurnerUsableCmd>();
-            for (int i = 0; i < 6 && !fire.IsBurning; i++)
-            {
-                usable.Use(player);
-                Program.Frames(Program.SettleFrames);
-            }
-            Assert.True(fire.IsBurning);
 
             // The meat dragged from its slot onto the fire.
             player.Inventory.AuthRemove("RawMeat");
             Assert.True(usable.UseWithItem(player, new Item("RawMeat", 1)));
             Wait(() => fire.IsRoasting);
             Wait(() => Object.FindObjectsOfType<ItemModel>().Any(m => m.id == "Meat"));
+
+            // Iron smelts only in a furnace: the campfire takes none; the furnace, lit likewise, makes it steel.
+            Assert.False(usable.UseWithItem(player, new Item("Iron", 1)));
+            Light(player, furnace);
+            player.Inventory.AuthRemove("Iron");
+            Assert.True(furnace.GetComponent<BurnerUsableCmd>().UseWithItem(player, new Item("Iron", 1)));
+            Wait(() => furnace.IsRoasting);
+            Wait(() => Object.FindObjectsOfType<ItemModel>().Any(m => m.id == "Steel"));
         }
 
         [Fact]
