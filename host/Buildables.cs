@@ -67,10 +67,11 @@ namespace Host
             start.objects ??= new List<ObjectTemplate>();
             foreach (var (id, x, z) in new[] { ("Garden", -6f, 8f), ("SeedBox", -4f, 6f), ("Vault", 4f, 4f), ("LockedVault", 8f, 4f), ("Bag", 0f, 6f) })
                 start.objects.Add(new ObjectTemplate { id = id, localPosition = new Vector3(x, 0f, z), localEulerAngles = Vector3.zero });
+            CraftPlaces.Register(storage);
         }
 
         // A networked object of the world: its identity and its placement.
-        static GameObject NetObject(string prefabId)
+        internal static GameObject NetObject(string prefabId)
         {
             GameObject go = EngineLoop.NewPrefab(prefabId);
             go.AddComponent<NetIdentity>();
@@ -199,7 +200,7 @@ namespace Host
             return go.GetComponent<NetIdentity>();
         }
 
-        static GameObject SubIdentity(Transform parent, string name, List<NetSubIdentityId> subIds)
+        internal static GameObject SubIdentity(Transform parent, string name, List<NetSubIdentityId> subIds)
         {
             var go = new GameObject(name, typeof(NetIdentity));
             go.transform.SetParent(parent, false);
@@ -235,11 +236,7 @@ namespace Host
         static NetIdentity Bag()
         {
             GameObject go = NetObject("Bag");
-            // On the usable layer, as tall as the terminals' sight line from the player's eyes reaches it.
-            go.layer = LayerMask.NameToLayer("Usable");
-            var box = go.AddComponent<BoxCollider>();
-            box.size = new Vector3(1f, 2f, 1f);
-            box.center = new Vector3(0f, 1f, 0f);
+            UsableBox(go);
             go.AddComponent<Rigidbody>();
             go.AddComponent<Animator>();
             var bag = go.AddComponent<Bag>();
@@ -247,10 +244,22 @@ namespace Host
             Set(bag, "stats", WorldPrefabs.Stats(new Dictionary<StatType, float> { { StatType.Health, 100f }, { StatType.HealthMax, 100f } }));
             Set(bag, "m_dropList", new List<string> { "RawMeat", "Wood" });
             var terminal = go.AddComponent<BagTerminal>();
-            Set(terminal, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
+            SeesUsables(terminal);
             Set(terminal, "m_State", TerminalState.Active);
             FillTree(go);
             return go.GetComponent<NetIdentity>();
         }
+
+        // On the usable layer, as tall as the terminals' sight line from the player's eyes reaches it.
+        internal static void UsableBox(GameObject go)
+        {
+            go.layer = LayerMask.NameToLayer("Usable");
+            var box = go.AddComponent<BoxCollider>();
+            box.size = new Vector3(1f, 2f, 1f);
+            box.center = new Vector3(0f, 1f, 0f);
+        }
+
+        // A terminal whose sight line from the player's eyes meets the usable layer.
+        internal static void SeesUsables(Component terminal) => Set(terminal, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
     }
 }

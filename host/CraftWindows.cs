@@ -23,7 +23,7 @@ namespace Host
 
         // A branch of the shelter's skill tree: a button per skill, each with an image per level it can reach (for each
         // number of levels a skill can have, 1 to 4: its levels and the unlearned one).
-        static SkillBranchUI SkillBranch()
+        internal static SkillBranchUI SkillBranch()
         {
             GameObject go = EngineLoop.NewPrefab("SkillBranch");
             go.AddComponent<RectTransform>();

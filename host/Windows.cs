@@ -23,6 +23,7 @@ namespace Host
             (WindowType.Vault, CraftWindows.Vault),
             (WindowType.AutoKitchen, CraftWindows.Kitchen),
             (WindowType.Workbench, CraftWindows.Workbench),
+            (WindowType.TrainingTerminal, CraftPlaces.TrainingWindow),
             (WindowType.Map, WorldWindows.MapWindow),
             (WindowType.TransitSystem, WorldWindows.TransitWindow),
             (WindowType.BunkerActivator, WorldWindows.BunkerActivatorWindow),

@@ -14,12 +14,15 @@ namespace Game.Tests
     // where the garden, the vaults and the bag stand, and the build menu offers the buildings of the "Buildables" group.
     public class CraftTests
     {
-        // A new game as Anna who skips the tutorial and can build, with the start tile's objects in place.
-        static Player NewGameAsAnna()
+        // A new game as Anna who skips the tutorial and can build, with the start tile's objects in place and the items
+        // (id, count) given in her bag (what she gathered or found).
+        static Player NewGameAsAnna(params (string Id, int Count)[] carried)
         {
             Player player = QuestTests.NewGame();
             Do("dclick SkipButton");
             Until(() => Object.FindObjectsOfType<Vault>().Length == 2 && player.Skills.Learned("Build"));
+            foreach (var (id, count) in carried)
+                player.Inventory.AuthAdd(new Item(id, count));
             return player;
         }
 
@@ -58,10 +61,7 @@ namespace Game.Tests
         public void BuildsAWorkshopAndAChestThenLocksRenamesUpgradesAndPacksUp()
         {
             using var home = new TempHome();
-            Player player = NewGameAsAnna();
-            // What the player gathered from the trees and stones.
-            player.Inventory.AuthAdd(new Item("Wood", 10));
-            player.Inventory.AuthAdd(new Item("Stone", 5));
+            Player player = NewGameAsAnna(("Wood", 10), ("Stone", 5));
 
             Building workshop = BuildFromMenu<Building>(player, "Workshop", 1.5f);
             Assert.Equal(7, player.Inventory.GetTotalItemCount("Wood"));
@@ -112,9 +112,7 @@ namespace Game.Tests
         public void CraftsAStoneAxeAtTheWorkshop()
         {
             using var home = new TempHome();
-            Player player = NewGameAsAnna();
-            player.Inventory.AuthAdd(new Item("Wood", 6));
-            player.Inventory.AuthAdd(new Item("Stone", 3));
+            Player player = NewGameAsAnna(("Wood", 6), ("Stone", 3));
             Building workshop = BuildFromMenu<Building>(player, "Workshop", 1.5f);
 
             // Using the workshop opens its window with the recipes of its level; a double click on one crafts it.
@@ -143,11 +141,7 @@ namespace Game.Tests
         public void LightsACampfirePlacedFromItsItemAndRoastsMeatThenSmeltsIronInTheFurnace()
         {
             using var home = new TempHome();
-            Player player = NewGameAsAnna();
-            player.Inventory.AuthAdd(new Item("Campfire", 1));
-            player.Inventory.AuthAdd(new Item("Wood", 20));
-            player.Inventory.AuthAdd(new Item("RawMeat", 1));
-            player.Inventory.AuthAdd(new Item("Iron", 1));
+            Player player = NewGameAsAnna(("Campfire", 1), ("Wood", 20), ("RawMeat", 1), ("Iron", 1));
             // The campfire kit used from the hot bar shows the campfire's ghost.
             player.Buildings.AuthBuildWithItem(player.Inventory.GetItem(player.Inventory.FindSlot(i => i != null && i.id == "Campfire")));
             Burner fire = Place<Burner>(player, "CampfireActive", 1.5f);
@@ -228,6 +222,44 @@ namespace Game.Tests
             int items = Object.FindObjectsOfType<ItemModel>().Count(m => m.id == "RawMeat" || m.id == "Wood");
             Assert.True(bag.Use(player));
             Wait(() => Object.FindObjectsOfType<ItemModel>().Count(m => m.id == "RawMeat" || m.id == "Wood") > items);
+
+            // The snow pile east of the start, searched with Space (the vault's window closed), breaks and throws out what
+            // it held.
+            Do("key Escape");
+            SnowPileTerminal pile = Reach<SnowPileTerminal>(player);
+            Func<int> loot = () => Object.FindObjectsOfType<ItemModel>().Count(m => (m.transform.position - pile.transform.position).magnitude < 3f);
+            int before = loot();
+            Program.Frames(Program.SettleFrames);
+            Do("key Space");
+            Wait(() => player.States.CurrentState == PlayerStateController.StateCode.Tinkering);
+            Wait(() => pile.State == TerminalState.Error);
+            Wait(() => loot() > before);
+        }
+
+        // The hub's workbench (once the player has a workshop) and training terminal (once a shelter), used with Space,
+        // open the workshop's recipes and the shelter's skills there.
+        [Fact]
+        public void TheHubsWorkbenchAndTrainingTerminalOpenTheirWindows()
+        {
+            using var home = new TempHome();
+            Player player = NewGameAsAnna(("Wood", 7), ("Stone", 1));
+            BuildFromMenu<Building>(player, "Workshop", 1.5f);
+            BuildFromMenu<Building>(player, "Shelter", -1.5f);
+
+            // The hub, three tiles east (centred at (775, 625)): the workbench at (779, 619), the terminal at (783, 619).
+            player.transform.position = new Vector3(779f, 0f, 617.8f);
+            Wait(() => Object.FindObjectOfType<Hub.Workbench>() != null);
+            Program.Frames(Program.SettleFrames);
+            Do("key Space");
+            Wait(() => Shown("WorkbenchWindow(Clone)"));
+            Assert.Contains("[WorkshopRecieptIcon(Clone)] (StoneAxe)", Screen());
+            Do("key Escape");
+            Wait(() => !Shown("WorkbenchWindow(Clone)"));
+
+            player.transform.position = new Vector3(783f, 0f, 617.8f);
+            Program.Frames(Program.SettleFrames);
+            Do("key Space");
+            Wait(() => Shown("TrainingTerminalWindow(Clone)"));
         }
     }
 }
