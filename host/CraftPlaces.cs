@@ -19,9 +19,17 @@ namespace Host
             start.objects.Add(new ObjectTemplate { id = "SnowPile", localPosition = new Vector3(8f, 0f, -8f), localEulerAngles = Vector3.zero });
 
             TileTemplate hub = Tile(storage, "Hub-1");
-            Buildables.SeesUsables(WorldObjects.AddTerminal<Workbench>(hub, "Workbench", new Vector3(4f, 0f, -6f)));
-            Buildables.SeesUsables(WorldObjects.AddTerminal<TrainingTerminal>(hub, "TrainingTerminal", new Vector3(8f, 0f, -6f)));
+            HubTerminal<Workbench>(hub, "Workbench", new Vector3(4f, 0f, -6f), "Interface:Workbench");
+            HubTerminal<TrainingTerminal>(hub, "TrainingTerminal", new Vector3(8f, 0f, -6f), "Interface:TrainingTerminal");
             FillTree(hub.gameObject);
+        }
+
+        // A terminal of the hub whose name shows over it.
+        static void HubTerminal<T>(TileTemplate hub, string name, Vector3 at, string popup) where T : Component
+        {
+            T terminal = WorldObjects.AddTerminal<T>(hub, name, at);
+            Buildables.SeesUsables(terminal);
+            Set(terminal, "m_Popup", popup);
         }
 
         static TileTemplate Tile(PrefabStorage storage, string id)
