@@ -14,16 +14,15 @@ namespace Game.Tests
     // where the garden, the vaults and the bag stand, and the build menu offers the buildings of the "Buildables" group.
     public class CraftTests
     {
-        // A new game as Anna who skips the tutorial and can build, with the start tile's objects in place.
-        static Player NewGameAsAnna()
+        // A new game as Anna who skips the tutorial and can build, with the start tile's objects in place and the items
+        // (id, count) given in her bag (what she gathered or found).
+        static Player NewGameAsAnna(params (string Id, int Count)[] carried)
         {
             Player player = QuestTests.NewGame();
             Do("dclick SkipButton");
-            // Skipping teaches Build (NewTutorial.OnTutorialSkipped), but the map's views throw on the tiles it opens
-            // first, so the skill is given here as the skip would.
-            if (!player.Skills.Learned("Build"))
-                player.Skills.AuthAddSkill("Build");
             Until(() => Object.FindObjectsOfType<Vault>().Length == 2 && player.Skills.Learned("Build"));
+            foreach (var (id, count) in carried)
+                player.Inventory.AuthAdd(new Item(id, count));
             return player;
         }
 
@@ -51,25 +50,22 @@ namespace Game.Tests
         }
 
         // Places a building from the build menu (B).
-        static Building BuildFromMenu(Player player, string id, float x)
+        static T BuildFromMenu<T>(Player player, string id, float x) where T : Component
         {
             Do("key B");
             Do("dclick " + id);
-            return Place<Building>(player, id, x);
+            return Place<T>(player, id, x);
         }
 
         [Fact]
         public void BuildsAWorkshopAndAChestThenLocksRenamesUpgradesAndPacksUp()
         {
             using var home = new TempHome();
-            Player player = NewGameAsAnna();
-            // What the player gathered from the trees and stones.
-            player.Inventory.AuthAdd(new Item("Wood", 10));
-            player.Inventory.AuthAdd(new Item("Stone", 5));
+            Player player = NewGameAsAnna(("Wood", 10), ("Stone", 5));
 
-            Building workshop = BuildFromMenu(player, "Workshop", 1.5f);
+            Building workshop = BuildFromMenu<Building>(player, "Workshop", 1.5f);
             Assert.Equal(7, player.Inventory.GetTotalItemCount("Wood"));
-            Building chest = BuildFromMenu(player, "Chest", -1f);
+            Building chest = BuildFromMenu<Building>(player, "Chest", -1f);
             Assert.Equal(5, player.Inventory.GetTotalItemCount("Wood"));
 
             Assert.True(chest.GetComponent<BuildingUsable>().Use(player));
@@ -97,7 +93,7 @@ namespace Game.Tests
 
             // The shelter's window puts the player to sleep in it.
             player.Inventory.AuthAdd(new Item("Wood", 4));
-            Building shelter = BuildFromMenu(player, "Shelter", 1.5f);
+            Building shelter = BuildFromMenu<Building>(player, "Shelter", 1.5f);
             Assert.True(shelter.GetComponent<BuildingUsable>().Use(player));
             Wait(() => Shown("ShelterWindow(Clone)"));
             Do("dclick SleepButton");
@@ -116,10 +112,8 @@ namespace Game.Tests
         public void CraftsAStoneAxeAtTheWorkshop()
         {
             using var home = new TempHome();
-            Player player = NewGameAsAnna();
-            player.Inventory.AuthAdd(new Item("Wood", 6));
-            player.Inventory.AuthAdd(new Item("Stone", 3));
-            Building workshop = BuildFromMenu(player, "Workshop", 1.5f);
+            Player player = NewGameAsAnna(("Wood", 6), ("Stone", 3));
+            Building workshop = BuildFromMenu<Building>(player, "Workshop", 1.5f);
 
             // Using the workshop opens its window with the recipes of its level; a double click on one crafts it.
             Assert.True(workshop.GetComponent<BuildingUsable>().Use(player));
@@ -131,32 +125,44 @@ namespace Game.Tests
             Assert.Equal(1, player.Inventory.GetTotalItemCount("Stone"));
         }
 
+        // Uses the fire with wood from the bag until it burns (each try takes a wood and raises the chance).
+        static void Light(Player player, Burner fire)
+        {
+            Reach<Burner>(player, b => b == fire);
+            for (int i = 0; i < 6 && !fire.IsBurning; i++)
+            {
+                fire.GetComponent<BurnerUsableCmd>().Use(player);
+                Program.Frames(Program.SettleFrames);
+            }
+            Assert.True(fire.IsBurning);
+        }
+
         [Fact]
-        public void LightsACampfirePlacedFromItsItemAndRoastsMeat()
+        public void LightsACampfirePlacedFromItsItemAndRoastsMeatThenSmeltsIronInTheFurnace()
         {
             using var home = new TempHome();
-            Player player = NewGameAsAnna();
-            player.Inventory.AuthAdd(new Item("Campfire", 1));
-            player.Inventory.AuthAdd(new Item("Wood", 12));
-            player.Inventory.AuthAdd(new Item("RawMeat", 1));
+            Player player = NewGameAsAnna(("Campfire", 1), ("Wood", 20), ("RawMeat", 1), ("Iron", 1));
             // The campfire kit used from the hot bar shows the campfire's ghost.
             player.Buildings.AuthBuildWithItem(player.Inventory.GetItem(player.Inventory.FindSlot(i => i != null && i.id == "Campfire")));
             Burner fire = Place<Burner>(player, "CampfireActive", 1.5f);
             Wait(() => player.Inventory.GetTotalItemCount("Campfire") == 0);
-            Reach<Burner>(player);
+            Burner furnace = BuildFromMenu<Burner>(player, "Furnace", -1.5f);
+            Light(player, fire);
             var usable = fire.GetComponent<BurnerUsableCmd>();
-            for (int i = 0; i < 6 && !fire.IsBurning; i++)
-            {
-                usable.Use(player);
-                Program.Frames(Program.SettleFrames);
-            }
-            Assert.True(fire.IsBurning);
 
             // The meat dragged from its slot onto the fire.
             player.Inventory.AuthRemove("RawMeat");
             Assert.True(usable.UseWithItem(player, new Item("RawMeat", 1)));
             Wait(() => fire.IsRoasting);
             Wait(() => Object.FindObjectsOfType<ItemModel>().Any(m => m.id == "Meat"));
+
+            // Iron smelts only in a furnace: the campfire takes none; the furnace, lit likewise, makes it steel.
+            Assert.False(usable.UseWithItem(player, new Item("Iron", 1)));
+            Light(player, furnace);
+            player.Inventory.AuthRemove("Iron");
+            Assert.True(furnace.GetComponent<BurnerUsableCmd>().UseWithItem(player, new Item("Iron", 1)));
+            Wait(() => furnace.IsRoasting);
+            Wait(() => Object.FindObjectsOfType<ItemModel>().Any(m => m.id == "Steel"));
         }
 
         [Fact]
@@ -216,6 +222,44 @@ namespace Game.Tests
             int items = Object.FindObjectsOfType<ItemModel>().Count(m => m.id == "RawMeat" || m.id == "Wood");
             Assert.True(bag.Use(player));
             Wait(() => Object.FindObjectsOfType<ItemModel>().Count(m => m.id == "RawMeat" || m.id == "Wood") > items);
+
+            // The snow pile east of the start, searched with Space (the vault's window closed), breaks and throws out what
+            // it held.
+            Do("key Escape");
+            SnowPileTerminal pile = Reach<SnowPileTerminal>(player);
+            Func<int> loot = () => Object.FindObjectsOfType<ItemModel>().Count(m => (m.transform.position - pile.transform.position).magnitude < 3f);
+            int before = loot();
+            Program.Frames(Program.SettleFrames);
+            Do("key Space");
+            Wait(() => player.States.CurrentState == PlayerStateController.StateCode.Tinkering);
+            Wait(() => pile.State == TerminalState.Error);
+            Wait(() => loot() > before);
+        }
+
+        // The hub's workbench (once the player has a workshop) and training terminal (once a shelter), used with Space,
+        // open the workshop's recipes and the shelter's skills there.
+        [Fact]
+        public void TheHubsWorkbenchAndTrainingTerminalOpenTheirWindows()
+        {
+            using var home = new TempHome();
+            Player player = NewGameAsAnna(("Wood", 7), ("Stone", 1));
+            BuildFromMenu<Building>(player, "Workshop", 1.5f);
+            BuildFromMenu<Building>(player, "Shelter", -1.5f);
+
+            // The hub, three tiles east (centred at (775, 625)): the workbench at (779, 619), the terminal at (783, 619).
+            player.transform.position = new Vector3(779f, 0f, 617.8f);
+            Wait(() => Object.FindObjectOfType<Hub.Workbench>() != null);
+            Program.Frames(Program.SettleFrames);
+            Do("key Space");
+            Wait(() => Shown("WorkbenchWindow(Clone)"));
+            Assert.Contains("[WorkshopRecieptIcon(Clone)] (StoneAxe)", Screen());
+            Do("key Escape");
+            Wait(() => !Shown("WorkbenchWindow(Clone)"));
+
+            player.transform.position = new Vector3(783f, 0f, 617.8f);
+            Program.Frames(Program.SettleFrames);
+            Do("key Space");
+            Wait(() => Shown("TrainingTerminalWindow(Clone)"));
         }
     }
 }
