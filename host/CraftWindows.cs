@@ -57,13 +57,14 @@ namespace Host
 
         // A window over a storage: its title and the slots of the storage's items. An ObjectWindow passes the object
         // that it opens for (the building, the vault) to the window's parts.
-        static MovementableSimpleWindow Storage<T>(string name, string title) where T : InventoryUIController
+        internal static MovementableSimpleWindow Storage<T>(string name, string title, Action<T> parts = null) where T : InventoryUIController
         {
             ObjectWindow window = Windows.Window<ObjectWindow>(name);
             var storage = window.gameObject.AddComponent<T>();
             MenuScenes.Label(window.transform, "Title", title);
             Set(storage, "m_SlotsRoot", Obj("Slots", window.transform).transform);
             Set(storage, "m_SlotPrefab", Slot());
+            parts?.Invoke(storage);
             return Windows.Finish(window);
         }
 

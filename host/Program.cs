@@ -23,6 +23,7 @@ namespace Host
 
         const string Help =
             "commands: show | look | click <object>[#n] | dclick <object>[#n] | rclick <object>[#n] <x> <y> | type <text> |\n" +
+            "  drag <object>[#n] <object>[#n] |\n" +
             "  key <KeyCode> | hold <KeyCode> | release <KeyCode> | aim <x> <z> | frames <n> | wait <seconds> | help\n" +
             "  the menu's buttons submit on a double click (dclick); a single click selects; <object>#<n> is the n-th of that\n" +
             "  name; rclick is a right click at a screen point; hold keeps a key down until release; aim puts the mouse on a\n" +
@@ -115,6 +116,9 @@ namespace Host
                         ? Click(at[0], 1, PointerEventData.InputButton.Right, new Vector2(sx, sy)) : Fail("rclick takes an object and a screen point: <object> <x> <y>");
                 case "type":
                     return Type(rest);
+                case "drag":
+                    string[] ends = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    return ends.Length == 2 ? Drag(ends[0], ends[1]) : Fail("drag takes two objects: <from> <onto>");
                 case "key":
                 case "hold":
                 case "release":
@@ -158,17 +162,37 @@ namespace Host
             return false;
         }
 
-        // A left click (or a double click) on the active object of that name, as the engine's input module sends it;
-        // "name#n" is the n-th active object of that name (from 1).
-        public static bool Click(string name, int clicks, PointerEventData.InputButton button = PointerEventData.InputButton.Left,
-            Vector2 position = default)
+        // The active object of that name; "name#n" is the n-th active object of that name (from 1).
+        static GameObject Named(string name)
         {
             int hash = name.LastIndexOf('#');
             int nth = hash > 0 && int.TryParse(name.Substring(hash + 1), out int n) ? n : 1;
             if (hash > 0)
                 name = name.Substring(0, hash);
-            GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+            return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
                 .Where(go => go.name == name).Skip(nth - 1).FirstOrDefault();
+        }
+
+        // The left button pressed on one object, moved and released over another, as the engine's input module sends a
+        // drag: begin and drag to the first, the pointer entering the second, the end of the drag to the first.
+        public static bool Drag(string from, string onto)
+        {
+            GameObject source = Named(from), target = Named(onto);
+            if (source == null || target == null)
+                return Fail("no active object " + (source == null ? from : onto));
+            var data = new PointerEventData(EventSystem.current) { pointerId = -1, button = PointerEventData.InputButton.Left };
+            ExecuteEvents.Execute(source, data, ExecuteEvents.beginDragHandler);
+            ExecuteEvents.Execute(source, data, ExecuteEvents.dragHandler);
+            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerEnterHandler);
+            ExecuteEvents.Execute(source, data, ExecuteEvents.endDragHandler);
+            return true;
+        }
+
+        // A left click (or a double click) on the active object of that name, as the engine's input module sends it.
+        public static bool Click(string name, int clicks, PointerEventData.InputButton button = PointerEventData.InputButton.Left,
+            Vector2 position = default)
+        {
+            GameObject target = Named(name);
             if (target == null)
                 return Fail("no active object " + name);
             // The engine's pointer ids of the mouse buttons: -1 left, -2 right.

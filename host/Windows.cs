@@ -35,6 +35,7 @@ namespace Host
             (WindowType.BlackScreen, EndingObjects.BlackScreen),
             (WindowType.FinalTeleportWindow, EndingObjects.FinalTeleport),
             (WindowType.Lowralralia, SideQuestObjects.CameraWindow),
+            (WindowType.FetchQuestItemTaker, FetchQuestObjects.Window),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.

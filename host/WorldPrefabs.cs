@@ -37,6 +37,7 @@ namespace Host
             EndingObjects.Register(storage);
             SideQuestObjects.Register(storage);
             Weapons.Register(storage);
+            FetchQuestObjects.Register(storage);
             PrefabStorage.instance = storage;
         }
 
@@ -112,7 +113,8 @@ namespace Host
             var detection = new GameObject("Detection", typeof(SphereCollider), typeof(PlayerDetection)) { layer = LayerMask.NameToLayer("Ignore Raycast") };
             detection.GetComponent<SphereCollider>().isTrigger = true;
             detection.transform.SetParent(go.transform, false);
-            var subIdentities = go.AddComponent<NetSubIdentityManager>();
+            // The player's manager, which keeps its sub-identities on the player's tile as it moves.
+            var subIdentities = (NetSubIdentityManager)Add(go, "NetObjects.PlayerSubIdentityManager");
             Items.Character(go);
 
             var inventory = new GameObject("Inventory", typeof(NetIdentity));

@@ -77,7 +77,7 @@ namespace Game.Tests
         }
 
         // The player steps onto the ground 1.5 m south of the object, within its use range.
-        static void StandBy(Player player, Component target)
+        internal static void StandBy(Player player, Component target)
         {
             Vector3 at = target.transform.position;
             player.transform.position = new Vector3(at.x, 0f, at.z - 1.5f);

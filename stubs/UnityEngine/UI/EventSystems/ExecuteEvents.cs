@@ -28,6 +28,15 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } =
             (handler, data) => handler.OnPointerClick(ValidateEventData<PointerEventData>(data));
 
+        public static EventFunction<IBeginDragHandler> beginDragHandler { get; } =
+            (handler, data) => handler.OnBeginDrag(ValidateEventData<PointerEventData>(data));
+
+        public static EventFunction<IDragHandler> dragHandler { get; } =
+            (handler, data) => handler.OnDrag(ValidateEventData<PointerEventData>(data));
+
+        public static EventFunction<IEndDragHandler> endDragHandler { get; } =
+            (handler, data) => handler.OnEndDrag(ValidateEventData<PointerEventData>(data));
+
         /// <summary>
         /// Runs functor on every active and enabled component of target that handles T; true if there was one.
         /// Entering an object also marks the pointer as over it (as Unity's input module does) until it exits.
