@@ -35,6 +35,10 @@ namespace Host
             return terminal;
         }
 
+        // A quest item lying on the tile, for a player to pick up (Space).
+        static void Lying(TileTemplate tile, string id, Vector3 at) =>
+            (tile.objects ??= new List<ObjectTemplate>()).Add(new ObjectTemplate { id = id, localPosition = at, localEulerAngles = Vector3.zero });
+
         static NetIdentity Finish(TileTemplate tile)
         {
             FillTree(tile.gameObject);
@@ -46,6 +50,8 @@ namespace Host
         {
             TileTemplate tile = Tile("SideQuest-4");
             Terminal<SideQuest4.LauraCoreTerminal>(tile, "LauraCoreTerminal", new Vector3(0f, 0f, 4f), TerminalState.Active);
+            // Beside the core, the disk with Laura's mind, which runs the lab teleporter's electronics.
+            Lying(tile, "LauraDiskIntellect", new Vector3(3f, 0f, 4f));
             return Finish(tile);
         }
 
@@ -56,6 +62,8 @@ namespace Host
             var generator = Terminal<SideQuest7.GeneratorTerminal>(tile, "GeneratorTerminal", new Vector3(0f, 0f, 4f), TerminalState.Active);
             Set(generator, "outerTerminal", Terminal<SideQuest7.GateTerminal>(tile, "OuterGate", new Vector3(-10f, 0f, -10f), TerminalState.Active));
             Set(generator, "innerTerminal", Terminal<SideQuest7.GateTerminal>(tile, "InnerGate", new Vector3(10f, 0f, -10f), TerminalState.Active));
+            // Beside the generator, the floppy disk that calibrates the lab teleporter's generators.
+            Lying(tile, "Floppydisk", new Vector3(3f, 0f, 4f));
             return Finish(tile);
         }
 
@@ -70,6 +78,8 @@ namespace Host
             capture.ramkaImage = Obj("Frame", capture.transform).AddComponent<UnityEngine.UI.Image>();
             capture.psText = Obj("PS", capture.transform).AddComponent<UnityEngine.UI.Text>();
             Set(camera, "screenCapture", capture);
+            // Beside the camera, a sample of the door's crystal, for the lab teleporter's core.
+            Lying(tile, "PortalCrystalSample", new Vector3(3f, 0f, 4f));
             return Finish(tile);
         }
 

@@ -30,7 +30,8 @@ namespace Game.Tests
         [Fact]
         public void AllPartsRepairedLeaveInThePickUpOfEndingFour() => Ending(4, player => { });
 
-        static readonly string[] Parts = { "PortalCrystalSample", "Floppydisk", "LauraDiskIntellect" };
+        // The parts' items and the side quests' tiles where they lie.
+        static readonly (string Item, string Tile)[] Parts = { ("PortalCrystalSample", "SideQuest-11-1"), ("Floppydisk", "SideQuest-7"), ("LauraDiskIntellect", "SideQuest-4") };
 
         static void Ending(int id, System.Action<Player> atTheEnding)
         {
@@ -38,10 +39,17 @@ namespace Game.Tests
             {
                 Player player = QuestTests.NewGame();
                 Do("dclick SkipButton");
-                // What the side quests give: the lab's key card (behind the treasures' gates) and the parts' items.
+                // What the side quests give: the lab's key card (behind the treasures' gates), and the parts' items that
+                // lie on their tiles, picked up (Space) into the quest items.
                 player.Locator.QuestSystem.AddQuestItem(new Item("LaboratoryKeyCard", 1));
-                foreach (string part in Parts.Take(id - 1))
-                    player.Locator.QuestSystem.AddQuestItem(new Item(part, 1));
+                foreach (var (part, tile) in Parts.Take(id - 1))
+                {
+                    player.transform.position = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId(tile));
+                    Until(() => Object.FindObjectsOfType<ItemModel>().Any(i => i.id == part));
+                    StandBy(player, Object.FindObjectsOfType<ItemModel>().First(i => i.id == part));
+                    Do("key Space");
+                    Assert.True(player.Locator.QuestSystem.CheckQuestItem(part));
+                }
                 Program.Frames(10);
                 // The player goes to the lab's door and uses it.
                 player.transform.position = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId("Laboratory"));
