@@ -38,6 +38,7 @@ namespace Host
             (WindowType.Lowralralia, SideQuestObjects.CameraWindow),
             (WindowType.RenameCreature, TamingObjects.TamingWindow),
             (WindowType.Note, SideQuestObjects.NoteWindow),
+            (WindowType.FetchQuestItemTaker, FetchQuestObjects.Window),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.

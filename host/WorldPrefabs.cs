@@ -38,6 +38,7 @@ namespace Host
             EndingObjects.Register(storage);
             SideQuestObjects.Register(storage);
             Weapons.Register(storage);
+            FetchQuestObjects.Register(storage);
             PrefabStorage.instance = storage;
         }
 
