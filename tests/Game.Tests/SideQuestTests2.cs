@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -73,6 +74,8 @@ namespace Game.Tests
         {
             Vector3 at = usable.transform.position;
             player.transform.position = new Vector3(at.x, 0f, at.z - away);
+            // The player faces the mouse, and the selector prefers what the player faces.
+            Program.Command(string.Format(CultureInfo.InvariantCulture, "aim {0} {1}", at.x, at.z));
             Program.Frames(10);
             Do("key Space");
         }
