@@ -15,10 +15,11 @@ namespace Host
 {
     public static class Buildables
     {
-        // The buildings of the build menu, with their window, storage slots and costs (wood, stone) by level.
+        // The buildings of the build menu, with their window, storage slots and costs (wood, stone) by level (the
+        // shelter's eight: its window describes the upgrade of each level below 8).
         static readonly (string Id, WindowType Window, int Slots, (int Wood, int Stone)[] Costs)[] s_Buildings =
         {
-            ("Shelter", WindowType.Shelter, 6, new[] { (4, 0), (8, 4), (12, 8) }),
+            ("Shelter", WindowType.Shelter, 6, new[] { (4, 0), (8, 4), (12, 8), (16, 12), (20, 16), (24, 20), (28, 24), (32, 28) }),
             ("Workshop", WindowType.Workshop, 4, new[] { (3, 1), (6, 4), (10, 8) }),
             ("Chest", WindowType.Chest, 6, new[] { (2, 0), (4, 2) }),
         };

@@ -15,7 +15,7 @@ namespace Game.Tests
     public class CraftTests
     {
         // A new game as Anna who skips the tutorial and can build, with the start tile's objects in place.
-        static Player NewGameAsAnna()
+        internal static Player NewGameAsAnna()
         {
             Player player = QuestTests.NewGame();
             Do("dclick SkipButton");
@@ -51,7 +51,7 @@ namespace Game.Tests
         }
 
         // Places a building from the build menu (B).
-        static Building BuildFromMenu(Player player, string id, float x)
+        internal static Building BuildFromMenu(Player player, string id, float x)
         {
             Do("key B");
             Do("dclick " + id);

@@ -113,5 +113,33 @@ namespace Game.Tests
             Assert.True(player.HasEffect("Spoiled"));
             Assert.DoesNotContain("[InventorySlot(Clone)] (RawMeat)", Screen());
         }
+
+        [Fact]
+        public void TheBackpackSkillLearnedAtTheShelterAddsASlotToTheBag()
+        {
+            using var home = new TempHome();
+            Player player = CraftTests.NewGameAsAnna();
+            Assert.DoesNotContain("[InventorySlot(Clone)] Alpha9", Screen());
+            // An Economics point, as the experience of felling trees gives it, and the wood and stone for a shelter of
+            // level 3: the Backpack is the third skill of its branch, which a shelter of that level teaches.
+            Experience economics = player.Experience.Get(ExperienceType.Economics);
+            economics.Value = economics.Next;
+            player.Inventory.AuthAdd(new Item("Wood", 24));
+            player.Inventory.AuthAdd(new Item("Stone", 12));
+            Building shelter = CraftTests.BuildFromMenu(player, "Shelter", 1.5f);
+            Assert.True(shelter.GetComponent<BuildingUsable>().Use(player));
+            NewGameTests.Until(() => Shown("ShelterWindow(Clone)"));
+            Do("dclick UpgradeButton");
+            NewGameTests.Until(() => shelter.Level == 2);
+            Do("dclick UpgradeButton");
+            NewGameTests.Until(() => shelter.Level == 3);
+
+            Do("dclick Skill(Clone)#6");
+            NewGameTests.Until(() => player.Inventory.Size == 9);
+            Assert.Equal(1, player.Skills.SkillLevel("Backpack"));
+            // The hot bar shows the ninth slot, with its key.
+            Program.Frames(Program.SettleFrames);
+            Assert.Contains("[InventorySlot(Clone)] Alpha9", Screen());
+        }
     }
 }
