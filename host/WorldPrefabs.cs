@@ -37,6 +37,7 @@ namespace Host
             EndingObjects.Register(storage);
             SideQuestObjects.Register(storage);
             Weapons.Register(storage);
+            ReviveObjects.Register(players);
             PrefabStorage.instance = storage;
         }
 
