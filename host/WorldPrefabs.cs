@@ -39,6 +39,7 @@ namespace Host
             SideQuestObjects.Register(storage);
             Weapons.Register(storage);
             FetchQuestObjects.Register(storage);
+            ReviveObjects.Register(players);
             PrefabStorage.instance = storage;
         }
 

@@ -16,7 +16,7 @@ namespace Game.Tests
     {
         // A new game as Anna who skips the tutorial and can build, with the start tile's objects in place and the items
         // (id, count) given in her bag (what she gathered or found).
-        static Player NewGameAsAnna(params (string Id, int Count)[] carried)
+        internal static Player NewGameAsAnna(params (string Id, int Count)[] carried)
         {
             Player player = QuestTests.NewGame();
             Do("dclick SkipButton");
@@ -50,7 +50,7 @@ namespace Game.Tests
         }
 
         // Places a building from the build menu (B).
-        static T BuildFromMenu<T>(Player player, string id, float x) where T : Component
+        internal static T BuildFromMenu<T>(Player player, string id, float x) where T : Component
         {
             Do("key B");
             Do("dclick " + id);
