@@ -9,13 +9,14 @@ using static Host.SceneBuilder;
 
 namespace Host
 {
-    public static class SideQuestObjects
+    public static partial class SideQuestObjects
     {
         // The side quests' tiles by their ids in the world settings.
         public static void Register(PrefabStorage storage)
         {
             WorldPrefabs.AddToGroup(storage, "Tiles", SideQuest4(), SideQuest7(), SideQuest10(), SideQuest11(), MilitaryTown());
             WorldPrefabs.AddToGroup(storage, "Items", WorldPrefabs.Item("PhotoMemory", ItemType.Quest));
+            RegisterMore(storage);
         }
 
         static TileTemplate Tile(string id) => WorldPrefabs.Tile(id, TileType.Custom).GetComponent<TileTemplate>();

@@ -35,6 +35,7 @@ namespace Host
             (WindowType.BlackScreen, EndingObjects.BlackScreen),
             (WindowType.FinalTeleportWindow, EndingObjects.FinalTeleport),
             (WindowType.Lowralralia, SideQuestObjects.CameraWindow),
+            (WindowType.ComputerNote, SideQuestObjects.ComputerNoteWindow),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.

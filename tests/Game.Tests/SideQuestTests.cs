@@ -69,15 +69,22 @@ namespace Game.Tests
         // The player goes to the tile and uses its terminal (1.5 m south of it), which turns to the state after its use.
         static void Use<T>(Player player, string tileId, TerminalState after = TerminalState.NonActive) where T : Component
         {
+            Reach<T>(player, tileId);
+            Do("key Space");
+            Assert.Equal(after, typeof(T).GetProperty("State").GetValue(Object.FindObjectOfType<T>()));
+        }
+
+        // The player goes to the tile and stands 1.5 m south of its terminal.
+        internal static T Reach<T>(Player player, string tileId) where T : Component
+        {
             Vector3 centre = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId(tileId));
             player.transform.position = centre;
             Until(() => Object.FindObjectOfType<T>() != null);
             Program.Frames(30);
-            Vector3 at = Object.FindObjectOfType<T>().transform.position;
-            player.transform.position = new Vector3(at.x, 0f, at.z - 1.5f);
+            T terminal = Object.FindObjectOfType<T>();
+            player.transform.position = new Vector3(terminal.transform.position.x, 0f, terminal.transform.position.z - 1.5f);
             Program.Frames(10);
-            Do("key Space");
-            Assert.Equal(after, typeof(T).GetProperty("State").GetValue(Object.FindObjectOfType<T>()));
+            return terminal;
         }
     }
 }

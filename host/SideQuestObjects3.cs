@@ -1,0 +1,107 @@
+// More of the side quests' part of the world: the dark matter lab's timer (SideQuest-8), the notebook and the tape
+// recorder of the lost friend's camp (SideQuest-9), the hub's gate, and the note window that the notebook opens.
+// Their art is missing.
+using System.Collections.Generic;
+using System.Linq;
+using BrandNewUI;
+using NetObjects;
+using UnityEngine;
+using static Host.SceneBuilder;
+
+namespace Host
+{
+    public static partial class SideQuestObjects
+    {
+        static void RegisterMore(PrefabStorage storage)
+        {
+            WorldPrefabs.AddToGroup(storage, "Tiles", SideQuest8(), SideQuest9());
+            HubGate(storage);
+        }
+
+        // A trigger box of that size around the object, on the default layer: the players in it hear its speech.
+        static BoxCollider Area(Component owner, float size)
+        {
+            var area = Obj("SubtitlesArea", owner.transform).AddComponent<BoxCollider>();
+            area.isTrigger = true;
+            area.size = new Vector3(size, 6f, size);
+            return area;
+        }
+
+        // The dark matter lab (S8DarkMatter): the main door's terminal opens the lab (its side doors shut, the dark
+        // matter comes on, the lights go out); the central terminal, with the floppy disk that lies in the hall, opens the
+        // side doors and starts the timer, which counts down on the megaphone and in the subtitles; at its end the hall's
+        // dark matter comes on, the main door shuts for a day and the quest is done.
+        static NetIdentity SideQuest8()
+        {
+            TileTemplate tile = Tile("SideQuest-8");
+            tile.objects = new List<ObjectTemplate> { new ObjectTemplate { id = "Floppydisk", localPosition = new Vector3(0f, 0f, -6f), localEulerAngles = Vector3.zero } };
+            var doors = WorldObjects.AddTerminal<Q8MainDoorTerminal>(tile, "MainDoorTerminal", new Vector3(-6f, 0f, 4f));
+            var central = WorldObjects.AddTerminal<Q8CentralTerminal>(tile, "CentralTerminal", new Vector3(0f, 0f, 4f));
+            var timer = WorldObjects.AddTerminal<SideQuest8.TimerDM>(tile, "TimerDM", new Vector3(6f, 0f, 4f));
+            var lights = Terminal<SideQuest8.LightController>(tile, "LightController", new Vector3(6f, 0f, 12f), TerminalState.Active);
+            Set(timer, "_time", 10f);
+            Set(timer, "m_SubtitlesArea", Area(timer, 30f));
+            Set(timer, "m_Megafones", new[] { WorldObjects.AddTerminal<M4Lab.M4LabMegafon>(tile, "Megafon", new Vector3(6f, 3f, 8f)) });
+            Set(timer, "_hallDarkMatter", WorldObjects.AddTerminal<DarkMatter>(tile, "HallDarkMatter", new Vector3(0f, 0f, -12f)));
+            Set(timer, "m_MainDoorTerminal", doors);
+            string[] fields = { "m_MainDoor", "m_RightDoor", "m_LeftDoor", "m_RightDarkMatter", "m_LeftDarkMatter", "m_CenterDarkMatter" };
+            var parts = new Component[fields.Length];
+            for (int i = 0; i < fields.Length; i++)
+            {
+                var at = new Vector3(-10f + 4f * i, 0f, 16f);
+                parts[i] = i < 3 ? (Component)Terminal<Door>(tile, ObjectName(fields[i]), at, TerminalState.NonActive)
+                    : WorldObjects.AddTerminal<DarkMatter>(tile, ObjectName(fields[i]), at);
+                Set(doors, fields[i], parts[i]);
+            }
+            Set(doors, "m_EnemySpawner", WorldObjects.AddTerminal<EnemySpawner>(tile, "EnemySpawner", new Vector3(-10f, 0f, 20f)));
+            Set(doors, "m_LightController", lights);
+            Set(doors, "m_CentralTerminal", central);
+            Set(central, "m_RightDoor", parts[1]);
+            Set(central, "m_LeftDoor", parts[2]);
+            Set(central, "m_TimerDM", timer);
+            Set(central, "m_LightController", lights);
+            return Finish(tile);
+        }
+
+        // The lost friend's camp (S910YOW): the notebook's terminal opens its note and tells the quest; the tape
+        // recorder plays its record as popups and as subtitles to the players near it.
+        static NetIdentity SideQuest9()
+        {
+            TileTemplate tile = Tile("SideQuest-9");
+            var notebook = Terminal<SideQuest9.TerminalNotebook>(tile, "TerminalNotebook", new Vector3(0f, 0f, 4f), TerminalState.Active);
+            Set(notebook, "m_DependecyType", TaskDependency.DependencyType.QuestEvent);
+            Set(notebook, "m_QuestID", "S9NotebookRead");
+            Set(notebook, "m_WindowMessageID", "Dialog:S910YOW:Notebook");
+            Set(notebook, "m_Popup", "Dialog:S910YOW:NotebookTitle");
+            var recorder = WorldObjects.AddTerminal<TapeRecorderTerminal>(tile, "TapeRecorder", new Vector3(6f, 0f, 4f));
+            Set(recorder, "m_SubtitlesZone", Area(recorder, 20f));
+            Set(recorder, "m_RecorderTranscript", new[]
+            {
+                new PhraseWithSubtitles { SpeakerName = "Dialog:S910YOW:Speaker", Text = "Dialog:S910YOW:Tape1", LifeTime = 4f },
+                new PhraseWithSubtitles { SpeakerName = "Dialog:S910YOW:Speaker", Text = "Dialog:S910YOW:Tape2", LifeTime = 4f },
+            });
+            return Finish(tile);
+        }
+
+        // The hub's gate (S12HomeSweetHome): its terminal opens the gate once the hub is found.
+        static void HubGate(PrefabStorage storage)
+        {
+            TileTemplate hub = WorldPrefabs.Group(storage, "Tiles").First(t => t.name == "Hub-1").GetComponent<TileTemplate>();
+            var terminal = Terminal<Hub.HubGateTerminal>(hub, "HubGateTerminal", new Vector3(10f, 0f, -12f), TerminalState.Active);
+            var gate = Terminal<Door>(hub, "HubGate", new Vector3(10f, 0f, -16f), TerminalState.NonActive);
+            Set(terminal, "gate", gate);
+            FillTree(terminal.gameObject);
+            FillTree(gate.gameObject);
+        }
+
+        // A note's window on a computer: the note's title and its text, from the terminal that opened it.
+        public static MovementableSimpleWindow ComputerNoteWindow()
+        {
+            var window = Windows.Window<ObjectWindow>("ComputerNoteWindow");
+            var note = window.gameObject.AddComponent<NoteWindow>();
+            Set(note, "m_TitleText", MenuScenes.Label(window.transform, "Title", "", true));
+            Set(note, "m_MainText", MenuScenes.Label(window.transform, "Text", "", true));
+            return Windows.Finish(window);
+        }
+    }
+}

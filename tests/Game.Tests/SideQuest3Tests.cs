@@ -1,0 +1,64 @@
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.MenuTests;
+using static Game.Tests.SideQuestTests;
+
+namespace Game.Tests
+{
+    // The dark matter lab's timer, the camp's notebook and tape recorder and the hub's gate as a player meets them:
+    // each first terminal, used (Space), shows what it says and moves its quest in the journal.
+    public class SideQuest3Tests
+    {
+        [Fact]
+        public void TimerNotebookTapeAndGateMoveTheirQuests()
+        {
+            using (new TempHome())
+            {
+                Player player = QuestTests.NewGame();
+                Do("dclick SkipButton");
+
+                // The lab: its main door's terminal opens it; the floppy disk in the hall, picked up, starts the central
+                // terminal, whose timer counts down in the subtitles of the players near it; at its end the quest is done.
+                Reach<Q8MainDoorTerminal>(player, "SideQuest-8");
+                Do("key Space");
+                ItemModel disk = Object.FindObjectsOfType<ItemModel>().Single(i => i.id == "Floppydisk");
+                player.transform.position = disk.transform.position + new Vector3(0f, 0f, -1f);
+                Program.Frames(10);
+                Do("key Space");
+                Reach<Q8CentralTerminal>(player, "SideQuest-8");
+                Do("key Space");
+                Program.Frames(90);
+                Assert.Contains("Time left:", Screen());
+                Program.Frames(60 * 10);
+                Assert.True(player.Locator.QuestSystem.IsQuestCompleted("S8DarkMatter"));
+
+                // The camp's notebook opens its note and tells its quest.
+                Reach<SideQuest9.TerminalNotebook>(player, "SideQuest-9");
+                Do("key Space");
+                string note = Screen();
+                Assert.Contains("NOTEBOOK", note);
+                Assert.Contains("I leave the tape for whoever comes", note);
+                Assert.True(player.Locator.QuestSystem.IsQuestCompleted("S910YOW"));
+                Do("key Escape");
+
+                // The tape recorder beside it plays its record as subtitles.
+                Reach<NetObjects.TapeRecorderTerminal>(player, "SideQuest-9");
+                Do("key Space");
+                Assert.Contains("I went north to the lab", Screen());
+
+                // The hub's gate terminal opens the gate: one of the two steps of its quest.
+                Reach<Hub.HubGateTerminal>(player, "Hub-1");
+                Do("key Space");
+                Assert.True(player.Locator.QuestSystem.IsTaskCompleted("S12HomeSweetHome", "S12OpenTheGate"));
+
+                Do("key N");
+                string journal = Screen();
+                Assert.Contains("[QuestLine(Clone)] Dark matter", journal);
+                Assert.Contains("[QuestLine(Clone)] The lost friend", journal);
+                Assert.Contains("[QuestLine(Clone)] Home sweet home", journal);
+            }
+        }
+    }
+}
