@@ -1,5 +1,6 @@
 // More of the side quests' part of the world: the dark matter lab's timer (SideQuest-8), the notebook and the tape
-// recorder of the lost friend's camp (SideQuest-9), the hub's gate, and the note window that the notebook opens.
+// recorder of the lost friend's camp (SideQuest-9), the hub's gate, the Twilight zone's military town with Laura's
+// chat on its screen, and the note window that the notebook opens.
 // Their art is missing.
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +15,8 @@ namespace Host
     {
         static void RegisterMore(PrefabStorage storage)
         {
-            WorldPrefabs.AddToGroup(storage, "Tiles", SideQuest8(), SideQuest9());
+            WorldPrefabs.AddToGroup(storage, "Tiles", SideQuest8(), SideQuest9(), TwilightZone());
+            WorldPrefabs.AddToGroup(storage, "Items", EndingObjects.QuestItem("KeyCardVapor3B"));
             HubGate(storage);
         }
 
@@ -92,6 +94,53 @@ namespace Host
             Set(terminal, "gate", gate);
             FillTree(terminal.gameObject);
             FillTree(gate.gameObject);
+        }
+
+        // The Twilight zone's military town (TwilightZone): the town's PC gives its key card, which the gates' terminal
+        // takes to open the gate; the power station's terminal tells the quest of the station found; the town's screen
+        // runs Laura's chat, whose answers are clicked.
+        static NetIdentity TwilightZone()
+        {
+            TileTemplate tile = Tile("TwilightZone-1");
+            Terminal<global::TwilightZone.MilitaryTownPC>(tile, "MilitaryTownPC", new Vector3(0f, 0f, 4f), TerminalState.Active);
+            var gates = WorldObjects.AddTerminal<global::TwilightZone.MilitaryTownGates>(tile, "MilitaryTownGates", new Vector3(6f, 0f, 4f));
+            Set(gates, "gate", Terminal<Door>(tile, "MilitaryTownGate", new Vector3(6f, 0f, 8f), TerminalState.NonActive));
+            Terminal<global::TwilightZone.PowerStationTerminal>(tile, "PowerStationTerminal", new Vector3(-6f, 0f, 4f), TerminalState.Active);
+            LauraChat(tile.transform, new Vector3(0f, 2f, 10f));
+            return Finish(tile);
+        }
+
+        // Laura's chat: its parts by id (the first letter tells who speaks: S the start, D Laura, V the player's answer,
+        // E, F and L the endings), a line each but the start's three, each a localization id.
+        static readonly string[] s_LauraChatParts =
+        {
+            "S", "D1", "D2", "D3", "D4", "D5", "D6", "D7", "D8", "D9", "D10", "D11", "D12", "D13", "D14", "D15", "D16", "D17",
+            "D18", "D19", "D20", "D21", "D22", "Va", "Vb", "Vc", "Vd", "Ve", "Vf", "Vg", "Vh", "Vi", "Vj", "Vk", "Vl", "Vm",
+            "Vn", "Vo", "Vp", "Vq", "Vr", "Vs", "E", "F", "L",
+        };
+
+        // The screen with Laura's chat: its text blocks, the answers' root and the answer prefab, whose click answers.
+        static void LauraChat(Transform parent, Vector3 at)
+        {
+            GameObject screen = Obj("LauraChatScreen", parent);
+            screen.transform.localPosition = at;
+            var chat = screen.AddComponent<LauraChatWindow>();
+            var texts = Obj("ChatTexts", screen.transform).AddComponent<RectTransform>();
+            chat.chatTextsRect = texts;
+            chat.chatTexts = new List<global::TwilightZone.LauraChatPart>();
+            for (int i = 1; i <= 2; i++)
+                chat.chatTexts.Add(new global::TwilightZone.LauraChatPart { chatText = MenuScenes.Label(texts, "ChatText" + i, "", true) });
+            chat.optionsRect = Obj("Options", screen.transform).AddComponent<RectTransform>();
+            chat.dialogList = s_LauraChatParts.Select(id => new global::TwilightZone.LauraDialogPart
+            {
+                id = id,
+                dialogs = id == "S" ? new[] { "Dialog:LauraChat:S1", "Dialog:LauraChat:S2", "Dialog:LauraChat:S3" } : new[] { "Dialog:LauraChat:" + id },
+            }).ToList();
+            GameObject option = EngineLoop.NewPrefab("LauraChatOption");
+            option.AddComponent<RectTransform>();
+            var answer = option.AddComponent<global::TwilightZone.LauraChatOption>();
+            answer.myText = ClickCall.Make(option.transform, "LauraChatAnswer", "", answer, "OnClick").GetComponentInChildren<UnityEngine.UI.Text>();
+            chat.chatOption = answer;
         }
 
         // A note's window on a computer: the note's title and its text, from the terminal that opened it.

@@ -7,12 +7,12 @@ using static Game.Tests.SideQuestTests;
 
 namespace Game.Tests
 {
-    // The dark matter lab's timer, the camp's notebook and tape recorder and the hub's gate as a player meets them:
-    // each first terminal, used (Space), shows what it says and moves its quest in the journal.
+    // The dark matter lab's timer, the camp's notebook and tape recorder, the hub's gate and the Twilight zone's town as
+    // a player meets them: each first terminal, used (Space), shows what it says and moves its quest in the journal.
     public class SideQuest3Tests
     {
         [Fact]
-        public void TimerNotebookTapeAndGateMoveTheirQuests()
+        public void TimerNotebookTapeGatesAndLauraChat()
         {
             using (new TempHome())
             {
@@ -52,6 +52,21 @@ namespace Game.Tests
                 Reach<Hub.HubGateTerminal>(player, "Hub-1");
                 Do("key Space");
                 Assert.True(player.Locator.QuestSystem.IsTaskCompleted("S12HomeSweetHome", "S12OpenTheGate"));
+
+                // The Twilight zone's town: its PC gives the key card that opens the gates; its screen runs Laura's chat,
+                // whose answer, clicked, brings her reply.
+                Reach<TwilightZone.MilitaryTownPC>(player, "TwilightZone-1");
+                Do("key Space");
+                Assert.True(player.Locator.QuestSystem.CheckQuestItem("KeyCardVapor3B"));
+                Reach<TwilightZone.MilitaryTownGates>(player, "TwilightZone-1");
+                Do("key Space");
+                Assert.Equal("Open", Object.FindObjectOfType<TwilightZone.MilitaryTownGates>().State.Id);
+                Program.Frames(60 * 3);
+                Assert.Contains("Who are you? You are not on the staff list.", Screen());
+                Do("click LauraChatAnswer#1");
+                Program.Frames(120);
+                string chat = Screen();
+                Assert.True(chat.Contains("I have not spoken to anyone") || chat.Contains("I am the one who keeps this place running"), chat);
 
                 Do("key N");
                 string journal = Screen();
