@@ -1,6 +1,6 @@
 // More of the side quests' part of the world: the dark matter lab's timer (SideQuest-8), the notebook and the tape
 // recorder of the lost friend's camp (SideQuest-9), the hub's gate, the Twilight zone's military town with Laura's
-// chat on its screen, and the note window that the notebook opens.
+// chat on its screen, the sentinel's cut scene beyond the bridge gates, and the note window that the notebook opens.
 // Their art is missing.
 using System.Collections.Generic;
 using System.Linq;
@@ -18,6 +18,7 @@ namespace Host
             WorldPrefabs.AddToGroup(storage, "Tiles", SideQuest8(), SideQuest9(), TwilightZone());
             WorldPrefabs.AddToGroup(storage, "Items", EndingObjects.QuestItem("KeyCardVapor3B"));
             HubGate(storage);
+            SentinelCutScene(storage);
         }
 
         // A trigger box of that size around the object, on the default layer: the players in it hear its speech.
@@ -141,6 +142,67 @@ namespace Host
             var answer = option.AddComponent<global::TwilightZone.LauraChatOption>();
             answer.myText = ClickCall.Make(option.transform, "LauraChatAnswer", "", answer, "OnClick").GetComponentInChildren<UnityEngine.UI.Text>();
             chat.chatOption = answer;
+        }
+
+        // Beyond the bridge gates (MainQuest-8): walking in, a player sees its character's double shoot itself and the
+        // sentinel rise, break the bridge and leave (the doubles' and the scene's animation events), with the double's
+        // last words as subtitles; then the bridge can be rebuilt and, after the music, the first part ends (SentinelLeft).
+        static void SentinelCutScene(PrefabStorage storage)
+        {
+            TileTemplate tile = WorldPrefabs.Group(storage, "Tiles").First(t => t.name == "MainQuest-8").GetComponent<TileTemplate>();
+            var trigger = Terminal<CutSceneTrigger>(tile, "CutSceneTrigger", new Vector3(0f, 0f, 14f), TerminalState.NonActive);
+            trigger.gameObject.layer = LayerMask.NameToLayer("Default");
+            var box = trigger.GetComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(10f, 6f, 2f);
+            var scene = Terminal<CutScene>(tile, "CutScene", new Vector3(0f, 0f, 30f), TerminalState.Active);
+            scene.gameObject.AddComponent<NetAnimatorBehaviour>();
+            var bridge = WorldObjects.AddTerminal<BridgeBuilder>(tile, "BridgeBuilder", new Vector3(0f, 0f, 22f));
+            foreach (string field in new[] { "activeCollider", "deathBoxCollider", "deathSphereCollider" })
+                Set(bridge, field, Obj(ObjectName(field), bridge.transform).AddComponent<BoxCollider>());
+            Set(bridge, "cutscene", scene);
+            Set(bridge, "cutSceneTrigger", trigger);
+            Set(scene, "bridge", bridge);
+            Set(scene, "wall", Obj("Wall", scene.transform).AddComponent<BoxCollider>());
+            var attack = Obj("SentinelAttack", scene.transform).AddComponent<BoxCollider>();
+            attack.isTrigger = true;
+            Set(scene, "sentinelAttackCollider", attack);
+            // The scene's timeline, on its own animator: the sentinel rises, breaks the bridge and leaves.
+            var timeline = new RuntimeAnimatorController { name = "CutScene", defaultState = "Idle" };
+            Animators.State(timeline, "Idle", 1f);
+            Animators.State(timeline, "Destroyed", 1f, "Destroyed");
+            string[] steps = { "ShowSentinel", "SentinelAwake", "SentinelStart", "SentinelStartPunch", "FirstPunch", "SecondPunch", "ThirdPunch",
+                "TowerElectricity", "DestroyBridge", "SentinelScream", "TowerFallOnSentinel", "TowerPushing", "TowerFallOnBridge", "SentinelLeave", "HideSentinel" };
+            Animators.Events(Animators.State(timeline, "Activate", steps.Length * 0.2f + 0.1f, "Activate"), steps.Select((e, i) => (i * 0.2f, e, 0)).ToArray());
+            scene.GetComponent<Animator>().runtimeAnimatorController = timeline;
+            // The doubles of the characters: the one of the player's character plays its end.
+            var subtitles = Obj("SubtitlesArea", scene.transform);
+            subtitles.transform.localPosition = new Vector3(0f, 0f, -16f);
+            subtitles.AddComponent<SubtitlesArea>();
+            var area = subtitles.AddComponent<BoxCollider>();
+            area.isTrigger = true;
+            area.size = new Vector3(30f, 6f, 30f);
+            var clones = new List<OldTerminal.PlayerClone>();
+            foreach (PlayerCharacter character in WorldScene.Characters)
+            {
+                GameObject double_ = Obj(character.ToString(), scene.transform);
+                double_.transform.localPosition = new Vector3(clones.Count * 2f - 1f, -1f, -10f);
+                var clone = double_.AddComponent<OldTerminal.PlayerClone>();
+                clone.cutScene = scene;
+                clone.subtitlesArea = subtitles.GetComponent<SubtitlesArea>();
+                var end = new RuntimeAnimatorController { name = "PlayerClone", defaultState = "Idle" };
+                Animators.State(end, "Idle", 1f);
+                Animators.Events(Animators.State(end, "Activate", 5.5f, "Activate"),
+                    (0.5f, "PlayerSuicide", 0), (0.6f, "SayBeforeDeath", 0), (4f, "EndOfDeath", 0), (4.5f, "Invise", 0), (5f, "PlayMusic", 0));
+                double_.AddComponent<Animator>().runtimeAnimatorController = end;
+                Set(scene, character.ToString().ToLowerInvariant(), double_);
+                clones.Add(clone);
+            }
+            Set(trigger, "cutScene", scene);
+            Set(trigger, "playerClones", clones.ToArray());
+            FillTree(trigger.gameObject);
+            FillTree(scene.gameObject);
+            FillTree(bridge.gameObject);
         }
 
         // A note's window on a computer: the note's title and its text, from the terminal that opened it.

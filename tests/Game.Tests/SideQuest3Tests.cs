@@ -3,6 +3,7 @@ using Host;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.MenuTests;
+using static Game.Tests.NewGameTests;
 using static Game.Tests.SideQuestTests;
 
 namespace Game.Tests
@@ -67,6 +68,19 @@ namespace Game.Tests
                 Program.Frames(120);
                 string chat = Screen();
                 Assert.True(chat.Contains("I have not spoken to anyone") || chat.Contains("I am the one who keeps this place running"), chat);
+
+                // Beyond the bridge gates the player walks into the sentinel's cut scene: its double's last words show as
+                // subtitles; the sentinel breaks the bridge and leaves, and the bridge waits to be rebuilt.
+                Vector3 bridge = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId("MainQuest-8"));
+                player.transform.position = bridge;
+                Until(() => Object.FindObjectOfType<CutSceneTrigger>() != null);
+                Program.Frames(30);
+                player.transform.position = bridge + new Vector3(0f, 0f, 14f);
+                Program.Frames(60);
+                Assert.Contains("It has to end here.", Screen());
+                Program.Frames(60 * 8);
+                Assert.Equal(TerminalState.NonActive, Object.FindObjectOfType<CutScene>().State);
+                Assert.Equal("ReadyToBuild", Object.FindObjectOfType<BridgeBuilder>().State.Id);
 
                 Do("key N");
                 string journal = Screen();
