@@ -27,7 +27,8 @@ namespace Host
             T terminal = WorldObjects.AddTerminal<T>(tile, name, at);
             terminal.gameObject.layer = LayerMask.NameToLayer("Usable");
             terminal.GetComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
-            terminal.gameObject.AddComponent<MapObject>();
+            // On the map as a side quest's place (a map object of the default type would be a player's icon).
+            Set(terminal.gameObject.AddComponent<MapObject>(), "m_MapObjectType", MapObjectType.SideQuest);
             // Its animator (a door's wings).
             terminal.gameObject.AddComponent<Animator>();
             Set(terminal, "m_State", state);

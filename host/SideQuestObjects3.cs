@@ -150,14 +150,14 @@ namespace Host
         static void SentinelCutScene(PrefabStorage storage)
         {
             TileTemplate tile = WorldPrefabs.Group(storage, "Tiles").First(t => t.name == "MainQuest-8").GetComponent<TileTemplate>();
-            var trigger = Terminal<CutSceneTrigger>(tile, "CutSceneTrigger", new Vector3(0f, 0f, 14f), TerminalState.NonActive);
+            var trigger = Terminal<CutSceneTrigger>(tile, "CutSceneTrigger", new Vector3(0f, 0f, -14f), TerminalState.NonActive);
             trigger.gameObject.layer = LayerMask.NameToLayer("Default");
             var box = trigger.GetComponent<BoxCollider>();
             box.isTrigger = true;
             box.size = new Vector3(10f, 6f, 2f);
-            var scene = Terminal<CutScene>(tile, "CutScene", new Vector3(0f, 0f, 30f), TerminalState.Active);
+            var scene = Terminal<CutScene>(tile, "CutScene", new Vector3(0f, 0f, -30f), TerminalState.Active);
             scene.gameObject.AddComponent<NetAnimatorBehaviour>();
-            var bridge = WorldObjects.AddTerminal<BridgeBuilder>(tile, "BridgeBuilder", new Vector3(0f, 0f, 22f));
+            var bridge = WorldObjects.AddTerminal<BridgeBuilder>(tile, "BridgeBuilder", new Vector3(0f, 0f, -22f));
             foreach (string field in new[] { "activeCollider", "deathBoxCollider", "deathSphereCollider" })
                 Set(bridge, field, Obj(ObjectName(field), bridge.transform).AddComponent<BoxCollider>());
             Set(bridge, "cutscene", scene);
@@ -177,7 +177,7 @@ namespace Host
             scene.GetComponent<Animator>().runtimeAnimatorController = timeline;
             // The doubles of the characters: the one of the player's character plays its end.
             var subtitles = Obj("SubtitlesArea", scene.transform);
-            subtitles.transform.localPosition = new Vector3(0f, 0f, -16f);
+            subtitles.transform.localPosition = new Vector3(0f, 0f, 16f);
             subtitles.AddComponent<SubtitlesArea>();
             var area = subtitles.AddComponent<BoxCollider>();
             area.isTrigger = true;
@@ -186,7 +186,7 @@ namespace Host
             foreach (PlayerCharacter character in WorldScene.Characters)
             {
                 GameObject double_ = Obj(character.ToString(), scene.transform);
-                double_.transform.localPosition = new Vector3(clones.Count * 2f - 1f, -1f, -10f);
+                double_.transform.localPosition = new Vector3(clones.Count * 2f - 1f, -1f, 10f);
                 var clone = double_.AddComponent<OldTerminal.PlayerClone>();
                 clone.cutScene = scene;
                 clone.subtitlesArea = subtitles.GetComponent<SubtitlesArea>();
@@ -203,6 +203,14 @@ namespace Host
             FillTree(trigger.gameObject);
             FillTree(scene.gameObject);
             FillTree(bridge.gameObject);
+        }
+
+        // The end of the first part, after the sentinel's cut scene: a title over the game.
+        public static MovementableSimpleWindow EndOfPartOneWindow()
+        {
+            var window = Windows.Window<SimpleWindow>("EndOfPartOneWindow");
+            MenuScenes.Label(window.transform, "Title", "Interface:EndOfPartOne");
+            return Windows.Finish(window);
         }
 
         // A note's window on a computer: the note's title and its text, from the terminal that opened it.

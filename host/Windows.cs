@@ -36,6 +36,7 @@ namespace Host
             (WindowType.FinalTeleportWindow, EndingObjects.FinalTeleport),
             (WindowType.Lowralralia, SideQuestObjects.CameraWindow),
             (WindowType.ComputerNote, SideQuestObjects.ComputerNoteWindow),
+            (WindowType.EndOfPartOne, SideQuestObjects.EndOfPartOneWindow),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.

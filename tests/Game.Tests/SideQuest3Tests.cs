@@ -75,7 +75,7 @@ namespace Game.Tests
                 player.transform.position = bridge;
                 Until(() => Object.FindObjectOfType<CutSceneTrigger>() != null);
                 Program.Frames(30);
-                player.transform.position = bridge + new Vector3(0f, 0f, 14f);
+                player.transform.position = bridge + new Vector3(0f, 0f, -14f);
                 Program.Frames(60);
                 Assert.Contains("It has to end here.", Screen());
                 Program.Frames(60 * 8);
