@@ -1,6 +1,6 @@
 // More of the side quests' part of the world: the dark matter lab's timer (SideQuest-8), the notebook and the tape
 // recorder of the lost friend's camp (SideQuest-9), the hub's gate, the Twilight zone's military town with Laura's
-// chat on its screen, the sentinel's cut scene beyond the bridge gates, and the note window that the notebook opens.
+// chat on its screen and the sentinel's cut scene beyond the bridge gates.
 // Their art is missing.
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +13,7 @@ namespace Host
 {
     public static partial class SideQuestObjects
     {
-        static void RegisterMore(PrefabStorage storage)
+        static void RegisterStoryTiles(PrefabStorage storage)
         {
             WorldPrefabs.AddToGroup(storage, "Tiles", SideQuest8(), SideQuest9(), TwilightZone());
             WorldPrefabs.AddToGroup(storage, "Items", EndingObjects.QuestItem("KeyCardVapor3B"));
@@ -37,7 +37,7 @@ namespace Host
         static NetIdentity SideQuest8()
         {
             TileTemplate tile = Tile("SideQuest-8");
-            tile.objects = new List<ObjectTemplate> { new ObjectTemplate { id = "Floppydisk", localPosition = new Vector3(0f, 0f, -6f), localEulerAngles = Vector3.zero } };
+            Lying(tile, "Floppydisk", new Vector3(0f, 0f, -6f));
             var doors = WorldObjects.AddTerminal<Q8MainDoorTerminal>(tile, "MainDoorTerminal", new Vector3(-6f, 0f, 4f));
             var central = WorldObjects.AddTerminal<Q8CentralTerminal>(tile, "CentralTerminal", new Vector3(0f, 0f, 4f));
             var timer = WorldObjects.AddTerminal<SideQuest8.TimerDM>(tile, "TimerDM", new Vector3(6f, 0f, 4f));
@@ -210,16 +210,6 @@ namespace Host
         {
             var window = Windows.Window<SimpleWindow>("EndOfPartOneWindow");
             MenuScenes.Label(window.transform, "Title", "Interface:EndOfPartOne");
-            return Windows.Finish(window);
-        }
-
-        // A note's window on a computer: the note's title and its text, from the terminal that opened it.
-        public static MovementableSimpleWindow ComputerNoteWindow()
-        {
-            var window = Windows.Window<ObjectWindow>("ComputerNoteWindow");
-            var note = window.gameObject.AddComponent<NoteWindow>();
-            Set(note, "m_TitleText", MenuScenes.Label(window.transform, "Title", "", true));
-            Set(note, "m_MainText", MenuScenes.Label(window.transform, "Text", "", true));
             return Windows.Finish(window);
         }
     }

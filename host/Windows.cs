@@ -23,6 +23,7 @@ namespace Host
             (WindowType.Vault, CraftWindows.Vault),
             (WindowType.AutoKitchen, CraftWindows.Kitchen),
             (WindowType.Workbench, CraftWindows.Workbench),
+            (WindowType.TrainingTerminal, CraftPlaces.TrainingWindow),
             (WindowType.Map, WorldWindows.MapWindow),
             (WindowType.TransitSystem, WorldWindows.TransitWindow),
             (WindowType.BunkerActivator, WorldWindows.BunkerActivatorWindow),
@@ -35,7 +36,10 @@ namespace Host
             (WindowType.BlackScreen, EndingObjects.BlackScreen),
             (WindowType.FinalTeleportWindow, EndingObjects.FinalTeleport),
             (WindowType.Lowralralia, SideQuestObjects.CameraWindow),
-            (WindowType.ComputerNote, SideQuestObjects.ComputerNoteWindow),
+            (WindowType.RenameCreature, TamingObjects.TamingWindow),
+            (WindowType.Note, SideQuestObjects.NoteWindow),
+            (WindowType.FetchQuestItemTaker, FetchQuestObjects.Window),
+            (WindowType.ComputerNote, SideQuestObjects.NoteWindow),
             (WindowType.EndOfPartOne, SideQuestObjects.EndOfPartOneWindow),
         };
 

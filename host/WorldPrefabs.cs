@@ -31,12 +31,14 @@ namespace Host
             AddToGroup(storage, "Players", players.ToArray());
             WorldObjects.Register(storage);
             Items.Register(storage);
+            TamingObjects.Register(storage);
             Buildables.Register(storage, players);
             QuestObjects.Register(storage);
             Creatures.Register(storage, players);
             EndingObjects.Register(storage);
             SideQuestObjects.Register(storage);
             Weapons.Register(storage);
+            FetchQuestObjects.Register(storage);
             PrefabStorage.instance = storage;
         }
 
@@ -112,7 +114,8 @@ namespace Host
             var detection = new GameObject("Detection", typeof(SphereCollider), typeof(PlayerDetection)) { layer = LayerMask.NameToLayer("Ignore Raycast") };
             detection.GetComponent<SphereCollider>().isTrigger = true;
             detection.transform.SetParent(go.transform, false);
-            var subIdentities = go.AddComponent<NetSubIdentityManager>();
+            // The player's own manager, which moves its records (the inventory's) to the player's tile as it walks.
+            var subIdentities = (NetSubIdentityManager)Add(go, "NetObjects.PlayerSubIdentityManager");
             Items.Character(go);
 
             var inventory = new GameObject("Inventory", typeof(NetIdentity));

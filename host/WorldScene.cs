@@ -103,6 +103,8 @@ namespace Host
             camera.tag = "MainCamera";
             camera.transform.SetParent(rig.transform, false);
             camera.transform.localPosition = new Vector3(0f, 20f, -20f);
+            // It looks down at the rig (the player) from above and behind, as the scene's camera is set.
+            camera.transform.localRotation = Quaternion.Euler(45f, 0f, 0f);
             // The camera's image effects, which the atmosphere tunes.
             camera.AddComponent<Colorful.FastVignette>();
             camera.AddComponent<Colorful.FastVignette>().Color = new Color(0.49f, 0f, 0.86f);
@@ -129,6 +131,7 @@ namespace Host
             Set(Get(manager, "NetManager"), "m_PlayerSelectionController", picker.GetComponent<PlayerSelectionController>());
             PauseMenuObjects.Build(uiRoot.GetComponent<PlayerUIRoot>(), manager.GetComponent<NetManager>());
             QuestObjects.Build(uiRoot.GetComponent<PlayerUIRoot>());
+            TamingObjects.Build(uiRoot.GetComponent<PlayerUIRoot>());
             WorldWindows.MapButton(uiRoot.GetComponent<PlayerUIRoot>());
             InventoryWindows.Build(uiRoot.GetComponent<PlayerUIRoot>());
             BuildMenu.Build(uiRoot.GetComponent<PlayerUIRoot>());

@@ -24,7 +24,8 @@ namespace Game.Tests
                 // terminal, whose timer counts down in the subtitles of the players near it; at its end the quest is done.
                 Reach<Q8MainDoorTerminal>(player, "SideQuest-8");
                 Do("key Space");
-                ItemModel disk = Object.FindObjectsOfType<ItemModel>().Single(i => i.id == "Floppydisk");
+                ItemModel disk = Object.FindObjectsOfType<ItemModel>().Where(i => i.id == "Floppydisk")
+                    .OrderBy(i => (i.transform.position - player.transform.position).sqrMagnitude).First();
                 player.transform.position = disk.transform.position + new Vector3(0f, 0f, -1f);
                 Program.Frames(10);
                 Do("key Space");
