@@ -39,6 +39,8 @@ namespace Host
             (WindowType.RenameCreature, TamingObjects.TamingWindow),
             (WindowType.Note, SideQuestObjects.NoteWindow),
             (WindowType.FetchQuestItemTaker, FetchQuestObjects.Window),
+            (WindowType.ComputerNote, SideQuestObjects.NoteWindow),
+            (WindowType.EndOfPartOne, SideQuestObjects.EndOfPartOneWindow),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.
