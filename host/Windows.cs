@@ -41,6 +41,8 @@ namespace Host
             (WindowType.FetchQuestItemTaker, FetchQuestObjects.Window),
             (WindowType.ComputerNote, SideQuestObjects.NoteWindow),
             (WindowType.EndOfPartOne, SideQuestObjects.EndOfPartOneWindow),
+            (WindowType.Periscope, SideQuestObjects.PeriscopeWindow),
+            (WindowType.Q17CaptainNote, SideQuestObjects.CaptainNoteWindow),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.

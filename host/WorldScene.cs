@@ -117,6 +117,9 @@ namespace Host
             Set(Get(systems, "AthmosphereController"), "m_Bloom", camera.AddComponent<UnityStandardAssets.ImageEffects.BloomOptimized>());
             var cameraMovement = camera.AddComponent<CameraMovement>();
             camera.AddComponent<CameraShake>();
+            // The high-pass filter that the periscope's view turns on.
+            camera.AddComponent<AudioHighPassFilter>();
+            camera.AddComponent<AudioFilters>();
             Set(cameraMovement, "m_GlowController", camera.AddComponent<GlowController>());
             // The HUD is initialized before the windows, which register their inventories with the hot bar.
             var uiChilds = new List<PlayerUIBehaviour> { cameraMovement };

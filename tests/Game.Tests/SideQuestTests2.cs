@@ -70,7 +70,7 @@ namespace Game.Tests
         }
 
         // The player stands south of the thing (1.5 m by default) and uses it.
-        static void UseAt(Player player, Component usable, float away = 1.5f)
+        internal static void UseAt(Player player, Component usable, float away = 1.5f)
         {
             Vector3 at = usable.transform.position;
             player.transform.position = new Vector3(at.x, 0f, at.z - away);
