@@ -29,10 +29,11 @@ namespace Host
             var blockade = WorldObjects.AddTerminal<Q17CaveBlockade>(tile, "CaveBlockade", new Vector3(0f, 0f, 20f));
             blockade.gameObject.layer = LayerMask.NameToLayer("Default");
             blockade.GetComponent<BoxCollider>().size = new Vector3(6f, 3f, 1f);
-            // The players before the blockade think of the torpedo's hit.
+            // The players in the submarine and before the blockade think of the torpedo's hit.
             var mind = Obj("MindCollder", blockade.transform).AddComponent<BoxCollider>();
             mind.isTrigger = true;
-            mind.size = new Vector3(30f, 6f, 30f);
+            mind.center = new Vector3(0f, 0f, -10f);
+            mind.size = new Vector3(30f, 6f, 40f);
             Set(blockade, "m_MindCollder", mind);
 
             var note = Usable<Q17CaptainNote>(tile, "Q17CaptainNote", new Vector3(-6f, 0f, 4f));

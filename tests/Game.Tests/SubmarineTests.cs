@@ -49,6 +49,7 @@ namespace Game.Tests
                 SideQuestTests2.UseAt(player, Object.FindObjectOfType<Q17TorpedoTerminal>());
                 Program.Frames(60);
                 Assert.Null(Object.FindObjectOfType<Q17CaveBlockade>());
+                Assert.Contains("The torpedo hit the blockage!", Screen());
                 Assert.True(quests.IsQuestCompleted("S17Submarine"));
 
                 Do("key N");
