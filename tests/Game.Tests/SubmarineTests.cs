@@ -25,7 +25,9 @@ namespace Game.Tests
                 Reach<Q17CaptainNote>(player, "SideQuest-17");
                 Do("key Space");
                 Assert.Contains("THE CAVE IS BLOCKED", Screen().ToUpper());
+                // Closed, the note leaves the player's thought.
                 Do("key Escape");
+                Assert.Contains("A torpedo could clear the way into the cave.", Screen());
 
                 // The periscope has no power yet; the generator takes the generator lying on the tile.
                 Reach<Q17Periscope>(player, "SideQuest-17");
