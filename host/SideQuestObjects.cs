@@ -20,6 +20,16 @@ namespace Host
             RegisterStoryTiles(storage);
         }
 
+        // The quest of each tile that holds side quests' terminals, which their places on the map show.
+        static readonly Dictionary<string, string> s_Quests = new Dictionary<string, string>
+        {
+            { "SideQuest-1", "S1Prisoners" }, { "SideQuest-3", "S3LostFuture" }, { "SideQuest-4", "S4Laura" },
+            { "SideQuest-5", "S5OOPOOT" }, { "SideQuest-6", "S6Madness" }, { "SideQuest-7", "S7Shadows" },
+            { "SideQuest-8", "S8DarkMatter" }, { "SideQuest-9", "S910YOW" }, { "SideQuest-10", "S10Treasures" },
+            { "SideQuest-11-1", "S11TheDoor" }, { "Hub-1", "S12HomeSweetHome" }, { "MilitaryTown", "M2MilitaryTown" },
+            { "TwilightZone-1", "TwilightZone" }, { "MainQuest-8", "IRIS816Flight" },
+        };
+
         static TileTemplate Tile(string id) => WorldPrefabs.Tile(id, TileType.Custom).GetComponent<TileTemplate>();
 
         // A terminal on the tile: on the usable layer, its ray looking for usables.
@@ -28,8 +38,11 @@ namespace Host
             T terminal = WorldObjects.AddTerminal<T>(tile, name, at);
             terminal.gameObject.layer = LayerMask.NameToLayer("Usable");
             terminal.GetComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
-            // On the map as a side quest's place (a map object of the default type would be a player's icon).
-            Set(terminal.gameObject.AddComponent<MapObject>(), "m_MapObjectType", MapObjectType.SideQuest);
+            // On the map as a side quest's place (a map object of the default type would be a player's icon), titled by
+            // its tile's quest.
+            var place = terminal.gameObject.AddComponent<MapObject>();
+            Set(place, "m_MapObjectType", MapObjectType.SideQuest);
+            Set(place, "m_QuestID", s_Quests[tile.name]);
             // Its animator (a door's wings).
             terminal.gameObject.AddComponent<Animator>();
             Set(terminal, "m_State", state);
