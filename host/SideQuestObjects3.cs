@@ -106,7 +106,9 @@ namespace Host
             Terminal<global::TwilightZone.MilitaryTownPC>(tile, "MilitaryTownPC", new Vector3(0f, 0f, 4f), TerminalState.Active);
             var gates = WorldObjects.AddTerminal<global::TwilightZone.MilitaryTownGates>(tile, "MilitaryTownGates", new Vector3(6f, 0f, 4f));
             Set(gates, "gate", Terminal<Door>(tile, "MilitaryTownGate", new Vector3(6f, 0f, 8f), TerminalState.NonActive));
-            Terminal<global::TwilightZone.PowerStationTerminal>(tile, "PowerStationTerminal", new Vector3(-6f, 0f, 4f), TerminalState.Active);
+            // The three power stations, each found once.
+            for (int i = 0; i < 3; i++)
+                Terminal<global::TwilightZone.PowerStationTerminal>(tile, "PowerStationTerminal", new Vector3(-6f - 6f * i, 0f, 4f), TerminalState.Active);
             LauraChat(tile.transform, new Vector3(0f, 2f, 10f));
             return Finish(tile);
         }
