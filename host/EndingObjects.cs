@@ -91,6 +91,7 @@ namespace Host
             TileTemplate lab = Tile("Laboratory");
             // The complex's door, 20 m north of the centre: a holder of the key card is let in beside the teleporter.
             Usable<TwilightZone.DoorLabTerminal>(lab, "DoorLabTerminal", new Vector3(0f, 0f, 20f));
+            Trigger<M4Lab.LaboratoryUITrigger>(lab, "LaboratoryUITrigger", LabArrival, new Vector3(6f, 6f, 6f));
             Usable<TeleportTerminal>(lab, "TeleportTerminal", LabArrival + new Vector3(0f, 0f, 3f));
             Usable<CrystalTerminal>(lab, "CrystalTerminal", LabArrival + new Vector3(-3f, 0f, 0f));
             var generator = Usable<GeneratorTerminal>(lab, "GeneratorTerminal", LabArrival + new Vector3(3f, 0f, 0f));

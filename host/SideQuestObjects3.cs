@@ -110,6 +110,14 @@ namespace Host
             for (int i = 0; i < 3; i++)
                 Terminal<global::TwilightZone.PowerStationTerminal>(tile, "PowerStationTerminal", new Vector3(-6f - 6f * i, 0f, 4f), TerminalState.Active);
             LauraChat(tile.transform, new Vector3(0f, 2f, 10f));
+            // The vapor gate out of the town: its terminal opens it once the third power station runs.
+            var vapor = WorldObjects.AddTerminal<NewVaporGateTerminal>(tile, "NewVaporGateTerminal", new Vector3(12f, 0f, 4f));
+            var gate = WorldObjects.AddTerminal<NewDoor>(tile, "VaporGate", new Vector3(12f, 0f, 8f));
+            gate.gameObject.AddComponent<Animator>();
+            Set(vapor, "m_Gate", gate);
+            Set(vapor, "m_Lights", new List<WendigoBasementLight>());
+            Set(vapor, "m_GateClosedPopup", "Dialog:M3MilitaryTown:VaporGate_Closed");
+            Set(vapor, "m_GateAlreadyOpenedPopup", "Dialog:M3MilitaryTown:GateTerminal_GateOpened");
             return Finish(tile);
         }
 

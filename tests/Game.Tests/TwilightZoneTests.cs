@@ -57,9 +57,19 @@ namespace Game.Tests
                     Do("key Space");
                 }
                 Assert.True(quests.IsTaskCompleted("TwilightZone", "M3Purpose6"));
+                Until(() => Object.FindObjectOfType<NetObjects.NewDoor>().IsOpened);
+                Assert.True(Object.FindObjectOfType<NetObjects.NewDoor>().IsOpened);
                 Do("key N");
                 Do("click QuestLine(Clone)#1");
                 Assert.Contains("(Done)\nFind the third power station\n(ToDo)\nGet ready to go", Screen());
+                Do("key Escape");
+
+                // Let into the laboratory (by its door, with its key card), the player is ready to go: the quest is done.
+                player.transform.position = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId("Laboratory"));
+                Until(() => Object.FindObjectOfType<M4Lab.LaboratoryUITrigger>() != null);
+                player.transform.position = Object.FindObjectOfType<M4Lab.LaboratoryUITrigger>().transform.position;
+                Program.Frames(10);
+                Assert.True(quests.IsQuestCompleted("TwilightZone"));
             }
         }
     }
