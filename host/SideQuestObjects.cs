@@ -18,6 +18,7 @@ namespace Host
             RegisterMore(storage);
             WorldPrefabs.AddToGroup(storage, "Items", WorldPrefabs.Item("PhotoMemory", ItemType.Quest));
             RegisterStoryTiles(storage);
+            RegisterRopeway(storage);
         }
 
         // The quest of each tile that holds side quests' terminals, which their places on the map show.
