@@ -57,7 +57,8 @@ namespace Host
         {
             usable.gameObject.layer = LayerMask.NameToLayer("Usable");
             usable.GetComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
-            usable.gameObject.AddComponent<MapObject>();
+            // On the map as a place (a map object of the default type would be a player's icon).
+            Set(usable.gameObject.AddComponent<MapObject>(), "m_MapObjectType", MapObjectType.PointOfInterest);
             return usable;
         }
 
