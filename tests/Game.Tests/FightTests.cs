@@ -67,10 +67,11 @@ namespace Game.Tests
             Assert.True(crab.Dead);
             Vector3 died = crab.transform.position;
 
-            // Its loot falls on the ground beside it; its body goes.
-            Program.Frames(8 * 60);
-            string[] seen = Seen();
-            Assert.Contains(seen, l => l.StartsWith("RawMeat(Clone)") && (At(l) - died).magnitude < 3f);
+            // Its loot falls on the ground beside it (seen at once: the other crabs that the fight drew come to eat the
+            // meat); its body goes.
+            Program.Frames(60);
+            Assert.Contains(Seen(), l => l.StartsWith("RawMeat(Clone)") && (At(l) - died).magnitude < 3f);
+            Program.Frames(7 * 60);
             Assert.True(crab == null);
 
             // Its tile's respawner brings it back at the end of the third day from then.
