@@ -41,6 +41,7 @@ namespace Host
             (WindowType.FetchQuestItemTaker, FetchQuestObjects.Window),
             (WindowType.ComputerNote, SideQuestObjects.NoteWindow),
             (WindowType.EndOfPartOne, SideQuestObjects.EndOfPartOneWindow),
+            (WindowType.Q14CarTerminalWindow, SideQuestObjects.CarWindow),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.

@@ -1,0 +1,56 @@
+using Host;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.MenuTests;
+using static Game.Tests.NewGameTests;
+using static Game.Tests.SideQuestTests;
+
+namespace Game.Tests
+{
+    // The car quest (S14Car) as a player meets it: the car, found empty, asks for fuel; the generator opens the garage;
+    // the three cans, picked up, fill the quest's fuel steps; the car, fuelled, opens its passengers' window, whose start
+    // button takes the player on the ride to the far end of the tile, which ends the quest.
+    public class CarQuestTests
+    {
+        [Fact]
+        public void FuelTheCarAndRideIt()
+        {
+            using (new TempHome())
+            {
+                Player player = QuestTests.NewGame();
+                Do("dclick SkipButton");
+                QuestSystem quests = player.Locator.QuestSystem;
+
+                Reach<Q14CarTerminal>(player, "SideQuest-14");
+                Do("key Space");
+                Assert.Contains("The tank is empty", Screen());
+                Assert.True(quests.IsTaskCompleted("S14Car", "S14Task1"));
+
+                Reach<Q14GeneatorTerminal>(player, "SideQuest-14");
+                Do("key Space");
+                Assert.Equal(TerminalState.Error, Object.FindObjectOfType<Q14SkladTerminal>().State);
+
+                for (int i = 1; i <= 3; i++)
+                {
+                    Reach<Q14FuelTankTerminal>(player, "SideQuest-14");
+                    Do("key Space");
+                    Program.Frames(10);
+                    Assert.True(quests.IsTaskCompleted("S14Car", "S14Task2-" + i));
+                }
+
+                Q14CarTerminal car = Reach<Q14CarTerminal>(player, "SideQuest-14");
+                Do("key Space");
+                Do("key Space");
+                Program.Frames(40);
+                Assert.Contains("Start the car", Screen());
+                Do("dclick StartButton");
+                Program.Frames(60 * 57);
+                Assert.Equal("ArrivedCar", car.State.Id);
+                Assert.True(quests.IsQuestCompleted("S14Car"));
+
+                Do("key N");
+                Assert.Contains("[QuestLine(Clone)] The car", Screen());
+            }
+        }
+    }
+}
