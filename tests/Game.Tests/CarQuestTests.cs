@@ -7,9 +7,10 @@ using static Game.Tests.SideQuestTests;
 
 namespace Game.Tests
 {
-    // The car quest (S14Car) as a player meets it: the car, found empty, asks for fuel; the generator opens the garage;
-    // the three cans, picked up, fill the quest's fuel steps; the car, fuelled, opens its passengers' window, whose start
-    // button takes the player on the ride to the far end of the tile, which ends the quest.
+    // The car quest (S14Car) as a player meets it: walking in blows the wreck up; a can picked up before the car is found
+    // fills the first fuel step with its thought; the car, found empty, asks for fuel; the generator opens the garage; the
+    // other two cans fill the fuel steps; the car, fuelled, opens its passengers' window, whose start button takes the
+    // player on the ride to the far end of the tile, which ends the quest.
     public class CarQuestTests
     {
         [Fact]
@@ -21,7 +22,18 @@ namespace Game.Tests
                 Do("dclick SkipButton");
                 QuestSystem quests = player.Locator.QuestSystem;
 
-                Reach<Q14CarTerminal>(player, "SideQuest-14");
+                Q14AnimateBrokenJeep wreck = Reach<Q14AnimateBrokenJeep>(player, "SideQuest-14");
+                player.transform.position = wreck.transform.position - Vector3.up;
+                Program.Frames(30);
+                Assert.Equal("AfterBoom", wreck.State.Id);
+
+                Reach<Q14FuelTankTerminal>(player, "SideQuest-14");
+                Do("key Space");
+                Program.Frames(10);
+                Assert.Contains("Fuel. A car would run on this", Screen());
+                Assert.True(quests.IsTaskCompleted("S14Car", "S14Task2-1"));
+
+                Q14CarTerminal car = Reach<Q14CarTerminal>(player, "SideQuest-14");
                 Do("key Space");
                 Assert.Contains("The tank is empty", Screen());
                 Assert.True(quests.IsTaskCompleted("S14Car", "S14Task1"));
@@ -29,8 +41,7 @@ namespace Game.Tests
                 Reach<Q14GeneatorTerminal>(player, "SideQuest-14");
                 Do("key Space");
                 Assert.Equal(TerminalState.Error, Object.FindObjectOfType<Q14SkladTerminal>().State);
-
-                for (int i = 1; i <= 3; i++)
+                for (int i = 2; i <= 3; i++)
                 {
                     Reach<Q14FuelTankTerminal>(player, "SideQuest-14");
                     Do("key Space");
@@ -38,14 +49,15 @@ namespace Game.Tests
                     Assert.True(quests.IsTaskCompleted("S14Car", "S14Task2-" + i));
                 }
 
-                Q14CarTerminal car = Reach<Q14CarTerminal>(player, "SideQuest-14");
+                Reach<Q14CarTerminal>(player, "SideQuest-14");
                 Do("key Space");
                 Do("key Space");
                 Program.Frames(40);
-                Assert.Contains("Start the car", Screen());
+                Assert.Contains("[StartButton] Start the car", Screen());
                 Do("dclick StartButton");
                 Program.Frames(60 * 57);
                 Assert.Equal("ArrivedCar", car.State.Id);
+                Assert.True((player.transform.position - car.transform.position).z > 14f);
                 Assert.True(quests.IsQuestCompleted("S14Car"));
 
                 Do("key N");
