@@ -18,8 +18,19 @@ namespace Host
             RegisterMore(storage);
             WorldPrefabs.AddToGroup(storage, "Items", WorldPrefabs.Item("PhotoMemory", ItemType.Quest));
             RegisterStoryTiles(storage);
+            RegisterRopeway(storage);
             RegisterCarQuest(storage);
         }
+
+        // The quest of each tile that holds side quests' terminals, which their places on the map show.
+        static readonly Dictionary<string, string> s_Quests = new Dictionary<string, string>
+        {
+            { "SideQuest-1", "S1Prisoners" }, { "SideQuest-3", "S3LostFuture" }, { "SideQuest-4", "S4Laura" },
+            { "SideQuest-5", "S5OOPOOT" }, { "SideQuest-6", "S6Madness" }, { "SideQuest-7", "S7Shadows" },
+            { "SideQuest-8", "S8DarkMatter" }, { "SideQuest-9", "S910YOW" }, { "SideQuest-10", "S10Treasures" },
+            { "SideQuest-11-1", "S11TheDoor" }, { "Hub-1", "S12HomeSweetHome" }, { "MilitaryTown", "M2MilitaryTown" },
+            { "TwilightZone-1", "TwilightZone" }, { "MainQuest-8", "IRIS816Flight" }, { "SideQuest-14", "S14Car" },
+        };
 
         static TileTemplate Tile(string id) => WorldPrefabs.Tile(id, TileType.Custom).GetComponent<TileTemplate>();
 
@@ -29,8 +40,11 @@ namespace Host
             T terminal = WorldObjects.AddTerminal<T>(tile, name, at);
             terminal.gameObject.layer = LayerMask.NameToLayer("Usable");
             terminal.GetComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
-            // On the map as a side quest's place (a map object of the default type would be a player's icon).
-            Set(terminal.gameObject.AddComponent<MapObject>(), "m_MapObjectType", MapObjectType.SideQuest);
+            // On the map as a side quest's place (a map object of the default type would be a player's icon), titled by
+            // its tile's quest.
+            var place = terminal.gameObject.AddComponent<MapObject>();
+            Set(place, "m_MapObjectType", MapObjectType.SideQuest);
+            Set(place, "m_QuestID", s_Quests[tile.name]);
             // Its animator (a door's wings).
             terminal.gameObject.AddComponent<Animator>();
             Set(terminal, "m_State", state);
