@@ -19,6 +19,7 @@ namespace Host
             WorldPrefabs.AddToGroup(storage, "Items", WorldPrefabs.Item("PhotoMemory", ItemType.Quest));
             RegisterStoryTiles(storage);
             RegisterRopeway(storage);
+            RegisterCarQuest(storage);
         }
 
         // The quest of each tile that holds side quests' terminals, which their places on the map show.
@@ -28,7 +29,7 @@ namespace Host
             { "SideQuest-5", "S5OOPOOT" }, { "SideQuest-6", "S6Madness" }, { "SideQuest-7", "S7Shadows" },
             { "SideQuest-8", "S8DarkMatter" }, { "SideQuest-9", "S910YOW" }, { "SideQuest-10", "S10Treasures" },
             { "SideQuest-11-1", "S11TheDoor" }, { "Hub-1", "S12HomeSweetHome" }, { "MilitaryTown", "M2MilitaryTown" },
-            { "TwilightZone-1", "TwilightZone" }, { "MainQuest-8", "IRIS816Flight" },
+            { "TwilightZone-1", "TwilightZone" }, { "MainQuest-8", "IRIS816Flight" }, { "SideQuest-14", "S14Car" },
         };
 
         static TileTemplate Tile(string id) => WorldPrefabs.Tile(id, TileType.Custom).GetComponent<TileTemplate>();
