@@ -57,7 +57,8 @@ namespace Host
         {
             usable.gameObject.layer = LayerMask.NameToLayer("Usable");
             usable.GetComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
-            usable.gameObject.AddComponent<MapObject>();
+            // On the map as a place (a map object of the default type would be a player's icon).
+            Set(usable.gameObject.AddComponent<MapObject>(), "m_MapObjectType", MapObjectType.PointOfInterest);
             return usable;
         }
 
@@ -91,6 +92,7 @@ namespace Host
             TileTemplate lab = Tile("Laboratory");
             // The complex's door, 20 m north of the centre: a holder of the key card is let in beside the teleporter.
             Usable<TwilightZone.DoorLabTerminal>(lab, "DoorLabTerminal", new Vector3(0f, 0f, 20f));
+            Trigger<M4Lab.LaboratoryUITrigger>(lab, "LaboratoryUITrigger", LabArrival, new Vector3(6f, 6f, 6f));
             Usable<TeleportTerminal>(lab, "TeleportTerminal", LabArrival + new Vector3(0f, 0f, 3f));
             Usable<CrystalTerminal>(lab, "CrystalTerminal", LabArrival + new Vector3(-3f, 0f, 0f));
             var generator = Usable<GeneratorTerminal>(lab, "GeneratorTerminal", LabArrival + new Vector3(3f, 0f, 0f));

@@ -58,11 +58,14 @@ namespace Host
             return Finish(tile);
         }
 
-        // A terminal of the submarine, on the map as a side quest's place, with its hint ("Terminal:" and its name).
+        // A terminal of the submarine, on the map as a side quest's place titled by its quest, with its hint ("Terminal:"
+        // and its name).
         static T Usable<T>(TileTemplate tile, string name, Vector3 at) where T : Component
         {
             T usable = WorldObjects.AddTerminal<T>(tile, name, at);
-            Set(usable.gameObject.AddComponent<MapObject>(), "m_MapObjectType", MapObjectType.SideQuest);
+            var place = usable.gameObject.AddComponent<MapObject>();
+            Set(place, "m_MapObjectType", MapObjectType.SideQuest);
+            Set(place, "m_QuestID", "S17Submarine");
             Set(usable, "m_HintText", "Terminal:" + name);
             return usable;
         }

@@ -41,6 +41,7 @@ namespace Host
             (WindowType.FetchQuestItemTaker, FetchQuestObjects.Window),
             (WindowType.ComputerNote, SideQuestObjects.NoteWindow),
             (WindowType.EndOfPartOne, SideQuestObjects.EndOfPartOneWindow),
+            (WindowType.Q14CarTerminalWindow, SideQuestObjects.CarWindow),
             (WindowType.Periscope, SideQuestObjects.PeriscopeWindow),
             (WindowType.Q17CaptainNote, SideQuestObjects.CaptainNoteWindow),
         };
