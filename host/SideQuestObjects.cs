@@ -21,6 +21,7 @@ namespace Host
             RegisterRopeway(storage);
             RegisterCarQuest(storage);
             RegisterSubmarine(storage);
+            RegisterHub(storage);
         }
 
         // The quest of each tile that holds side quests' terminals, which their places on the map show.

@@ -1,0 +1,50 @@
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.MenuTests;
+using static Game.Tests.NewGameTests;
+using static Game.Tests.SideQuestTests;
+
+namespace Game.Tests
+{
+    // The hub's remaining terminals and the Twilight zone's Hydra terminal as a player meets them: the gate's generators
+    // take two uses and arm the gate's terminal, the station's door terminal opens its door at one use, the music
+    // player's next button moves the track; the Hydra terminal runs its generators and wakes the sentinel's trigger.
+    public class HubTests
+    {
+        [Fact]
+        public void HubTerminalsAndHydraDoTheirWork()
+        {
+            using (new TempHome())
+            {
+                Player player = QuestTests.NewGame();
+                Do("dclick SkipButton");
+
+                var generators = Reach<Hub.HubGateGeneratorsTerminal>(player, "Hub-1");
+                Do("key Space");
+                Assert.Equal(TerminalState.NonActive, generators.State);
+                Program.Frames(60 * 2 + 10);
+                Do("key Space");
+                Program.Frames(10);
+                Assert.Equal(TerminalState.Active, generators.State);
+                Assert.Equal(TerminalState.Active, Object.FindObjectOfType<Hub.HubGateTerminal>().State);
+
+                Use<Hub.StationDoorTerminal>(player, "Hub-1", TerminalState.Active);
+                Until(() => Object.FindObjectsOfType<Door>().Single(d => d.name == "StationDoor").IsOpened);
+
+                var music = Object.FindObjectOfType<Hub.HubMusicPlay>();
+                SideQuestTests2.UseAt(player, Object.FindObjectOfType<Hub.HubMusicNext>());
+                Program.Frames(10);
+                Assert.Equal(11, music.Data.Current);
+
+                var hydra = Reach<TwilightZone.Hydra3Terminal>(player, "TwilightZone-1");
+                Do("key Space");
+                Program.Frames(10);
+                Assert.Equal(TerminalState.NonActive, hydra.State);
+                Assert.True(hydra.transform.Find("SentinelTrigger").gameObject.activeSelf);
+                Assert.Equal(2, Object.FindObjectsOfType<ElectroGeneratorTerminal>().Count(g => g.State == TerminalState.Active));
+            }
+        }
+    }
+}
