@@ -88,6 +88,7 @@ namespace Hub
             // 12) % 12 = 11 and (12 + 12) % 12 = 0.
             this.Data.Current = (this.Data.Current + HubMusicPlay.c_MaxClips) % c_MaxClips;
             SetDirty();
+            UpdatePlayingState();
         }
 
 
@@ -99,10 +100,11 @@ namespace Hub
         public override void AuthPerform(KeyValueStorage.UID sender)
         {
             base.AuthPerform(sender);
-            // Each use toggles playback. Every peer then starts or stops the clip locally after
-            // syncing.
+            // Each use toggles playback. The authority starts or stops the clip at once, every other
+            // peer locally after syncing.
             Data.Playing = !Data.Playing;
             SetDirty();
+            UpdatePlayingState();
         }
 
         protected override void PostDeserialize()

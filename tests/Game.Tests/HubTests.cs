@@ -10,7 +10,8 @@ namespace Game.Tests
 {
     // The hub's remaining terminals and the Twilight zone's Hydra terminal as a player meets them: the gate's generators
     // take two uses and arm the gate's terminal, the station's door terminal opens its door at one use, the music
-    // player's next button moves the track; the Hydra terminal runs its generators and wakes the sentinel's trigger.
+    // player's next button moves the track and a use plays it; the Hydra terminal runs its generators and wakes the
+    // sentinel's trigger.
     public class HubTests
     {
         [Fact]
@@ -37,6 +38,10 @@ namespace Game.Tests
                 SideQuestTests2.UseAt(player, Object.FindObjectOfType<Hub.HubMusicNext>());
                 Program.Frames(10);
                 Assert.Equal(11, music.Data.Current);
+                // The player's own use starts the music on the host too.
+                SideQuestTests2.UseAt(player, music);
+                Program.Frames(10);
+                Assert.True(music.GetComponent<AudioSource>().isPlaying);
 
                 var hydra = Reach<TwilightZone.Hydra3Terminal>(player, "TwilightZone-1");
                 Do("key Space");
