@@ -21,6 +21,7 @@ namespace Host
             RegisterRopeway(storage);
             RegisterCarQuest(storage);
             RegisterSubmarine(storage);
+            RegisterMassGrave(storage);
         }
 
         // The quest of each tile that holds side quests' terminals, which their places on the map show.
@@ -31,6 +32,7 @@ namespace Host
             { "SideQuest-8", "S8DarkMatter" }, { "SideQuest-9", "S910YOW" }, { "SideQuest-10", "S10Treasures" },
             { "SideQuest-11-1", "S11TheDoor" }, { "Hub-1", "S12HomeSweetHome" }, { "MilitaryTown", "M2MilitaryTown" },
             { "TwilightZone-1", "TwilightZone" }, { "MainQuest-8", "IRIS816Flight" }, { "SideQuest-14", "S14Car" },
+            { "SideQuest-2", "S2MassGrave" },
         };
 
         static TileTemplate Tile(string id) => WorldPrefabs.Tile(id, TileType.Custom).GetComponent<TileTemplate>();
@@ -38,20 +40,25 @@ namespace Host
         // A terminal on the tile: on the usable layer, its ray looking for usables.
         static T Terminal<T>(TileTemplate tile, string name, Vector3 at, TerminalState state) where T : Component
         {
-            T terminal = WorldObjects.AddTerminal<T>(tile, name, at);
-            terminal.gameObject.layer = LayerMask.NameToLayer("Usable");
-            terminal.GetComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
-            // On the map as a side quest's place (a map object of the default type would be a player's icon), titled by
-            // its tile's quest.
-            var place = terminal.gameObject.AddComponent<MapObject>();
-            Set(place, "m_MapObjectType", MapObjectType.SideQuest);
-            Set(place, "m_QuestID", s_Quests[tile.name]);
+            T terminal = Place(tile, WorldObjects.AddTerminal<T>(tile, name, at));
             // Its animator (a door's wings).
             terminal.gameObject.AddComponent<Animator>();
             Set(terminal, "m_State", state);
             Set(terminal, "TerminalNameKey", "Terminal:" + name);
             Set(terminal, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
             return terminal;
+        }
+
+        // A usable on the usable layer, on the map as a side quest's place (a map object of the default type would be a
+        // player's icon), titled by its tile's quest.
+        static T Place<T>(TileTemplate tile, T usable) where T : Component
+        {
+            usable.gameObject.layer = LayerMask.NameToLayer("Usable");
+            usable.GetComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
+            var place = usable.gameObject.AddComponent<MapObject>();
+            Set(place, "m_MapObjectType", MapObjectType.SideQuest);
+            Set(place, "m_QuestID", s_Quests[tile.name]);
+            return usable;
         }
 
         // A quest item lying on the tile, for a player to pick up (Space).

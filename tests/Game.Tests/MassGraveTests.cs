@@ -1,0 +1,47 @@
+using Host;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.MenuTests;
+using static Game.Tests.SideQuestTests;
+
+namespace Game.Tests
+{
+    // The mass grave (S2MassGrave) as a player meets it: the security computer locked by the emergency, the generator
+    // that drains the shelter and wakes it, the security computer that unlocks the entrance terminal, and the entrance
+    // terminal that opens the way out; the journal shows each step done.
+    public class MassGraveTests
+    {
+        [Fact]
+        public void TheGeneratorLetsThePlayerOut()
+        {
+            using (new TempHome())
+            {
+                Player player = QuestTests.NewGame();
+                Do("dclick SkipButton");
+                QuestSystem quests = player.Locator.QuestSystem;
+
+                Use<S2SecurityComputer>(player, "SideQuest-2", TerminalState.Error);
+                Assert.Contains("EMERGENCY", Screen());
+                Use<S2EntranceTerminal>(player, "SideQuest-2", TerminalState.Error);
+
+                S2GeneratorScript generator = Reach<S2GeneratorScript>(player, "SideQuest-2");
+                Do("key Space");
+                Program.Frames(10);
+                Assert.Equal("Active", generator.State.Id);
+                Assert.Contains("The pumps are draining the water", Screen());
+
+                Use<S2SecurityComputer>(player, "SideQuest-2");
+                Assert.Equal(TerminalState.Active, Object.FindObjectOfType<TerminalMessage>().State);
+                Use<S2EntranceTerminal>(player, "SideQuest-2");
+                Program.Frames(10);
+                Assert.True(quests.IsQuestCompleted("S2MassGrave"));
+
+                Do("key N");
+                Do("click QuestLine(Clone)#2");
+                string journal = Screen();
+                Assert.Contains("Find the way out", journal);
+                Assert.DoesNotContain("(ToDo)", journal);
+            }
+        }
+    }
+}
