@@ -26,6 +26,23 @@ namespace Host
             Set(security, "entranceTerminal", entrance);
             Set(security, "DoorTerminal", note);
 
+            // Behind the security door: the vault's doors with their lock and unlock consoles (one usable at a time), the
+            // administrator's terminal that opens his office, and the administrator's note.
+            var vault = new[] { Terminal<Door>(tile, "VaultDoor", new Vector3(0f, 0f, 14f), TerminalState.NonActive) };
+            var unlock = Terminal<S2DoorTerminalOpen>(tile, "S2DoorTerminalOpen", new Vector3(-1.5f, 0f, 12f), TerminalState.Active);
+            var lockConsole = Terminal<S2DoorTerminalClose>(tile, "S2DoorTerminalClose", new Vector3(1.5f, 0f, 12f), TerminalState.NonActive);
+            Set(unlock, "m_Doors", vault);
+            Set(unlock, "secondTerminal", lockConsole);
+            Set(lockConsole, "m_Doors", vault);
+            Set(lockConsole, "secondTerminal", unlock);
+            var admin = Terminal<S2AdministratorTerminal>(tile, "S2AdministratorTerminal", new Vector3(-6f, 0f, 12f), TerminalState.Active);
+            Set(admin, "m_Doors", new[] { Terminal<Door>(tile, "OfficeDoor", new Vector3(-6f, 0f, 16f), TerminalState.NonActive) });
+            var letter = Terminal<TerminalMessage>(tile, "S2AdministratorNote", new Vector3(-6f, 0f, 18f), TerminalState.Active);
+            Set(letter, "m_Type", TerminalMessage.MessageType.Window);
+            Set(letter, "behaviours", new UsableBehaviour[0]);
+            Set(letter, "m_Popup", "Note:S2AdministratorNote_title");
+            Set(letter, "dmz", new[] { "Note:S2AdministratorNote" });
+
             // The generator, in the flood: its water drains, and the floor under it turns to concrete.
             var generator = Place(tile, WorldObjects.AddTerminal<S2GeneratorScript>(tile, "S2Generator", new Vector3(0f, 0f, 4f)));
             generator.gameObject.AddComponent<MaterialColorChanger>();

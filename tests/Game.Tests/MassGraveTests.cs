@@ -1,3 +1,4 @@
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -31,10 +32,21 @@ namespace Game.Tests
                 Assert.Contains("The pumps are draining the water", Screen());
 
                 Use<S2SecurityComputer>(player, "SideQuest-2");
-                Assert.Equal(TerminalState.Active, Object.FindObjectOfType<TerminalMessage>().State);
+                Assert.Equal(TerminalState.Active, Named<TerminalMessage>("S2DoorTerminal").State);
                 Use<S2EntranceTerminal>(player, "SideQuest-2");
                 Program.Frames(10);
                 Assert.True(quests.IsQuestCompleted("S2MassGrave"));
+
+                // Behind the security door: the vault's unlock console hands over to the lock console; the administrator's
+                // terminal opens his office, where his note lies.
+                SideQuestTests2.UseAt(player, Named<S2DoorTerminalOpen>("S2DoorTerminalOpen"));
+                Assert.Equal(TerminalState.Error, Named<Door>("VaultDoor").State);
+                Assert.Equal(TerminalState.Active, Named<S2DoorTerminalClose>("S2DoorTerminalClose").State);
+                SideQuestTests2.UseAt(player, Named<S2AdministratorTerminal>("S2AdministratorTerminal"));
+                Assert.Equal(TerminalState.Error, Named<Door>("OfficeDoor").State);
+                SideQuestTests2.UseAt(player, Named<TerminalMessage>("S2AdministratorNote"));
+                Assert.Contains("MAY GOD FORGIVE US", Screen().ToUpper());
+                Do("key Escape");
 
                 Do("key N");
                 Do("click QuestLine(Clone)#2");
@@ -43,5 +55,7 @@ namespace Game.Tests
                 Assert.DoesNotContain("(ToDo)", journal);
             }
         }
+
+        static T Named<T>(string name) where T : Component => Object.FindObjectsOfType<T>().Single(t => t.name == name);
     }
 }
