@@ -71,6 +71,7 @@ namespace Host
             Terminal<SideQuest4.LauraCoreTerminal>(tile, "LauraCoreTerminal", new Vector3(0f, 0f, 4f), TerminalState.Active);
             // Beside the core, the disk with Laura's mind, which runs the lab teleporter's electronics.
             Lying(tile, "LauraDiskIntellect", new Vector3(3f, 0f, 4f));
+            LauraBunker(tile);
             return Finish(tile);
         }
 

@@ -1,0 +1,46 @@
+// The rest of Laura's bunker (SideQuest-4): the energy block that opens the bunker's door, the big gates' terminal
+// that the key opens, the bunker's lights that follow Laura's state, and the walk-in triggers of the entry and the
+// turrets' hall, whose commands the Broadcaster relays to Laura. Their art is missing.
+using UnityEngine;
+using static Host.SceneBuilder;
+
+namespace Host
+{
+    public static partial class SideQuestObjects
+    {
+        static void LauraBunker(TileTemplate tile)
+        {
+            // The energy block, used, sparks and opens the bunker's door.
+            var block = Terminal<SideQuest4.EnergyBlock>(tile, "EnergyBlock", new Vector3(-6f, 0f, -8f), TerminalState.Active);
+            Set(block, "m_Door", Terminal<Door>(tile, "BunkerDoor", new Vector3(-6f, 0f, -5f), TerminalState.NonActive));
+            Set(block, "m_Parts", Obj("Sparks", block.transform).AddComponent<ParticleSystem>());
+            // The big gates open five seconds after the terminal is used by a player who has Laura's disk.
+            var gates = Terminal<SideQuest4.BigGatesTerminal>(tile, "BigGatesTerminal", new Vector3(6f, 0f, -8f), TerminalState.Active);
+            Set(gates, "m_ItemID", "LauraDiskIntellect");
+            Set(gates, "m_NeedKey", new[] { "Terminal:BigGatesNeedKey" });
+            Set(gates, "m_Gates", Terminal<Door>(tile, "BigGates", new Vector3(6f, 0f, -5f), TerminalState.NonActive));
+            Set(gates, "m_Lights", new[] { Obj("GateLight", gates.transform).AddComponent<Light>() });
+            Set(gates, "m_Renderers", new Renderer[] { Obj("GateLamp", gates.transform).AddComponent<MeshRenderer>() });
+            Set(gates, "m_OffLight", new Material((Shader)null));
+            Set(gates, "m_OnLight", new Material((Shader)null));
+            // The bunker's light: red in an emergency, blue once Laura is shut down.
+            var light = WorldObjects.AddTerminal<SideQuest4.LauraLight>(tile, "LauraLight", new Vector3(0f, 3f, 0f));
+            light.gameObject.AddComponent<Light>().intensity = 2f;
+            Set(light, "m_EmeregencyColor", Color.red);
+            Set(light, "m_SadColor", Color.blue);
+            WalkIn<SideQuest4.LauraTrigger>(tile, "LauraTrigger", new Vector3(0f, 0f, -12f));
+            WalkIn<SideQuest4.TurretTrigger>(tile, "TurretTrigger", new Vector3(0f, 0f, 12f));
+        }
+
+        // A walk-in trigger: on the default layer, which the players enter (they pass through the usable layer).
+        static T WalkIn<T>(TileTemplate tile, string name, Vector3 at) where T : Component
+        {
+            var trigger = WorldObjects.AddTerminal<T>(tile, name, at);
+            trigger.gameObject.layer = LayerMask.NameToLayer("Default");
+            var box = trigger.GetComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(6f, 6f, 2f);
+            return trigger;
+        }
+    }
+}
