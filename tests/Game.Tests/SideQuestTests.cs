@@ -26,6 +26,8 @@ namespace Game.Tests
                 Program.Frames(60 * 15);
                 Use<SideQuest4.LauraCoreTerminal>(player, "SideQuest-4", TerminalState.Error);
                 Program.Frames(60 * 15 + 30);
+                // Her shutdown, relayed by the Broadcaster, turns the bunker's light to its sad colour.
+                Assert.Equal(TerminalState.Error, Object.FindObjectOfType<SideQuest4.LauraLight>().State);
                 Use<SideQuest7.GeneratorTerminal>(player, "SideQuest-7");
                 Use<SideQuest10.GateLock>(player, "SideQuest-10");
                 Assert.True(player.Locator.QuestSystem.IsQuestCompleted("S4Laura"));
