@@ -28,6 +28,29 @@ namespace Host
             light.gameObject.AddComponent<Light>().intensity = 2f;
             Set(light, "m_EmeregencyColor", Color.red);
             Set(light, "m_SadColor", Color.blue);
+            // Laura's screen, used, starts her first monolog: the entrance locks behind the player and the bunker's
+            // rooms open one by one.
+            var laura = Terminal<SideQuest4.LauraTerminal>(tile, "LauraTerminal", new Vector3(0f, 0f, 8f), TerminalState.Active);
+            laura.gameObject.AddComponent<MeshRenderer>();
+            // Each of her lines shows for 3 s; her monolog's last step comes 24 s after the use.
+            Set(laura, "m_LifeTime", 3f);
+            var entrance = WorldObjects.AddTerminal<NetObjects.LauraEntranceTerminal>(tile, "LauraEntrance", new Vector3(0f, 0f, -14f));
+            var door = WorldObjects.AddTerminal<NetObjects.NewDoor>(tile, "LauraEntranceDoor", new Vector3(0f, 0f, -16f));
+            door.gameObject.AddComponent<Animator>();
+            var panel = WorldObjects.AddTerminal<NetObjects.NewDoorControlPanel>(tile, "LauraEntrancePanel", new Vector3(2f, 0f, -14f));
+            Set(panel, "m_Door", door);
+            Set(entrance, "m_Door", door);
+            Set(entrance, "m_ControlPanel", panel);
+            Set(laura, "m_Entrance", entrance);
+            string[] rooms = { "Bedroom", "Warehouse", "Hallway", "Recreation" };
+            for (int i = 0; i < rooms.Length; i++)
+                Set(laura, "m_" + rooms[i], Terminal<Door>(tile, rooms[i] + "Door", new Vector3(-9f + 6f * i, 0f, 14f), TerminalState.NonActive));
+            // Her lines show as subtitles to the player in the bunker.
+            var area = new GameObject("SubtitlesArea", typeof(BoxCollider), typeof(SubtitlesArea));
+            area.transform.SetParent(laura.transform, false);
+            area.GetComponent<BoxCollider>().isTrigger = true;
+            area.GetComponent<BoxCollider>().size = new Vector3(30f, 6f, 40f);
+            Set(laura, "subArea", area.GetComponent<SubtitlesArea>());
             WalkIn<SideQuest4.LauraTrigger>(tile, "LauraTrigger", new Vector3(0f, 0f, -12f));
             WalkIn<SideQuest4.TurretTrigger>(tile, "TurretTrigger", new Vector3(0f, 0f, 12f));
         }

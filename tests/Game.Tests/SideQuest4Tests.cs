@@ -6,41 +6,54 @@ using static Game.Tests.NewGameTests;
 
 namespace Game.Tests
 {
-    // Laura's bunker as a player meets it: the energy block opens the bunker's door, the big gates' terminal opens the
-    // gates once the player holds Laura's disk, and the entry's trigger, walked into, tells Laura and goes.
+    // Laura's bunker as a player meets it: Laura's screen starts her monolog, which opens the bunker's rooms; the energy
+    // block opens the bunker's door, the big gates' terminal opens the gates once the player holds Laura's disk, and
+    // the entry's trigger, walked into, tells Laura, whose emergency the Broadcaster relays to the bunker's light.
     public class SideQuest4Tests
     {
         [Fact]
-        public void TheEnergyBlockTheGatesAndTheEntryOfLaurasBunker()
+        public void LaurasMonologTheEnergyBlockTheGatesAndTheEntry()
         {
             using (new TempHome())
             {
                 Player player = QuestTests.NewGame();
                 MenuTests.Do("dclick SkipButton");
+                SideQuestTests.Use<SideQuest4.LauraTerminal>(player, "SideQuest-4", TerminalState.Active);
+                float used = Time.time;
+
                 // The energy block, used, breaks; used again, it sparks and opens the door.
-                SideQuestTests.Use<SideQuest4.EnergyBlock>(player, "SideQuest-4", TerminalState.Broken);
+                UseAt(player, Object.FindObjectOfType<SideQuest4.EnergyBlock>());
                 Program.Frames(120);
                 MenuTests.Do("key Space");
                 Assert.Equal(TerminalState.Error, Door("BunkerDoor").State);
 
                 // Without the disk the gates' terminal stays as it was; with it, the gates open 5 s after the use.
                 var gates = Object.FindObjectOfType<SideQuest4.BigGatesTerminal>();
-                SideQuestTests2.UseAt(player, gates);
+                UseAt(player, gates);
                 Assert.Equal(TerminalState.Active, gates.State);
-                SideQuestTests2.UseAt(player, Object.FindObjectsOfType<ItemModel>().Single(i => i.id == "LauraDiskIntellect"), 1f);
+                UseAt(player, Object.FindObjectsOfType<ItemModel>().Single(i => i.id == "LauraDiskIntellect"), 1f);
                 Assert.True(player.Locator.QuestSystem.CheckQuestItem("LauraDiskIntellect"));
                 Program.Frames(120);
-                SideQuestTests2.UseAt(player, gates);
+                UseAt(player, gates);
                 Assert.Equal(TerminalState.NonActive, gates.State);
                 Program.Frames(60 * 5 + 30);
                 Assert.Equal(TerminalState.Error, Door("BigGates").State);
+
+                // At the monolog's end (24 s after the use) the bunker's rooms are open and the quest's step is done.
+                Program.Frames((int)((used + 25f - Time.time) * 60f));
+                Assert.Equal(TerminalState.NonActive, Object.FindObjectOfType<SideQuest4.LauraTerminal>().State);
+                Assert.Equal(TerminalState.Error, Door("HallwayDoor").State);
+                Assert.True(player.Locator.QuestSystem.IsTaskCompleted("S4Laura", "S4TalkToLaura"));
 
                 var entry = Object.FindObjectOfType<SideQuest4.LauraTrigger>();
                 player.transform.position = new Vector3(entry.transform.position.x, 0f, entry.transform.position.z);
                 Program.Frames(30);
                 Assert.Null(Object.FindObjectOfType<SideQuest4.LauraTrigger>());
+                Assert.Equal(TerminalState.Active, Object.FindObjectOfType<SideQuest4.LauraLight>().State);
             }
         }
+
+        static void UseAt(Player player, Component usable, float away = 1.5f) => SideQuestTests2.UseAt(player, usable, away);
 
         static Door Door(string name) => Object.FindObjectsOfType<Door>().Single(d => d.name == name);
     }

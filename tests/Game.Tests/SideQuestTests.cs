@@ -30,7 +30,7 @@ namespace Game.Tests
                 Assert.Equal(TerminalState.Error, Object.FindObjectOfType<SideQuest4.LauraLight>().State);
                 Use<SideQuest7.GeneratorTerminal>(player, "SideQuest-7");
                 Use<SideQuest10.GateLock>(player, "SideQuest-10");
-                Assert.True(player.Locator.QuestSystem.IsQuestCompleted("S4Laura"));
+                Assert.True(player.Locator.QuestSystem.IsTaskCompleted("S4Laura", "S4DeactivateLaura"));
                 Assert.True(player.Locator.QuestSystem.IsQuestCompleted("S7Shadows"));
                 Assert.True(player.Locator.QuestSystem.IsQuestCompleted("S10Treasures"));
 
