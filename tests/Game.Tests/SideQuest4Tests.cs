@@ -22,7 +22,9 @@ namespace Game.Tests
                 float used = Time.time;
 
                 // The energy block, used, breaks; used again, it sparks and opens the door.
+                Assert.Equal(TerminalState.NonActive, Door("BunkerDoor").State);
                 UseAt(player, Object.FindObjectOfType<SideQuest4.EnergyBlock>());
+                Assert.Equal(TerminalState.NonActive, Door("BunkerDoor").State);
                 Program.Frames(120);
                 MenuTests.Do("key Space");
                 Assert.Equal(TerminalState.Error, Door("BunkerDoor").State);
