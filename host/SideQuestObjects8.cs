@@ -12,7 +12,12 @@ namespace Host
         {
             // The energy block, used, sparks and opens the bunker's door.
             var block = Terminal<SideQuest4.EnergyBlock>(tile, "EnergyBlock", new Vector3(-6f, 0f, -8f), TerminalState.Active);
-            Set(block, "m_Door", Terminal<Door>(tile, "BunkerDoor", new Vector3(-6f, 0f, -5f), TerminalState.NonActive));
+            var bunkerDoor = Terminal<Door>(tile, "BunkerDoor", new Vector3(-6f, 0f, -5f), TerminalState.NonActive);
+            Set(block, "m_Door", bunkerDoor);
+            // The door's own panel, locked without power; the block's spark leaves it showing the door open.
+            var panel = Terminal<TerminalDoor>(tile, "BunkerDoorTerminal", new Vector3(-9f, 0f, -8f), TerminalState.Broken);
+            Set(panel, "m_Doors", new[] { bunkerDoor });
+            Set(block, "m_OtherDoorTerminal", panel);
             Set(block, "m_Parts", Obj("Sparks", block.transform).AddComponent<ParticleSystem>());
             // The big gates open five seconds after the terminal is used by a player who has Laura's disk.
             var gates = Terminal<SideQuest4.BigGatesTerminal>(tile, "BigGatesTerminal", new Vector3(6f, 0f, -8f), TerminalState.Active);
@@ -37,10 +42,10 @@ namespace Host
             var entrance = WorldObjects.AddTerminal<NetObjects.LauraEntranceTerminal>(tile, "LauraEntrance", new Vector3(0f, 0f, -14f));
             var door = WorldObjects.AddTerminal<NetObjects.NewDoor>(tile, "LauraEntranceDoor", new Vector3(0f, 0f, -16f));
             door.gameObject.AddComponent<Animator>();
-            var panel = WorldObjects.AddTerminal<NetObjects.NewDoorControlPanel>(tile, "LauraEntrancePanel", new Vector3(2f, 0f, -14f));
-            Set(panel, "m_Door", door);
+            var control = WorldObjects.AddTerminal<NetObjects.NewDoorControlPanel>(tile, "LauraEntrancePanel", new Vector3(2f, 0f, -14f));
+            Set(control, "m_Door", door);
             Set(entrance, "m_Door", door);
-            Set(entrance, "m_ControlPanel", panel);
+            Set(entrance, "m_ControlPanel", control);
             Set(laura, "m_Entrance", entrance);
             string[] rooms = { "Bedroom", "Warehouse", "Hallway", "Recreation" };
             for (int i = 0; i < rooms.Length; i++)

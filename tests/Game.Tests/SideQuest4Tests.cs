@@ -28,6 +28,7 @@ namespace Game.Tests
                 Program.Frames(120);
                 MenuTests.Do("key Space");
                 Assert.Equal(TerminalState.Error, Door("BunkerDoor").State);
+                Assert.Equal(TerminalState.NonActive, Object.FindObjectOfType<SideQuest4.EnergyBlock>().State);
 
                 // Without the disk the gates' terminal stays as it was; with it, the gates open 5 s after the use.
                 var gates = Object.FindObjectOfType<SideQuest4.BigGatesTerminal>();
