@@ -1,6 +1,7 @@
 // The rest of Laura's bunker (SideQuest-4): the energy block that opens the bunker's door, the big gates' terminal
 // that the key opens, the bunker's lights that follow Laura's state, and the walk-in triggers of the entry and the
 // turrets' hall, whose commands the Broadcaster relays to Laura. Their art is missing.
+using System.Linq;
 using UnityEngine;
 using static Host.SceneBuilder;
 
@@ -36,7 +37,9 @@ namespace Host
             // Laura's screen, used, starts her first monolog: the entrance locks behind the player and the bunker's
             // rooms open one by one.
             var laura = Terminal<SideQuest4.LauraTerminal>(tile, "LauraTerminal", new Vector3(0f, 0f, 8f), TerminalState.Active);
-            laura.gameObject.AddComponent<MeshRenderer>();
+            // Her face: the emoji material beside the terminal's own, whose texture shows her emotion.
+            var face = laura.GetComponent<Renderer>();
+            face.sharedMaterials = face.sharedMaterials.Append(new Material((Shader)null) { name = "emoji;)" }).ToArray();
             // Each of her lines shows for 3 s; her monolog's last step comes 24 s after the use.
             Set(laura, "m_LifeTime", 3f);
             var entrance = WorldObjects.AddTerminal<NetObjects.LauraEntranceTerminal>(tile, "LauraEntrance", new Vector3(0f, 0f, -14f));
