@@ -61,6 +61,9 @@ namespace Host
             Set(laura, "subArea", area.GetComponent<SubtitlesArea>());
             WalkIn<SideQuest4.LauraTrigger>(tile, "LauraTrigger", new Vector3(0f, 0f, -12f));
             WalkIn<SideQuest4.TurretTrigger>(tile, "TurretTrigger", new Vector3(0f, 0f, 12f));
+            // The turrets' hall: the turret that Laura turns on aims at the player within 20 m and fires its dry shots.
+            var turret = WorldObjects.AddTerminal<SideQuest4.LauraTurret>(tile, "LauraTurret", new Vector3(0f, 2f, 18f));
+            Set(turret, "m_TurretBody", Obj("TurretBody", turret.transform));
         }
 
         // A walk-in trigger: on the default layer, which the players enter (they pass through the usable layer).

@@ -8,7 +8,8 @@ namespace Game.Tests
 {
     // Laura's bunker as a player meets it: Laura's screen starts her monolog, which opens the bunker's rooms; the energy
     // block opens the bunker's door, the big gates' terminal opens the gates once the player holds Laura's disk, and
-    // the entry's trigger, walked into, tells Laura, whose emergency the Broadcaster relays to the bunker's light.
+    // the entry's trigger, walked into, tells Laura, whose emergency the Broadcaster relays to the bunker's light, and the
+    // turrets' hall's trigger has her turn the turret on.
     public class SideQuest4Tests
     {
         [Fact]
@@ -53,6 +54,12 @@ namespace Game.Tests
                 Program.Frames(30);
                 Assert.Null(Object.FindObjectOfType<SideQuest4.LauraTrigger>());
                 Assert.Equal(TerminalState.Active, Object.FindObjectOfType<SideQuest4.LauraLight>().State);
+
+                // In the turrets' hall Laura turns the turret on; its five dry shots spent, she knows it is empty.
+                var hall = Object.FindObjectOfType<SideQuest4.TurretTrigger>();
+                player.transform.position = new Vector3(hall.transform.position.x, 0f, hall.transform.position.z);
+                Program.Frames(150);
+                Assert.True(Object.FindObjectOfType<SideQuest4.LauraTerminal>().Data.TurretsEmpty);
             }
         }
 
