@@ -21,6 +21,7 @@ namespace Host
             RegisterRopeway(storage);
             RegisterCarQuest(storage);
             RegisterSubmarine(storage);
+            RegisterTheDoor(storage);
         }
 
         // The quest of each tile that holds side quests' terminals, which their places on the map show.
@@ -99,6 +100,7 @@ namespace Host
             Set(camera, "screenCapture", capture);
             // Beside the camera, a sample of the door's crystal, for the lab teleporter's core.
             Lying(tile, "PortalCrystalSample", new Vector3(3f, 0f, 4f));
+            TheDoorTown(tile);
             return Finish(tile);
         }
 

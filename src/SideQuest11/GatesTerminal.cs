@@ -12,6 +12,12 @@ namespace SideQuest11
         #endregion
         #region Interfaces
 
+        protected override void AuthPerformActive(KeyValueStorage.UID sender)
+        {
+            base.AuthPerformActive(sender);
+            Open();
+        }
+
         public void Open()
         {
             gate.SendSetStateCmd(TerminalState.Error);
