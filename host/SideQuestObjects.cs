@@ -30,7 +30,7 @@ namespace Host
             { "SideQuest-1", "S1Prisoners" }, { "SideQuest-3", "S3LostFuture" }, { "SideQuest-4", "S4Laura" },
             { "SideQuest-5", "S5OOPOOT" }, { "SideQuest-6", "S6Madness" }, { "SideQuest-7", "S7Shadows" },
             { "SideQuest-8", "S8DarkMatter" }, { "SideQuest-9", "S910YOW" }, { "SideQuest-10", "S10Treasures" },
-            { "SideQuest-11-1", "S11TheDoor" }, { "Hub-1", "S12HomeSweetHome" }, { "MilitaryTown", "M2MilitaryTown" },
+            { "SideQuest-11-1", "S11TheDoor" }, { "SideQuest-11-2", "S11TheDoor" }, { "Hub-1", "S12HomeSweetHome" }, { "MilitaryTown", "M2MilitaryTown" },
             { "TwilightZone-1", "TwilightZone" }, { "MainQuest-8", "IRIS816Flight" }, { "SideQuest-14", "S14Car" },
         };
 

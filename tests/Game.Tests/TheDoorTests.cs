@@ -32,6 +32,24 @@ namespace Game.Tests
                 for (int i = 1; i <= 6; i++)
                     Assert.True(quests.IsTaskCompleted("S11TheDoor", "S11Find" + i));
 
+                // The lever shuts the radiation off and powers the door; who stands on its pad goes into the past.
+                UseAt(player, Object.FindObjectOfType<SideQuest11.RadoffTerminal>());
+                Assert.True(quests.IsTaskCompleted("S11TheDoor", "S11CleanTheRadiation"));
+                var door = Object.FindObjectOfType<NetObjects.DoorTeleportTerminal>();
+                UseAt(player, door);
+                Program.Frames(60 * 4);
+                Assert.True(quests.IsTaskCompleted("S11TheDoor", "S11TeleportIntoThePast"));
+                Vector3 past = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId("SideQuest-11-2"));
+                Assert.True(Vector3.Distance(player.transform.position, past + new Vector3(-10f, 0f, 40f)) < 10f);
+
+                // In the past the alarm's door opens; the time teleporter, taken, brings its player back.
+                UseAt(player, Object.FindObjectOfType<SideQuest11.AlarmDoorTerminal>());
+                Assert.Equal(TerminalState.Error, Object.FindObjectsOfType<Door>().Single(d => d.name == "AlarmDoor").State);
+                UseAt(player, Object.FindObjectOfType<SideQuest11.TeleportatorTerminal>());
+                Assert.Equal(1, player.Inventory.GetTotalItemCount("MultiRevTeleporter"));
+                Program.Frames(60 * 13);
+                Assert.True(quests.IsQuestCompleted("S11TheDoor"));
+
                 Do("key N");
                 Assert.Contains("[QuestLine(Clone)] The door", Screen());
             }
