@@ -1,7 +1,7 @@
 // The door (S11TheDoor). In its town, beside the camera: the gates' terminal that opens the town's gate, the six servers
 // whose data the quest collects, the lever that shuts off the radiation and the door that leads into the past. In the
-// past (its own tile): the alarm's door, the terminal that gives the time teleporter and the zone that brings the
-// players back. Their art is missing.
+// past (its own tile): the alarm's door, the terminal that gives the time teleporter, the zone that brings the
+// players back and the street's cars. Their art is missing.
 using NetObjects;
 using UnityEngine;
 using static Host.SceneBuilder;
@@ -76,6 +76,13 @@ namespace Host
             Set(giver, "door1", Obj("Door1", tile.transform).AddComponent<Animator>());
             Set(giver, "door2", Obj("Door2", tile.transform).AddComponent<Animator>());
             Set(giver, "teleportTrigger", zone);
+
+            // The street's cars, one driving by every 5 to 10 s; not a thing to use.
+            var cars = WorldObjects.AddTerminal<SideQuest11.AnimatedCars>(tile, "AnimatedCars", new Vector3(10f, 0f, 30f));
+            cars.gameObject.layer = LayerMask.NameToLayer("Default");
+            cars.GetComponent<BoxCollider>().isTrigger = true;
+            Set(cars, "m_State", TerminalState.Active);
+            Set(cars, "cars", new[] { Obj("Car1", cars.transform).AddComponent<Animator>(), Obj("Car2", cars.transform).AddComponent<Animator>() });
             return Finish(tile);
         }
     }
