@@ -49,6 +49,8 @@ namespace Game.Tests
                 Assert.Equal(1, player.Inventory.GetTotalItemCount("MultiRevTeleporter"));
                 Program.Frames(60 * 13);
                 Assert.True(quests.IsQuestCompleted("S11TheDoor"));
+                Vector3 town = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId("SideQuest-11-1"));
+                Assert.True(Vector3.Distance(new Vector3(player.transform.position.x, 0f, player.transform.position.z), town) < 3f);
 
                 Do("key N");
                 Assert.Contains("[QuestLine(Clone)] The door", Screen());
