@@ -8,7 +8,8 @@ using static Game.Tests.SideQuestTests2;
 namespace Game.Tests
 {
     // The door's town as a player meets it: the gates' terminal, used (Space), opens the gate; each of the six servers,
-    // used once, hands its data to the quest, and the journal (N) lists the quest.
+    // used once, hands its data to the quest; the lever powers the door into the past, whose time teleporter brings its
+    // player back, and the journal (N) shows the quest's steps done.
     public class TheDoorTests
     {
         [Fact]
@@ -53,7 +54,10 @@ namespace Game.Tests
                 Assert.True(Vector3.Distance(new Vector3(player.transform.position.x, 0f, player.transform.position.z), town) < 3f);
 
                 Do("key N");
-                Assert.Contains("[QuestLine(Clone)] The door", Screen());
+                Do("click QuestLine(Clone)#2");
+                string journal = Screen();
+                Assert.Contains("Come back to the future", journal);
+                Assert.DoesNotContain("(ToDo)", journal);
             }
         }
     }
