@@ -34,7 +34,7 @@ namespace Host
             { "SideQuest-8", "S8DarkMatter" }, { "SideQuest-9", "S910YOW" }, { "SideQuest-10", "S10Treasures" },
             { "SideQuest-11-1", "S11TheDoor" }, { "SideQuest-11-2", "S11TheDoor" }, { "Hub-1", "S12HomeSweetHome" }, { "MilitaryTown", "M2MilitaryTown" },
             { "TwilightZone-1", "TwilightZone" }, { "MainQuest-8", "IRIS816Flight" }, { "SideQuest-14", "S14Car" },
-            { "SideQuest-2", "S2MassGrave" },
+            { "SideQuest-2", "S2MassGrave" }, { "SideQuest-17", "S17Submarine" },
         };
 
         static TileTemplate Tile(string id) => WorldPrefabs.Tile(id, TileType.Custom).GetComponent<TileTemplate>();

@@ -62,10 +62,7 @@ namespace Host
         // and its name).
         static T Usable<T>(TileTemplate tile, string name, Vector3 at) where T : Component
         {
-            T usable = WorldObjects.AddTerminal<T>(tile, name, at);
-            var place = usable.gameObject.AddComponent<MapObject>();
-            Set(place, "m_MapObjectType", MapObjectType.SideQuest);
-            Set(place, "m_QuestID", "S17Submarine");
+            T usable = Place(tile, WorldObjects.AddTerminal<T>(tile, name, at));
             Set(usable, "m_HintText", "Terminal:" + name);
             return usable;
         }
