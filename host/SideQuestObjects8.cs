@@ -64,6 +64,7 @@ namespace Host
             // The turrets' hall: the turret that Laura turns on aims at the player within 20 m and fires its dry shots.
             var turret = WorldObjects.AddTerminal<SideQuest4.LauraTurret>(tile, "LauraTurret", new Vector3(0f, 2f, 18f));
             Set(turret, "m_TurretBody", Obj("TurretBody", turret.transform));
+            LauraBunkerSound(tile);
         }
 
         // A walk-in trigger: on the default layer, which the players enter (they pass through the usable layer).

@@ -231,6 +231,8 @@ namespace NetObjects {
 					var handlerT = handler as Action<T>;
 					if (handlerT != null) {
 						handlerT.Invoke(msg);
+					} else if (handler is Delegate typed && typed.GetType().GetGenericArguments()[0].IsInstanceOfType(msg)) {
+						typed.DynamicInvoke(msg);
 					} else {
 						Debug.LogError("Wrong handler type for " + msg.MsgType + ": " + handler.GetType() + " at " + m_Identity.gameObject.name, m_Identity);
 					}

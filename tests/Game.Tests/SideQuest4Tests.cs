@@ -8,8 +8,8 @@ namespace Game.Tests
 {
     // Laura's bunker as a player meets it: Laura's screen starts her monolog, which opens the bunker's rooms; the energy
     // block opens the bunker's door, the big gates' terminal opens the gates once the player holds Laura's disk, and
-    // the entry's trigger, walked into, tells Laura, whose emergency the Broadcaster relays to the bunker's light, and the
-    // turrets' hall's trigger has her turn the turret on.
+    // the entry's trigger, walked into, tells Laura, whose emergency the Broadcaster relays to the bunker's light and
+    // loudspeaker, and the turrets' hall's trigger has her turn the turret on.
     public class SideQuest4Tests
     {
         [Fact]
@@ -54,6 +54,8 @@ namespace Game.Tests
                 Program.Frames(30);
                 Assert.Null(Object.FindObjectOfType<SideQuest4.LauraTrigger>());
                 Assert.Equal(TerminalState.Active, Object.FindObjectOfType<SideQuest4.LauraLight>().State);
+                // The emergency's rpc, sent on the host, reaches the bunker's loudspeaker, which starts its signal.
+                Assert.True(Object.FindObjectOfType<SideQuest4.LauraBunkerSound>().GetComponent<AudioSource>().isPlaying);
 
                 // In the turrets' hall Laura turns the turret on; its five dry shots spent, she knows it is empty.
                 var hall = Object.FindObjectOfType<SideQuest4.TurretTrigger>();
