@@ -160,6 +160,7 @@ namespace Host
                 Terminal<Door>(tile, "LeftGate", new Vector3(-3f, 0f, 8f), TerminalState.NonActive),
                 Terminal<Door>(tile, "RightGate", new Vector3(3f, 0f, 8f), TerminalState.NonActive),
             });
+            TreasuresSupplies(tile);
             return Finish(tile);
         }
     }

@@ -258,6 +258,7 @@ namespace Host
             var trap = WorldObjects.AddTerminal<SideQuest6.Trap>(tile, "Trap", new Vector3(0f, 0f, -4f));
             WalkIn(trap, new Vector3(2f, 2f, 2f));
             Set(trap, "m_State", TerminalState.NonActive);
+            MadnessBarrel(tile);
             return Finish(tile);
         }
     }

@@ -63,6 +63,7 @@ namespace Host
             Set(central, "m_LeftDoor", parts[2]);
             Set(central, "m_TimerDM", timer);
             Set(central, "m_LightController", lights);
+            DarkMatterLamp(tile);
             return Finish(tile);
         }
 

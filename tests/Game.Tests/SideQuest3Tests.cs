@@ -24,6 +24,10 @@ namespace Game.Tests
                 // terminal, whose timer counts down in the subtitles of the players near it; at its end the quest is done.
                 Reach<Q8MainDoorTerminal>(player, "SideQuest-8");
                 Do("key Space");
+                // The lab's lamp goes out as the lab opens, and flashes red once the timer runs.
+                var lamp = Object.FindObjectOfType<SideQuest8.LightObject>();
+                Program.Frames(30);
+                Assert.False(lamp.Light.enabled);
                 ItemModel disk = Object.FindObjectsOfType<ItemModel>().Where(i => i.id == "Floppydisk")
                     .OrderBy(i => (i.transform.position - player.transform.position).sqrMagnitude).First();
                 player.transform.position = disk.transform.position + new Vector3(0f, 0f, -1f);
@@ -33,6 +37,7 @@ namespace Game.Tests
                 Do("key Space");
                 Program.Frames(90);
                 Assert.Contains("Time left:", Screen());
+                Assert.Equal(Color.red, lamp.Light.color);
                 Program.Frames(60 * 10);
                 Assert.True(player.Locator.QuestSystem.IsQuestCompleted("S8DarkMatter"));
 

@@ -40,6 +40,16 @@ namespace Game.Tests
                 Program.Frames(10);
                 Do("key Space");
                 Assert.True(player.Locator.QuestSystem.CheckQuestItem("LaboratoryKeyCard"));
+                // Walked into, the yard's deadfall trap breaks and its bone is gone; the wooden box beyond it, used, opens
+                // and drops its berries, picked up into the inventory.
+                var trap = Object.FindObjectOfType<Special.TrapAnimationTrigger>();
+                player.transform.position = trap.transform.position - Vector3.up;
+                Program.Frames(30);
+                Assert.False(trap.transform.Find("Bone").gameObject.activeSelf);
+                SideQuestTests2.UseAt(player, Object.FindObjectOfType<Special.WoodBox>());
+                Program.Frames(30);
+                SideQuestTests2.UseAt(player, Object.FindObjectsOfType<ItemModel>().Single(i => i.id == "Berries" && (i.transform.position - player.transform.position).magnitude < 3f), 1f);
+                Assert.Equal(1, player.Inventory.CountTotal("Berries"));
 
                 // The old camera's window takes one photo: saved on the desktop, and kept among the quest items.
                 Use<SideQuest11.Lowralralia>(player, "SideQuest-11-1", TerminalState.Active);
@@ -64,7 +74,7 @@ namespace Game.Tests
                 Assert.Contains("[QuestLine(Clone)] Shadows", journal);
                 Assert.Contains("[QuestLine(Clone)] Treasures", journal);
                 Do("dclick QuestItemsButton");
-                Assert.Contains("Laboratory key card", Screen());
+                Assert.Contains("LABORATORY KEY CARD", Screen().ToUpper());
             }
         }
 

@@ -50,6 +50,11 @@ namespace Game.Tests
                 UseAt(player, Object.FindObjectOfType<SideQuest6.MadnessExplosiveJunkpile>());
                 Program.Frames(60 * 4);
                 Assert.True(quests.IsQuestCompleted("S6Madness"));
+                // The barrel in the hallway, used, tips over (no more use) and sets the entrance's trap to Active.
+                var barrel = Object.FindObjectOfType<SideQuest6.Barrel>();
+                UseAt(player, barrel);
+                Assert.Equal(TerminalState.Active, Object.FindObjectOfType<SideQuest6.Trap>().State);
+                Assert.False(barrel.GetComponent<BoxCollider>().enabled);
 
                 // The range: its generator powers the turret's terminals; with missiles chosen the raised turret
                 // breaks the collapse, whose fall cuts the generator; the prisoners' cell is free.
