@@ -32,9 +32,9 @@ public class LaserTowerTerminal : Terminal
     protected override void AuthPerformNonActive(UID sender)
     {
         base.AuthPerformActive(sender);
-        // Only a tower that is still NonActive gets re-sent NonActive; active towers further down
+        // The next tower, while not yet active, is armed (NonActive); active towers further down
         // the chain are left alone.
-        if (m_NextTowerForActivate != null && m_NextTowerForActivate.State == TerminalState.NonActive)
+        if (m_NextTowerForActivate != null && m_NextTowerForActivate.State != TerminalState.Active)
         {
             m_NextTowerForActivate.SendSetStateCmd(TerminalState.NonActive);
         }
