@@ -44,6 +44,7 @@ namespace Host
             (WindowType.Q14CarTerminalWindow, SideQuestObjects.CarWindow),
             (WindowType.Periscope, SideQuestObjects.PeriscopeWindow),
             (WindowType.Q17CaptainNote, SideQuestObjects.CaptainNoteWindow),
+            (WindowType.MuseumMap, WorldObjects2.MuseumMapWindow),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.

@@ -39,6 +39,7 @@ namespace Host
             SideQuestObjects.Register(storage);
             Weapons.Register(storage);
             FetchQuestObjects.Register(storage);
+            WorldObjects2.Register(storage);
             ReviveObjects.Register(players);
             PrefabStorage.instance = storage;
         }
