@@ -31,13 +31,15 @@ namespace Host
 
         // A creature: its stats, its walker (agent and controller), its animator and control, its eyes ("Detection"),
         // its bite (the attack state's trigger) and its loot.
-        internal static NetIdentity Creature(string id)
+        internal static NetIdentity Creature(string id) => Creature<Creature, CreatureControl>(id);
+
+        internal static NetIdentity Creature<TCreature, TControl>(string id) where TCreature : Creature where TControl : CreatureControl
         {
             GameObject go = EngineLoop.NewPrefab(id);
             go.layer = LayerMask.NameToLayer("Enemy");
             go.tag = "Enemy";
             go.AddComponent<NetIdentity>();
-            var creature = go.AddComponent<Creature>();
+            var creature = go.AddComponent<TCreature>();
             creature.id = id;
             Set(creature, "stats", WorldPrefabs.Stats(new Dictionary<StatType, float>
             {
@@ -60,7 +62,7 @@ namespace Host
             body.center = new Vector3(0f, 0.7f, 0f);
             go.AddComponent<Animator>();
             go.AddComponent<NetAnimatorBehaviour>();
-            go.AddComponent<CreatureControl>();
+            go.AddComponent<TControl>();
             go.AddComponent<Sound>();
             go.AddComponent<Attractor>();
             var eyes = new GameObject("Detection", typeof(SphereCollider), typeof(AIDetection));

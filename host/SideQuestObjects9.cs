@@ -58,6 +58,7 @@ namespace Host
             toggler.type = StepType.Water;
             toggler.TriggerList = new System.Collections.Generic.List<Collider>();
             Set(generator, "stepToggler", toggler);
+            DarkEntities(tile, generator);
             return Finish(tile);
         }
     }

@@ -10,7 +10,7 @@ namespace Game.Tests
 {
     // The Twilight zone as a player meets it: the military town's ropeway is broken, its generator takes the three spare
     // parts that lie beside it; repaired, the ropeway carries the player to the Twilight zone, whose three power stations
-    // move the TwilightZone quest's steps in order.
+    // move the TwilightZone quest's steps in order; at the complex's entrance its dying guard talks to the player.
     public class TwilightZoneTests
     {
         [Fact]
@@ -70,6 +70,22 @@ namespace Game.Tests
                 player.transform.position = Object.FindObjectOfType<M4Lab.LaboratoryUITrigger>().transform.position;
                 Program.Frames(10);
                 Assert.True(quests.IsQuestCompleted("TwilightZone"));
+            }
+        }
+
+        // At the complex's entrance the dying ghoul talks to the player near him, under his name, and dies.
+        [Fact]
+        public void TheComplexGuardTalksToThePlayerNearHimAndDies()
+        {
+            using (new TempHome())
+            {
+                Player player = QuestTests.NewGame();
+                Do("dclick SkipButton");
+                Reach<NetObjects.GhoulmannTerminal>(player, "TwilightZone-1");
+                Until(() => Screen().Contains("Gabriel:"));
+                Assert.Contains("Gabriel:", Screen());
+                Until(() => Screen().Contains("Gabriel is dead."));
+                Assert.Contains("Gabriel is dead.", Screen());
             }
         }
     }

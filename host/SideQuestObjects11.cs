@@ -1,0 +1,71 @@
+// The mass grave's dark entities and ghost, and the complex's guard. In the flooded shelter (SideQuest-2): the zone that,
+// walked into, raises two dark entities ("Smokeguy", which the generator's start sends away), and the zone in the hall
+// behind the security door where the ghost shows, turned to the player. At the complex's entrance (TwilightZone-1, by
+// the Hydra terminals): the dying ghoul Gabriel, whose monologue the players near him hear as subtitles. Their art is
+// missing.
+using System.Linq;
+using NetObjects;
+using UnityEngine;
+using static Host.SceneBuilder;
+
+namespace Host
+{
+    public static partial class SideQuestObjects
+    {
+        static void RegisterComplexGuard(PrefabStorage storage)
+        {
+            WorldPrefabs.AddToGroup(storage, "Creatures", Smokeguy());
+            TileTemplate zone = WorldPrefabs.Group(storage, "Tiles").First(t => t.name == "TwilightZone-1").GetComponent<TileTemplate>();
+            var ghoul = WorldObjects.AddTerminal<GhoulmannTerminal>(zone, "Ghoulmann", new Vector3(0f, 0f, -22f));
+            ghoul.gameObject.AddComponent<Ragdoll>();
+            var subtitles = Obj("SubtitlesZone", ghoul.transform).AddComponent<SphereCollider>();
+            subtitles.isTrigger = true;
+            subtitles.radius = 6f;
+            Set(ghoul, "m_SubtitlesZone", subtitles);
+            Set(ghoul, "m_GhoulNameLocalizationKey", "Dialogue:Vapor:Mann_Name");
+            FillTree(ghoul.gameObject);
+        }
+
+        // The dark entity: a creature that throws blobs (its animator's throw lets the blob go) and fades when it dies.
+        static NetIdentity Smokeguy()
+        {
+            NetIdentity smokeguy = Creatures.Creature<SmokeguyCreature, SmokeguyCreatureControl>("Smokeguy");
+            RuntimeAnimatorController controller = smokeguy.GetComponent<Animator>().runtimeAnimatorController;
+            Animators.Events(Animators.State(controller, "Throw", 1f, "Throw"), (0.5f, "AnimatorThrowBlob", 0));
+            Animators.State(controller, "Death", 1f, "Death");
+            GameObject blob = EngineLoop.NewPrefab("SentinelBlob");
+            blob.AddComponent<Rigidbody>().useGravity = false;
+            blob.AddComponent<SphereCollider>().isTrigger = true;
+            blob.AddComponent<Sound>();
+            smokeguy.GetComponent<SmokeguyCreature>().blobPrefab = blob.AddComponent<SentinelBlobScript>();
+            FillTree(blob);
+            return smokeguy;
+        }
+
+        // The shelter's zones, on the default layer (the players pass through the usable layer): the dark entities rise
+        // at the first and 6 m east of it, and the open door south of it slams shut; the ghost shows 6 m north of the
+        // second.
+        static void DarkEntities(TileTemplate tile, S2GeneratorScript generator)
+        {
+            var spawner = AsZone(WorldObjects.AddTerminal<S2DarkEntitySpawner>(tile, "S2DarkEntitySpawner", new Vector3(-8f, 0f, -4f)));
+            Set(spawner, "generator", generator);
+            Set(spawner, "TrollDoor", Terminal<Door>(tile, "TrollDoor", new Vector3(-8f, 0f, -8f), TerminalState.Error));
+            Set(spawner, "Destination", Obj("Destination", spawner.transform).transform);
+            spawner.transform.Find("Destination").localPosition = new Vector3(6f, 0f, 0f);
+            var ghost = AsZone(WorldObjects.AddTerminal<S2GhostGenerator>(tile, "S2GhostGenerator", new Vector3(6f, 0f, 12f)));
+            ghost.destination = Obj("Destination", ghost.transform).transform;
+            ghost.destination.localPosition = new Vector3(0f, 0f, 6f);
+            ghost.ghostmodel = Obj("S2Ghost", ghost.transform);
+            ghost.ghostmodel.SetActive(false);
+        }
+
+        static T AsZone<T>(T zone) where T : Component
+        {
+            zone.gameObject.layer = LayerMask.NameToLayer("Default");
+            var box = zone.GetComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(4f, 6f, 4f);
+            return zone;
+        }
+    }
+}
