@@ -67,7 +67,7 @@ namespace Host
             AsTrigger(WorldObjects.AddTerminal<T>(tile, name, at), size);
 
         // On the default layer: the players pass through the usable layer (the layer matrix) and would never enter it.
-        static T AsTrigger<T>(T trigger, Vector3 size) where T : Component
+        internal static T AsTrigger<T>(T trigger, Vector3 size) where T : Component
         {
             trigger.gameObject.layer = LayerMask.NameToLayer("Default");
             var box = trigger.GetComponent<BoxCollider>();

@@ -12,6 +12,7 @@ namespace Host
 {
     public static partial class SideQuestObjects
     {
+        // The dark entity's creature; by the Hydra terminals, the ghoul, whose subtitles reach the players within 6 m.
         static void RegisterComplexGuard(PrefabStorage storage)
         {
             WorldPrefabs.AddToGroup(storage, "Creatures", Smokeguy());
@@ -47,25 +48,18 @@ namespace Host
         // second.
         static void DarkEntities(TileTemplate tile, S2GeneratorScript generator)
         {
-            var spawner = AsZone(WorldObjects.AddTerminal<S2DarkEntitySpawner>(tile, "S2DarkEntitySpawner", new Vector3(-8f, 0f, -4f)));
+            var zone = new Vector3(4f, 6f, 4f);
+            var spawner = EndingObjects.AsTrigger(WorldObjects.AddTerminal<S2DarkEntitySpawner>(tile, "S2DarkEntitySpawner", new Vector3(-8f, 0f, -4f)), zone);
             Set(spawner, "generator", generator);
             Set(spawner, "TrollDoor", Terminal<Door>(tile, "TrollDoor", new Vector3(-8f, 0f, -8f), TerminalState.Error));
-            Set(spawner, "Destination", Obj("Destination", spawner.transform).transform);
-            spawner.transform.Find("Destination").localPosition = new Vector3(6f, 0f, 0f);
-            var ghost = AsZone(WorldObjects.AddTerminal<S2GhostGenerator>(tile, "S2GhostGenerator", new Vector3(6f, 0f, 12f)));
+            Transform destination = Obj("Destination", spawner.transform).transform;
+            destination.localPosition = new Vector3(6f, 0f, 0f);
+            Set(spawner, "Destination", destination);
+            var ghost = EndingObjects.AsTrigger(WorldObjects.AddTerminal<S2GhostGenerator>(tile, "S2GhostGenerator", new Vector3(6f, 0f, 12f)), zone);
             ghost.destination = Obj("Destination", ghost.transform).transform;
             ghost.destination.localPosition = new Vector3(0f, 0f, 6f);
             ghost.ghostmodel = Obj("S2Ghost", ghost.transform);
             ghost.ghostmodel.SetActive(false);
-        }
-
-        static T AsZone<T>(T zone) where T : Component
-        {
-            zone.gameObject.layer = LayerMask.NameToLayer("Default");
-            var box = zone.GetComponent<BoxCollider>();
-            box.isTrigger = true;
-            box.size = new Vector3(4f, 6f, 4f);
-            return zone;
         }
     }
 }
