@@ -46,7 +46,7 @@ namespace Host
                 { StatType.Health, 60f }, { StatType.HealthMax, 60f }, { StatType.Speed, 4f }, { StatType.Detection, 15f },
                 { StatType.AttackRange, 2.5f }, { StatType.SprintRange, 0f }, { StatType.EscapeHealth, 10f },
                 { StatType.DamageMin, 4f }, { StatType.DamageMax, 6f }, { StatType.Satiety, 50f }, { StatType.SatietyMax, 100f },
-                { StatType.DamageModifier, 100f },
+                { StatType.DamageModifier, 100f }, { StatType.Experience, 10f },
             }));
             // It bites back at what hits it.
             Set(creature, "attacksTemporaryEnemies", true);
