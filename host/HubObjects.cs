@@ -87,14 +87,16 @@ namespace Host
                     FillTree(child.gameObject);
         }
 
-        // The sentinel's trigger beside the terminal, off until the terminal wakes it.
+        // The sentinel's trigger south of the terminal, off until the terminal wakes it; used, it goes again.
         static BoxCollider SentinelTrigger(Component terminal)
         {
-            GameObject trigger = Obj("SentinelTrigger", terminal.transform);
-            var box = trigger.AddComponent<BoxCollider>();
-            box.isTrigger = true;
-            trigger.SetActive(false);
-            return box;
+            var trigger = WorldObjects.AddTerminal<global::SentinelTrigger>(terminal.GetComponentInParent<TileTemplate>(), "SentinelTrigger",
+                terminal.transform.localPosition - new Vector3(0f, 1f, 4f));
+            Set(trigger, "m_State", TerminalState.Active);
+            Set(trigger, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
+            FillTree(trigger.gameObject);
+            trigger.gameObject.SetActive(false);
+            return trigger.GetComponent<BoxCollider>();
         }
 
         // An electric generator north of a Hydra terminal, with its sparks and its explosion.

@@ -24,6 +24,7 @@ namespace Host
             RegisterHub(storage);
             RegisterMassGrave(storage);
             RegisterTheDoor(storage);
+            RegisterKeyDoorAndAnomaly(storage);
         }
 
         // The quest of each tile that holds side quests' terminals, which their places on the map show.

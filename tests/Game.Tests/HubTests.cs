@@ -10,8 +10,8 @@ namespace Game.Tests
 {
     // The hub's remaining terminals and the Twilight zone's Hydra terminal as a player meets them: the gate's generators
     // take two uses and arm the gate's terminal, the station's door terminal opens its door at one use, the music
-    // player's next button moves the track and a use plays it; the Hydra terminal runs its generators and wakes the
-    // sentinel's trigger.
+    // player's next button moves the track and a use plays it; the hub key that lies on the hub opens the key door; the
+    // Hydra terminal runs its generators and wakes the sentinel's trigger, which a use sends away.
     public class HubTests
     {
         [Fact]
@@ -43,11 +43,20 @@ namespace Game.Tests
                 Program.Frames(10);
                 Assert.True(music.GetComponent<AudioSource>().isPlaying);
 
+                SideQuestTests2.UseAt(player, Object.FindObjectsOfType<ItemModel>().Single(i => i.id == "HUBKey1"));
+                Assert.True(player.Locator.QuestSystem.CheckQuestItem("HUBKey1"));
+                SideQuestTests2.UseAt(player, Object.FindObjectOfType<TerminalDoorKey>());
+                Until(() => Object.FindObjectsOfType<Door>().Single(d => d.name == "HubKeyDoor").IsOpened);
+                Assert.Contains("DOOR OPENED", Screen());
+                Assert.False(player.Locator.QuestSystem.CheckQuestItem("HUBKey1"));
+
                 var hydra = Reach<TwilightZone.Hydra3Terminal>(player, "TwilightZone-1");
                 Do("key Space");
                 Program.Frames(10);
                 Assert.Equal(TerminalState.NonActive, hydra.State);
-                Assert.True(hydra.transform.Find("SentinelTrigger").gameObject.activeSelf);
+                var sentinel = Object.FindObjectOfType<SentinelTrigger>();
+                SideQuestTests2.UseAt(player, sentinel);
+                Assert.False(sentinel.gameObject.activeSelf);
                 Assert.Equal(2, Object.FindObjectsOfType<ElectroGeneratorTerminal>().Count(g => g.State == TerminalState.Active));
             }
         }

@@ -9,7 +9,8 @@ using static Game.Tests.SideQuestTests;
 namespace Game.Tests
 {
     // The dark matter lab's timer, the camp's notebook and tape recorder, the hub's gate and the Twilight zone's town as
-    // a player meets them: each first terminal, used (Space), shows what it says and moves its quest in the journal.
+    // a player meets them: each first terminal, used (Space), shows what it says and moves its quest in the journal;
+    // beyond the bridge gates the sentinel's cut scene ends the main quest; the anomaly stands in the world.
     public class SideQuest3Tests
     {
         [Fact]
@@ -70,6 +71,13 @@ namespace Game.Tests
                 string chat = Screen();
                 Assert.True(chat.Contains("I have not spoken to anyone") || chat.Contains("I am the one who keeps this place running"), chat);
 
+                // The main quest's steps up to the Hydra station, told; then the bridge gates' terminal opens them.
+                QuestSystem quests = player.Locator.QuestSystem;
+                foreach (QuestEvent done in new QuestEvent[] { new QuestEvent.Custom("RadioStationIsActivated"), new QuestEvent.Use("UseMainQuestGenerator"),
+                    new QuestEvent.Custom("HydraRadioStationIsActivated") })
+                    quests.NotifyEvent(done);
+                Use<MainQuest.TerminalGate>(player, "MainQuest-8", TerminalState.Error);
+
                 // Beyond the bridge gates the player walks into the sentinel's cut scene: its double's last words show as
                 // subtitles; the sentinel breaks the bridge and leaves, and the bridge waits to be rebuilt.
                 Vector3 bridge = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId("MainQuest-8"));
@@ -82,12 +90,20 @@ namespace Game.Tests
                 Program.Frames(60 * 8);
                 Assert.Equal(TerminalState.NonActive, Object.FindObjectOfType<CutScene>().State);
                 Assert.Equal("ReadyToBuild", Object.FindObjectOfType<BridgeBuilder>().State.Id);
+                Assert.False(quests.IsQuestCompleted("IRIS816Flight"));
 
                 Do("key N");
                 string journal = Screen();
                 Assert.Contains("[QuestLine(Clone)] Dark matter", journal);
                 Assert.Contains("[QuestLine(Clone)] The lost friend", journal);
                 Assert.Contains("[QuestLine(Clone)] Home sweet home", journal);
+                Do("key Escape");
+
+                // After the music the first part ends, the sentinel gone: the main quest is done.
+                Program.Frames(60 * 30);
+                Assert.True(quests.IsQuestCompleted("IRIS816Flight"));
+                // The anomaly, a region that world generation places, holds its bridge's trigger.
+                Assert.NotNull(Reach<Anomaly.ABridgeTrigger>(player, "Anomaly-1").bridgeAnim);
             }
         }
     }
