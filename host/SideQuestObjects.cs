@@ -25,6 +25,7 @@ namespace Host
             RegisterMassGrave(storage);
             RegisterTheDoor(storage);
             RegisterComplexGuard(storage);
+            RegisterKeyDoorAndAnomaly(storage);
         }
 
         // The quest of each tile that holds side quests' terminals, which their places on the map show.
