@@ -66,7 +66,6 @@ namespace Host
                 Set(panel, "door", door);
                 Set(mainGenerator, room, panel);
             }
-            Set(mainGenerator, "m_Administration", AddTerminal<global::Terminal>(hub, "Administration", new Vector3(-10f, 0f, -12f)));
             Set(mainGenerator, "m_ScottyActivator", FetchQuestObjects.Activator(hub, new Vector3(-10f, 0f, -14f)));
             var navigation = AddTerminal<HubNavigationTerminal>(hub, "Navigation", new Vector3(-12f, 0f, -10f));
             Set(navigation, "m_MainGenerator", mainGenerator);
