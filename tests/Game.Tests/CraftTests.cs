@@ -36,9 +36,10 @@ namespace Game.Tests
         // Places the building whose ghost is shown at the aimed point beside the player (Mouse0), and waits until it stands.
         static T Place<T>(Player player, string id, float x) where T : Component
         {
-            // As a user moves the mouse until the ghost shows that it fits.
+            // As a user moves the mouse beside the player, and on until the ghost shows that it fits. The ghost first
+            // stands where the mouse was left (by an earlier test, or in front of the player), and may fit there.
             var ghost = Object.FindObjectOfType<BrandNewUI.FakeBuildable>();
-            for (int i = 0; i < 8 && !ghost.IsCorrect; i++)
+            for (int i = 0; i == 0 || i < 8 && !ghost.IsCorrect; i++)
             {
                 Vector3 at = player.transform.position + new Vector3(x, 0f, 0.2f * i);
                 Do(FormattableString.Invariant($"aim {at.x} {at.z}"));
