@@ -122,7 +122,7 @@ namespace Host
             var terminal = Usable((Terminal)Internal(tile, "EndingTwoTerminal", "EndingTwoTerminal", new Vector3(2f, 0f, -13.5f)));
             Set(terminal, "m_State", TerminalState.Active);
             Set(terminal, "TerminalNameKey", "Terminal:EndingTwo");
-            Set(terminal, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
+            Buildables.SeesUsables(terminal);
             var walk = AsTrigger(Internal(tile, "EndingTwo", "EndingTwoWalk", new Vector3(2f, 0f, -8f)), new Vector3(4f, 4f, 6f));
             Set(terminal, "walkCollider", walk.GetComponent<BoxCollider>());
             GameObject holder = Obj("CameraHolder", terminal.transform);

@@ -28,7 +28,7 @@ namespace Host
         {
             var activator = WorldObjects.AddTerminal<TerminalCustomQuestEvent>(hub, "ScottyActivator", at);
             Set(activator, "m_Event", "S14ScottyActivated");
-            Set(activator, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
+            Buildables.SeesUsables(activator);
             Set(activator, "m_ScottyItemTaker", Shop(hub));
             return activator;
         }

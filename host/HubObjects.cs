@@ -13,7 +13,7 @@ namespace Host
     {
         static void RegisterHub(PrefabStorage storage)
         {
-            TileTemplate hub = WorldPrefabs.Group(storage, "Tiles").First(t => t.name == "Hub-1").GetComponent<TileTemplate>();
+            TileTemplate hub = WorldPrefabs.TileOf(storage, "Hub-1");
             var added = new System.Collections.Generic.List<Component>();
 
             // The gate's generators: the first use fills the first slot, the second fills the other and arms the gate.
@@ -75,7 +75,7 @@ namespace Host
         // The Twilight zone's Hydra terminals: each, used, runs its generators and wakes the sentinel's trigger.
         static void TwilightHydras(PrefabStorage storage)
         {
-            TileTemplate zone = WorldPrefabs.Group(storage, "Tiles").First(t => t.name == "TwilightZone-1").GetComponent<TileTemplate>();
+            TileTemplate zone = WorldPrefabs.TileOf(storage, "TwilightZone-1");
             var hydra = Terminal<global::TwilightZone.Hydra3Terminal>(zone, "Hydra3Terminal", new Vector3(-6f, 0f, -16f), TerminalState.Active);
             Set(hydra, "sentinelTrigger", SentinelTrigger(hydra));
             Set(hydra, "generators", new[] { Generator(zone, -8f), Generator(zone, -4f) });
@@ -93,7 +93,7 @@ namespace Host
             var trigger = WorldObjects.AddTerminal<global::SentinelTrigger>(terminal.GetComponentInParent<TileTemplate>(), "SentinelTrigger",
                 terminal.transform.localPosition - new Vector3(0f, 1f, 4f));
             Set(trigger, "m_State", TerminalState.Active);
-            Set(trigger, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
+            Buildables.SeesUsables(trigger);
             FillTree(trigger.gameObject);
             trigger.gameObject.SetActive(false);
             return trigger.GetComponent<BoxCollider>();

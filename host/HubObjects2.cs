@@ -1,7 +1,6 @@
 // The hub's key door (S12HomeSweetHome's tile "Hub-1"): its terminal opens the door with a hub key that lies on the
 // hub; and the anomaly (a region of its own tile type, which world generation places): a trigger whose entry by a
 // collider tagged "Default" sets it going, with the bridge's animator. Their art is missing.
-using System.Linq;
 using UnityEngine;
 using static Host.SceneBuilder;
 
@@ -11,7 +10,7 @@ namespace Host
     {
         static void RegisterKeyDoorAndAnomaly(PrefabStorage storage)
         {
-            TileTemplate hub = WorldPrefabs.Group(storage, "Tiles").First(t => t.name == "Hub-1").GetComponent<TileTemplate>();
+            TileTemplate hub = WorldPrefabs.TileOf(storage, "Hub-1");
             var terminal = Terminal<TerminalDoorKey>(hub, "TerminalDoorKey", new Vector3(-14f, 0f, 4f), TerminalState.Active);
             var door = Terminal<Door>(hub, "HubKeyDoor", new Vector3(-14f, 0f, 8f), TerminalState.NonActive);
             Set(terminal, "m_Doors", new[] { door });

@@ -63,7 +63,7 @@ namespace Host
 
             // The tutorial's objects on the home tile: the chest with the tents (its step TGrabShelter gives the Build
             // skill) and the map (TFindMap), each usable while the tracked tutorial is at its step.
-            TileTemplate home = WorldPrefabs.Group(storage, "Tiles").First(t => t.name == "HomeTutorial").GetComponent<TileTemplate>();
+            TileTemplate home = WorldPrefabs.TileOf(storage, "HomeTutorial");
             TutorialObject(home, "ChestWithTents", "Build", new Vector3(4f, 0f, -10f));
             TutorialObject(home, "AlaskaMap", "Map", new Vector3(-4f, 0f, -10f));
             FillTree(home.gameObject);
@@ -102,7 +102,7 @@ namespace Host
             Set(terminal, "TerminalNameKey", nameKey);
             // Its hint, while no state of its own names another, is its name.
             Set(terminal, "m_Popup", nameKey);
-            Set(terminal, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
+            Buildables.SeesUsables(terminal);
             return terminal;
         }
 

@@ -49,7 +49,7 @@ namespace Host
             terminal.gameObject.AddComponent<Animator>();
             Set(terminal, "m_State", state);
             Set(terminal, "TerminalNameKey", "Terminal:" + name);
-            Set(terminal, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
+            Buildables.SeesUsables(terminal);
             return terminal;
         }
 

@@ -3,7 +3,6 @@
 // behind the security door where the ghost shows, turned to the player. At the complex's entrance (TwilightZone-1, by
 // the Hydra terminals): the dying ghoul Gabriel, whose monologue the players near him hear as subtitles. Their art is
 // missing.
-using System.Linq;
 using NetObjects;
 using UnityEngine;
 using static Host.SceneBuilder;
@@ -16,7 +15,7 @@ namespace Host
         static void RegisterComplexGuard(PrefabStorage storage)
         {
             WorldPrefabs.AddToGroup(storage, "Creatures", Smokeguy());
-            TileTemplate zone = WorldPrefabs.Group(storage, "Tiles").First(t => t.name == "TwilightZone-1").GetComponent<TileTemplate>();
+            TileTemplate zone = WorldPrefabs.TileOf(storage, "TwilightZone-1");
             var ghoul = WorldObjects.AddTerminal<GhoulmannTerminal>(zone, "Ghoulmann", new Vector3(0f, 0f, -22f));
             ghoul.gameObject.AddComponent<Ragdoll>();
             var subtitles = Obj("SubtitlesZone", ghoul.transform).AddComponent<SphereCollider>();

@@ -90,7 +90,7 @@ namespace Host
         // The hub's gate (S12HomeSweetHome): its terminal opens the gate once the hub is found.
         static void HubGate(PrefabStorage storage)
         {
-            TileTemplate hub = WorldPrefabs.Group(storage, "Tiles").First(t => t.name == "Hub-1").GetComponent<TileTemplate>();
+            TileTemplate hub = WorldPrefabs.TileOf(storage, "Hub-1");
             var terminal = Terminal<Hub.HubGateTerminal>(hub, "HubGateTerminal", new Vector3(10f, 0f, -12f), TerminalState.Active);
             var gate = Terminal<Door>(hub, "HubGate", new Vector3(10f, 0f, -16f), TerminalState.NonActive);
             Set(terminal, "gate", gate);
@@ -160,7 +160,7 @@ namespace Host
         // last words as subtitles; then the bridge can be rebuilt and, after the music, the first part ends (SentinelLeft).
         static void SentinelCutScene(PrefabStorage storage)
         {
-            TileTemplate tile = WorldPrefabs.Group(storage, "Tiles").First(t => t.name == "MainQuest-8").GetComponent<TileTemplate>();
+            TileTemplate tile = WorldPrefabs.TileOf(storage, "MainQuest-8");
             var trigger = Terminal<CutSceneTrigger>(tile, "CutSceneTrigger", new Vector3(0f, 0f, -14f), TerminalState.NonActive);
             trigger.gameObject.layer = LayerMask.NameToLayer("Default");
             var box = trigger.GetComponent<BoxCollider>();

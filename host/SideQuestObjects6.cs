@@ -2,7 +2,6 @@
 // the three spare parts that lie beside it; then it carries whoever uses it to the Twilight zone's town. Its art is
 // missing.
 using System.Collections.Generic;
-using System.Linq;
 using NetObjects;
 using UnityEngine;
 using static Host.SceneBuilder;
@@ -14,7 +13,7 @@ namespace Host
         static void RegisterRopeway(PrefabStorage storage)
         {
             WorldPrefabs.AddToGroup(storage, "Items", EndingObjects.QuestItem("RopewayDetail"));
-            TileTemplate town = WorldPrefabs.Group(storage, "Tiles").First(t => t.name == "MilitaryTown").GetComponent<TileTemplate>();
+            TileTemplate town = WorldPrefabs.TileOf(storage, "MilitaryTown");
             var ropeway = WorldObjects.AddTerminal<KennicottRopeway>(town, "KennicottRopeway", new Vector3(10f, 0f, 10f));
             Set(ropeway, "m_InitialState", RopewayState.Broken);
             Set(ropeway, "m_DestinationTileId", "TwilightZone-1");

@@ -3,7 +3,6 @@
 // lights its laser and arms the next, the last opening the central door and lighting its lamp; and a snowdrift that
 // melts once a player stands in it warmed (the Warming aura of a lit campfire). Their art is missing.
 using System.Collections.Generic;
-using System.Linq;
 using BrandNewUI;
 using UnityEngine;
 using static Host.SceneBuilder;
@@ -14,7 +13,7 @@ namespace Host
     {
         public static void Register(PrefabStorage storage)
         {
-            TileTemplate tile = WorldPrefabs.Group(storage, "Tiles").First(t => t.name == "MainQuest-7").GetComponent<TileTemplate>();
+            TileTemplate tile = WorldPrefabs.TileOf(storage, "MainQuest-7");
             // North of the radio mast, the museum's map.
             var map = Terminal<MuseumMapTerminal>(tile, "MuseumMapTerminal", new Vector3(-6f, 0f, 10f), TerminalState.Active);
             Set(map, "title", "Ability:Map");
@@ -52,7 +51,7 @@ namespace Host
         {
             T terminal = WorldObjects.AddTerminal<T>(tile, name, at);
             Set(terminal, "m_State", state);
-            Set(terminal, "m_LayerMask", (LayerMask)LayerMask.GetMask("Usable"));
+            Buildables.SeesUsables(terminal);
             return terminal;
         }
 

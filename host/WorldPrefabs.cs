@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using NetObjects;
 using UnityEngine;
@@ -200,6 +201,10 @@ namespace Host
                     foreach (object entry in (Array)groupType.GetField("PrefabData").GetValue(g))
                         yield return (NetIdentity)entry.GetType().GetField("Prefab").GetValue(entry);
         }
+
+        // The tile of that id among the storage's tiles.
+        internal static TileTemplate TileOf(PrefabStorage storage, string id) =>
+            Group(storage, "Tiles").First(t => t.name == id).GetComponent<TileTemplate>();
 
         // Adds the prefabs to the group of that id (a new group when there is none) of the storage's serialized data.
         internal static void AddToGroup(PrefabStorage storage, string groupId, params NetIdentity[] prefabs)
