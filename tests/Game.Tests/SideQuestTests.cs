@@ -78,11 +78,11 @@ namespace Game.Tests
             }
         }
 
-        // The player goes to the tile and uses its terminal (1.5 m south of it), which turns to the state after its use.
+        // The player goes to the tile and uses its terminal (1.5 m south of it, aimed at), which turns to the state after
+        // its use.
         internal static void Use<T>(Player player, string tileId, TerminalState after = TerminalState.NonActive) where T : Component
         {
-            Reach<T>(player, tileId);
-            Do("key Space");
+            SideQuestTests2.UseAt(player, Reach<T>(player, tileId));
             Assert.Equal(after, typeof(T).GetProperty("State").GetValue(Object.FindObjectOfType<T>()));
         }
 
