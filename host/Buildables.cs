@@ -86,6 +86,7 @@ namespace Host
         static NetIdentity Building(string prefabId, string id, WindowType window, int slots, (int Wood, int Stone)[] costs, Type kind = null)
         {
             GameObject go = NetObject(prefabId);
+            go.layer = LayerMask.NameToLayer("Building");
             go.AddComponent<CapsuleCollider>();
             var building = (Component)go.AddComponent(kind ?? typeof(Building));
             go.AddComponent<Inventory>();
@@ -142,7 +143,8 @@ namespace Host
         }
 
         // The garden: its controller with the plants' growing times and the kitchen's recipes, the seed bed, and the
-        // beds where the vegetable grows (each its own sub-identity, named by the place id that the code reads).
+        // beds where the vegetable grows (each its own sub-identity, named by the place id that the code reads), in a
+        // row 2 m north of the seed bed, 1.5 m apart.
         static NetIdentity Garden()
         {
             GameObject go = NetObject("Garden");
@@ -155,14 +157,16 @@ namespace Host
             var gardener = bed.AddComponent<Gardener>();
             bed.AddComponent<Sound>();
             Set(gardener, "VegetableId", Vegetable);
+            bed.layer = LayerMask.NameToLayer("Usable");
             Set(gardener, "fCollider", bed.AddComponent<BoxCollider>());
-            Set(gardener, "sCollider", new GameObject("Planted", typeof(BoxCollider)) { transform = { parent = bed.transform } }.GetComponent<BoxCollider>());
+            Set(gardener, "sCollider", new GameObject("Planted", typeof(BoxCollider)) { transform = { parent = bed.transform }, layer = bed.layer }.GetComponent<BoxCollider>());
             var holder = new GameObject("Plants");
             holder.transform.SetParent(go.transform, false);
             Set(gardener, "plantsHolder", holder);
             for (int i = 0; i < Beds; i++)
             {
                 GameObject place = SubIdentity(holder.transform, Vegetable + i, subIds);
+                place.transform.localPosition = new Vector3(1.5f * (i - 1), 0f, 2f);
                 var plants = place.AddComponent<Plants>();
                 place.AddComponent<BoxCollider>();
                 plants.vegetableId = Vegetable;
@@ -195,7 +199,7 @@ namespace Host
         static NetIdentity SeedBox()
         {
             GameObject go = NetObject("SeedBox");
-            go.AddComponent<BoxCollider>();
+            UsableBox(go);
             Set(go.AddComponent<ItemGiver>(), "itemId", "Seed" + Vegetable);
             FillTree(go);
             return go.GetComponent<NetIdentity>();
@@ -216,7 +220,7 @@ namespace Host
         static NetIdentity Vault(string prefabId, bool locked)
         {
             GameObject go = NetObject(prefabId);
-            go.AddComponent<BoxCollider>();
+            UsableBox(go);
             go.AddComponent<Inventory>();
             go.AddComponent<TinkeringBehaviour>();
             var lockable = go.AddComponent<LockableBehaviour>();

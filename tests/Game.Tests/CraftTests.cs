@@ -58,6 +58,14 @@ namespace Game.Tests
             return Place<T>(player, id, x);
         }
 
+        // Space beside a building opens it, once it can be used (a few seconds after it stands).
+        static void Open(Player player, Building building)
+        {
+            Wait(() => building.GetComponent<BuildingUsable>().IsEnabled);
+            SideQuestTests2.UseAt(player, building);
+            Wait(() => player.Buildings.InBuilding);
+        }
+
         [Fact]
         public void BuildsAWorkshopAndAChestThenLocksRenamesUpgradesAndPacksUp()
         {
@@ -69,8 +77,7 @@ namespace Game.Tests
             Building chest = BuildFromMenu<Building>(player, "Chest", -1f);
             Assert.Equal(5, player.Inventory.GetTotalItemCount("Wood"));
 
-            Assert.True(chest.GetComponent<BuildingUsable>().Use(player));
-            Wait(() => player.Buildings.InBuilding);
+            Open(player, chest);
             // The chest's window: its lock, its name field and its upgrade button, each through its command.
             Wait(() => Shown("ChestWindow(Clone)"));
             Do("dclick LockToggle");
@@ -85,8 +92,7 @@ namespace Game.Tests
             Assert.Equal(1, player.Inventory.GetTotalItemCount("Wood"));
             player.Buildings.AuthCloseCurrentBuilding();
 
-            Assert.True(workshop.GetComponent<BuildingUsable>().Use(player));
-            Wait(() => player.Buildings.InBuilding);
+            Open(player, workshop);
             // The workshop's window packs it up.
             Wait(() => Shown("WorkshopWindow(Clone)"));
             Do("dclick PackupButton");
@@ -95,7 +101,7 @@ namespace Game.Tests
             // The shelter's window puts the player to sleep in it.
             player.Inventory.AuthAdd(new Item("Wood", 4));
             Building shelter = BuildFromMenu<Building>(player, "Shelter", 1.5f);
-            Assert.True(shelter.GetComponent<BuildingUsable>().Use(player));
+            Open(player, shelter);
             Wait(() => Shown("ShelterWindow(Clone)"));
             Do("dclick SleepButton");
             Wait(() => player.States.CurrentState == PlayerStateController.StateCode.Sleeping);
@@ -109,6 +115,17 @@ namespace Game.Tests
             return target;
         }
 
+        // The camera, which follows the player smoothly, catches up with where the player was put.
+        static void CameraFollows() => Object.FindObjectOfType<BrandNewUI.CameraMovement>().ResetPosition();
+
+        // Aims the mouse at the object and clicks (Mouse0): the player uses what is under the mouse.
+        static void ClickAt(Component target)
+        {
+            CameraFollows();
+            Do(FormattableString.Invariant($"aim {target.transform.position.x} {target.transform.position.z}"));
+            Do("key Mouse0");
+        }
+
         [Fact]
         public void CraftsAStoneAxeAtTheWorkshop()
         {
@@ -117,7 +134,7 @@ namespace Game.Tests
             Building workshop = BuildFromMenu<Building>(player, "Workshop", 1.5f);
 
             // Using the workshop opens its window with the recipes of its level; a double click on one crafts it.
-            Assert.True(workshop.GetComponent<BuildingUsable>().Use(player));
+            Open(player, workshop);
             Wait(() => Shown("WorkshopWindow(Clone)"));
             Assert.Contains("[WorkshopRecieptIcon(Clone)] (StoneAxe)", Screen());
             Do("dclick WorkshopRecieptIcon(Clone)");
@@ -171,12 +188,13 @@ namespace Game.Tests
         {
             using var home = new TempHome();
             Player player = NewGameAsAnna();
-            Reach<ItemGiver>(player).Use(player);
+            SideQuestTests2.UseAt(player, Object.FindObjectOfType<ItemGiver>());
             Wait(() => QuestSystem.GetInstance().CheckQuestItem("SeedCarrot"));
 
-            Reach<Gardener>(player).Use(player);
+            // Mouse0 at the seed bed plants it, the beds beside it (each reached on its own) harvest.
+            ClickAt(Reach<Gardener>(player));
             Wait(() => !QuestSystem.GetInstance().CheckQuestItem("SeedCarrot"));
-            Plants bed = Reach<Plants>(player, p => p.placeId == "Carrot0");
+            Plants bed = Object.FindObjectsOfType<Plants>().Single(p => p.placeId == "Carrot0");
             Assert.Equal(VegetableStatus.Planted, bed.GardenController.GetStatus("Carrot0"));
 
             // A day passes; the player eats and warms up now and then, as a player does.
@@ -188,8 +206,7 @@ namespace Game.Tests
                 player.Health.value = player.HealthMax.value;
             }
             Assert.Equal(VegetableStatus.Growed, bed.GardenController.GetStatus("Carrot0"));
-            Reach<Plants>(player, p => p.placeId == "Carrot0");
-            Assert.True(bed.Use(player));
+            SideQuestTests2.UseAt(player, bed);
             Wait(() => player.Inventory.GetTotalItemCount("Carrot") == 3);
         }
 
@@ -198,8 +215,8 @@ namespace Game.Tests
         {
             using var home = new TempHome();
             Player player = NewGameAsAnna();
-            Vault vault = Reach<Vault>(player, v => v.name.StartsWith("Vault"));
-            Assert.True(vault.Use(player));
+            Vault vault = Object.FindObjectsOfType<Vault>().First(v => v.name.StartsWith("Vault"));
+            SideQuestTests2.UseAt(player, vault);
             Wait(() => player.States.CurrentState == PlayerStateController.StateCode.Tinkering);
             // After the search, the vault's window shows what it holds; a shift-click takes an item into the bag.
             Wait(() => Shown("VaultWindow(Clone)"));
@@ -210,23 +227,22 @@ namespace Game.Tests
             Do("release LeftShift");
             Wait(() => player.Inventory.GetTotalItemCount("VaultKey") == 1);
             Assert.Equal(0, vault.Inventory.CountTotal("VaultKey"));
+            Do("key Escape");
 
-            // The key dragged from the bag onto the locked vault opens it.
+            // The key dragged from the bag onto the locked vault opens it, and it is searched.
             Vault locked = Reach<Vault>(player, v => v.name.StartsWith("LockedVault"));
             Assert.Equal("Interface:VaultLocked", locked.HintText);
-            player.Inventory.AuthRemove("VaultKey");
-            Assert.True(locked.UseWithItem(player, new Item("VaultKey", 1)));
+            CameraFollows();
+            Do("drag " + FetchQuestTests.Slot("(VaultKey)") + " LockedVault(Clone)");
             Wait(() => locked.HintText == "Interface:VaultSearched");
+            Do("key Escape");
 
-            // The bag lying by the vaults, opened, throws out one of its items.
-            BagTerminal bag = Reach<BagTerminal>(player);
+            // The bag lying by the vaults, clicked, throws out one of its items.
             int items = Object.FindObjectsOfType<ItemModel>().Count(m => m.id == "RawMeat" || m.id == "Wood");
-            Assert.True(bag.Use(player));
+            ClickAt(Reach<BagTerminal>(player));
             Wait(() => Object.FindObjectsOfType<ItemModel>().Count(m => m.id == "RawMeat" || m.id == "Wood") > items);
 
-            // The snow pile east of the start, searched with Space (the vault's window closed), breaks and throws out what
-            // it held.
-            Do("key Escape");
+            // The snow pile east of the start, searched with Space, breaks and throws out what it held.
             SnowPileTerminal pile = Reach<SnowPileTerminal>(player);
             Func<int> loot = () => Object.FindObjectsOfType<ItemModel>().Count(m => (m.transform.position - pile.transform.position).magnitude < 3f);
             int before = loot();

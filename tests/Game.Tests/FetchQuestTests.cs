@@ -79,7 +79,7 @@ namespace Game.Tests
 
         // The name (name#n among the objects of its name) of the object whose line on the screen shows the item's icon:
         // an object's icon follows its text, if it has one (a slot's key).
-        static string Slot(string icon)
+        internal static string Slot(string icon)
         {
             string[] lines = Screen().Split('\n').Select(l => l.Trim()).ToArray();
             int at = System.Array.FindIndex(lines, l => l.EndsWith("] " + icon));
