@@ -103,6 +103,9 @@ namespace Game.Tests
             Building shelter = BuildFromMenu<Building>(player, "Shelter", 1.5f);
             Open(player, shelter);
             Wait(() => Shown("ShelterWindow(Clone)"));
+            // A skill of its tree, chosen, shows its name and description.
+            Do("click Skill(Clone)");
+            Assert.Contains("Shows the map of the world", Screen());
             Do("dclick SleepButton");
             Wait(() => player.States.CurrentState == PlayerStateController.StateCode.Sleeping);
         }
