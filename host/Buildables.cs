@@ -184,6 +184,9 @@ namespace Host
         static NetIdentity Aura()
         {
             GameObject go = EngineLoop.NewPrefab("Aura");
+            // A trigger volume, out of the mouse's ray (as the creatures' detection is): the fire's warmth around it hid
+            // what the mouse aimed at near it behind the fire.
+            go.layer = LayerMask.NameToLayer("Ignore Raycast");
             go.AddComponent<NetIdentity>();
             go.AddComponent<SphereCollider>().isTrigger = true;
             go.AddComponent<EffectAura>().id = "Aura";

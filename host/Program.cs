@@ -174,7 +174,9 @@ namespace Host
         }
 
         // The left button pressed on one object, moved and released over another, as the engine's input module sends a
-        // drag: begin and drag to the first, the pointer entering the second, the end of the drag to the first.
+        // drag: begin and drag to the first, the pointer entering the second, the end of the drag to the first. Onto an
+        // object of the world (not of the UI), the pointer enters no UI object: the mouse moves over its body for a few
+        // frames, where the game's own ray from the mouse finds it.
         public static bool Drag(string from, string onto)
         {
             GameObject source = Named(from), target = Named(onto);
@@ -183,7 +185,14 @@ namespace Host
             var data = new PointerEventData(EventSystem.current) { pointerId = -1, button = PointerEventData.InputButton.Left };
             ExecuteEvents.Execute(source, data, ExecuteEvents.beginDragHandler);
             ExecuteEvents.Execute(source, data, ExecuteEvents.dragHandler);
-            ExecuteEvents.Execute(target, data, ExecuteEvents.pointerEnterHandler);
+            if (target.transform is RectTransform)
+                ExecuteEvents.Execute(target, data, ExecuteEvents.pointerEnterHandler);
+            else
+            {
+                Collider body = target.GetComponent<Collider>();
+                Input.MoveMouse(Camera.main.WorldToScreenPoint(body != null ? body.bounds.center : target.transform.position));
+                Frames(SettleFrames);
+            }
             ExecuteEvents.Execute(source, data, ExecuteEvents.endDragHandler);
             return true;
         }

@@ -126,42 +126,50 @@ namespace Game.Tests
             Assert.Equal(1, player.Inventory.GetTotalItemCount("Stone"));
         }
 
-        // Uses the fire with wood from the bag until it burns (each try takes a wood and raises the chance).
-        static void Light(Player player, Burner fire)
+        // Aims at the fire beside the player and clicks it (Mouse0) until it burns: each click takes a wood from the bag
+        // and raises the chance.
+        internal static void Light(Player player, Burner fire)
         {
-            Reach<Burner>(player, b => b == fire);
             for (int i = 0; i < 6 && !fire.IsBurning; i++)
             {
-                fire.GetComponent<BurnerUsableCmd>().Use(player);
+                Do(FormattableString.Invariant($"aim {fire.transform.position.x} {fire.transform.position.z}"));
+                Do("key Mouse0");
                 Program.Frames(Program.SettleFrames);
             }
             Assert.True(fire.IsBurning);
         }
+
+        // The hot bar's slot that holds the item, as the start names it (the n-th "InventorySlot(Clone)").
+        static string SlotOf(string id) => "InventorySlot(Clone)#" + (Object.FindObjectsOfType<Transform>()
+            .Where(t => t.name == "InventorySlot(Clone)").ToList().FindIndex(t => t.GetComponent<BrandNewUI.InventorySlotUI>().ItemId == id) + 1);
 
         [Fact]
         public void LightsACampfirePlacedFromItsItemAndRoastsMeatThenSmeltsIronInTheFurnace()
         {
             using var home = new TempHome();
             Player player = NewGameAsAnna(("Campfire", 1), ("Wood", 20), ("RawMeat", 1), ("Iron", 1));
+            // The crabs are dead: the start's one comes to bite and would stand between the mouse and a fire.
+            foreach (Creature crab in Object.FindObjectsOfType<Creature>())
+                crab.Health.value = 0;
             // The campfire kit used from the hot bar shows the campfire's ghost.
             player.Buildings.AuthBuildWithItem(player.Inventory.GetItem(player.Inventory.FindSlot(i => i != null && i.id == "Campfire")));
             Burner fire = Place<Burner>(player, "CampfireActive", 1.5f);
             Wait(() => player.Inventory.GetTotalItemCount("Campfire") == 0);
             Burner furnace = BuildFromMenu<Burner>(player, "Furnace", -1.5f);
             Light(player, fire);
-            var usable = fire.GetComponent<BurnerUsableCmd>();
 
-            // The meat dragged from its slot onto the fire.
-            player.Inventory.AuthRemove("RawMeat");
-            Assert.True(usable.UseWithItem(player, new Item("RawMeat", 1)));
+            // The meat dragged from its slot onto the fire roasts there.
+            Do("drag " + SlotOf("RawMeat") + " CampfireActive(Clone)");
             Wait(() => fire.IsRoasting);
+            Assert.Equal(0, player.Inventory.GetTotalItemCount("RawMeat"));
             Wait(() => Object.FindObjectsOfType<ItemModel>().Any(m => m.id == "Meat"));
 
-            // Iron smelts only in a furnace: the campfire takes none; the furnace, lit likewise, makes it steel.
-            Assert.False(usable.UseWithItem(player, new Item("Iron", 1)));
+            // Iron smelts only in a furnace: dragged onto the campfire it stays in the bag; the furnace, lit likewise, makes
+            // it steel.
+            Do("drag " + SlotOf("Iron") + " CampfireActive(Clone)");
+            Assert.Equal(1, player.Inventory.GetTotalItemCount("Iron"));
             Light(player, furnace);
-            player.Inventory.AuthRemove("Iron");
-            Assert.True(furnace.GetComponent<BurnerUsableCmd>().UseWithItem(player, new Item("Iron", 1)));
+            Do("drag " + SlotOf("Iron") + " Furnace(Clone)");
             Wait(() => furnace.IsRoasting);
             Wait(() => Object.FindObjectsOfType<ItemModel>().Any(m => m.id == "Steel"));
         }

@@ -1,6 +1,4 @@
-using System;
 using System.Linq;
-using Host;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -45,13 +43,7 @@ namespace Game.Tests
                 // whose warmth melts the snow.
                 SnowdriftTrigger drift = Object.FindObjectOfType<SnowdriftTrigger>();
                 player.transform.position = new Vector3(drift.transform.position.x + 1.5f, 0f, drift.transform.position.z);
-                Burner fire = CraftTests.BuildFromMenu<Burner>(player, "CampfireActive", 1.5f);
-                for (int i = 0; i < 6 && !fire.IsBurning; i++)
-                {
-                    Do(FormattableString.Invariant($"aim {fire.transform.position.x} {fire.transform.position.z}"));
-                    Do("key Mouse0");
-                    Program.Frames(Program.SettleFrames);
-                }
+                CraftTests.Light(player, CraftTests.BuildFromMenu<Burner>(player, "CampfireActive", 1.5f));
                 Until(() => drift == null);
                 Assert.True(drift == null);
             }
