@@ -133,10 +133,10 @@ namespace Host
         static NetIdentity Item(string id, ItemType type, int max)
         {
             NetIdentity item = WorldPrefabs.Item(id, type);
-            // Thrown (as a roasted item is), it flies as a body with its trail.
-            item.gameObject.AddComponent<Rigidbody>();
-            item.gameObject.AddComponent<TrailRenderer>();
-            item.gameObject.AddComponent<ThrowTrigger>();
+            // Thrown (as a roasted item is), it flies as a body with its trail, and lying it is picked up as the start's
+            // items are (it had no usable box, so the snow pile's iron or the fire's meat could not be taken).
+            Items.Pickable(item.gameObject);
+            FillTree(item.gameObject);
             Set(item.GetComponent<ItemModel>(), "m_Max", max);
             return item;
         }

@@ -88,7 +88,7 @@ namespace Host
 
         // The usable that picks the item up (a box on the "Usable" layer), a body that falls and rests, its throw
         // trigger with its trail, and its sound.
-        static void Pickable(GameObject go)
+        internal static void Pickable(GameObject go)
         {
             go.layer = LayerMask.NameToLayer("Usable");
             go.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.2f, 0.4f);
