@@ -174,9 +174,9 @@ namespace Host
         }
 
         // The left button pressed on one object, moved and released over another, as the engine's input module sends a
-        // drag: begin and drag to the first, the pointer entering the second, the end of the drag to the first. Onto an
-        // object of the world (not of the UI), the pointer enters no UI object: the mouse moves over its body for a few
-        // frames, where the game's own ray from the mouse finds it.
+        // drag: begin and drag to the first, the pointer entering the second, the end of the drag to the first. Over an
+        // object of the world the pointer enters no UI object: the mouse moves onto it, and the move's frames let the
+        // selector (which looks every 0.1 s) take its usable.
         public static bool Drag(string from, string onto)
         {
             GameObject source = Named(from), target = Named(onto);
@@ -189,8 +189,7 @@ namespace Host
                 ExecuteEvents.Execute(target, data, ExecuteEvents.pointerEnterHandler);
             else
             {
-                Collider body = target.GetComponent<Collider>();
-                Input.MoveMouse(Camera.main.WorldToScreenPoint(body != null ? body.bounds.center : target.transform.position));
+                Input.MoveMouse(Camera.main.WorldToScreenPoint(target.transform.position));
                 Frames(SettleFrames);
             }
             ExecuteEvents.Execute(source, data, ExecuteEvents.endDragHandler);
