@@ -134,10 +134,10 @@ namespace Host
         static NetIdentity Item(string id, ItemType type, int max)
         {
             NetIdentity item = WorldPrefabs.Item(id, type);
-            // Thrown (as a roasted item is), it flies as a body with its trail.
-            item.gameObject.AddComponent<Rigidbody>();
-            item.gameObject.AddComponent<TrailRenderer>();
-            item.gameObject.AddComponent<ThrowTrigger>();
+            // Thrown (as a roasted item is), it flies as a body with its trail, and lying it is picked up as the start's
+            // items are (it had no usable box, so the snow pile's iron or the fire's meat could not be taken).
+            Items.Pickable(item.gameObject);
+            FillTree(item.gameObject);
             Set(item.GetComponent<ItemModel>(), "m_Max", max);
             return item;
         }
@@ -188,6 +188,9 @@ namespace Host
         static NetIdentity Aura()
         {
             GameObject go = EngineLoop.NewPrefab("Aura");
+            // A trigger volume, out of the mouse's ray (as the creatures' detection is): the fire's warmth around it hid
+            // what the mouse aimed at near it behind the fire.
+            go.layer = LayerMask.NameToLayer("Ignore Raycast");
             go.AddComponent<NetIdentity>();
             go.AddComponent<SphereCollider>().isTrigger = true;
             go.AddComponent<EffectAura>().id = "Aura";
