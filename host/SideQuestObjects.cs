@@ -86,13 +86,20 @@ namespace Host
             return Finish(tile);
         }
 
-        // The shadows' town (S7Shadows): the generator restarts the town's lights and shuts both gates of the yard.
+        // The shadows' town (S7Shadows): the gates' terminals open their gates by night; the generator restarts the town's
+        // lights and shuts both gates of the yard.
         static NetIdentity SideQuest7()
         {
             TileTemplate tile = Tile("SideQuest-7");
             var generator = Terminal<SideQuest7.GeneratorTerminal>(tile, "GeneratorTerminal", new Vector3(0f, 0f, 4f), TerminalState.Active);
-            Set(generator, "outerTerminal", Terminal<SideQuest7.GateTerminal>(tile, "OuterGate", new Vector3(-10f, 0f, -10f), TerminalState.Active));
-            Set(generator, "innerTerminal", Terminal<SideQuest7.GateTerminal>(tile, "InnerGate", new Vector3(10f, 0f, -10f), TerminalState.Active));
+            var outer = Terminal<SideQuest7.GateTerminal>(tile, "OuterGate", new Vector3(-10f, 0f, -10f), TerminalState.Active);
+            var inner = Terminal<SideQuest7.GateTerminal>(tile, "InnerGate", new Vector3(10f, 0f, -10f), TerminalState.Active);
+            // Each terminal's gate, 4 m south of it (beyond the reach of a use at the terminal): shut (Broken) until a night
+            // opens it (Error).
+            Set(outer, "gate", Terminal<Door>(tile, "OuterGateDoor", new Vector3(-10f, 0f, -14f), TerminalState.Broken));
+            Set(inner, "gate", Terminal<Door>(tile, "InnerGateDoor", new Vector3(10f, 0f, -14f), TerminalState.Broken));
+            Set(generator, "outerTerminal", outer);
+            Set(generator, "innerTerminal", inner);
             // Beside the generator, the floppy disk that calibrates the lab teleporter's generators.
             Lying(tile, "Floppydisk", new Vector3(3f, 0f, 4f));
             return Finish(tile);

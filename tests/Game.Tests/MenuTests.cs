@@ -22,18 +22,22 @@ namespace Game.Tests
                 Program.Frames(Program.SettleFrames);
         });
 
-        static string Printed(Action print)
+        // What the game logs as errors (standard error) while it runs.
+        internal static string Errors(Action run) => Printed(run, errors: true);
+
+        static string Printed(Action print, bool errors = false)
         {
-            TextWriter old = Console.Out;
+            TextWriter old = errors ? Console.Error : Console.Out;
+            Action<TextWriter> set = errors ? Console.SetError : Console.SetOut;
             var screen = new StringWriter();
-            Console.SetOut(screen);
+            set(screen);
             try
             {
                 print();
             }
             finally
             {
-                Console.SetOut(old);
+                set(old);
             }
             return screen.ToString();
         }

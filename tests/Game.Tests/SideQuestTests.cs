@@ -28,6 +28,21 @@ namespace Game.Tests
                 Program.Frames(60 * 15 + 30);
                 // Her shutdown, relayed by the Broadcaster, turns the bunker's light to its sad colour.
                 Assert.Equal(TerminalState.Error, Object.FindObjectOfType<SideQuest4.LauraLight>().State);
+                // By night a gates' terminal, used, opens its gate; the night over, the gate shuts, and no error stops the
+                // net update (the tiles go on streaming).
+                var gate = Reach<SideQuest7.GateTerminal>(player, "SideQuest-7");
+                Door door = Object.FindObjectsOfType<Door>().Single(d => d.name == gate.name + "Door");
+                DayNightControl clock = Object.FindObjectOfType<DayNightControl>();
+                clock.AuthSetTime(5f);
+                string errors = Errors(() =>
+                {
+                    SideQuestTests2.UseAt(player, gate);
+                    Assert.Equal(TerminalState.Error, door.State);
+                    clock.AuthSetTime(16f);
+                    Program.Frames(30);
+                });
+                Assert.Equal(TerminalState.Broken, door.State);
+                Assert.DoesNotContain("Exception", errors);
                 Use<SideQuest7.GeneratorTerminal>(player, "SideQuest-7");
                 Use<SideQuest10.GateLock>(player, "SideQuest-10");
                 Assert.True(player.Locator.QuestSystem.IsTaskCompleted("S4Laura", "S4DeactivateLaura"));
