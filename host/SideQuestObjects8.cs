@@ -59,7 +59,8 @@ namespace Host
             area.GetComponent<BoxCollider>().isTrigger = true;
             area.GetComponent<BoxCollider>().size = new Vector3(30f, 6f, 40f);
             Set(laura, "subArea", area.GetComponent<SubtitlesArea>());
-            WalkIn<SideQuest4.LauraTrigger>(tile, "LauraTrigger", new Vector3(0f, 0f, -12f));
+            // The entry's trigger lies by the rooms that her monolog opens, past her screen: a player reaches it after the talk.
+            WalkIn<SideQuest4.LauraTrigger>(tile, "LauraTrigger", new Vector3(-6f, 0f, 14f));
             WalkIn<SideQuest4.TurretTrigger>(tile, "TurretTrigger", new Vector3(0f, 0f, 12f));
             // The turrets' hall: the turret that Laura turns on aims at the player within 20 m and fires its dry shots.
             var turret = WorldObjects.AddTerminal<SideQuest4.LauraTurret>(tile, "LauraTurret", new Vector3(0f, 2f, 18f));

@@ -19,7 +19,15 @@ namespace Game.Tests
             {
                 Player player = QuestTests.NewGame();
                 MenuTests.Do("dclick SkipButton");
-                SideQuestTests.Use<SideQuest4.LauraTerminal>(player, "SideQuest-4", TerminalState.Active);
+                // The player comes in by the entrance and walks up to Laura's screen, whose use starts her monolog.
+                var laura = SideQuestTests.Reach<SideQuest4.LauraTerminal>(player, "SideQuest-4");
+                Vector3 entrance = Object.FindObjectOfType<NetObjects.LauraEntranceTerminal>().transform.position;
+                player.transform.position = new Vector3(entrance.x, 0f, entrance.z);
+                Program.Command("hold W");
+                Until(() => player.transform.position.z > laura.transform.position.z - 1.5f);
+                Program.Command("release W");
+                UseAt(player, laura);
+                Assert.Equal(TerminalState.Active, laura.State);
                 float used = Time.time;
 
                 // The energy block, used, breaks; used again, it sparks and opens the door.
