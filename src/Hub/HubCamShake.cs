@@ -10,10 +10,11 @@ namespace Hub
         private bool m_CanShake;
 
         /// <summary>
-        /// Looks up the shake component on the main camera object once.
+        /// Looks up the shake component on the main camera object before the first net update, which uses it.
         /// </summary>
-        void Start()
+        protected override void OnEnabledAndInitialized(bool hasAuthority)
         {
+            base.OnEnabledAndInitialized(hasAuthority);
             m_CamShake = BrandNewUI.CameraMovement.instance.gameObject.GetComponent<CameraShake>();
         }
 

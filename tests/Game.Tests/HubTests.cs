@@ -22,6 +22,14 @@ namespace Game.Tests
                 Player player = QuestTests.NewGame();
                 Do("dclick SkipButton");
 
+                // Walked to, the hub loads without an error: its shaking floor has the camera's shake at its first update.
+                Assert.DoesNotContain("Exception", Errors(() =>
+                {
+                    Program.Command("hold D");
+                    Until(() => Object.FindObjectOfType<Hub.HubCamShake>() != null);
+                    Program.Frames(30);
+                    Program.Command("release D");
+                }));
                 var generators = Reach<Hub.HubGateGeneratorsTerminal>(player, "Hub-1");
                 Do("key Space");
                 Assert.Equal(TerminalState.NonActive, generators.State);
