@@ -1,5 +1,5 @@
 // Stand-in for Steamworks.NET: SteamFriends (persona names; the friends of a user are the other users up on this
-// machine, SteamStandInShared; no overlay: its invite dialog invites every friend).
+// machine, SteamStandInShared; no overlay: its invite dialog invites every friend not in the lobby).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -50,10 +50,11 @@ namespace Steamworks
             return Friends().Contains(steamIDFriend) ? EFriendRelationship.k_EFriendRelationshipFriend : EFriendRelationship.k_EFriendRelationshipNone;
         }
 
-        // The overlay's invite dialog: there is no overlay to choose in, so every friend is invited to the lobby.
+        // The overlay's invite dialog, which lists the friends who are not in the lobby: there is no overlay to choose in,
+        // so each of them is invited.
         public static void ActivateGameOverlayInviteDialog(CSteamID steamIDLobby)
         {
-            foreach (CSteamID friend in Friends())
+            foreach (CSteamID friend in Friends().Where(f => SteamMatchmaking.LobbyOf(f.m_SteamID) != steamIDLobby))
                 SteamMatchmaking.InviteUserToLobby(steamIDLobby, friend);
         }
 

@@ -102,6 +102,13 @@ namespace Game.Tests
                     Assert.True(Shown("Lobby"));
                     Assert.Contains("Other\n(Ready)", Screen().Replace("\r", ""));
                     Assert.Equal(2, SteamMatchmaking.GetNumLobbyMembers(lobby));
+                    // Ready, the user stays in the lobby when the friend invites again: the dialog lists only friends not in it.
+                    Do("dclick ReadyButton");
+                    SteamStandIn.ActiveUser = SteamMatchmaking.GetLobbyOwner(lobby);
+                    SteamFriends.ActivateGameOverlayInviteDialog(lobby);
+                    SteamStandIn.ActiveUser = user;
+                    Program.Frames(Program.SettleFrames);
+                    Assert.Equal("true", SteamMatchmaking.GetLobbyMemberData(lobby, user, "ready"));
                 });
         }
 
