@@ -4,6 +4,8 @@
 // part to Parts below. What a part's fields still lack (images, texts, prefabs) is filled by SceneBuilder.Fill.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Xml;
 using BrandNewUI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -112,8 +114,16 @@ namespace Host
             return slot;
         }
 
-        // The effects on the player, an icon each.
-        static PlayerUIBehaviour Effects(Transform uiRoot) => Obj("EffectsRoot", uiRoot).AddComponent<EffectsRoot>();
+        // The effects on the player, an icon each: the art is missing, so each icon that Data/Effects names is a blank
+        // sprite under its name.
+        static PlayerUIBehaviour Effects(Transform uiRoot)
+        {
+            var effects = new XmlDocument();
+            effects.LoadXml(Resources.Load<TextAsset>("Data/Effects").text);
+            foreach (XmlAttribute icon in effects.SelectNodes("//@icon"))
+                Resources.Add(icon.Value, SessionObjects.Mark(Path.GetFileName(icon.Value)));
+            return Obj("EffectsRoot", uiRoot).AddComponent<EffectsRoot>();
+        }
 
         // Notifications: items got, skills, thoughts and speech, and the bars of stamina and of actions in progress.
         static PlayerUIBehaviour Notifications(Transform uiRoot)

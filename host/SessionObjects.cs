@@ -51,7 +51,7 @@ namespace Host
         }
 
         // A sprite whose name the screen shows (the art is missing).
-        static Sprite Mark(string name)
+        internal static Sprite Mark(string name)
         {
             Sprite sprite = BlankSprite();
             sprite.name = name;

@@ -111,7 +111,10 @@ namespace Game.Tests
             Do("key Alpha" + slot);
             Do("key F");
             Assert.True(player.HasEffect("Spoiled"));
-            Assert.DoesNotContain("[InventorySlot(Clone)] (RawMeat)", Screen());
+            string screen = Screen();
+            Assert.DoesNotContain("[InventorySlot(Clone)] (RawMeat)", screen);
+            // The HUD shows the effect's icon.
+            Assert.Contains("(Spoiled)", screen);
         }
 
         [Fact]

@@ -58,7 +58,7 @@ namespace Game.Tests
             Do("key F");
             screen = Screen();
             Assert.True(ValueAfter(screen, "Satiety") > hungry, hungry + " -> " + ValueAfter(screen, "Satiety"));
-            Assert.DoesNotContain("(EnergyBar)", screen);
+            Assert.DoesNotContain("[InventorySlot(Clone)] (EnergyBar)", screen);
         }
     }
 }
