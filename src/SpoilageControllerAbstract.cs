@@ -62,7 +62,7 @@ public abstract class SpoilageControllerAbstract : NetBehaviour<SpoilageControll
 		Data.LastUpdateTime = Locator.DayNightControl.Time;
 		SetDirty("Items spoilage updated");
 
-		foreach (var item in items)
+		foreach (var item in new List<Item>(items))
 		{
 			UpdateItemStats(item, timeDelta);
 		}

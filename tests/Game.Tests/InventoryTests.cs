@@ -115,6 +115,13 @@ namespace Game.Tests
             Assert.DoesNotContain("[InventorySlot(Clone)] (RawMeat)", screen);
             // The HUD shows the effect's icon.
             Assert.Contains("(Spoiled)", screen);
+
+            // Two meats about to rot in two slots turn to rot in the same update of the bag: the first one that turns
+            // does not stop the update of the others.
+            player.Inventory.AuthPut(new Item("RawMeat") { Freshness = 0.1f }, 0);
+            player.Inventory.AuthPut(new Item("RawMeat") { Freshness = 0.1f }, 1);
+            NewGameTests.Until(() => player.Inventory.GetItem(0).id == "Rot");
+            Assert.Equal("Rot", player.Inventory.GetItem(1).id);
         }
 
         [Fact]
