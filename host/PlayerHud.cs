@@ -122,7 +122,26 @@ namespace Host
             effects.LoadXml(Resources.Load<TextAsset>("Data/Effects").text);
             foreach (XmlAttribute icon in effects.SelectNodes("//@icon"))
                 Resources.Add(icon.Value, SessionObjects.Mark(Path.GetFileName(icon.Value)));
-            return Obj("EffectsRoot", uiRoot).AddComponent<EffectsRoot>();
+            var root = Obj("EffectsRoot", uiRoot).AddComponent<EffectsRoot>();
+            Set(root, "m_EffectUIPrefab", EffectIcon());
+            return root;
+        }
+
+        // An effect's icon: it fades in and out (its CanvasGroup); its description, the effect's name, shows for a few
+        // seconds and then folds away (its LayoutElement), text and all. No layout group sizes the description, so it
+        // has the folded width from the start and folds by its scale.
+        static EffectUI EffectIcon()
+        {
+            GameObject go = Prefab("EffectUI");
+            go.AddComponent<CanvasGroup>();
+            var icon = go.AddComponent<EffectUI>();
+            var description = (RectTransform)Obj("EffectDescription", go.transform).transform;
+            description.gameObject.AddComponent<LayoutElement>();
+            description.sizeDelta = new Vector2(0f, 20f);
+            Set(icon, "m_EffectDescription", description);
+            Set(icon, "m_EffectDescriptionText", MenuScenes.Label(description, "Text", "", true));
+            FillTree(go);
+            return icon;
         }
 
         // Notifications: items got, skills, thoughts and speech, and the bars of stamina and of actions in progress.

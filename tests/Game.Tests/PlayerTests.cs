@@ -59,6 +59,10 @@ namespace Game.Tests
             screen = Screen();
             Assert.True(ValueAfter(screen, "Satiety") > hungry, hungry + " -> " + ValueAfter(screen, "Satiety"));
             Assert.DoesNotContain("[InventorySlot(Clone)] (EnergyBar)", screen);
+            // Its effect's icon shows on the HUD until the effect ends.
+            Assert.Contains("(EnergyBar)", screen);
+            Program.Frames(120);
+            Assert.DoesNotContain("(EnergyBar)", Screen());
         }
     }
 }
