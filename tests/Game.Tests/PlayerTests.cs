@@ -58,7 +58,11 @@ namespace Game.Tests
             Do("key F");
             screen = Screen();
             Assert.True(ValueAfter(screen, "Satiety") > hungry, hungry + " -> " + ValueAfter(screen, "Satiety"));
-            Assert.DoesNotContain("(EnergyBar)", screen);
+            Assert.DoesNotContain("[InventorySlot(Clone)] (EnergyBar)", screen);
+            // Its effect's icon shows on the HUD until the effect ends.
+            Assert.Contains("(EnergyBar)", screen);
+            Program.Frames(120);
+            Assert.DoesNotContain("(EnergyBar)", Screen());
         }
     }
 }
