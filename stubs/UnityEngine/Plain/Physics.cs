@@ -91,7 +91,8 @@ namespace UnityEngine
 
         // Sweeps the bottom of the box (a sphere as wide as its narrowest side) down from as high as the box allows,
         // so that what reaches up into the box is stood on too; the drop (negative: a climb) to the highest solid
-        // collider met within the fall. A character controller is stood on only below the box, never climbed.
+        // collider met within the fall. A character controller, or a body that physics moves (an item lying
+        // or thrown), is stood on only below the box, never climbed.
         static bool GroundBelow(Bounds box, float fall, Func<Collider, bool> own, out float drop)
         {
             float r = Mathf.Min(box.extents.x, Mathf.Min(box.extents.y, box.extents.z));
@@ -100,7 +101,7 @@ namespace UnityEngine
             float distance = float.PositiveInfinity;
             foreach (Collider c in Live())
                 if (!c.isTrigger && !own(c) && c.WorldShape.Sweep(from, Vector3.down, r, lift + fall, out RaycastHit hit) &&
-                    !(c is CharacterController && hit.distance < lift))
+                    !((c is CharacterController || c.GetComponentInParent<Rigidbody>() is { isKinematic: false }) && hit.distance < lift))
                     distance = Mathf.Min(distance, hit.distance);
             drop = distance - lift;
             return distance < float.PositiveInfinity;
