@@ -195,6 +195,12 @@ namespace Host
             GameObject target = Named(name);
             if (target == null)
                 return Fail("no active object " + name);
+            // A user's click has the mouse on what it clicks (a UI object's screen point is its position, a model's its
+            // camera's view of it, a right click's the given point): the mouse goes there and a frame passes under it.
+            if (position == default)
+                position = target.GetComponent<Collider>() != null && Camera.main != null ? (Vector2)Camera.main.WorldToScreenPoint(target.transform.position) : (Vector2)target.transform.position;
+            Input.MoveMouse(position);
+            Frames(1);
             // The engine's pointer ids of the mouse buttons: -1 left, -2 right.
             var data = new PointerEventData(EventSystem.current) { pointerId = -1 - (int)button, button = button, position = position };
             ExecuteEvents.Execute(target, data, ExecuteEvents.pointerEnterHandler);

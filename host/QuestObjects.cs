@@ -217,6 +217,9 @@ namespace Host
             if (toolbar == null)
             {
                 childs.Add(toolbar = Obj("Toolbar", root).AddComponent<ToolbarController>());
+                // At the screen's top right, away from the rest of the UI: its hover rect (MouseCheckRect, 100 pixels
+                // square at its place) holds its buttons.
+                toolbar.transform.localPosition = new Vector3(1800f, 1000f, 0f);
                 Set(toolbar, "m_RootMenu", Obj("RootMenu", toolbar.transform).AddComponent<RootToolUIMenu>());
             }
             ToolbarButton(toolbar, "Journal", WindowType.Journal, InputAction.Journal, "Interface:Journal");

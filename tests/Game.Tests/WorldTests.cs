@@ -131,9 +131,9 @@ namespace Game.Tests
             }
         }
 
-        // Once the tutorial is skipped (which teaches the Map skill and opens the tiles around the start), M opens the
-        // map with the icons of the opened tiles and its legend; a right click on the map marks the player's place
-        // there, which the MapController keeps and the minimap shows.
+        // Once the tutorial is skipped (which teaches the Map skill and opens the tiles around the start), a click on the
+        // toolbar's Map button (or M) opens the map with the icons of the opened tiles and its legend; a right click on
+        // the map marks the player's place there, which the MapController keeps and the minimap shows.
         [Fact]
         public void MapOpensOnMAndAMarkPlacedOnItShowsOnTheMinimap()
         {
@@ -141,7 +141,7 @@ namespace Game.Tests
             {
                 Player player = EnterWorld(skipTutorial: true);
                 Assert.Contains("[Map] M", Screen());
-                Do("key M");
+                Do("dclick Map");
                 string map = Screen();
                 Assert.Contains("[MapLegendLine(Clone)] Point of interest", map);
                 Assert.Contains("ID: PointOfInterest, POS: (645.0, 1.0, 658.0)]", map);
@@ -153,6 +153,8 @@ namespace Game.Tests
                 Do("key Escape");
                 Assert.False(Shown("WorldMap"));
                 Assert.Contains("ID: CustomMark, POS: (700.0, 0.0, 650.0)]", Screen());
+                Do("key M");
+                Assert.True(Shown("WorldMap"));
             }
         }
 
