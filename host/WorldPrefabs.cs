@@ -132,12 +132,13 @@ namespace Host
             return go.GetComponent<NetIdentity>();
         }
 
-        // An empty transform of the model at the height of a hand or the chest.
+        // An empty transform of the model at the height of a hand or the chest; the palms ahead of the body, where the
+        // hands strike (as the bare hand's attack box, host/Creatures.cs).
         static Transform Mount(Transform model, string name)
         {
             var go = new GameObject(name);
             go.transform.SetParent(model, false);
-            go.transform.localPosition = new Vector3(0f, name == "ChestGrip" ? 1.3f : 1f, 0f);
+            go.transform.localPosition = new Vector3(0f, name == "ChestGrip" ? 1.3f : 1f, name.StartsWith("Palm") ? 0.8f : 0f);
             return go.transform;
         }
 

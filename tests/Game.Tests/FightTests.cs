@@ -95,11 +95,26 @@ namespace Game.Tests
         public void TheKnifeThrownWithTheRightButtonHeldAndALeftClickFliesAndHurtsTheCreature()
         {
             using var home = new TempHome();
-            // The knife that lies on the start tile, picked up into the hand, goes at the creature that bites.
-            (Player player, Creature crab, float health) = ThrownAtTheBiter("Knife", "W");
+            // The knife that lies on the start tile, picked up into the hand, hurts the creature that bites, swung at it
+            // where it stops (1.5 m away).
+            (Player player, Creature crab) = TakenToTheBiter("Knife", "W");
+            Assert.InRange((crab.transform.position - player.transform.position).magnitude, 1.3f, 1.6f);
+            float health = crab.Health.value;
+            for (int swing = 0; swing < 4 && crab.Health.value == health; swing++)
+            {
+                AimAt(crab);
+                Do("key Mouse0");
+                Program.Frames(20);
+            }
+            Assert.True(crab.Health.value < health, "health " + crab.Health.value);
+
+            // Then, thrown, it goes at the creature and falls past it (it leaves the hand 0.8 m ahead of the body).
+            health = crab.Health.value;
+            ThrowAt(crab);
             Assert.Null(player.equipment.EquippedWeapon);
             Assert.True(crab.Health.value < health, "health " + crab.Health.value);
-            Assert.Contains(Seen(), l => l.StartsWith("Knife(Clone)") && (At(l) - crab.transform.position).magnitude < 3f);
+            float reach = (crab.transform.position - player.transform.position).magnitude;
+            Assert.Contains(Seen(), l => l.StartsWith("Knife(Clone)") && (At(l) - player.transform.position).magnitude > reach);
         }
 
         // Walks with a key held until the condition holds.
@@ -111,8 +126,8 @@ namespace Game.Tests
         }
 
         // A new game whose player takes the item that lies on the start tile into the hand (walks to it along z with
-        // the key and picks it up) and throws it at the creature that comes and bites; the creature's health before.
-        static (Player, Creature, float) ThrownAtTheBiter(string id, string key)
+        // the key and picks it up), until the creature has come and bitten.
+        static (Player, Creature) TakenToTheBiter(string id, string key)
         {
             Player player = NewGameTests.EnterWorld(skipTutorial: true);
             Transform item = UnityEngine.Object.FindObjectsOfType<ItemModel>().Single(m => m.id == id).transform;
@@ -120,10 +135,7 @@ namespace Game.Tests
             Do("key Space");
             Assert.Equal(id, player.equipment.EquippedWeapon.id);
             NewGameTests.Until(() => player.Health.value < 100f);
-            Creature crab = Nearest(player);
-            float health = crab.Health.value;
-            ThrowAt(crab);
-            return (player, crab, health);
+            return (player, Nearest(player));
         }
 
         // The right button held charges the throw; a left click lets the weapon go at the target.
@@ -142,7 +154,9 @@ namespace Game.Tests
         {
             using var home = new TempHome();
             // The throw lights the fuse; it lies burning beside the creature.
-            (Player player, Creature crab, float health) = ThrownAtTheBiter("Dynamite", "S");
+            (Player player, Creature crab) = TakenToTheBiter("Dynamite", "S");
+            float health = crab.Health.value;
+            ThrowAt(crab);
             Assert.Contains(Seen(), l => l.StartsWith("Dynamite(Clone)"));
             Assert.True(crab.Health.value > health - 50f);
 
