@@ -243,10 +243,8 @@ public class PlayerControl : Control<PlayerControlData>
         if (!HasAuthority || weapon == null)
             return;
 
-        if (weapon == Player.equipment.FirstWeapon)
-            Player.equipment.FirstWeapon = null;
-        else
-            Player.equipment.SecondWeapon = null;
+        // Equipment's pop (of the weapon in hand) tells the UI that the weapon has left its slot.
+        Player.equipment.AuthPop(ItemType.Weapon);
         ItemModel.Throw(Locator.ObjectCreator, weapon, Player.equipment.PalmLeft.position - transform.position, transform.forward * m_ThrowForce, this, true);
     }
 

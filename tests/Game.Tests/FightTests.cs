@@ -108,10 +108,11 @@ namespace Game.Tests
             }
             Assert.True(crab.Health.value < health, "health " + crab.Health.value);
 
-            // Then, thrown, it goes at the creature and falls past it (it leaves the hand 0.8 m ahead of the body).
+            // Then, thrown, it leaves the hand (its slot on the HUD is empty), goes at the creature and falls past it.
             health = crab.Health.value;
             ThrowAt(crab);
             Assert.Null(player.equipment.EquippedWeapon);
+            Assert.DoesNotContain("(Knife)", Screen());
             Assert.True(crab.Health.value < health, "health " + crab.Health.value);
             float reach = (crab.transform.position - player.transform.position).magnitude;
             Assert.Contains(Seen(), l => l.StartsWith("Knife(Clone)") && (At(l) - player.transform.position).magnitude > reach);
@@ -126,7 +127,7 @@ namespace Game.Tests
         }
 
         // A new game whose player takes the item that lies on the start tile into the hand (walks to it along z with
-        // the key and picks it up), until the creature has come and bitten.
+        // the key and picks it up: the HUD's weapon slot shows it), until the creature has come and bitten.
         static (Player, Creature) TakenToTheBiter(string id, string key)
         {
             Player player = NewGameTests.EnterWorld(skipTutorial: true);
@@ -134,6 +135,7 @@ namespace Game.Tests
             Walk(key, () => Math.Abs(player.transform.position.z - item.position.z) < 0.5f);
             Do("key Space");
             Assert.Equal(id, player.equipment.EquippedWeapon.id);
+            Assert.Contains("[BottomFirstWeaponSlot] (" + id + ")", Screen());
             NewGameTests.Until(() => player.Health.value < 100f);
             return (player, Nearest(player));
         }
