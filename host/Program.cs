@@ -188,6 +188,17 @@ namespace Host
             return true;
         }
 
+        // The object that the pointer entered last, until the mouse moves elsewhere (onto another object, or `aim`).
+        static GameObject s_PointerOver;
+
+        // The mouse has moved onto the next object (none: the world): the pointer leaves the one it was over.
+        internal static void PointerMoves(GameObject next = null)
+        {
+            if (s_PointerOver != null && s_PointerOver != next)
+                ExecuteEvents.Execute(s_PointerOver, new PointerEventData(EventSystem.current) { pointerId = -1 }, ExecuteEvents.pointerExitHandler);
+            s_PointerOver = next;
+        }
+
         // A left click (or a double click) on the active object of that name, as the engine's input module sends it.
         public static bool Click(string name, int clicks, PointerEventData.InputButton button = PointerEventData.InputButton.Left,
             Vector2 position = default)
@@ -200,6 +211,7 @@ namespace Host
             if (position == default)
                 position = target.GetComponent<Collider>() != null && Camera.main != null ? (Vector2)Camera.main.WorldToScreenPoint(target.transform.position) : (Vector2)target.transform.position;
             Input.MoveMouse(position);
+            PointerMoves(target);
             Frames(1);
             // The engine's pointer ids of the mouse buttons: -1 left, -2 right.
             var data = new PointerEventData(EventSystem.current) { pointerId = -1 - (int)button, button = button, position = position };

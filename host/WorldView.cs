@@ -68,6 +68,7 @@ namespace Host
             }
             float ground = LocalPlayer != null ? LocalPlayer.transform.position.y : 0f;
             Input.MoveMouse(camera.WorldToScreenPoint(new Vector3(wx, ground, wz)));
+            Program.PointerMoves();
             return true;
         }
 

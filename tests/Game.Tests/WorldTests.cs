@@ -29,8 +29,8 @@ namespace Game.Tests
         static WoodResource TreeAt(Vector3 position) =>
             Object.FindObjectsOfType<WoodResource>().FirstOrDefault(t => (t.transform.position - position).sqrMagnitude < 1f);
 
-        // Mouse0 aimed at a tree hits it with the bare hands: each hit gives Wood, the last throws the bonus, and the
-        // tree falls and goes.
+        // Mouse0 aimed at a tree hits it with the bare hands (the aim takes the mouse off the toolbar that a click left
+        // it on): each hit gives Wood, the last throws the bonus, and the tree falls and goes.
         [Fact]
         public void ChoppingATreeGivesWoodUntilItFallsAndGoes()
         {
@@ -41,6 +41,8 @@ namespace Game.Tests
                 Vector3 place = new Vector3(625f, 0f, 622f);
                 WoodResource tree = TreeAt(place);
                 WalkTo(player, 624f, 622f);
+                Do("dclick Journal");
+                Do("key Escape");
                 Do("aim 625 622");
                 for (int hit = 0; hit < 15 && !tree.Dead; hit++)
                     Do("key Mouse0");

@@ -19,6 +19,9 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } =
             (handler, data) => handler.OnPointerEnter(ValidateEventData<PointerEventData>(data));
 
+        public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } =
+            (handler, data) => handler.OnPointerExit(ValidateEventData<PointerEventData>(data));
+
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } =
             (handler, data) => handler.OnPointerDown(ValidateEventData<PointerEventData>(data));
 
