@@ -29,8 +29,8 @@ namespace Game.Tests
         static WoodResource TreeAt(Vector3 position) =>
             Object.FindObjectsOfType<WoodResource>().FirstOrDefault(t => (t.transform.position - position).sqrMagnitude < 1f);
 
-        // Mouse0 aimed at a tree hits it with the bare hands: each hit gives Wood, the last throws the bonus, and the
-        // tree falls and goes.
+        // Mouse0 aimed at a tree hits it with the bare hands (the aim takes the mouse off the toolbar that a click left
+        // it on): each hit gives Wood, the last throws the bonus, and the tree falls and goes.
         [Fact]
         public void ChoppingATreeGivesWoodUntilItFallsAndGoes()
         {
@@ -41,6 +41,8 @@ namespace Game.Tests
                 Vector3 place = new Vector3(625f, 0f, 622f);
                 WoodResource tree = TreeAt(place);
                 WalkTo(player, 624f, 622f);
+                Do("dclick Journal");
+                Do("key Escape");
                 Do("aim 625 622");
                 for (int hit = 0; hit < 15 && !tree.Dead; hit++)
                     Do("key Mouse0");
@@ -131,9 +133,9 @@ namespace Game.Tests
             }
         }
 
-        // Once the tutorial is skipped (which teaches the Map skill and opens the tiles around the start), M opens the
-        // map with the icons of the opened tiles and its legend; a right click on the map marks the player's place
-        // there, which the MapController keeps and the minimap shows.
+        // Once the tutorial is skipped (which teaches the Map skill and opens the tiles around the start), a click on the
+        // toolbar's Map button (or M) opens the map with the icons of the opened tiles and its legend; a right click on
+        // the map marks the player's place there, which the MapController keeps and the minimap shows.
         [Fact]
         public void MapOpensOnMAndAMarkPlacedOnItShowsOnTheMinimap()
         {
@@ -141,7 +143,7 @@ namespace Game.Tests
             {
                 Player player = EnterWorld(skipTutorial: true);
                 Assert.Contains("[Map] M", Screen());
-                Do("key M");
+                Do("dclick Map");
                 string map = Screen();
                 Assert.Contains("[MapLegendLine(Clone)] Point of interest", map);
                 Assert.Contains("ID: PointOfInterest, POS: (645.0, 1.0, 658.0)]", map);
@@ -153,6 +155,8 @@ namespace Game.Tests
                 Do("key Escape");
                 Assert.False(Shown("WorldMap"));
                 Assert.Contains("ID: CustomMark, POS: (700.0, 0.0, 650.0)]", Screen());
+                Do("key M");
+                Assert.True(Shown("WorldMap"));
             }
         }
 
