@@ -1,7 +1,7 @@
-// The fight's part of the world: the creature of the zones near the start ("MutantCrab", group "Creatures") with its
-// parts, its detection, its bite and its animator controller; its place on the tiles; what it drops; the players'
-// side of a fight (the hand that hits, and the Attractor that tells creatures how far they see the player and that
-// they hunt it). The art is missing.
+// The fight's part of the world: the creatures of the zones near the start ("MutantCrab", "Wolf", group "Creatures";
+// the far zone's "Phantom" too) with their parts, detection, bite and animator controller; the start tile's creature
+// place; what they drop; the hit's effect ("Punch"); the players' side of a fight (the hand that hits, and the
+// Attractor that tells creatures how far they see the player and that they hunt it). The art is missing.
 using System.Collections.Generic;
 using NetObjects;
 using UnityEngine;
@@ -12,12 +12,13 @@ namespace Host
 {
     public static class Creatures
     {
-        public const string Crab = "MutantCrab";
+        public const string Crab = "MutantCrab", Wolf = "Wolf", Phantom = "Phantom";
 
         public static void Register(PrefabStorage storage, IEnumerable<NetIdentity> players)
         {
-            WorldPrefabs.AddToGroup(storage, "Creatures", Creature(Crab));
+            WorldPrefabs.AddToGroup(storage, "Creatures", Creature(Crab), Creature(Wolf), PhantomCreature());
             WorldPrefabs.AddToGroup(storage, "Buildables", Trap("SimpleTrap"));
+            WorldPrefabs.AddToGroup(storage, "Pool", HitEffect("Punch"));
             // The start tile's creature place, away from the players' start places.
             foreach (NetIdentity tile in WorldPrefabs.Group(storage, "Tiles"))
                 if (tile.name == "Start-2")
@@ -76,6 +77,24 @@ namespace Host
             Controller(go.GetComponent<Animator>(), "Bite");
             FillTree(go);
             LeaveFollowerUnset(creature);
+            return go.GetComponent<NetIdentity>();
+        }
+
+        // The far zones' creature: the phantom shows (its model) and acts only at night.
+        static NetIdentity PhantomCreature()
+        {
+            NetIdentity phantom = Creature(Phantom);
+            Fill(phantom.gameObject.AddComponent<AIPhantom>());
+            return phantom;
+        }
+
+        // The effect that every peer plays where a hit lands.
+        static NetIdentity HitEffect(string id)
+        {
+            GameObject go = EngineLoop.NewPrefab(id);
+            go.AddComponent<NetIdentity>();
+            go.AddComponent<VisualEffect>();
+            FillTree(go);
             return go.GetComponent<NetIdentity>();
         }
 
@@ -149,6 +168,7 @@ namespace Host
             Set(player.GetComponent<Attractor>(), "Enemies", new List<AttractorEnemy>
             {
                 new AttractorEnemy { ID = Crab, Type = TargetType.EasyEnemy, VisionRadius = 15f, SmellRadius = 10f, TouchRadius = 2.5f },
+                new AttractorEnemy { ID = Wolf, Type = TargetType.EasyEnemy, VisionRadius = 15f, SmellRadius = 10f, TouchRadius = 2.5f },
             });
         }
     }

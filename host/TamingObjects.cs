@@ -1,6 +1,6 @@
-// Taming: the bait and the UI of a creature that took it. The raw meat (the start tile's and the crab's loot) is bait: its
-// Attractor shows it to the crab as food that tames (Domesticate, CanBeEaten), so a crab that comes within reach of it
-// eats it and is friendly for a while. The creature's panel (CreatureUI, under OtherUIRoot) then shows the tame button
+// Taming: the bait and the UI of a creature that took it. The raw meat (the start tile's and the creatures' loot) is
+// bait: its Attractor shows it to the wolf as food that tames (Domesticate, CanBeEaten), so a wolf that comes within
+// reach of it eats it and is friendly for a while. The creature's panel (CreatureUI, under OtherUIRoot) then shows the tame button
 // (a single click tames, within 2 m), and the taming window (WindowType.RenameCreature) names the tamed creature. The
 // art is missing: the button's icons are blank sprites named for their state. The panel's mark of the player's target
 // lock (Mouse2) is here too.
@@ -27,10 +27,10 @@ namespace Host
                     var attractor = item.gameObject.AddComponent<Attractor>();
                     attractor.Domesticate = true;
                     attractor.CanBeEaten = true;
-                    // The crab notices it within 4 m (and comes for it as it comes for its prey).
+                    // The wolf notices it within 4 m (and comes for it as it comes for its prey).
                     Set(attractor, "Enemies", new List<AttractorEnemy>
                     {
-                        new AttractorEnemy { ID = Creatures.Crab, Type = TargetType.EasyEnemy, VisionRadius = 4f, SmellRadius = 4f, TouchRadius = 2.5f },
+                        new AttractorEnemy { ID = Creatures.Wolf, Type = TargetType.EasyEnemy, VisionRadius = 4f, SmellRadius = 4f, TouchRadius = 2.5f },
                     });
                 }
         }

@@ -1,6 +1,6 @@
 // The fight's items that lie on the start tile: a dynamite (a throwable weapon whose throw lights its fuse; it blows
 // up after its delay and hurts what is within its radius), a bow and its arrows (a ranged weapon: the held right
-// button aims, a left click shoots an arrow). Each is an item of the "Items" group as Items builds them,
+// button aims, a left click shoots an arrow); and the turrets' bullet. Each is an item of the "Items" group as Items builds them,
 // with its held model and its line in Data/Weapons.xml; the art is missing.
 using System.Collections.Generic;
 using NetObjects;
@@ -24,6 +24,9 @@ namespace Host
             foreach (var item in s_Items)
                 prefabs.Add(Items.Item(item.Id, item.Type, item.Max, item.Tags));
             Explosive(prefabs[0].gameObject);
+            // The turrets' shot, thrown from their barrels; gone once it hits.
+            prefabs.Add(Items.Item("TurretBullet", ItemType.Weapon, 1, new ItemTag[0]));
+            Set(prefabs[prefabs.Count - 1].GetComponent<ItemModel>(), "m_RemoveOnThrowHit", true);
             WorldPrefabs.AddToGroup(storage, "Items", prefabs.ToArray());
             foreach (var item in s_Items)
                 Items.SetFakeObject(storage, item.Id, Items.Fake(item.Id));

@@ -111,6 +111,10 @@ namespace Host
                 Set(equipment, mount, Mount(go.transform, ObjectName(mount)));
             Set(go.GetComponent<MindSystem>(), "m_DataText", Resources.Load<TextAsset>("Data/Minds"));
             Set(go.GetComponent<LocalQuestStorage>(), "m_QuestsXML", Resources.Load<TextAsset>("Data/LocalQuests"));
+            // The pet's name, shown over it: a text mesh.
+            GameObject petName = EngineLoop.NewPrefab("CreatureName");
+            petName.AddComponent<TextMesh>();
+            Set(go.GetComponent<PlayerCreatures>(), "m_TextMeshPrefab", petName);
             new GameObject("Model", typeof(AnimationHealper), typeof(Animator)).transform.SetParent(go.transform, false);
             Animators.Character(go);
             // The detection sphere is a trigger that the aim's and the placement's rays pass through.

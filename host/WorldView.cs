@@ -36,7 +36,10 @@ namespace Host
                     continue;
                 IObjectModel model = go.GetComponent<IObjectModel>();
                 string health = model != null && model.Health != null ? " health " + Number(model.Health.value) : "";
-                Console.WriteLine("  " + go.name + " at " + Format(go.transform.position) + health);
+                // The name shown over it (a pet's).
+                TextMesh shown = go.GetComponentInChildren<TextMesh>();
+                string name = shown != null ? " \"" + shown.text + "\"" : "";
+                Console.WriteLine("  " + go.name + " at " + Format(go.transform.position) + health + name);
             }
         }
 

@@ -6,9 +6,10 @@ using static Game.Tests.MenuTests;
 
 namespace Game.Tests
 {
-    // The creature's panel over the crab that comes and bites, played through the start's input: the raw meat dropped
-    // beside it is its bait (it eats it and is friendly for a while, the panel shows the tame button; a click tames it,
-    // the taming window names it, and the tamed crab follows its owner); Mouse2 locks the player's target on it.
+    // The creature's panel, played through the start's input: the raw meat dropped beside a wolf is its bait (it eats it
+    // and is friendly for a while, the panel shows the tame button; a click tames it, the taming window names it, the
+    // mouse over it shows the name, and the tamed wolf follows its owner); Mouse2 locks the player's target on the
+    // creature that comes and bites.
     public class CreaturePanelTests
     {
         static Creature Biter(Player player)
@@ -18,28 +19,34 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheCrabEatsTheDroppedMeatAndItsTameButtonMakesItAPetThatIsNamedAndFollows()
+        public void TheWolfEatsTheDroppedMeatAndItsTameButtonMakesItANamedPetThatFollows()
         {
             using var home = new TempHome();
             Player player = NewGameTests.EnterWorld(skipTutorial: true);
             int slot = InventoryTests.PickUp(player, "RawMeat");
-            Creature crab = Biter(player);
+            // A wolf of zone 0 (the start tile's creature is a crab or a wolf, by the zone's chances) beside the player.
+            Assert.Contains(player.Locator.World.WorldData.zones[0].creatures, c => c.id == Creatures.Wolf);
+            player.Locator.ObjectCreator.RequestCreateWithPosition(Creatures.Wolf, player.transform.position + new Vector3(2f, 0f, 0f), Quaternion.identity, null);
+            NewGameTests.Until(() => Object.FindObjectsOfType<Creature>().Any(c => c.id == Creatures.Wolf && (c.transform.position - player.transform.position).magnitude < 3f));
+            Creature wolf = Object.FindObjectsOfType<Creature>().Where(c => c.id == Creatures.Wolf)
+                .OrderBy(c => (c.transform.position - player.transform.position).sqrMagnitude).First();
 
-            // The meat dropped at the player's feet: the crab eats it, and friendly now it offers the tame button.
+            // The meat dropped beside it: the wolf eats it, and friendly now it offers the tame button.
             Do("key Alpha" + slot);
             Do("key T");
             NewGameTests.Until(() => Screen().Contains("[DomesticateButton(Clone)]"));
             Assert.DoesNotContain("RawMeat(Clone)", Look());
-            for (int i = 0; i < 20 && (crab.transform.position - player.transform.position).magnitude > 1.8f; i++)
-                FightTests.StepTowards(player.transform.position, crab.transform.position);
+            for (int i = 0; i < 20 && (wolf.transform.position - player.transform.position).magnitude > 1.8f; i++)
+                FightTests.StepTowards(player.transform.position, wolf.transform.position);
             NewGameTests.Until(() => Screen().Contains("[DomesticateButton(Clone)] (Tame)"));
             Assert.Contains("[DomesticateButton(Clone)] (Tame)", Screen());
 
-            // A click tames it: it is the player's, it starves now (full to begin with); the taming window names it.
+            // A click tames it: it is the player's, it starves now (full to begin with); the taming window names it, and
+            // the mouse over it shows the name.
             Do("click DomesticateButton(Clone)");
-            Assert.Equal(player.UID, crab.OwnerUID);
-            Assert.Contains(crab.Effects, e => e.Id == "Starvation");
-            Assert.True(crab.Satiety.value > 99f, "satiety " + crab.Satiety.value);
+            Assert.Equal(player.UID, wolf.OwnerUID);
+            Assert.Contains(wolf.Effects, e => e.Id == "Starvation");
+            Assert.True(wolf.Satiety.value > 99f, "satiety " + wolf.Satiety.value);
             Assert.Contains(player.Effects, e => e.Id == "DomesticateCreature");
             Assert.Contains("[OkButton] OK", Screen());
             Do("dclick InputFieldSelectable");
@@ -48,25 +55,31 @@ namespace Game.Tests
             Do("dclick OkButton");
             Assert.Equal("Pincer", player.Creatures.Name);
             Assert.DoesNotContain("[OkButton] OK", Screen());
+            NewGameTests.Until(() =>
+            {
+                FightTests.AimAt(wolf);
+                return Look().Contains("\"Pincer\"");
+            });
+            Assert.Contains(Look().Split('\n'), l => l.Contains("Wolf(Clone)") && l.EndsWith("\"Pincer\""));
 
-            // The player walks off east; the crab follows.
+            // The player walks off east; the wolf follows.
             float from = player.transform.position.x;
             Program.Command("hold D");
             NewGameTests.Until(() => player.transform.position.x > from + 15f);
             Program.Command("release D");
-            NewGameTests.Until(() => (crab.transform.position - player.transform.position).magnitude < 6f);
-            Assert.True((crab.transform.position - player.transform.position).magnitude < 6f);
+            NewGameTests.Until(() => (wolf.transform.position - player.transform.position).magnitude < 6f);
+            Assert.True((wolf.transform.position - player.transform.position).magnitude < 6f);
         }
 
         [Fact]
-        public void Mouse2LocksTheTargetOnTheCrabInViewAndUnlocksIt()
+        public void Mouse2LocksTheTargetOnTheCreatureInViewAndUnlocksIt()
         {
             using var home = new TempHome();
             Player player = NewGameTests.EnterWorld(skipTutorial: true);
-            Creature crab = Biter(player);
+            Creature creature = Biter(player);
 
             Do("key Mouse2");
-            Assert.Same(crab, player.TargetLockController.CurrentCreature);
+            Assert.Same(creature, player.TargetLockController.CurrentCreature);
             Assert.Contains("(LockOn)", Screen());
             Do("key Mouse2");
             Assert.False(player.TargetLockController.LockedOn);

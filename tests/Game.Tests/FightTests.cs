@@ -14,8 +14,6 @@ namespace Game.Tests
     // after its tile's respawn interval it is back.
     public class FightTests
     {
-        const string Crab = "MutantCrab(Clone)";
-
         // What `look` prints, a line each.
         static string[] Seen() => Look().Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(l => l.Trim()).ToArray();
 
@@ -48,13 +46,13 @@ namespace Game.Tests
 
             // The start tile's creature sees the player, comes and bites.
             NewGameTests.Until(() => player.Health.value < 100f);
-            Creature crab = UnityEngine.Object.FindObjectsOfType<Creature>().OrderBy(c => (c.transform.position - player.transform.position).sqrMagnitude).First();
-            Assert.Contains(Seen(), l => l.StartsWith(Crab) && (At(l) - player.transform.position).magnitude < 3f);
+            Creature creature = UnityEngine.Object.FindObjectsOfType<Creature>().OrderBy(c => (c.transform.position - player.transform.position).sqrMagnitude).First();
+            Assert.Contains(Seen(), l => l.StartsWith(creature.name) && (At(l) - player.transform.position).magnitude < 3f);
 
             // The player aims at it and hits it until it dies (closing in when it runs).
-            for (int i = 0; i < 300 && !crab.Dead; i++)
+            for (int i = 0; i < 300 && !creature.Dead; i++)
             {
-                Vector3 target = crab.transform.position;
+                Vector3 target = creature.transform.position;
                 if ((target - player.transform.position).magnitude > 1.8f)
                 {
                     StepTowards(player.transform.position, target);
@@ -64,28 +62,28 @@ namespace Game.Tests
                 Do("key Mouse0");
                 Program.Frames(20);
             }
-            Assert.True(crab.Dead);
-            Vector3 died = crab.transform.position;
+            Assert.True(creature.Dead);
+            Vector3 died = creature.transform.position;
 
-            // Its loot falls on the ground beside it (seen at once: the other crabs that the fight drew come to eat the
-            // meat); its body goes.
+            // Its loot falls on the ground beside it (seen at once: a wolf that the fight drew comes to eat the meat); its
+            // body goes.
             Program.Frames(60);
             Assert.Contains(Seen(), l => l.StartsWith("RawMeat(Clone)") && (At(l) - died).magnitude < 3f);
             Program.Frames(7 * 60);
-            Assert.True(crab == null);
+            Assert.True(creature == null);
 
             // Its tile's respawner brings it back at the end of the third day from then.
-            int crabs = UnityEngine.Object.FindObjectsOfType<Creature>().Length;
+            int creatures = UnityEngine.Object.FindObjectsOfType<Creature>().Length;
             var control = UnityEngine.Object.FindObjectOfType<DayNightControl>();
             var dayCounted = (Action<int>)typeof(DayNightControl).GetField("DayCounted", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(control);
             for (int day = 2; day <= 4; day++)
                 dayCounted(day);
             Program.Frames(60);
-            Assert.Equal(crabs + 1, UnityEngine.Object.FindObjectsOfType<Creature>().Length);
+            Assert.Equal(creatures + 1, UnityEngine.Object.FindObjectsOfType<Creature>().Length);
         }
 
         // Aims at the creature (where it stands now).
-        static void AimAt(Component target) =>
+        internal static void AimAt(Component target) =>
             Program.Command(string.Format(CultureInfo.InvariantCulture, "aim {0} {1}", target.transform.position.x, target.transform.position.z));
 
         static Creature Nearest(Player player) =>
@@ -96,10 +94,10 @@ namespace Game.Tests
         {
             using var home = new TempHome();
             // The knife that lies on the start tile, picked up into the hand, goes at the creature that bites.
-            (Player player, Creature crab, float health) = ThrownAtTheBiter("Knife", "W");
+            (Player player, Creature creature, float health) = ThrownAtTheBiter("Knife", "W");
             Assert.Null(player.equipment.EquippedWeapon);
-            Assert.True(crab.Health.value < health, "health " + crab.Health.value);
-            Assert.Contains(Seen(), l => l.StartsWith("Knife(Clone)") && (At(l) - crab.transform.position).magnitude < 3f);
+            Assert.True(creature.Health.value < health, "health " + creature.Health.value);
+            Assert.Contains(Seen(), l => l.StartsWith("Knife(Clone)") && (At(l) - creature.transform.position).magnitude < 3f);
         }
 
         // Walks with a key held until the condition holds.
@@ -120,10 +118,10 @@ namespace Game.Tests
             Do("key Space");
             Assert.Equal(id, player.equipment.EquippedWeapon.id);
             NewGameTests.Until(() => player.Health.value < 100f);
-            Creature crab = Nearest(player);
-            float health = crab.Health.value;
-            ThrowAt(crab);
-            return (player, crab, health);
+            Creature creature = Nearest(player);
+            float health = creature.Health.value;
+            ThrowAt(creature);
+            return (player, creature, health);
         }
 
         // The right button held charges the throw; a left click lets the weapon go at the target.
@@ -142,14 +140,14 @@ namespace Game.Tests
         {
             using var home = new TempHome();
             // The throw lights the fuse; it lies burning beside the creature.
-            (Player player, Creature crab, float health) = ThrownAtTheBiter("Dynamite", "S");
+            (Player player, Creature creature, float health) = ThrownAtTheBiter("Dynamite", "S");
             Assert.Contains(Seen(), l => l.StartsWith("Dynamite(Clone)"));
-            Assert.True(crab.Health.value > health - 50f);
+            Assert.True(creature.Health.value > health - 50f);
 
             // Eight seconds after the throw it blows up and is gone.
             Program.Frames(8 * 60);
             Assert.DoesNotContain(Seen(), l => l.StartsWith("Dynamite(Clone)"));
-            Assert.True(crab.Health.value <= health - 50f, "health " + crab.Health.value);
+            Assert.True(creature.Health.value <= health - 50f, "health " + creature.Health.value);
         }
 
         [Fact]
@@ -166,21 +164,21 @@ namespace Game.Tests
             }
             Assert.Equal("Bow", player.equipment.EquippedWeapon.id);
             NewGameTests.Until(() => player.Health.value < 100f);
-            Creature crab = Nearest(player);
-            float health = crab.Health.value;
+            Creature creature = Nearest(player);
+            float health = creature.Health.value;
 
             // The right button held aims; once the bow is drawn a left click shoots.
             Program.Command("hold Mouse1");
-            AimAt(crab);
+            AimAt(creature);
             Program.Frames(50);
-            AimAt(crab);
+            AimAt(creature);
             Program.Frames(10);
             Assert.True(player.Control.InAiming);
             Do("key Mouse0");
             Program.Command("release Mouse1");
             Program.Frames(30);
 
-            Assert.True(crab.Health.value < health, "health " + crab.Health.value);
+            Assert.True(creature.Health.value < health, "health " + creature.Health.value);
             Assert.Equal("Bow", player.equipment.EquippedWeapon.id);
             Assert.Null(player.equipment.GetItem(ItemType.Arrow));
             Assert.Equal(0, player.Inventory.GetTotalItemCount("Arrow"));
@@ -194,16 +192,16 @@ namespace Game.Tests
             player.Inventory.AuthAdd(new Item("Wood", 2));
             player.Inventory.AuthAdd(new Item("Stone", 1));
             // The trap is built three metres out, in the way of the creature that comes.
-            Creature crab = Nearest(player);
-            float health = crab.Health.value;
-            Vector3 way = (crab.transform.position - player.transform.position).normalized;
+            Creature creature = Nearest(player);
+            float health = creature.Health.value;
+            Vector3 way = (creature.transform.position - player.transform.position).normalized;
             Assert.True(player.Buildings.CanBuild("SimpleTrap"));
             player.Buildings.AuthStartBuildingProcess("SimpleTrap", player.transform.position + way * 3f, Quaternion.identity);
             NewGameTests.Until(() => UnityEngine.Object.FindObjectOfType<Trap>() != null);
             Assert.Contains(Seen(), l => l.StartsWith("SimpleTrap(Clone)"));
 
             // The creature walks in: caught, it bleeds, and the sprung trap goes.
-            NewGameTests.Until(() => crab.Health.value < health - 20f);
+            NewGameTests.Until(() => creature.Health.value < health - 20f);
             Program.Frames(4 * 60);
             Assert.DoesNotContain(Seen(), l => l.StartsWith("SimpleTrap(Clone)"));
         }
