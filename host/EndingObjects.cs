@@ -101,7 +101,9 @@ namespace Host
             Set(generator, "genEmis", glow);
             var laura = Usable<LauraDiskHolderTerminal>(lab, "LauraDiskHolderTerminal", LabArrival + new Vector3(0f, 0f, -3f));
             // The turret that Laura's disk gives to the player who installs it.
-            Set(laura, "turret", WorldObjects.AddTerminal<TurretFinal>(lab, "TurretFinal", LabArrival + new Vector3(0f, 0f, -8f)));
+            var turret = WorldObjects.AddTerminal<TurretFinal>(lab, "TurretFinal", LabArrival + new Vector3(0f, 0f, -8f));
+            SideQuestObjects.Barrels(turret);
+            Set(laura, "turret", turret);
             return Finish(lab);
         }
 

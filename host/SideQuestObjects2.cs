@@ -97,8 +97,7 @@ namespace Host
             Animators.Events(Animators.State(rises, "Deactivating", 1f, "Deactivating"), (1f, "Deactivating", 0));
             turret.gameObject.AddComponent<Animator>().runtimeAnimatorController = rises;
             // Its barrels and missile tube before it, clear of its own box.
-            Set(turret, "m_LeftBulletPoint", Point(turret.transform, "LeftBulletPoint", new Vector3(-0.3f, 0f, 1f)));
-            Set(turret, "m_RightBulletPoint", Point(turret.transform, "RightBulletPoint", new Vector3(0.3f, 0f, 1f)));
+            Barrels(turret);
             Set(turret, "m_MissileSpawn", Point(turret.transform, "MissileSpawn", new Vector3(0f, 0.3f, 1f)));
             Set(turret.GetComponent<SideQuest1.ProjectileManager>(), "m_Projectiles", new[]
             {
@@ -134,6 +133,13 @@ namespace Host
             Set(target, "m_Levels", new[] { level.GetComponent<Animator>() });
             FillTree(go);
             return go.GetComponent<NetIdentity>();
+        }
+
+        // A turret's barrels (the points its bullets leave from) before it, clear of its own box.
+        internal static void Barrels(Component turret)
+        {
+            Set(turret, "m_LeftBulletPoint", Point(turret.transform, "LeftBulletPoint", new Vector3(-0.3f, 0f, 1f)));
+            Set(turret, "m_RightBulletPoint", Point(turret.transform, "RightBulletPoint", new Vector3(0.3f, 0f, 1f)));
         }
 
         static Transform Point(Transform parent, string name, Vector3 at)

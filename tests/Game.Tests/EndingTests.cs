@@ -28,12 +28,22 @@ namespace Game.Tests
         public void TwoPartsRepairedMeetFatherAndSonInEndingThree() => Ending(3, player => { });
 
         [Fact]
-        public void AllPartsRepairedLeaveInThePickUpOfEndingFour() => Ending(4, player => { });
+        public void AllPartsRepairedLeaveInThePickUpOfEndingFour() => Ending(4, player => { }, player =>
+        {
+            // Laura's disk arms the lab's turret: it shoots its bullets at a creature within 15 m, which they hurt.
+            var turret = Object.FindObjectOfType<TurretFinal>();
+            player.Locator.ObjectCreator.RequestCreateWithPosition(Creatures.Crab, turret.transform.position + new Vector3(0f, 0f, -10f), Quaternion.identity, null);
+            string seen = "";
+            Until(() => (seen = Look()).Contains("TurretBullet(Clone)"));
+            Assert.Contains("TurretBullet(Clone)", seen);
+            Until(() => Object.FindObjectsOfType<Creature>().Any(c => c.Health.value < c.HealthMax.value));
+            Assert.Contains(Object.FindObjectsOfType<Creature>(), c => c.Health.value < c.HealthMax.value);
+        });
 
         // The parts' items and the side quests' tiles where they lie.
         static readonly (string Item, string Tile)[] Parts = { ("PortalCrystalSample", "SideQuest-11-1"), ("Floppydisk", "SideQuest-7"), ("LauraDiskIntellect", "SideQuest-4") };
 
-        static void Ending(int id, System.Action<Player> atTheEnding)
+        static void Ending(int id, System.Action<Player> atTheEnding, System.Action<Player> inTheLab = null)
         {
             using (new TempHome())
             {
@@ -65,6 +75,7 @@ namespace Game.Tests
                     Do("key Space");
                 }
                 Assert.Equal(id, player.Locator.FinalLaboratorySystem.EndingID);
+                inTheLab?.Invoke(player);
 
                 StandBy(player, Object.FindObjectOfType<TeleportTerminal>());
                 Do("key Space");
