@@ -82,6 +82,22 @@ namespace Game.Tests
             Assert.Equal(creatures + 1, UnityEngine.Object.FindObjectsOfType<Creature>().Length);
         }
 
+        // Zone 3's tiles (9 tiles out from the centre) spawn the phantom among their creatures: hidden by day.
+        [Fact]
+        public void AFarTileSpawnsThePhantomOfItsZone()
+        {
+            using var home = new TempHome();
+            Player player = NewGameTests.EnterWorld(skipTutorial: true);
+            player.transform.position = TileTemplate.GetPosition(new Index(22, 12));
+            NewGameTests.Until(() => UnityEngine.Object.FindObjectsOfType<TileTemplate>().Any(t => t.Zone == 3 && t.creaturesPositions.Count > 0));
+            TileTemplate far = UnityEngine.Object.FindObjectsOfType<TileTemplate>().First(t => t.Zone == 3 && t.creaturesPositions.Count > 0);
+            far.AddCreatures(player.Locator.World.WorldData.zones[3].creatures.Where(c => c.id == Creatures.Phantom).ToArray(), 1);
+            NewGameTests.Until(() => Seen().Any(l => l.StartsWith("Phantom(Clone)")));
+            Creature phantom = UnityEngine.Object.FindObjectsOfType<AIPhantom>().First().GetComponent<Creature>();
+            NewGameTests.Until(() => !phantom.enabled);
+            Assert.False(phantom.enabled);
+        }
+
         // Aims at the creature (where it stands now).
         internal static void AimAt(Component target) =>
             Program.Command(string.Format(CultureInfo.InvariantCulture, "aim {0} {1}", target.transform.position.x, target.transform.position.z));
