@@ -103,7 +103,7 @@ namespace Game.Tests
             Assert.Equal(SpoilageState.Normal, player.Inventory.GetItem(slot - 1).ItemSpoilageState);
 
             // Raw meat keeps fresh for a day (SpoilageInfo.xml: two days to rot); in the bag it is spoiled after that. The
-            // player is kept alive for the day (god mode, as the developer console gives it): the start tile's crab hunts.
+            // player is kept alive for the day (god mode, as the developer console gives it): the start tile's creature hunts.
             player.ToggleGodeMode();
             Program.Frames(NewGameTests.FramesPerDay + 600);
             Assert.Equal(SpoilageState.Spoiled, player.Inventory.GetItem(slot - 1).ItemSpoilageState);

@@ -21,7 +21,7 @@ namespace Game.Tests
                 Do("dclick SkipButton");
 
                 // Laura's core takes a use only once 15 s have passed since the last, and shuts down 15 s after it. The
-                // player waits at her bunker, away from the start's crab that hunts it.
+                // player waits at her bunker, away from the start's creature that hunts it.
                 player.transform.position = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId("SideQuest-4"));
                 Program.Frames(60 * 15);
                 Use<SideQuest4.LauraCoreTerminal>(player, "SideQuest-4", TerminalState.Error);
