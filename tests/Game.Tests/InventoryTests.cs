@@ -30,6 +30,8 @@ namespace Game.Tests
             else
                 Walk("D", () => player.transform.position.x >= item.x - 0.5f);
             Walk("W", () => player.transform.position.z >= item.z - 1f);
+            // Facing it (the player faces the mouse, which a click on the UI left elsewhere).
+            Do(FormattableString.Invariant($"aim {item.x} {item.z}"));
             Do("key Space");
             return Enumerable.Range(0, 8).FirstOrDefault(i => player.Inventory.GetItem(i)?.id == id, -1) + 1;
         }
