@@ -24,18 +24,24 @@ namespace Game.Tests
             using var home = new TempHome();
             Player player = NewGameTests.EnterWorld(skipTutorial: true);
             int slot = InventoryTests.PickUp(player, "RawMeat");
+            // The player is kept alive (god mode, as the developer console gives it) and goes to the tile's empty corner,
+            // away from the start tile's creature that hunts it.
+            player.ToggleGodeMode();
+            player.transform.position = new Vector3(645f, 0f, 605f);
             // A wolf of zone 0 (the start tile's creature is a crab or a wolf, by the zone's chances) beside the player.
             Assert.Contains(player.Locator.World.WorldData.zones[0].creatures, c => c.id == Creatures.Wolf);
             player.Locator.ObjectCreator.RequestCreateWithPosition(Creatures.Wolf, player.transform.position + new Vector3(2f, 0f, 0f), Quaternion.identity, null);
             NewGameTests.Until(() => Object.FindObjectsOfType<Creature>().Any(c => c.id == Creatures.Wolf && (c.transform.position - player.transform.position).magnitude < 3f));
-            Creature wolf = Object.FindObjectsOfType<Creature>().Where(c => c.id == Creatures.Wolf)
-                .OrderBy(c => (c.transform.position - player.transform.position).sqrMagnitude).First();
 
             // The meat dropped beside it: the wolf eats it, and friendly now it offers the tame button.
             Do("key Alpha" + slot);
             Do("key T");
             NewGameTests.Until(() => Screen().Contains("[DomesticateButton(Clone)]"));
             Assert.DoesNotContain("RawMeat(Clone)", Look());
+            // The wolf that ate it (the start tile's creature may be a wolf too): the one whose panel offers the button.
+            var wolf = (Creature)typeof(BrandNewUI.DomesticateButton).GetField("m_Creature", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(Object.FindObjectsOfType<Transform>().First(t => t.name == "DomesticateButton(Clone)").GetComponent<BrandNewUI.DomesticateButton>());
+            Assert.Equal(Creatures.Wolf, wolf.id);
             for (int i = 0; i < 20 && (wolf.transform.position - player.transform.position).magnitude > 1.8f; i++)
                 FightTests.StepTowards(player.transform.position, wolf.transform.position);
             NewGameTests.Until(() => Screen().Contains("[DomesticateButton(Clone)] (Tame)"));
