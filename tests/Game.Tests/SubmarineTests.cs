@@ -25,9 +25,10 @@ namespace Game.Tests
                 Reach<Q17CaptainNote>(player, "SideQuest-17");
                 Do("key Space");
                 Assert.Contains("THE CAVE IS BLOCKED", Screen().ToUpper());
-                // Closed, the note leaves the player's thought.
+                // Closed, the note leaves the player's thought (a thought once: WindowsRoot closes every window as it
+                // starts, so it may have shown already, and gone, before the note was read).
                 Do("key Escape");
-                Assert.Contains("A torpedo could clear the way into the cave.", Screen());
+                Assert.True(player.MindSystem.Data.Thinks["Mind:Submarine:CaptainNote"].used);
 
                 // The periscope has no power yet; the generator takes the generator lying on the tile.
                 Reach<Q17Periscope>(player, "SideQuest-17");
