@@ -14,13 +14,17 @@ namespace Game.Tests
     // where the garden, the vaults and the bag stand, and the build menu offers the buildings of the "Buildables" group.
     public class CraftTests
     {
-        // A new game as Anna who skips the tutorial and can build, with the start tile's objects in place and the items
-        // (id, count) given in her bag (what she gathered or found).
+        // A new game as Anna who skips the tutorial and can build, with the start tile's objects in place, its creature
+        // gone, and the items (id, count) given in her bag (what she gathered or found).
         internal static Player NewGameAsAnna(params (string Id, int Count)[] carried)
         {
             Player player = QuestTests.NewGame();
             Do("dclick SkipButton");
             Until(() => Object.FindObjectsOfType<Vault>().Length == 2 && player.Skills.Learned("Build"));
+            // The creatures are gone (their loot with them): the start tile's one comes to bite and would stand where a
+            // building or the mouse goes.
+            foreach (Creature creature in Object.FindObjectsOfType<Creature>())
+                creature.LocalClient.RequestDelete(creature.UID, null, true);
             foreach (var (id, count) in carried)
                 player.Inventory.AuthAdd(new Item(id, count));
             return player;
@@ -168,9 +172,6 @@ namespace Game.Tests
         {
             using var home = new TempHome();
             Player player = NewGameAsAnna(("Campfire", 1), ("Wood", 20), ("RawMeat", 1), ("Iron", 1));
-            // The crabs are dead: the start's one comes to bite and would stand between the mouse and a fire.
-            foreach (Creature crab in Object.FindObjectsOfType<Creature>())
-                crab.Health.value = 0;
             // The campfire kit used from the hot bar shows the campfire's ghost.
             player.Buildings.AuthBuildWithItem(player.Inventory.GetItem(player.Inventory.FindSlot(i => i != null && i.id == "Campfire")));
             Burner fire = Place<Burner>(player, "CampfireActive", 1.5f);

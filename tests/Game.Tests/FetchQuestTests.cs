@@ -22,6 +22,8 @@ namespace Game.Tests
             {
                 Player player = QuestTests.NewGame();
                 Do("dclick SkipButton");
+                // The player is kept alive (god mode, as the developer console gives it): the start tile's creatures hunt.
+                player.ToggleGodeMode();
 
                 // The hub: the power supply starts the main generator, whose window powers the hub.
                 Travel(player, "Hub-1");

@@ -223,16 +223,20 @@ namespace Game.Tests
             Player player = NewGameTests.EnterWorld(skipTutorial: true);
             player.Inventory.AuthAdd(new Item("Wood", 2));
             player.Inventory.AuthAdd(new Item("Stone", 1));
-            // The trap is built three metres out, in the way of the creature that comes.
+            // Once the creature has come to bite, the trap is built three metres beyond the player, on its way; armed
+            // (3 s after it stands), the player steps three metres past it.
             Creature creature = Nearest(player);
             float health = creature.Health.value;
-            Vector3 way = (creature.transform.position - player.transform.position).normalized;
+            NewGameTests.Until(() => (creature.transform.position - player.transform.position).magnitude < 2f);
+            Vector3 way = (player.transform.position - creature.transform.position).WithY(0f).normalized;
             Assert.True(player.Buildings.CanBuild("SimpleTrap"));
             player.Buildings.AuthStartBuildingProcess("SimpleTrap", player.transform.position + way * 3f, Quaternion.identity);
             NewGameTests.Until(() => UnityEngine.Object.FindObjectOfType<Trap>() != null);
             Assert.Contains(Seen(), l => l.StartsWith("SimpleTrap(Clone)"));
+            Program.Frames(4 * 60);
+            player.transform.position += way * 6f;
 
-            // The creature walks in: caught, it bleeds, and the sprung trap goes.
+            // The creature follows, walks in: caught, it bleeds, and the sprung trap goes.
             NewGameTests.Until(() => creature.Health.value < health - 20f);
             Program.Frames(4 * 60);
             Assert.DoesNotContain(Seen(), l => l.StartsWith("SimpleTrap(Clone)"));

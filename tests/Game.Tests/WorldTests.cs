@@ -64,8 +64,12 @@ namespace Game.Tests
                 // The trunk's capsule and the player's are 0.5 m in radius, their axes 0.9 m apart.
                 player.transform.position = new Vector3(624.1f, 0f, 622f);
                 WoodResource tree = TreeAt(new Vector3(625f, 0f, 622f));
-                tree.CmdGetHit(player.UID, tree.transform.position + Vector3.up, 10f);
-                Wait(() => tree.Dead, 5);
+                // The player's hits (each takes what it extracts, 1.2 to 1.9 of its 10) fell it.
+                for (int hit = 0; hit < 20 && !tree.Dead; hit++)
+                {
+                    tree.CmdGetHit(player.UID, tree.transform.position + Vector3.up, 10f);
+                    Host.Program.Frames(10);
+                }
                 Host.Program.Frames(60);
                 Assert.True(tree.Dead);
                 Assert.Equal(0f, tree.transform.position.y, 3);
