@@ -123,7 +123,7 @@ namespace Game.Tests
         }
 
         // The camera, which follows the player smoothly, catches up with where the player was put.
-        static void CameraFollows() => Object.FindObjectOfType<BrandNewUI.CameraMovement>().ResetPosition();
+        internal static void CameraFollows() => Object.FindObjectOfType<BrandNewUI.CameraMovement>().ResetPosition();
 
         // Aims the mouse at the object and clicks (Mouse0): the player uses what is under the mouse.
         static void ClickAt(Component target)

@@ -49,6 +49,9 @@ namespace Game.Tests
                 ItemModel lying = Object.FindObjectsOfType<ItemModel>().First(i => i.id == asked);
                 player.transform.position = lying.transform.position + new Vector3(0f, 0f, -1f);
                 Program.Frames(10);
+                // Facing it (the bow's arrows lie 1 m behind the player).
+                CraftTests.CameraFollows();
+                Do(System.FormattableString.Invariant($"aim {lying.transform.position.x} {lying.transform.position.z}"));
                 Do("key Space");
                 Until(() => player.equipment.GetAllItems().Any(i => i.id == asked));
 
