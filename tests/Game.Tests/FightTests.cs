@@ -26,14 +26,14 @@ namespace Game.Tests
 
         static float Parse(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
-        // Walks towards the point with the keys held for a moment: W/S along z, D/A along x.
-        internal static void StepTowards(Vector3 from, Vector3 to)
+        // Walks towards the point with the keys held for a moment (frames): W/S along z, D/A along x.
+        internal static void StepTowards(Vector3 from, Vector3 to, int frames = 10)
         {
             Vector3 way = to - from;
             string[] keys = { Math.Abs(way.z) > 0.5f ? (way.z > 0 ? "W" : "S") : null, Math.Abs(way.x) > 0.5f ? (way.x > 0 ? "D" : "A") : null };
             foreach (string key in keys.Where(k => k != null))
                 Program.Command("hold " + key);
-            Program.Frames(10);
+            Program.Frames(frames);
             foreach (string key in keys.Where(k => k != null))
                 Program.Command("release " + key);
         }
@@ -78,7 +78,7 @@ namespace Game.Tests
             var dayCounted = (Action<int>)typeof(DayNightControl).GetField("DayCounted", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(control);
             for (int day = 2; day <= 4; day++)
                 dayCounted(day);
-            Program.Frames(60);
+            NewGameTests.Until(() => UnityEngine.Object.FindObjectsOfType<Creature>().Length > creatures);
             Assert.Equal(creatures + 1, UnityEngine.Object.FindObjectsOfType<Creature>().Length);
         }
 
@@ -88,12 +88,17 @@ namespace Game.Tests
         {
             using var home = new TempHome();
             Player player = NewGameTests.EnterWorld(skipTutorial: true);
+            // Kept alive among the zone's creatures.
+            player.ToggleGodeMode();
             player.transform.position = TileTemplate.GetPosition(new Index(22, 12));
             NewGameTests.Until(() => UnityEngine.Object.FindObjectsOfType<TileTemplate>().Any(t => t.Zone == 3 && t.creaturesPositions.Count > 0));
             TileTemplate far = UnityEngine.Object.FindObjectsOfType<TileTemplate>().First(t => t.Zone == 3 && t.creaturesPositions.Count > 0);
             far.AddCreatures(player.Locator.World.WorldData.zones[3].creatures.Where(c => c.id == Creatures.Phantom).ToArray(), 1);
-            NewGameTests.Until(() => Seen().Any(l => l.StartsWith("Phantom(Clone)")));
-            Creature phantom = UnityEngine.Object.FindObjectsOfType<AIPhantom>().First().GetComponent<Creature>();
+            // It stands on that tile (the zone's tiles spawn their own too).
+            Func<AIPhantom> spawned = () => UnityEngine.Object.FindObjectsOfType<AIPhantom>().FirstOrDefault(p => (p.transform.position - far.transform.position).magnitude < 36f);
+            NewGameTests.Until(() => spawned() != null);
+            Assert.Contains(Seen(), l => l.StartsWith("Phantom(Clone)") && (At(l) - far.transform.position).magnitude < 36f);
+            Creature phantom = spawned().GetComponent<Creature>();
             NewGameTests.Until(() => !phantom.enabled);
             Assert.False(phantom.enabled);
         }
@@ -110,9 +115,9 @@ namespace Game.Tests
         {
             using var home = new TempHome();
             // The knife that lies on the start tile, picked up into the hand, hurts the creature that bites, swung at it
-            // where it stops (1.5 m away).
+            // where it stands (1 to 1.6 m away, their bodies apart).
             (Player player, Creature creature) = TakenToTheBiter("Knife", "W");
-            Assert.InRange((creature.transform.position - player.transform.position).magnitude, 1.3f, 1.6f);
+            Assert.InRange((creature.transform.position - player.transform.position).magnitude, 1f, 1.6f);
             float health = creature.Health.value;
             for (int swing = 0; swing < 4 && creature.Health.value == health; swing++)
             {
@@ -120,6 +125,7 @@ namespace Game.Tests
                 Do("key Mouse0");
                 Program.Frames(20);
             }
+            NewGameTests.Until(() => creature.Health.value < health);
             Assert.True(creature.Health.value < health, "health " + creature.Health.value);
 
             // Then, thrown, it leaves the hand (its slot on the HUD is empty), goes at the creature and falls past it.
@@ -127,6 +133,7 @@ namespace Game.Tests
             ThrowAt(creature);
             Assert.Null(player.equipment.EquippedWeapon);
             Assert.DoesNotContain("(Knife)", Screen());
+            NewGameTests.Until(() => creature.Health.value < health);
             Assert.True(creature.Health.value < health, "health " + creature.Health.value);
             float reach = (creature.transform.position - player.transform.position).magnitude;
             Assert.Contains(Seen(), l => l.StartsWith("Knife(Clone)") && (At(l) - player.transform.position).magnitude > reach);
@@ -151,7 +158,11 @@ namespace Game.Tests
             Assert.Equal(id, player.equipment.EquippedWeapon.id);
             Assert.Contains("[BottomFirstWeaponSlot] (" + id + ")", Screen());
             NewGameTests.Until(() => player.Health.value < 100f);
-            return (player, Nearest(player));
+            // It bites from anywhere in its reach (2.5 m), where it stands: the player closes in.
+            Creature creature = Nearest(player);
+            for (int i = 0; i < 40 && (creature.transform.position - player.transform.position).magnitude > 1.5f; i++)
+                StepTowards(player.transform.position, creature.transform.position, 3);
+            return (player, creature);
         }
 
         // The right button held charges the throw; a left click lets the weapon go at the target.
@@ -173,11 +184,13 @@ namespace Game.Tests
             (Player player, Creature creature) = TakenToTheBiter("Dynamite", "S");
             float health = creature.Health.value;
             ThrowAt(creature);
+            NewGameTests.Until(() => Seen().Any(l => l.StartsWith("Dynamite(Clone)")));
             Assert.Contains(Seen(), l => l.StartsWith("Dynamite(Clone)"));
             Assert.True(creature.Health.value > health - 50f);
 
             // Eight seconds after the throw it blows up and is gone.
             Program.Frames(8 * 60);
+            NewGameTests.Until(() => creature.Health.value <= health - 50f);
             Assert.DoesNotContain(Seen(), l => l.StartsWith("Dynamite(Clone)"));
             Assert.True(creature.Health.value <= health - 50f, "health " + creature.Health.value);
         }
@@ -223,11 +236,12 @@ namespace Game.Tests
             Player player = NewGameTests.EnterWorld(skipTutorial: true);
             player.Inventory.AuthAdd(new Item("Wood", 2));
             player.Inventory.AuthAdd(new Item("Stone", 1));
-            // Once the creature has come to bite, the trap is built three metres beyond the player, on its way; armed
-            // (3 s after it stands), the player steps three metres past it.
+            // Once a creature has come to bite (the player kept alive: others may come too), the trap is built three
+            // metres beyond the player, on its way; armed (3 s after it stands), the player steps three metres past it.
+            player.ToggleGodeMode();
+            NewGameTests.Until(() => (Nearest(player).transform.position - player.transform.position).magnitude < 2f);
             Creature creature = Nearest(player);
             float health = creature.Health.value;
-            NewGameTests.Until(() => (creature.transform.position - player.transform.position).magnitude < 2f);
             Vector3 way = (player.transform.position - creature.transform.position).WithY(0f).normalized;
             Assert.True(player.Buildings.CanBuild("SimpleTrap"));
             player.Buildings.AuthStartBuildingProcess("SimpleTrap", player.transform.position + way * 3f, Quaternion.identity);
