@@ -7,7 +7,8 @@ using UnityEngine.Networking.Types;
 
 // Stand-in for Unity's low-level transport (NetworkTransport): real UDP between hosts on this
 // machine's loopback address. A background thread, started by Init, takes in the datagrams and runs
-// the timers of every host (see TransportHost); the calls below queue and take events under one lock.
+// the timers of every host (see TransportHost), as ReceiveFromHost does for its host; the calls below
+// queue and take events under one lock.
 // Unity's relay service is gone: a host can't reach it, and the relay calls answer so.
 namespace UnityEngine.Networking
 {
@@ -162,6 +163,8 @@ namespace UnityEngine.Networking
                     error = (byte)NetworkError.WrongHost;
                     return NetworkEventType.Nothing;
                 }
+                // What has come in is taken here too, not only when the background thread next runs.
+                host.Poll();
                 var eventType = host.Receive(out connectionId, out channelId, buffer, bufferSize, out receivedSize, out var result);
                 error = (byte)result;
                 return eventType;
