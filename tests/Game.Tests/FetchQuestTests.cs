@@ -51,7 +51,8 @@ namespace Game.Tests
                 Program.Frames(10);
                 // Facing it (the bow's arrows lie 1 m behind the player).
                 CraftTests.CameraFollows();
-                Do(System.FormattableString.Invariant($"aim {lying.transform.position.x} {lying.transform.position.z}"));
+                FightTests.AimAt(lying);
+                Program.Frames(Program.SettleFrames);
                 Do("key Space");
                 Until(() => player.equipment.GetAllItems().Any(i => i.id == asked));
 

@@ -78,7 +78,7 @@ namespace Game.Tests
             var dayCounted = (Action<int>)typeof(DayNightControl).GetField("DayCounted", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(control);
             for (int day = 2; day <= 4; day++)
                 dayCounted(day);
-            NewGameTests.Until(() => UnityEngine.Object.FindObjectsOfType<Creature>().Length > creatures);
+            Program.Frames(60);
             Assert.Equal(creatures + 1, UnityEngine.Object.FindObjectsOfType<Creature>().Length);
         }
 
@@ -125,7 +125,6 @@ namespace Game.Tests
                 Do("key Mouse0");
                 Program.Frames(20);
             }
-            NewGameTests.Until(() => creature.Health.value < health);
             Assert.True(creature.Health.value < health, "health " + creature.Health.value);
 
             // Then, thrown, it leaves the hand (its slot on the HUD is empty), goes at the creature and falls past it.
@@ -133,7 +132,6 @@ namespace Game.Tests
             ThrowAt(creature);
             Assert.Null(player.equipment.EquippedWeapon);
             Assert.DoesNotContain("(Knife)", Screen());
-            NewGameTests.Until(() => creature.Health.value < health);
             Assert.True(creature.Health.value < health, "health " + creature.Health.value);
             float reach = (creature.transform.position - player.transform.position).magnitude;
             Assert.Contains(Seen(), l => l.StartsWith("Knife(Clone)") && (At(l) - player.transform.position).magnitude > reach);
@@ -184,13 +182,11 @@ namespace Game.Tests
             (Player player, Creature creature) = TakenToTheBiter("Dynamite", "S");
             float health = creature.Health.value;
             ThrowAt(creature);
-            NewGameTests.Until(() => Seen().Any(l => l.StartsWith("Dynamite(Clone)")));
             Assert.Contains(Seen(), l => l.StartsWith("Dynamite(Clone)"));
             Assert.True(creature.Health.value > health - 50f);
 
             // Eight seconds after the throw it blows up and is gone.
             Program.Frames(8 * 60);
-            NewGameTests.Until(() => creature.Health.value <= health - 50f);
             Assert.DoesNotContain(Seen(), l => l.StartsWith("Dynamite(Clone)"));
             Assert.True(creature.Health.value <= health - 50f, "health " + creature.Health.value);
         }

@@ -56,15 +56,12 @@ namespace Game.Tests
             int slot = Enumerable.Range(0, 8).First(i => player.Inventory.GetItem(i)?.id == "EnergyBar") + 1;
             Do("key Alpha" + slot);
             Do("key F");
-            // What it gives comes back over the net: late when the transport's thread is slow.
-            NewGameTests.Until(() => ValueAfter(Screen(), "Satiety") > hungry);
             screen = Screen();
             Assert.True(ValueAfter(screen, "Satiety") > hungry, hungry + " -> " + ValueAfter(screen, "Satiety"));
             Assert.DoesNotContain("[InventorySlot(Clone)] (EnergyBar)", screen);
             // Its effect's icon shows on the HUD until the effect ends.
             Assert.Contains("(EnergyBar)", screen);
             Program.Frames(120);
-            NewGameTests.Until(() => !Screen().Contains("(EnergyBar)"));
             Assert.DoesNotContain("(EnergyBar)", Screen());
         }
     }
