@@ -472,7 +472,8 @@ public partial class ServerDirector : IDisposable {
     	/// The client is active here while any of its players is active, inactive while any is
     	/// inactive. A client that starts observing the tile observes its objects, an owner that is
     	/// no longer active hands the tile to the first active client, and a client that stops
-    	/// observing leaves the objects it does not own, after the owner change.
+    	/// observing leaves the objects it does not own, after the owner change. Objects that an
+    	/// open transaction holds get the tile's observers when FinishTransaction releases them.
     	/// </summary>
     	private void CheckClient(ClientInfo clientInfo) {
     		if (clientInfo == null) return; // the client has already left
@@ -486,7 +487,7 @@ public partial class ServerDirector : IDisposable {
     		if (inactive) m_InactiveClients.Add(client);
 
     		KVStoreMaster store = m_Director.MasterStore;
-    		List<UID> objects = store.GetAtTile(TileCode).ToList();
+    		List<UID> objects = store.GetAtTile(TileCode).Except(m_Director.m_ActiveTransactions.SelectMany(t => t.Objects)).ToList();
     		if (!wasObserver && (active || inactive)) {
     			foreach (UID obj in objects) store.AddObserver(obj, client);
     		}

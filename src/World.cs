@@ -207,6 +207,17 @@ public class World : NetBehaviour<WorldStateData>
         }
     }
 
+    // A client that got the world before another client had created its tiles counts it as generated once they
+    // come in its data, as OnInit does.
+    protected override void PostDeserialize()
+    {
+        base.PostDeserialize();
+        if (Data.AllUids.Any())
+        {
+            Generated = true;
+        }
+    }
+
 	public static System.Random random {
 		get {
 			// Lazily seeded from the current world's seed; it is created once, so a later change
