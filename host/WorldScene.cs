@@ -16,8 +16,10 @@ namespace Host
     {
         public const string Name = "NewWorldGeneration";
 
-        // The characters that the picker offers, by their prefab ids.
-        public static readonly PlayerCharacter[] Characters = { PlayerCharacter.Anna, PlayerCharacter.William };
+        // The characters that the picker offers, by their prefab ids: every character of PlayerCharacter but None, as
+        // the game takes eight players.
+        public static readonly PlayerCharacter[] Characters = { PlayerCharacter.Anna, PlayerCharacter.Chang, PlayerCharacter.Cole,
+            PlayerCharacter.Jeffrey, PlayerCharacter.Oliver, PlayerCharacter.Robin, PlayerCharacter.Vivian, PlayerCharacter.William };
 
         // The global systems in the order of NetObjectCreator's fields; each object is named as its record's prefab id.
         static readonly (string Id, Type Type, string Field)[] s_Globals =
