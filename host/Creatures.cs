@@ -42,10 +42,11 @@ namespace Host
             go.AddComponent<NetIdentity>();
             var creature = go.AddComponent<TCreature>();
             creature.id = id;
+            // It bites from where it stops within its attack range: within the reach of the player's knife (1.5 m).
             Set(creature, "stats", WorldPrefabs.Stats(new Dictionary<StatType, float>
             {
                 { StatType.Health, 60f }, { StatType.HealthMax, 60f }, { StatType.Speed, 4f }, { StatType.Detection, 15f },
-                { StatType.AttackRange, 2.5f }, { StatType.SprintRange, 0f }, { StatType.EscapeHealth, 10f },
+                { StatType.AttackRange, 1.3f }, { StatType.SprintRange, 0f }, { StatType.EscapeHealth, 10f },
                 { StatType.DamageMin, 4f }, { StatType.DamageMax, 6f }, { StatType.Satiety, 50f }, { StatType.SatietyMax, 100f },
                 { StatType.DamageModifier, 100f }, { StatType.Experience, 10f },
             }));
@@ -56,7 +57,7 @@ namespace Host
             var agent = go.AddComponent<NavMeshAgent>();
             agent.speed = 3f;
             agent.radius = 0.5f;
-            agent.stoppingDistance = 1.5f;
+            agent.stoppingDistance = 1.2f;
             var body = go.AddComponent<CharacterController>();
             body.radius = 0.5f;
             body.height = 1.4f;

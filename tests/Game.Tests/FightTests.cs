@@ -114,10 +114,10 @@ namespace Game.Tests
         public void TheKnifeThrownWithTheRightButtonHeldAndALeftClickFliesAndHurtsTheCreature()
         {
             using var home = new TempHome();
-            // The knife that lies on the start tile, picked up into the hand, hurts the creature that bites, swung at it
-            // where it stands (1 to 1.6 m away, their bodies apart).
+            // The knife that lies on the start tile, picked up into the hand, hurts the creature that has come and bitten,
+            // swung at it from where it stands (1 to 1.5 m away, their bodies apart).
             (Player player, Creature creature) = TakenToTheBiter("Knife", "W");
-            Assert.InRange((creature.transform.position - player.transform.position).magnitude, 1f, 1.6f);
+            Assert.InRange((creature.transform.position - player.transform.position).magnitude, 1f, 1.5f);
             float health = creature.Health.value;
             for (int swing = 0; swing < 4 && creature.Health.value == health; swing++)
             {
@@ -156,11 +156,7 @@ namespace Game.Tests
             Assert.Equal(id, player.equipment.EquippedWeapon.id);
             Assert.Contains("[BottomFirstWeaponSlot] (" + id + ")", Screen());
             NewGameTests.Until(() => player.Health.value < 100f);
-            // It bites from anywhere in its reach (2.5 m), where it stands: the player closes in.
-            Creature creature = Nearest(player);
-            for (int i = 0; i < 40 && (creature.transform.position - player.transform.position).magnitude > 1.5f; i++)
-                StepTowards(player.transform.position, creature.transform.position, 3);
-            return (player, creature);
+            return (player, Nearest(player));
         }
 
         // The right button held charges the throw; a left click lets the weapon go at the target.
