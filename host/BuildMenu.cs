@@ -73,7 +73,7 @@ namespace Host
         }
 
         // A building's ghost: its footprint, its model at each level and the icon that tells whether it fits.
-        static FakeBuildable Ghost(string id, int levels)
+        internal static FakeBuildable Ghost(string id, int levels)
         {
             GameObject go = EngineLoop.NewPrefab(id + "Fake");
             // The ghost is on no layer of the placement's ground and overlap checks.

@@ -127,7 +127,7 @@ namespace Host
 
         // A trap that the build menu places: its area is the trigger that catches what walks in (the trap's effect of
         // its id, Data/Effects.xml), its one level's model, its cost (2 wood, 1 stone); it springs (Attack) and goes.
-        static NetIdentity Trap(string id)
+        internal static NetIdentity Trap(string id)
         {
             GameObject go = EngineLoop.NewPrefab(id);
             go.AddComponent<NetIdentity>();

@@ -138,6 +138,7 @@ namespace Host
             WorldWindows.MapButton(uiRoot.GetComponent<PlayerUIRoot>());
             InventoryWindows.Build(uiRoot.GetComponent<PlayerUIRoot>());
             BuildMenu.Build(uiRoot.GetComponent<PlayerUIRoot>());
+            GearObjects.Ghosts(uiRoot.GetComponent<PlayerUIRoot>());
             ReviveObjects.Build(uiRoot.GetComponent<PlayerUIRoot>());
 
             Finish(eventSystem, input, objects, globals, creatorObject, systems, characters, canvas, manager);

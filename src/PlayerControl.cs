@@ -437,11 +437,13 @@ public class PlayerControl : Control<PlayerControlData>
     }
 
     /// <summary>
-    /// Fires the flare gun: the player stands still and can't attack while it lasts.
+    /// Fires the flare gun: the player stands still and can't attack while it lasts; its flare rises
+    /// from above the player.
     /// </summary>
     public IEnumerator SetFlareGunning(Item flareGun)
     {
         AuthSetTrigger("FlareGun");
+        Locator.ObjectCreator.RequestCreateWithPosition("FlareGunBullet", transform.position + Vector3.up * 2f, Quaternion.identity, flare => flare.GetComponent<Rigidbody>().velocity = Vector3.up * 20f);
         AuthSetCanMove(MoveBlocker.Attack, false);
         AuthSetCanAttack(AttackBlocker.Attack, false);
         yield return new WaitForSeconds(m_FlareGunTime);

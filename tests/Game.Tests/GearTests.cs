@@ -1,0 +1,95 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using Host;
+using NetObjects;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+using static Game.Tests.MenuTests;
+using static Game.Tests.NewGameTests;
+
+namespace Game.Tests
+{
+    // The traps and the gear that the code handles by id: a trap crafted at the workshop, placed from the hot bar, catches
+    // the creature that walks in with its effect; the hologram draws the creature's bites; the revolver picked up with
+    // the world's box of ammunition (a full stack) shoots the creature; the flare gun fires a flare into the sky; the rad
+    // can, used, gives its effect.
+    public class GearTests
+    {
+        static Creature Nearest(Player player) =>
+            Object.FindObjectsOfType<Creature>().OrderBy(c => (c.transform.position - player.transform.position).sqrMagnitude).First();
+
+        // The hot bar's number key of the item's slot (0 when it is not there).
+        static int SlotOf(Player player, string id) => Enumerable.Range(0, 8).FirstOrDefault(i => player.Inventory.GetItem(i)?.id == id, -1) + 1;
+
+        static void Aim(Vector3 at) => Do(string.Format(CultureInfo.InvariantCulture, "aim {0} {1}", at.x, at.z));
+
+        // The item chosen on the hot bar and used (F) shows its building's ghost at the aimed point (as near as it reaches
+        // from the player); Mouse0 places it where it fits.
+        static T PlaceFromHotBar<T>(Player player, string item, Vector3 towards) where T : Component
+        {
+            Do("key Alpha" + SlotOf(player, item));
+            Do("key F");
+            // The mouse turns from that way until the ghost shows that it fits (the workshop or the creature may stand
+            // there).
+            var ghost = Object.FindObjectsOfType<BrandNewUI.FakeBuildable>().First(g => g.gameObject.activeInHierarchy);
+            for (int i = 0; i == 0 || i < 12 && !ghost.IsCorrect; i++)
+                Aim(player.transform.position + Quaternion.Euler(0f, 30f * i, 0f) * towards);
+            Do("key Mouse0");
+            Until(() => Object.FindObjectsOfType<T>().Any(b => b.name == item + "Active(Clone)"));
+            return Object.FindObjectsOfType<T>().First(b => b.name == item + "Active(Clone)");
+        }
+
+        [Fact]
+        public void ATrapOfTheWorkshopCatchesTheCreatureWithItsEffectAndTheHologramDrawsItsBites()
+        {
+            using var home = new TempHome();
+            Player player = EnterWorld(skipTutorial: true);
+            // The player is kept alive through the creature's bites; the wood and stone are what it gathered, the hologram what
+            // it found.
+            player.ToggleGodeMode();
+            Until(() => player.Skills.Learned("Build"));
+            player.Inventory.AuthAdd(new Item("Wood", 6));
+            player.Inventory.AuthAdd(new Item("Stone", 3));
+            player.Inventory.AuthAdd(new Item(GearObjects.Hologram, 1));
+
+            // The workshop's window lists the traps among its recipes; a double click crafts the advanced trap.
+            Building workshop = CraftTests.BuildFromMenu<Building>(player, "Workshop", 1.5f);
+            Until(() => workshop.GetComponent<BuildingUsable>().IsEnabled);
+            SideQuestTests2.UseAt(player, workshop);
+            Until(() => Shown("WorkshopWindow(Clone)"));
+            string[] recipes = Screen().Split('\n').Where(l => l.StartsWith("[WorkshopRecieptIcon(Clone)]")).ToArray();
+            Assert.Contains("[WorkshopRecieptIcon(Clone)] (AdvancedTrap)", recipes);
+            Do("dclick WorkshopRecieptIcon(Clone)#" + (Array.IndexOf(recipes, "[WorkshopRecieptIcon(Clone)] (AdvancedTrap)") + 1));
+            Until(() => player.Inventory.GetTotalItemCount("AdvancedTrap") == 1);
+            player.Buildings.AuthCloseCurrentBuilding();
+
+            // Once the creature has come to bite, the player places the hologram beside it and runs out of its sight: the
+            // creature bites the hologram until it goes.
+            Until(() => (Nearest(player).transform.position - player.transform.position).magnitude < 2.5f);
+            Creature creature = Nearest(player);
+            Vector3 way = (creature.transform.position - player.transform.position).WithY(0f).normalized;
+            HologramTrap hologram = PlaceFromHotBar<HologramTrap>(player, GearObjects.Hologram, way * 1.5f);
+            player.transform.position -= way * 20f;
+            Until(() => hologram == null || hologram.Health.value < 30f);
+            Until(() => hologram == null);
+            Assert.True(hologram == null);
+
+            // The creature comes back to bite: the trap is placed on the far side of the player; armed (3 s after it
+            // stands), the player goes on past it and the creature that follows walks in, caught with the trap's effect.
+            Until(() => (creature.transform.position - player.transform.position).magnitude < 2.5f);
+            float health = creature.Health.value;
+            way = (player.transform.position - creature.transform.position).WithY(0f).normalized;
+            Trap trap = PlaceFromHotBar<Trap>(player, "AdvancedTrap", way * 2f);
+            // Built, it has taken the item.
+            Until(() => player.Inventory.GetTotalItemCount("AdvancedTrap") == 0);
+            Assert.Equal(0, player.Inventory.GetTotalItemCount("AdvancedTrap"));
+            Program.Frames(4 * 60);
+            player.transform.position = trap.transform.position + way * 4f;
+            Until(() => creature.Effects.Any(e => e.Id == "AdvancedTrapActive"));
+            Until(() => creature.Health.value < health - 20f);
+            Assert.True(creature.Health.value < health - 20f);
+        }
+    }
+}
