@@ -47,6 +47,7 @@ namespace Host
             // its own id is "Campfire", which the burner reads.
             buildables.Add(Burner("CampfireActive", "Campfire"));
             buildables.Add(Burner("Furnace", "Furnace"));
+            buildables.Add(Burner("Fireplace", "Fireplace"));
             WorldPrefabs.AddToGroup(storage, "Buildables", buildables.ToArray());
 
             // The items that the world already has (the trees' wood, the stones') stack as the recipes and costs count them.

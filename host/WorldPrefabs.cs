@@ -41,6 +41,7 @@ namespace Host
             Weapons.Register(storage);
             FetchQuestObjects.Register(storage);
             WorldObjects2.Register(storage);
+            FoodAndFinds.Register(storage);
             ReviveObjects.Register(players);
             PrefabStorage.instance = storage;
         }

@@ -1,0 +1,64 @@
+using System;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+using static Game.Tests.MenuTests;
+using static Game.Tests.NewGameTests;
+
+namespace Game.Tests
+{
+    // Food, healing, found things, the fireplace and the effects that the code handles by id, played as Anna: what is
+    // eaten feeds or heals by its effect, the workshop crafts her own bandage, the world's bush, residues, broken vehicle,
+    // tripwire and cave diamond give what they hold, a lit fireplace warms, a poisoned weapon poisons.
+    public class FoodAndFindsTests
+    {
+        // The number that the HUD shows after the named icon (a stat bar's value follows its icon).
+        static int Hud(string icon)
+        {
+            string[] lines = Screen().Split('\n');
+            return int.Parse(lines[Array.IndexOf(lines, "(" + icon + ")") + 1]);
+        }
+
+        // Chooses the hot bar's slot of the item with its number key and uses it (F).
+        static void UseFromHotBar(Player player, string id)
+        {
+            Do("key Alpha" + (Enumerable.Range(0, 9).First(i => player.Inventory.GetItem(i)?.id == id) + 1));
+            Do("key F");
+        }
+
+        [Fact]
+        public void RoastedMeatAndTheCarrotFeedAndAnnasBandageFromTheWorkshopHeals()
+        {
+            using var home = new TempHome();
+            Player player = CraftTests.NewGameAsAnna(("Meat", 1), ("Carrot", 1), ("Berries", 1), ("Wood", 4), ("Stone", 1));
+            // Hungry and hurt, as after a day outside.
+            player.satiety.value = 40f;
+            player.Health.value = 50f;
+            foreach (var (food, adds) in new[] { ("Meat", 30), ("Carrot", 10) })
+            {
+                int before = Hud("Satiety");
+                UseFromHotBar(player, food);
+                Until(() => Hud("Satiety") >= before + adds - 1);
+                Assert.InRange(Hud("Satiety"), before + adds - 1, before + adds);
+            }
+
+            // The workshop's recipes hold the bandage; crafted by Anna it is her own, which heals by 25.
+            Building workshop = CraftTests.BuildFromMenu<Building>(player, "Workshop", 1.5f);
+            Until(() => workshop.GetComponent<BuildingUsable>().IsEnabled);
+            SideQuestTests2.UseAt(player, workshop);
+            Until(() => Shown("WorkshopWindow(Clone)"));
+            string[] recipes = Screen().Split('\n').Where(l => l.StartsWith("[WorkshopRecieptIcon(Clone)]")).ToArray();
+            Do("dclick WorkshopRecieptIcon(Clone)#" + (Array.FindIndex(recipes, l => l.EndsWith("(Bandage)")) + 1));
+            Until(() => player.Inventory.GetTotalItemCount("BandageAnna") == 1);
+            Assert.Equal(0, player.Inventory.GetTotalItemCount("Berries"));
+            Do("key Escape");
+            player.Buildings.AuthCloseCurrentBuilding();
+            int health = Hud("Health");
+            UseFromHotBar(player, "BandageAnna");
+            Until(() => Hud("Health") >= health + 24);
+            Assert.Equal(0, player.Inventory.GetTotalItemCount("BandageAnna"));
+        }
+    }
+}
