@@ -76,22 +76,27 @@ namespace Host
         static void BrokenVehicle(TileTemplate tile, Vector3 at)
         {
             var vehicle = WorldObjects.AddTerminal<BrokenVenhicleTerminal>(tile, "BrokenVehicle", at);
-            vehicle.gameObject.AddComponent<Sound>();
             vehicle.gameObject.AddComponent<TinkeringBehaviour>();
             Buildables.SeesUsables(vehicle);
             Set(vehicle, "m_State", TerminalState.NonActive);
             Set(vehicle, "PossibleItems", new List<PossibleItemEntry> { new PossibleItemEntry { ItemId = "Scrap", SpawnCount = 2, Chance = 1 } });
         }
 
-        // A tripwire trap: its wire a trigger that a body walking in sets off (the explosive blows up 1.5 s later and
+        // A tripwire trap: its wire a trigger that a body walking into it sets off (the explosive blows up 1.5 s later and
         // hurts what is within 4 m); used while armed, it is disarmed by tinkering.
         static void Tripwire(TileTemplate tile, Vector3 at)
         {
             var trap = WorldObjects.AddTerminal<TripwireTrap>(tile, "TripwireTrap", at);
-            trap.GetComponent<BoxCollider>().isTrigger = true;
-            trap.gameObject.AddComponent<Sound>();
+            // The wire: a trigger across the way at knee height, out of the mouse's ray; the trap's still body takes its
+            // messages.
+            trap.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+            var wire = Obj("Wire", trap.transform).AddComponent<BoxCollider>();
+            wire.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
+            wire.isTrigger = true;
+            wire.transform.localPosition = new Vector3(0f, -0.5f, 0f);
+            wire.size = new Vector3(4f, 0.2f, 0.2f);
             trap.gameObject.AddComponent<TinkeringBehaviour>();
-            Obj("Wire", trap.transform).AddComponent<Animator>();
+            wire.gameObject.AddComponent<Animator>();
             Set(trap, "m_ExplosiveObject", Obj("Explosive", trap.transform));
             Set(trap, "m_ExplosionRadius", 4f);
             Set(trap, "m_ExplosionDamage", 30f);

@@ -60,5 +60,46 @@ namespace Game.Tests
             Until(() => Hud("Health") >= health + 24);
             Assert.Equal(0, player.Inventory.GetTotalItemCount("BandageAnna"));
         }
+
+        // The item of that id lying on the tile, once the player has come to the tile and it is there.
+        static ItemModel Lying(Player player, string tileId, string id)
+        {
+            player.transform.position = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId(tileId));
+            Until(() => Object.FindObjectsOfType<ItemModel>().Any(m => m.id == id));
+            return Object.FindObjectsOfType<ItemModel>().First(m => m.id == id);
+        }
+
+        [Fact]
+        public void TheBushResiduesBrokenVehicleTripwireAndCaveDiamondGiveWhatTheyHold()
+        {
+            using var home = new TempHome();
+            Player player = CraftTests.NewGameAsAnna();
+            // The bush's berries are picked as berries; the shelter's residues, opened, spill all they hold.
+            SideQuestTests2.UseAt(player, Lying(player, "Start-2", "BerriesFake"));
+            Until(() => player.Inventory.GetTotalItemCount("Berries") == 1);
+            BagTerminal residues = Object.FindObjectsOfType<BagTerminal>().Single(b => b.name.StartsWith("Residues"));
+            SideQuestTests2.UseAt(player, residues);
+            Func<string, bool> spilled = id => Object.FindObjectsOfType<ItemModel>().Any(m => m.id == id && (m.transform.position - residues.transform.position).magnitude < 4f);
+            Until(() => spilled("Wood") && spilled("Stone") && spilled("Bandage"));
+            Assert.True(spilled("Wood") && spilled("Stone") && spilled("Bandage"));
+
+            // On the car quest's tile: the broken vehicle, searched, gives scrap, and the tripwire, disarmed, more.
+            BrokenVenhicleTerminal vehicle = SideQuestTests.Reach<BrokenVenhicleTerminal>(player, "SideQuest-14");
+            // The tile's creatures go (hunting the player, they would walk into the wire).
+            foreach (Creature creature in Object.FindObjectsOfType<Creature>())
+                creature.LocalClient.RequestDelete(creature.UID, null, true);
+            SideQuestTests2.UseAt(player, vehicle);
+            Until(() => player.Inventory.GetTotalItemCount("Scrap") == 2);
+            Assert.Equal(TerminalState.Error, vehicle.State);
+            SideQuestTests2.UseAt(player, Object.FindObjectOfType<NetObjects.TripwireTrap>());
+            Until(() => player.Inventory.GetTotalItemCount("Scrap") == 5);
+            Assert.Equal(5, player.Inventory.GetTotalItemCount("Scrap"));
+
+            // The cave diamond behind the submarine's blockade, picked up into the hand, lights the way.
+            SideQuestTests2.UseAt(player, Lying(player, "SideQuest-17", "CaveDiamond"));
+            Until(() => player.transform.Find("CaveDiamondLight") != null);
+            Assert.Equal("CaveDiamond", player.equipment.EquippedWeapon.id);
+            Assert.NotNull(player.transform.Find("CaveDiamondLight"));
+        }
     }
 }
