@@ -101,5 +101,55 @@ namespace Game.Tests
             Assert.Equal("CaveDiamond", player.equipment.EquippedWeapon.id);
             Assert.NotNull(player.transform.Find("CaveDiamondLight"));
         }
+
+        [Fact]
+        public void ALitFireplaceFromTheBuildMenuWarms()
+        {
+            using var home = new TempHome();
+            Player player = CraftTests.NewGameAsAnna(("Wood", 10));
+            Burner fireplace = CraftTests.BuildFromMenu<Burner>(player, "Fireplace", 1.5f);
+            Assert.True(fireplace.IsFireplace);
+            CraftTests.Light(player, fireplace);
+            // Cold, the player beside it warms up.
+            player.warm.value = 30f;
+            Until(() => player.warm.value > 40f);
+            Assert.True(player.warm.value > 40f, "warm " + player.warm.value);
+        }
+
+        [Fact]
+        public void APoisonedWeaponPoisonsTheCreatureItHitsAndThePoisonPassesAsPoisoning()
+        {
+            using var home = new TempHome();
+            Player player = EnterWorld(skipTutorial: true);
+            // Kept alive by the biting creature.
+            player.ToggleGodeMode();
+            // The poisons work through a weapon in the hand (the bare hand's hits carry no effects).
+            player.Inventory.AuthAdd(new Item("Knife", 1));
+            UseFromHotBar(player, "Knife");
+            player.Inventory.AuthAdd(new Item("PoisonedWeapon", 1));
+            player.Inventory.AuthAdd(new Item("Poison", 1));
+            Creature creature = Object.FindObjectsOfType<Creature>().OrderBy(c => (c.transform.position - player.transform.position).sqrMagnitude).First();
+            foreach (var (use, target) in new[] { ("PoisonedWeapon", "PoisonedWeapon"), ("Poison", "Poisoning") })
+            {
+                UseFromHotBar(player, use);
+                Until(() => player.HasEffect("Poison") || player.GetHitEffects(HitEffectActivation.OnHit, HitEffectTarget.Target).Any());
+                for (int i = 0; i < 300 && !creature.HasEffect(target); i++)
+                {
+                    if ((creature.transform.position - player.transform.position).magnitude > 1.5f)
+                    {
+                        FightTests.StepTowards(player.transform.position, creature.transform.position, 3);
+                        continue;
+                    }
+                    FightTests.AimAt(creature);
+                    Do("key Mouse0");
+                    Program.Frames(20);
+                }
+                Assert.True(creature.HasEffect(target), target);
+            }
+            // The poison went from the player to the creature; the weapon's poison was one hit's.
+            Until(() => !player.HasEffect("Poison"));
+            Assert.False(player.HasEffect("Poison"));
+            Assert.Empty(player.GetHitEffects(HitEffectActivation.OnHit, HitEffectTarget.Target));
+        }
     }
 }
