@@ -42,6 +42,9 @@ namespace Host
                 Set(poison.GetComponent<ItemModel>(), "stats", WorldPrefabs.Stats(new Dictionary<StatType, float> { { StatType.Health, 3f }, { StatType.HealthMax, 3f } }));
             WorldPrefabs.AddToGroup(storage, "Items", Residues());
             WorldPrefabs.AddToGroup(storage, "Pool", PhantomEffect());
+            // The phantom and the smoke guy touch the players near them with their own effect (their aura).
+            foreach (NetIdentity creature in WorldPrefabs.Group(storage, "Creatures").Where(c => c.name == "Phantom" || c.name == "Smokeguy"))
+                Set(creature.GetComponent<AuraHolder>(), "m_BaseAuras", new[] { new AuraEffect { id = creature.name, range = 3f, target = AuraTarget.Player } });
             foreach (var (tileId, id, x, z) in s_Placed)
                 (Tile(storage, tileId).objects ??= new List<ObjectTemplate>())
                     .Add(new ObjectTemplate { id = id, localPosition = new Vector3(x, 0f, z), localEulerAngles = Vector3.zero });

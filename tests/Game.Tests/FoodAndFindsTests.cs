@@ -151,5 +151,25 @@ namespace Game.Tests
             Assert.False(player.HasEffect("Poison"));
             Assert.Empty(player.GetHitEffects(HitEffectActivation.OnHit, HitEffectTarget.Target));
         }
+
+        [Fact]
+        public void TheSmokeGuysTouchShowsThePhantomsEffectOnThePlayer()
+        {
+            using var home = new TempHome();
+            Player player = CraftTests.NewGameAsAnna();
+            player.ToggleGodeMode();
+            // The mass grave's walk-in zone raises the smoke guys; the player stands by one of them.
+            player.transform.position = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId("SideQuest-2"));
+            Until(() => Object.FindObjectOfType<S2DarkEntitySpawner>() != null);
+            Vector3 zone = Object.FindObjectOfType<S2DarkEntitySpawner>().transform.position;
+            player.transform.position = new Vector3(zone.x, 0f, zone.z);
+            Until(() => Object.FindObjectsOfType<SmokeguyCreature>().Length == 2);
+            Vector3 smokeguy = Object.FindObjectOfType<SmokeguyCreature>().transform.position;
+            player.transform.position = new Vector3(smokeguy.x, 0f, smokeguy.z - 1f);
+            Until(() => player.HasEffect("Smokeguy"));
+            Assert.Contains("(Smokeguy)", Screen());
+            Until(() => player.GetComponentsInChildren<VisualEffect>().Any(v => v.id == "PhantomEffect"));
+            Assert.Contains(player.GetComponentsInChildren<VisualEffect>(), v => v.id == "PhantomEffect");
+        }
     }
 }
