@@ -42,6 +42,7 @@ namespace Host
             FetchQuestObjects.Register(storage);
             WorldObjects2.Register(storage);
             GearObjects.Register(storage);
+            FoodAndFinds.Register(storage);
             ReviveObjects.Register(players);
             PrefabStorage.instance = storage;
         }
