@@ -22,6 +22,7 @@ namespace Host
             RegisterCarQuest(storage);
             RegisterSubmarine(storage);
             RegisterHub(storage);
+            RegisterHubTriggers(storage);
             RegisterMassGrave(storage);
             RegisterTheDoor(storage);
             RegisterComplexGuard(storage);

@@ -117,6 +117,7 @@ namespace Host
             Set(Get(systems, "AthmosphereController"), "m_Bloom", camera.AddComponent<UnityStandardAssets.ImageEffects.BloomOptimized>());
             var cameraMovement = camera.AddComponent<CameraMovement>();
             camera.AddComponent<CameraShake>();
+            HudParts.DrunkEffect(camera);
             // The high-pass filter that the periscope's view turns on.
             camera.AddComponent<AudioHighPassFilter>();
             camera.AddComponent<AudioFilters>();

@@ -97,7 +97,7 @@ namespace Game.Tests
 
         // The player goes to the tile's centre in steps of 20 m (its things, its inventory among them, follow it from
         // tile to tile).
-        static void Travel(Player player, string tileId)
+        internal static void Travel(Player player, string tileId)
         {
             Vector3 from = player.transform.position, to = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId(tileId));
             int steps = Mathf.CeilToInt((to - from).magnitude / 20f);
