@@ -19,6 +19,7 @@ namespace Host
             WorldPrefabs.AddToGroup(storage, "Items", WorldPrefabs.Item("PhotoMemory", ItemType.Quest));
             RegisterStoryTiles(storage);
             RegisterRopeway(storage);
+            RegisterParking(storage);
             RegisterCarQuest(storage);
             RegisterSubmarine(storage);
             RegisterHub(storage);
