@@ -20,6 +20,7 @@ namespace Host
             RegisterStoryTiles(storage);
             RegisterRopeway(storage);
             RegisterParking(storage);
+            RegisterLaboratoryParts(storage);
             RegisterCarQuest(storage);
             RegisterSubmarine(storage);
             RegisterHub(storage);

@@ -46,9 +46,10 @@ public class Teleport : NetBehaviourWithoutData
 	{
 		if (!(other.tag == "DetectionPlayer"))
 		{
-			m_Player = other.GetComponent<Player>();
-			if (!(m_Player == null) && m_Player.HasAuthority)
+			Player player = other.GetComponent<Player>();
+			if (!(player == null) && player.HasAuthority)
 			{
+				m_Player = player;
 				// Disabled right away so repeated trigger hits during the fade cannot start a
 				// second teleport.
 				Collider.enabled = false;

@@ -9,7 +9,8 @@ using static Game.Tests.SideQuestTests;
 
 namespace Game.Tests
 {
-    // The main quest's later places as a player meets them: the military town's parking (M2MilitaryTown after the radio).
+    // The main quest's later places as a player meets them: the military town's parking (M2MilitaryTown after the radio);
+    // the laboratory's office, its teleporter room with the exit to Vapor-10, and the turret's seat.
     public class MainQuestLaterTests
     {
         // After the radio the dynamite lying in the town blows the parking's blockage away; the generator lying there
@@ -24,7 +25,7 @@ namespace Game.Tests
                 Do("dclick SkipButton");
                 QuestSystem quests = player.Locator.QuestSystem;
                 // The first part, told (its own tests play it).
-                foreach (QuestEvent done in new QuestEvent[] { new QuestEvent.Custom("RadioStationIsActivated"), new QuestEvent.Use("UseMainQuestGenerator"),
+                foreach (QuestEvent done in new QuestEvent[] { new QuestEvent.Custom("RadioStationIsActivated"), new QuestEvent.Custom("PickUpGeneratorMainQuest"), new QuestEvent.Use("UseMainQuestGenerator"),
                     new QuestEvent.Custom("HydraRadioStationIsActivated"), new QuestEvent.Custom("BridgeGatesOpened"), new QuestEvent.Custom("SentinelLeft") })
                     quests.NotifyEvent(done);
 
@@ -86,6 +87,96 @@ namespace Game.Tests
                 SideQuestTests2.UseAt(player, Object.FindObjectOfType<GabrielRadio>());
                 Until(() => quests.IsQuestCompleted("M2MilitaryTown"));
                 Assert.True(quests.IsQuestCompleted("M2MilitaryTown"));
+            }
+        }
+
+        // At the laboratory the closed door is tried; beside it the office's generator takes the generator lying there and
+        // opens the office, whose computer, power panel and potted plant (the lift's key card) are used; the lift goes
+        // down to the teleporter. The teleporter room's terminal opens it to the mutants; 20 s later its door opens onto
+        // the exit, which carries the player to Vapor-10. The turret's seat opens its window.
+        [Fact]
+        public void TheLaboratorysOfficeLiftAndTeleporterRoomLeadOutToVaporTen()
+        {
+            using (new TempHome())
+            {
+                Player player = QuestTests.NewGame();
+                Do("dclick SkipButton");
+                QuestSystem quests = player.Locator.QuestSystem;
+                Vector3 lab = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId("Laboratory"));
+                player.transform.position = lab;
+                Until(() => Object.FindObjectOfType<OfficePowerSupply>() != null);
+                Program.Frames(30);
+                foreach (Creature creature in Object.FindObjectsOfType<Creature>())
+                    creature.LocalClient.RequestDelete(creature.UID, null, true);
+
+                // The lab's door, without its key card, stays shut.
+                SideQuestTests2.UseAt(player, Object.FindObjectOfType<TwilightZone.DoorLabTerminal>());
+                Assert.True(quests.IsTaskCompleted("M4Laboratory", "M4TryToEnter"));
+
+                // The office's generator wants a generator; the one lying before it starts it: the office opens.
+                SideQuestTests2.UseAt(player, Object.FindObjectOfType<OfficePowerSupply>());
+                Assert.Contains("generator", Screen().ToLower());
+                Program.Frames(120);
+                SideQuestTests2.UseAt(player, Object.FindObjectsOfType<ItemModel>().Single(i => i.id == "GeneratorMainQuest"), 1f);
+                Program.Frames(120);
+                SideQuestTests2.UseAt(player, Object.FindObjectOfType<OfficePowerSupply>());
+                Program.Frames(10);
+                Assert.True(quests.IsTaskCompleted("M4Laboratory", "M4RestartTheGenerator"));
+                Assert.True(Object.FindObjectsOfType<NewDoor>().Single(d => d.name == "OfficeDoor").IsOpened);
+                SideQuestTests2.UseAt(player, Object.FindObjectOfType<NotifyQuestEvent>());
+                Assert.True(quests.IsQuestCompleted("M4Laboratory"));
+                SideQuestTests2.UseAt(player, Object.FindObjectOfType<PowerControlPanel>());
+                Assert.Contains("The office's lights are on.", Screen());
+
+                // The lift, powered, is locked; the potted plant, searched, holds its key card, which unlocks it.
+                var lift = Object.FindObjectOfType<LiftTerminal>();
+                SideQuestTests2.UseAt(player, lift);
+                Assert.Contains("The lift is locked: it needs a key card.", Screen());
+                Program.Frames(120);
+                SideQuestTests2.UseAt(player, Object.FindObjectOfType<PottedPlantTerminal>());
+                Until(() => quests.CheckQuestItem("OfficeKeyCard"));
+                Assert.True(quests.CheckQuestItem("OfficeKeyCard"));
+                Program.Frames(120);
+                SideQuestTests2.UseAt(player, lift);
+                Assert.Contains("The lift is unlocked.", Screen());
+                Program.Frames(120);
+                SideQuestTests2.UseAt(player, lift);
+                Program.Frames(120);
+                var teleporter = Object.FindObjectOfType<M4Lab.TeleportTerminal>();
+                Assert.True((player.transform.position - teleporter.transform.position).magnitude < 6f, player.transform.position.ToString());
+
+                // The teleporter room: its terminal opens its gates, the countdown shows, the mutants come.
+                SideQuestTests2.UseAt(player, Object.FindObjectOfType<M4Lab.ChamberRoomTerminal>());
+                Assert.True(quests.IsTaskCompleted("M5TeleporterRoom", "M5ActivateTheRoom"));
+                Program.Frames(60);
+                Assert.Contains("seconds before the door was opened.", Screen());
+                // The mutants bite while the player holds out.
+                for (int second = 0; second < 21; second++)
+                {
+                    player.Health.value = player.HealthMax.value;
+                    Program.Frames(60);
+                }
+                Assert.True(quests.IsTaskCompleted("M5TeleporterRoom", "M5HoldOut"));
+                var door = Object.FindObjectsOfType<NewDoor>().Single(d => d.name == "ChamberDoor");
+                Assert.True(door.IsOpened);
+
+                // Beyond the door the exit carries the player out to Vapor-10.
+                player.transform.position = door.transform.position + new Vector3(0f, -1f, 3f);
+                Program.Frames(10);
+                player.transform.position = door.transform.position + new Vector3(0f, -1f, 5f);
+                Program.Frames(180);
+                Assert.True(quests.IsTaskCompleted("M5TeleporterRoom", "M5LeaveTheLaboratory"));
+                Assert.Equal("Vapor-10", player.Locator.World.GetTileId(Index.FromCode(player.Identity.TileCode)));
+
+                // The turret's seat opens its window; Back leaves it.
+                player.transform.position = lab;
+                Until(() => Object.FindObjectOfType<TurretFinal>() != null);
+                Program.Frames(30);
+                SideQuestTests2.UseAt(player, Object.FindObjectOfType<TurretFinal>());
+                Program.Frames(10);
+                Assert.Contains("Turret", Screen());
+                Do("key Escape");
+                Assert.DoesNotContain("Turret", Screen());
             }
         }
     }

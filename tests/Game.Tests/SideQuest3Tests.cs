@@ -78,7 +78,7 @@ namespace Game.Tests
 
                 // The main quest's steps up to the Hydra station, told; then the bridge gates' terminal opens them.
                 QuestSystem quests = player.Locator.QuestSystem;
-                foreach (QuestEvent done in new QuestEvent[] { new QuestEvent.Custom("RadioStationIsActivated"), new QuestEvent.Use("UseMainQuestGenerator"),
+                foreach (QuestEvent done in new QuestEvent[] { new QuestEvent.Custom("RadioStationIsActivated"), new QuestEvent.Custom("PickUpGeneratorMainQuest"), new QuestEvent.Use("UseMainQuestGenerator"),
                     new QuestEvent.Custom("HydraRadioStationIsActivated") })
                     quests.NotifyEvent(done);
                 Use<MainQuest.TerminalGate>(player, "MainQuest-8", TerminalState.Error);
