@@ -19,6 +19,8 @@ namespace Host
             WorldPrefabs.AddToGroup(storage, "Items", WorldPrefabs.Item("PhotoMemory", ItemType.Quest));
             RegisterStoryTiles(storage);
             RegisterRopeway(storage);
+            RegisterParking(storage);
+            RegisterLaboratoryParts(storage);
             RegisterCarQuest(storage);
             RegisterSubmarine(storage);
             RegisterHub(storage);

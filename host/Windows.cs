@@ -46,6 +46,7 @@ namespace Host
             (WindowType.Q17CaptainNote, SideQuestObjects.CaptainNoteWindow),
             (WindowType.MuseumMap, WorldObjects2.MuseumMapWindow),
             (WindowType.BlackScreen_ClientDirector, HudParts.ClientDirectorBlackScreen),
+            (WindowType.Turret, SideQuestObjects.TurretWindow),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.
