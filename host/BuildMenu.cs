@@ -19,7 +19,7 @@ namespace Host
         // The buildings of the menu, in its order, with the number of levels that their ghosts show.
         public static readonly (string Id, int Levels)[] Buildings =
         {
-            ("Shelter", 3), ("Workshop", 3), ("Chest", 2), ("CampfireActive", 1), ("Furnace", 1), ("SimpleTrap", 1),
+            ("Shelter", 3), ("Workshop", 3), ("Chest", 2), ("CampfireActive", 1), ("Furnace", 1), ("SimpleTrap", 1), ("Sign", 1),
         };
 
         public static void Build(PlayerUIRoot uiRoot)

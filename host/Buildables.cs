@@ -22,6 +22,7 @@ namespace Host
             ("Shelter", WindowType.Shelter, 6, new[] { (4, 0), (8, 4), (12, 8), (16, 12), (20, 16), (24, 20), (28, 24), (32, 28) }),
             ("Workshop", WindowType.Workshop, 4, new[] { (3, 1), (6, 4), (10, 8) }),
             ("Chest", WindowType.Chest, 6, new[] { (2, 0), (4, 2) }),
+            ("Sign", WindowType.Sign, 0, new[] { (1, 0) }),
         };
 
         // Items by id and type: the burners' fuel and the campfire kit, the recipe's resources and tool, the meat that
@@ -47,6 +48,7 @@ namespace Host
             // its own id is "Campfire", which the burner reads.
             buildables.Add(Burner("CampfireActive", "Campfire"));
             buildables.Add(Burner("Furnace", "Furnace"));
+            SignObjects.Register(buildables.First(b => b.name == "Sign"));
             WorldPrefabs.AddToGroup(storage, "Buildables", buildables.ToArray());
 
             // The items that the world already has (the trees' wood, the stones') stack as the recipes and costs count them.

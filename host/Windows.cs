@@ -45,6 +45,7 @@ namespace Host
             (WindowType.Periscope, SideQuestObjects.PeriscopeWindow),
             (WindowType.Q17CaptainNote, SideQuestObjects.CaptainNoteWindow),
             (WindowType.MuseumMap, WorldObjects2.MuseumMapWindow),
+            (WindowType.Sign, SignObjects.Window),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.
