@@ -26,6 +26,7 @@ namespace Host
             RegisterTheDoor(storage);
             RegisterComplexGuard(storage);
             RegisterKeyDoorAndAnomaly(storage);
+            RegisterHologram(storage);
         }
 
         // The quest of each tile that holds side quests' terminals, which their places on the map show.
@@ -37,6 +38,7 @@ namespace Host
             { "SideQuest-11-1", "S11TheDoor" }, { "SideQuest-11-2", "S11TheDoor" }, { "Hub-1", "S12HomeSweetHome" }, { "MilitaryTown", "M2MilitaryTown" },
             { "TwilightZone-1", "TwilightZone" }, { "MainQuest-8", "IRIS816Flight" }, { "SideQuest-14", "S14Car" },
             { "SideQuest-2", "S2MassGrave" }, { "SideQuest-17", "S17Submarine" },
+            { "SideQuest-16", "S16Hawaii" },
         };
 
         static TileTemplate Tile(string id) => WorldPrefabs.Tile(id, TileType.Custom).GetComponent<TileTemplate>();

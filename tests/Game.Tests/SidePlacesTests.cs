@@ -36,5 +36,63 @@ namespace Game.Tests
             Assert.Contains("Go east", screen);
             Assert.Contains("SIGN", screen);
         }
+    
+        // The hologram bunker: Gabriel's hologram talks to the player who comes in and throws the key card out of his
+        // safe; the hologram room's threshold starts the island's simulation, whose animal dance its selector turns, and
+        // the pina colada ends it (a step of S16Hawaii); the course selector turns the confirm panel to the third course,
+        // which starts the course (the other step): its holograms spawn, the werewolves come as the player walks on, the
+        // true one breaks the wall, and with all of them gone the exit opens.
+        [Fact]
+        public void PlaysTheHologramBunker()
+        {
+            using var home = new TempHome();
+            Player player = QuestTests.NewGame();
+            Do("dclick SkipButton");
+            QuestSystem quests = player.Locator.QuestSystem;
+
+            var gabriel = SideQuestTests.Reach<GabrielManTerminal>(player, "SideQuest-16");
+            player.transform.position = gabriel.transform.position - Vector3.up;
+            Until(() => Screen().Contains("Welcome to the bunker"));
+            Until(() => Object.FindObjectsOfType<ItemModel>().Any(i => i.id == "KeyCardDM"));
+            Assert.True(Object.FindObjectsOfType<NewDoor>().Single(d => d.name == "GabrielSafe").IsOpened);
+            SideQuestTests2.UseAt(player, Object.FindObjectsOfType<ItemModel>().Single(i => i.id == "KeyCardDM"), 1f);
+            Until(() => quests.CheckQuestItem("KeyCardDM") && gabriel.State.Id == "Inactive");
+            Assert.Equal("Inactive", gabriel.State.Id);
+
+            var controller = Object.FindObjectOfType<HologrammController>();
+            player.transform.position = controller.transform.position - Vector3.up;
+            Until(() => controller.State.Id == "InSimulation");
+            Program.Frames(200);
+            Assert.True(controller.transform.parent.Find("Hawaii").gameObject.activeSelf);
+            Assert.Equal(PlayerEnv.Hawaii, player.Environment);
+            SideQuestTests2.UseAt(player, Object.FindObjectOfType<HologramAnimalDanceSelector>());
+            Until(() => Object.FindObjectOfType<HologramAnimalDance>().State.Id == "Boar");
+            SideQuestTests2.UseAt(player, Object.FindObjectOfType<PinaColada>());
+            Until(() => quests.IsTaskCompleted("S16Hawaii", "S16EndTheSimulation"));
+            Assert.Equal("Deactivated", controller.State.Id);
+
+            var panel = Object.FindObjectOfType<HologramCourseConfirmPanel>();
+            var course = Object.FindObjectOfType<HologramObstacleCourse>();
+            SideQuestTests2.UseAt(player, panel);
+            Assert.Equal("Inactive", course.State.Id);
+            SideQuestTests2.UseAt(player, Object.FindObjectOfType<HologramCourseSelector>());
+            SideQuestTests2.UseAt(player, Object.FindObjectOfType<HologramCourseSelector>());
+            Until(() => panel.State.Id == "Course3");
+            SideQuestTests2.UseAt(player, panel);
+            Until(() => quests.IsTaskCompleted("S16Hawaii", "S16StartTheObstacleCourse"));
+            Until(() => Object.FindObjectsOfType<Creature>().Count(c => c.id == "MutantHologram") == 2);
+            foreach (string trigger in new[] { "HoloWerewolfTrigger", "TrueWerewolfTrigger" })
+            {
+                player.transform.position = Object.FindObjectsOfType<PlayerTrigger>().Single(t => t.name == trigger).transform.position;
+                Program.Frames(10);
+            }
+            Until(() => Object.FindObjectsOfType<Creature>().Any(c => c.id == "Werewolf"));
+            Assert.Contains(Object.FindObjectsOfType<Creature>(), c => c.id == "WerewolfHologram");
+            Assert.Equal("Broken", Object.FindObjectOfType<HologramBrokenWall>().State.Id);
+            foreach (Creature creature in Object.FindObjectsOfType<Creature>().Where(c => c.id.Contains("Hologram") || c.id == "Werewolf"))
+                creature.LocalClient.RequestDelete(creature.UID, null, true);
+            Until(() => course.State.Id == "Completed");
+            Assert.True(quests.IsQuestCompleted("S16Hawaii"));
+        }
     }
 }
