@@ -47,6 +47,7 @@ namespace Host
             (WindowType.MuseumMap, WorldObjects2.MuseumMapWindow),
             (WindowType.BlackScreen_ClientDirector, HudParts.ClientDirectorBlackScreen),
             (WindowType.Turret, SideQuestObjects.TurretWindow),
+            (WindowType.Sign, SignObjects.Window),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.
