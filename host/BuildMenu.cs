@@ -20,8 +20,7 @@ namespace Host
         public static readonly (string Id, int Levels)[] Buildings =
         {
             ("Shelter", 3), ("Workshop", 3), ("Chest", 2), ("CampfireActive", 1), ("Furnace", 1), ("SimpleTrap", 1),
-            ("Fireplace", 1),
-            ("Shelter", 3), ("Workshop", 3), ("Chest", 2), ("CampfireActive", 1), ("Furnace", 1), ("SimpleTrap", 1), ("Sign", 1),
+            ("Fireplace", 1), ("Sign", 1),
         };
 
         public static void Build(PlayerUIRoot uiRoot)
