@@ -27,6 +27,7 @@ namespace Host
             RegisterComplexGuard(storage);
             RegisterKeyDoorAndAnomaly(storage);
             RegisterHologram(storage);
+            RegisterTheDoorPanel(storage);
         }
 
         // The quest of each tile that holds side quests' terminals, which their places on the map show.

@@ -46,6 +46,7 @@ namespace Host
             (WindowType.Q17CaptainNote, SideQuestObjects.CaptainNoteWindow),
             (WindowType.MuseumMap, WorldObjects2.MuseumMapWindow),
             (WindowType.Sign, SignObjects.Window),
+            (WindowType.TheDoorActivator, SideQuestObjects.TheDoorPanelWindow),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.

@@ -94,5 +94,37 @@ namespace Game.Tests
             Until(() => course.State.Id == "Completed");
             Assert.True(quests.IsQuestCompleted("S16Hawaii"));
         }
+    
+        // The door's activator: its panel counts the servers' keys still missing, and its unlock button, once all six are
+        // found, opens the gate before the door.
+        [Fact]
+        public void TheDoorsPanelUnlocksTheDoorOnceTheSixKeysAreFound()
+        {
+            using var home = new TempHome();
+            Player player = QuestTests.NewGame();
+            Do("dclick SkipButton");
+            player.transform.position = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId("SideQuest-11-1"));
+            Until(() => Object.FindObjectsOfType<SideQuest11.GatesTerminal>().Any(g => g.name == "TheDoorActivator"));
+            var activator = Object.FindObjectsOfType<SideQuest11.GatesTerminal>().Single(g => g.name == "TheDoorActivator");
+            Door gate = Object.FindObjectsOfType<Door>().Single(d => d.name == "TheDoorGate");
+
+            SideQuestTests2.UseAt(player, activator);
+            Until(() => Shown("TheDoorQuestPanelWindow(Clone)"));
+            Assert.Contains("SERVERS LEFT TO COLLECT: 6", Screen());
+            Do("dclick UnlockDoorButton");
+            Assert.Equal(TerminalState.NonActive, gate.State);
+            Do("key Escape");
+
+            // The town's gate, then the six servers, each of which hands its key to the quest.
+            SideQuestTests2.UseAt(player, Object.FindObjectsOfType<SideQuest11.GatesTerminal>().Single(g => g.name == "GatesTerminal"));
+            foreach (var server in Object.FindObjectsOfType<SideQuest11.ServerTerminal>())
+                SideQuestTests2.UseAt(player, server);
+            SideQuestTests2.UseAt(player, activator);
+            Until(() => Shown("TheDoorQuestPanelWindow(Clone)"));
+            Assert.DoesNotContain("SERVERS LEFT", Screen());
+            Do("dclick UnlockDoorButton");
+            Until(() => gate.State == TerminalState.Error);
+            Assert.Equal(TerminalState.Error, gate.State);
+        }
     }
 }
