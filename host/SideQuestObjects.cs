@@ -28,6 +28,7 @@ namespace Host
             RegisterKeyDoorAndAnomaly(storage);
             RegisterHologram(storage);
             RegisterTheDoorPanel(storage);
+            RegisterVent(storage);
         }
 
         // The quest of each tile that holds side quests' terminals, which their places on the map show.

@@ -126,5 +126,39 @@ namespace Game.Tests
             Until(() => gate.State == TerminalState.Error);
             Assert.Equal(TerminalState.Error, gate.State);
         }
+    
+        // The dark matter lab's vent: without the key card it asks for it; with the card (Gabriel's, given here) it resets
+        // the running experiment (the main door opens, the timer starts over), which ends its step of S8DarkMatter.
+        [Fact]
+        public void TheLabsVentTakesTheKeyCardAndResetsTheLab()
+        {
+            using var home = new TempHome();
+            Player player = QuestTests.NewGame();
+            Do("dclick SkipButton");
+            QuestSystem quests = player.Locator.QuestSystem;
+            var vent = SideQuestTests.Reach<Q8VentTerminal>(player, "SideQuest-8");
+            SideQuestTests2.UseAt(player, vent);
+            Until(() => Screen().Contains("Requires: key card"));
+            Assert.Equal("Virgin", vent.State.Id);
+
+            // The lab opened and its timer started with the floppy disk, as the quest's first steps go.
+            SideQuestTests.Reach<Q8MainDoorTerminal>(player, "SideQuest-8");
+            Do("key Space");
+            ItemModel disk = Object.FindObjectsOfType<ItemModel>().Where(i => i.id == "Floppydisk")
+                .OrderBy(i => (i.transform.position - player.transform.position).sqrMagnitude).First();
+            SideQuestTests2.UseAt(player, disk, 1f);
+            SideQuestTests.Reach<Q8CentralTerminal>(player, "SideQuest-8");
+            Do("key Space");
+            Until(() => quests.IsTaskCompleted("S8DarkMatter", "S8StartTheTimer"));
+
+            quests.AddQuestItem(new Item("KeyCardDM", 1));
+            SideQuestTests2.UseAt(player, vent);
+            Until(() => quests.IsQuestCompleted("S8DarkMatter"));
+            Assert.True(quests.IsTaskCompleted("S8DarkMatter", "S8ActivateTheVent"));
+            Assert.False(quests.IsTaskCompleted("S8DarkMatter", "S8WaitForTheTimer"));
+            var door = Object.FindObjectOfType<Q8MainDoorTerminal>();
+            Until(() => door.State.Id == "Open");
+            Assert.Equal("Open", door.State.Id);
+        }
     }
 }
