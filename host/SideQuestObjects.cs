@@ -30,6 +30,8 @@ namespace Host
             RegisterComplexGuard(storage);
             RegisterKeyDoorAndAnomaly(storage);
             RegisterHologram(storage);
+            RegisterTheDoorPanel(storage);
+            RegisterVent(storage);
         }
 
         // The quest of each tile that holds side quests' terminals, which their places on the map show.

@@ -48,6 +48,7 @@ namespace Host
             (WindowType.BlackScreen_ClientDirector, HudParts.ClientDirectorBlackScreen),
             (WindowType.Turret, SideQuestObjects.TurretWindow),
             (WindowType.Sign, SignObjects.Window),
+            (WindowType.TheDoorActivator, SideQuestObjects.TheDoorPanelWindow),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.

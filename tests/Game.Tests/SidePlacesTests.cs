@@ -94,5 +94,71 @@ namespace Game.Tests
             Until(() => course.State.Id == "Completed");
             Assert.True(quests.IsQuestCompleted("S16Hawaii"));
         }
+    
+        // The door's activator: its panel counts the servers' keys still missing, and its unlock button, once all six are
+        // found, opens the gate before the door.
+        [Fact]
+        public void TheDoorsPanelUnlocksTheDoorOnceTheSixKeysAreFound()
+        {
+            using var home = new TempHome();
+            Player player = QuestTests.NewGame();
+            Do("dclick SkipButton");
+            player.transform.position = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId("SideQuest-11-1"));
+            Until(() => Object.FindObjectsOfType<SideQuest11.GatesTerminal>().Any(g => g.name == "TheDoorActivator"));
+            var activator = Object.FindObjectsOfType<SideQuest11.GatesTerminal>().Single(g => g.name == "TheDoorActivator");
+            Door gate = Object.FindObjectsOfType<Door>().Single(d => d.name == "TheDoorGate");
+
+            SideQuestTests2.UseAt(player, activator);
+            Until(() => Shown("TheDoorQuestPanelWindow(Clone)"));
+            Assert.Contains("SERVERS LEFT TO COLLECT: 6", Screen());
+            Do("dclick UnlockDoorButton");
+            Assert.Equal(TerminalState.NonActive, gate.State);
+            Do("key Escape");
+
+            // The town's gate, then the six servers, each of which hands its key to the quest.
+            SideQuestTests2.UseAt(player, Object.FindObjectsOfType<SideQuest11.GatesTerminal>().Single(g => g.name == "GatesTerminal"));
+            foreach (var server in Object.FindObjectsOfType<SideQuest11.ServerTerminal>())
+                SideQuestTests2.UseAt(player, server);
+            SideQuestTests2.UseAt(player, activator);
+            Until(() => Shown("TheDoorQuestPanelWindow(Clone)"));
+            Assert.DoesNotContain("SERVERS LEFT", Screen());
+            Do("dclick UnlockDoorButton");
+            Until(() => gate.State == TerminalState.Error);
+            Assert.Equal(TerminalState.Error, gate.State);
+        }
+    
+        // The dark matter lab's vent: without the key card it asks for it; with the card (Gabriel's, given here) it resets
+        // the running experiment (the main door opens, the timer starts over), which ends its step of S8DarkMatter.
+        [Fact]
+        public void TheLabsVentTakesTheKeyCardAndResetsTheLab()
+        {
+            using var home = new TempHome();
+            Player player = QuestTests.NewGame();
+            Do("dclick SkipButton");
+            QuestSystem quests = player.Locator.QuestSystem;
+            var vent = SideQuestTests.Reach<Q8VentTerminal>(player, "SideQuest-8");
+            SideQuestTests2.UseAt(player, vent);
+            Until(() => Screen().Contains("Requires: key card"));
+            Assert.Equal("Virgin", vent.State.Id);
+
+            // The lab opened and its timer started with the floppy disk, as the quest's first steps go.
+            SideQuestTests.Reach<Q8MainDoorTerminal>(player, "SideQuest-8");
+            Do("key Space");
+            ItemModel disk = Object.FindObjectsOfType<ItemModel>().Where(i => i.id == "Floppydisk")
+                .OrderBy(i => (i.transform.position - player.transform.position).sqrMagnitude).First();
+            SideQuestTests2.UseAt(player, disk, 1f);
+            SideQuestTests.Reach<Q8CentralTerminal>(player, "SideQuest-8");
+            Do("key Space");
+            Until(() => quests.IsTaskCompleted("S8DarkMatter", "S8StartTheTimer"));
+
+            quests.AddQuestItem(new Item("KeyCardDM", 1));
+            SideQuestTests2.UseAt(player, vent);
+            Until(() => quests.IsQuestCompleted("S8DarkMatter"));
+            Assert.True(quests.IsTaskCompleted("S8DarkMatter", "S8ActivateTheVent"));
+            Assert.False(quests.IsTaskCompleted("S8DarkMatter", "S8WaitForTheTimer"));
+            var door = Object.FindObjectOfType<Q8MainDoorTerminal>();
+            Until(() => door.State.Id == "Open");
+            Assert.Equal("Open", door.State.Id);
+        }
     }
 }
