@@ -104,7 +104,9 @@ namespace KeyValueStorage
 						m_GameInfo.GameMode,
 						m_GameInfo.FriendlyFire,
 						m_GameInfo.Seed,
-						m_GameInfo.SelectedCharacters,
+						// A copy: the save drops the picks that have no player object yet, which the players still
+						// at the picker keep in the game.
+						new Dictionary<Transport.PlayerId, CharacterSelectedInfo>(m_GameInfo.SelectedCharacters),
 						FormatVersion.v0_13
 					),
 					playerId,
