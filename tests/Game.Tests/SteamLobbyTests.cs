@@ -129,7 +129,7 @@ namespace Game.Tests
         }
 
         // The stand-in's users are logged on to Steam, their machine's shared state in a folder of the test's home.
-        static void LoggedOn(TempHome home, Action drive)
+        internal static void LoggedOn(TempHome home, Action drive)
         {
             string folder = SteamStandIn.Folder;
             SteamStandIn.Folder = Path.Combine(home.Path, "steam");
