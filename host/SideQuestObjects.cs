@@ -28,6 +28,7 @@ namespace Host
             RegisterTheDoor(storage);
             RegisterComplexGuard(storage);
             RegisterKeyDoorAndAnomaly(storage);
+            RegisterSentinel(storage);
         }
 
         // The quest of each tile that holds side quests' terminals, which their places on the map show.

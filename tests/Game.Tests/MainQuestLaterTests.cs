@@ -10,7 +10,8 @@ using static Game.Tests.SideQuestTests;
 namespace Game.Tests
 {
     // The main quest's later places as a player meets them: the military town's parking (M2MilitaryTown after the radio);
-    // the laboratory's office, its teleporter room with the exit to Vapor-10, and the turret's seat.
+    // the laboratory's office, its teleporter room with the exit to Vapor-10, and the turret's seat; the Twilight zone's
+    // vapor gates and sentinel.
     public class MainQuestLaterTests
     {
         // After the radio the dynamite lying in the town blows the parking's blockage away; the generator lying there
@@ -177,6 +178,69 @@ namespace Game.Tests
                 Assert.Contains("Turret", Screen());
                 Do("key Escape");
                 Assert.DoesNotContain("Turret", Screen());
+            }
+        }
+
+        // The sentinel comes at the player by the transformers' lever: discharged, they shock it in their field and
+        // break; hit until it dies, it leaves the ghoul. Once the third power station runs, the vapor gates' terminal
+        // opens its two gates.
+        [Fact]
+        public void TheTransformersShockTheSentinelWhichDiesIntoTheGhoul()
+        {
+            using (new TempHome())
+            {
+                Player player = QuestTests.NewGame();
+                Do("dclick SkipButton");
+                QuestSystem quests = player.Locator.QuestSystem;
+                // The zone's steps up to the third power station, told (TwilightZoneTests plays them).
+                foreach (string done in new[] { "M3TryTeleport", "M3TryRepair", "M3Repaired", "M3Repair", "M3FindPowerstation1", "M3FindPowerstation2", "M3FindPowerstation3" })
+                    quests.NotifyEvent(new QuestEvent.Custom(done));
+                Assert.True(quests.IsTaskCompleted("TwilightZone", "M3Purpose6"));
+
+                // The lever discharges the transformers; the sentinel, lured into their field, is shocked and they break.
+                var lever = Reach<VaporTransformatorControl>(player, "TwilightZone-1");
+                var sentinel = Object.FindObjectOfType<SentinelCreature>();
+                foreach (Creature creature in Object.FindObjectsOfType<Creature>().Where(c => !(c is SentinelCreature)))
+                    creature.LocalClient.RequestDelete(creature.UID, null, true);
+                SideQuestTests2.UseAt(player, lever);
+                var transformator = Object.FindObjectOfType<VaporTransformator>();
+                Until(() => transformator.State.Id != "Inactive");
+                // Seen from 8 m, it hunts the player, who goes back behind the field.
+                for (int lure = 0; lure < 3 && transformator.State.Id != "Broken"; lure++)
+                {
+                    player.transform.position = new Vector3(sentinel.transform.position.x, 0f, sentinel.transform.position.z - 8f);
+                    Program.Frames(60);
+                    player.transform.position = new Vector3(lever.transform.position.x, 0f, lever.transform.position.z - 1.5f);
+                    Until(() => transformator.State.Id == "Broken");
+                }
+                Assert.Equal("Broken", transformator.State.Id);
+                Until(() => sentinel.DataHolder.HittedByElectricity);
+                Assert.True(sentinel.DataHolder.HittedByElectricity);
+                Assert.True(sentinel.HasEffect("SentinelElectricShock"));
+
+                // Shocked and hit, it dies and leaves the ghoul where it stood.
+                for (int hit = 0; hit < 60 && !sentinel.Dead; hit++)
+                {
+                    player.Health.value = player.HealthMax.value;
+                    // It throws its blobs from afar: the player closes in.
+                    if ((sentinel.transform.position - player.transform.position).magnitude > 1.8f)
+                        EndingTests.StandBy(player, sentinel);
+                    FightTests.AimAt(sentinel);
+                    Do("key Mouse0");
+                    Program.Frames(40);
+                }
+                Assert.True(sentinel.Dead);
+                string seen = "";
+                Until(() => (seen = Look()).Contains("GhoulTerminal(Clone)"));
+                Assert.Contains("GhoulTerminal(Clone)", seen);
+
+                // The vapor gates' terminal, the third power station running, opens its two gates.
+                var gate = Reach<TwilightZone.VaporGateTerminal>(player, "TwilightZone-1");
+                Until(() => gate.State == TerminalState.Active);
+                SideQuestTests2.UseAt(player, gate);
+                Program.Frames(10);
+                Assert.Equal(TerminalState.NonActive, gate.State);
+                Assert.All(Object.FindObjectsOfType<Door>().Where(d => d.name.StartsWith("VaporGate")), d => Assert.Equal(TerminalState.Error, d.State));
             }
         }
     }
