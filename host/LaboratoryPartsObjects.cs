@@ -1,10 +1,10 @@
 // The laboratory's other parts (M4Laboratory, M5TeleporterRoom) on the "Laboratory" tile: east of the complex's door
 // the office (its generator, which takes a generator lying before it, opens the office's door and powers the lift; the
-// office's computer; its power panel, which lights the office; the potted plant, whose search finds the office's key
-// card; the lift, which that card unlocks and which goes down to the teleporter); east of the teleporter the
-// teleporter room (its terminal opens the room's gates, two spawners raise mutants for 20 s, then the room's door
-// opens onto the exit, which carries the player out to the "Vapor-10" tile). The turret's seat window. Their art is
-// missing.
+// office's computer; its power panel, which lights the office; the potted plants, whose search finds the office's key
+// card in one of them; the lift, which that card unlocks and which goes down to the teleporter); east of the
+// teleporter the teleporter room (its terminal opens the room's gates, two spawners raise mutants for 20 s, then the
+// room's door opens onto the exit, which carries the player out to the "Vapor-10" tile). The turret's seat window.
+// Their art is missing.
 using System.Collections.Generic;
 using BrandNewUI;
 using M4Lab;
@@ -22,6 +22,7 @@ namespace Host
         static void RegisterLaboratoryParts(PrefabStorage storage)
         {
             WorldPrefabs.AddToGroup(storage, "Items", EndingObjects.QuestItem("OfficeKeyCard"));
+            WorldPrefabs.AddToGroup(storage, "Objects", PottedPlant());
             TileTemplate lab = WorldPrefabs.TileOf(storage, "Laboratory");
             Office(lab);
             TeleporterRoom(lab);
@@ -55,6 +56,8 @@ namespace Host
             Set(panel, "m_AlreadyPerfromedPopup", "Terminal:GeneratorWorking");
             var plant = WorldObjects.AddTerminal<PottedPlantTerminal>(lab, "PottedPlant", new Vector3(16f, 0f, 18f));
             Set(plant, "m_Bingo", true);
+            // Another plant, a vault of its own with no card in it.
+            Lying(lab, "PottedPlant", new Vector3(10f, 0f, 18f));
             var lift = WorldObjects.AddTerminal<LiftTerminal>(lab, "LiftTerminal", new Vector3(16f, 0f, 22f));
             Set(lift, "m_InitialState", LiftState.Inactive);
             Set(lift, "m_DestinationPoint", Point(lab.transform, "LiftDestination", LabArrival + new Vector3(0f, 0f, -1f)));
@@ -106,6 +109,18 @@ namespace Host
             box.isTrigger = true;
             box.size = new Vector3(4f, 6f, 2f);
             activator.AddComponent<TeleportActivator>().teleport = exit;
+        }
+
+        // A potted plant that is searched as a vault is (tinkering), its earth a slot that holds nothing.
+        static NetIdentity PottedPlant()
+        {
+            GameObject go = Buildables.NetObject("PottedPlant");
+            Buildables.UsableBox(go);
+            go.AddComponent<Inventory>();
+            Set(go.AddComponent<Vault>(), "m_InventorySize", 1);
+            go.AddComponent<NetObjects.PottedPlant>();
+            FillTree(go);
+            return go.GetComponent<NetIdentity>();
         }
 
         // A gate of the room, shut until its terminal opens it.

@@ -129,14 +129,22 @@ namespace Game.Tests
                 SideQuestTests2.UseAt(player, Object.FindObjectOfType<PowerControlPanel>());
                 Assert.Contains("The office's lights are on.", Screen());
 
-                // The lift, powered, is locked; the potted plant, searched, holds its key card, which unlocks it.
+                // The lift, powered, is locked; of the potted plants, searched, the second holds its key card, which
+                // unlocks it.
                 var lift = Object.FindObjectOfType<LiftTerminal>();
                 SideQuestTests2.UseAt(player, lift);
                 Assert.Contains("The lift is locked: it needs a key card.", Screen());
                 Program.Frames(120);
+                SideQuestTests2.UseAt(player, Object.FindObjectOfType<NetObjects.PottedPlant>());
+                Until(() => Screen().Contains("Nothing but earth in this pot."));
+                Assert.Contains("Nothing but earth in this pot.", Screen());
+                Do("key Escape");
+                Program.Frames(120);
                 SideQuestTests2.UseAt(player, Object.FindObjectOfType<PottedPlantTerminal>());
                 Until(() => quests.CheckQuestItem("OfficeKeyCard"));
                 Assert.True(quests.CheckQuestItem("OfficeKeyCard"));
+                Until(() => Screen().Contains("A key card in the pot!"));
+                Assert.Contains("A key card in the pot!", Screen());
                 Program.Frames(120);
                 SideQuestTests2.UseAt(player, lift);
                 Assert.Contains("The lift is unlocked.", Screen());
