@@ -114,11 +114,13 @@ namespace Host
             return go.GetComponent<NetIdentity>();
         }
 
-        // The flare that the flare gun shoots up: its light, its body (no gravity: it rises until it stops above 30 m).
+        // The flare that the flare gun shoots up: its placement, its light, its body (no gravity: it rises until it stops
+        // above 30 m).
         static NetIdentity Flare()
         {
             GameObject go = EngineLoop.NewPrefab("FlareGunBullet");
             go.AddComponent<NetIdentity>();
+            go.AddComponent<NetTransformBehaviour>();
             go.AddComponent<Rigidbody>().useGravity = false;
             go.AddComponent<FlareGunBulletScript>();
             Obj("Light", go.transform).AddComponent<Light>();

@@ -443,7 +443,12 @@ public class PlayerControl : Control<PlayerControlData>
     public IEnumerator SetFlareGunning(Item flareGun)
     {
         AuthSetTrigger("FlareGun");
-        Locator.ObjectCreator.RequestCreateWithPosition("FlareGunBullet", transform.position + Vector3.up * 2f, Quaternion.identity, flare => flare.GetComponent<Rigidbody>().velocity = Vector3.up * 20f);
+        Locator.ObjectCreator.RequestCreateWithPosition("FlareGunBullet", transform.position + Vector3.up * 2f, Quaternion.identity, flare =>
+        {
+            var body = flare.GetComponent<Rigidbody>();
+            body.isKinematic = false;
+            body.velocity = Vector3.up * 20f;
+        });
         AuthSetCanMove(MoveBlocker.Attack, false);
         AuthSetCanAttack(AttackBlocker.Attack, false);
         yield return new WaitForSeconds(m_FlareGunTime);

@@ -143,8 +143,9 @@ namespace Game.Tests
             // Using the workshop opens its window with the recipes of its level; a double click on one crafts it.
             Open(player, workshop);
             Wait(() => Shown("WorkshopWindow(Clone)"));
-            Assert.Contains("[WorkshopRecieptIcon(Clone)] (StoneAxe)", Screen());
-            Do("dclick WorkshopRecieptIcon(Clone)");
+            string[] recipes = Screen().Split('\n').Where(l => l.StartsWith("[WorkshopRecieptIcon(Clone)]")).ToArray();
+            Assert.Contains("[WorkshopRecieptIcon(Clone)] (StoneAxe)", recipes);
+            Do("dclick WorkshopRecieptIcon(Clone)#" + (Array.IndexOf(recipes, "[WorkshopRecieptIcon(Clone)] (StoneAxe)") + 1));
             Wait(() => player.Inventory.GetTotalItemCount("StoneAxe") == 1);
             Assert.Equal(1, player.Inventory.GetTotalItemCount("Wood"));
             Assert.Equal(1, player.Inventory.GetTotalItemCount("Stone"));

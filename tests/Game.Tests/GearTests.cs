@@ -76,8 +76,10 @@ namespace Game.Tests
             Until(() => hologram == null);
             Assert.True(hologram == null);
 
-            // The creature comes back to bite: the trap is placed on the far side of the player; armed (3 s after it
-            // stands), the player goes on past it and the creature that follows walks in, caught with the trap's effect.
+            // The player comes back and the creature bites again: the trap is placed on the far side of the player; armed
+            // (3 s after it stands), the player goes on past it and the creature that follows walks in, caught with the
+            // trap's effect.
+            player.transform.position = creature.transform.position - way * 3f;
             Until(() => (creature.transform.position - player.transform.position).magnitude < 2.5f);
             float health = creature.Health.value;
             way = (player.transform.position - creature.transform.position).WithY(0f).normalized;
@@ -90,6 +92,47 @@ namespace Game.Tests
             Until(() => creature.Effects.Any(e => e.Id == "AdvancedTrapActive"));
             Until(() => creature.Health.value < health - 20f);
             Assert.True(creature.Health.value < health - 20f);
+        }
+
+        [Fact]
+        public void TheRevolverWithTheWorldsAmmoShootsTheCreatureTheFlareGunFiresAFlareAndTheRadCanGivesItsEffect()
+        {
+            using var home = new TempHome();
+            Player player = EnterWorld(skipTutorial: true);
+
+            // The revolver goes into the hand; the box of its ammunition becomes a full stack of cartridges.
+            InventoryTests.PickUp(player, "Revolver");
+            InventoryTests.PickUp(player, "RevolverAmmoEnvironment");
+            Assert.Equal("Revolver", player.equipment.EquippedWeapon.id);
+            Assert.Equal(12, (int)player.equipment.GetItem(ItemType.Arrow).Count);
+
+            // The flare gun, used from the hot bar, fires its flare up into the open sky; the rad can gives its effect.
+            Do("key Alpha" + InventoryTests.PickUp(player, "FlareGun"));
+            Do("key F");
+            Until(() => Look().Contains("FlareGunBullet(Clone)"));
+            float height = FightTests.At(Look().Split('\n').First(l => l.Contains("FlareGunBullet(Clone)"))).y;
+            Program.Frames(30);
+            Assert.True(FightTests.At(Look().Split('\n').First(l => l.Contains("FlareGunBullet(Clone)"))).y > height);
+            Assert.Equal(0, player.Inventory.GetTotalItemCount("FlareGun"));
+            Do("key Alpha" + InventoryTests.PickUp(player, "RadCan"));
+            Do("key F");
+            Assert.Contains("(RadCanHit)", Screen());
+
+            // Held right button aims at the creature that came to bite; a left click shoots a cartridge that hurts it.
+            Until(() => player.Health.value < 100f);
+            Creature creature = Nearest(player);
+            float health = creature.Health.value;
+            Program.Command("hold Mouse1");
+            FightTests.AimAt(creature);
+            Program.Frames(50);
+            FightTests.AimAt(creature);
+            Program.Frames(10);
+            Assert.True(player.Control.InAiming);
+            Do("key Mouse0");
+            Program.Command("release Mouse1");
+            Program.Frames(30);
+            Assert.True(creature.Health.value < health, "health " + creature.Health.value);
+            Assert.Equal(11, (int)player.equipment.GetItem(ItemType.Arrow).Count);
         }
     }
 }

@@ -247,12 +247,13 @@ namespace UnityEngine
         static IEnumerable<Collider> Live(int layerMask, QueryTriggerInteraction triggers) =>
             Live().Where(c => (layerMask & (1 << c.m_GameObject.layer)) != 0 && !(c.isTrigger && triggers == QueryTriggerInteraction.Ignore));
 
-        // Every collider that the ray, or a sphere of the radius moving along it, meets within maxDistance, nearest first.
+        // Every collider that the ray, or a sphere of the radius moving along it, meets within maxDistance, nearest first
+        // (as the engine's sphere cast, not those that the sphere overlaps where it starts).
         static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float radius, float maxDistance, int layerMask, QueryTriggerInteraction triggers)
         {
             var hits = new List<RaycastHit>();
             foreach (Collider c in Live(layerMask, triggers))
-                if (c.WorldShape.Sweep(origin, direction.normalized, radius, maxDistance, out RaycastHit hit))
+                if (!(radius > 0f && Shape.Gap(c.WorldShape, Shape.Capsule(origin, origin, radius)) <= 0f) && c.WorldShape.Sweep(origin, direction.normalized, radius, maxDistance, out RaycastHit hit))
                 {
                     hit.collider = c;
                     hits.Add(hit);
