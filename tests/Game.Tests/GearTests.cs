@@ -42,16 +42,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ATrapOfTheWorkshopCatchesTheCreatureWithItsEffectAndTheHologramDrawsItsBites()
+        public void ATrapOfTheWorkshopCatchesTheCreatureWithItsEffectTheHologramDrawsItsBitesAndTheFlashlightRunsOut()
         {
             using var home = new TempHome();
             Player player = EnterWorld(skipTutorial: true);
-            // The player is kept alive through the creature's bites; the wood and stone are what it gathered, the hologram what
-            // it found.
+            // The player is kept alive through the creature's bites; the wood, stone and iron are what it gathered, the hologram
+            // what it found.
             player.ToggleGodeMode();
             Until(() => player.Skills.Learned("Build"));
             player.Inventory.AuthAdd(new Item("Wood", 6));
-            player.Inventory.AuthAdd(new Item("Stone", 3));
+            player.Inventory.AuthAdd(new Item("Stone", 4));
+            player.Inventory.AuthAdd(new Item("Iron", 1));
             player.Inventory.AuthAdd(new Item(GearObjects.Hologram, 1));
 
             // The workshop's window lists the traps among its recipes; a double click crafts the advanced trap.
@@ -63,6 +64,10 @@ namespace Game.Tests
             Assert.Contains("[WorkshopRecieptIcon(Clone)] (AdvancedTrap)", recipes);
             Do("dclick WorkshopRecieptIcon(Clone)#" + (Array.IndexOf(recipes, "[WorkshopRecieptIcon(Clone)] (AdvancedTrap)") + 1));
             Until(() => player.Inventory.GetTotalItemCount("AdvancedTrap") == 1);
+            // The flashlight is crafted there too.
+            recipes = Screen().Split('\n').Where(l => l.StartsWith("[WorkshopRecieptIcon(Clone)]")).ToArray();
+            Do("dclick WorkshopRecieptIcon(Clone)#" + (Array.IndexOf(recipes, "[WorkshopRecieptIcon(Clone)] (FlashlightOn)") + 1));
+            Until(() => player.Inventory.GetTotalItemCount("FlashlightOn") == 1);
             player.Buildings.AuthCloseCurrentBuilding();
 
             // Once the creature has come to bite, the player places the hologram beside it and runs out of its sight: the
@@ -71,7 +76,7 @@ namespace Game.Tests
             Creature creature = Nearest(player);
             Vector3 way = (creature.transform.position - player.transform.position).WithY(0f).normalized;
             HologramTrap hologram = PlaceFromHotBar<HologramTrap>(player, GearObjects.Hologram, way * 1.5f);
-            player.transform.position -= way * 20f;
+            player.transform.position -= way * 40f;
             Until(() => hologram == null || hologram.Health.value < 30f);
             Until(() => hologram == null);
             Assert.True(hologram == null);
@@ -92,6 +97,13 @@ namespace Game.Tests
             Until(() => creature.Effects.Any(e => e.Id == "AdvancedTrapActive"));
             Until(() => creature.Health.value < health - 20f);
             Assert.True(creature.Health.value < health - 20f);
+
+            // The flashlight taken into the hand runs out of charge: the hand holds an empty one.
+            Do("key Alpha" + SlotOf(player, "FlashlightOn"));
+            Do("key F");
+            Assert.Equal("FlashlightOn", player.equipment.EquippedWeapon.id);
+            Until(() => player.equipment.EquippedWeapon.id == "FlashlightOff");
+            Assert.Equal("FlashlightOff", player.equipment.EquippedWeapon.id);
         }
 
         [Fact]
