@@ -42,16 +42,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ATrapOfTheWorkshopCatchesTheCreatureWithItsEffectAndTheHologramDrawsItsBites()
+        public void ATrapOfTheWorkshopCatchesTheCreatureWithItsEffectTheHologramDrawsItsBitesAndTheFlashlightRunsOut()
         {
             using var home = new TempHome();
             Player player = EnterWorld(skipTutorial: true);
-            // The player is kept alive through the creature's bites; the wood and stone are what it gathered, the hologram what
-            // it found.
+            // The player is kept alive through the creature's bites; the wood, stone and iron are what it gathered, the hologram
+            // what it found.
             player.ToggleGodeMode();
             Until(() => player.Skills.Learned("Build"));
             player.Inventory.AuthAdd(new Item("Wood", 6));
-            player.Inventory.AuthAdd(new Item("Stone", 3));
+            player.Inventory.AuthAdd(new Item("Stone", 4));
+            player.Inventory.AuthAdd(new Item("Iron", 1));
             player.Inventory.AuthAdd(new Item(GearObjects.Hologram, 1));
 
             // The workshop's window lists the traps among its recipes; a double click crafts the advanced trap.
@@ -63,6 +64,10 @@ namespace Game.Tests
             Assert.Contains("[WorkshopRecieptIcon(Clone)] (AdvancedTrap)", recipes);
             Do("dclick WorkshopRecieptIcon(Clone)#" + (Array.IndexOf(recipes, "[WorkshopRecieptIcon(Clone)] (AdvancedTrap)") + 1));
             Until(() => player.Inventory.GetTotalItemCount("AdvancedTrap") == 1);
+            // The flashlight is crafted there too.
+            recipes = Screen().Split('\n').Where(l => l.StartsWith("[WorkshopRecieptIcon(Clone)]")).ToArray();
+            Do("dclick WorkshopRecieptIcon(Clone)#" + (Array.IndexOf(recipes, "[WorkshopRecieptIcon(Clone)] (FlashlightOn)") + 1));
+            Until(() => player.Inventory.GetTotalItemCount("FlashlightOn") == 1);
             player.Buildings.AuthCloseCurrentBuilding();
 
             // Once the creature has come to bite, the player places the hologram beside it and runs out of its sight: the
@@ -71,13 +76,15 @@ namespace Game.Tests
             Creature creature = Nearest(player);
             Vector3 way = (creature.transform.position - player.transform.position).WithY(0f).normalized;
             HologramTrap hologram = PlaceFromHotBar<HologramTrap>(player, GearObjects.Hologram, way * 1.5f);
-            player.transform.position -= way * 20f;
+            player.transform.position -= way * 40f;
             Until(() => hologram == null || hologram.Health.value < 30f);
             Until(() => hologram == null);
             Assert.True(hologram == null);
 
-            // The creature comes back to bite: the trap is placed on the far side of the player; armed (3 s after it
-            // stands), the player goes on past it and the creature that follows walks in, caught with the trap's effect.
+            // The player comes back and the creature bites again: the trap is placed on the far side of the player; armed
+            // (3 s after it stands), the player goes on past it and the creature that follows walks in, caught with the
+            // trap's effect.
+            player.transform.position = creature.transform.position - way * 3f;
             Until(() => (creature.transform.position - player.transform.position).magnitude < 2.5f);
             float health = creature.Health.value;
             way = (player.transform.position - creature.transform.position).WithY(0f).normalized;
@@ -90,6 +97,54 @@ namespace Game.Tests
             Until(() => creature.Effects.Any(e => e.Id == "AdvancedTrapActive"));
             Until(() => creature.Health.value < health - 20f);
             Assert.True(creature.Health.value < health - 20f);
+
+            // The flashlight taken into the hand runs out of charge: the hand holds an empty one.
+            Do("key Alpha" + SlotOf(player, "FlashlightOn"));
+            Do("key F");
+            Assert.Equal("FlashlightOn", player.equipment.EquippedWeapon.id);
+            Until(() => player.equipment.EquippedWeapon.id == "FlashlightOff");
+            Assert.Equal("FlashlightOff", player.equipment.EquippedWeapon.id);
+        }
+
+        [Fact]
+        public void TheRevolverWithTheWorldsAmmoShootsTheCreatureTheFlareGunFiresAFlareAndTheRadCanGivesItsEffect()
+        {
+            using var home = new TempHome();
+            Player player = EnterWorld(skipTutorial: true);
+
+            // The revolver goes into the hand; the box of its ammunition becomes a full stack of cartridges.
+            InventoryTests.PickUp(player, "Revolver");
+            InventoryTests.PickUp(player, "RevolverAmmoEnvironment");
+            Assert.Equal("Revolver", player.equipment.EquippedWeapon.id);
+            Assert.Equal(12, (int)player.equipment.GetItem(ItemType.Arrow).Count);
+
+            // The flare gun, used from the hot bar, fires its flare up into the open sky; the rad can gives its effect.
+            Do("key Alpha" + InventoryTests.PickUp(player, "FlareGun"));
+            Do("key F");
+            Until(() => Look().Contains("FlareGunBullet(Clone)"));
+            float height = FightTests.At(Look().Split('\n').First(l => l.Contains("FlareGunBullet(Clone)"))).y;
+            Program.Frames(30);
+            Assert.True(FightTests.At(Look().Split('\n').First(l => l.Contains("FlareGunBullet(Clone)"))).y > height);
+            Assert.Equal(0, player.Inventory.GetTotalItemCount("FlareGun"));
+            Do("key Alpha" + InventoryTests.PickUp(player, "RadCan"));
+            Do("key F");
+            Assert.Contains("(RadCanHit)", Screen());
+
+            // Held right button aims at the creature that came to bite; a left click shoots a cartridge that hurts it.
+            Until(() => player.Health.value < 100f);
+            Creature creature = Nearest(player);
+            float health = creature.Health.value;
+            Program.Command("hold Mouse1");
+            FightTests.AimAt(creature);
+            Program.Frames(50);
+            FightTests.AimAt(creature);
+            Program.Frames(10);
+            Assert.True(player.Control.InAiming);
+            Do("key Mouse0");
+            Program.Command("release Mouse1");
+            Program.Frames(30);
+            Assert.True(creature.Health.value < health, "health " + creature.Health.value);
+            Assert.Equal(11, (int)player.equipment.GetItem(ItemType.Arrow).Count);
         }
     }
 }
