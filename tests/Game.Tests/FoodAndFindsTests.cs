@@ -29,7 +29,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RoastedMeatAndTheCarrotFeedAndAnnasBandageFromTheWorkshopHeals()
+        public void RoastedMeatAndTheCarrotFeedAnnasBandageFromTheWorkshopHealsAndTheCocktailTints()
         {
             using var home = new TempHome();
             Player player = CraftTests.NewGameAsAnna(("Meat", 1), ("Carrot", 1), ("Berries", 1), ("Wood", 4), ("Stone", 1));
@@ -59,6 +59,14 @@ namespace Game.Tests
             UseFromHotBar(player, "BandageAnna");
             Until(() => Hud("Health") >= health + 24);
             Assert.Equal(0, player.Inventory.GetTotalItemCount("BandageAnna"));
+
+            // Kennicott's cocktail, from the dark matter lab, drunk, tints the camera while its effect lasts.
+            SideQuestTests2.UseAt(player, Lying(player, "SideQuest-8", "DanielCocktail"));
+            Until(() => player.Inventory.GetTotalItemCount("DanielCocktail") == 1);
+            UseFromHotBar(player, "DanielCocktail");
+            Colorful.FastVignette vignette = Object.FindObjectsOfType<Colorful.FastVignette>().Single(v => v.Color == new Color(0.49f, 0f, 0.86f));
+            Until(() => vignette.enabled);
+            Assert.True(player.HasEffect("DanielCocktail") && vignette.enabled);
         }
 
         // The item of that id lying on the tile, once the player has come to the tile and it is there.
