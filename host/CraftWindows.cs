@@ -51,7 +51,12 @@ namespace Host
 
         public static MovementableSimpleWindow Vault() => Storage<VaultWindow>("VaultWindow", "Interface:Vault");
 
-        public static MovementableSimpleWindow Kitchen() => Plain<AutoKitchenWindow>("KitchenWindow", "Interface:Kitchen");
+        public static MovementableSimpleWindow Kitchen()
+        {
+            MovementableSimpleWindow window = Plain<AutoKitchenWindow>("KitchenWindow", "Interface:Kitchen");
+            Set(window.GetComponent<AutoKitchenWindow>(), "m_RecieptPrefab", FoodAndFinds.KitchenReciept());
+            return window;
+        }
 
         public static MovementableSimpleWindow Workbench() => Plain<WorkbenchWindow>("WorkbenchWindow", "Interface:Workbench");
 

@@ -1,5 +1,5 @@
 // The food, the healing and the found things that the code handles by id (group "Items"): the bandages and salves that
-// the workshop crafts (Anna's own forms too), the found mushrooms and potato, the salad, Kennicott's cocktail that lies
+// the workshop crafts (Anna's own forms too), the found mushrooms and potato, the kitchen's salad and roasted potato (the garden's kitchen), Kennicott's cocktail that lies
 // in the dark matter lab (SideQuest-8), the berry bush of the start tile (its berries are picked as Berries), the cave
 // diamond that lies in the cave behind the submarine's blockade (SideQuest-17), the scrap; the shelter's residues on
 // the start tile (opened, they spill all they hold); on the car quest's tile (SideQuest-14) a broken vehicle, searched
@@ -7,6 +7,7 @@
 // phantom's visual effect on a touched player; the poisons for a weapon (in the vaults' loot). Their art is missing.
 using System.Collections.Generic;
 using System.Linq;
+using BrandNewUI;
 using NetObjects;
 using UnityEngine;
 using static Host.SceneBuilder;
@@ -19,7 +20,7 @@ namespace Host
         {
             ("Bandage", ItemType.Consumable, 5), ("BandageAnna", ItemType.Consumable, 5), ("Bandage2", ItemType.Consumable, 5),
             ("Bandage2Anna", ItemType.Consumable, 5), ("HealingSalve", ItemType.Consumable, 5), ("HealingSalveAnna", ItemType.Consumable, 5),
-            ("Mushrooms", ItemType.Consumable, 10), ("Potato", ItemType.Consumable, 10), ("Salad", ItemType.Consumable, 5),
+            ("Mushrooms", ItemType.Consumable, 10), ("Potato", ItemType.Consumable, 10), ("Salad", ItemType.Consumable, 5), ("RoastedPotato", ItemType.Consumable, 5),
             ("DanielCocktail", ItemType.Consumable, 1), ("BerriesFake", ItemType.Consumable, 1), ("CaveDiamond", ItemType.Weapon, 1),
             ("Scrap", ItemType.Resource, 20), ("Poison", ItemType.Chargable, 1), ("PoisonedWeapon", ItemType.Chargable, 1),
         };
@@ -48,6 +49,7 @@ namespace Host
             foreach (var (tileId, id, x, z) in s_Placed)
                 (Tile(storage, tileId).objects ??= new List<ObjectTemplate>())
                     .Add(new ObjectTemplate { id = id, localPosition = new Vector3(x, 0f, z), localEulerAngles = Vector3.zero });
+            Kitchen(WorldPrefabs.Group(storage, "Objects").First(o => o.name == "Garden"));
             TileTemplate cars = Tile(storage, "SideQuest-14");
             BrokenVehicle(cars, new Vector3(-10f, 0f, -6f));
             Tripwire(cars, new Vector3(10f, 0f, -6f));
@@ -73,6 +75,38 @@ namespace Host
             Set(terminal, "m_State", TerminalState.Active);
             FillTree(go);
             return go.GetComponent<NetIdentity>();
+        }
+
+        // The garden's kitchen, 3 m south of its seed bed: used, it opens the kitchen's window with the garden's recipes.
+        static void Kitchen(NetIdentity garden)
+        {
+            var manager = garden.GetComponent<NetSubIdentityManager>();
+            var subIds = (List<NetSubIdentityId>)typeof(NetSubIdentityManager)
+                .GetField("m_SubIdentites", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(manager);
+            GameObject go = Buildables.SubIdentity(garden.transform, "Kitchen", subIds);
+            go.transform.localPosition = new Vector3(0f, 0f, -3f);
+            Buildables.UsableBox(go);
+            go.AddComponent<Sound>();
+            Component kitchen = Add(go, "Blue.Kitchen");
+            Set(kitchen, "m_GardenController", garden.GetComponent<GardenController>());
+            Buildables.SeesUsables(kitchen);
+            Set(kitchen, "m_State", TerminalState.Active);
+            FillTree(go);
+        }
+
+        // A row of the kitchen's window: the recipe's title and icon on the button that cooks it, and the bar of its
+        // cooking.
+        internal static AutoKitchenReciept KitchenReciept()
+        {
+            GameObject go = EngineLoop.NewPrefab("KitchenReciept");
+            go.AddComponent<RectTransform>();
+            var row = go.AddComponent<AutoKitchenReciept>();
+            Set(row, "m_Selectable", (OutlineSelectable)Add(go, "BrandNewUI.OutlineSelectable"));
+            Set(row, "m_Title", MenuScenes.Label(go.transform, "Title", "", true));
+            Set(row, "m_Icon", Obj("Icon", go.transform).AddComponent<UnityEngine.UI.Image>());
+            Set(row, "m_Fill", Obj("Fill", go.transform).AddComponent<UnityEngine.UI.Image>());
+            FillTree(go);
+            return row;
         }
 
         // A broken vehicle: searched (tinkering), it gives its scrap once, then stands as an obstacle.

@@ -179,5 +179,34 @@ namespace Game.Tests
             Until(() => player.GetComponentsInChildren<VisualEffect>().Any(v => v.id == "PhantomEffect"));
             Assert.Contains(player.GetComponentsInChildren<VisualEffect>(), v => v.id == "PhantomEffect");
         }
+
+        [Fact]
+        public void TheGardensKitchenCooksASaladThatKeepsHungerAtBayAndARoastedPotato()
+        {
+            using var home = new TempHome();
+            Player player = CraftTests.NewGameAsAnna(("Carrot", 2), ("Mushrooms", 1), ("Potato", 1));
+            player.satiety.value = 40f;
+            // The kitchen by the garden, used, lists the garden's recipes; a double click on one cooks it.
+            SideQuestTests2.UseAt(player, Object.FindObjectsOfType<Terminal>().Single(t => t.name == "Kitchen"));
+            Until(() => Shown("KitchenWindow(Clone)"));
+            string[] recipes = Screen().Split('\n').Where(l => l.StartsWith("[KitchenReciept(Clone)] (")).ToArray();
+            Assert.Equal(new[] { "(Meat)", "(Salad)", "(RoastedPotato)" }, recipes.Select(l => l.Split(' ')[1]));
+            foreach (string dish in new[] { "Salad", "RoastedPotato" })
+            {
+                Do("dclick KitchenReciept(Clone)#" + (Array.FindIndex(recipes, l => l.EndsWith("(" + dish + ")")) + 1));
+                Until(() => player.Inventory.GetTotalItemCount(dish) == 1);
+            }
+            Assert.Equal(0, player.Inventory.GetTotalItemCount("Carrot") + player.Inventory.GetTotalItemCount("Mushrooms") + player.Inventory.GetTotalItemCount("Potato"));
+            Do("key Escape");
+
+            // Eaten, the salad feeds and its tasty food halves hunger while it lasts.
+            int satiety = Hud("Satiety");
+            UseFromHotBar(player, "Salad");
+            Until(() => Hud("Satiety") >= satiety + 24);
+            Assert.Contains("(TastyFood)", Screen());
+            float fed = player.satiety.value, hunger = ((StatEffect)player.Effects.Single(e => e.Id == "Starvation").Behaviours[0]).CurrentDelta;
+            Program.Frames(600);
+            Assert.InRange(fed - player.satiety.value, 0.3f * -hunger * 10f, 0.7f * -hunger * 10f);
+        }
     }
 }
