@@ -1,10 +1,12 @@
 // The food, the healing and the found things that the code handles by id (group "Items"): the bandages and salves that
-// the workshop crafts (Anna's own forms too), the found mushrooms and potato, the kitchen's salad and roasted potato (the garden's kitchen), Kennicott's cocktail that lies
-// in the dark matter lab (SideQuest-8), the berry bush of the start tile (its berries are picked as Berries), the cave
-// diamond that lies in the cave behind the submarine's blockade (SideQuest-17), the scrap; the shelter's residues on
-// the start tile (opened, they spill all they hold); on the car quest's tile (SideQuest-14) a broken vehicle, searched
-// for scrap, and an armed tripwire trap (walked into, it blows up; disarmed by tinkering, it gives scrap); the
-// phantom's visual effect on a touched player; the poisons for a weapon (in the vaults' loot). Their art is missing.
+// the workshop crafts (Anna's own forms too), the found mushrooms and potato, the salad and roasted potato that the
+// garden's kitchen cooks (the kitchen stands by the garden; its window's rows are built here), Kennicott's cocktail that
+// lies in the dark matter lab (SideQuest-8), the berry bush of the start tile (its berries are picked as Berries), the
+// cave diamond that lies in the cave behind the submarine's blockade (SideQuest-17), the scrap; the shelter's residues
+// on the start tile (opened, they spill all they hold); on the car quest's tile (SideQuest-14) a broken vehicle,
+// searched for scrap, and an armed tripwire trap (walked into, it blows up; disarmed by tinkering, it gives scrap); the
+// phantom's and the smoke guy's touch (their aura) and its visual effect on the player; the poisons for a weapon (in
+// the vaults' loot). Their art is missing.
 using System.Collections.Generic;
 using System.Linq;
 using BrandNewUI;
@@ -20,7 +22,8 @@ namespace Host
         {
             ("Bandage", ItemType.Consumable, 5), ("BandageAnna", ItemType.Consumable, 5), ("Bandage2", ItemType.Consumable, 5),
             ("Bandage2Anna", ItemType.Consumable, 5), ("HealingSalve", ItemType.Consumable, 5), ("HealingSalveAnna", ItemType.Consumable, 5),
-            ("Mushrooms", ItemType.Consumable, 10), ("Potato", ItemType.Consumable, 10), ("Salad", ItemType.Consumable, 5), ("RoastedPotato", ItemType.Consumable, 5),
+            ("Mushrooms", ItemType.Consumable, 10), ("Potato", ItemType.Consumable, 10), ("Salad", ItemType.Consumable, 5),
+            ("RoastedPotato", ItemType.Consumable, 5),
             ("DanielCocktail", ItemType.Consumable, 1), ("BerriesFake", ItemType.Consumable, 1), ("CaveDiamond", ItemType.Weapon, 1),
             ("Scrap", ItemType.Resource, 20), ("Poison", ItemType.Chargable, 1), ("PoisonedWeapon", ItemType.Chargable, 1),
         };
