@@ -78,6 +78,7 @@ namespace Host
         public static MovementableSimpleWindow Finish(MovementableSimpleWindow window)
         {
             FillTree(window.gameObject);
+            TutorialObjects.Highlighters(window);
             return window;
         }
 

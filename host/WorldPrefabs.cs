@@ -35,6 +35,7 @@ namespace Host
             TamingObjects.Register(storage);
             Buildables.Register(storage, players);
             QuestObjects.Register(storage);
+            TutorialObjects.Register(storage);
             Creatures.Register(storage, players);
             EndingObjects.Register(storage);
             SideQuestObjects.Register(storage);

@@ -163,6 +163,8 @@ public class PlayerControl : Control<PlayerControlData>
         Controller.Move((direction * speed + Vector3.up * Data.FallVelocity) * Time.deltaTime);
 
         Data.IsMoving = speed > 0f && direction != Vector3.zero;
+        if (Data.IsMoving)
+            Player.NewTutorial.AuthNotifyEvent(new NetObjects.TutorialEvent(InSprint ? NetObjects.TutorialEventType.Sprint : NetObjects.TutorialEventType.Move));
         Data.MoveIntensity = intensity;
         SetDirty();
         return speed;
