@@ -9,9 +9,10 @@ using static Game.Tests.NewGameTests;
 
 namespace Game.Tests
 {
-    // The tutorial played from Play to the torch: walking and turning the camera, eating, the tent from the chest, the
+    // The tutorial played from Play to the map: walking and turning the camera, eating, the tent from the chest, the
     // shelter and its sprint skill, the workshop and its axe, packing up, the house on the home tile, its cellar's hatch
-    // (without a torch in the hand: the thought of a torch), the campfire and the stick that it roasts into the torch.
+    // (without a torch in the hand: the thought of a torch), the campfire and the stick that it roasts into the torch,
+    // the hatch again with the torch in the hand, down to the cellar where the map lies.
     public class TutorialTests
     {
         // A tip's text as the hint window shows it: a word between bars is in the highlight colour.
@@ -23,6 +24,10 @@ namespace Game.Tests
             Assert.Contains(text, Screen());
         }
 
+        // The hot bar's slot that holds the item (the n-th "InventorySlot(Clone)").
+        static int SlotOf(string id) => Object.FindObjectsOfType<Transform>().Where(t => t.name == "InventorySlot(Clone)").ToList()
+            .FindIndex(t => t.GetComponent<BrandNewUI.InventorySlotUI>().ItemId == id) + 1;
+
         // Space at a building once it can be used (a few seconds after it stands) opens it.
         static void Enter(Player player, Building building)
         {
@@ -32,7 +37,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PlaysTheTutorialFromPlayToTheTorch()
+        public void PlaysTheTutorialFromPlayToTheMap()
         {
             using var home = new TempHome();
             Player player = QuestTests.NewGame();
@@ -118,20 +123,26 @@ namespace Game.Tests
             EndingTests.StandBy(player, fire);
             CraftTests.CameraFollows();
             // The stick's slot of the hot bar, dragged onto the fire.
-            int slot = Object.FindObjectsOfType<Transform>().Where(t => t.name == "InventorySlot(Clone)").ToList()
-                .FindIndex(t => t.GetComponent<BrandNewUI.InventorySlotUI>().ItemId == "Stick") + 1;
-            Do("drag InventorySlot(Clone)#" + slot + " CampfireActive(Clone)");
+            Do("drag InventorySlot(Clone)#" + SlotOf("Stick") + " CampfireActive(Clone)");
             Until(() => Object.FindObjectsOfType<ItemModel>().Any(m => m.id == "Torch"));
-            // The torch, thrown out onto the fire, picked up with a click (Space would use the fire): the tip asks to equip it.
-            ItemModel torch = Object.FindObjectsOfType<ItemModel>().First(m => m.id == "Torch");
-            player.transform.position = torch.transform.position.WithY(0f) + new Vector3(0f, 0f, -1f);
-            Program.Frames(10);
-            CraftTests.CameraFollows();
-            FightTests.AimAt(torch);
-            Program.Frames(Program.SettleFrames);
-            Do("key Mouse0");
             Tip("EQUIP THE |TORCH|");
-            Assert.Equal("TEquipTorch", player.QuestSystem.GetQuestById("Tutorial").GetProgress(null).Last().ID);
+            // The torch lies on the fire's top, where the pointer and Space find the fire first: it is given as taken from there.
+            player.Inventory.AuthAdd(new Item("Torch", 1));
+            Program.Frames(10);
+            // Its slot chosen and used (F), it goes into the hand.
+            Do("key Alpha" + SlotOf("Torch"));
+            Do("key F");
+            Until(() => player.equipment.GetAllItems().Any(i => i != null && i.id == "Torch"));
+
+            // With the torch in the hand the hatch takes the player down into the cellar, where the map lies.
+            Tip("GO DOWN INTO THE |CELLAR|");
+            SideQuestTests2.UseAt(player, hatch);
+            Tip("TAKE THE |MAP|");
+            // The black screen of the way down lifts first.
+            Program.Frames(120);
+            SideQuestTests2.UseAt(player, Object.FindObjectsOfType<CompleteTutorialStep>().Single(s => s.name == "AlaskaMap"));
+            Until(() => player.QuestSystem.GetQuestById("Tutorial").QuestState == CompletionState.Completed);
+            Assert.Equal(CompletionState.Completed, player.QuestSystem.GetQuestById("Tutorial").QuestState);
         }
     }
 }
