@@ -18,7 +18,7 @@ namespace Host
         // The parts in the order of the scene; each builds its object under the root and returns its component.
         static readonly List<Func<Transform, PlayerUIBehaviour>> Parts = new List<Func<Transform, PlayerUIBehaviour>>
         {
-            InputController, LifeStats, Clock, HotBar, Effects, Notifications, WorldWindows.Minimap, HudParts.Tinkering, TutorialObjects.Highlights,
+            TutorialObjects.Highlights, InputController, LifeStats, Clock, HotBar, Effects, Notifications, WorldWindows.Minimap, HudParts.Tinkering,
         };
 
         public static List<PlayerUIBehaviour> Build(Transform uiRoot)
