@@ -8,7 +8,8 @@ namespace Game.Tests
 {
     // The hub's walk-in triggers: inside the hub the player's environment is the hub and its first visit is recorded
     // (a respawn then brings the player back there); once the hub is powered, the place before the fetch shop shows the
-    // fetch quest's hints as popups and subtitles; outside the environment is outside again.
+    // fetch quest's hints as popups and subtitles; outside the environment is outside again, and a player who dies
+    // there respawns at the hub.
     public class HubTriggerTests
     {
         [Fact]
@@ -41,6 +42,18 @@ namespace Game.Tests
                 FetchQuestTests.Travel(player, "Start-2");
                 Until(() => player.Environment == PlayerEnv.Outside);
                 Assert.Equal(PlayerEnv.Outside, player.Environment);
+
+                // Starved to death away from the hub, the player who has been there respawns there.
+                player.ToggleGodeMode();
+                player.satiety.value = 0.5f;
+                player.Health.value = 3f;
+                Until(() => Shown("RespawnButton"));
+                Do("dclick RespawnButton");
+                Until(() => !player.Dead && !Shown("RespawnButton"));
+                Program.Frames(120);
+                Vector3 hub = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId("Hub-1"));
+                Assert.True((player.transform.position - hub).magnitude < 25f, player.transform.position.ToString());
+                Assert.Equal(PlayerEnv.Hub, player.Environment);
             }
         }
     }
