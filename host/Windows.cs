@@ -81,6 +81,7 @@ namespace Host
         public static MovementableSimpleWindow Finish(MovementableSimpleWindow window)
         {
             FillTree(window.gameObject);
+            TutorialObjects.Highlighters(window);
             return window;
         }
 
