@@ -65,7 +65,7 @@ namespace Host
             // skill) and the map (TFindMap), each usable while the tracked tutorial is at its step.
             TileTemplate home = WorldPrefabs.TileOf(storage, "HomeTutorial");
             TutorialObject(home, "ChestWithTents", "Build", new Vector3(4f, 0f, -10f));
-            TutorialObject(home, "AlaskaMap", "Map", new Vector3(-4f, 0f, -10f));
+            TutorialObject(home, "alaskamap", "Map", new Vector3(-4f, 0f, -10f));
             FillTree(home.gameObject);
         }
 

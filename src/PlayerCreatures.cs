@@ -61,7 +61,7 @@ public class PlayerCreatures : NetBehaviour<PlayerCreaturesData>
     private Player m_Player;
     private Creature m_Creature;
     private CreatureDirectFollower m_CreatureFollower;
-    private const string PET_STARVATION_EFFECT = "StarvationPet";
+    private const string PET_STARVATION_EFFECT = "Starvation";
 
     private const float TEXT_MESH_Y_OFFSET = 2;
     private const float CREATURE_NAME_SHOW_TIME = 3.0f;

@@ -140,7 +140,7 @@ namespace Game.Tests
             Tip("TAKE THE |MAP|");
             // The black screen of the way down lifts first.
             Program.Frames(120);
-            SideQuestTests2.UseAt(player, Object.FindObjectsOfType<CompleteTutorialStep>().Single(s => s.name == "AlaskaMap"));
+            SideQuestTests2.UseAt(player, Object.FindObjectsOfType<CompleteTutorialStep>().Single(s => s.name == "alaskamap"));
             Until(() => player.QuestSystem.GetQuestById("Tutorial").QuestState == CompletionState.Completed);
             Assert.Equal(CompletionState.Completed, player.QuestSystem.GetQuestById("Tutorial").QuestState);
         }
