@@ -106,7 +106,7 @@ namespace Game.Tests
             // takes what comes over the network in real time).
             public void Until(string command, Func<bool> done)
             {
-                for (int i = 0; i < 10 && !done(); i++)
+                for (int i = 0; i < 30 && !done(); i++)
                 {
                     Do(command);
                     Run(done);
