@@ -31,9 +31,16 @@ namespace Game.Tests
             // A wolf of zone 0 (the start tile's creature is a crab or a wolf, by the zone's chances) beside the player.
             Assert.Contains(player.Locator.World.WorldData.zones[0].creatures, c => c.id == Creatures.Wolf);
             player.Locator.ObjectCreator.RequestCreateWithPosition(Creatures.Wolf, player.transform.position + new Vector3(2f, 0f, 0f), Quaternion.identity, null);
-            NewGameTests.Until(() => Object.FindObjectsOfType<Creature>().Any(c => c.id == Creatures.Wolf && (c.transform.position - player.transform.position).magnitude < 3f));
+            NewGameTests.Until(() => Object.FindObjectsOfType<Creature>().Any(c => c.id == Creatures.Wolf && (c.transform.position - player.transform.position).magnitude < 1.5f));
 
-            // The meat dropped beside it: the wolf eats it, and friendly now it offers the tame button.
+            // The meat dropped before the player, who faces the wolf (the mouse on it): the wolf eats it within its reach,
+            // and friendly now it offers the tame button.
+            Creature near = Object.FindObjectsOfType<Creature>().Where(c => c.id == Creatures.Wolf).OrderBy(c => (c.transform.position - player.transform.position).sqrMagnitude).First();
+            NewGameTests.Until(() =>
+            {
+                FightTests.AimAt(near);
+                return Vector3.Dot(player.transform.forward, (near.transform.position - player.transform.position).normalized) > 0.8f;
+            });
             Do("key Alpha" + slot);
             Do("key T");
             NewGameTests.Until(() => Screen().Contains("[DomesticateButton(Clone)]"));
