@@ -16,10 +16,15 @@ namespace Host
         {
             UserFolders();
             PrefabStorage = Asset("PrefabStorage", "Data/PrefabStorage");
+            SoundObjects.Register((PrefabStorage)PrefabStorage);
             SceneBuilder.SetStatic("PrefabStorage", "instance", PrefabStorage);
             SceneBuilder.SetStatic("SkillSystem", "Instance", Asset("SkillSystem", "Data/Skills"));
             SceneBuilder.SetStatic("AchievementData", "Instance", Asset("AchievementData", "Data/AchievementData"));
-            SceneBuilder.SetStatic("AudioAssets", "instance", Asset("AudioAssets", "Data/Audios"));
+            var audios = (AudioAssets)Asset("AudioAssets", "Data/Audios");
+            SceneBuilder.SetStatic("AudioAssets", "instance", audios);
+            // The sounds' art is missing: each listed clip is a blank one.
+            foreach (AudioItem item in audios.clips)
+                item.clip = AudioClip.Create(item.id, 0, 1, 44100, false);
             CreateSaveFolder();
         }
 

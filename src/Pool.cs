@@ -31,7 +31,7 @@ public static class Pool
                 IPoolObject obj = pushed.Pop();
                 Pushed--;
                 // An object destroyed with its parent while pooled is skipped.
-                if (obj.gameObject)
+                if (obj as Object)
                 {
                     obj.gameObject.SetActive(true);
                     return (T)obj;
