@@ -48,6 +48,8 @@ namespace Host
             GameObject mark = PlayerHud.Prefab("LockOnIcon");
             mark.AddComponent<Image>().sprite = Named("LockOn");
             Set(panel, "m_LockOnPrefab", mark.AddComponent<LockOnIcon>());
+            // It pops in from nothing to its full size.
+            Set(mark.GetComponent<LockOnIcon>(), "m_ScaleCurve", new AnimationCurve(new Keyframe { time = 0f, value = 0f }, new Keyframe { time = 1f, value = 1f }));
             FillTree(mark);
         }
 

@@ -94,6 +94,9 @@ namespace Game.Tests
             Do("key Mouse2");
             Assert.Same(creature, player.TargetLockController.CurrentCreature);
             Assert.Contains("(LockOn)", Screen());
+            // Its mark pops in to its full size.
+            Program.Frames(60);
+            Assert.Equal(Vector2.one, (Vector2)Object.FindObjectsOfType<LockOnIcon>().Single().transform.localScale);
             Do("key Mouse2");
             Assert.False(player.TargetLockController.LockedOn);
             Assert.DoesNotContain("(LockOn)", Screen());

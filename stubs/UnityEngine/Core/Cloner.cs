@@ -150,7 +150,8 @@ namespace UnityEngine
             !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
 
         // The value the copy gets: references into the copied hierarchy point at the copies, lists, arrays
-        // and [Serializable] objects are copied; false for what the engine would not serialize.
+        // and [Serializable] objects are copied, an AnimationCurve (which the stand-in never changes) is
+        // shared; false for what the engine would not serialize.
         static bool TryCopyValue(object value, Dictionary<Object, Object> map, int depth, bool keepOther, out object copy)
         {
             copy = value;
@@ -164,6 +165,8 @@ namespace UnityEngine
                     return true;
                 case Delegate _:
                     return keepOther;
+                case AnimationCurve _:
+                    return true;
             }
             Type type = value.GetType();
             if (type.IsValueType)
