@@ -194,9 +194,13 @@ namespace Host
             area.isTrigger = true;
             area.size = new Vector3(30f, 6f, 30f);
             var clones = new List<OldTerminal.PlayerClone>();
+            // Each double is a networked object of the tile, whose Sound plays its shot.
+            var subIds = (List<NetSubIdentityId>)typeof(NetSubIdentityManager).GetField("m_SubIdentites", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .GetValue(tile.GetComponent<NetSubIdentityManager>());
             foreach (PlayerCharacter character in WorldScene.Characters)
             {
-                GameObject double_ = Obj(character.ToString(), scene.transform);
+                GameObject double_ = Buildables.SubIdentity(scene.transform, character.ToString(), subIds);
+                double_.AddComponent<Sound>();
                 double_.transform.localPosition = new Vector3(clones.Count * 2f - 1f, -1f, 10f);
                 var clone = double_.AddComponent<OldTerminal.PlayerClone>();
                 clone.cutScene = scene;

@@ -92,6 +92,8 @@ namespace Game.Tests
                 player.transform.position = bridge + new Vector3(0f, 0f, -14f);
                 Program.Frames(60);
                 Assert.Contains("It has to end here.", Screen());
+                // Its shot: the gun's flash.
+                Assert.Contains(Object.FindObjectsOfType<OldTerminal.PlayerClone>(), c => c.gunParticle.isPlaying);
                 Program.Frames(60 * 8);
                 Assert.Equal(TerminalState.NonActive, Object.FindObjectOfType<CutScene>().State);
                 Assert.Equal("ReadyToBuild", Object.FindObjectOfType<BridgeBuilder>().State.Id);
