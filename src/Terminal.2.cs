@@ -509,6 +509,8 @@ public class Terminal<TData> : UsableCmdRpc<TData, Transport.TerminalPerformRpc>
 
     IEnumerator LoopBubblesCoroutine(string[] p_IDs, float lifeTime = -1f)
     {
+        // A frame first: bubbles replayed from an object's first data come before the UI gives it its hint creator.
+        yield return null;
         for (int i = 0; i < p_IDs.Length; ++i)
         {
             string bubbleText = p_IDs[i].T();
