@@ -90,6 +90,7 @@ namespace Host
             // Beside the core, the disk with Laura's mind, which runs the lab teleporter's electronics.
             Lying(tile, "LauraDiskIntellect", new Vector3(3f, 0f, 4f));
             LauraBunker(tile);
+            LauraVoice(tile);
             return Finish(tile);
         }
 
