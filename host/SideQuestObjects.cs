@@ -32,6 +32,7 @@ namespace Host
             RegisterHologram(storage);
             RegisterTheDoorPanel(storage);
             RegisterVent(storage);
+            RegisterKennicott(storage);
         }
 
         // The quest of each tile that holds side quests' terminals, which their places on the map show.
