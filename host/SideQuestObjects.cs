@@ -33,6 +33,7 @@ namespace Host
             RegisterTheDoorPanel(storage);
             RegisterVent(storage);
             RegisterKennicott(storage);
+            RegisterDevices(storage);
         }
 
         // The quest of each tile that holds side quests' terminals, which their places on the map show.

@@ -49,6 +49,7 @@ namespace Host
             (WindowType.Turret, SideQuestObjects.TurretWindow),
             (WindowType.Sign, SignObjects.Window),
             (WindowType.TheDoorActivator, SideQuestObjects.TheDoorPanelWindow),
+            (WindowType.FrameTerminal, SideQuestObjects.FrameWindow),
         };
 
         // The windows root under the player's UI root, with a prefab for each window of the table.

@@ -13,7 +13,7 @@ namespace Host
     public static class WorldWindows
     {
         // The stations that the transit window lists, as the world holds them.
-        static readonly TransitStation[] s_Stations = { TransitStation.Hub, TransitStation.Homing, TransitStation.Harrington };
+        static readonly TransitStation[] s_Stations = { TransitStation.Hub, TransitStation.Homing, TransitStation.Harrington, TransitStation.Vapor3 };
 
         static MapIconStorage s_IconStorage;
 

@@ -1,0 +1,39 @@
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.NewGameTests;
+
+namespace Game.Tests
+{
+    // The side places' devices: the photo frame on the home tile opens its window with its title and photo; the vapor
+    // area's station lever wants a carried generator, which powers the station.
+    public class DeviceTests
+    {
+        [Fact]
+        public void ThePhotoFrameShowsItsPhotoAndAGeneratorPowersTheVaporStation()
+        {
+            using (new TempHome())
+            {
+                Player player = QuestTests.NewGame();
+                MenuTests.Do("dclick SkipButton");
+                SideQuestTests2.UseAt(player, SideQuestTests.Reach<TerminalFrame>(player, "HomeTutorial"));
+                Until(() => MenuTests.Screen().Contains("(FamilyPhoto)"));
+                Assert.Contains("Family photo", MenuTests.Screen());
+                MenuTests.Do("key Escape");
+
+                var lever = SideQuestTests.Reach<Hub.StationGeneratorTerminal>(player, "Vapor-10");
+                SideQuestTests2.UseAt(player, lever);
+                Until(() => MenuTests.Screen().Contains("Requires a generator"));
+                Assert.True(lever.State.IsEqual(lever.PowerOffState));
+                SideQuestTests2.UseAt(player, Object.FindObjectsOfType<ItemModel>().Single(i => i.id == "GeneratorMainQuest"), 1f);
+                Until(() => player.Locator.QuestSystem.CheckQuestItem("Generator"));
+                Program.Frames(60);
+                SideQuestTests2.UseAt(player, lever);
+                Until(() => MenuTests.Screen().Contains("Transit activated"));
+                Assert.True(lever.State.IsEqual(lever.PowerOnState));
+                Assert.False(player.Locator.QuestSystem.CheckQuestItem("Generator"));
+            }
+        }
+    }
+}
