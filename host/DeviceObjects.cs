@@ -1,8 +1,11 @@
 // Devices that the side places hold: the photo frame on the home tile, whose use opens its window (WindowType.
 // FrameTerminal: its title and photo), and the vapor area's transit station (Vapor3, on "Vapor-10"), whose lever a
-// carried generator powers (StationGeneratorTerminal) with a generator lying beside it. Their art is missing.
+// carried generator powers (StationGeneratorTerminal) with a generator lying beside it; the raw meat, which a blast
+// cooks into its burned item (Cockable, by Data/Burning.xml). Their art is missing.
+using System.Linq;
 using BrandNewUI;
 using Hub;
+using NetObjects;
 using UnityEngine;
 using static Host.SceneBuilder;
 
@@ -12,6 +15,9 @@ namespace Host
     {
         static void RegisterDevices(PrefabStorage storage)
         {
+            NetIdentity meat = WorldPrefabs.Group(storage, "Items").First(p => p.name == "RawMeat");
+            FillTree(meat.gameObject.AddComponent<Cockable>().gameObject);
+
             TileTemplate home = WorldPrefabs.TileOf(storage, "HomeTutorial");
             var frame = WorldObjects.AddTerminal<TerminalFrame>(home, "TerminalFrame", new Vector3(-8f, 0f, -10f));
             Set(frame, "m_State", TerminalState.Active);

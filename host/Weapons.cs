@@ -52,6 +52,8 @@ namespace Host
             var explosive = dynamite.AddComponent<ExplosiveItem>();
             var data = new ExplosiveItemComponent();
             Set(data, "m_Damage", 50f);
+            // Its blast cooks the food that lies within it (Cockable).
+            Set(data, "m_CanCookFood", true);
             Set(explosive, "m_Data", data);
             FillTree(dynamite);
         }

@@ -7,7 +7,7 @@ using static Game.Tests.NewGameTests;
 namespace Game.Tests
 {
     // The side places' devices: the photo frame on the home tile opens its window with its title and photo; the vapor
-    // area's station lever wants a carried generator, which powers the station.
+    // area's station lever wants a carried generator, which powers the station; a blast cooks the raw meat within it.
     public class DeviceTests
     {
         [Fact]
@@ -33,6 +33,31 @@ namespace Game.Tests
                 Until(() => MenuTests.Screen().Contains("Transit activated"));
                 Assert.True(lever.State.IsEqual(lever.PowerOnState));
                 Assert.False(player.Locator.QuestSystem.CheckQuestItem("Generator"));
+            }
+        }
+
+        [Fact]
+        public void TheDynamitesBlastCooksTheRawMeatLyingInIt()
+        {
+            using (new TempHome())
+            {
+                Player player = QuestTests.NewGame();
+                MenuTests.Do("dclick SkipButton");
+                Program.Frames(60);
+                SideQuestTests2.UseAt(player, Object.FindObjectsOfType<ItemModel>().Single(i => i.id == "Dynamite"), 1f);
+                Assert.Equal("Dynamite", player.equipment.EquippedWeapon.id);
+                var meat = Object.FindObjectsOfType<ItemModel>().Single(i => i.id == "RawMeat");
+                player.transform.position = meat.transform.position + new Vector3(0f, -1f, -4f);
+                Program.Command("hold Mouse1");
+                Program.Frames(60);
+                FightTests.AimAt(meat);
+                MenuTests.Do("key Mouse0");
+                Program.Command("release Mouse1");
+                Program.Command("hold S");
+                Program.Frames(150);
+                Program.Command("release S");
+                Until(() => Object.FindObjectsOfType<ItemModel>().Any(i => i.id == "Meat"));
+                Assert.DoesNotContain(Object.FindObjectsOfType<ItemModel>(), i => i.id == "RawMeat");
             }
         }
     }
