@@ -1,7 +1,8 @@
-// Devices that the side places hold: the photo frame on the home tile, whose use opens its window (WindowType.
-// FrameTerminal: its title and photo), and the vapor area's transit station (Vapor3, on "Vapor-10"), whose lever a
-// carried generator powers (StationGeneratorTerminal) with a generator lying beside it; the raw meat, which a blast
-// cooks into its burned item (Cockable, by Data/Burning.xml). Their art is missing.
+// Devices that the side places hold: the photo frame in the home tile's warm room, whose use opens its window
+// (WindowType.FrameTerminal: its title and photo), the room's box that warms the players in it (EffectBox: the
+// effect Warming as they walk in, finished as they leave), and the vapor area's transit station (Vapor3, on
+// "Vapor-10"), whose lever a carried generator powers (StationGeneratorTerminal) with a generator lying beside it;
+// the raw meat, which a blast cooks into its burned item (Cockable, by Data/Burning.xml). Their art is missing.
 using System.Linq;
 using BrandNewUI;
 using Hub;
@@ -25,6 +26,13 @@ namespace Host
             Set(frame, "m_Photo", SessionObjects.Mark("FamilyPhoto"));
             Buildables.SeesUsables(frame);
             FillTree(frame.gameObject);
+            GameObject room = Obj("HomeRoom", home.transform);
+            room.transform.localPosition = new Vector3(-8f, 0f, -10f);
+            var warmth = Obj("Warmth", room.transform);
+            var box = warmth.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = new Vector3(6f, 4f, 6f);
+            warmth.AddComponent<EffectBox>();
 
             TileTemplate vapor = WorldPrefabs.TileOf(storage, "Vapor-10");
             var lever = WorldObjects.AddTerminal<StationGeneratorTerminal>(vapor, "Vapor3Lever", new Vector3(-8f, 0f, -8f));

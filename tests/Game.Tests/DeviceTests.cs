@@ -6,18 +6,22 @@ using static Game.Tests.NewGameTests;
 
 namespace Game.Tests
 {
-    // The side places' devices: the photo frame on the home tile opens its window with its title and photo; the vapor
-    // area's station lever wants a carried generator, which powers the station; a blast cooks the raw meat within it.
+    // The side places' devices: the home tile's room warms the player who walks in, and its photo frame opens its window
+    // with its title and photo; the vapor area's station lever wants a carried generator, which powers the station; a
+    // blast cooks the raw meat within it.
     public class DeviceTests
     {
         [Fact]
-        public void ThePhotoFrameShowsItsPhotoAndAGeneratorPowersTheVaporStation()
+        public void TheWarmRoomsPhotoFrameShowsItsPhotoAndAGeneratorPowersTheVaporStation()
         {
             using (new TempHome())
             {
                 Player player = QuestTests.NewGame();
                 MenuTests.Do("dclick SkipButton");
-                SideQuestTests2.UseAt(player, SideQuestTests.Reach<TerminalFrame>(player, "HomeTutorial"));
+                var frame = SideQuestTests.Reach<TerminalFrame>(player, "HomeTutorial");
+                // Standing in the frame's room, the player is warmed.
+                Assert.Contains(player.Effects, e => e.Id == "Warming");
+                SideQuestTests2.UseAt(player, frame);
                 Until(() => MenuTests.Screen().Contains("(FamilyPhoto)"));
                 Assert.Contains("Family photo", MenuTests.Screen());
                 MenuTests.Do("key Escape");
