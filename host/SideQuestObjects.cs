@@ -33,6 +33,8 @@ namespace Host
             RegisterTheDoorPanel(storage);
             RegisterVent(storage);
             RegisterSentinel(storage);
+            RegisterKennicott(storage);
+            RegisterDevices(storage);
         }
 
         // The quest of each tile that holds side quests' terminals, which their places on the map show.
@@ -91,6 +93,7 @@ namespace Host
             // Beside the core, the disk with Laura's mind, which runs the lab teleporter's electronics.
             Lying(tile, "LauraDiskIntellect", new Vector3(3f, 0f, 4f));
             LauraBunker(tile);
+            LauraVoice(tile);
             return Finish(tile);
         }
 
