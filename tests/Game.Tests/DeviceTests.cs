@@ -37,6 +37,7 @@ namespace Game.Tests
                 Until(() => MenuTests.Screen().Contains("Transit activated"));
                 Assert.True(lever.State.IsEqual(lever.PowerOnState));
                 Assert.False(player.Locator.QuestSystem.CheckQuestItem("Generator"));
+                Assert.True(player.Locator.QuestSystem.IsTaskCompleted("S12HomeSweetHome", "S12RestoreTheSubwayPower"));
             }
         }
 
