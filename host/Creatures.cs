@@ -67,6 +67,9 @@ namespace Host
             go.AddComponent<TControl>();
             go.AddComponent<Sound>();
             go.AddComponent<Attractor>();
+            // Its mark on the map and the minimap, with its distance, once it is tamed or hunts a player (CreatureMapObject
+            // decides).
+            Set(go.AddComponent<CreatureMapObject>(), "m_MapObjectViewType", MapObjectViewType.IconClampedWithDistance);
             var eyes = new GameObject("Detection", typeof(SphereCollider), typeof(AIDetection));
             eyes.transform.SetParent(go.transform, false);
             eyes.GetComponent<SphereCollider>().isTrigger = true;
@@ -81,11 +84,13 @@ namespace Host
             return go.GetComponent<NetIdentity>();
         }
 
-        // The far zones' creature: the phantom shows (its model) and acts only at night.
+        // The far zones' creature: the phantom shows (its model) and acts only at night; one that a crystal calls up
+        // goes after its time (CreatureDelayedDeath).
         static NetIdentity PhantomCreature()
         {
             NetIdentity phantom = Creature(Phantom);
             Fill(phantom.gameObject.AddComponent<AIPhantom>());
+            phantom.gameObject.AddComponent<CreatureDelayedDeath>();
             return phantom;
         }
 
