@@ -37,6 +37,7 @@ namespace Host
             QuestObjects.Register(storage);
             Creatures.Register(storage, players);
             PetObjects.Register(storage);
+            DummyObjects.Register(storage);
             EndingObjects.Register(storage);
             SideQuestObjects.Register(storage);
             Weapons.Register(storage);
