@@ -36,6 +36,7 @@ namespace Host
             Buildables.Register(storage, players);
             QuestObjects.Register(storage);
             Creatures.Register(storage, players);
+            MoreCreatures.Register(storage, players);
             EndingObjects.Register(storage);
             SideQuestObjects.Register(storage);
             Weapons.Register(storage);

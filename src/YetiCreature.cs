@@ -48,6 +48,7 @@ public class YetiCreature : Creature
             // applies, and idle is expected to catch the rest.
             state = (StateFactories.First(f => f.Applicable()).GetState());
             yield return state.Updating();
+            yield return waitUpdate;
         }
     }
 
@@ -58,13 +59,13 @@ public class YetiCreature : Creature
             {
                 Target = target,
                 IsPowerUp = isPowerUp
-            });
+            }, false);
     }
     
     void YetiRoar()
     {
         if (HasAuthority)
-            SendRpc(new YetiRoarRpc());
+            SendRpc(new YetiRoarRpc(), false);
     }
 
     void VisualCreateRock(Vector3 pos)
@@ -144,7 +145,7 @@ public class YetiCreature : Creature
                 SendRpc(new YetiCreateBlockRpc
                 {
                     Position = position
-                });
+                }, false);
                 yield return new WaitForSeconds(RockPeriod);
             }
             else

@@ -1,0 +1,72 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.MenuTests;
+
+namespace Game.Tests
+{
+    // The creatures of the quests' places, met where the world places them: each hunts the player with its own states
+    // and dies with its drops and what its death counts.
+    public class MoreCreaturesTests
+    {
+        // A new game whose player (kept alive) is taken to the tile that generation placed by its id, at the offset.
+        static Player NewGameAt(string tileId, Vector3 offset)
+        {
+            Player player = NewGameTests.EnterWorld(skipTutorial: true);
+            player.ToggleGodeMode();
+            player.transform.position = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId(tileId)) + offset;
+            return player;
+        }
+
+        // Hits the creature with the hand until it dies, closing in when it is out of reach.
+        static void Kill(Player player, Creature creature)
+        {
+            for (int i = 0; i < 600 && !creature.Dead; i++)
+            {
+                Vector3 target = creature.transform.position;
+                if ((target - player.transform.position).magnitude > 1.8f)
+                {
+                    FightTests.StepTowards(player.transform.position, target);
+                    continue;
+                }
+                FightTests.AimAt(creature);
+                Do("key Mouse0");
+                Program.Frames(20);
+            }
+            Assert.True(creature.Dead);
+        }
+
+        static bool Seen(string name, Vector3 near, float within) =>
+            Look().Split('\n').Select(l => l.Trim()).Any(l => l.StartsWith(name) && (FightTests.At(l) - near).magnitude < within);
+
+        [Fact]
+        public void TheYetiOfTheLairRoarsDownRocksAndDiesForTheBeastsQuest()
+        {
+            using var home = new TempHome();
+            Player player = NewGameAt("SideQuest-13", new Vector3(0f, 0f, 4f));
+            // Seen, it makes the player think; it hunts, and kept at a distance it roars: rocks fall around the player.
+            NewGameTests.Until(() => Screen().Contains("Is that... a yeti?"));
+            Assert.Contains("Is that... a yeti?", Screen());
+            YetiCreature yeti = UnityEngine.Object.FindObjectOfType<YetiCreature>();
+            bool rocks = false;
+            for (int i = 0; i < 200 && !rocks; i++)
+            {
+                if ((yeti.transform.position - player.transform.position).magnitude < 5f)
+                    FightTests.StepTowards(yeti.transform.position, player.transform.position, 20);
+                else
+                    Program.Frames(20);
+                rocks = Seen("YetiRock(Clone)", player.transform.position, 20f);
+            }
+            Assert.True(rocks);
+
+            Kill(player, yeti);
+            Vector3 died = yeti.transform.position;
+            Program.Frames(60);
+            Assert.True(Seen("RawMeat(Clone)", died, 3f));
+            Assert.True(player.Locator.QuestSystem.IsTaskCompleted("S13LairOfBeast", "S13KillTheBeast"));
+        }
+    }
+}
