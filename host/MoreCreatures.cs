@@ -1,5 +1,6 @@
 // The creatures that the quests' places hold, built as host/Creatures.cs builds the zones' ones, with the parts that
-// their own code reads: the Yeti in its lair (SideQuest-13, S13LairOfBeast) with its falling rocks and their shadows.
+// their own code reads: the Yeti in its lair (SideQuest-13, S13LairOfBeast) with its falling rocks and their shadows;
+// the Wendigo's place (SideQuest-15, S15Wendigo) with its spawner, the crystals and the torch whose fire it fears.
 // The players' Attractor names them as prey, so that they hunt the players. The art is missing.
 using System.Collections.Generic;
 using NetObjects;
@@ -10,16 +11,17 @@ namespace Host
 {
     public static class MoreCreatures
     {
-        public const string Yeti = "Yeti";
+        public const string Yeti = "Yeti", Wendigo = "Wendigo";
 
         public static void Register(PrefabStorage storage, IEnumerable<NetIdentity> players)
         {
-            WorldPrefabs.AddToGroup(storage, "Creatures", YetiCreature());
-            WorldPrefabs.AddToGroup(storage, "Tiles", Lair("SideQuest-13", Yeti, new Vector3(0f, 0f, 10f)));
+            WorldPrefabs.AddToGroup(storage, "Creatures", YetiCreature(), WendigoCreature());
+            WorldPrefabs.AddToGroup(storage, "Tiles", Lair("SideQuest-13", Yeti, new Vector3(0f, 0f, 10f)), WendigoPlace());
+            WorldPrefabs.AddToGroup(storage, "Items", WorldPrefabs.Item("WendigoCrystal", ItemType.Quest));
             foreach (NetIdentity player in players)
             {
                 var enemies = (List<AttractorEnemy>)Field(player.GetComponent<Attractor>(), "Enemies");
-                foreach (string id in new[] { Yeti })
+                foreach (string id in new[] { Yeti, Wendigo })
                     enemies.Add(new AttractorEnemy { ID = id, Type = TargetType.EasyEnemy, VisionRadius = 15f, SmellRadius = 10f, TouchRadius = 2.5f });
             }
         }
@@ -95,6 +97,54 @@ namespace Host
             shadow.AddComponent<YetiFallingRockShadow>();
             falls.RockShadow = shadow;
             return rock;
+        }
+
+        // The Wendigo: fire (WendigoFire, which the torch's hit sets) makes it burn (IsBurning); when the fire is out it
+        // tells the quest that it was fought off and goes away (its teleport's particles, then it is removed).
+        static NetIdentity WendigoCreature()
+        {
+            NetIdentity wendigo = Creature<WendigoCreature, WendigoCreatureControl>(Wendigo, 500f, 10f, 2.5f);
+            GameObject go = wendigo.gameObject;
+            go.AddComponent<WendigoQuestBehaviour>();
+            Animators.State(go.GetComponent<Animator>().runtimeAnimatorController, "Burning", 1f, whileBool: "IsBurning");
+            FillTree(go);
+            Creatures.LeaveFollowerUnset(go.GetComponent<Creature>());
+            return wendigo;
+        }
+
+        // The Wendigo's place: the altar whose use wakes it (S15FindTheAltar), its spawner beyond the altar, the torch
+        // beside the altar; three crystals about the place, shown once it is fought off (each picked up is a FindCrystal
+        // step), and the arena's three crystals where they go back (their controller tells the quest when all are back).
+        static NetIdentity WendigoPlace()
+        {
+            NetIdentity place = WorldPrefabs.Tile("SideQuest-15", TileType.Custom);
+            TileTemplate tile = place.GetComponent<TileTemplate>();
+            tile.objects = new List<ObjectTemplate> { new ObjectTemplate { id = "Torch", localPosition = new Vector3(3f, 0f, 4f), localEulerAngles = Vector3.zero } };
+            var altar = WorldObjects.AddTerminal<Terminal>(tile, "WendigoAltar", new Vector3(0f, 0f, 4f));
+            Set(altar, "m_State", TerminalState.Active);
+            Buildables.SeesUsables(altar);
+            Set(altar.gameObject.AddComponent<CustomEventNotifier>(), "m_CustomEventValue", "S15AltarTouched");
+            var spawner = WorldObjects.AddTerminal<WendigoSpawner>(tile, "WendigoSpawner", new Vector3(0f, 0f, 12f));
+            Set(spawner, "m_WendigoSpawnPosition", Obj("SpawnPosition", spawner.transform).transform);
+            Set(spawner, "m_QuestID", "S15Wendigo");
+            Set(spawner, "m_QuestStep", "S15FindTheAltar");
+            GameObject particles = EngineLoop.NewPrefab("WendigoAppearingParticles");
+            particles.AddComponent<ParticleSystem>();
+            Set(spawner, "m_AppearingParticlesPrefab", particles.AddComponent<WendigoAppearingParticles>());
+            foreach (Vector3 at in new[] { new Vector3(-15f, 0f, -15f), new Vector3(15f, 0f, -15f), new Vector3(0f, 0f, -20f) })
+                WorldObjects.AddTerminal<SimpleTileWendigoCrystal>(tile, "WendigoCrystal", at);
+            var arena = new List<ArenaWendigoCrystal>();
+            for (int i = 0; i < 3; i++)
+            {
+                var crystal = WorldObjects.AddTerminal<ArenaWendigoCrystal>(tile, "ArenaCrystal", new Vector3(-6f + 6f * i, 0f, 20f));
+                Set(crystal, "m_UsableCollider", crystal.GetComponent<BoxCollider>());
+                arena.Add(crystal);
+            }
+            var controller = WorldObjects.AddTerminal<ArenaWendigoCrystalController>(tile, "ArenaCrystals", new Vector3(0f, 0f, 24f));
+            Set(controller, "m_QuestTrigger", "S15CrystalsReturned");
+            Set(controller, "m_Crystals", arena.ToArray());
+            FillTree(place.gameObject);
+            return place;
         }
     }
 }

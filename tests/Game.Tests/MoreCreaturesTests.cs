@@ -68,5 +68,51 @@ namespace Game.Tests
             Assert.True(Seen("RawMeat(Clone)", died, 3f));
             Assert.True(player.Locator.QuestSystem.IsTaskCompleted("S13LairOfBeast", "S13KillTheBeast"));
         }
+
+        [Fact]
+        public void TheWendigoWokenAtItsAltarIsDrivenOffByTheTorchAndItsCrystalsGoBack()
+        {
+            using var home = new TempHome();
+            Player player = NewGameAt("SideQuest-15", new Vector3(0f, 0f, 0f));
+            QuestSystem quests = player.Locator.QuestSystem;
+            NewGameTests.Until(() => UnityEngine.Object.FindObjectsOfType<ItemModel>().Any(m => m.id == "Torch"));
+            Program.Frames(30);
+            SideQuestTests2.UseAt(player, UnityEngine.Object.FindObjectsOfType<ItemModel>().First(m => m.id == "Torch"));
+            Assert.Equal("Torch", player.equipment.EquippedWeapon.id);
+
+            // The altar, used, wakes the Wendigo beyond it; the torch's fire drives it off: the fight's step is done and
+            // it goes.
+            SideQuestTests2.UseAt(player, UnityEngine.Object.FindObjectsOfType<NetObjects.CustomEventNotifier>().Single(n => n.name == "WendigoAltar"));
+            Assert.True(quests.IsTaskCompleted("S15Wendigo", "S15FindTheAltar"));
+            NewGameTests.Until(() => UnityEngine.Object.FindObjectOfType<WendigoCreature>() != null);
+            WendigoCreature wendigo = UnityEngine.Object.FindObjectOfType<WendigoCreature>();
+            for (int i = 0; i < 600 && !wendigo.HasEffect("WendigoFire"); i++)
+            {
+                Vector3 target = wendigo.transform.position;
+                if ((target - player.transform.position).magnitude > 1.8f)
+                {
+                    FightTests.StepTowards(player.transform.position, target);
+                    continue;
+                }
+                FightTests.AimAt(wendigo);
+                Do("key Mouse0");
+                Program.Frames(20);
+            }
+            Assert.True(wendigo.GetComponent<Animator>().GetBool("IsBurning"));
+            Program.Frames(7 * 60);
+            Assert.True(quests.IsTaskCompleted("S15Wendigo", "FightWendigo1"));
+            Assert.True(wendigo == null);
+
+            // Its three crystals show about the place; each picked up is a step, the last one a thought.
+            foreach (var crystal in UnityEngine.Object.FindObjectsOfType<SimpleTileWendigoCrystal>())
+                SideQuestTests2.UseAt(player, crystal);
+            Assert.True(quests.IsTaskCompleted("S15Wendigo", "FindCrystal3"));
+            Assert.Contains("That was the last crystal", Screen());
+            // Brought back to the arena's crystals, they end the quest.
+            foreach (var crystal in UnityEngine.Object.FindObjectsOfType<ArenaWendigoCrystal>())
+                SideQuestTests2.UseAt(player, crystal);
+            Program.Frames(60);
+            Assert.True(quests.IsQuestCompleted("S15Wendigo"));
+        }
     }
 }
