@@ -1,8 +1,10 @@
 // The creatures that the quests' places hold, built as host/Creatures.cs builds the zones' ones, with the parts that
 // their own code reads: the Yeti in its lair (SideQuest-13, S13LairOfBeast) with its falling rocks and their shadows;
-// the Wendigo's place (SideQuest-15, S15Wendigo) with its spawner, the crystals and the torch whose fire it fears.
+// the Wendigo's place (SideQuest-15, S15Wendigo) with its spawner, the crystals and the torch whose fire it fears; the
+// school (School-1) whose bell calls its zombies.
 // The players' Attractor names them as prey, so that they hunt the players. The art is missing.
 using System.Collections.Generic;
+using System.Linq;
 using NetObjects;
 using UnityEngine;
 using static Host.SceneBuilder;
@@ -12,16 +14,20 @@ namespace Host
     public static class MoreCreatures
     {
         public const string Yeti = "Yeti", Wendigo = "Wendigo";
+        // The zombies: the school's ("Mutant", which the bell calls) and the named ones that the zombie achievement counts.
+        static readonly string[] s_Zombies = { "Mutant", "FirstZombie", "SecondZombie", "WomanZombie" };
 
         public static void Register(PrefabStorage storage, IEnumerable<NetIdentity> players)
         {
             WorldPrefabs.AddToGroup(storage, "Creatures", YetiCreature(), WendigoCreature());
-            WorldPrefabs.AddToGroup(storage, "Tiles", Lair("SideQuest-13", Yeti, new Vector3(0f, 0f, 10f)), WendigoPlace());
-            WorldPrefabs.AddToGroup(storage, "Items", WorldPrefabs.Item("WendigoCrystal", ItemType.Quest));
+            foreach (string zombie in s_Zombies)
+                WorldPrefabs.AddToGroup(storage, "Creatures", Zombie(zombie));
+            WorldPrefabs.AddToGroup(storage, "Tiles", Lair("SideQuest-13", Yeti, new Vector3(0f, 0f, 10f)), WendigoPlace(), School());
+            WorldPrefabs.AddToGroup(storage, "Items", WorldPrefabs.Item("WendigoCrystal", ItemType.Quest), WorldPrefabs.Item("SchoolBell", ItemType.Quest));
             foreach (NetIdentity player in players)
             {
                 var enemies = (List<AttractorEnemy>)Field(player.GetComponent<Attractor>(), "Enemies");
-                foreach (string id in new[] { Yeti, Wendigo })
+                foreach (string id in s_Zombies.Append(Yeti).Append(Wendigo))
                     enemies.Add(new AttractorEnemy { ID = id, Type = TargetType.EasyEnemy, VisionRadius = 15f, SmellRadius = 10f, TouchRadius = 2.5f });
             }
         }
@@ -145,6 +151,36 @@ namespace Host
             Set(controller, "m_Crystals", arena.ToArray());
             FillTree(place.gameObject);
             return place;
+        }
+
+        // A zombie: it hunts what it sees and bites; dead, it drops meat and counts for the zombie achievement.
+        static NetIdentity Zombie(string id) => Creature<ZombieCreature, CreatureControl>(id, 60f, 6f, 2.5f);
+
+        // The school: its bell (SomethingUsableInSchool), rung, gives its quest item and calls the zombies within 30 m to
+        // the school's yard before it; two of them wander at the far end of the school, beyond their sight of the bell,
+        // and the three named ones in its rooms.
+        static NetIdentity School()
+        {
+            NetIdentity school = WorldPrefabs.Tile("School-1", TileType.Custom);
+            TileTemplate tile = school.GetComponent<TileTemplate>();
+            tile.objects = new List<ObjectTemplate>();
+            foreach ((string id, Vector3 at) in new[] { ("Mutant", new Vector3(-18f, 0f, 20f)), ("Mutant", new Vector3(18f, 0f, 20f)),
+                ("FirstZombie", new Vector3(-20f, 0f, -20f)), ("SecondZombie", new Vector3(0f, 0f, -22f)), ("WomanZombie", new Vector3(20f, 0f, -20f)) })
+                tile.objects.Add(new ObjectTemplate { id = id, localPosition = at, localEulerAngles = Vector3.zero });
+            var attractor = WorldObjects.AddTerminal<ZombiesAttractor>(tile, "ZombiesAttractor", new Vector3(0f, 0f, 6f));
+            var area = Obj("AttractionArea", attractor.transform).AddComponent<SphereCollider>();
+            area.isTrigger = true;
+            area.radius = 30f;
+            area.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
+            Set(attractor, "m_AttractionArea", area);
+            Set(attractor, "m_AttractionPoint", Obj("AttractionPoint", attractor.transform).transform);
+            Set(attractor, "m_SoundId", "SchoolBell");
+            var bell = WorldObjects.AddTerminal<SomethingUsableInSchool>(tile, "SchoolBell", new Vector3(0f, 0f, 4f));
+            Set(bell, "m_Attractor", attractor);
+            Set(bell, "m_ItemId", "SchoolBell");
+            Set(bell, "m_Renderer", bell.GetComponent<MeshRenderer>());
+            FillTree(school.gameObject);
+            return school;
         }
     }
 }

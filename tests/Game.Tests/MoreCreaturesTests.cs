@@ -114,5 +114,31 @@ namespace Game.Tests
             Program.Frames(60);
             Assert.True(quests.IsQuestCompleted("S15Wendigo"));
         }
+
+        [Fact]
+        public void TheSchoolBellCallsItsZombiesToTheYard()
+        {
+            using var home = new TempHome();
+            Player player = NewGameAt("School-1", new Vector3(0f, 0f, 0f));
+            NewGameTests.Until(() => UnityEngine.Object.FindObjectsOfType<ZombieCreature>().Count(z => z.id == "Mutant") == 2);
+            Program.Frames(30);
+            Func<ZombieCreature> nearest = () => UnityEngine.Object.FindObjectsOfType<ZombieCreature>().Where(z => z.id == "Mutant")
+                .OrderBy(z => (z.transform.position - player.transform.position).sqrMagnitude).First();
+            Assert.True((nearest().transform.position - player.transform.position).magnitude > 15f);
+
+            // The bell, rung, gives its item and a thought, and calls the school's zombies to its yard.
+            SideQuestTests2.UseAt(player, UnityEngine.Object.FindObjectOfType<NetObjects.SomethingUsableInSchool>());
+            Assert.True(player.Locator.QuestSystem.ConsumeQuestItem("SchoolBell"));
+            Assert.Contains("The school bell is still ringing.", Screen());
+            for (int i = 0; i < 3 && (nearest().transform.position - player.transform.position).magnitude > 6f; i++)
+                NewGameTests.Until(() => (nearest().transform.position - player.transform.position).magnitude < 6f);
+            ZombieCreature zombie = nearest();
+            Assert.True((zombie.transform.position - player.transform.position).magnitude < 6f);
+
+            Kill(player, zombie);
+            Vector3 died = zombie.transform.position;
+            Program.Frames(60);
+            Assert.True(Seen("RawMeat(Clone)", died, 3f));
+        }
     }
 }
