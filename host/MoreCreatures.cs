@@ -1,7 +1,8 @@
 // The creatures that the quests' places hold, built as host/Creatures.cs builds the zones' ones, with the parts that
 // their own code reads: the Yeti in its lair (SideQuest-13, S13LairOfBeast) with its falling rocks and their shadows;
 // the Wendigo's place (SideQuest-15, S15Wendigo) with its spawner, the crystals and the torch whose fire it fears; the
-// school (School-1) whose bell calls its zombies.
+// school (School-1) whose bell calls its zombies; the hub's mutant in the hub's yard (HubYard-1, east of the hub) with
+// the blob that it throws, which bursts into crabs.
 // The players' Attractor names them as prey, so that they hunt the players. The art is missing.
 using System.Collections.Generic;
 using System.Linq;
@@ -16,18 +17,21 @@ namespace Host
         public const string Yeti = "Yeti", Wendigo = "Wendigo";
         // The zombies: the school's ("Mutant", which the bell calls) and the named ones that the zombie achievement counts.
         static readonly string[] s_Zombies = { "Mutant", "FirstZombie", "SecondZombie", "WomanZombie" };
+        public const string HubMutant = "HubMutant";
 
         public static void Register(PrefabStorage storage, IEnumerable<NetIdentity> players)
         {
-            WorldPrefabs.AddToGroup(storage, "Creatures", YetiCreature(), WendigoCreature());
+            WorldPrefabs.AddToGroup(storage, "Creatures", YetiCreature(), WendigoCreature(), HubMutantCreature());
+            WorldPrefabs.AddToGroup(storage, "Objects", HubMutantBlob());
             foreach (string zombie in s_Zombies)
                 WorldPrefabs.AddToGroup(storage, "Creatures", Zombie(zombie));
-            WorldPrefabs.AddToGroup(storage, "Tiles", Lair("SideQuest-13", Yeti, new Vector3(0f, 0f, 10f)), WendigoPlace(), School());
+            WorldPrefabs.AddToGroup(storage, "Tiles", Lair("SideQuest-13", Yeti, new Vector3(0f, 0f, 10f)), WendigoPlace(), School(),
+                Lair("HubYard-1", HubMutant, new Vector3(0f, 0f, 10f)));
             WorldPrefabs.AddToGroup(storage, "Items", WorldPrefabs.Item("WendigoCrystal", ItemType.Quest), WorldPrefabs.Item("SchoolBell", ItemType.Quest));
             foreach (NetIdentity player in players)
             {
                 var enemies = (List<AttractorEnemy>)Field(player.GetComponent<Attractor>(), "Enemies");
-                foreach (string id in s_Zombies.Append(Yeti).Append(Wendigo))
+                foreach (string id in s_Zombies.Append(Yeti).Append(Wendigo).Append(HubMutant))
                     enemies.Add(new AttractorEnemy { ID = id, Type = TargetType.EasyEnemy, VisionRadius = 15f, SmellRadius = 10f, TouchRadius = 2.5f });
             }
         }
@@ -181,6 +185,51 @@ namespace Host
             Set(bell, "m_Renderer", bell.GetComponent<MeshRenderer>());
             FillTree(school.gameObject);
             return school;
+        }
+
+        // The hub's mutant: every 8 s of its hunt it grows a blob in its hand (the static blob under its rib) and throws it
+        // at its prey (Throw) or puts it down (Put) when it can't see it; each state ends its attack. It bites too, and
+        // counts for the zombie achievement.
+        static NetIdentity HubMutantCreature()
+        {
+            NetIdentity mutant = Creature<HubMutantCreature, HubMutantCreatureControl>(HubMutant, 200f, 12f, 2.5f);
+            GameObject go = mutant.gameObject;
+            var control = go.GetComponent<HubMutantCreatureControl>();
+            control.Arm = Obj("Arm", go.transform).transform;
+            control.Arm.localPosition = new Vector3(0.6f, 1.5f, 0.6f);
+            control.Rib = Obj("Rib", go.transform).transform;
+            Obj("Blob", control.Rib).AddComponent<HubMutantBlobStaticScript>();
+            Set(go.GetComponent<HubMutantCreature>(), "Arm", control.Arm);
+            RuntimeAnimatorController controller = go.GetComponent<Animator>().runtimeAnimatorController;
+            foreach (string skill in new[] { "Throw", "Put" })
+                Animators.State(controller, skill, 1.6f, skill, Animators.Behaviour<AttackState>(s =>
+                {
+                    s.parameter = skill + "Variant";
+                    s.variants = 2;
+                    s.triggersNames = new List<string>();
+                    s.variantsTrigger = new List<int> { 0, 0 };
+                    s.activateTimes = new List<float> { 0.5f, 0.5f };
+                }));
+            FillTree(go);
+            Creatures.LeaveFollowerUnset(go.GetComponent<Creature>());
+            return mutant;
+        }
+
+        // The thrown blob: a body that flies; where it lands on the ground or a player it bursts (acid on the players
+        // within 2 m, two MutantCrabs), and goes 3 s later.
+        static NetIdentity HubMutantBlob()
+        {
+            GameObject go = EngineLoop.NewPrefab("HubMutantBlob");
+            go.AddComponent<NetIdentity>();
+            go.AddComponent<NetTransformBehaviour>();
+            go.AddComponent<Rigidbody>();
+            go.AddComponent<SphereCollider>().radius = 0.3f;
+            go.AddComponent<MeshRenderer>();
+            go.AddComponent<Sound>();
+            var blob = go.AddComponent<HubMutantBlobScript>();
+            Set(blob, "m_Mask", (LayerMask)LayerMask.GetMask("Ground", "Player"));
+            FillTree(go);
+            return go.GetComponent<NetIdentity>();
         }
     }
 }

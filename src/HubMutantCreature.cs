@@ -46,6 +46,7 @@ public class HubMutantCreature : Creature
             // GenerateStateFactories sets priority: escape first, idle last.
             state = StateFactories.First(f => f.Applicable()).GetState();
             yield return state.Updating();
+            yield return waitUpdate;
         }
     }
 

@@ -140,5 +140,24 @@ namespace Game.Tests
             Program.Frames(60);
             Assert.True(Seen("RawMeat(Clone)", died, 3f));
         }
+
+        [Fact]
+        public void TheHubsMutantThrowsABlobThatBurstsIntoCrabs()
+        {
+            using var home = new TempHome();
+            Player player = NewGameAt("HubYard-1", new Vector3(0f, 0f, 0f));
+            NewGameTests.Until(() => UnityEngine.Object.FindObjectOfType<HubMutantCreature>() != null);
+            HubMutantCreature mutant = UnityEngine.Object.FindObjectOfType<HubMutantCreature>();
+            Func<int> crabs = () => UnityEngine.Object.FindObjectsOfType<Creature>().Count(c => c.id == Creatures.Crab && (c.transform.position - mutant.transform.position).magnitude < 15f);
+            int before = crabs();
+            // Eight seconds into its hunt it throws a blob, which bursts where it lands into two crabs.
+            bool thrown = false;
+            for (int i = 0; i < 3 && !thrown; i++)
+                NewGameTests.Until(() => thrown = Look().Contains("HubMutantBlob(Clone)"));
+            Assert.True(thrown);
+            NewGameTests.Until(() => crabs() >= before + 2);
+            Assert.Equal(before + 2, crabs());
+            Kill(player, mutant);
+        }
     }
 }
