@@ -2,7 +2,8 @@
 // their own code reads: the Yeti in its lair (SideQuest-13, S13LairOfBeast) with its falling rocks and their shadows;
 // the Wendigo's place (SideQuest-15, S15Wendigo) with its spawner, the crystals and the torch whose fire it fears; the
 // school (School-1) whose bell calls its zombies; the hub's mutant in the hub's yard (HubYard-1, east of the hub) with
-// the blob that it throws, which bursts into crabs.
+// the blob that it throws, which bursts into crabs; the ruins (Ruins-1) where the Frostguy, the explosive mutant and the
+// ghost roam.
 // The players' Attractor names them as prey, so that they hunt the players. The art is missing.
 using System.Collections.Generic;
 using System.Linq;
@@ -17,21 +18,23 @@ namespace Host
         public const string Yeti = "Yeti", Wendigo = "Wendigo";
         // The zombies: the school's ("Mutant", which the bell calls) and the named ones that the zombie achievement counts.
         static readonly string[] s_Zombies = { "Mutant", "FirstZombie", "SecondZombie", "WomanZombie" };
-        public const string HubMutant = "HubMutant";
+        public const string HubMutant = "HubMutant", Frostguy = "Frostguy", ExplosiveMutant = "ExplosiveMutant", Ghost = "Ghost";
 
         public static void Register(PrefabStorage storage, IEnumerable<NetIdentity> players)
         {
-            WorldPrefabs.AddToGroup(storage, "Creatures", YetiCreature(), WendigoCreature(), HubMutantCreature());
+            WorldPrefabs.AddToGroup(storage, "Creatures", YetiCreature(), WendigoCreature(), HubMutantCreature(),
+                Creature<FrostguyCreature, CreatureControl>(Frostguy, 80f, 8f, 2.5f), ExplosiveMutantCreature(),
+                Creature<GhostCreature, CreatureControl>(Ghost, 40f, 6f, 2.5f));
             WorldPrefabs.AddToGroup(storage, "Objects", HubMutantBlob());
             foreach (string zombie in s_Zombies)
                 WorldPrefabs.AddToGroup(storage, "Creatures", Zombie(zombie));
             WorldPrefabs.AddToGroup(storage, "Tiles", Lair("SideQuest-13", Yeti, new Vector3(0f, 0f, 10f)), WendigoPlace(), School(),
-                Lair("HubYard-1", HubMutant, new Vector3(0f, 0f, 10f)));
+                Lair("HubYard-1", HubMutant, new Vector3(0f, 0f, 10f)), Ruins());
             WorldPrefabs.AddToGroup(storage, "Items", WorldPrefabs.Item("WendigoCrystal", ItemType.Quest), WorldPrefabs.Item("SchoolBell", ItemType.Quest));
             foreach (NetIdentity player in players)
             {
                 var enemies = (List<AttractorEnemy>)Field(player.GetComponent<Attractor>(), "Enemies");
-                foreach (string id in s_Zombies.Append(Yeti).Append(Wendigo).Append(HubMutant))
+                foreach (string id in s_Zombies.Concat(new[] { Yeti, Wendigo, HubMutant, Frostguy, ExplosiveMutant, Ghost }))
                     enemies.Add(new AttractorEnemy { ID = id, Type = TargetType.EasyEnemy, VisionRadius = 15f, SmellRadius = 10f, TouchRadius = 2.5f });
             }
         }
@@ -230,6 +233,40 @@ namespace Host
             Set(blob, "m_Mask", (LayerMask)LayerMask.GetMask("Ground", "Player"));
             FillTree(go);
             return go.GetComponent<NetIdentity>();
+        }
+
+        // The explosive mutant: once it hunts, it glows and blows up 8 s later (or falls and blows up when it reaches its
+        // prey: Fall, whose end calls AuthFallAnimationComplete), hurting players and creatures within 6 m
+        // (ExplosionMutantBlast).
+        static NetIdentity ExplosiveMutantCreature()
+        {
+            NetIdentity mutant = Creature<ExplosiveMutantCreature, ExplosiveMutantControl>(ExplosiveMutant, 60f, 0f, 2.5f);
+            GameObject go = mutant.gameObject;
+            var body = Obj("Body", go.transform);
+            body.AddComponent<MeshRenderer>();
+            body.AddComponent<MaterialColorChanger>();
+            var creature = go.GetComponent<ExplosiveMutantCreature>();
+            Set(creature, "m_HuntExplosionDelay", 8f);
+            Set(creature, "m_ExplosionRadius", 6f);
+            Set(creature, "m_ExplosionDamage", 40f);
+            Set(creature, "m_ExplosionForce", 10f);
+            Animators.Events(Animators.State(go.GetComponent<Animator>().runtimeAnimatorController, "Fall", 1f, "Fall"), (1f, "AuthFallAnimationComplete", 0));
+            FillTree(go);
+            Creatures.LeaveFollowerUnset(creature);
+            return mutant;
+        }
+
+        // The ruins: the Frostguy, the explosive mutant and the ghost, each at a corner, out of each other's sight.
+        static NetIdentity Ruins()
+        {
+            NetIdentity ruins = WorldPrefabs.Tile("Ruins-1", TileType.Custom);
+            ruins.GetComponent<TileTemplate>().objects = new List<ObjectTemplate>
+            {
+                new ObjectTemplate { id = Frostguy, localPosition = new Vector3(-18f, 0f, -18f), localEulerAngles = Vector3.zero },
+                new ObjectTemplate { id = ExplosiveMutant, localPosition = new Vector3(18f, 0f, -18f), localEulerAngles = Vector3.zero },
+                new ObjectTemplate { id = Ghost, localPosition = new Vector3(0f, 0f, 18f), localEulerAngles = Vector3.zero },
+            };
+            return ruins;
         }
     }
 }

@@ -159,5 +159,27 @@ namespace Game.Tests
             Assert.Equal(before + 2, crabs());
             Kill(player, mutant);
         }
+
+        // The ruins' creatures, each met at its corner: the explosive mutant blows up by the player that it hunts (the
+        // blast's effect on the HUD); the ghost and the Frostguy come to bite it.
+        [Fact]
+        public void TheRuinsCreaturesHuntEachInItsOwnWay()
+        {
+            using var home = new TempHome();
+            Player player = NewGameAt("Ruins-1", new Vector3(18f, 0f, -8f));
+            NewGameTests.Until(() => UnityEngine.Object.FindObjectOfType<NetObjects.ExplosiveMutantCreature>() != null);
+            var mutant = UnityEngine.Object.FindObjectOfType<NetObjects.ExplosiveMutantCreature>();
+            NewGameTests.Until(() => mutant.Dead);
+            Assert.True(mutant.Dead);
+            Assert.Contains("(ExplosionMutantBlast)", Screen());
+
+            foreach (Type type in new[] { typeof(NetObjects.GhostCreature), typeof(FrostguyCreature) })
+            {
+                var creature = (Creature)UnityEngine.Object.FindObjectOfType(type);
+                player.transform.position = creature.transform.position + new Vector3(0f, 0f, -8f);
+                NewGameTests.Until(() => (creature.transform.position - player.transform.position).magnitude < 3f);
+                Assert.True((creature.transform.position - player.transform.position).magnitude < 3f, type.Name);
+            }
+        }
     }
 }
