@@ -3,7 +3,7 @@
 // the Wendigo's place (SideQuest-15, S15Wendigo) with its spawner, the crystals and the torch whose fire it fears; the
 // school (School-1) whose bell calls its zombies; the hub's mutant in the hub's yard (HubYard-1, east of the hub) with
 // the blob that it throws, which bursts into crabs; the ruins (Ruins-1) where the Frostguy, the explosive mutant and the
-// ghost roam.
+// ghost roam; Isaac asleep below his stairs (IsaacStairs-1), which an item dropped on them wakes.
 // The players' Attractor names them as prey, so that they hunt the players. The art is missing.
 using System.Collections.Generic;
 using System.Linq;
@@ -19,22 +19,23 @@ namespace Host
         // The zombies: the school's ("Mutant", which the bell calls) and the named ones that the zombie achievement counts.
         static readonly string[] s_Zombies = { "Mutant", "FirstZombie", "SecondZombie", "WomanZombie" };
         public const string HubMutant = "HubMutant", Frostguy = "Frostguy", ExplosiveMutant = "ExplosiveMutant", Ghost = "Ghost";
+        public const string Isaac = "Isaac";
 
         public static void Register(PrefabStorage storage, IEnumerable<NetIdentity> players)
         {
             WorldPrefabs.AddToGroup(storage, "Creatures", YetiCreature(), WendigoCreature(), HubMutantCreature(),
                 Creature<FrostguyCreature, CreatureControl>(Frostguy, 80f, 8f, 2.5f), ExplosiveMutantCreature(),
-                Creature<GhostCreature, CreatureControl>(Ghost, 40f, 6f, 2.5f));
+                Creature<GhostCreature, CreatureControl>(Ghost, 40f, 6f, 2.5f), IsaacCreature());
             WorldPrefabs.AddToGroup(storage, "Objects", HubMutantBlob());
             foreach (string zombie in s_Zombies)
                 WorldPrefabs.AddToGroup(storage, "Creatures", Zombie(zombie));
             WorldPrefabs.AddToGroup(storage, "Tiles", Lair("SideQuest-13", Yeti, new Vector3(0f, 0f, 10f)), WendigoPlace(), School(),
-                Lair("HubYard-1", HubMutant, new Vector3(0f, 0f, 10f)), Ruins());
+                Lair("HubYard-1", HubMutant, new Vector3(0f, 0f, 10f)), Ruins(), IsaacsStairs());
             WorldPrefabs.AddToGroup(storage, "Items", WorldPrefabs.Item("WendigoCrystal", ItemType.Quest), WorldPrefabs.Item("SchoolBell", ItemType.Quest));
             foreach (NetIdentity player in players)
             {
                 var enemies = (List<AttractorEnemy>)Field(player.GetComponent<Attractor>(), "Enemies");
-                foreach (string id in s_Zombies.Concat(new[] { Yeti, Wendigo, HubMutant, Frostguy, ExplosiveMutant, Ghost }))
+                foreach (string id in s_Zombies.Concat(new[] { Yeti, Wendigo, HubMutant, Frostguy, ExplosiveMutant, Ghost, Isaac }))
                     enemies.Add(new AttractorEnemy { ID = id, Type = TargetType.EasyEnemy, VisionRadius = 15f, SmellRadius = 10f, TouchRadius = 2.5f });
             }
         }
@@ -267,6 +268,48 @@ namespace Host
                 new ObjectTemplate { id = Ghost, localPosition = new Vector3(0f, 0f, 18f), localEulerAngles = Vector3.zero },
             };
             return ruins;
+        }
+
+        // Isaac: a giant whose creature sleeps (disabled) until he is woken; he climbs his stairs (Climb, then Climb2 at
+        // each step's top) and then hunts as a creature.
+        static NetIdentity IsaacCreature()
+        {
+            NetIdentity isaac = Creature<Creature, CreatureControl>(Isaac, 400f, 20f, 3f);
+            GameObject go = isaac.gameObject;
+            var giant = go.AddComponent<global::Isaac>();
+            Set(giant, "Animator", go.GetComponent<Animator>());
+            Set(giant, "Creature", go.GetComponent<Creature>());
+            RuntimeAnimatorController controller = go.GetComponent<Animator>().runtimeAnimatorController;
+            Animators.State(controller, "Climb", 1f, "Climb");
+            Animators.State(controller, "Climb2", 1f, "Climb2");
+            FillTree(go);
+            Creatures.LeaveFollowerUnset(go.GetComponent<Creature>());
+            return isaac;
+        }
+
+        // Isaac's place: he lies at the stairs' foot; the stairs' step (a trigger on the default layer, which items fall
+        // into) wakes him when an item lands on it, and their path leads him up and over to the players' side.
+        static NetIdentity IsaacsStairs()
+        {
+            NetIdentity place = WorldPrefabs.Tile("IsaacStairs-1", TileType.Custom);
+            TileTemplate tile = place.GetComponent<TileTemplate>();
+            tile.objects = new List<ObjectTemplate> { new ObjectTemplate { id = Isaac, localPosition = new Vector3(0f, 0f, 16f), localEulerAngles = Vector3.zero } };
+            var stairs = new GameObject("IsaacStairs", typeof(BoxCollider), typeof(IsaacStairs));
+            stairs.transform.SetParent(tile.transform, false);
+            stairs.transform.localPosition = new Vector3(0f, 0.5f, 2f);
+            stairs.GetComponent<BoxCollider>().isTrigger = true;
+            stairs.GetComponent<BoxCollider>().size = new Vector3(4f, 1f, 4f);
+            var path = new List<Transform>();
+            foreach (Vector3 at in new[] { new Vector3(0f, 0f, 16f), new Vector3(0f, 4f, 12f), new Vector3(0f, 0f, 6f) })
+            {
+                var point = new GameObject("PathPoint").transform;
+                point.SetParent(tile.transform, false);
+                point.localPosition = at;
+                path.Add(point);
+            }
+            stairs.GetComponent<IsaacStairs>().Path = path.ToArray();
+            FillTree(place.gameObject);
+            return place;
         }
     }
 }

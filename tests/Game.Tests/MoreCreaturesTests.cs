@@ -181,5 +181,28 @@ namespace Game.Tests
                 Assert.True((creature.transform.position - player.transform.position).magnitude < 3f, type.Name);
             }
         }
+
+        [Fact]
+        public void IsaacWokenByAnItemDroppedOnHisStairsClimbsOverToThePlayer()
+        {
+            using var home = new TempHome();
+            Player player = NewGameAt("IsaacStairs-1", new Vector3(0f, 0f, 2f));
+            NewGameTests.Until(() => Isaac.Instance != null && Isaac.Instance.isActiveAndEnabled);
+            Program.Frames(30);
+            var giant = Isaac.Instance.GetComponent<Creature>();
+            Assert.False(giant.enabled);
+            Assert.DoesNotContain("Someone else is alive out here!", Screen());
+
+            // The energy bar dropped on the step wakes him; he climbs over and meets the player.
+            int slot = Enumerable.Range(0, 8).First(i => player.Inventory.GetItem(i)?.id == "EnergyBar") + 1;
+            Do("key Alpha" + slot);
+            Do("key T");
+            NewGameTests.Until(() => giant.enabled);
+            Assert.True(giant.enabled);
+            Assert.Equal(0, player.Inventory.GetTotalItemCount("EnergyBar"));
+            Assert.DoesNotContain("EnergyBar(Clone)", Look());
+            NewGameTests.Until(() => Screen().Contains("Someone else is alive out here!"));
+            Assert.Contains("Someone else is alive out here!", Screen());
+        }
     }
 }
