@@ -167,18 +167,20 @@ namespace Game.Tests
         {
             using var home = new TempHome();
             Player player = NewGameAt("Ruins-1", new Vector3(18f, 0f, -8f));
-            NewGameTests.Until(() => UnityEngine.Object.FindObjectOfType<NetObjects.ExplosiveMutantCreature>() != null);
+            NewGameTests.Until(() => UnityEngine.Object.FindObjectOfType<NetObjects.ExplosiveMutantCreature>() != null
+                && UnityEngine.Object.FindObjectOfType<NetObjects.GhostCreature>() != null && UnityEngine.Object.FindObjectOfType<FrostguyCreature>() != null);
+            var ghost = UnityEngine.Object.FindObjectOfType<NetObjects.GhostCreature>();
+            var frostguy = UnityEngine.Object.FindObjectOfType<FrostguyCreature>();
             var mutant = UnityEngine.Object.FindObjectOfType<NetObjects.ExplosiveMutantCreature>();
             NewGameTests.Until(() => mutant.Dead);
             Assert.True(mutant.Dead);
             Assert.Contains("(ExplosionMutantBlast)", Screen());
 
-            foreach (Type type in new[] { typeof(NetObjects.GhostCreature), typeof(FrostguyCreature) })
+            foreach (Creature creature in new Creature[] { ghost, frostguy })
             {
-                var creature = (Creature)UnityEngine.Object.FindObjectOfType(type);
                 player.transform.position = creature.transform.position + new Vector3(0f, 0f, -8f);
                 NewGameTests.Until(() => (creature.transform.position - player.transform.position).magnitude < 3f);
-                Assert.True((creature.transform.position - player.transform.position).magnitude < 3f, type.Name);
+                Assert.True((creature.transform.position - player.transform.position).magnitude < 3f, creature.id);
             }
         }
 
