@@ -164,21 +164,21 @@ namespace Host
         // A zombie: it hunts what it sees and bites; dead, it drops meat and counts for the zombie achievement.
         static NetIdentity Zombie(string id) => Creature<ZombieCreature, CreatureControl>(id, 60f, 6f, 2.5f);
 
-        // The school: its bell (SomethingUsableInSchool), rung, gives its quest item and calls the zombies within 30 m to
-        // the school's yard before it; two of them wander at the far end of the school, beyond their sight of the bell,
+        // The school: its bell (SomethingUsableInSchool), rung, gives its quest item and calls the zombies within 40 m to
+        // the school's yard beside it; two of them wander at the far end of the school, beyond their sight of the bell,
         // and the three named ones in its rooms.
         static NetIdentity School()
         {
             NetIdentity school = WorldPrefabs.Tile("School-1", TileType.Custom);
             TileTemplate tile = school.GetComponent<TileTemplate>();
             tile.objects = new List<ObjectTemplate>();
-            foreach ((string id, Vector3 at) in new[] { ("Mutant", new Vector3(-18f, 0f, 20f)), ("Mutant", new Vector3(18f, 0f, 20f)),
+            foreach ((string id, Vector3 at) in new[] { ("Mutant", new Vector3(-15f, 0f, 18f)), ("Mutant", new Vector3(15f, 0f, 18f)),
                 ("FirstZombie", new Vector3(-20f, 0f, -20f)), ("SecondZombie", new Vector3(0f, 0f, -22f)), ("WomanZombie", new Vector3(20f, 0f, -20f)) })
                 tile.objects.Add(new ObjectTemplate { id = id, localPosition = at, localEulerAngles = Vector3.zero });
-            var attractor = WorldObjects.AddTerminal<ZombiesAttractor>(tile, "ZombiesAttractor", new Vector3(0f, 0f, 6f));
+            var attractor = WorldObjects.AddTerminal<ZombiesAttractor>(tile, "ZombiesAttractor", new Vector3(4f, 0f, 3f));
             var area = Obj("AttractionArea", attractor.transform).AddComponent<SphereCollider>();
             area.isTrigger = true;
-            area.radius = 30f;
+            area.radius = 40f;
             area.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
             Set(attractor, "m_AttractionArea", area);
             Set(attractor, "m_AttractionPoint", Obj("AttractionPoint", attractor.transform).transform);

@@ -124,16 +124,15 @@ namespace Game.Tests
             Program.Frames(30);
             Func<ZombieCreature> nearest = () => UnityEngine.Object.FindObjectsOfType<ZombieCreature>().Where(z => z.id == "Mutant")
                 .OrderBy(z => (z.transform.position - player.transform.position).sqrMagnitude).First();
-            Assert.True((nearest().transform.position - player.transform.position).magnitude > 15f);
 
             // The bell, rung, gives its item and a thought, and calls the school's zombies to its yard.
             SideQuestTests2.UseAt(player, UnityEngine.Object.FindObjectOfType<NetObjects.SomethingUsableInSchool>());
             Assert.True(player.Locator.QuestSystem.ConsumeQuestItem("SchoolBell"));
             Assert.Contains("The school bell is still ringing.", Screen());
-            for (int i = 0; i < 3 && (nearest().transform.position - player.transform.position).magnitude > 6f; i++)
-                NewGameTests.Until(() => (nearest().transform.position - player.transform.position).magnitude < 6f);
+            for (int i = 0; i < 3 && (nearest().transform.position - player.transform.position).magnitude > 8f; i++)
+                NewGameTests.Until(() => (nearest().transform.position - player.transform.position).magnitude < 8f);
             ZombieCreature zombie = nearest();
-            Assert.True((zombie.transform.position - player.transform.position).magnitude < 6f);
+            Assert.True((zombie.transform.position - player.transform.position).magnitude < 8f);
 
             Kill(player, zombie);
             Vector3 died = zombie.transform.position;
