@@ -127,8 +127,9 @@ namespace Host
         }
 
         // The Wendigo's place: the altar whose use wakes it (S15FindTheAltar), its spawner beyond the altar, the torch
-        // beside the altar; three crystals about the place, shown once it is fought off (each picked up is a FindCrystal
-        // step), and the arena's three crystals where they go back (their controller tells the quest when all are back).
+        // beside the altar, the basement's generator and the voice that screams; three crystals about the place, shown once
+        // it is fought off (each picked up is a FindCrystal step), and the arena's three crystals where they go back (their
+        // controller tells the quest when all are back).
         static NetIdentity WendigoPlace()
         {
             NetIdentity place = WorldPrefabs.Tile("SideQuest-15", TileType.Custom);
@@ -154,6 +155,28 @@ namespace Host
                 Set(crystal, "m_UsableCollider", crystal.GetComponent<BoxCollider>());
                 arena.Add(crystal);
             }
+            // The basement's generator: restarted, it powers the security post's door panel and starts the basement's
+            // sounds. At the place's middle, the voice that screams at the first player who comes.
+            var generator = WorldObjects.AddTerminal<WendigoBasementGenerator>(tile, "BasementGenerator", new Vector3(-8f, 0f, 4f));
+            var door = WorldObjects.AddTerminal<NewDoor>(tile, "SecurityPostDoor", new Vector3(-12f, 0f, 8f));
+            door.gameObject.AddComponent<Animator>();
+            var panel = WorldObjects.AddTerminal<NewDoorControlPanel>(tile, "SecurityPostPanel", new Vector3(-12f, 0f, 4f));
+            Set(panel, "m_Door", door);
+            Set(generator, "m_SecurityPostPanel", panel);
+            var exposition = Obj("ExpositionSound", generator.transform);
+            exposition.AddComponent<Sound>();
+            Set(exposition.AddComponent<WendigoExpositionSound>(), "m_ExpositionSound", "WendigoExposition");
+            Set(generator, "m_ExpositionSounds", new List<WendigoExpositionSound> { exposition.GetComponent<WendigoExpositionSound>() });
+            Set(generator, "m_HintText", "Terminal:BasementGenerator");
+            Set(generator, "m_WasRestartedKey", "Dialog:S15Wendigo:GeneratorRestarted");
+            Set(generator, "m_AlreadyRestartedKey", "Dialog:S15Wendigo:GeneratorAlreadyRestarted");
+            var voice = WorldObjects.AddTerminal<WendigoVoiceTrigger>(tile, "WendigoVoice", new Vector3(0f, 0f, 0f));
+            voice.gameObject.layer = LayerMask.NameToLayer("Default");
+            voice.GetComponent<BoxCollider>().isTrigger = true;
+            voice.GetComponent<BoxCollider>().size = new Vector3(6f, 4f, 6f);
+            Set(voice, "m_Sound", voice.GetComponent<Sound>());
+            Set(voice, "m_ScreamSoundId", "WendigoScream");
+            Set(voice, "m_PlayerMindId", "Mind:WendigoScream");
             var controller = WorldObjects.AddTerminal<ArenaWendigoCrystalController>(tile, "ArenaCrystals", new Vector3(0f, 0f, 24f));
             Set(controller, "m_QuestTrigger", "S15CrystalsReturned");
             Set(controller, "m_Crystals", arena.ToArray());

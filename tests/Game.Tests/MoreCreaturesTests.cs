@@ -77,6 +77,11 @@ namespace Game.Tests
             QuestSystem quests = player.Locator.QuestSystem;
             NewGameTests.Until(() => UnityEngine.Object.FindObjectsOfType<ItemModel>().Any(m => m.id == "Torch"));
             Program.Frames(30);
+            // Come to the place, the player hears its voice; the basement's generator restarts and powers the door's panel.
+            Assert.Contains("What was that scream?", Screen());
+            var generator = UnityEngine.Object.FindObjectOfType<NetObjects.WendigoBasementGenerator>();
+            SideQuestTests2.UseAt(player, generator);
+            Assert.Equal("Restarted", generator.State.Id);
             SideQuestTests2.UseAt(player, UnityEngine.Object.FindObjectsOfType<ItemModel>().First(m => m.id == "Torch"));
             Assert.Equal("Torch", player.equipment.EquippedWeapon.id);
 
