@@ -39,6 +39,7 @@ namespace Host
             Creatures.Register(storage, players);
             PetObjects.Register(storage);
             DummyObjects.Register(storage);
+            MoreCreatures.Register(storage, players);
             EndingObjects.Register(storage);
             SideQuestObjects.Register(storage);
             Weapons.Register(storage);

@@ -55,6 +55,14 @@ namespace Game.Tests
         }
 
         // Places a building from the build menu (B).
+        // A double click on the recipe of that id among the workshop window's recipes crafts it.
+        internal static void Craft(string id)
+        {
+            string[] recipes = Screen().Split('\n').Where(l => l.StartsWith("[WorkshopRecieptIcon(Clone)]")).ToArray();
+            Assert.Contains("[WorkshopRecieptIcon(Clone)] (" + id + ")", recipes);
+            Do("dclick WorkshopRecieptIcon(Clone)#" + (Array.IndexOf(recipes, "[WorkshopRecieptIcon(Clone)] (" + id + ")") + 1));
+        }
+
         internal static T BuildFromMenu<T>(Player player, string id, float x) where T : Component
         {
             Do("key B");
@@ -143,9 +151,7 @@ namespace Game.Tests
             // Using the workshop opens its window with the recipes of its level; a double click on one crafts it.
             Open(player, workshop);
             Wait(() => Shown("WorkshopWindow(Clone)"));
-            string[] recipes = Screen().Split('\n').Where(l => l.StartsWith("[WorkshopRecieptIcon(Clone)]")).ToArray();
-            Assert.Contains("[WorkshopRecieptIcon(Clone)] (StoneAxe)", recipes);
-            Do("dclick WorkshopRecieptIcon(Clone)#" + (Array.IndexOf(recipes, "[WorkshopRecieptIcon(Clone)] (StoneAxe)") + 1));
+            Craft("StoneAxe");
             Wait(() => player.Inventory.GetTotalItemCount("StoneAxe") == 1);
             Assert.Equal(1, player.Inventory.GetTotalItemCount("Wood"));
             Assert.Equal(1, player.Inventory.GetTotalItemCount("Stone"));

@@ -49,8 +49,7 @@ namespace Game.Tests
             Until(() => workshop.GetComponent<BuildingUsable>().IsEnabled);
             SideQuestTests2.UseAt(player, workshop);
             Until(() => Shown("WorkshopWindow(Clone)"));
-            string[] recipes = Screen().Split('\n').Where(l => l.StartsWith("[WorkshopRecieptIcon(Clone)]")).ToArray();
-            Do("dclick WorkshopRecieptIcon(Clone)#" + (Array.FindIndex(recipes, l => l.EndsWith("(Bandage)")) + 1));
+            CraftTests.Craft("Bandage");
             Until(() => player.Inventory.GetTotalItemCount("BandageAnna") == 1);
             Assert.Equal(0, player.Inventory.GetTotalItemCount("Berries"));
             Do("key Escape");

@@ -60,13 +60,10 @@ namespace Game.Tests
             Until(() => workshop.GetComponent<BuildingUsable>().IsEnabled);
             SideQuestTests2.UseAt(player, workshop);
             Until(() => Shown("WorkshopWindow(Clone)"));
-            string[] recipes = Screen().Split('\n').Where(l => l.StartsWith("[WorkshopRecieptIcon(Clone)]")).ToArray();
-            Assert.Contains("[WorkshopRecieptIcon(Clone)] (AdvancedTrap)", recipes);
-            Do("dclick WorkshopRecieptIcon(Clone)#" + (Array.IndexOf(recipes, "[WorkshopRecieptIcon(Clone)] (AdvancedTrap)") + 1));
+            CraftTests.Craft("AdvancedTrap");
             Until(() => player.Inventory.GetTotalItemCount("AdvancedTrap") == 1);
             // The flashlight is crafted there too.
-            recipes = Screen().Split('\n').Where(l => l.StartsWith("[WorkshopRecieptIcon(Clone)]")).ToArray();
-            Do("dclick WorkshopRecieptIcon(Clone)#" + (Array.IndexOf(recipes, "[WorkshopRecieptIcon(Clone)] (FlashlightOn)") + 1));
+            CraftTests.Craft("FlashlightOn");
             Until(() => player.Inventory.GetTotalItemCount("FlashlightOn") == 1);
             player.Buildings.AuthCloseCurrentBuilding();
 

@@ -85,7 +85,7 @@ namespace Game.Tests
             Tip("ENTER THE |WORKSHOP|");
             Enter(player, workshop);
             Tip("CRAFT A |STONE AXE|");
-            Do("dclick WorkshopRecieptIcon(Clone)");
+            CraftTests.Craft("StoneAxe");
             Tip("PACK UP THE |SHELTER| AND THE");
             Do("dclick PackupButton");
             Until(() => player.Buildings.GetById("Workshop").IsPacked);
