@@ -31,7 +31,7 @@ namespace Host
         // Where the tiles hold them: (tile, id, place).
         static readonly (string Tile, string Id, float X, float Z)[] s_Placed =
         {
-            ("Start-2", "BerriesFake", 2f, 10f), ("Start-2", "Mushrooms", 4f, 10f), ("Start-2", "Residues", 12f, 0f),
+            ("Start-2", "BerriesFake", 2f, 10f), ("Start-2", "Mushrooms", 4f, 10f), ("Start-2", "Residues", -12f, -4f),
             ("SideQuest-8", "DanielCocktail", 4f, -6f), ("SideQuest-17", "CaveDiamond", 0f, 24f),
         };
 
