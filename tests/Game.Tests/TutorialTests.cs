@@ -28,6 +28,10 @@ namespace Game.Tests
         static int SlotOf(string id) => Object.FindObjectsOfType<Transform>().Where(t => t.name == "InventorySlot(Clone)").ToList()
             .FindIndex(t => t.GetComponent<BrandNewUI.InventorySlotUI>().ItemId == id) + 1;
 
+        // A double click on the workshop's recipe of that item (the n-th "WorkshopRecieptIcon(Clone)") crafts it.
+        static void Craft(string id) => Do("dclick WorkshopRecieptIcon(Clone)#" + (Screen().Split('\n')
+            .Where(l => l.StartsWith("[WorkshopRecieptIcon(Clone)]")).ToList().IndexOf("[WorkshopRecieptIcon(Clone)] (" + id + ")") + 1));
+
         // Space at a building once it can be used (a few seconds after it stands) opens it.
         static void Enter(Player player, Building building)
         {
@@ -85,7 +89,7 @@ namespace Game.Tests
             Tip("ENTER THE |WORKSHOP|");
             Enter(player, workshop);
             Tip("CRAFT A |STONE AXE|");
-            Do("dclick WorkshopRecieptIcon(Clone)");
+            Craft("StoneAxe");
             Tip("PACK UP THE |SHELTER| AND THE");
             Do("dclick PackupButton");
             Until(() => player.Buildings.GetById("Workshop").IsPacked);
@@ -116,7 +120,7 @@ namespace Game.Tests
             // The workshop, packed, stands again where the player places it.
             workshop = CraftTests.BuildFromMenu<Building>(player, "Workshop", -1.5f);
             Enter(player, workshop);
-            Do("dclick WorkshopRecieptIcon(Clone)#2");
+            Craft("Stick");
             Until(() => player.Inventory.GetTotalItemCount("Stick") == 1);
             Do("key Escape");
             Tip("ROAST THE STICK ON THE CAMPFIRE TO MAKE A |TORCH|");
@@ -126,12 +130,15 @@ namespace Game.Tests
             Do("drag InventorySlot(Clone)#" + SlotOf("Stick") + " CampfireActive(Clone)");
             Until(() => Object.FindObjectsOfType<ItemModel>().Any(m => m.id == "Torch"));
             Tip("EQUIP THE |TORCH|");
-            // The torch lies on the fire's top, where the pointer and Space find the fire first: it is given as taken from there.
-            player.Inventory.AuthAdd(new Item("Torch", 1));
-            Program.Frames(10);
-            // Its slot chosen and used (F), it goes into the hand.
-            Do("key Alpha" + SlotOf("Torch"));
-            Do("key F");
+            // The torch lies on the fire's top: the mouse put on it (on the ground point behind it that the screen shows
+            // under it) and Mouse0 take it into the hand.
+            Rigidbody thrown = Object.FindObjectsOfType<ItemModel>().First(m => m.id == "Torch").GetComponent<Rigidbody>();
+            Until(() => thrown.IsSleeping());
+            Vector3 torch = thrown.transform.position;
+            Ray ray = Camera.main.ScreenPointToRay(Camera.main.WorldToScreenPoint(torch));
+            Vector3 under = ray.origin + ray.direction * (player.transform.position.y - ray.origin.y) / ray.direction.y;
+            Do(FormattableString.Invariant($"aim {under.x} {under.z}"));
+            Do("key Mouse0");
             Until(() => player.equipment.GetAllItems().Any(i => i != null && i.id == "Torch"));
 
             // With the torch in the hand the hatch takes the player down into the cellar, where the map lies.
