@@ -1,7 +1,8 @@
 // The world's objects that no quest names, on the Hydra station's tile (MainQuest-7) beside the radio mast that opens
 // the map: the museum's map, whose window shows its title and photo; a chain of laser towers, each of which, used,
-// lights its laser and arms the next, the last opening the central door and lighting its lamp; and a snowdrift that
-// melts once a player stands in it warmed (the Warming aura of a lit campfire). Their art is missing.
+// lights its laser and arms the next (the first takes 5 scrap for it), the last opening the central door and lighting
+// its lamp; and a snowdrift that melts once a player stands in it warmed (the Warming aura of a lit campfire). Their
+// art is missing.
 using System.Collections.Generic;
 using BrandNewUI;
 using UnityEngine;
@@ -26,7 +27,9 @@ namespace Host
             Set(last, "m_CentralDoor", door);
             Set(last, "m_Lamp", Obj("Lamp", last.transform).AddComponent<StreetLamp>());
             var middle = Tower<LaserTowerTerminal>(tile, "LaserTower2", 4f, TerminalState.Error, last);
-            var first = Tower<LaserTowerTerminal>(tile, "LaserTower1", -4f, TerminalState.NonActive, middle);
+            // The first tower is lit with 5 scrap (from the wrecks of the car quest's tile); without it the player thinks so.
+            var first = Tower<ScrapLaserTowerTerminal>(tile, "LaserTower1", -4f, TerminalState.NonActive, middle);
+            Set(first, "m_ScrapNoMindID", "NotEnoughScrap");
 
             // West of the station, the snowdrift: a trigger on the default layer, which the players walk into.
             var drift = Terminal<SnowdriftTrigger>(tile, "Snowdrift", new Vector3(-14f, 0f, -6f), TerminalState.Active);

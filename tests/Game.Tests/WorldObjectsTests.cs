@@ -9,8 +9,9 @@ using static Game.Tests.SideQuestTests2;
 namespace Game.Tests
 {
     // The world's objects by the Hydra station (MainQuest-7) as a player meets them: the museum's map, used (Space),
-    // opens its window; each laser tower lights its laser and arms the next, the last opens the central door and lights
-    // its lamp; a campfire lit beside the player in the snowdrift warms it, and the snow melts away.
+    // opens its window; each laser tower lights its laser and arms the next (the first for 5 scrap), the last opens the
+    // central door and lights its lamp; a campfire lit beside the player in the snowdrift warms it, and the snow melts
+    // away.
     public class WorldObjectsTests
     {
         [Fact]
@@ -25,8 +26,15 @@ namespace Game.Tests
                 Do("key Escape");
 
                 LaserTowerTerminal[] towers = Object.FindObjectsOfType<LaserTowerTerminal>().OrderBy(t => t.transform.position.z).ToArray();
-                // Each tower is armed by the one before it.
+                // Each tower is armed by the one before it. The first asks for 5 scrap: used without it, it stays dark and
+                // the player thinks so; with the scrap (the car quest's wrecks give it) it takes it.
                 Assert.Equal(TerminalState.Error, towers[1].State);
+                UseAt(player, towers[0]);
+                Until(() => Screen().Contains("I need five pieces of scrap to fix this tower."));
+                Assert.Equal(TerminalState.NonActive, towers[0].State);
+                player.Inventory.AuthAdd(new Item("Scrap", 5));
+                // A terminal, once used, waits a moment before it can be used again.
+                Until(() => towers[0].CanBeUsedBy(player));
                 foreach (LaserTowerTerminal tower in towers)
                 {
                     Assert.Equal(TerminalState.NonActive, tower.State);
@@ -34,6 +42,7 @@ namespace Game.Tests
                     Until(() => tower.State == TerminalState.Active);
                     Assert.True(tower.GetComponentInChildren<Laser>(true).gameObject.activeSelf);
                 }
+                Assert.Equal(0, player.Inventory.GetTotalItemCount("Scrap"));
                 Door door = Object.FindObjectsOfType<Door>().Single(d => d.name == "CentralDoor");
                 Until(() => door.State == TerminalState.Error);
                 Assert.Equal(TerminalState.Error, door.State);
