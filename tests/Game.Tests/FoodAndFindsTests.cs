@@ -11,7 +11,8 @@ namespace Game.Tests
 {
     // Food, healing, found things, the fireplace and the effects that the code handles by id, played as Anna: what is
     // eaten feeds or heals by its effect, the workshop crafts her own bandage, the world's bush, residues, broken vehicle,
-    // tripwire and cave diamond give what they hold, a lit fireplace warms, a poisoned weapon poisons.
+    // tripwire and cave diamond give what they hold, a lit fireplace warms, a poisoned weapon poisons, the torch's hit
+    // gives TorchHit.
     public class FoodAndFindsTests
     {
         // The number that the HUD shows after the named icon (a stat bar's value follows its icon).
@@ -122,6 +123,31 @@ namespace Game.Tests
             player.warm.value = 30f;
             Until(() => player.warm.value > 40f);
             Assert.True(player.warm.value > 40f, "warm " + player.warm.value);
+        }
+
+        [Fact]
+        public void TheTorchsHitGivesTheCreatureTorchHit()
+        {
+            using var home = new TempHome();
+            Player player = EnterWorld(skipTutorial: true);
+            player.ToggleGodeMode();
+            // The torch in the hand: a hit with an item gives the target the effect of its id and "Hit".
+            player.Inventory.AuthAdd(new Item("Torch", 1));
+            UseFromHotBar(player, "Torch");
+            Until(() => player.equipment.GetAllItems().Any(i => i != null && i.id == "Torch"));
+            Creature creature = Object.FindObjectsOfType<Creature>().OrderBy(c => (c.transform.position - player.transform.position).sqrMagnitude).First();
+            for (int i = 0; i < 300 && !creature.HasEffect("TorchHit"); i++)
+            {
+                if ((creature.transform.position - player.transform.position).magnitude > 1.5f)
+                {
+                    FightTests.StepTowards(player.transform.position, creature.transform.position, 3);
+                    continue;
+                }
+                FightTests.AimAt(creature);
+                Do("key Mouse0");
+                Program.Frames(20);
+            }
+            Assert.True(creature.HasEffect("TorchHit"));
         }
 
         [Fact]
