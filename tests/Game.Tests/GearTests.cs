@@ -14,7 +14,7 @@ namespace Game.Tests
     // The traps and the gear that the code handles by id: a trap crafted at the workshop, placed from the hot bar, catches
     // the creature that walks in with its effect; the hologram draws the creature's bites; the revolver picked up with
     // the world's box of ammunition (a full stack) shoots the creature; the flare gun fires a flare into the sky; the rad
-    // can, used, gives its effect.
+    // can, used, gives its effect; the lighter lights a fire, the pouch adds a slot to the bag.
     public class GearTests
     {
         static Creature Nearest(Player player) =>
@@ -104,6 +104,22 @@ namespace Game.Tests
             Assert.Equal("FlashlightOn", player.equipment.EquippedWeapon.id);
             Until(() => player.equipment.EquippedWeapon.id == "FlashlightOff");
             Assert.Equal("FlashlightOff", player.equipment.EquippedWeapon.id);
+        }
+
+        [Fact]
+        public void TheLighterPickedUpLightsAFireAndThePouchAddsASlotToTheBag()
+        {
+            using var home = new TempHome();
+            Player player = CraftTests.NewGameAsAnna(("Wood", 10));
+            // Picked up, the lighter and the pouch go among the tools; the lighter is thought of, and lights a fire.
+            InventoryTests.PickUp(player, "Lighter");
+            Until(() => Screen().Contains("A lighter. Now I can make a fire anywhere."));
+            Assert.Contains(player.equipment.Tools, t => t?.id == "Lighter");
+            CraftTests.Light(player, CraftTests.BuildFromMenu<Burner>(player, "CampfireActive", 1.5f));
+            Assert.DoesNotContain("[InventorySlot(Clone)] Alpha9", Screen());
+            InventoryTests.PickUp(player, "Pouch");
+            Until(() => Screen().Contains("[InventorySlot(Clone)] Alpha9"));
+            Assert.Contains("[InventorySlot(Clone)] Alpha9", Screen());
         }
 
         [Fact]
