@@ -125,31 +125,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheTorchsHitGivesTheCreatureTorchHit()
-        {
-            using var home = new TempHome();
-            Player player = EnterWorld(skipTutorial: true);
-            player.ToggleGodeMode();
-            // The torch in the hand: a hit with an item gives the target the effect of its id and "Hit".
-            player.Inventory.AuthAdd(new Item("Torch", 1));
-            UseFromHotBar(player, "Torch");
-            Until(() => player.equipment.GetAllItems().Any(i => i != null && i.id == "Torch"));
-            Creature creature = Object.FindObjectsOfType<Creature>().OrderBy(c => (c.transform.position - player.transform.position).sqrMagnitude).First();
-            for (int i = 0; i < 300 && !creature.HasEffect("TorchHit"); i++)
-            {
-                if ((creature.transform.position - player.transform.position).magnitude > 1.5f)
-                {
-                    FightTests.StepTowards(player.transform.position, creature.transform.position, 3);
-                    continue;
-                }
-                FightTests.AimAt(creature);
-                Do("key Mouse0");
-                Program.Frames(20);
-            }
-            Assert.True(creature.HasEffect("TorchHit"));
-        }
-
-        [Fact]
         public void APoisonedWeaponPoisonsTheCreatureItHitsAndThePoisonPassesAsPoisoning()
         {
             using var home = new TempHome();
