@@ -50,6 +50,10 @@ namespace Game.Tests
             using (new TempHome())
             {
                 Player player = SpawnPlayer();
+                // The start tile's creatures go: a pet is usable, and a creature's eyes (a trigger about it) overlap the
+                // player, nearer than any item.
+                foreach (Creature creature in Object.FindObjectsOfType<Creature>())
+                    creature.LocalClient.RequestDelete(creature.UID, null, true);
                 // The pointer's selector as the HUD shows it (after the tutorial's choice), overlapping every layer.
                 Selector selector = Object.FindObjectOfType<PlayerUIRoot>().GetComponentInChildren<Selector>(true);
                 typeof(Selector).GetField("m_UsableOverlapMask", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(selector, (LayerMask)~0);
