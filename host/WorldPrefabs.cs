@@ -47,6 +47,7 @@ namespace Host
             WorldObjects2.Register(storage);
             GearObjects.Register(storage);
             FoodAndFinds.Register(storage);
+            CrystalObjects.Register(storage);
             ReviveObjects.Register(players);
             PrefabStorage.instance = storage;
         }
