@@ -24,7 +24,7 @@ namespace NetObjects
         public override void Deserialize (NetworkReader reader, KeyValueStorage.FormatVersion formatVersion) {
             base.Deserialize(reader, formatVersion);
             LastCheckedNight = reader.ReadInt32();
-            DeserializeList(reader, r => r.ReadPackedUInt32());
+            Phantoms = DeserializeList(reader, r => (UID)r.ReadPackedUInt32());
         }
     }
 }
