@@ -28,6 +28,9 @@ namespace Game.Tests
             // away from the start tile's creature that hunts it.
             player.ToggleGodeMode();
             player.transform.position = new Vector3(645f, 0f, 605f);
+            // The creatures about go (a second wolf was seen to fight this one and leave its meat beside the bait).
+            foreach (Creature creature in Object.FindObjectsOfType<Creature>())
+                creature.LocalClient.RequestDelete(creature.UID, null, true);
             // A wolf of zone 0 (the start tile's creature is a crab or a wolf, by the zone's chances) beside the player.
             Assert.Contains(player.Locator.World.WorldData.zones[0].creatures, c => c.id == Creatures.Wolf);
             player.Locator.ObjectCreator.RequestCreateWithPosition(Creatures.Wolf, player.transform.position + new Vector3(2f, 0f, 0f), Quaternion.identity, null);
@@ -44,6 +47,8 @@ namespace Game.Tests
             Do("key Alpha" + slot);
             Do("key T");
             NewGameTests.Until(() => Screen().Contains("[DomesticateButton(Clone)]"));
+            // The wolf is friendly once it has eaten; the meat it ate goes over the network a little later.
+            NewGameTests.Until(() => !Look().Contains("RawMeat(Clone)"));
             Assert.DoesNotContain("RawMeat(Clone)", Look());
             // The wolf that ate it (the start tile's creature may be a wolf too): the one whose panel offers the button.
             var wolf = (Creature)typeof(BrandNewUI.DomesticateButton).GetField("m_Creature", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
