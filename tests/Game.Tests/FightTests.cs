@@ -104,6 +104,20 @@ namespace Game.Tests
         }
 
         // Aims at the creature (where it stands now).
+        // The right button held aims at the target; once the weapon is drawn a left click shoots.
+        internal static void Shoot(Player player, Component target)
+        {
+            Program.Command("hold Mouse1");
+            AimAt(target);
+            Program.Frames(50);
+            AimAt(target);
+            Program.Frames(10);
+            Assert.True(player.Control.InAiming);
+            Do("key Mouse0");
+            Program.Command("release Mouse1");
+            Program.Frames(30);
+        }
+
         internal static void AimAt(Component target) =>
             Program.Command(string.Format(CultureInfo.InvariantCulture, "aim {0} {1}", target.transform.position.x, target.transform.position.z));
 
@@ -205,15 +219,7 @@ namespace Game.Tests
             float health = creature.Health.value;
 
             // The right button held aims; once the bow is drawn a left click shoots.
-            Program.Command("hold Mouse1");
-            AimAt(creature);
-            Program.Frames(50);
-            AimAt(creature);
-            Program.Frames(10);
-            Assert.True(player.Control.InAiming);
-            Do("key Mouse0");
-            Program.Command("release Mouse1");
-            Program.Frames(30);
+            Shoot(player, creature);
 
             Assert.True(creature.Health.value < health, "health " + creature.Health.value);
             Assert.Equal("Bow", player.equipment.EquippedWeapon.id);

@@ -147,15 +147,7 @@ namespace Game.Tests
             Until(() => player.Health.value < 100f);
             Creature creature = Nearest(player);
             float health = creature.Health.value;
-            Program.Command("hold Mouse1");
-            FightTests.AimAt(creature);
-            Program.Frames(50);
-            FightTests.AimAt(creature);
-            Program.Frames(10);
-            Assert.True(player.Control.InAiming);
-            Do("key Mouse0");
-            Program.Command("release Mouse1");
-            Program.Frames(30);
+            FightTests.Shoot(player, creature);
             Assert.True(creature.Health.value < health, "health " + creature.Health.value);
             Assert.Equal(11, (int)player.equipment.GetItem(ItemType.Arrow).Count);
         }
