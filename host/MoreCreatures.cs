@@ -1,6 +1,7 @@
 // The creatures that the quests' places hold, built as host/Creatures.cs builds the zones' ones, with the parts that
 // their own code reads: the Yeti in its lair (SideQuest-13, S13LairOfBeast) with its falling rocks and their shadows;
-// the Wendigo's place (SideQuest-15, S15Wendigo) with its spawner, the crystals and the torch whose fire it fears; the
+// the Wendigo's place (SideQuest-15, S15Wendigo) with its spawner, the crystals, the torch whose fire it fears and the
+// security post's map that opens the place on the map; the
 // school (School-1) whose bell calls its zombies; the hub's mutant in the hub's yard (HubYard-1, east of the hub) with
 // the blob that it throws, which bursts into crabs; the ruins (Ruins-1) where the Frostguy, the explosive mutant and the
 // ghost roam; Isaac asleep below his stairs (IsaacStairs-1), which an item dropped on them wakes.
@@ -163,6 +164,11 @@ namespace Host
             var panel = WorldObjects.AddTerminal<NewDoorControlPanel>(tile, "SecurityPostPanel", new Vector3(-12f, 0f, 4f));
             Set(panel, "m_Door", door);
             Set(generator, "m_SecurityPostPanel", panel);
+            // Behind the security post's door, its map of the place: used, it opens the place's tile on the user's map.
+            var map = WorldObjects.AddTerminal<Terminal>(tile, "SecurityPostMap", new Vector3(-12f, 0f, 12f));
+            Set(map, "m_State", TerminalState.Active);
+            Buildables.SeesUsables(map);
+            Set(map.gameObject.AddComponent<WendigoTileOpener>(), "m_TilesForOpen", new List<string> { "SideQuest-15" });
             var exposition = Obj("ExpositionSound", generator.transform);
             exposition.AddComponent<Sound>();
             Set(exposition.AddComponent<WendigoExpositionSound>(), "m_ExpositionSound", "WendigoExposition");

@@ -82,6 +82,13 @@ namespace Game.Tests
             var generator = UnityEngine.Object.FindObjectOfType<NetObjects.WendigoBasementGenerator>();
             SideQuestTests2.UseAt(player, generator);
             Assert.Equal("Restarted", generator.State.Id);
+            // The security post's map, used, opens the place on the player's map.
+            MapController map = player.Locator.ObjectCreator.MapController;
+            var place = player.Locator.World.GetIndexByTileId("SideQuest-15");
+            Assert.False(map.IsTileOpenedForPlayer(player.uid, place));
+            SideQuestTests2.UseAt(player, UnityEngine.Object.FindObjectOfType<NetObjects.WendigoTileOpener>());
+            NewGameTests.Until(() => map.IsTileOpenedForPlayer(player.uid, place));
+            Assert.True(map.IsTileOpenedForPlayer(player.uid, place));
             SideQuestTests2.UseAt(player, UnityEngine.Object.FindObjectsOfType<ItemModel>().First(m => m.id == "Torch"));
             Assert.Equal("Torch", player.equipment.EquippedWeapon.id);
 
