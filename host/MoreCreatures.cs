@@ -68,17 +68,46 @@ namespace Host
             return tile;
         }
 
-        // The Yeti: it bites, jumps at its prey (YetiJump: its landing's dust), roars (YetiRoar: rocks fall around its
-        // prey) and rages (YetiPowerUp: its body reddens); each skill's state ends its attack. Dead, it drops meat.
+        // The Yeti, the guard of its lair: it bites, jumps at its prey (YetiJump: its landing's dust stuns), roars
+        // (YetiRoar: rocks fall around its prey) and rages (YetiPowerUp: its body reddens); each skill's state ends its
+        // attack. Dead, it drops meat.
         static NetIdentity YetiCreature()
         {
             NetIdentity yeti = Creature<YetiCreature, YetiCreatureControl>(Yeti, 150f, 15f, 3f);
             GameObject go = yeti.gameObject;
             go.GetComponent<Creature>().drops = new List<ItemDrop> { new ItemDrop { id = "RawMeat", chance = 100 } };
+            // Its body is a box, not a character controller: its agent moves it, so that where its jump lands and where
+            // its guard sets it back it stays.
+            Object.DestroyImmediate(go.GetComponent<CharacterController>());
+            var box = go.AddComponent<BoxCollider>();
+            box.size = new Vector3(1.2f, 2f, 1.2f);
+            box.center = new Vector3(0f, 1f, 0f);
             Obj("Body", go.transform).AddComponent<MeshRenderer>();
-            Obj("JumpDust", go.transform).AddComponent<ParticleSystem>();
+            // Its landing's dust is its aura: the jump's state switches it on for 0.1 s as it lands (at 85% of the state:
+            // the leap takes 0.2 + 0.8 s of its 1.2 s), and it stuns the players within 3 m; the first that it meets
+            // switches it off.
+            GameObject dust = Obj("JumpDust", go.transform);
+            dust.AddComponent<ParticleSystem>();
+            var area = dust.AddComponent<SphereCollider>();
+            area.isTrigger = true;
+            area.radius = 3f;
+            area.enabled = false;
+            var aura = dust.AddComponent<StaticEffectAura>();
+            Set(aura, "m_EffectId", "Stunning");
+            Set(aura, "m_Target", AuraTarget.Player);
+            dust.AddComponent<AuraTrigger>();
+            // It guards its lair: its post is where it was placed.
+            go.AddComponent<AIGuard>();
             RuntimeAnimatorController controller = go.GetComponent<Animator>().runtimeAnimatorController;
-            foreach ((string skill, float length) in new[] { ("YetiJump", 1.2f), ("YetiRoar", 2.5f), ("YetiPowerUp", 1.5f) })
+            Animators.State(controller, "YetiJump", 1.2f, "YetiJump", Animators.Behaviour<AuraTriggerState>(s =>
+            {
+                s.parameter = "YetiJumpVariant";
+                s.variants = 2;
+                s.triggersNames = new List<string> { dust.name };
+                s.variantsTrigger = new List<int> { 0, 0 };
+                s.activateTimes = new List<float> { 0.85f, 0.85f };
+            }));
+            foreach ((string skill, float length) in new[] { ("YetiRoar", 2.5f), ("YetiPowerUp", 1.5f) })
                 Animators.State(controller, skill, length, skill, Animators.Behaviour<AttackState>(s =>
                 {
                     s.parameter = skill + "Variant";

@@ -11,8 +11,10 @@ public class AuraTrigger : AttackTrigger {
 
     public override void Active(bool active, bool strong = false)
     {
-        aura.enabled = active;
+        // The collider goes on first: the aura, enabled, affects what is in it at once, before the
+        // first target's trigger switches it off again.
         base.Active(active, strong);
+        aura.enabled = active;
     }
     
     private void OnTriggerEnter(Collider other)

@@ -69,6 +69,38 @@ namespace Game.Tests
             Assert.True(player.Locator.QuestSystem.IsTaskCompleted("S13LairOfBeast", "S13KillTheBeast"));
         }
 
+        // The Yeti guards its lair: lured over 10 m from its post, it is back there at once (nothing on layer 10, the
+        // stand-in's Usable, lies within 60 m of the lair). Its jump lands on the player with a stun.
+        [Fact]
+        public void TheYetisJumpLandsWithAStunAndItKeepsToItsLair()
+        {
+            using var home = new TempHome();
+            // 8 m before it, in its view: it jumps on the player, whose HUD shows the stun; the player can't walk.
+            Player player = NewGameAt("SideQuest-13", new Vector3(0f, 0f, 18f));
+            Vector3 post = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId("SideQuest-13")) + new Vector3(0f, 0f, 10f);
+            NewGameTests.Until(() => Screen().Contains("(Stunning)"));
+            Assert.Contains("(Stunning)", Screen());
+            Vector3 at = player.transform.position;
+            FightTests.StepTowards(at, at + new Vector3(0f, 0f, 5f), 30);
+            Assert.True((player.transform.position - at).magnitude < 0.1f);
+
+            // The stun over, the player walks away whenever it comes near; it follows beyond 10 m, then is at its post.
+            Program.Frames(180);
+            YetiCreature yeti = UnityEngine.Object.FindObjectOfType<YetiCreature>();
+            bool lured = false, back = false;
+            for (int i = 0; i < 600 && !back; i++)
+            {
+                if ((yeti.transform.position - player.transform.position).magnitude < 5f)
+                    FightTests.StepTowards(player.transform.position, player.transform.position + new Vector3(0f, 0f, 5f), 5);
+                else
+                    Program.Frames(1);
+                float fromPost = (yeti.transform.position - post).magnitude;
+                lured |= fromPost > 10f;
+                back = lured && fromPost < 1f;
+            }
+            Assert.True(back);
+        }
+
         [Fact]
         public void TheWendigoWokenAtItsAltarIsDrivenOffByTheTorchAndItsCrystalsGoBack()
         {

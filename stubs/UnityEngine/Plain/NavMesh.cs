@@ -228,11 +228,16 @@ namespace UnityEngine.AI
 
         public void ResetPath() => path.corners = new Vector3[0];
 
-        // Walks the path at the agent's speed, turning towards the way it goes; at its end the path is done.
+        // Walks the path at the agent's speed, turning towards the way it goes; at its end the path is done. With
+        // updatePosition, the transform and the agent's position follow each other.
         void IFrameStep.Step(float deltaTime)
         {
             if (!m_Placed)
                 EnabledChanged();
+            // A transform that the game moved (set at once) takes the agent with it to the mesh there.
+            if (updatePosition && isOnNavMesh && transform.position != nextPosition &&
+                NavMesh.SamplePosition(transform.position, out NavMeshHit moved, PlacingReach, NavMesh.AllAreas))
+                nextPosition = moved.position;
             if (!hasPath)
                 return;
             Vector3 end = pathEndPosition, from = nextPosition;
