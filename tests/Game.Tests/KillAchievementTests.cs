@@ -1,0 +1,42 @@
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+using static Game.Tests.MenuTests;
+
+namespace Game.Tests
+{
+    // The kills that the achievements count: the player's hit is applied at once where its client owns the creature (the
+    // host's own, in a game of one), so the hand's last blow sees it dead and counts it.
+    public class KillAchievementTests
+    {
+        [Fact]
+        public void AWolfKilledWithTheHandCountsForTheWolvesAndTheAnimals()
+        {
+            using var home = new TempHome();
+            Player player = NewGameTests.EnterWorld(skipTutorial: true);
+            player.ToggleGodeMode();
+            // The creatures about go; a wolf of zone 0 comes beside the player.
+            foreach (Creature creature in Object.FindObjectsOfType<Creature>())
+                creature.LocalClient.RequestDelete(creature.UID, null, true);
+            NewGameTests.Until(() => Object.FindObjectsOfType<Creature>().Length == 0);
+            player.Locator.ObjectCreator.RequestCreateWithPosition(Creatures.Wolf, player.transform.position + new Vector3(2f, 0f, 0f), Quaternion.identity, null);
+            NewGameTests.Until(() => Object.FindObjectsOfType<Creature>().Any(c => c.id == Creatures.Wolf));
+            Creature wolf = Object.FindObjectsOfType<Creature>().Single(c => c.id == Creatures.Wolf);
+
+            for (int i = 0; i < 300 && !wolf.Dead; i++)
+            {
+                if ((wolf.transform.position - player.transform.position).magnitude > 1.8f)
+                {
+                    FightTests.StepTowards(player.transform.position, wolf.transform.position);
+                    continue;
+                }
+                FightTests.AimAt(wolf);
+                Do("key Mouse0");
+            }
+            Assert.True(wolf.Dead);
+            Assert.Equal(1, player.SteamAchievements.Data.WolfsKilled);
+            Assert.Equal(1, player.SteamAchievements.Data.AnimalsKilled);
+        }
+    }
+}
