@@ -219,8 +219,10 @@ namespace Host
             return place;
         }
 
-        // A zombie: it hunts what it sees and bites; dead, it drops meat and counts for the zombie achievement.
-        static NetIdentity Zombie(string id) => Creature<ZombieCreature, CreatureControl>(id, 60f, 6f, 2.5f);
+        // A zombie: it hunts what it sees and bites; dead, it drops meat and counts for the zombie achievement. The school's
+        // "Mutant" is a creature of the base kind: the bell sends it a destination, which only the base kind's states go to.
+        static NetIdentity Zombie(string id) => id == "Mutant" ? Creature<Creature, CreatureControl>(id, 60f, 6f, 2.5f)
+            : Creature<ZombieCreature, CreatureControl>(id, 60f, 6f, 2.5f);
 
         // The school: its bell (SomethingUsableInSchool), rung, gives its quest item and calls the zombies within 40 m to
         // the school's yard beside it; two of them wander at the far end of the school, beyond their sight of the bell,

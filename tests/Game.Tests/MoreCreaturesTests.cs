@@ -164,9 +164,9 @@ namespace Game.Tests
         {
             using var home = new TempHome();
             Player player = NewGameAt("School-1", new Vector3(0f, 0f, 0f));
-            NewGameTests.Until(() => UnityEngine.Object.FindObjectsOfType<ZombieCreature>().Count(z => z.id == "Mutant") == 2);
+            NewGameTests.Until(() => UnityEngine.Object.FindObjectsOfType<Creature>().Count(z => z.id == "Mutant") == 2);
             Program.Frames(30);
-            Func<ZombieCreature> nearest = () => UnityEngine.Object.FindObjectsOfType<ZombieCreature>().Where(z => z.id == "Mutant")
+            Func<Creature> nearest = () => UnityEngine.Object.FindObjectsOfType<Creature>().Where(z => z.id == "Mutant")
                 .OrderBy(z => (z.transform.position - player.transform.position).sqrMagnitude).First();
 
             // The bell, rung, gives its item and a thought, and calls the school's zombies to its yard.
@@ -175,7 +175,7 @@ namespace Game.Tests
             Assert.Contains("The school bell is still ringing.", Screen());
             for (int i = 0; i < 3 && (nearest().transform.position - player.transform.position).magnitude > 8f; i++)
                 NewGameTests.Until(() => (nearest().transform.position - player.transform.position).magnitude < 8f);
-            ZombieCreature zombie = nearest();
+            Creature zombie = nearest();
             Assert.True((zombie.transform.position - player.transform.position).magnitude < 8f);
 
             Kill(player, zombie);
@@ -203,28 +203,30 @@ namespace Game.Tests
             Kill(player, mutant);
         }
 
-        // The ruins' creatures, each met at its corner: the explosive mutant blows up by the player that it hunts (the
-        // blast's effect on the HUD); the ghost and the Frostguy come to bite it.
+        // The ruins' creatures, each met at its corner: the ghost and the Frostguy come to bite the player; the explosive
+        // mutant blows up by the player that it hunts (the blast's effect on the HUD; met last, as its blast may kill the
+        // others that came).
         [Fact]
         public void TheRuinsCreaturesHuntEachInItsOwnWay()
         {
             using var home = new TempHome();
-            Player player = NewGameAt("Ruins-1", new Vector3(18f, 0f, -8f));
+            Player player = NewGameAt("Ruins-1", new Vector3(0f, 0f, 0f));
             NewGameTests.Until(() => UnityEngine.Object.FindObjectOfType<NetObjects.ExplosiveMutantCreature>() != null
                 && UnityEngine.Object.FindObjectOfType<NetObjects.GhostCreature>() != null && UnityEngine.Object.FindObjectOfType<FrostguyCreature>() != null);
             var ghost = UnityEngine.Object.FindObjectOfType<NetObjects.GhostCreature>();
             var frostguy = UnityEngine.Object.FindObjectOfType<FrostguyCreature>();
             var mutant = UnityEngine.Object.FindObjectOfType<NetObjects.ExplosiveMutantCreature>();
-            NewGameTests.Until(() => mutant.Dead);
-            Assert.True(mutant.Dead);
-            Assert.Contains("(ExplosionMutantBlast)", Screen());
-
             foreach (Creature creature in new Creature[] { ghost, frostguy })
             {
                 player.transform.position = creature.transform.position + new Vector3(0f, 0f, -8f);
                 NewGameTests.Until(() => (creature.transform.position - player.transform.position).magnitude < 3f);
                 Assert.True((creature.transform.position - player.transform.position).magnitude < 3f, creature.id);
             }
+
+            player.transform.position = mutant.transform.position + new Vector3(0f, 0f, 10f);
+            NewGameTests.Until(() => mutant.Dead);
+            Assert.True(mutant.Dead);
+            Assert.Contains("(ExplosionMutantBlast)", Screen());
         }
 
         [Fact]
