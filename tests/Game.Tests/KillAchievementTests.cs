@@ -2,7 +2,6 @@ using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
-using static Game.Tests.MenuTests;
 
 namespace Game.Tests
 {
@@ -24,17 +23,7 @@ namespace Game.Tests
             NewGameTests.Until(() => Object.FindObjectsOfType<Creature>().Any(c => c.id == Creatures.Wolf));
             Creature wolf = Object.FindObjectsOfType<Creature>().Single(c => c.id == Creatures.Wolf);
 
-            for (int i = 0; i < 300 && !wolf.Dead; i++)
-            {
-                if ((wolf.transform.position - player.transform.position).magnitude > 1.8f)
-                {
-                    FightTests.StepTowards(player.transform.position, wolf.transform.position);
-                    continue;
-                }
-                FightTests.AimAt(wolf);
-                Do("key Mouse0");
-            }
-            Assert.True(wolf.Dead);
+            MoreCreaturesTests.Kill(player, wolf);
             Assert.Equal(1, player.SteamAchievements.Data.WolfsKilled);
             Assert.Equal(1, player.SteamAchievements.Data.AnimalsKilled);
         }

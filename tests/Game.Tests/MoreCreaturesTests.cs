@@ -22,7 +22,7 @@ namespace Game.Tests
         }
 
         // Hits the creature with the hand until it dies, closing in when it is out of reach.
-        static void Kill(Player player, Creature creature)
+        internal static void Kill(Player player, Creature creature)
         {
             for (int i = 0; i < 600 && !creature.Dead; i++)
             {
