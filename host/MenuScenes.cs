@@ -38,7 +38,7 @@ namespace Host
             prefab.AddComponent<Animation>();
             prefab.AddComponent<AudioSource>();
             Component tips = Add(prefab, "LoadingTips");
-            Set(tips, "tipsCount", 1);
+            Set(tips, "tipsCount", 12);
             Component loading = Add(prefab, "LoadingController");
             Set(loading, "loadingArts", new System.Collections.Generic.List<Sprite> { BlankSprite() });
             Label(prefab.transform, "Loading", "Interface:Loading");
