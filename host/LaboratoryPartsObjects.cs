@@ -129,6 +129,7 @@ namespace Host
             var gate = WorldObjects.AddTerminal<Door>(lab, name, at);
             gate.gameObject.AddComponent<Animator>();
             Set(gate, "m_State", TerminalState.NonActive);
+            FillTree(gate.gameObject);
             return gate;
         }
 
