@@ -84,6 +84,7 @@ namespace Host
             control.LefttArm = creature.LArm;
             control.RightArm = creature.RArm;
             FillTree(sentinel.gameObject);
+            Creatures.LeaveFollowerUnset(creature);
             foreach (Stat stat in creature.DesignersStats)
                 if (stat.type == StatType.Health || stat.type == StatType.HealthMax)
                 {
