@@ -73,6 +73,7 @@ namespace Host
             blob.AddComponent<Rigidbody>().useGravity = false;
             blob.AddComponent<SphereCollider>().isTrigger = true;
             blob.AddComponent<Sound>();
+            blob.AddComponent<AudioSource>();
             blob.AddComponent<SentinelBlobScript>();
             FillTree(blob);
             creature.SentinelBlob = blob;

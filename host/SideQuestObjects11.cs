@@ -37,6 +37,7 @@ namespace Host
             blob.AddComponent<Rigidbody>().useGravity = false;
             blob.AddComponent<SphereCollider>().isTrigger = true;
             blob.AddComponent<Sound>();
+            blob.AddComponent<AudioSource>();
             smokeguy.GetComponent<SmokeguyCreature>().blobPrefab = blob.AddComponent<SentinelBlobScript>();
             FillTree(blob);
             return smokeguy;
