@@ -205,50 +205,60 @@ namespace Game.Tests
                     quests.NotifyEvent(new QuestEvent.Custom(done));
                 Assert.True(quests.IsTaskCompleted("TwilightZone", "M3Purpose6"));
 
-                // The lever discharges the transformers; the sentinel, lured into their field, is shocked and they break.
-                var lever = Reach<VaporTransformatorControl>(player, "TwilightZone-1");
-                var sentinel = Object.FindObjectOfType<SentinelCreature>();
-                foreach (Creature creature in Object.FindObjectsOfType<Creature>().Where(c => !(c is SentinelCreature)))
-                    creature.LocalClient.RequestDelete(creature.UID, null, true);
-                SideQuestTests2.UseAt(player, lever);
-                var transformator = Object.FindObjectOfType<VaporTransformator>();
-                Until(() => transformator.State.Id != "Inactive");
-                // Seen from 8 m, it hunts the player, who goes back behind the field.
-                for (int lure = 0; lure < 3 && transformator.State.Id != "Broken"; lure++)
+                // The zone, its gates and its sentinel, played to the gates' opening, log no exception.
+                string errors = Errors(() =>
                 {
-                    player.transform.position = new Vector3(sentinel.transform.position.x, 0f, sentinel.transform.position.z - 8f);
-                    Program.Frames(60);
-                    player.transform.position = new Vector3(lever.transform.position.x, 0f, lever.transform.position.z - 1.5f);
-                    Until(() => transformator.State.Id == "Broken");
-                }
-                Assert.Equal("Broken", transformator.State.Id);
-                Until(() => sentinel.DataHolder.HittedByElectricity);
-                Assert.True(sentinel.DataHolder.HittedByElectricity);
-                Assert.True(sentinel.HasEffect("SentinelElectricShock"));
+                    // The lever discharges the transformers; the sentinel, lured into their field, is shocked and they break.
+                    var lever = Reach<VaporTransformatorControl>(player, "TwilightZone-1");
+                    var sentinel = Object.FindObjectOfType<SentinelCreature>();
+                    foreach (Creature creature in Object.FindObjectsOfType<Creature>().Where(c => !(c is SentinelCreature)))
+                        creature.LocalClient.RequestDelete(creature.UID, null, true);
+                    // By the lever the player is in its sight: it hunts the player.
+                    Until(() => sentinel.Target == (IObjectModel)player);
+                    Assert.Same(player, sentinel.Target);
+                    SideQuestTests2.UseAt(player, lever);
+                    var transformator = Object.FindObjectOfType<VaporTransformator>();
+                    Until(() => transformator.State.Id != "Inactive");
+                    // Seen from 8 m, it hunts the player, who goes back behind the field.
+                    for (int lure = 0; lure < 3 && transformator.State.Id != "Broken"; lure++)
+                    {
+                        player.transform.position = new Vector3(sentinel.transform.position.x, 0f, sentinel.transform.position.z - 8f);
+                        Program.Frames(60);
+                        player.transform.position = new Vector3(lever.transform.position.x, 0f, lever.transform.position.z - 1.5f);
+                        Until(() => transformator.State.Id == "Broken");
+                    }
+                    Assert.Equal("Broken", transformator.State.Id);
+                    Until(() => sentinel.DataHolder.HittedByElectricity);
+                    Assert.True(sentinel.DataHolder.HittedByElectricity);
+                    Assert.True(sentinel.HasEffect("SentinelElectricShock"));
 
-                // Shocked and hit, it dies and leaves the ghoul where it stood.
-                for (int hit = 0; hit < 60 && !sentinel.Dead; hit++)
-                {
-                    player.Health.value = player.HealthMax.value;
-                    // It throws its blobs from afar: the player closes in.
-                    if ((sentinel.transform.position - player.transform.position).magnitude > 1.8f)
-                        EndingTests.StandBy(player, sentinel);
-                    FightTests.AimAt(sentinel);
-                    Do("key Mouse0");
-                    Program.Frames(40);
-                }
-                Assert.True(sentinel.Dead);
-                string seen = "";
-                Until(() => (seen = Look()).Contains("GhoulTerminal(Clone)"));
-                Assert.Contains("GhoulTerminal(Clone)", seen);
+                    // Shocked and hit, it dies and leaves the ghoul where it stood.
+                    for (int hit = 0; hit < 60 && !sentinel.Dead; hit++)
+                    {
+                        player.Health.value = player.HealthMax.value;
+                        // It throws its blobs from afar: the player closes in.
+                        if ((sentinel.transform.position - player.transform.position).magnitude > 1.8f)
+                            EndingTests.StandBy(player, sentinel);
+                        FightTests.AimAt(sentinel);
+                        Do("key Mouse0");
+                        Program.Frames(40);
+                    }
+                    Assert.True(sentinel.Dead);
+                    string seen = "";
+                    Until(() => (seen = Look()).Contains("GhoulTerminal(Clone)"));
+                    Assert.Contains("GhoulTerminal(Clone)", seen);
+                    // Its blobs burst and go.
+                    Until(() => Object.FindObjectsOfType<SentinelBlobScript>().Length == 0);
 
-                // The vapor gates' terminal, the third power station running, opens its two gates.
-                var gate = Reach<TwilightZone.VaporGateTerminal>(player, "TwilightZone-1");
-                Until(() => gate.State == TerminalState.Active);
-                SideQuestTests2.UseAt(player, gate);
-                Program.Frames(10);
-                Assert.Equal(TerminalState.NonActive, gate.State);
-                Assert.All(Object.FindObjectsOfType<Door>().Where(d => d.name.StartsWith("VaporGate")), d => Assert.Equal(TerminalState.Error, d.State));
+                    // The vapor gates' terminal, the third power station running, opens its two gates.
+                    var gate = Reach<TwilightZone.VaporGateTerminal>(player, "TwilightZone-1");
+                    Until(() => gate.State == TerminalState.Active);
+                    SideQuestTests2.UseAt(player, gate);
+                    Program.Frames(10);
+                    Assert.Equal(TerminalState.NonActive, gate.State);
+                    Assert.Equal(2, Object.FindObjectsOfType<Door>().Count(d => d.name.StartsWith("VaporGate") && d.State == TerminalState.Error && d.IsOpened));
+                });
+                Assert.DoesNotContain("Exception", errors);
             }
         }
     }
