@@ -73,6 +73,7 @@ namespace Host
             blob.AddComponent<Rigidbody>().useGravity = false;
             blob.AddComponent<SphereCollider>().isTrigger = true;
             blob.AddComponent<Sound>();
+            blob.AddComponent<AudioSource>();
             blob.AddComponent<SentinelBlobScript>();
             FillTree(blob);
             creature.SentinelBlob = blob;
@@ -84,6 +85,7 @@ namespace Host
             control.LefttArm = creature.LArm;
             control.RightArm = creature.RArm;
             FillTree(sentinel.gameObject);
+            Creatures.LeaveFollowerUnset(creature);
             foreach (Stat stat in creature.DesignersStats)
                 if (stat.type == StatType.Health || stat.type == StatType.HealthMax)
                 {
