@@ -125,6 +125,8 @@ namespace M4Lab
         /// </summary>
         private IEnumerator TeleportingToEnding(Vector3 pos)
         {
+            // The lab's tile goes once its players are at the ending: the lab's global system sends what follows.
+            FinalLaboratorySystem system = Locator.FinalLaboratorySystem;
             foreach (var player in Locator.ObjectCreator.DirectorReplica.PlayerInfos)
             {
                 SendCommand(new PlayTeleporterFXCmd { Receiver = (uint)player.PlayerUID });
@@ -163,10 +165,10 @@ namespace M4Lab
 
             yield return m_OneSecAwaiter;
 
-            foreach (var player in Locator.ObjectCreator.DirectorReplica.PlayerInfos)
+            foreach (var player in system.Locator.ObjectCreator.DirectorReplica.PlayerInfos)
             {
-                SendCommand(new CloseWindowCmd { WindowType = WindowType.BlackScreen, Receiver = (uint)player.PlayerUID });
-                SendCommand(new OpenWindowCmd { Receiver = (uint)player.PlayerUID, WindowType = WindowType.FinalTeleportWindow });
+                system.SendCommand(new CloseWindowCmd { WindowType = WindowType.BlackScreen, Receiver = (uint)player.PlayerUID });
+                system.SendCommand(new OpenWindowCmd { Receiver = (uint)player.PlayerUID, WindowType = WindowType.FinalTeleportWindow });
             }
         }
 

@@ -65,6 +65,8 @@ namespace Game.Tests
                 player.transform.position = TileTemplate.GetPosition(player.Locator.World.GetIndexByTileId("Laboratory"));
                 Until(() => Object.FindObjectOfType<TwilightZone.DoorLabTerminal>() != null);
                 StandBy(player, Object.FindObjectOfType<TwilightZone.DoorLabTerminal>());
+                // No ending's tile comes in with the lab: they lie in the second world, which no walk reaches.
+                Assert.DoesNotContain("Ending-", Look());
                 Do("key Space");
                 Program.Frames(120);
                 Assert.Equal("Laboratory", player.Locator.World.GetTileId(Index.FromCode(player.Identity.TileCode)));
