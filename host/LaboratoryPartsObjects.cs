@@ -62,6 +62,7 @@ namespace Host
             Set(lift, "m_InitialState", LiftState.Inactive);
             Set(lift, "m_DestinationPoint", Point(lab.transform, "LiftDestination", LabArrival + new Vector3(0f, 0f, -1f)));
             Set(lift, "m_HintText", "Terminal:LiftTerminal");
+            Set(lift, "m_SuccessfulLiftUsageSound", "Teleport");
             Set(lift, "m_RequiredPowerBubbleId", "Dialog:Office:LiftNoPower");
             Set(lift, "m_RequiredKeyBubbleId", "Dialog:Office:LiftLocked");
             Set(lift, "m_UnlockBubble", "Dialog:Office:LiftUnlocked");

@@ -20,6 +20,7 @@ namespace Host
             Set(ropeway, "m_TeleportOffset", new Vector3(0f, 0f, -10f));
             Set(ropeway, "m_RepairRequiredPopup", "Dialog:M3Ropeway:RepairRequired");
             Set(ropeway, "m_HintText", "Terminal:KennicottRopeway");
+            Set(ropeway, "m_TeleportSound", "Teleport");
             var generator = WorldObjects.AddTerminal<RopewayBrokenElement>(town, "RopewayGenerator", new Vector3(14f, 0f, 10f));
             Set(generator, "m_DetailItemId", "RopewayDetail");
             for (int left = 1; left <= 3; left++)
