@@ -178,7 +178,8 @@ namespace UnityEngine
             SendEvents(s, state);
             foreach (StateMachineBehaviour b in Behaviours(state))
                 Run(() => b.OnStateUpdate(this, Info(state), 0));
-            if (s.current == state && state.returnState != null && s.time >= state.length)
+            // An event or a behaviour that disabled the animator (a death) has cleared this run: it ends here.
+            if (s == m_State && s.current == state && state.returnState != null && s.time >= state.length)
                 Enter(Returned(state));
         }
 
