@@ -86,12 +86,13 @@ namespace Host
             return identity;
         }
 
-        // The usable that picks the item up (a box on the "Usable" layer), a body that falls and rests, its throw
-        // trigger with its trail, and its sound.
+        // The usable that picks the item up (a box on the "Usable" layer, above the item's place: laid on the ground,
+        // it lies on it), a body that falls and rests, its throw trigger with its trail, and its sound.
         internal static void Pickable(GameObject go)
         {
             go.layer = LayerMask.NameToLayer("Usable");
             go.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.2f, 0.4f);
+            go.GetComponent<BoxCollider>().center = new Vector3(0f, 0.1f, 0f);
             go.AddComponent<Rigidbody>();
             go.AddComponent<TrailRenderer>();
             go.AddComponent<ThrowTrigger>();

@@ -8,7 +8,7 @@ namespace Game.Tests
 {
     // The side places' devices: the home tile's room warms the player who walks in, and its photo frame opens its window
     // with its title and photo; the vapor area's station lever wants a carried generator, which powers the station; a
-    // blast cooks the raw meat within it.
+    // blast cooks the raw meat within it into meat that lies on the ground.
     public class DeviceTests
     {
         [Fact]
@@ -63,6 +63,11 @@ namespace Game.Tests
                 Program.Command("release S");
                 Until(() => Object.FindObjectsOfType<ItemModel>().Any(i => i.id == "Meat"));
                 Assert.DoesNotContain(Object.FindObjectsOfType<ItemModel>(), i => i.id == "RawMeat");
+                // The cooked meat lies on the ground, where the player picks it up.
+                Program.Frames(60);
+                Assert.InRange(FightTests.At(MenuTests.Look().Split('\n').Single(l => l.Trim().StartsWith("Meat(Clone)"))).y, -0.05f, 0.05f);
+                SideQuestTests2.UseAt(player, Object.FindObjectsOfType<ItemModel>().Single(i => i.id == "Meat"), 1f);
+                Assert.Equal(1, player.Inventory.GetTotalItemCount("Meat"));
             }
         }
     }

@@ -109,7 +109,7 @@ namespace Game.Tests
                 Player player = SpawnPlayer();
                 Vector3 start = player.transform.position;
                 Ground(start);
-                // The item's prefab is a thrown thing: a body with a box 0.2 high.
+                // The item's prefab is a thrown thing: a body with a box 0.2 high above its place.
                 var item = new Item("EnergyBar", 1);
 
                 ItemModel.Throw(player.Locator.ObjectCreator, item, start + new Vector3(1f, 1.5f, 0f), Quaternion.identity, player.UID, false,
@@ -117,7 +117,7 @@ namespace Game.Tests
                 Host.Program.Frames(120);
 
                 ItemModel thrown = Object.FindObjectsOfType<ItemModel>().Single(m => m.gameObject.activeInHierarchy && m.id == "EnergyBar");
-                Assert.Equal(start.y + 0.1f, thrown.transform.position.y, 3);
+                Assert.Equal(start.y, thrown.transform.position.y, 3);
                 Assert.True(thrown.transform.position.x > start.x + 1.5f);
                 Assert.True(thrown.GetComponent<Rigidbody>().IsSleeping());
             }
