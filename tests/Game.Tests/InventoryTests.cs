@@ -49,8 +49,8 @@ namespace Game.Tests
             Do("key T");
             Program.Frames(60);
             Assert.DoesNotContain("[InventorySlot(Clone)] (Berries)", Screen());
-            // Dropped from the hand, the berries fall and rest on the ground (their box is 0.2 high).
-            Assert.Matches(@"Berries\(Clone\) at \([0-9.]+, 0\.1, [0-9.]+\)", Look());
+            // Dropped from the hand, the berries fall and rest on the ground (their box lies on it).
+            Assert.Matches(@"Berries\(Clone\) at \([0-9.]+, -?0, [0-9.]+\)", Look());
         }
 
         [Fact]
