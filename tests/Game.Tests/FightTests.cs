@@ -104,15 +104,20 @@ namespace Game.Tests
         }
 
         // Aims at the creature (where it stands now).
-        // The right button held aims at the target; once the weapon is drawn a left click shoots.
-        internal static void Shoot(Player player, Component target)
+        // The right button held aims at the target; once the weapon is drawn (after the animation that plays, such as
+        // the pickup's, has ended) a left click shoots, from that far from the target if given (the player set there on
+        // its line of aim).
+        internal static void Shoot(Player player, Component target, float from = 0f)
         {
             Program.Command("hold Mouse1");
             AimAt(target);
             Program.Frames(50);
             AimAt(target);
             Program.Frames(10);
+            NewGameTests.Until(() => player.Control.InAiming);
             Assert.True(player.Control.InAiming);
+            if (from > 0f)
+                player.transform.position = target.transform.position - player.transform.forward * from;
             Do("key Mouse0");
             Program.Command("release Mouse1");
             Program.Frames(30);
@@ -218,8 +223,9 @@ namespace Game.Tests
             Creature creature = Nearest(player);
             float health = creature.Health.value;
 
-            // The right button held aims; once the bow is drawn a left click shoots.
-            Shoot(player, creature);
+            // The right button held aims; once the bow is drawn a left click shoots, at point-blank range: the arrow
+            // leaves the bow inside the creature's body.
+            Shoot(player, creature, 0.5f);
 
             Assert.True(creature.Health.value < health, "health " + creature.Health.value);
             Assert.Equal("Bow", player.equipment.EquippedWeapon.id);

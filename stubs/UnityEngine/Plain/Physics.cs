@@ -107,14 +107,12 @@ namespace UnityEngine
             return distance < float.PositiveInfinity;
         }
 
-        // One fixed step of the physics scene: moves the bodies, then sends the trigger and collision messages of the
-        // pairs that touch.
+        // One fixed step of the physics scene: finds the pairs that touch where the step starts (as the engine does: a
+        // body that starts inside another touches it, even if it moves out of it within the step), moves the bodies,
+        // then sends the trigger and collision messages of those pairs.
         internal static void Step()
         {
             s_Bodies.RemoveAll(b => b.m_Destroyed);
-            foreach (Rigidbody body in s_Bodies.ToArray())
-                if (!body.isKinematic && body.m_GameObject.activeInHierarchy)
-                    body.Step(Time.fixedDeltaTime);
             Collider[] live = Live();
             var triggers = new HashSet<(Collider, Collider)>();
             var collisions = new HashSet<(Collider, Collider)>();
@@ -135,6 +133,9 @@ namespace UnityEngine
                         collisions.Add((a, b));
                 }
             }
+            foreach (Rigidbody body in s_Bodies.ToArray())
+                if (!body.isKinematic && body.m_GameObject.activeInHierarchy)
+                    body.Step(Time.fixedDeltaTime);
             s_Triggers = Send(triggers, s_Triggers, live, "OnTriggerEnter", "OnTriggerStay", "OnTriggerExit", other => other);
             s_Collisions = Send(collisions, s_Collisions, live, "OnCollisionEnter", "OnCollisionStay", "OnCollisionExit",
                 other => new Collision { collider = other });
