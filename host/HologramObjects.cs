@@ -3,7 +3,8 @@
 // threshold starts the simulation of the island (the animal dance and its selector, the pina colada that ends it,
 // the ceiling that shows once it ends); the obstacle course with its course selector, its confirm panel, its doors, the
 // walk-in triggers of its werewolves and the wall that the true werewolf breaks. The creatures that the course spawns
-// ("MutantHologram", "WerewolfHologram", "Werewolf") are in the "Creatures" group. Their art is missing.
+// ("MutantHologram", "WerewolfHologram", "Werewolf") are in the "Creatures" group; the players' Attractor
+// (host/MoreCreatures.cs) names them as prey, so that they hunt the players. Their art is missing.
 using System.Collections.Generic;
 using NetObjects;
 using UnityEngine;

@@ -36,7 +36,7 @@ namespace Host
             foreach (NetIdentity player in players)
             {
                 var enemies = (List<AttractorEnemy>)Field(player.GetComponent<Attractor>(), "Enemies");
-                foreach (string id in s_Zombies.Concat(new[] { Yeti, Wendigo, HubMutant, Frostguy, ExplosiveMutant, Ghost, Isaac }))
+                foreach (string id in s_Zombies.Concat(new[] { Yeti, Wendigo, HubMutant, Frostguy, ExplosiveMutant, Ghost, Isaac, "MutantHologram", "WerewolfHologram", "Werewolf" }))
                     enemies.Add(new AttractorEnemy { ID = id, Type = TargetType.EasyEnemy, VisionRadius = 15f, SmellRadius = 10f, TouchRadius = 2.5f });
             }
         }

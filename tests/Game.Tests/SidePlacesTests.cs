@@ -80,16 +80,20 @@ namespace Game.Tests
             Until(() => panel.State.Id == "Course3");
             SideQuestTests2.UseAt(player, panel);
             Until(() => quests.IsTaskCompleted("S16Hawaii", "S16StartTheObstacleCourse"));
-            Until(() => Object.FindObjectsOfType<Creature>().Count(c => c.id == "MutantHologram") == 2);
+            // The course's creatures hunt the player: the two mutant holograms, then the werewolves.
+            Creature[] Spawned() => Object.FindObjectsOfType<Creature>().Where(c => c.id.Contains("Hologram") || c.id == "Werewolf").ToArray();
+            int Hunting() => Spawned().Count(c => ReferenceEquals(c.Target, player));
+            Until(() => Hunting() == 2);
+            Assert.Equal(2, Hunting());
             foreach (string trigger in new[] { "HoloWerewolfTrigger", "TrueWerewolfTrigger" })
             {
                 player.transform.position = Object.FindObjectsOfType<PlayerTrigger>().Single(t => t.name == trigger).transform.position;
                 Program.Frames(10);
             }
-            Until(() => Object.FindObjectsOfType<Creature>().Any(c => c.id == "Werewolf"));
-            Assert.Contains(Object.FindObjectsOfType<Creature>(), c => c.id == "WerewolfHologram");
+            Until(() => Hunting() == 4);
+            Assert.Equal(4, Hunting());
             Assert.Equal("Broken", Object.FindObjectOfType<HologramBrokenWall>().State.Id);
-            foreach (Creature creature in Object.FindObjectsOfType<Creature>().Where(c => c.id.Contains("Hologram") || c.id == "Werewolf"))
+            foreach (Creature creature in Spawned())
                 creature.LocalClient.RequestDelete(creature.UID, null, true);
             Until(() => course.State.Id == "Completed");
             Assert.True(quests.IsQuestCompleted("S16Hawaii"));
