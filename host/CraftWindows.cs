@@ -53,7 +53,14 @@ namespace Host
 
         public static MovementableSimpleWindow Kitchen()
         {
-            MovementableSimpleWindow window = Plain<AutoKitchenWindow>("KitchenWindow", "Interface:Kitchen");
+            // The recipes go into the scroll view's content, which has a vertical scrollbar.
+            MovementableSimpleWindow window = Plain<AutoKitchenWindow>("KitchenWindow", "Interface:Kitchen", kitchen =>
+            {
+                ScrollRect scroll = MenuScenes.ScrollView(kitchen.transform, "Reciepts", "RecieptsRoot");
+                Set(kitchen, "m_Scroll", scroll);
+                Set(kitchen, "m_RecieptsRoot", scroll.content);
+                Set(kitchen, "m_ScrollToSelection", Add(scroll.gameObject, "BrandNewUI.ScrollToSelection"));
+            });
             Set(window.GetComponent<AutoKitchenWindow>(), "m_RecieptPrefab", FoodAndFinds.KitchenReciept());
             return window;
         }
@@ -84,11 +91,12 @@ namespace Host
             return slot;
         }
 
-        static MovementableSimpleWindow Plain<T>(string name, string title) where T : Component
+        static MovementableSimpleWindow Plain<T>(string name, string title, Action<T> parts = null) where T : Component
         {
             ObjectWindow window = Windows.Window<ObjectWindow>(name);
-            window.gameObject.AddComponent<T>();
+            T component = window.gameObject.AddComponent<T>();
             MenuScenes.Label(window.transform, "Title", title);
+            parts?.Invoke(component);
             return Windows.Finish(window);
         }
     }

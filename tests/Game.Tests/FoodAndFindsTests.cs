@@ -186,16 +186,20 @@ namespace Game.Tests
             using var home = new TempHome();
             Player player = CraftTests.NewGameAsAnna(("Carrot", 2), ("Mushrooms", 1), ("Potato", 1));
             player.satiety.value = 40f;
-            // The kitchen by the garden, used, lists the garden's recipes; a double click on one cooks it.
+            // The kitchen by the garden, used, lists the garden's recipes; a double click on one cooks it. While its
+            // window is open, its scroll (the mouse wheel's) raises nothing.
             SideQuestTests2.UseAt(player, Object.FindObjectsOfType<Terminal>().Single(t => t.name == "Kitchen"));
             Until(() => Shown("KitchenWindow(Clone)"));
             string[] recipes = Screen().Split('\n').Where(l => l.StartsWith("[KitchenReciept(Clone)] (")).ToArray();
             Assert.Equal(new[] { "(Meat)", "(Salad)", "(RoastedPotato)" }, recipes.Select(l => l.Split(' ')[1]));
-            foreach (string dish in new[] { "Salad", "RoastedPotato" })
+            Assert.DoesNotContain("Exception", Errors(() =>
             {
-                Do("dclick KitchenReciept(Clone)#" + (Array.FindIndex(recipes, l => l.EndsWith("(" + dish + ")")) + 1));
-                Until(() => player.Inventory.GetTotalItemCount(dish) == 1);
-            }
+                foreach (string dish in new[] { "Salad", "RoastedPotato" })
+                {
+                    Do("dclick KitchenReciept(Clone)#" + (Array.FindIndex(recipes, l => l.EndsWith("(" + dish + ")")) + 1));
+                    Until(() => player.Inventory.GetTotalItemCount(dish) == 1);
+                }
+            }));
             Assert.Equal(0, player.Inventory.GetTotalItemCount("Carrot") + player.Inventory.GetTotalItemCount("Mushrooms") + player.Inventory.GetTotalItemCount("Potato"));
             Do("key Escape");
 
