@@ -83,7 +83,7 @@ namespace Host
             var box = go.AddComponent<BoxCollider>();
             box.size = new Vector3(1.2f, 2f, 1.2f);
             box.center = new Vector3(0f, 1f, 0f);
-            Obj("Body", go.transform).AddComponent<MeshRenderer>();
+            Obj("Body", go.transform).AddComponent<MeshRenderer>().sharedMaterials = new[] { new Material((Shader)null) };
             // Its landing's dust is its aura: the jump's state switches it on for 0.1 s as it lands (at 85% of the state:
             // the leap takes 0.2 + 0.8 s of its 1.2 s), and it stuns the players within 3 m; the first that it meets
             // switches it off.

@@ -47,20 +47,29 @@ namespace Game.Tests
         {
             using var home = new TempHome();
             Player player = NewGameAt("SideQuest-13", new Vector3(0f, 0f, 4f));
-            // Seen, it makes the player think; it hunts, and kept at a distance it roars: rocks fall around the player.
+            // Seen, it makes the player think; it hunts, and kept at a distance (the player, south of it, steps south when
+            // it comes near and back towards where it stood, in its sight) it roars (rocks fall around the player) and
+            // rages (its body reddens).
             NewGameTests.Until(() => Screen().Contains("Is that... a yeti?"));
             Assert.Contains("Is that... a yeti?", Screen());
             YetiCreature yeti = UnityEngine.Object.FindObjectOfType<YetiCreature>();
-            bool rocks = false;
-            for (int i = 0; i < 200 && !rocks; i++)
+            Renderer body = yeti.GetComponentInChildren<Renderer>();
+            Vector3 stood = player.transform.position;
+            bool rocks = false, red = false;
+            for (int i = 0; i < 200 && !(rocks && red); i++)
             {
-                if ((yeti.transform.position - player.transform.position).magnitude < 5f)
-                    FightTests.StepTowards(yeti.transform.position, player.transform.position, 20);
+                Vector3 at = player.transform.position;
+                if ((yeti.transform.position - at).magnitude < 3f)
+                    FightTests.StepTowards(stood, stood + Vector3.back, 40);
+                else if ((stood - at).magnitude > 6f)
+                    FightTests.StepTowards(at, stood, 20);
                 else
                     Program.Frames(20);
-                rocks = Seen("YetiRock(Clone)", player.transform.position, 20f);
+                rocks |= Seen("YetiRock(Clone)", player.transform.position, 20f);
+                red |= body.material.color == new Color(1f, 0.5f, 0.5f);
             }
             Assert.True(rocks);
+            Assert.True(red);
 
             Kill(player, yeti);
             Vector3 died = yeti.transform.position;
