@@ -190,7 +190,8 @@ namespace UnityEngine.AI
         public bool updateRotation { get; set; } = true;
         public Vector3 destination { get; set; }
         public Vector3 nextPosition { get; set; }
-        public NavMeshPath path { get; } = new NavMeshPath();
+        // Each plan is a path of its own: the copies of a prefab (which share the prefab's) never write to one another's.
+        public NavMeshPath path { get; private set; } = new NavMeshPath();
 
         // Enabling the agent puts it on the nearest point of the mesh within its reach, if there is one.
         public bool isOnNavMesh => m_OnNavMesh && isActiveAndEnabled;
@@ -222,11 +223,11 @@ namespace UnityEngine.AI
             if (!isOnNavMesh || !NavMesh.SamplePosition(target, out NavMeshHit hit, float.MaxValue, NavMesh.AllAreas))
                 return false;
             destination = hit.position;
-            path.corners = new[] { nextPosition, hit.position };
+            path = new NavMeshPath { corners = new[] { nextPosition, hit.position } };
             return true;
         }
 
-        public void ResetPath() => path.corners = new Vector3[0];
+        public void ResetPath() => path = new NavMeshPath();
 
         // Walks the path at the agent's speed, turning towards the way it goes; at its end the path is done. With
         // updatePosition, the transform and the agent's position follow each other.
