@@ -67,13 +67,16 @@ namespace Game.Tests
             Until(() => player.Inventory.GetTotalItemCount("FlashlightOn") == 1);
             player.Buildings.AuthCloseCurrentBuilding();
 
-            // Once the creature has come to bite, the player places the hologram beside it and runs out of its sight: the
-            // creature bites the hologram until it goes.
+            // Away from the workshop (a creature that walks over it stands on it, out of its bite's reach), once the creature
+            // has come to bite, the player places the hologram beside it and runs out of its sight, within the tiles around
+            // (a jump into a tile not yet loaded stops every object until it is, the creature's bite and the hologram's
+            // building with them): the creature bites the hologram until it goes.
+            player.transform.position += (player.transform.position - workshop.transform.position).WithY(0f).normalized * 5f;
             Until(() => (Nearest(player).transform.position - player.transform.position).magnitude < 2.5f);
             Creature creature = Nearest(player);
             Vector3 way = (creature.transform.position - player.transform.position).WithY(0f).normalized;
             HologramTrap hologram = PlaceFromHotBar<HologramTrap>(player, GearObjects.Hologram, way * 1.5f);
-            player.transform.position -= way * 40f;
+            player.transform.position -= way * 20f;
             Until(() => hologram == null || hologram.Health.value < 30f);
             Until(() => hologram == null);
             Assert.True(hologram == null);
