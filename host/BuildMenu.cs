@@ -42,8 +42,9 @@ namespace Host
             ToolbarController toolbar = childs.OfType<ToolbarController>().First();
             var root = (AbstractToolUIMenu)typeof(ToolbarController).GetField("m_RootMenu", Fields).GetValue(toolbar);
 
-            // The Build button of the toolbar: it opens the menu of buildings (it names no window).
-            var button = QuestObjects.ToolbarButton(toolbar, "Build", WindowType.None, InputAction.Build, "Interface:Build");
+            // The Build button of the toolbar, named as the tutorial waits for it ("Toolbar:Buildings"): it opens the
+            // menu of buildings (it names no window).
+            var button = QuestObjects.ToolbarButton(toolbar, "Buildings", WindowType.None, InputAction.Build, "Interface:Build");
 
             // The menu of buildings, closed until the Build button opens it.
             GameObject menuObject = Obj("BuildingMenu", root.transform);
