@@ -38,7 +38,7 @@ namespace Game.Tests
 
         // Builds the building beside the player (as the build menu's placement does) and waits until it stands.
         // Places the building whose ghost is shown at the aimed point beside the player (Mouse0), and waits until it stands.
-        static T Place<T>(Player player, string id, float x) where T : Component
+        internal static T Place<T>(Player player, string id, float x) where T : Component
         {
             // As a user moves the mouse beside the player, and on until the ghost shows that it fits. The ghost first
             // stands where the mouse was left (by an earlier test, or in front of the player), and may fit there.

@@ -65,7 +65,12 @@ namespace Game.Tests
             player.Inventory.AuthAdd(new Item("Stone", 15));
             Experience mobility = player.Experience.Get(ExperienceType.Mobility);
             mobility.Value = mobility.Next;
-            Building shelter = CraftTests.BuildFromMenu<Building>(player, "Shelter", 1.5f);
+            // The toolbar's Buildings button, the shelter's recipe, the ground: each shows the next tip.
+            Do("dclick Buildings");
+            Tip("CHOOSE THE |SHELTER|");
+            Do("dclick Shelter");
+            Tip("CLICK ON THE GROUND TO BUILD");
+            Building shelter = CraftTests.Place<Building>(player, "Shelter", 1.5f);
             Tip("ENTER THE |SHELTER|");
             Enter(player, shelter);
             Tip("LEARN THE |SPRINT| SKILL");
