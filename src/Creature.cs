@@ -159,7 +159,7 @@ public class Creature : AIWalker<CreatureHolderData>
                             return -1;
                         }
 
-                        return 0;
+                        return xPower > yPower ? 1 : 0;
                     };
                 }
 

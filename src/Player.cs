@@ -1806,7 +1806,8 @@ public class Player : Actor<PlayerData>
     private float m_LastDeleteOldTime;
 
     /// <summary>
-    /// Prunes dead enemies at most once per frame, since Time.time stays the same within a frame.
+    /// Prunes dead enemies, and those destroyed here (a creature of a tile left behind), at most once
+    /// per frame, since Time.time stays the same within a frame.
     /// </summary>
     private void DeleteOldLastEnemies()
     {
@@ -1816,7 +1817,7 @@ public class Player : Actor<PlayerData>
         m_LastDeleteOldTime = Time.time;
 
         foreach (var enemy in _lastEnemies.Keys.ToArray())
-            if (enemy.AsReference().Dead)
+            if (enemy.AsReference() as Object == null || enemy.AsReference().Dead)
                 _lastEnemies.Remove(enemy);
     }
 
