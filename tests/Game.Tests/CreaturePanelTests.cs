@@ -8,8 +8,8 @@ namespace Game.Tests
 {
     // The creature's panel, played through the start's input: the raw meat dropped beside a wolf is its bait (it eats it
     // and is friendly for a while, the panel shows the tame button; a click tames it, the taming window names it, the
-    // mouse over it shows the name, and the tamed wolf follows its owner); Mouse2 locks the player's target on the
-    // creature that comes and bites.
+    // mouse over it shows the name, and the tamed wolf follows its owner, also once a crab that bit the owner is gone);
+    // Mouse2 locks the player's target on the creature that comes and bites.
     public class CreaturePanelTests
     {
         static Creature Biter(Player player)
@@ -33,6 +33,9 @@ namespace Game.Tests
                 creature.LocalClient.RequestDelete(creature.UID, null, true);
             // A wolf of zone 0 (the start tile's creature is a crab or a wolf, by the zone's chances) beside the player.
             Assert.Contains(player.Locator.World.WorldData.zones[0].creatures, c => c.id == Creatures.Wolf);
+            // Meat (a killed creature's) lies out of the wolf's reach, on the player's other side: nearer meat still comes first.
+            player.Locator.ObjectCreator.RequestCreateWithPosition("RawMeat", player.transform.position + new Vector3(-1.8f, 0f, 0f), Quaternion.identity, null);
+            NewGameTests.Until(() => Look().Contains("RawMeat(Clone)"));
             player.Locator.ObjectCreator.RequestCreateWithPosition(Creatures.Wolf, player.transform.position + new Vector3(2f, 0f, 0f), Quaternion.identity, null);
             NewGameTests.Until(() => Object.FindObjectsOfType<Creature>().Any(c => c.id == Creatures.Wolf && (c.transform.position - player.transform.position).magnitude < 1.5f));
 
@@ -48,8 +51,8 @@ namespace Game.Tests
             Do("key T");
             NewGameTests.Until(() => Screen().Contains("[DomesticateButton(Clone)]"));
             // The wolf is friendly once it has eaten; the meat it ate goes over the network a little later.
-            NewGameTests.Until(() => !Look().Contains("RawMeat(Clone)"));
-            Assert.DoesNotContain("RawMeat(Clone)", Look());
+            NewGameTests.Until(() => Look().Split('\n').Count(l => l.Contains("RawMeat(Clone)")) == 1);
+            Assert.Single(Look().Split('\n'), l => l.Contains("RawMeat(Clone)"));
             // The wolf that ate it (the start tile's creature may be a wolf too): the one whose panel offers the button.
             var wolf = (Creature)typeof(BrandNewUI.DomesticateButton).GetField("m_Creature", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .GetValue(Object.FindObjectsOfType<Transform>().First(t => t.name == "DomesticateButton(Clone)").GetComponent<BrandNewUI.DomesticateButton>());
@@ -80,13 +83,26 @@ namespace Game.Tests
             });
             Assert.Contains(Look().Split('\n'), l => l.Contains("Wolf(Clone)") && l.EndsWith("\"Pincer\""));
 
-            // The player walks off east; the wolf follows.
-            float from = player.transform.position.x;
-            Program.Command("hold D");
-            NewGameTests.Until(() => player.transform.position.x > from + 15f);
-            Program.Command("release D");
-            NewGameTests.Until(() => (wolf.transform.position - player.transform.position).magnitude < 6f);
-            Assert.True((wolf.transform.position - player.transform.position).magnitude < 6f);
+            // The player walks off east; the wolf follows. Then a crab bites the owner and is destroyed (as a creature of
+            // a tile left behind is): the pet still follows, north twice.
+            for (int leg = 0; leg < 3; leg++)
+            {
+                if (leg == 1)
+                {
+                    player.Locator.ObjectCreator.RequestCreateWithPosition(Creatures.Crab, player.transform.position + new Vector3(0f, 0f, -4f), Quaternion.identity, null);
+                    Creature crab = null;
+                    NewGameTests.Until(() => (crab = player.LastEnemies.Select(e => e.Key.AsReference() as Creature).FirstOrDefault(c => c?.id == Creatures.Crab)) != null);
+                    crab.LocalClient.RequestDelete(crab.UID, null, true);
+                    NewGameTests.Until(() => crab == null);
+                }
+                Vector3 from = player.transform.position;
+                string key = leg == 0 ? "D" : "W";
+                Program.Command("hold " + key);
+                NewGameTests.Until(() => (player.transform.position - from).magnitude > 20f);
+                Program.Command("release " + key);
+                NewGameTests.Until(() => (wolf.transform.position - player.transform.position).magnitude < 6f);
+                Assert.True((wolf.transform.position - player.transform.position).magnitude < 6f);
+            }
         }
 
         [Fact]
