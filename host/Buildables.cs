@@ -16,12 +16,14 @@ namespace Host
     public static class Buildables
     {
         // The buildings of the build menu, with their window, storage slots and costs (wood, stone) by level (the
-        // shelter's eight: its window describes the upgrade of each level below 8).
+        // shelter's eight: its window describes the upgrade of each level below 8; the workshop's ten, as its window
+        // counts them). The storage has the slots that the window opens at the last level (the shelter's and the
+        // workshop's 5, and 1 more a level; the chest's 9, and 6 more a level).
         static readonly (string Id, WindowType Window, int Slots, (int Wood, int Stone)[] Costs)[] s_Buildings =
         {
-            ("Shelter", WindowType.Shelter, 6, new[] { (4, 0), (8, 4), (12, 8), (16, 12), (20, 16), (24, 20), (28, 24), (32, 28) }),
-            ("Workshop", WindowType.Workshop, 4, new[] { (3, 1), (6, 4), (10, 8) }),
-            ("Chest", WindowType.Chest, 6, new[] { (2, 0), (4, 2) }),
+            ("Shelter", WindowType.Shelter, 12, new[] { (4, 0), (8, 4), (12, 8), (16, 12), (20, 16), (24, 20), (28, 24), (32, 28) }),
+            ("Workshop", WindowType.Workshop, 14, new[] { (3, 1), (6, 4), (10, 8), (14, 12), (18, 16), (22, 20), (26, 24), (30, 28), (34, 32), (38, 36) }),
+            ("Chest", WindowType.Chest, 15, new[] { (2, 0), (4, 2) }),
             ("Sign", WindowType.Sign, 0, new[] { (1, 0) }),
         };
 

@@ -88,6 +88,10 @@ namespace Host
             var slot = go.AddComponent<ShelterInventorySlot>();
             Set(slot, "m_ItemCountText", MenuScenes.Label(go.transform, "Count", "", true));
             FillTree(go);
+            // The lock shows on the slots that the building's level has not opened (hidden where no level counts).
+            GameObject lockIcon = go.transform.Find("LockIcon").gameObject;
+            lockIcon.GetComponent<Image>().sprite = SessionObjects.Mark("Lock");
+            lockIcon.SetActive(false);
             return slot;
         }
 

@@ -157,6 +157,37 @@ namespace Game.Tests
             Assert.Equal(1, player.Inventory.GetTotalItemCount("Stone"));
         }
 
+        // The workshop upgrades level by level to its tenth, each upgrade showing its cost (the wood and stone of that
+        // level, given before it); at the tenth its upgrade panel gives way to the recipes.
+        [Fact]
+        public void UpgradesTheWorkshopToTheTenthLevel()
+        {
+            using var home = new TempHome();
+            Player player = NewGameAsAnna(("Wood", 3), ("Stone", 1));
+            Building workshop = BuildFromMenu<Building>(player, "Workshop", 1.5f);
+            Open(player, workshop);
+            Wait(() => Shown("WorkshopWindow(Clone)"));
+            string errors = Errors(() =>
+            {
+                for (int level = 2; level <= 10; level++)
+                {
+                    int wood = workshop.UpgradeCost.GetAmount(ResourceType.Wood, player), stone = workshop.UpgradeCost.GetAmount(ResourceType.Stone, player);
+                    player.Inventory.AuthAdd(new Item("Wood", wood));
+                    player.Inventory.AuthAdd(new Item("Stone", stone));
+                    Do("click UpgradeButton");
+                    string screen = Screen().Replace("\r", "");
+                    Assert.Contains("UPGRADE THE WORKSHOP TO LEVEL " + level, screen);
+                    Assert.Contains($"(Wood)\n{wood}/{wood}\n(Stone)\n{stone}/{stone}", screen);
+                    Do("dclick UpgradeButton");
+                    Wait(() => workshop.Level == level);
+                }
+                Do("click UpgradeButton");
+            });
+            Assert.DoesNotContain("UPGRADE THE WORKSHOP", Screen());
+            Assert.Equal(10, workshop.Level);
+            Assert.DoesNotContain("Exception", errors);
+        }
+
         // Aims at the fire beside the player and clicks it (Mouse0) until it burns: each click takes a wood from the bag
         // and raises the chance.
         internal static void Light(Player player, Burner fire)

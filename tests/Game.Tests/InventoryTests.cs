@@ -141,8 +141,11 @@ namespace Game.Tests
             NewGameTests.Until(() => Shown("ShelterWindow(Clone)"));
             Do("dclick UpgradeButton");
             NewGameTests.Until(() => shelter.Level == 2);
+            // The shelter's storage opens 5 slots, and one more a level, of its 12: each upgrade opens a locked one.
+            Assert.Equal(6, Screen().Split('\n').Count(l => l.StartsWith("[StorageSlot(Clone)] (Lock)")));
             Do("dclick UpgradeButton");
             NewGameTests.Until(() => shelter.Level == 3);
+            Assert.Equal(5, Screen().Split('\n').Count(l => l.StartsWith("[StorageSlot(Clone)] (Lock)")));
 
             Do("dclick Skill(Clone)#6");
             NewGameTests.Until(() => player.Inventory.Size == 9);

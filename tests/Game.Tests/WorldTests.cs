@@ -14,12 +14,10 @@ namespace Game.Tests
         static Player EnterWorld(bool skipTutorial = false) =>
             NewGameTests.EnterWorld(() => Object.FindObjectsOfType<WoodResource>().Length > 0, skipTutorial);
 
-        // Runs frames until the condition holds or the seconds (of real time: the server and the client talk over the
-        // loopback) have passed.
+        // Runs frames until the condition holds or the seconds of the game's time have passed.
         static void Wait(System.Func<bool> condition, double seconds)
         {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!condition() && clock.Elapsed.TotalSeconds < seconds)
+            for (int frame = 0; frame < seconds / Host.Program.FrameTime && !condition(); frame++)
             {
                 Host.Program.Frames(1);
                 System.Threading.Thread.Sleep(1);
