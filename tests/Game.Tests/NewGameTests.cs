@@ -87,11 +87,11 @@ namespace Game.Tests
             Assert.True(Steamworks.SteamUserStats.GetAchievement("ACH_DAYS_1", out bool unlocked) && unlocked);
         }
 
-        // Runs frames until the condition holds, for a minute of the game's time at most: a wait counts the game's
-        // frames, so a slow machine runs the same frames, later.
-        internal static void Until(Func<bool> condition)
+        // Runs frames until the condition holds, for the seconds of the game's time at most (a minute unless given): a
+        // wait counts the game's frames, so a slow machine runs the same frames, later.
+        internal static void Until(Func<bool> condition, double seconds = 60)
         {
-            for (int frame = 0; frame < 60 / Program.FrameTime && !condition(); frame++)
+            for (int frame = 0; frame < seconds / Program.FrameTime && !condition(); frame++)
             {
                 Program.Frames(1);
                 System.Threading.Thread.Sleep(1);

@@ -14,16 +14,6 @@ namespace Game.Tests
         static Player EnterWorld(bool skipTutorial = false) =>
             NewGameTests.EnterWorld(() => Object.FindObjectsOfType<WoodResource>().Length > 0, skipTutorial);
 
-        // Runs frames until the condition holds or the seconds of the game's time have passed.
-        static void Wait(System.Func<bool> condition, double seconds)
-        {
-            for (int frame = 0; frame < seconds / Host.Program.FrameTime && !condition(); frame++)
-            {
-                Host.Program.Frames(1);
-                System.Threading.Thread.Sleep(1);
-            }
-        }
-
         static WoodResource TreeAt(Vector3 position) =>
             Object.FindObjectsOfType<WoodResource>().FirstOrDefault(t => (t.transform.position - position).sqrMagnitude < 1f);
 
@@ -46,7 +36,7 @@ namespace Game.Tests
                     Do("key Mouse0");
                 Assert.True(tree.Dead);
                 Assert.InRange(player.Inventory.GetTotalItemCount("Wood"), 3, 8);
-                Wait(() => TreeAt(place) == null, 15);
+                Until(() => TreeAt(place) == null, 15);
                 Assert.Null(TreeAt(place));
             }
         }
@@ -240,7 +230,7 @@ namespace Game.Tests
                 for (int day = 0; day < 30 && TreeAt(place) == null; day++)
                 {
                     respawner.StartCoroutine("RespawnObjects");
-                    Wait(() => TreeAt(place) != null, 0.5);
+                    Until(() => TreeAt(place) != null, 0.5);
                 }
                 Assert.NotNull(TreeAt(place));
                 // The trees that stood stay single.
