@@ -19,7 +19,7 @@ public class AnimationHealper : MonoBehaviour
         
         var animator = GetComponentInChildren<Animator>();
         // Animation events reach components on the Animator's object, so a helper there is given
-        // this same HitColliders list.
+        // these same HitColliders and AttackTriggers lists.
         if (HitColliders != null && HitColliders.Count > 0 && animator != null)
         {
             var healHelper = animator.GetComponent<AnimationHealper>();
@@ -31,13 +31,14 @@ public class AnimationHealper : MonoBehaviour
             foreach (var item in HitColliders)
             {
                 var trigger = item != null ? item.gameObject.GetComponent<AttackTrigger>() : null;
-                // Colliders that already carry an AttackTrigger are not added to AttackTriggers.
-                if (item != null && !trigger)
+                // Colliders that already carry an AttackTrigger reuse it; each trigger is listed once.
+                if (item != null && !AttackTriggers.Contains(trigger))
                 {
-                    AttackTriggers.Add(item.gameObject.AddComponent<AttackTrigger>());
+                    AttackTriggers.Add(trigger ? trigger : item.gameObject.AddComponent<AttackTrigger>());
                 }
             }
             healHelper.HitColliders = HitColliders;
+            healHelper.AttackTriggers = AttackTriggers;
         }
         Standed();
         if (Player.HasAuthority)
