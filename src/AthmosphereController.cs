@@ -1204,6 +1204,7 @@ public class AthmosphereController : MonoBehaviour
     }
 
     private AtmosphereState m_CurrentState = null;
+    private string m_CurrentAmbientSound = null;
 
     /// <summary>
     /// Switches presets. Order matters: the old state's ambient sound is stopped and Off() runs
@@ -1218,11 +1219,11 @@ public class AthmosphereController : MonoBehaviour
         bool initial = m_CurrentState == null;
         if (m_CurrentState != null)
         {
-            // The outgoing state's AmbientSound is read again here, so for NormalState it follows
-            // the current phase. This is what stops "day" or "night" when leaving the outdoors.
-            if (!string.IsNullOrEmpty(m_CurrentState.AmbientSound))
+            // The ambient sound recorded when the outgoing state started is stopped here. This is
+            // what stops "day" or "night" when leaving the outdoors.
+            if (!string.IsNullOrEmpty(m_CurrentAmbientSound))
             {
-                BackgroundSound.instance.StopAmbient(m_CurrentState.AmbientSound, true, 1.5f);
+                BackgroundSound.instance.StopAmbient(m_CurrentAmbientSound, true, 1.5f);
             }
             m_CurrentState.Off();
         }
@@ -1245,6 +1246,7 @@ public class AthmosphereController : MonoBehaviour
         Lookup.Black = m_CurrentState.LookupBlack;
         Lookup.Amount = m_CurrentState.LookupAmount;
 
+        m_CurrentAmbientSound = m_CurrentState.AmbientSound;
         if (!string.IsNullOrEmpty(m_CurrentState.AmbientSound))
         {
             BackgroundSound.instance.PlayAmbient(m_CurrentState.AmbientSound, true, 1.5f);
