@@ -10,6 +10,19 @@ public class AttackState : RandomState
     public System.Collections.Generic.List<float> activateTimes;
 
     IObjectModel creature;
+    MonoBehaviour routineHost;
+    Coroutine attackRoutine;
+    AttackTrigger openTrigger;
+
+    void StopAttacking()
+    {
+        if (attackRoutine != null && routineHost != null)
+            routineHost.StopCoroutine(attackRoutine);
+        attackRoutine = null;
+        if (openTrigger != null && creature != null && creature.HasAuthority == true)
+            openTrigger.Active(false, false);
+        openTrigger = null;
+    }
 
     /// <summary>
     /// Clearing the inspector array makes OnStateEnter look the triggers up from the animator's
@@ -24,8 +37,20 @@ public class AttackState : RandomState
         base.OnStateEnter(animator, stateInfo, layerIndex);
         if (triggers == null)
             triggers = animator.GetComponentsInChildren<AttackTrigger>();
-        animator.GetComponent<MonoBehaviour>().StartCoroutine(Attacking(stateInfo.length));
+        StopAttacking();
+        routineHost = animator.GetComponent<MonoBehaviour>();
+        attackRoutine = routineHost.StartCoroutine(Attacking(stateInfo.length));
         creature = animator.GetComponentInParent<IObjectModel>();
+    }
+
+    public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        base.OnStateExit(animator, stateInfo, layerIndex);
+        if (attackRoutine != null && animator.GetCurrentAnimatorStateInfo(layerIndex).fullPathHash != stateInfo.fullPathHash)
+        {
+            StopAttacking();
+            control.TryEndAttackState();
+        }
     }
 
     AttackTrigger GetTrigger()
@@ -55,10 +80,13 @@ public class AttackState : RandomState
         var trigger = GetTrigger();
         if (creature.HasAuthority == true && trigger != null)
             trigger.Active(true, false);
+        openTrigger = trigger;
         yield return new WaitForSeconds(0.2f);
         if (creature.HasAuthority == true && trigger != null)
             trigger.Active(false, false);
+        openTrigger = null;
         yield return new WaitForSeconds(time * (1 - activateTimes[variant]) - 0.2f);
+        attackRoutine = null;
         control.TryEndAttackState();
     }
 }

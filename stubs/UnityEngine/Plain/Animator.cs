@@ -54,6 +54,8 @@ namespace UnityEngine
         }
 
         public int shortNameHash { get; }
+        // The stand-in has no layer paths: a state's full path is its name.
+        public int fullPathHash => shortNameHash;
         public float length { get; }
         public float normalizedTime { get; }
     }
