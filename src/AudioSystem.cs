@@ -62,6 +62,8 @@ public class AudioSystem : Singleton<AudioSystem>
             for (int i = 0; i < childNodes.Count; i++)
             {
                 var childNode = childNodes[i];
+                if (childNode.NodeType != XmlNodeType.Element)
+                    continue;
                 // Only the element name is lowercased, so "Actor" and "ACTOR" both count as actor
                 // blocks; any other element is a default sound.
                 string nodeName = childNode.Name.ToLower();
@@ -137,10 +139,12 @@ public class AudioSystem : Singleton<AudioSystem>
         // Throws if the same actor id appears in two actor blocks; an actor without an id is
         // stored under an empty string.
         actorsClips.Add(actor_id, new Dictionary<string, string>());
-        // Every child node is taken as a sound entry, including comments and text nodes, whose
-        // attribute collection is null.
+        // Every child element is taken as a sound entry; comments and text nodes, whose
+        // attribute collection is null, are skipped.
         foreach (XmlNode sound in actor)
         {
+            if (sound.NodeType != XmlNodeType.Element)
+                continue;
             var id = "";
             var file = "";
             XmlAttributeCollection attrs = sound.Attributes;

@@ -44,6 +44,8 @@ public class ColorSystem : Singleton<ColorSystem>
         XmlDocument xmlDocument = new XmlDocument();
         xmlDocument.LoadXml(load.text);
         foreach (XmlNode childNode in xmlDocument.SelectSingleNode("color_list").ChildNodes) {
+            if (childNode.NodeType != XmlNodeType.Element)
+                continue;
             string key = null;
             // An unparsable color_html logs an error, but the entry is still added with whatever
             // value parsing left in _color.

@@ -24,6 +24,8 @@ public class SpritesCollection : Singleton<SpritesCollection>
         xml.LoadXml(textAsset.text);
         foreach (XmlNode node in xml.SelectSingleNode("list").ChildNodes)
         {
+            if (node.NodeType != XmlNodeType.Element)
+                continue;
             string id = null;
             Sprite sprite = null;
             // Only the "id" and "path" attributes are read; others are ignored.
