@@ -79,12 +79,13 @@ public class AutoKitchen : NetBehaviourWithoutData
     if (!this.isEnoughIngredients || this.currentRecipe == null)
       return;
     int num1 = 0;
+    List<KitchenSpice> usedSpices = new List<KitchenSpice>();
     foreach (KitchenSpice spice in this.spices)
     {
       if (spice.isActive)
       {
         ++num1;
-        visitor.Inventory.AuthRemove(spice.id, 1);
+        usedSpices.Add(spice);
       }
     }
     Item _item = new Item(this.currentRecipe.id + (num1 > 0 ? num1.ToString() : ""), 1);
@@ -100,6 +101,8 @@ public class AutoKitchen : NetBehaviourWithoutData
       List<KitchenRecipeItem> items = this.currentRecipe.items;
       for (int index = 0; index < items.Count; ++index)
         playerInventory.AuthRemove(items[index].itemId, items[index].count);
+      foreach (KitchenSpice spice in usedSpices)
+        playerInventory.AuthRemove(spice.id, 1);
       playerInventory.AuthAdd(_item);
       QuestSystem.GetInstance().NotifyEvent(TaskDependency.DependencyType.Craft, this.currentRecipe.id, false, false);
     }), null);
