@@ -334,9 +334,8 @@ namespace BrandNewUI
             }
 
             // The recipe is captured when the bar starts so the result matches what was shown
-            // then; this is the highlighted recipe, which may be null if the toggle was selected
-            // last, and not necessarily the submitted one.
-            var cashedReciept = m_CurrentReciept;
+            // then; this is the submitted recipe.
+            var cashedReciept = rec.Reciept;
 
             float time = 0;
             rec.Fill.fillAmount = 0f;
