@@ -313,13 +313,15 @@ namespace BrandNewUI
                 {
                     if (m_TargetPositionOffset == Vector3.zero)
                     {
-                        Physics.Raycast(cam.ScreenPointToRay(PlayerCameraOffset), out var hit);
-                        var offset = hit.point - Player.Position;
-                        offset = Vector3.ProjectOnPlane(offset, Vector3.up);
-                        // Only the horizontal distance is kept and laid along local left, so the
-                        // shift always points the same way relative to the camera. It is rotated
-                        // by the camera yaw just below.
-                        m_TargetPositionOffset = Vector3.left * offset.magnitude;
+                        if (Physics.Raycast(cam.ScreenPointToRay(PlayerCameraOffset), out var hit))
+                        {
+                            var offset = hit.point - Player.Position;
+                            offset = Vector3.ProjectOnPlane(offset, Vector3.up);
+                            // Only the horizontal distance is kept and laid along local left, so the
+                            // shift always points the same way relative to the camera. It is rotated
+                            // by the camera yaw just below.
+                            m_TargetPositionOffset = Vector3.left * offset.magnitude;
+                        }
                     }
 
                     target = Vector3Extension.RelativeTo(m_TargetPositionOffset, Player.Position, Quaternion.AngleAxis(Rotation, Vector3.up));
