@@ -330,7 +330,8 @@ namespace BrandNewUI
             MainMappings = MainMappings.Add(NavigationMapping, AcceptMapping);
 
 
-            if (m_MappingRegistrationType == MappingRegistationType.Init)
+            if (m_MappingRegistrationType == MappingRegistationType.Init ||
+                (m_MappingRegistrationType == MappingRegistationType.EnableDisable && isActiveAndEnabled))
             {
                 RegisterMapping();
             }
