@@ -130,7 +130,7 @@ namespace BrandNewUI
 				Color sunColor = m_SunIcon.color;
 				while (sunColor.a != 1f)
 				{
-					float alpha4 = Mathf.MoveTowards(sunColor.a, 0.5f, Time.unscaledDeltaTime * speed);
+					float alpha4 = Mathf.MoveTowards(sunColor.a, 1f, Time.unscaledDeltaTime * speed);
 					sunColor = new Color(sunColor.r, sunColor.g, sunColor.b, alpha4);
 					m_SunIcon.color = sunColor;
 					yield return null;
@@ -152,7 +152,7 @@ namespace BrandNewUI
 				Color moonColor = m_MoonIcon.color;
 				while (moonColor.a != 1f)
 				{
-					float alpha2 = Mathf.MoveTowards(moonColor.a, 0.5f, Time.unscaledDeltaTime * speed);
+					float alpha2 = Mathf.MoveTowards(moonColor.a, 1f, Time.unscaledDeltaTime * speed);
 					moonColor = new Color(moonColor.r, moonColor.g, moonColor.b, alpha2);
 					m_MoonIcon.color = moonColor;
 					yield return null;
