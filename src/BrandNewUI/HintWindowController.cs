@@ -152,6 +152,11 @@ namespace BrandNewUI
         {
             if (step == null)
             {
+                if (m_IsHintDelayed)
+                {
+                    m_JobMaker.StopAllCoroutines();
+                    m_IsHintDelayed = false;
+                }
                 HideHint();
                 return;
             }
