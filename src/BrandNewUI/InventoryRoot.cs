@@ -1039,9 +1039,15 @@ namespace BrandNewUI
 			if (component.CanBeUsedWithItemBy(base.Player, originInventoryController.GetItem(slot)))
 			{
 				originInventoryController.ActivateInteractable(false);
-				Item fromItem = originInventoryController.AuthPopItem(slot);
-				component.PerformWithItem(base.Player.UID, fromItem);
-				originInventoryController.ActivateInteractable(true);
+				Locator.Client.TryTransactionSimple(new KeyValueStorage.UID[1] { originInventoryController.UID }, delegate
+				{
+					Item fromItem = originInventoryController.AuthPopItem(slot);
+					component.PerformWithItem(base.Player.UID, fromItem);
+					originInventoryController.ActivateInteractable(true);
+				}, delegate
+				{
+					originInventoryController.ActivateInteractable(true);
+				});
 			}
 		}
 
@@ -1181,6 +1187,7 @@ namespace BrandNewUI
 					{
 						base.Player.SwapWeapons();
 						m_TriangleRim.fillAmount = 0f;
+						m_ToggleInventoryModeHoldTime = -1f;
 					}
 				}
 			}
