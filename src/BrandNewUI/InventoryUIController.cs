@@ -119,6 +119,12 @@ namespace BrandNewUI
             {
                 DeleteSlot(slot);
             }
+            m_Slots.Clear();
+            if (Inventory != null)
+            {
+                Inventory.SlotChanged -= OnInventorySlotChanged;
+                Inventory.SizeChanged -= OnInventorySizeChanged;
+            }
             if (Window != null)
             {
                 Window.Opened -= OnWindowOpened;
