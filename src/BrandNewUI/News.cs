@@ -36,7 +36,11 @@ namespace BrandNewUI
         {
             var www = new WWW("http://api.steampowered.com/ISteamNews/GetNewsForApp/v0002/?appid=YOUR_APP_ID" + "&count=1");
             yield return www;
-            var data = JsonUtility.FromJson<NewsData>(www.text);
+            if (!string.IsNullOrEmpty(www.error) || string.IsNullOrEmpty(www.text)) yield break;
+            NewsData data = null;
+            try { data = JsonUtility.FromJson<NewsData>(www.text); }
+            catch (ArgumentException) { }
+            if (data == null || data.appnews == null) yield break;
             FillNews(data.appnews);
         }
 

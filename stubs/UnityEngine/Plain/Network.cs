@@ -9,6 +9,7 @@ namespace UnityEngine
 
         public bool isDone => true;
         public string text => "";
+        public string error => "no network";
 
         public override bool keepWaiting => !isDone;
     }
