@@ -217,8 +217,9 @@ namespace BrandNewUI
                     "PopupWindow:Options".T(),
                     "PopupWindow:Options:Positive".T(),
                     null, true);
-                // Subscribed per popup and removed again once it is confirmed, so repeated Back
-                // presses do not stack handlers only while the popup is confirmed each time.
+                // Subscribed per popup and removed again once it is confirmed; any handler left
+                // from an unconfirmed popup is dropped first, so repeated Back presses do not stack handlers.
+                MainMenuManager.PopUp.Confirmed -= OnCancelPopupConfirmed;
                 MainMenuManager.PopUp.Confirmed += OnCancelPopupConfirmed;
             }
             else
@@ -243,6 +244,7 @@ namespace BrandNewUI
                     "PopupWindow:Options".T(),
                     "PopupWindow:Options:Positive".T(),
                     null, true);
+                MainMenuManager.PopUp.Confirmed -= OnCancelPopupConfirmed;
                 MainMenuManager.PopUp.Confirmed += OnCancelPopupConfirmed;
             }
             else
