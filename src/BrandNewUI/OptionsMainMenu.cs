@@ -137,8 +137,9 @@ namespace BrandNewUI
                 option.OnValueChange += Option_OnValueChange;
 
             // Apply is not reset here, so edits left unapplied when the screen was disabled still
-            // count on the next visit.
-            CurrentTabIndex = 0;
+            // count on the next visit. The first tab is selected once Init has added the tabs.
+            if (m_Tabs.Count > 0)
+                CurrentTabIndex = 0;
             OnCurrentInputDeviceChanged();
         }
 

@@ -162,8 +162,10 @@ namespace BrandNewUI
 				allOption.OnValueChange += Option_OnValueChange;
 			}
 			// Runs after the header handlers are attached, and selects the first tab on every
-			// enable.
-			CurrentTabIndex = 0;
+			// enable once Init has added the tabs.
+			if (m_Tabs.Count > 0) {
+				CurrentTabIndex = 0;
+			}
 			OnCurrentInputDeviceChanged();
 		}
 
