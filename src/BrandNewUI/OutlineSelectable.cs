@@ -89,7 +89,7 @@ namespace BrandNewUI
 			base.UpdateGraphics(onEnable);
 			
 			// Removes a leftover outline when the control becomes non-interactable.
-			if (m_OutlineImage.enabled && !Interactable)
+			if (m_OutlineImage != null && m_OutlineImage.enabled && !Interactable)
 				ShowOutline(false);
 		}
 	}
