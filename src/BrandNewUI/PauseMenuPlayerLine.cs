@@ -102,7 +102,11 @@ namespace BrandNewUI
         /// </summary>
         private void OnDaysSurvivedChanged(int days)
         {
-            m_DaysCountText.text = $"{"Interface:Day".T()} {days}";
+            if (PlayerInfo == null)
+            {
+                return;
+            }
+            m_DaysCountText.text = $"{"Interface:Day".T()} {(PlayerInfo.PlayerUID == Player.UID ? days : Locator.DayNightControl.GetSurvivedDays(PlayerInfo.PlayerUID))}";
         }
 
         private void UpdatePing()
