@@ -103,6 +103,7 @@ namespace BrandNewUI
 
       // Reset on each opening so turn-sound counting cannot carry over from a previous session.
       m_PeriscopeMoveInputs = 0;
+      m_MovementLocked = false;
     }
 
     private void OnWindowClosed()
