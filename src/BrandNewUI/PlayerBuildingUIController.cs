@@ -56,9 +56,8 @@ namespace BrandNewUI
     protected override void OnUninit()
     {
       this.m_PlayerBuildings.EnterToBuildingState -= new System.Action<string, System.Action>(this.OnEnterToBuildingState);
-      // The list is walked while UnregisterMapping removes from it, so iterating by index this way
-      // can skip entries.
-      this.m_RegisteredMappings.ForEach(new System.Action<MappingSet>(this.UnregisterMapping));
+      // UnregisterMapping removes from the list, so a copy of it is walked instead.
+      this.m_RegisteredMappings.ToList<MappingSet>().ForEach(new System.Action<MappingSet>(this.UnregisterMapping));
     }
 
     protected override void OnUpdate()
