@@ -191,7 +191,11 @@ namespace BrandNewUI
                 (bool success, IEnumerable<IMatchInfoSnapshot> matches) =>
                     {
                         if(!success)
+                        {
+                            MainMenuManager.CancelLoading();
+                            ChangeStateAction(MenuStateCode.LoadingFail);
                             return;
+                        }
 
                         // Only matches with an empty password are candidates.
                         var notPassworded = matches.Where(m => m.Password == string.Empty);
@@ -225,8 +229,8 @@ namespace BrandNewUI
                         // same list.
                         List<IMatchInfoSnapshot> details = notPassworded.ToList();
 
-                        // Runs only when listing succeeded; on failure the callback returns early
-                        // and the loading screen is not cancelled here.
+                        // Runs only when listing succeeded; on failure the callback cancels the
+                        // loading screen above and returns early.
                         MainMenuManager.CancelLoading();
                         if (details.Count == 0)
                         {
