@@ -177,6 +177,7 @@ namespace BrandNewUI
 				{
 					m_CashedPopUpMatchInfo = MatchInfo;
 					this.MainMenuManager.ShowPopup("PopupWindow:Password:EnterPassword".T(), "Simple:Apply".T(), null, true, null, "PopupWindow:Password:EnterPassword".T());
+					this.MainMenuManager.PopUp.ConfirmedWithText -= OnPasswordPopUpConfirmed;
 					this.MainMenuManager.PopUp.ConfirmedWithText += OnPasswordPopUpConfirmed;
 				}
 				else
