@@ -37,8 +37,10 @@ namespace BrandNewUI {
             m_MappingController.CurrentInputDeviceChanged += OnCurrentInputDeviceChanged;
             m_HintText.text = m_MappingController.GetHintText(m_Action);
             // Registered here as well as in OnEnable because OnEnable skips registration until the
-            // controller has been set.
-            m_MappingController.RegisterMapping(m_SubmitMappings);
+            // controller has been set. An inactive hint is registered by OnEnable instead.
+            if (isActiveAndEnabled) {
+                m_MappingController.RegisterMapping(m_SubmitMappings);
+            }
             OnCurrentInputDeviceChanged();
         }
 
