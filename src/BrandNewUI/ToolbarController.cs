@@ -106,7 +106,7 @@ namespace BrandNewUI
 
 		private void OnWindowClosed()
 		{
-			if (!base.Player.Dead)
+			if (!base.Player.Dead && base.Player.Environment != PlayerEnv.Summer && base.Player.Environment != PlayerEnv.Space)
 			{
 				SetActive(active: true);
 			}
@@ -213,7 +213,7 @@ namespace BrandNewUI
 			{
 				m_SquareButtonOutline.SetActive(true);
 				m_RootMenu.Open();
-				base.MappingController.RegisterMapping(m_BackMappings);
+				base.MappingController.RegisterMapping(BackMappings);
 			}
 		}
 
