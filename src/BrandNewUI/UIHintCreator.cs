@@ -222,6 +222,16 @@ namespace BrandNewUI {
             PlayerUIRoot.WindowsRoot.AnyWindowClosed -= OnAnyWindowClosed;
             // Removes the link so the root stops following the hint transform.
             TransformLinker.RemoveLink(HintTransform);
+            HidePopup();
+            if (Hint != null) {
+                Destroy(obj: Hint.gameObject);
+                Hint = null;
+            }
+            m_Owners.Clear();
+            if (m_HintsWithPopupRoot != null) {
+                Destroy(obj: m_HintsWithPopupRoot.gameObject);
+                m_HintsWithPopupRoot = null;
+            }
         }
 
         protected override void OnUpdate() {
@@ -231,8 +241,8 @@ namespace BrandNewUI {
             if (Hint == null) {
                 return;
             }
-            // Reactivated first so the switch only has to hide; Both never hides.
-            Hint.gameObject.SetActive(true);
+            // Reactivated first, unless a window is open, so the switch only has to hide; Both never hides.
+            Hint.gameObject.SetActive(!m_AnyWindowOpen);
             if(MappingController.CurrentInputDevice == InputDeviceType.GamePad)
             {
                 // Removes mouse owners when the gamepad becomes active.
@@ -254,7 +264,10 @@ namespace BrandNewUI {
 
         private List<OwnerType> m_Owners = new List<OwnerType>();
 
+        private bool m_AnyWindowOpen;
+
         void OnAnyWindowClosed() {
+            m_AnyWindowOpen = false;
             if (Hint != null) {
                 Hint.gameObject.SetActive(true);
             }
@@ -265,6 +278,7 @@ namespace BrandNewUI {
         /// filter may be overridden then.
         /// </summary>
         void OnAnyWindowOpened() {
+            m_AnyWindowOpen = true;
             if (Hint != null) {
                 Hint.gameObject.SetActive(false);
             }
