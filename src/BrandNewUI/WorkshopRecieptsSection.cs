@@ -242,9 +242,9 @@ namespace BrandNewUI
                 m_CreatedEmptyReciepts.Add(trans);
             }
 
-            // FirstOrDefault returns null when the category has no recipes, so this call expects
-            // at least one recipe icon.
-            m_CreatedRecieptIcons.FirstOrDefault().RequestRebuild();
+            // FirstOrDefault returns null when the category has no recipes, so the rebuild is
+            // skipped then.
+            m_CreatedRecieptIcons.FirstOrDefault()?.RequestRebuild();
 
             RecieptsSectionFilled();
 
@@ -270,7 +270,9 @@ namespace BrandNewUI
                 succeess = true;
             }
 
-            if (succeess)
+            // A pooled icon keeps its marker, so one is added only if it has none; a marker left on
+            // an icon now showing another recipe removes itself on its first selection.
+            if (succeess && obj.GetComponent<TutorialUI.RecipeTutorialButton>() == null)
             {
                 obj.gameObject.AddComponent<TutorialUI.RecipeTutorialButton>();
             }
