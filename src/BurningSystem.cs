@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -60,7 +61,7 @@ public class BurningSystem
                 case "duration":
                     // The Parse calls throw on malformed text, which stops construction of the
                     // whole table.
-                    burned.duration = float.Parse(attr.Value);
+                    burned.duration = float.Parse(attr.Value, CultureInfo.InvariantCulture);
                     break;
                 case "itemCount":
                     burned.itemCount = int.Parse(attr.Value);
