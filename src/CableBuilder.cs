@@ -94,7 +94,7 @@ public class CableBuilder
         Vector3 newPos = new Vector3(PointA.position.x, PointA.position.y, PointA.position.z);
 
         GameObject newCable = new GameObject("Cable");
-        newCable.transform.parent = m_Parent.transform;
+        newCable.transform.parent = m_Parent != null ? m_Parent.transform : null;
         newCable.transform.position = newPos;
 
         newCable.AddComponent<MeshRenderer>();
