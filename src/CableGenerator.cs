@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 
@@ -197,9 +198,9 @@ public class CableGenerator : MonoBehaviour
             _PositionZ = p_Json[p_Edge.ToString()][p_Ward.ToString()][p_Index]["Position"]["z"].ToString();
         }
         
-        // Convert.ToSingle parses with the current culture. For any other Type the strings stay
+        // Convert.ToSingle parses with the invariant culture. For any other Type the strings stay
         // null, and null converts to 0, which yields (0,0,0).
-        _LeadPoint = new Vector3(Convert.ToSingle(_PositionX), Convert.ToSingle(_PositionY), Convert.ToSingle(_PositionZ));
+        _LeadPoint = new Vector3(Convert.ToSingle(_PositionX, CultureInfo.InvariantCulture), Convert.ToSingle(_PositionY, CultureInfo.InvariantCulture), Convert.ToSingle(_PositionZ, CultureInfo.InvariantCulture));
 
         return _LeadPoint;
     }
@@ -230,7 +231,7 @@ public class CableGenerator : MonoBehaviour
             _RotationZ = p_Json[p_Edge.ToString()][p_Ward.ToString()][p_Index]["Rotation"]["z"].ToString();       
         }
 
-        _LeadRotation = Quaternion.Euler(Convert.ToSingle(_RotationX),Convert.ToSingle(_RotationY),Convert.ToSingle(_RotationZ));
+        _LeadRotation = Quaternion.Euler(Convert.ToSingle(_RotationX, CultureInfo.InvariantCulture),Convert.ToSingle(_RotationY, CultureInfo.InvariantCulture),Convert.ToSingle(_RotationZ, CultureInfo.InvariantCulture));
 
         return _LeadRotation;
     }
