@@ -109,7 +109,7 @@ public class ConditionalEffect : EffectBehaviour
             shouldReturn = true;
         }
 
-        if (m_EffectExclude != null && !m_Actor.HasEffect(m_EffectExclude))
+        if (!string.IsNullOrEmpty(m_EffectExclude) && !m_Actor.HasEffect(m_EffectExclude))
         {
             m_Actor.CmdAddEffect(m_EffectId, false);
             if (m_SingleCheck)
