@@ -247,11 +247,17 @@ public class ConsoleObjectController : PlayerUIBehaviour, IConsole
         consoleController.ConsoleLog += message;
 
         // The oldest whole lines are dropped until the log fits in 5000 characters. A single line
-        // longer than the limit makes IndexOf return -1, so Substring(0) changes nothing and the
-        // loop never ends.
+        // longer than the limit is cut down to its last 5000 characters.
         while (consoleController.ConsoleLog.Length > MaxLogLength)
         {
             int lineEnd = consoleController.ConsoleLog.IndexOf("\n");
+
+            if (lineEnd < 0)
+            {
+                consoleController.ConsoleLog = consoleController.ConsoleLog.Substring(consoleController.ConsoleLog.Length - MaxLogLength);
+                break;
+            }
+
             consoleController.ConsoleLog = consoleController.ConsoleLog.Substring(lineEnd + 1);
         }
 
