@@ -38,7 +38,11 @@ public class CrabDeath : Creature
         if (collider != null)
             collider.enabled = dead;
 
-        GetComponentInChildren<ParticleSystem>().Play(dead);
+        ParticleSystem particles = GetComponentInChildren<ParticleSystem>();
+        if (dead)
+            particles.Play();
+        else
+            particles.Stop();
 
         GetComponentInChildren<SkinnedMeshRenderer>().enabled = !dead;
     }
