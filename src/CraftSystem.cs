@@ -159,15 +159,14 @@ public class CraftSystem : NetBehaviourWithoutData, IEnumerable<Reciept>
                         break;
                 }
             }
+            // The result is added and the event raised only once the ingredients are removed.
+            m_Player.Inventory.AuthAdd(craftedItem);
+            MainAnalytic.WorkshopItemCrafted(m_Player, craftedItem);
+            OnItemCrafted.Invoke(reciept, craftedItem);
         }, () =>
         {
             Debug.LogError("Transaction for craft from inventories failed");
         });
-        // The result is added and the event raised after the transaction call returns, whichever
-        // of its callbacks ran.
-        m_Player.Inventory.AuthAdd(craftedItem);
-        MainAnalytic.WorkshopItemCrafted(m_Player, craftedItem);
-        OnItemCrafted.Invoke(reciept, craftedItem);
     }
 
     public IEnumerable<RequiredIngredientSnapshot> RequiredItems(string recieptId)
