@@ -181,7 +181,7 @@ public class Creature : AIWalker<CreatureHolderData>
                     foreach (var lastData in Owner.LastEnemies)
                     {
                         m_CachedModel = lastData.Key.AsReference();
-                        if (!m_CachedModel.Dead)
+                        if (m_CachedModel != null && !m_CachedModel.Dead)
                         {
                             var type = MyTargetType(m_CachedModel);
                             if (!m_CachedModel.Dead && m_CachedModel != Owner && type != TargetType.Friend && type != TargetType.Ally && !m_CachedClosestEasyEnemies.Contains(m_CachedModel) && m_CachedModel != null)
@@ -201,6 +201,7 @@ public class Creature : AIWalker<CreatureHolderData>
                     m_ClosestEasyFrame = Time.frameCount;
                 }
                 catch (MissingReferenceException) { }
+                catch (InvalidOperationException) { }
             }
 
             return m_CachedClosestEasyEnemies;
@@ -327,6 +328,7 @@ public class Creature : AIWalker<CreatureHolderData>
             if (m_TemporaryEnemiesBuffer[i].Key.AsReference() == null)
             {
                 m_TemporaryEnemiesBuffer.RemoveAt(i);
+                --i;
             }
         }
 
@@ -667,7 +669,7 @@ public class Creature : AIWalker<CreatureHolderData>
             }
             if (bcu.Locator.EffectStorage.Has(bcu.id + name))
             {
-                bcu.CmdAddEffect(name);
+                bcu.CmdAddEffect(bcu.id + name);
             }
         }
 
@@ -679,7 +681,7 @@ public class Creature : AIWalker<CreatureHolderData>
             }
             if (bcu.Locator.EffectStorage.Has(bcu.id + name))
             {
-                bcu.CmdFinishEffect(name);
+                bcu.CmdFinishEffect(bcu.id + name);
             }
         }
 
@@ -1389,7 +1391,7 @@ public class Creature : AIWalker<CreatureHolderData>
             // Subscribers such as the friendly factory hear about the food before it is consumed
             // or removed.
             bcu.OnEatenSomething(food);
-            if (bcu.Locator.EffectStorage.Has(food.Model.id))
+            if (food != null && food.Model != null && bcu.Locator.EffectStorage.Has(food.Model.id))
             {
                 bcu.CmdAddEffect(food.Model.id);
             }
