@@ -142,8 +142,14 @@ public class CriticalStateScript : MonoBehaviour
 				return;
 			}
 			// Health plus warmth with satiety off ends up here, so warmth takes the right slot.
-			this.vectordefault.x = 0f + this.offsetDistance / 2f;
-			this.StatesPos[2].localPosition = this.vectordefault;
+			if (this.StatesActive[2])
+			{
+				this.vectordefault.x = 0f + this.offsetDistance / 2f;
+				this.StatesPos[2].localPosition = this.vectordefault;
+				return;
+			}
+			this.vectordefault.x = 0f;
+			this.StatesPos[0].localPosition = this.vectordefault;
 			return;
 		}
 		else if (!this.StatesActive[0])
