@@ -231,7 +231,10 @@ public class CutScene : Terminal
         // Destroyed pose is set.
         m_Animator.ResetTrigger("Activate");
         m_Animator.SetTrigger("Destroyed");
-		this.bridge.CmdSetState(this.bridge.ReadyToBuildState);
+		if (this.HasAuthority)
+		{
+			base.StartCoroutine(this.ReadyBridge());
+		}
 		this.sentinel.SetActive(false);
         foreach (SkinnedMeshRenderer skinnedMeshRenderer in this.mesh)
         {
