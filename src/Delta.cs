@@ -68,6 +68,7 @@ public class DeltaDictionary<TKey, TValue>
         {
             m_RemovedItems.Add(key);
         }
+        m_ChangedItems.Clear();
         m_InternalDictionary.Clear();
     }
 
