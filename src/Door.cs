@@ -52,6 +52,7 @@ public class Door : ActivatableTerminal<DoorData>
     private GameObject[] m_Ceilings;
     private Collider[] m_Colliders;
     private Animator m_Animator;
+    private Coroutine[] m_RoofRoutines;
     
     public bool IsOpened
     {
@@ -162,6 +163,19 @@ public class Door : ActivatableTerminal<DoorData>
         }
     }
 
+    private void StartRoofRoutine(int index, IEnumerator routine)
+    {
+        if (m_RoofRoutines == null || m_RoofRoutines.Length != m_Roofs.Length)
+        {
+            m_RoofRoutines = new Coroutine[m_Roofs.Length];
+        }
+        if (m_RoofRoutines[index] != null)
+        {
+            StopCoroutine(m_RoofRoutines[index]);
+        }
+        m_RoofRoutines[index] = StartCoroutine(routine);
+    }
+
     protected override void AuthPerformActive(KeyValueStorage.UID sender)
     {
         base.AuthPerformActive(sender);
@@ -254,7 +268,7 @@ public class Door : ActivatableTerminal<DoorData>
 
             for (int i = 0; i < m_Roofs.Length; i++)
             {
-                StartCoroutine(Fade(m_Roofs[i]));
+                StartRoofRoutine(i, Fade(m_Roofs[i]));
             }
         }
     }
@@ -281,7 +295,7 @@ public class Door : ActivatableTerminal<DoorData>
 
             for (int i = 0; i < m_Roofs.Length; i++)
             {
-                StartCoroutine(Unfade(m_Roofs[i]));
+                StartRoofRoutine(i, Unfade(m_Roofs[i]));
             }
         }
     }
