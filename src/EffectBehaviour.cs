@@ -183,7 +183,7 @@ public abstract class EffectBehaviour
         // Behaviours only merge when their type and duration match exactly.
         var result = this.GetType() == other.GetType()
             && m_Duration == other.m_Duration
-            && other.DoTryMerge(other);
+            && DoTryMerge(other);
 
         if (result)
             Active = other.Active;
