@@ -30,7 +30,7 @@ public class EffectBox : PoolObject
 
     private void OnTriggerEnter(Collider other)
     {
-        var target = other.GetComponent<IActor>();
+        var target = other.GetComponentInParent<IActor>();
 
         // Only actors with authority are affected, and each one only once while it stays inside
         // the box.
@@ -53,8 +53,8 @@ public class EffectBox : PoolObject
 
     private void OnTriggerExit(Collider other)
     {
-        // Exit searches parents but enter does not, so an actor whose collider is on a child
-        // object is never added and exit finds nothing to remove.
+        // Exit searches parents as enter does, so an actor whose collider is on a child
+        // object is found both when added and when removed.
         var target = other.GetComponentInParent<IActor>();
 
         if (target == null || !effecteds.Contains(target))
