@@ -12,15 +12,15 @@ internal class EffectCommand : ConsoleCommand
     public override void Perform(string[] param)
     {
         Player player = console.LocalPlayer;
-        // The id comes first and the verb second, e.g. "effect Bleed finish"; any other second
-        // word, or none, adds the effect.
-        if (param.Length > 2 && param[2] == "finish")
+        // The verb comes first and the id second, e.g. "effect finish Bleed"; any other first
+        // word, or an id alone, adds the effect.
+        if (param.Length > 2 && param[1] == "finish")
         {
-            player.CmdFinishEffect(param[1]);
+            player.CmdFinishEffect(param[2]);
         }
         else
         {
-            player.CmdAddEffect(param[1], false);
+            player.CmdAddEffect(param[param.Length > 2 ? 2 : 1], false);
         }
     }
 }
