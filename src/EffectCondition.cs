@@ -1,5 +1,6 @@
 using System.Linq;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -118,9 +119,9 @@ public class EffectCondition
     private static Expression<float> ParseNumericOperand(string str)
     {
         float val;
-        // This uses the current culture's number format; text that is not a number must be a
+        // This uses the invariant culture's number format; text that is not a number must be a
         // StatType name, otherwise parsing throws.
-        if (float.TryParse(str, out val))
+        if (float.TryParse(str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))
             return new Constant<float>(val);
 
         return new StatValue((StatType)Enum.Parse(typeof(StatType), str));
