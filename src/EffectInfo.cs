@@ -72,12 +72,12 @@ public class EffectStorage
                         effect.inPopup = bool.Parse(attribute.Value);
                         break;
                     case "duration":
-                        effect.duration = float.Parse(attribute.Value);
+                        effect.duration = float.Parse(attribute.Value, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case "criticalPercent":
                         // Stored as a fraction: 25 in the data becomes 0.25, matching Percent's
                         // 0..1 scale.
-                        effect.criticalPercent = float.Parse(attribute.Value) / 100;
+                        effect.criticalPercent = float.Parse(attribute.Value, System.Globalization.CultureInfo.InvariantCulture) / 100;
                         break;
                     default:
                         break;
@@ -91,6 +91,8 @@ public class EffectStorage
 
             foreach (XmlNode child in item.ChildNodes)
             {
+                if (child.NodeType != XmlNodeType.Element)
+                    continue;
                 var param = new Dictionary<string, string>();
                 // Each child element becomes one behaviour's parameter set; a repeated attribute
                 // name throws in Add.
