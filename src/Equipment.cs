@@ -938,8 +938,9 @@ public class Equipment : NetBehaviour<EquipmentData>, IEquipment {
 
     switch (slot) {
       case DoubleSlotType.None:
-        AuthEquipTool(AvailableToolSlot, tool);
-        break;
+        var toolSlot = AvailableToolSlot;
+        AuthEquipTool(toolSlot == DoubleSlotType.None ? DoubleSlotType.First : toolSlot, tool);
+        return;
 
       case DoubleSlotType.First:
         Data.FirstTool = tool;
@@ -1060,7 +1061,7 @@ public class Equipment : NetBehaviour<EquipmentData>, IEquipment {
 
       // Captured before AuthPop, because afterwards EquippedWeapon no longer returns this item.
       var destroyingCurrentWeapon = item == EquippedWeapon;
-      AuthPop(item.type);
+      AuthPop(item.type, GetItemSpecificSlot(item));
       var isBroken = item.type == ItemType.Weapon ||
         item.type == ItemType.Armor ||
         item.type == ItemType.Boots ||

@@ -227,6 +227,8 @@ using UnityEngine;
 
 		public override void EquipmentUpdate(Equipment equipment, float dt)
 		{
+			// The slot is read before the timer runs out, as an item at zero health leaves its slot at once.
+			DoubleSlotType itemSlot = equipment.GetItemSpecificSlot(Item);
 			UpdateTimer(dt);
 			if (ShouldExplodeNow)
 			{
@@ -243,7 +245,7 @@ using UnityEngine;
 				equipment.Locator.ObjectCreator.RequestCreateWithData(Item.id, equipment.Identity.TileCode, objectData, delegate
 				{
 				});
-				equipment.AuthPop(Item.type, equipment.GetItemSpecificSlot(Item));
+				equipment.AuthPop(Item.type, itemSlot);
 			}
 		}
 

@@ -41,6 +41,8 @@ public class FlashlightItemComponent : ItemComponent
 
 	public override void EquipmentUpdate(Equipment equipment, float dt)
 	{
+		// The slot is read before the charge drops, as an empty item leaves its slot at once.
+		DoubleSlotType itemSpecificSlot = equipment.GetItemSpecificSlot(Item);
 		if (ChargeLeft > 0f)
 		{
 			// The drain is healthMax / m_ChargeSeconds per second, so a full charge lasts 10 s by
@@ -52,7 +54,6 @@ public class FlashlightItemComponent : ItemComponent
 		// An empty flashlight is swapped for a "FlashlightOff" item in the same equipment slot.
 		if (ChargeLeft == 0f)
 		{
-			DoubleSlotType itemSpecificSlot = equipment.GetItemSpecificSlot(Item);
 			equipment.AuthPop(Item.type, itemSpecificSlot);
 			Item flashlightWithNoCharge = new Item("FlashlightOff", 1);
 			equipment.AuthEquip(flashlightWithNoCharge, itemSpecificSlot);

@@ -14,7 +14,8 @@ namespace Game.Tests
     // The traps and the gear that the code handles by id: a trap crafted at the workshop, placed from the hot bar, catches
     // the creature that walks in with its effect; the hologram draws the creature's bites; the revolver picked up with
     // the world's box of ammunition (a full stack) shoots the creature; the flare gun fires a flare into the sky; the rad
-    // can, used, gives its effect; the lighter lights a fire, the pouch adds a slot to the bag.
+    // can, used, gives its effect; the lighter lights a fire, the pouch adds a slot to the bag; a flashlight that runs out in
+    // the other slot leaves that slot, not the hand.
     public class GearTests
     {
         static Creature Nearest(Player player) =>
@@ -153,6 +154,22 @@ namespace Game.Tests
             FightTests.Shoot(player, creature);
             Assert.True(creature.Health.value < health, "health " + creature.Health.value);
             Assert.Equal(11, (int)player.equipment.GetItem(ItemType.Arrow).Count);
+        }
+
+        [Fact]
+        public void TheFlashlightThatRunsOutInTheOtherSlotLeavesItAndTheKnifeStaysInTheHand()
+        {
+            using var home = new TempHome();
+            Player player = EnterWorld(skipTutorial: true);
+            // The knife picked up goes into the hand, the flashlight found after it into the other slot.
+            InventoryTests.PickUp(player, "Knife");
+            player.AuthPickup(new Item("FlashlightOn", 1));
+            Assert.Equal("FlashlightOn", player.equipment.SecondWeapon.id);
+
+            // Its charge run out, the flashlight leaves its own slot for a spent one, and the knife stays in the hand.
+            Until(() => player.equipment.SecondWeapon?.id != "FlashlightOn", 30);
+            Assert.Equal("Knife", player.equipment.EquippedWeapon?.id);
+            Assert.Equal("FlashlightOff", player.equipment.SecondWeapon?.id);
         }
     }
 }
