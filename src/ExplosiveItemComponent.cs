@@ -40,6 +40,8 @@ using UnityEngine;
 
 		private bool m_SoundStarted;
 
+		private bool m_Exploded;
+
 		public float Damage
 		{
 			get
@@ -147,10 +149,11 @@ using UnityEngine;
 				m_SoundStarted = true;
 				model.gameObject.GetComponent<Sound>().CmdLoop(m_FuseSound, 15f);
 			}
-			if (ShouldExplodeNow)
+			if (ShouldExplodeNow && !m_Exploded)
 			{
-				// The countdown is cleared first so this branch runs once before the delete
-				// request.
+				// The countdown is cleared and the item marked as exploded so this branch runs
+				// once before the delete request.
+				m_Exploded = true;
 				CountdownInProgress = false;
 				SetDirty();
 				Collider[] array = UnityEngine.Physics.OverlapSphere(model.gameObject.transform.position, DamageRange, m_LayerMask);
