@@ -18,6 +18,7 @@ public class FPSLockOption : MultichoiceOption
                 "[notloc]60",
                 "[notloc]120",
                 "[notloc]240",
+                "[notloc]Unlimited",
             };
         }
     }
@@ -33,7 +34,7 @@ public class FPSLockOption : MultichoiceOption
     }
 
     /// <summary>
-    /// Index 4 means any other rate, including the unlimited default; Names lists no label for it.
+    /// Index 4 means any other rate, including the unlimited default; Names labels it as unlimited.
     /// </summary>
     public override int GetNativeValue()
     {
