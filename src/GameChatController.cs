@@ -159,10 +159,12 @@ public class GameChatController : MonoBehaviour
     MessagesLineController CreateMessage()
     {
         // The log is trimmed from the oldest line until it is at most 5000 characters; with no
-        // newline, IndexOf gives -1 and Substring(0) never shortens it, so the loop does not end.
+        // newline left, trimming stops and the remaining text is kept whole.
         while (chatTextText.text.Length > 5000)
         {
             int index = chatTextText.text.IndexOf("\n");
+            if (index < 0)
+                break;
             chatTextText.text = chatTextText.text.Substring(index + 1);
         }
         
