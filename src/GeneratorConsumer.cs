@@ -51,6 +51,7 @@ public class GeneratorConsumer : Terminal<GeneratorConsumerData>
 		if (instance.CheckQuestItem(generatorId) && !m_Consumed)
 		{
 			instance.RemoveQuestItem(generatorId);
+			m_Consumed = true;
 			Data.Consumed = true;
 			Data.WithItem = m_Consumed;
 			// The item is removed and Data is updated and marked dirty before the terminal is
