@@ -181,6 +181,13 @@ public class GlowController : PlayerUIBehaviour
         if (OptionsMaster.Instance.OutlineOption.SelectedIndex == 0)
         {
             _glowableObjects.Clear();
+            if (_prePassRenderTex != null)
+            {
+                _commandBuffer.SetRenderTarget(_prePassRenderTex);
+                _commandBuffer.ClearRenderTarget(clearDepth: true, clearColor: true, Color.clear);
+                _commandBuffer.SetRenderTarget(_blurPassRenderTex);
+                _commandBuffer.ClearRenderTarget(clearDepth: true, clearColor: true, Color.clear);
+            }
             return;
         }
         Vector2Int screenSize = GetScreenSize();
