@@ -28,8 +28,9 @@ public class HintWindow
 
     public void Show()
     {
-        // Assumes m_Window already exists; Show only positions and anchors it and never
-        // instantiates the loaded prefab.
+        // Instantiates the loaded prefab when no live window exists, then positions and anchors it.
+        if (m_Window == null)
+            m_Window = UnityEngine.Object.Instantiate(m_WindowPrefab);
         m_Window.transform.localPosition = m_Pos;
         m_Window.transform.localScale = Vector3.one;
 
@@ -44,7 +45,7 @@ public class HintWindow
 
     public void Hide()
     {
-        // Destroys the instance, so Show cannot be used again until m_Window is set anew.
+        // Destroys the instance; a later Show creates a new one from the prefab.
         UnityEngine.Object.Destroy(m_Window);
 
         m_IsActive = false;
