@@ -66,9 +66,9 @@ namespace Hub
             
             // Alarm runs from day MaxDays - 1 while alive; any other day change stops it, and the
             // flag prevents a second start.
-            if (hubDayCount >= HabCounter.MaxDays - 1 && HabCounter.Alive && !m_AlarmActivated)
+            if (hubDayCount >= HabCounter.MaxDays - 1 && HabCounter.Alive)
             {
-                AuthStartAlarm();
+                if (!m_AlarmActivated) AuthStartAlarm();
                 return;
             }
             
