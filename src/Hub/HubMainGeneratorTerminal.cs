@@ -129,10 +129,11 @@ namespace Hub
             {
                 // If the counter has already expired while the generator is Working, the restart
                 // is triggered at once instead of waiting for an event that has already fired. In
-                // that case no subscription is made.
+                // that case the handler is still subscribed for later expiries.
                 if (State.IsEqual(WorkingState) && !hubCounter.Alive)
                 {
                     this.OnTimeIsUp();
+                    hubCounter.TimeUp += OnTimeIsUp;
                     return;
                 }
                 hubCounter.TimeUp += OnTimeIsUp;
