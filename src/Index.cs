@@ -214,6 +214,7 @@ public struct Index
             }
 
             current.y -= side;
+            side++;
         }
     }
 
