@@ -223,8 +223,7 @@ public class Item : IItemInternal
 
 	/// <summary>
 	/// On a missing id, an unknown id or a missing prefab this logs and returns early, so type,
-	/// prefab and components stay unset. The components array is then null and component loops
-	/// throw.
+	/// prefab and components stay unset. The components array then stays empty.
 	/// </summary>
 	private void Init(string id)
 	{
@@ -311,8 +310,8 @@ public class Item : IItemInternal
 	}
 
 	/// <summary>
-	/// This format carries only id, count and health; freshness and temperature keep their field
-	/// defaults of 0.
+	/// This format carries only id, count and health; freshness and temperature start at their
+	/// maximums, as for a new item.
 	/// </summary>
 	public Item(BinaryReader reader)
 	{
@@ -320,6 +319,8 @@ public class Item : IItemInternal
 		Init(tmpId);
 		Count = reader.ReadInt32();
 		health = reader.ReadSingle();
+		Freshness = FRESHNESS_MAX;
+		Temperature = TEMPERATURE_MAX;
 
 		Debug.Log("Item id: " + this.id);
 		Debug.Log("Item count: " + Count);
@@ -350,16 +351,16 @@ public class Item : IItemInternal
 
 			int cmpIdx = GetComponentIndex(type);
 
-			// A component type this item lacks is skipped without advancing past its payload, so
-			// the data that follows is read from the wrong place.
+			// A component type this item lacks is skipped, and the reader is then moved to the end
+			// of its record.
 			if (cmpIdx != -1)
 			{
 				try
 				{
 					m_Components[cmpIdx].Deserialize(reader, formatVersion);
 
-					// A size mismatch resets the component to prefab defaults, but the reader is
-					// not moved back to the record boundary.
+					// A size mismatch resets the component to prefab defaults; a short or long read is
+					// moved to the record boundary below.
 					if (reader.Position - cmpStartPos != cmpSize)
 					{
 						// This should not be valid
@@ -374,6 +375,8 @@ public class Item : IItemInternal
 					m_Components[cmpIdx] = this.prefab.ItemComponents[cmpIdx].CreateData();
 				}
 			}
+
+			reader.Seek(cmpStartPos + cmpSize);
 		}
 
 		// Init runs only after every component is read, so a component's Init sees its siblings'
@@ -532,7 +535,7 @@ public class Item : IItemInternal
 		return effects;
 	}
 
-	private ItemComponent[] m_Components;
+	private ItemComponent[] m_Components = Array.Empty<ItemComponent>();
 
 	public int GetComponentIndex(ItemComponentInternals.ItemComponentType type)
 	{
