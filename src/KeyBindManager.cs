@@ -476,7 +476,7 @@ public class KeyBindManager : MonoBehaviour
 			}
 			PlayerPrefs.SetInt(key3, 1);
 		}
-		// Keyboard bindings come from PlayerPrefs; gamepad bindings always come from the defaults.
+		// Keyboard and gamepad bindings come from PlayerPrefs, or from the defaults where nothing is saved.
 		foreach (InputAction keyboardAction in GetKeyboardActions())
 		{
 			LoadKeyCode(keyboardAction, InputDeviceType.Keyboard);
@@ -499,6 +499,20 @@ public class KeyBindManager : MonoBehaviour
 	private string PlayerPrefsKeyGamePad(GamePadType gpType, InputAction action)
 	{
 		return $"KeyBindCode_GamePad:{gpType}:{action}";
+	}
+
+	private VirtualKeyCode LoadSavedGamePadCode(GamePadType gpType, InputAction action, Dictionary<InputAction, VirtualKeyCode> defaults)
+	{
+		VirtualKeyCode fallback = (defaults.ContainsKey(action) ? defaults[action] : VirtualKeyCode.None);
+		if (!PlayerPrefs.HasKey(PlayerPrefsKeyGamePad(gpType, action)))
+		{
+			return fallback;
+		}
+		int savedCode = PlayerPrefs.GetInt(PlayerPrefsKeyGamePad(gpType, action), -1);
+		// IntCodes collide across pads (BoxDPadUp and DShockDPadUp are both 401), so the pad's own
+		// default instance is taken before the first match in AllKeyCodes.
+		VirtualKeyCode virtualKeyCode = defaults.Values.FirstOrDefault(k => k.IntCode == savedCode) ?? VirtualKeyCode.Get(savedCode);
+		return (virtualKeyCode == VirtualKeyCode.None && savedCode != VirtualKeyCode.None.IntCode) ? fallback : virtualKeyCode;
 	}
 
 	/// <summary>
@@ -587,8 +601,8 @@ public class KeyBindManager : MonoBehaviour
 
 	/// <summary>
 	/// Copies the saved or default binding into the live table and returns it. A saved code that
-	/// maps to None falls back to the default. Gamepads never read PlayerPrefs, so SetKeyCode
-	/// choices for them last only until the next load.
+	/// maps to None, other than a saved None itself, falls back to the default. Gamepads read
+	/// their PlayerPrefs keys the same way.
 	/// </summary>
 	public VirtualKeyCode LoadKeyCode(InputAction action, InputDeviceType device, GamePadType gpType = GamePadType.None)
 	{
@@ -597,8 +611,9 @@ public class KeyBindManager : MonoBehaviour
 		case InputDeviceType.Keyboard:
 			if (PlayerPrefs.HasKey(PlayerPrefsKeyKeyboard(action)))
 			{
-				VirtualKeyCode virtualKeyCode = VirtualKeyCode.Get(PlayerPrefs.GetInt(PlayerPrefsKeyKeyboard(action), -1));
-				if (virtualKeyCode == VirtualKeyCode.None)
+				int savedCode = PlayerPrefs.GetInt(PlayerPrefsKeyKeyboard(action), -1);
+				VirtualKeyCode virtualKeyCode = VirtualKeyCode.Get(savedCode);
+				if (virtualKeyCode == VirtualKeyCode.None && savedCode != VirtualKeyCode.None.IntCode)
 				{
 					virtualKeyCode = (m_DefaultKeyboardKeys.ContainsKey(action) ? m_DefaultKeyboardKeys[action] : VirtualKeyCode.None);
 				}
@@ -611,10 +626,10 @@ public class KeyBindManager : MonoBehaviour
 			switch (gpType)
 			{
 			case GamePadType.Xbox:
-				m_MainXBoxKeys[action] = (m_DefaultXBoxKeys.ContainsKey(action) ? m_DefaultXBoxKeys[action] : VirtualKeyCode.None);
+				m_MainXBoxKeys[action] = LoadSavedGamePadCode(gpType, action, m_DefaultXBoxKeys);
 				return m_MainXBoxKeys[action];
 			case GamePadType.PS4:
-				m_MainDShockKeys[action] = (m_DefaultDShockKeys.ContainsKey(action) ? m_DefaultDShockKeys[action] : VirtualKeyCode.None);
+				m_MainDShockKeys[action] = LoadSavedGamePadCode(gpType, action, m_DefaultDShockKeys);
 				return m_MainDShockKeys[action];
 			default:
 				Debug.LogError("Unknown GamePad Type");
@@ -719,8 +734,8 @@ public class KeyBindManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Changes only the live tables and writes nothing to PlayerPrefs, so the old keyboard choices
-	/// come back at the next Awake.
+	/// Restores the live tables to the defaults and writes them to PlayerPrefs, so they still hold
+	/// at the next Awake.
 	/// </summary>
 	public void ResetToDefault(InputDeviceType device, GamePadType gpType = GamePadType.None)
 	{
@@ -730,6 +745,7 @@ public class KeyBindManager : MonoBehaviour
 			foreach (InputAction keyboardAction in GetKeyboardActions())
 			{
 				m_MainKeyboardKeys[keyboardAction] = (m_DefaultKeyboardKeys.ContainsKey(keyboardAction) ? m_DefaultKeyboardKeys[keyboardAction] : VirtualKeyCode.None);
+				PlayerPrefs.SetInt(PlayerPrefsKeyKeyboard(keyboardAction), m_MainKeyboardKeys[keyboardAction].IntCode);
 			}
 			try
 			{
@@ -747,12 +763,14 @@ public class KeyBindManager : MonoBehaviour
 				foreach (InputAction gamePadAction in GetGamePadActions(GamePadType.Xbox))
 				{
 					m_MainXBoxKeys[gamePadAction] = (m_DefaultXBoxKeys.ContainsKey(gamePadAction) ? m_DefaultXBoxKeys[gamePadAction] : VirtualKeyCode.None);
+					PlayerPrefs.SetInt(PlayerPrefsKeyGamePad(GamePadType.Xbox, gamePadAction), m_MainXBoxKeys[gamePadAction].IntCode);
 				}
 				break;
 			case GamePadType.PS4:
 				foreach (InputAction gamePadAction2 in GetGamePadActions(GamePadType.PS4))
 				{
 					m_MainDShockKeys[gamePadAction2] = (m_DefaultDShockKeys.ContainsKey(gamePadAction2) ? m_DefaultDShockKeys[gamePadAction2] : VirtualKeyCode.None);
+					PlayerPrefs.SetInt(PlayerPrefsKeyGamePad(GamePadType.PS4, gamePadAction2), m_MainDShockKeys[gamePadAction2].IntCode);
 				}
 				break;
 			default:
@@ -828,7 +846,7 @@ public class KeyBindManager : MonoBehaviour
 				}
 				foreach (InputAction item2 in list)
 				{
-					// Gamepad keys use PlayerPrefsKeyGamePad, but LoadKeyCode never reads them.
+					// Gamepad keys use PlayerPrefsKeyGamePad, which LoadKeyCode reads.
 					PlayerPrefs.SetInt(PlayerPrefsKeyGamePad(gpType, item2), VirtualKeyCode.None.IntCode);
 					m_MainXBoxKeys[item2] = VirtualKeyCode.None;
 				}
