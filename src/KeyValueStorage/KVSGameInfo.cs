@@ -94,7 +94,8 @@ namespace KeyValueStorage
             NetData.SerializeDictionary(writer, SelectedCharacters, (w, i) => { w.Write((string)i); }, (w, i) => { i.Serialize(w); });
 
             // Written as int but read back through a byte cast, so only the low 8 bits survive.
-            writer.Write((int)Version);
+            if (GameID.StartsWith("w8_"))
+                writer.Write((int)Version);
         }
 
         public KVSGameInfo(NetworkReader reader)
@@ -137,9 +138,10 @@ namespace KeyValueStorage
                 writer.Write((string)pair.Key);
                 pair.Value.Serialize(writer);
             }
-            // Always appended, yet the reader skips it when GameID lacks "w8_", which leaves the
-            // trailing int unread.
-            writer.Write((int)FormatVersion.Actual);
+            // Appended only when GameID has "w8_", matching when the reader expects the
+            // trailing int.
+            if (GameID.StartsWith("w8_"))
+                writer.Write((int)FormatVersion.Actual);
         }
 
         public KVSGameInfo(BinaryReader reader)
