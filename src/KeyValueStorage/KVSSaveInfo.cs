@@ -47,8 +47,10 @@ namespace KeyValueStorage
             base.Serialize(writer);
             writer.Write(LastWriteTime);
             writer.Write(Days);
-            writer.Write(PlayerID);
-            writer.Write(Progress);
+            if ((byte)Version >= 7)
+                writer.Write(PlayerID);
+            if ((byte)Version >= 13)
+                writer.Write(Progress);
         }
 
         public KVSSaveInfo(NetworkReader reader) : base(reader)
