@@ -253,8 +253,7 @@ namespace KeyValueStorage
 					if (string.IsNullOrEmpty(visibleName))
 						visibleName = "The WildEight Server";
 					// A version below 0.9 causes the folder to be deleted with no conversion; the
-					// finally block then runs Delete again on a folder that is already gone, and
-					// that exception goes unhandled.
+					// finally block then skips its Delete because the folder is already gone.
 					if (reader.ReadSingle() < 0.9f)
 					{
 						// prevent alpha 0.4 map seed load
@@ -338,10 +337,10 @@ namespace KeyValueStorage
 								{
 									int prefabId = reader.ReadInt32();
 									int count = reader.ReadInt32();
-									// If the prefab id cannot be resolved, the count has already
-									// been read but the health float is not, so the stream can be
-									// left out of alignment for the remaining chest data.
-									item = new Item(PrefabStorage.GetId(prefabId), count) { health = reader.ReadSingle() };
+									float itemHealth = reader.ReadSingle();
+									// All fields are read before the prefab id is resolved, so an
+									// unknown id keeps the stream aligned for the remaining chest data.
+									item = new Item(PrefabStorage.GetId(prefabId), count) { health = itemHealth };
 								}
 								catch (Exception)
 								{
@@ -782,11 +781,12 @@ namespace KeyValueStorage
 							{
 								string shelterCaraftsId = reader.ReadString();
 								int shelterCraftsCount = reader.ReadInt32();
+								float shelterCraftsHealth = reader.ReadSingle();
 								if (!string.IsNullOrEmpty(shelterCaraftsId))
 								{
-									// Health is read only when the id is non-empty, so an empty id
-									// leaves the reader out of alignment.
-									item = new Item(shelterCaraftsId, shelterCraftsCount) { health = reader.ReadSingle() };
+									// Health is read for every filled slot, so an empty id keeps
+									// the reader aligned.
+									item = new Item(shelterCaraftsId, shelterCraftsCount) { health = shelterCraftsHealth };
 								}
 							}
 							shelterData.Slots[i] = item;
@@ -857,7 +857,7 @@ namespace KeyValueStorage
 						float sItemHealth = reader.ReadSingle();
 						if (!string.IsNullOrEmpty(sItemId))
 						{
-							equipData.FirstWeapon = new Item(sItemId, 1) { Count = sItemCount, health = sItemHealth };
+							equipData.SecondWeapon = new Item(sItemId, 1) { Count = sItemCount, health = sItemHealth };
 						}
 					}
 
@@ -918,7 +918,8 @@ namespace KeyValueStorage
 			}
 			finally
 			{
-				Directory.Delete(path, true);
+				if (Directory.Exists(path))
+					Directory.Delete(path, true);
 			}
 		}
 
