@@ -192,13 +192,13 @@ namespace KeyValueStorage
 
 		/// <summary>
 		/// Yields every UID from 1 to LastUsedUID that no client holds in reserve, in ascending
-		/// order, which ToRanges requires. Live objects are not excluded here.
+		/// order, which ToRanges requires. UIDs of live objects are excluded as well.
 		/// </summary>
 		public IEnumerable<UID> GetDeletedUIDs()
 		{
 			for (UID uid = 1; uid <= m_LastUsedUID; uid++)
 			{
-				if (IsReserved(uid))
+				if (IsReserved(uid) || Contains(uid))
 					continue;
 				yield return uid;
 			}
