@@ -53,7 +53,7 @@ public class LauraChatWindow : MonoBehaviour
         //вывод лога диалога
         if (chatLog.Count != 0)
         {
-            foreach (string part in chatLog)
+            foreach (string part in chatLog.ToList())
             {
                 // Log ids with no matching part are skipped, but the last entry is still passed on
                 // so the conversation can continue.
@@ -70,6 +70,8 @@ public class LauraChatWindow : MonoBehaviour
                 //обработка варианта ответов там еще и добавление нового диалога далее
                 if (part == chatLog.Last())
                     NextDialogPart(part);
+                else if (part == "Vb" || part == "Vd" || part == "Vg" || part == "Vi" || part == "Vk" || part == "Vo")
+                    badAnswers += 1;
             }
             // Sized once after the whole replay rather than after every line.
             UpdateChatRect();
