@@ -22,6 +22,8 @@ public class LifeStatBarRed : StatListener
 
 	private bool isShining;
 
+	private bool isDead;
+
 	/// <summary>
 	/// The setter tints the bar, the fill and the icon together.
 	/// </summary>
@@ -61,11 +63,12 @@ public class LifeStatBarRed : StatListener
 
 	private void UpdateColor()
 	{
-		Actor.GetColor(m_Stat.type);
+		color = isDead ? deathColor : (isShining ? criticalColor : Actor.GetColor(m_Stat.type));
 	}
 
 	private void Death(bool dead)
 	{
+		isDead = dead;
 		UpdateColor();
 	}
 }
