@@ -116,6 +116,10 @@ public class LifeStatsChanger : MonoBehaviour
             }
             else
             {
+                if (multiEffect)
+                {
+                    pValue -= valueChangedObjects[sender];
+                }
                 valueChangedObjects.Remove(sender);
             }
         }
