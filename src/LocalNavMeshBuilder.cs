@@ -52,6 +52,13 @@ public class LocalNavMeshBuilder : NetBehaviourWithoutData
         }
 	}
 
+	public override void OnUninit()
+	{
+		base.OnUninit();
+		if (m_Instance.valid)
+			m_Instance.Remove();
+	}
+
     NavMeshData m_NavMesh;
     AsyncOperation m_Operation;
     NavMeshDataInstance m_Instance;

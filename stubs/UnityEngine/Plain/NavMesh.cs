@@ -77,6 +77,10 @@ namespace UnityEngine.AI
         internal NavMeshDataInstance(NavMeshData data) { this.data = data; }
 
         internal NavMeshData data { get; }
+
+        public bool valid => data != null && NavMesh.s_Data.Contains(data);
+
+        public void Remove() => NavMesh.s_Data.Remove(data);
     }
 
     public struct NavMeshLinkData
@@ -110,7 +114,7 @@ namespace UnityEngine.AI
 
         public static NavMeshBuildSettings GetSettingsByID(int agentTypeID) => new NavMeshBuildSettings { agentTypeID = agentTypeID };
 
-        static readonly List<NavMeshData> s_Data = new List<NavMeshData>();
+        internal static readonly List<NavMeshData> s_Data = new List<NavMeshData>();
 
         public static NavMeshDataInstance AddNavMeshData(NavMeshData navMeshData)
         {
