@@ -21,8 +21,11 @@ public abstract class MainMenuWindow : MonoBehaviour
             Init();
             isInit = true;
         }
-        // Every window hides itself on its first Start, even one that was active in the scene.
-        gameObject.SetActive(false);
+        // A window not yet opened hides itself on its first Start, even one that was active in the scene.
+        if (!IsOpen)
+        {
+            gameObject.SetActive(false);
+        }
     }
 
     public void Switch()
@@ -43,11 +46,12 @@ public abstract class MainMenuWindow : MonoBehaviour
         {
             return;
         }
-        // Open can come before Start, so initialisation happens here; isInit is not set, so Start
-        // calls Init again.
+        // Open can come before Start, so initialisation happens here; isInit is set, so Start
+        // does not call Init again.
         if(!isInit)
         {
             Init();
+            isInit = true;
         }
         gameObject.SetActive(true);
         IsOpen = true;
