@@ -110,6 +110,7 @@ public class MapObject : NetBehaviour<MapObjectBehaviourData>
         else if (HasAuthority && Initialized)
         {
             Locator.ObjectCreator.MapController.UnregisterMapObeject(this);
+            m_LastUpdatedPosition = Vector3.one * float.PositiveInfinity;
         }
     }
 
