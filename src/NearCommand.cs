@@ -30,6 +30,7 @@ internal class NearCommand : ConsoleCommand
         // object with several colliders from being listed more than once.
         string[] array = (from i in (from c in Physics.OverlapSphere(player.Position, num)
                                      select ComponentHelper.FindComponentInGameObject<NetIdentity>(((Component)c).gameObject, ComponentHelper.SeekPriority.ParentFirst)).Distinct()
+                          where i != null
                           select string.Format("{0}:{1}", (object)i.UID, (object)((Object)((Component)i).gameObject).name)).ToArray();
         console.Print($"Found {array.Length} objects in radius {num}\n{string.Join("\n", array)}");
     }
