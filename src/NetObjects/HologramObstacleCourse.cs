@@ -239,6 +239,8 @@ namespace NetObjects
 
 			private float m_LastUpdateTime;
 
+			private int m_CreatureCountAtEnter;
+
 			public override string Id => "StepTrueWerewolf";
 
 			public StepTrueWerewolf(HologramObstacleCourse terminal)
@@ -250,6 +252,7 @@ namespace NetObjects
 			{
 				base.AuthEnterState();
 				base.Terminal.m_BrokenWall.CmdBreak();
+				m_CreatureCountAtEnter = base.Terminal.Data.SpawnedCreatures.Count;
 				base.Terminal.SpawnCreatureOnPoint("Werewolf", base.Terminal.m_TrueWerewolfSpawnPoint.position);
 			}
 
@@ -266,9 +269,8 @@ namespace NetObjects
 				if (Time.time - m_LastUpdateTime > 1f)
 				{
 					m_LastUpdateTime = Time.time;
-					// If the werewolf's creation callback has not fired yet and the earlier
-					// creatures are all dead, this check can already pass.
-					if (!base.Terminal.IsAnyCreatureAlive())
+					// Completion waits until the werewolf's creation callback has grown the list.
+					if (base.Terminal.Data.SpawnedCreatures.Count > m_CreatureCountAtEnter && !base.Terminal.IsAnyCreatureAlive())
 					{
 						base.Terminal.AuthSetState(base.Terminal.CompletedState);
 					}
