@@ -226,8 +226,7 @@ namespace NetObjects
 			}
 
 			/// <summary>
-			/// Resting look: curtain clear, real bunker shown, island hidden while its colliders
-			/// remain active.
+			/// Resting look: curtain clear, real bunker shown, island and its colliders off.
 			/// </summary>
 			public override void UpdateVisualState()
 			{
@@ -235,7 +234,7 @@ namespace NetObjects
 				Terminal.SetCurtainTransparency(0f);
 				Terminal.SwitchRenderers(Terminal.TrueBunkerRenderers, enable: true);
 				Terminal.m_DomeRenderer.enabled = false;
-				Terminal.m_IsleColliders.SetActive(value: true);
+				Terminal.m_IsleColliders.SetActive(value: false);
 				Terminal.m_HawaiiRoot.SetActive(value: false);
 				Terminal.m_HologramBunker.SetEnviroment(HologramEnvironment.Bunker);
 			}
