@@ -463,6 +463,7 @@ namespace NetObjects
                 {
                     if (result == Transport.ObjectDeleteResult.NoAuthority)
                     {
+                        m_ExpectDelete.Remove(uid);
                         // On NoAuthority the destroy request is pulled back from the queue and the
                         // object restored; if it was already destroyed or was never created, it is
                         // rebuilt from the record read before deleting.
@@ -480,9 +481,11 @@ namespace NetObjects
                 }, false),
                 () =>
                 {
-                    // Failure path: the record is shown again only if the UID is still registered.
-                    if (m_NetworkObjects.ContainsKey(uid))
+                    // Failure path: the record is shown again only if the UID is no longer registered
+                    // and the store still holds it.
+                    if (!m_NetworkObjects.ContainsKey(uid) && Client.Store.GetDataReadOnly(uid) != null)
                     {
+                        m_ExpectDelete.Remove(uid);
                         ShowStoreObject(obj);
                     }
                 });
