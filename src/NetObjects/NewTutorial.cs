@@ -740,6 +740,7 @@ namespace NetObjects
 			Quest trackedQuest = Player.QuestSystem.TrackedQuest;
 			if (trackedQuest?.ID == TUTORIAL_QUEST_ID)
 			{
+				m_IndependentStepInProgress = false;
 				// Both buildings may already be packed before this quest step is reached, so the
 				// quest event is sent here as well as by the step's own condition.
 				if (trackedQuest.GetProgress(null).Last().ID == "TPackBuildings"
