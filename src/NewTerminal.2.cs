@@ -110,6 +110,7 @@ Transport.EmptyUsablePerformRpc>, ISimpleHintOwner
 
         Identity.RegisterRPCHandler<Transport.NewTerminalVisualEnterRpc>(RecieveVisualEnterRpc);
         Identity.RegisterRPCHandler<Transport.NewTerminalVisualPerformRpc>(RecieveVisualPerformRpc);
+        Identity.RegisterRPCHandler<Transport.NewTerminalVisualPerformWithItemRpc>(RecieveVisualPerformWithItemRpc);
         Identity.RegisterRPCHandler<Transport.NewTerminalVisualExitRpc>(RecieveVisualExitRpc);
         Identity.RegisterRPCHandler<Transport.NewTerminalShowPopupRpc>(RecieveShowPopupRpc);
 
@@ -325,8 +326,8 @@ Transport.EmptyUsablePerformRpc>, ISimpleHintOwner
             return;
         }
 
-        // No handler for this RPC is registered in OnInit, so clients never run
-        // RecieveVisualPerformWithItemRpc through it.
+        // Clients run RecieveVisualPerformWithItemRpc through the handler registered in
+        // OnInit.
         var rpc = new Transport.NewTerminalVisualPerformWithItemRpc
         {
             Sender = sender,
