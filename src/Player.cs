@@ -1613,7 +1613,7 @@ public class Player : Actor<PlayerData>
                         var equippedItem = equipment.GetItem(item.type, DoubleSlotType.None);
                         if (item.type == ItemType.Arrow)
                         {
-                            EquipArrowsItem(equippedItem, item);
+                            EquipArrowsItem(equippedItem, item, slotForUse);
                         }
                         else
                         {
@@ -1721,6 +1721,11 @@ public class Player : Actor<PlayerData>
     /// </summary>
     private void EquipArrowsItem(Item equippedItem, Item activeItem)
     {
+        EquipArrowsItem(equippedItem, activeItem, Inventory.ActiveSlot);
+    }
+
+    private void EquipArrowsItem(Item equippedItem, Item activeItem, int slot)
+    {
         if (equippedItem != null && equippedItem.id == activeItem.id)
         {
             if (equippedItem.Count + activeItem.Count > activeItem.GetMaxAmount(this))
@@ -1729,20 +1734,20 @@ public class Player : Actor<PlayerData>
                 equippedItem.Count = activeItem.GetMaxAmount(this);
                 if (toStay > 0)
                 {
-                    Inventory.AuthRemoveSingleSlot(Inventory.ActiveSlot, toStay);
+                    Inventory.AuthRemoveSingleSlot(slot, toStay);
                 }
             }
             else
             {
                 equippedItem.Count += activeItem.Count;
-                Inventory.AuthRemoveSingleSlot(Inventory.ActiveSlot, activeItem.Count);
+                Inventory.AuthRemoveSingleSlot(slot, activeItem.Count);
             }
             equipment.AuthEquip(equippedItem, DoubleSlotType.None);
             return;
         }
 
-        Inventory.AuthRemoveSingleSlot(Inventory.ActiveSlot, activeItem.Count);
-        Inventory.AuthPut(equippedItem, Inventory.ActiveSlot);
+        Inventory.AuthRemoveSingleSlot(slot, activeItem.Count);
+        Inventory.AuthPut(equippedItem, slot);
         equipment.AuthEquip(activeItem, DoubleSlotType.None);
     }
 
@@ -2230,11 +2235,10 @@ public class Player : Actor<PlayerData>
 
         if (leftInInventory != 0)
         {
-            // Assumes both double slots return an item for this type, because .id is read without
-            // a null check.
-            if (equipment.GetItem(item.type, DoubleSlotType.First).id == item.id)
+            // Either double slot may be empty for this type.
+            if (equipment.GetItem(item.type, DoubleSlotType.First)?.id == item.id)
                 equipment.AuthPop(item.type, DoubleSlotType.First);
-            else if (equipment.GetItem(item.type, DoubleSlotType.Second).id == item.id)
+            else if (equipment.GetItem(item.type, DoubleSlotType.Second)?.id == item.id)
                 equipment.AuthPop(item.type, DoubleSlotType.Second);
         }
     }
@@ -2389,9 +2393,9 @@ public class Player : Actor<PlayerData>
                 AuraHolder.AuthAddAura(skillName, GetStat(StatType.Detection).value, AuraTarget.Player);
                 break;
             case BonusType.WhenMakeHit:
-                // Checks the get-hit list for a make-hit skill, so an existing entry there gets
+                // Checks the make-hit list for a make-hit skill, so an existing entry there gets
                 // its chance raised instead of a new make-hit effect being added.
-                var effs = OwnGetHitEffects.Where(e => e.id == skill.id);
+                var effs = Data.OwnMakeHitEffectsForTarget.Where(e => e.id == skill.id);
                 if (effs.Any())
                 {
                     foreach (var e in effs)
@@ -2584,7 +2588,8 @@ public class Player : Actor<PlayerData>
 
     private void OnDestroy()
     {
-        Locator.DayNightControl.DayCounted -= OnDayCounted;
+        if (Locator != null && Locator.DayNightControl != null)
+            Locator.DayNightControl.DayCounted -= OnDayCounted;
 		PlayerCmdUsable.UsedAuthAfterTinkering -= OnUsedAfterTinkering;
 		States.StateChanged -= OnPlayerStateChnaged;
 
