@@ -373,9 +373,10 @@ public partial class PlayerBuildings {
             return;
         }
 
-        // Note that `result` is not invoked on this path, only on the other failure paths.
+        // `result` is invoked on this path as on the other failure paths.
         if (!CanBuild(buildingId))
         {
+            result(null);
             return;
         }
 
@@ -486,6 +487,13 @@ public partial class PlayerBuildings {
 
         Locator.ObjectCreator.RequestCreateWithData(buildingId, TileTemplate.GetIndex(position).ToCode(), data, newBuildableIdentity =>
         {
+            if (newBuildableIdentity == null)
+            {
+                onEndDelay?.Invoke();
+                onFailure?.Invoke();
+                return;
+            }
+
             var buildable = newBuildableIdentity.GetComponent<IBuildable>();
             buildable.PrepareView();
             // The uid is captured now so the transaction and the later lookup can run even after
@@ -597,6 +605,8 @@ public partial class PlayerBuildings {
             Data.RemoveBuildingData(ActualBuilding.uid);
             Locator.ObjectCreator.MapController.UnregisterMapObeject(ActualBuilding.uid);
             ActualBuilding.Remove();
+            ActualBuilding = null;
+            m_HasPayedForCreation = false;
         }
 
         // Releases the transaction lock taken in AuthStartBuildingProcess, if the build never
