@@ -206,7 +206,7 @@ public partial class PlayerBuildings: NetBehaviour<PlayerBuildingsData>, IEnumer
             {
                 var buildingObject = Locator.ObjectCreator.Get<Building>(building.UID);
 
-                return buildingObject != null && buildingObject.OwnerUID == UID;
+                return buildingObject != null && buildingObject.OwnerUID != UID;
             }).ToList();
 
         refs.ForEach(r => UnlinkBrokenLocalBuilding(r.UID));
