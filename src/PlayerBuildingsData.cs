@@ -35,7 +35,7 @@ public class PlayerBuildingsData : NetData, IEnumerable<PlayerBuildingData> {
     /// <summary>
     /// Null when no building has the current UID, including when CurrentBuildingUID is Invalid.
     /// </summary>
-    public PlayerBuildingData CurrentBuildingData => AllBuildings.FirstOrDefault(d => (UInt32)d.UID == (UInt32)CurrentBuildingUID);
+    public PlayerBuildingData CurrentBuildingData => (UInt32)CurrentBuildingUID == (UInt32)UID.Invalid ? null : AllBuildings.FirstOrDefault(d => (UInt32)d.UID == (UInt32)CurrentBuildingUID);
 
     public PlayerBuildingData ShelterUID => GetById(SHELTER_ID);
 
