@@ -276,8 +276,6 @@ public class PlayerCreatures : NetBehaviour<PlayerCreaturesData>
                     WindowType = WindowType.RenameCreature,
                     WindowOwner = creature.UID
                 });
-                StringExtention.ToChat(DomesticateChatMessage(creature.Id));
-
                 // Set the cache before CmdSetOwner, because the Creature getter would otherwise
                 // look up Data.CreatureUID, which still holds the previous or invalid UID.
                 this.m_Creature = creature;
@@ -285,6 +283,7 @@ public class PlayerCreatures : NetBehaviour<PlayerCreaturesData>
                 this.Player.CmdAddEffect("DomesticateCreature");
 
                 this.ChangeData(creature);
+                StringExtention.ToChat(DomesticateChatMessage(creature.Id));
             },
             null);
     }
@@ -374,6 +373,7 @@ public class PlayerCreatures : NetBehaviour<PlayerCreaturesData>
         {
             this.AuthRemoveCreature();
             this.m_Creature = null;
+            RemoveCretureText();
         }
     }
 
@@ -391,6 +391,7 @@ public class PlayerCreatures : NetBehaviour<PlayerCreaturesData>
         this.Creature.CmdSetOwner(UID.Invalid);
         this.Player.Buildings.RemoveSleighData(Data.FollowerUID);
         Data.FollowerUID = UID.Invalid;
+        this.m_CreatureFollower = null;
         Data.OwnerUID = UID.Invalid;
         Data.CreatureUID = UID.Invalid;
         Data.Name = string.Empty;
@@ -749,6 +750,8 @@ public class PlayerCreatures : NetBehaviour<PlayerCreaturesData>
                 {
                     if (identities == null)
                     {
+                        this.Locator.ObjectCreator.FinishTransaction(key);
+                        this.HasActiveTransactionToCreature = false;
                         return;
                     }
 
@@ -768,7 +771,8 @@ public class PlayerCreatures : NetBehaviour<PlayerCreaturesData>
                     }
 
                     this.StartCoroutine(this.CompleteUpdateTransaction(key));
-                });
+                },
+                () => this.HasActiveTransactionToCreature = false);
         }
 
         if (creatureLoadedCaptured)
