@@ -85,13 +85,14 @@ public class PlayerExperience : NetBehaviour<PlayerExperienceData>, IEnumerable<
     // Data with level and points set to 1.
     if(m_Initialized)
     {
-            // The type argument is not used; the point always goes to Mobility.
-            Experience experience = Get(ExperienceType.Mobility);
+            // Types not present in any skill tree branch are ignored.
+            Experience experience = Get(type);
+            if (experience == null) return;
             experience.Value = ((float)experience.Value) + experience.Next;
     }
     else
     {
-      ExperienceData experience = Data.GetOrAdd(ExperienceType.Mobility);
+      ExperienceData experience = Data.GetOrAdd(type);
       experience.Level = experience.Points = 1;   
     }
   }
