@@ -38,7 +38,7 @@ public class PlayerGiveUpButton : MonoBehaviour
 		}
 		else
 		{
-			var go = GameObject.Instantiate<GameObject>( new GameObject() );
+			var go = new GameObject( "PlayerGiveUpButton", typeof( RectTransform ), typeof( CanvasGroup ), typeof( PlayerGiveUpButton ) );
 			go.GetComponent<RectTransform>().SetAsFirstSibling();
 
 			instance = go.GetComponent<PlayerGiveUpButton>();
