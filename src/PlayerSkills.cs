@@ -177,8 +177,8 @@ public class PlayerSkills : NetBehaviour<PlayerSkillsData>, IEnumerable<KeyValue
 
   private void UpdateExperiences()
   {
-    // Only raises or sets levels from the data; skills missing from the data keep their local
-    // level.
+    // Rebuilds the levels from the data; skills missing from the data are dropped.
+    m_Skills.Clear();
     foreach (SkillData data in Data)
       SetSkillLevel(data.Id, data.Level);
   }
