@@ -120,6 +120,10 @@ public class PlayerStateController : NetBehaviour<PlayerStateControllerData>
 				return new DeathState(reader);
 			case StateCode.Tinkering:
 				return new TinkeringState(reader);
+			case StateCode.Periscope:
+				return new PeriscopeState(reader);
+			case StateCode.Turret:
+				return new TurretState(reader);
 			default:
 				Debug.LogError("Unknown state code: " + stateCode);
 				return null;
