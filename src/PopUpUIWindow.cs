@@ -120,8 +120,8 @@ public class PopUpUIWindow : MonoBehaviour
 		cookText.gameObject.SetActive( !resources && isUsable && iscook );
 		placeableText.gameObject.SetActive( additionalinfo && !resources && isPlaceable );
 		builtText.gameObject.SetActive( additionalinfo && !resources && isBuilt );
-		// This sets the upgrade line's state a second time and overrides the value set above.
-		upgradeReqsText.gameObject.SetActive( additionalinfo && !resources && isUpgradeReqs );
+		// This sets the upgrade line's state a second time, covering both the resource and item cases.
+		upgradeReqsText.gameObject.SetActive( additionalinfo && isUpgradeReqs );
 
 		if ( additionalinfo )
 		{
