@@ -82,7 +82,9 @@ public class Quest
     {
         s_StepsCacheForGetCurrentStep.Clear();
         GetProgress(s_StepsCacheForGetCurrentStep);
-        return s_StepsCacheForGetCurrentStep[s_StepsCacheForGetCurrentStep.Count - 1];
+        return s_StepsCacheForGetCurrentStep.Count > 0
+            ? s_StepsCacheForGetCurrentStep[s_StepsCacheForGetCurrentStep.Count - 1]
+            : null;
     }
 
     /// <summary>Gets a quest step by its ID.</summary>

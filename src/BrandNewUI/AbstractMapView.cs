@@ -365,7 +365,7 @@ namespace BrandNewUI
             Quest trackedQuest = Locator.QuestSystem.TrackedQuest;
             return (trackedQuest != null &&
                     icon.MapObjData.QuestID == trackedQuest.ID &&
-                    icon.MapObjData.QuestStepID == trackedQuest.GetCurrentStep().ID)
+                    icon.MapObjData.QuestStepID == trackedQuest.GetCurrentStep()?.ID)
                     ||
                     icon.MapObjData.DefaultIcon;
         }

@@ -116,7 +116,7 @@ namespace BrandNewUI
 				m_Task.SetActive(true);
 				m_TaskTitleText.text = ("Quest:" + trackedQuest.ID + "_title").T().ToUpper();
 				// Keys take the form "Quest:<id>:<stepId>_info".
-				m_TaskContentText.text = string.Concat("Quest:" + trackedQuest.ID + ":", trackedQuest.GetCurrentStep().ID + "_info").T().ToUpper();
+				m_TaskContentText.text = string.Concat("Quest:" + trackedQuest.ID + ":", trackedQuest.GetCurrentStep()?.ID + "_info").T().ToUpper();
 			}
 			else
 			{
