@@ -13,6 +13,7 @@ public class QuestItem : MonoBehaviour
         item = _item;
 
         itemIcon.sprite = Item.Icon(item.id);
+        itemIcon.enabled = true;
 
         // The count label shows only for stacks above one, though its text is set every time.
         countText.enabled = (item.Count > 1);
@@ -20,7 +21,7 @@ public class QuestItem : MonoBehaviour
     }
 
     /// <summary>
-    /// Hides icon and count for an empty slot; SetItem sets the sprite and count but never enables
+    /// Hides icon and count for an empty slot; SetItem sets the sprite and count and enables
     /// the icon again.
     /// </summary>
     public void SetEmpty()
