@@ -46,6 +46,7 @@ public class QuestMessageWindow : MonoBehaviour {
 	// Lower the font size of the main text until the window fits the maximum height
 	void FontLowerizer() {
 		while (thisRect.sizeDelta.y > maxWindowHeight) {
+			if (!isText || mainText.fontSize <= 1) break;
 			mainText.fontSize--;
 			var newDif = mainTextRect.sizeDelta.y; // Get old text size
 			mainTextRect.sizeDelta = new Vector2(mainTextRect.sizeDelta.x, mainText.preferredHeight);
