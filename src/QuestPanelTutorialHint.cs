@@ -90,9 +90,9 @@ public class QuestPanelTutorialHint : MonoBehaviour
                         textComponent.fontSize = m_FontSize;
                         textComponent.alignment = TextAnchor.MiddleLeft;
                         textComponent.text = value;
-                        // Uppercasing runs after color tag insertion, so the tags are uppercased
-                        // with the text.
-                        textComponent.text = textComponent.text.ToUpper();
+                        // Uppercasing runs after color tag insertion, so the tag names are set back
+                        // to lowercase afterwards.
+                        textComponent.text = textComponent.text.ToUpper().Replace("<COLOR=", "<color=").Replace("</COLOR>", "</color>");
                     }
                 }
             }
