@@ -110,13 +110,13 @@ public abstract class QuestStep
         public override void GetSteps(List<QuestStep> xs)
         {
             xs.Add(this);
-            xs.Add(Step);
+            Step.GetSteps(xs);
         }
 
         public override void GetCurrentSteps(List<QuestStep> xs)
         {
             xs.Add(this);
-            xs.Add(Step);
+            Step.GetCurrentSteps(xs);
         }
 
         public override void Reset()
@@ -288,7 +288,7 @@ public abstract class QuestStep
 
         public override void Reset()
         {
-            for (int i = 0; i <= Mathf.Min(m_CurrrentStep, Steps.Length - 1); ++i)
+            for (int i = 0; i < Steps.Length; ++i)
                 Steps[i].Reset();
 
             m_CurrrentStep = 0;
