@@ -133,6 +133,7 @@ public abstract class QuestStorage : NetBehaviour<QuestStorageData>, IQuestStora
             return;
 
         quest.ForceChangeState(cmd.State);
+        SetDirty("Quest state was forced to change");
 
         SendRpc(new QuestStateChangeRpc()
         {
@@ -154,6 +155,7 @@ public abstract class QuestStorage : NetBehaviour<QuestStorageData>, IQuestStora
             return;
 
         quest.ForceComplete();
+        SetDirty("Quest was force completed");
 
         SendRpc(new QuestStateChangeRpc()
         {
@@ -198,7 +200,8 @@ public abstract class QuestStorage : NetBehaviour<QuestStorageData>, IQuestStora
         
         foreach (Quest quest in nodes.OfType<XmlElement>()
                                      .Where(x => !Data.QuestByID.ContainsKey(x.Attributes["id"].Value))
-                                     .Select(Quest.FromXML))
+                                     .Select(Quest.FromXML)
+                                     .Where(x => x != null))
         {
             Data.QuestByID.Add(quest.ID, quest);
         }
