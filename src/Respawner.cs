@@ -177,7 +177,8 @@ public class Respawner : NetBehaviour<RespawnerData>
     private IEnumerator RespawnCreatures() {
         var rest = new List<string>();
         int count = 0;
-        foreach (var creatureId in Data.DeadCreatures) {
+        var queued = Data.DeadCreatures.ToList();
+        foreach (var creatureId in queued) {
             var pos = TileTemplate.creaturesPositions;
             // Each creature gets a random spawn point among the tile's creature positions, turned
             // into world space by the tile's position and rotation.
@@ -198,9 +199,9 @@ public class Respawner : NetBehaviour<RespawnerData>
                 yield return new WaitForEndOfFrame();
             }
         }
-        // DeadCreatures is replaced only after the loop, so it is never changed while being
-        // enumerated.
-        Data.DeadCreatures = rest;
+        // A copy of DeadCreatures is enumerated, and deaths queued during the run are kept after
+        // the loop.
+        Data.DeadCreatures = rest.Concat(Data.DeadCreatures.Skip(queued.Count)).ToList();
         SetDirty();
     }
 }
