@@ -71,7 +71,10 @@ public class ResultsWindow : MonoBehaviour
         info.totalDaysCount = _totalDays;
         info.skillsCount = _skills;
 
-        // The list is created only in AddPlayers, so calling this first throws on a null list.
+        // The list is created on first use, whether here or in AddPlayers.
+        if (players == null)
+            players = new List<ResultsPlayerInfo>();
+
         players.Add(info);
     }
 
