@@ -12,9 +12,8 @@ public class ResurrectCommand : ConsoleCommand
     public override void Perform(string[] param)
     {
         uint uid;
-        // "me" or an empty argument selects the local player; param[1] must exist or indexing
-        // throws.
-        if (param[1].ToLower() == "me" || String.IsNullOrEmpty(param[1]))
+        // "me", an empty argument or a missing argument selects the local player.
+        if (param.Length < 2 || String.IsNullOrEmpty(param[1]) || param[1].ToLower() == "me")
         {
             uid = console.LocalPlayer.UID;
         }
