@@ -48,7 +48,7 @@ public class RotateObject : UsableBehaviour {
 
         float lerper = 0;
 
-        if(finalValue != Vector3.zero && duration != 0)
+        if(duration != 0)
         {
             while (currentRotation != finalValue)
             {
