@@ -10,7 +10,8 @@ public class RotateToTheCamera : MonoBehaviour
             // The camera is looked up again whenever the cached transform is destroyed.
             if (!cameraTransform) 
             {
-                cameraTransform = Camera.main.transform;
+                Camera mainCamera = Camera.main;
+                cameraTransform = mainCamera ? mainCamera.transform : null;
             }
             return cameraTransform;
         }
@@ -22,7 +23,7 @@ public class RotateToTheCamera : MonoBehaviour
 
     private void Start()
     {
-        m_CameraTransform = Camera.main.transform;
+        m_CameraTransform = Camera.main ? Camera.main.transform : null;
     }
 
     private void OnEnable()
