@@ -38,7 +38,7 @@ public class S2GhostGenerator : NewTerminal
             GameObject gameObject = Object.Instantiate(Terminal.ghostmodel, Terminal.destination.position, new Quaternion(0f, 0f, 0f, 0f));
             // m_ActivatedPlayer is set only on the machine where a player entered the trigger. On
             // a client that never saw the entry it is null.
-            gameObject.transform.rotation = Quaternion.LookRotation(Terminal.m_ActivatedPlayer.position - gameObject.transform.position, Vector3.up);
+            gameObject.transform.rotation = Terminal.m_ActivatedPlayer != null ? Quaternion.LookRotation(Terminal.m_ActivatedPlayer.position - gameObject.transform.position, Vector3.up) : Quaternion.identity;
             gameObject.SetActive(true);
             Terminal.gameObject.SetActive(false);
         }
