@@ -142,9 +142,9 @@ public partial class ServerDirector : IDisposable {
 			// unload players and creatures
 			PlayerBuildingsData playerData = new PlayerBuildingsData();
 			PlayerCreaturesData playerCreaturesData = new PlayerCreaturesData();
-			// The format version comes from the director object, not from the player object, so
-			// the player data is read as if written in the director's format.
-			NetData.DeserializeObject(new List<NetData> { playerData, playerCreaturesData }, playerObjMaster.Data, directorMaster.FormatVersion, false);
+			// The format version comes from the player object, so the player data is read in the
+			// format it was written in.
+			NetData.DeserializeObject(new List<NetData> { playerData, playerCreaturesData }, playerObjMaster.Data, playerObjMaster.FormatVersion, false);
 			// All buildings and creatures start asleep; OnPlayerAdded wakes them when the owning
 			// player reconnects.
 			foreach (PlayerBuildingData buildingData in playerData.UniqueBuildings.Values) {
@@ -169,7 +169,7 @@ public partial class ServerDirector : IDisposable {
 		KVObjectMaster mapMaster = masterStore.First(o => o.PrefabId == "MapController") as KVObjectMaster;
 		if (mapMaster != null) {
 			MapControllerData mapData = new MapControllerData();
-			NetData.DeserializeObject(new List<NetData> { mapData }, mapMaster.Data, directorMaster.FormatVersion, false);
+			NetData.DeserializeObject(new List<NetData> { mapData }, mapMaster.Data, mapMaster.FormatVersion, false);
 			// Map entries for sleeping objects are dropped so the map only lists objects that are
 			// awake.
 			foreach (IKVObjectMaster obj in masterStore.SleepingObjects) {
@@ -583,13 +583,15 @@ public partial class ServerDirector : IDisposable {
 			}
 		}
 
-		// Ownership changes happen while checking, so objects before a deleted one may already
-		// have been moved to the new owner when false is returned.
+		// All objects are checked before any ownership changes, so no object is moved to the new
+		// owner when false is returned.
 		foreach (UID uid in objects) {
 			if (!MasterStore.Contains(uid)) {
 				UnityEngine.Debug.Log("(Server) Can't start transaction, deleted object " + uid + " transaction: " + debug);
 				return false;
 			}
+		}
+		foreach (UID uid in objects) {
 			MasterStore.Log(uid, "starting transaction " + key);
 			MasterStore.ChangeOwner(uid, owner);
 		}
