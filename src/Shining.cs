@@ -63,13 +63,14 @@ public class Shining : MonoBehaviour
                 allMaterials[i].shader = defaultShaders[i];
             }
         }
+        var inUse = new HashSet<Material>(GetComponentsInChildren<MeshRenderer>(true).SelectMany(r => r.sharedMaterials));
         foreach (var item in shadedMaterials)
         {
-            Destroy(item);
+            if (!inUse.Contains(item)) Destroy(item);
         }
         foreach (var item in allMaterials)
         {
-            Destroy(item);
+            if (!inUse.Contains(item)) Destroy(item);
         }
         shadedMaterials.Clear();
         allMaterials.Clear();
@@ -137,6 +138,7 @@ public class Shining : MonoBehaviour
         if (activate)
         {
             isShiningActiveNow = true;
+            renderers = null;
             ShiningRoutine = Shine();
             StartCoroutine(ShiningRoutine);
         }
