@@ -324,6 +324,10 @@ namespace SideQuest1
 		{
 			// Dividing by the distance normalizes the direction; a target at the exact turret
 			// position gives a zero distance.
+			if (p_Target == null)
+			{
+				yield break;
+			}
 			Quaternion l_LookTarget = Quaternion.LookRotation((p_Target.transform.position - base.transform.position) / Vector3.Distance(base.transform.position, p_Target.transform.position));
 			float l_Time = 0f;
 			// Stops turning early once the target is destroyed or moves 15 units or more away.
