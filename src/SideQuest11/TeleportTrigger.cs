@@ -61,6 +61,7 @@ namespace SideQuest11
                 return;
             
             player.AuthChangeEnvironment(PlayerEnv.Outside);
+            player.Control.AuthSetCanAttack(AttackBlocker.Attack, true);
             m_Player = null;
         }
 
@@ -75,6 +76,7 @@ namespace SideQuest11
                 return;
             
             player.AuthChangeEnvironment(PlayerEnv.Outside);
+            player.Control.AuthSetCanAttack(AttackBlocker.Attack, true);
             
 			QuestSystem.GetInstance().NotifyEvent(TaskDependency.DependencyType.QuestEvent, "S11TeleportedIntoFuture");
         }
@@ -139,7 +141,8 @@ namespace SideQuest11
             {
                 Destroy(part);
             }
-            m_Player.Windows.OpenOrQueueWindow(BrandNewUI.WindowType.BlackScreen);
+            if (m_Player != null)
+                m_Player.Windows.OpenOrQueueWindow(BrandNewUI.WindowType.BlackScreen);
             yield return new WaitForSeconds(1);
             player.MindSystem.Think("S11TheEnd");
             

@@ -46,6 +46,7 @@ namespace Game.Tests
                 // In the past the alarm's door opens; the time teleporter, taken, brings its player back.
                 UseAt(player, Object.FindObjectOfType<SideQuest11.AlarmDoorTerminal>());
                 Assert.Equal(TerminalState.Error, Object.FindObjectsOfType<Door>().Single(d => d.name == "AlarmDoor").State);
+                Assert.True(player.Control.CanAttack); // out of the summer zone, the player may attack again
                 UseAt(player, Object.FindObjectOfType<SideQuest11.TeleportatorTerminal>());
                 Assert.Equal(1, player.Inventory.GetTotalItemCount("MultiRevTeleporter"));
                 Program.Frames(60 * 13);
