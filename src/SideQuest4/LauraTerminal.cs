@@ -239,11 +239,11 @@ namespace SideQuest4
                     LauraEmotion.Concern
                 };
 
-                // Starts at index 1, so emotions[0] is never used and the lines shown are
-                // LauraMessage1 through LauraMessage7, taking their emotions from indices 1 to 7.
-                for (var i = 1; i < emotions.Length; i++)
+                // The lines shown are LauraMessage1 through LauraMessage8, taking their emotions
+                // from indices 0 to 7.
+                for (var i = 0; i < emotions.Length; i++)
                 {
-                    AuthScheduleMessage(scheduleStart, new LauraMessage($"Dialog:S4Laura:LauraMessage{i}", emotions[i]));
+                    AuthScheduleMessage(scheduleStart, new LauraMessage($"Dialog:S4Laura:LauraMessage{i + 1}", emotions[i]));
                     scheduleStart += m_LifeTime;
                 }
 
