@@ -92,7 +92,8 @@ namespace SideQuest4
                 }
                 else
                 {
-                    AuthDisable();
+                    if (Data.Target.IsValid) AuthDisable();
+                    else Broadcast(new LauraTurretEmptyCmd());
                 }
             }
             else
