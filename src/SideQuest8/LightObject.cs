@@ -101,6 +101,8 @@ namespace SideQuest8
         {
             base.VisualPerformActive(sender);
 
+            StopAllCoroutines();
+            Light.enabled = true;
             Light.color = m_Color;
 
             m_SignalingRoutine = StartCoroutine(Signaling());
