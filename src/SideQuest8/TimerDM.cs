@@ -118,6 +118,14 @@ namespace SideQuest8
                     megaphone.GetComponent<Sound>().LocalStop(megaphone.gameObject);
             }
 
+            public override void VisualExitState()
+            {
+                base.VisualExitState();
+
+                foreach (M4LabMegafon megaphone in Terminal.m_Megafones)
+                    megaphone.GetComponent<Sound>().LocalStop(megaphone.gameObject);
+            }
+
             public override void UpdateVisualState()
             {
                 base.UpdateVisualState();
