@@ -279,6 +279,10 @@ public class GlowController : PlayerUIBehaviour
 
     protected override void OnUninit()
     {
+        if (_camera != null && _commandBuffer != null)
+            _camera.RemoveCommandBuffer(CameraEvent.BeforeImageEffects, _commandBuffer);
+        if (_commandBuffer != null)
+            _commandBuffer.Release();
     }
 
     protected override void OnUpdate()

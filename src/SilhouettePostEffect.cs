@@ -69,6 +69,31 @@ public class SilhouettePostEffect : PlayerUIBehaviour
 
     protected override void OnUninit()
     {
+        if( m_Camera != null && m_CommandBuffer != null )
+        {
+            m_Camera.RemoveCommandBuffer( CameraEvent.BeforeImageEffects, m_CommandBuffer );
+        }
+        if( m_CommandBuffer != null )
+        {
+            m_CommandBuffer.Release();
+        }
+        if( m_ColorTex != null )
+        {
+            m_ColorTex.Release();
+            DestroyImmediate( m_ColorTex );
+            m_ColorTex = null;
+        }
+        if( m_DepthTex != null )
+        {
+            m_DepthTex.Release();
+            DestroyImmediate( m_DepthTex );
+            m_DepthTex = null;
+        }
+        if( m_DrawMat != null )
+        {
+            Destroy( m_DrawMat );
+            m_DrawMat = null;
+        }
     }
 
     public void AddCreature( GameObject creature )

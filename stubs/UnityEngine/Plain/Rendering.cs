@@ -23,6 +23,7 @@ namespace UnityEngine.Rendering
         public string name { get; set; } = "";
 
         public void Clear() { }
+        public void Release() { }
         public void SetRenderTarget(RenderTargetIdentifier rt) { }
         public void SetRenderTarget(RenderTargetIdentifier color, RenderTargetIdentifier depth) { }
         public void ClearRenderTarget(bool clearDepth, bool clearColor, Color backgroundColor) { }
