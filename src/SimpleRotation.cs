@@ -58,9 +58,9 @@ public class SimpleRotation : MonoBehaviour
                 case RoatationPivotType.BoundsCenter:
                     return renderer.bounds.center;
                 default:
-                    // Axis mode pivots on this object's local position, while RotateAround treats
+                    // Axis mode pivots on this object's world position, as RotateAround treats
                     // the point as world space.
-                    return transform.localPosition;
+                    return transform.position;
             }
         }
     }
