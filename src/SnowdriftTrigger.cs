@@ -40,12 +40,16 @@ public class SnowdriftTrigger : Terminal
 	}
 
 	/// <summary>
-	/// Each frame a player with any listed heat effect inside melts the snow; several matching
-	/// effects can call AuthPerform more than once in one frame.
+	/// A player with any listed heat effect inside melts the snow once; once melted, later
+	/// frames and further matching effects are ignored.
 	/// </summary>
 	private void OnTriggerStay(Collider other)
 	{
 		if (!HasAuthority)
+		{
+			return;
+		}
+		if (Data.State == TerminalState.NonActive)
 		{
 			return;
 		}
@@ -65,6 +69,7 @@ public class SnowdriftTrigger : Terminal
 			{
 				AuthSetState(TerminalState.NonActive);
 				AuthPerform(player.UID);
+				break;
 			}
 		}
 	}
