@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using System.Collections.Generic;
@@ -40,19 +41,19 @@ public class SpoilageInfoStorage
 		foreach (XmlNode node in doc.GetElementsByTagName("SpoilageRates").OfType<XmlElement>().FirstOrDefault().ChildNodes)
 		{
 			string id = XMLUtils.GetAttrValue(node, "id");
-			float days = float.Parse(XMLUtils.GetAttrValue(node, "days"));
+			float days = float.Parse(XMLUtils.GetAttrValue(node, "days"), CultureInfo.InvariantCulture);
 			SpoilageRates.Add(id, days);
 		}
 
 		XmlElement NodeRoot = doc.GetElementsByTagName("TemperatureSettings").OfType<XmlElement>().FirstOrDefault();
-		BaseHeatExchangeRate = float.Parse(NodeRoot.GetAttribute("heatExchangeRate"));
+		BaseHeatExchangeRate = float.Parse(NodeRoot.GetAttribute("heatExchangeRate"), CultureInfo.InvariantCulture);
 
 		foreach (XmlNode node in NodeRoot.ChildNodes)
 		{
 			// An unknown or missing type falls back to inventory, so two such entries collide on
 			// Add.
 			ItemEnviromentType type = EnumExtensions.TryParseEnum<ItemEnviromentType>(XMLUtils.GetAttrValue(node, "type"), ItemEnviromentType.Inventory);
-			float temperature = float.Parse(XMLUtils.GetAttrValue(node, "temperature"));
+			float temperature = float.Parse(XMLUtils.GetAttrValue(node, "temperature"), CultureInfo.InvariantCulture);
 			bool isIsolate = bool.Parse(XMLUtils.GetAttrValue(node, "isolated"));
 
 			// Both dictionaries are filled together and always share the same keys.
