@@ -59,7 +59,9 @@ public class StatEffect : EffectBehaviour
     {
         get
         {
-            // Resolved only on first access; a Starvation effect added later is never seen.
+            // Resolved on every access so a Starvation effect added or ended later is seen.
+            m_StarvationInit = false;
+            m_StarvationEffect = null;
             if (!m_StarvationInit)
             {
                 foreach (var effect in m_Actor.Effects)
