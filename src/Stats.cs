@@ -45,7 +45,7 @@ public class StatHolderData : NetObjects.NetData
 
     public override void Deserialize(Transport.NetworkReader reader, FormatVersion formatVersion)
     {
-        m_Stats = DeserializeList(reader, MakeNullableDeserializer<Stat>(DeserializeStat)).ToList();
+        m_Stats = DeserializeList(reader, MakeNullableDeserializer<Stat>(DeserializeStat)).Where(s => s != null).ToList();
     }
 
     private void SerializeStat(Transport.NetworkWriter w, Stat s)
@@ -73,8 +73,14 @@ public class StatHolderData : NetObjects.NetData
             return null;
         }
 
-        result.value = r.ReadSingle();
-        result.Fixed = r.ReadBoolean();
+        var syncedValue = r.ReadSingle();
+        var syncedFixed = r.ReadBoolean();
+        var deltaHandler = result.onDelta;
+        result.onDelta = null;
+        result.Fixed = false;
+        result.value = syncedValue;
+        result.onDelta = deltaHandler;
+        result.Fixed = syncedFixed;
         return result;
     }
 }
