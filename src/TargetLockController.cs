@@ -36,8 +36,8 @@ public class TargetLockController
     }
 
     /// <summary>
-    /// Entering is tested against the exit distance, so a target is accepted anywhere within twice
-    /// the lock distance.
+    /// Entering is tested against the lock distance, so a target is accepted only within the
+    /// lock distance.
     /// </summary>
     private bool IsCreatureEnterLockOn
     {
@@ -45,7 +45,7 @@ public class TargetLockController
         {
             if (!IsCreatureValid(CurrentCreature))
                 return false;
-            return (CurrentCreature.Position - m_PlayerTransform.position).sqrMagnitude <= lockExitDistanceSquared; 
+            return (CurrentCreature.Position - m_PlayerTransform.position).sqrMagnitude <= lockEnterDistanceSquared; 
         }
     }
     private bool IsCreatureLeaveLockOn
