@@ -19,9 +19,9 @@ public class TerminalDoorKey : Terminal
     {
         base.AuthPerformActive(sender);
 
-        // A Simple item type always shows the need-key bubbles here. Simple items open the
+        // Only a Quest item type needs the quest item here. Simple items open the
         // terminal only through UseWithItem.
-        if (!Locator.QuestSystem.CheckQuestItem(m_ItemKeyID) || itemType == ItemType.Simple)
+        if (itemType == ItemType.Quest && !Locator.QuestSystem.CheckQuestItem(m_ItemKeyID))
         {
             LoopBubbles(m_NeedKey);
             return;
