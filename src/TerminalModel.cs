@@ -18,6 +18,8 @@ public class TerminalModel : ObjectModel
 
     private List<Coroutine> m_DeadCoroutines = new List<Coroutine>();
 
+    private Sound m_SparkSound;
+
     /// <summary>
     /// Terminal that shows a broken state: sparks, a looping spark sound and flickering monitor
     /// emission while dead.
@@ -29,7 +31,13 @@ public class TerminalModel : ObjectModel
         {
             // Only added on the dead-change event, not in HandleDeadState, so the spark sound
             // starts on a live change rather than on every state restore.
-            gameObject.AddComponent<Sound>().CmdPlay("mini_spark", 25f, loop: true);
+            if (m_SparkSound == null)
+                m_SparkSound = gameObject.AddComponent<Sound>();
+            m_SparkSound.CmdPlay("mini_spark", 25f, loop: true);
+        }
+        else if (m_SparkSound != null)
+        {
+            m_SparkSound.CmdStopLoop();
         }
     }
 
