@@ -536,6 +536,7 @@ namespace Transport
 
         private void StartDirectConnection(string externalIP, string localIP, int port)
         {
+            m_ConnectionState = ConnectionState.Connecting;
             m_ConnectionInfos[ConnectionType.Direct].Process = JobMaker.jobMaker.StartCoroutine(DirectConnect(externalIP, localIP, port));
         }
 
