@@ -213,8 +213,8 @@ namespace Transport
             // state are still reset afterwards.
             try
             {
-                // m_RelaySlotId is never reset to -1 here, so after one relay match this branch
-                // runs on every later teardown.
+                // m_RelaySlotId is reset to -1 below, so this branch runs only when tearing down
+                // a relay match.
                 if (m_RelaySlotId != -1)
                 {
                     byte error;
@@ -232,6 +232,7 @@ namespace Transport
                 Debug.LogException(e);
             }
             m_HostId = -1;
+            m_RelaySlotId = -1;
 
             if (m_MatchInfo != null)
             {
