@@ -473,11 +473,15 @@ namespace Transport {
                 {
                     KVSSaveLoad saveLoad = new KVSSaveLoad();
                     var gameData = saveLoad.GetSavedGames().Where(g => g.GameID == m_Store.GameInfo.GameID).OrderByDescending(g => g.LastWriteTime).FirstOrDefault();
+                    if (gameData == null)
+                        return;
                     var objects = saveLoad.LoadStore(gameData);
                     foreach (var o in m_Store)
                     {
                         var obj = o as KVObject;
-                        obj.Data = (objects as IEnumerable<KVObject>)?.First(obj1 => obj1.UID == obj.UID)?.Data;
+                        var saved = (objects as IEnumerable<KVObject>)?.FirstOrDefault(obj1 => obj1.UID == obj.UID);
+                        if (saved != null)
+                            obj.Data = saved.Data;
                     }
                 });
         }
