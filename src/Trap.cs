@@ -29,7 +29,7 @@ public class Trap : Buildable
 		{
 			if (((Object)((Component)val).gameObject).name.Contains("Particle"))
 			{
-				return;
+				continue;
 			}
 			shinings.Add(((Component)val).gameObject.AddComponent<RimLightShining>());
 		}
