@@ -23,6 +23,7 @@ namespace TwilightZone
 		public void CloseWindowButton()
 		{
 			BackgroundSound.instance.PlaySound("MouseClick", 0f);
+			this.CloseWindow(this.myID);
 		}
 
 		/// <summary>
