@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
+using System.Globalization;
 /// <summary>
 /// Weapon definition loaded from XML; unset attributes keep the defaults set in fields and the
 /// constructor.
@@ -81,8 +82,7 @@ public class Weapon
 
     static Dictionary<string, Weapon> infos
     {
-        // Loads lazily on first access. After Unload the dictionary is empty but not null, so it
-        // is not reloaded and every lookup fails.
+        // Loads lazily on first access, and again on the next access after Unload.
         get { return _infos ?? Load(); }
     }
 
@@ -91,6 +91,7 @@ public class Weapon
         if (_infos != null)
         {
             _infos.Clear();
+            _infos = null;
         }
     }
 
@@ -116,12 +117,12 @@ public class Weapon
                         info.id = attribute.Value;
                         break;
                     case "min":
-                        info.min = float.Parse(attribute.Value);
+                        info.min = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                         // Throw damage defaults to twice the hit damage, e.g. min 5 gives tmin 10.
                         info.tmin = info.min * c_DefaultThrowDamageMultipler; //autoset, can be overridden
                         break;
                     case "max":
-                        info.max = float.Parse(attribute.Value);
+                        info.max = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                         info.tmax = info.max * c_DefaultThrowDamageMultipler; //autoset, can be overridden
                         break;
                     case "place":
@@ -150,19 +151,19 @@ public class Weapon
                     // Attribute order matters: a tmin placed before min is overwritten by the
                     // doubled min value.
                     case "tmin":
-                        info.tmin = float.Parse(attribute.Value);
+                        info.tmin = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                         break;
                     case "tmax":
-                        info.tmax = float.Parse(attribute.Value);
+                        info.tmax = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                         break;
                     case "hitDbCost":
-                        info.hitDbCost = float.Parse(attribute.Value);
+                        info.hitDbCost = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                         break;
                     case "throwDbCost":
-                        info.throwDbCost = float.Parse(attribute.Value);
+                        info.throwDbCost = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                         break;
                     case "throwDbFailCost":
-                        info.throwDbFailCost = float.Parse(attribute.Value);
+                        info.throwDbFailCost = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                         break;
                     case "attackSound":
                         info.attackSounds = attribute.Value.Split(',').Select(x => x.Trim()).ToArray();
