@@ -232,9 +232,9 @@ public class World : NetBehaviour<WorldStateData>
 
     public Vector3 GetPlayerStartPosition(Player player)
     {
-        // When player is null, player.LocalClient is still read here.
+        // When player is null, this world's LocalClient is read instead.
         if (!Initialized || player == null) {
-            return DefaultSpawnPosition(player.LocalClient.MyId.Value);
+            return DefaultSpawnPosition(player != null ? player.LocalClient.MyId.Value : LocalClient.MyId.Value);
         }
 
         // Players spawn at the hub only if the hub is alive and active and this player has visited
@@ -829,8 +829,9 @@ public class World : NetBehaviour<WorldStateData>
             {
                 for (int j = Mathf.Max(0, index.y - range); j < Mathf.Min(Height, index.y + range); j++)
                 {
-                    // This reads the world's data, not the tiles queued during this generation.
-                    if (GetTileId(new Index(i, j)) == id)
+                    // This reads the world's data and the tiles queued during this generation.
+                    Index cell = new Index(i, j);
+                    if (GetTileId(cell) == id || TilesToCreate.Any(t => t.Index == cell && t.PrefabId == id))
                     {
                         return true;
                     }
