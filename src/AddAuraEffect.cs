@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using KeyValueStorage;
 using Transport;
 using UnityEngine;
@@ -45,7 +46,7 @@ public class AddAuraEffect : EffectBehaviour
         {
             // Clamped to 0–25, e.g. "40" becomes 25 and "-3" becomes 0. The text is parsed with
             // the current culture.
-            m_Range = Mathf.Clamp(float.Parse(param["range"]), 0f, 25f);
+            m_Range = Mathf.Clamp(float.Parse(param["range"], CultureInfo.InvariantCulture), 0f, 25f);
         }
         if (param.ContainsKey("target"))
         {

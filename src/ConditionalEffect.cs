@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Transport;
 
@@ -26,9 +27,9 @@ public class ConditionalEffect : EffectBehaviour
         if (param.ContainsKey("stat"))
             m_Type = Stat.Type(param["stat"]);
         if (param.ContainsKey("delta"))
-            m_Delta = float.Parse(param["delta"]);
+            m_Delta = float.Parse(param["delta"], CultureInfo.InvariantCulture);
         if (param.ContainsKey("value"))
-            m_Value = float.Parse(param["value"]);
+            m_Value = float.Parse(param["value"], CultureInfo.InvariantCulture);
         if (param.ContainsKey("effectCheck"))
             m_EffectCheck = param["effectCheck"];
         if (param.ContainsKey("effectExclude"))

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using NetObjects;
 using UnityEngine;
 using Transport;
@@ -39,7 +40,7 @@ public class SkillEffect : EffectBehaviour
         // "stat" is required; a missing key or an unknown name throws here.
         m_Type = (StatType) Enum.Parse(typeof(StatType), param["stat"]);
         if (param.ContainsKey("bonus"))
-            m_Bonus = float.Parse(param["bonus"]);
+            m_Bonus = float.Parse(param["bonus"], CultureInfo.InvariantCulture);
 
         if (param.ContainsKey("forMove"))
             m_ForMove = bool.Parse(param["forMove"]);

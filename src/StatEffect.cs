@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using NetObjects;
 using Transport;
@@ -80,11 +81,11 @@ public class StatEffect : EffectBehaviour
         if (param.ContainsKey("color"))
             ColorUtility.TryParseHtmlString(param["color"], out Color);
         if (param.ContainsKey("value"))
-            m_Value = float.Parse(param["value"]);
+            m_Value = float.Parse(param["value"], CultureInfo.InvariantCulture);
         if (param.ContainsKey("bonus"))
-            Bonus = float.Parse(param["bonus"]);
+            Bonus = float.Parse(param["bonus"], CultureInfo.InvariantCulture);
         if (param.ContainsKey("delta"))
-            m_Deltas = param["delta"].Split(',').Select(float.Parse).ToList();
+            m_Deltas = param["delta"].Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToList();
         if (param.ContainsKey("effect"))
             m_EffectId = param["effect"];
     }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -17,7 +18,7 @@ public static class XmlParseExtensions {
     }
 
     /// <summary>
-    /// Uses the current culture, so a decimal comma or point may fail depending on the machine
+    /// Uses the invariant culture, so a decimal point is expected regardless of the machine
     /// locale.
     /// </summary>
     public static float TryParseFloatAttribute(this XmlAttribute attribute) {
@@ -25,7 +26,7 @@ public static class XmlParseExtensions {
             return 0f;
         }
         float result = 0f;
-        if (float.TryParse(attribute.Value, out result)) {
+        if (float.TryParse(attribute.Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result)) {
             return result;
         }
         Debug.LogError("Cannot parse float attribute: " + attribute.Name);
