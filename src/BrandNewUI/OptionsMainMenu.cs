@@ -137,8 +137,9 @@ namespace BrandNewUI
                 option.OnValueChange += Option_OnValueChange;
 
             // Apply is not reset here, so edits left unapplied when the screen was disabled still
-            // count on the next visit.
-            CurrentTabIndex = 0;
+            // count on the next visit. The first tab is selected once Init has added the tabs.
+            if (m_Tabs.Count > 0)
+                CurrentTabIndex = 0;
             OnCurrentInputDeviceChanged();
         }
 
@@ -217,8 +218,9 @@ namespace BrandNewUI
                     "PopupWindow:Options".T(),
                     "PopupWindow:Options:Positive".T(),
                     null, true);
-                // Subscribed per popup and removed again once it is confirmed, so repeated Back
-                // presses do not stack handlers only while the popup is confirmed each time.
+                // Subscribed per popup and removed again once it is confirmed; any handler left
+                // from an unconfirmed popup is dropped first, so repeated Back presses do not stack handlers.
+                MainMenuManager.PopUp.Confirmed -= OnCancelPopupConfirmed;
                 MainMenuManager.PopUp.Confirmed += OnCancelPopupConfirmed;
             }
             else
@@ -243,6 +245,7 @@ namespace BrandNewUI
                     "PopupWindow:Options".T(),
                     "PopupWindow:Options:Positive".T(),
                     null, true);
+                MainMenuManager.PopUp.Confirmed -= OnCancelPopupConfirmed;
                 MainMenuManager.PopUp.Confirmed += OnCancelPopupConfirmed;
             }
             else
