@@ -166,32 +166,32 @@ public class HologramAnimalDance : NewTerminal
 	{
 		get
 		{
-			INewTerminalState newTerminalState = new Inactive(this);
-			INewTerminalState newTerminalState2 = new Boar(this);
-			INewTerminalState newTerminalState3 = new Deer(this);
-			INewTerminalState newTerminalState4 = new Bear(this);
-			INewTerminalState newTerminalState5 = new Wolf(this);
+			INewTerminalState inactive = new Inactive(this);
+			INewTerminalState boar = new Boar(this);
+			INewTerminalState deer = new Deer(this);
+			INewTerminalState bear = new Bear(this);
+			INewTerminalState wolf = new Wolf(this);
 			return new Dictionary<string, INewTerminalState>
 			{
 				{
-					newTerminalState.Id,
-					newTerminalState
+					inactive.Id,
+					inactive
 				},
 				{
-					newTerminalState2.Id,
-					newTerminalState2
+					boar.Id,
+					boar
 				},
 				{
-					newTerminalState3.Id,
-					newTerminalState3
+					deer.Id,
+					deer
 				},
 				{
-					newTerminalState4.Id,
-					newTerminalState4
+					bear.Id,
+					bear
 				},
 				{
-					newTerminalState5.Id,
-					newTerminalState5
+					wolf.Id,
+					wolf
 				}
 			};
 		}

@@ -53,18 +53,18 @@ namespace NetObjects
 		{
 			get
 			{
-				INewTerminalState newTerminalState = new Inactive(this);
-				INewTerminalState newTerminalState2 = new StepMutants(this);
-				INewTerminalState newTerminalState3 = new StepHoloWerewolf(this);
-				INewTerminalState newTerminalState4 = new StepTrueWerewolf(this);
-				INewTerminalState newTerminalState5 = new Completed(this);
+				INewTerminalState inactive = new Inactive(this);
+				INewTerminalState stepMutants = new StepMutants(this);
+				INewTerminalState stepHoloWerewolf = new StepHoloWerewolf(this);
+				INewTerminalState stepTrueWerewolf = new StepTrueWerewolf(this);
+				INewTerminalState completed = new Completed(this);
 				return new Dictionary<string, INewTerminalState>
 				{
-					{ newTerminalState.Id, newTerminalState },
-					{ newTerminalState2.Id, newTerminalState2 },
-					{ newTerminalState3.Id, newTerminalState3 },
-					{ newTerminalState4.Id, newTerminalState4 },
-					{ newTerminalState5.Id, newTerminalState5 }
+					{ inactive.Id, inactive },
+					{ stepMutants.Id, stepMutants },
+					{ stepHoloWerewolf.Id, stepHoloWerewolf },
+					{ stepTrueWerewolf.Id, stepTrueWerewolf },
+					{ completed.Id, completed }
 				};
 			}
 		}

@@ -48,14 +48,14 @@ namespace NetObjects
 		{
 			get
 			{
-				INewTerminalState newTerminalState = new BeforeLock(this);
-				INewTerminalState newTerminalState2 = new OnesideLocked(this);
-				INewTerminalState newTerminalState3 = new AfterQuest(this);
+				INewTerminalState beforeLock = new BeforeLock(this);
+				INewTerminalState onesideLocked = new OnesideLocked(this);
+				INewTerminalState afterQuest = new AfterQuest(this);
 				return new Dictionary<string, INewTerminalState>
 				{
-					{ newTerminalState.Id, newTerminalState },
-					{ newTerminalState2.Id, newTerminalState2 },
-					{ newTerminalState3.Id, newTerminalState3 }
+					{ beforeLock.Id, beforeLock },
+					{ onesideLocked.Id, onesideLocked },
+					{ afterQuest.Id, afterQuest }
 				};
 			}
 		}

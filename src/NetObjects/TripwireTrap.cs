@@ -64,16 +64,16 @@ namespace NetObjects
 		{
 			get
 			{
-				INewTerminalState newTerminalState = new Armed(this);
-				INewTerminalState newTerminalState2 = new Activated(this);
-				INewTerminalState newTerminalState3 = new Exploded(this);
-				INewTerminalState newTerminalState4 = new Disarmed(this);
+				INewTerminalState armed = new Armed(this);
+				INewTerminalState activated = new Activated(this);
+				INewTerminalState exploded = new Exploded(this);
+				INewTerminalState disarmed = new Disarmed(this);
 				return new Dictionary<string, INewTerminalState>
 				{
-					{ newTerminalState.Id, newTerminalState },
-					{ newTerminalState2.Id, newTerminalState2 },
-					{ newTerminalState3.Id, newTerminalState3 },
-					{ newTerminalState4.Id, newTerminalState4 }
+					{ armed.Id, armed },
+					{ activated.Id, activated },
+					{ exploded.Id, exploded },
+					{ disarmed.Id, disarmed }
 				};
 			}
 		}
