@@ -40,17 +40,17 @@ namespace NetObjects
         {
             get
             {
-                NewTerminal<NewTerminalData>.INewTerminalState newTerminalState = new AltarTerminal.Closed(this);
-                NewTerminal<NewTerminalData>.INewTerminalState newTerminalState2 = new AltarTerminal.Opened(this);
+                NewTerminal<NewTerminalData>.INewTerminalState closed = new AltarTerminal.Closed(this);
+                NewTerminal<NewTerminalData>.INewTerminalState opened = new AltarTerminal.Opened(this);
                 return new Dictionary<string, NewTerminal<NewTerminalData>.INewTerminalState>
                 {
                     {
-                        newTerminalState.Id,
-                        newTerminalState
+                        closed.Id,
+                        closed
                     },
                     {
-                        newTerminalState2.Id,
-                        newTerminalState2
+                        opened.Id,
+                        opened
                     }
                 };
             }

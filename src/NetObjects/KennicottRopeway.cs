@@ -47,17 +47,17 @@ namespace NetObjects
         {
             get
             {
-                NewTerminal<NewTerminalData>.INewTerminalState newTerminalState = new KennicottRopeway.Broken(this);
-                NewTerminal<NewTerminalData>.INewTerminalState newTerminalState2 = new KennicottRopeway.Active(this);
+                NewTerminal<NewTerminalData>.INewTerminalState broken = new KennicottRopeway.Broken(this);
+                NewTerminal<NewTerminalData>.INewTerminalState active = new KennicottRopeway.Active(this);
                 return new Dictionary<string, NewTerminal<NewTerminalData>.INewTerminalState>
                 {
                     {
-                        newTerminalState.Id,
-                        newTerminalState
+                        broken.Id,
+                        broken
                     },
                     {
-                        newTerminalState2.Id,
-                        newTerminalState2
+                        active.Id,
+                        active
                     }
                 };
             }

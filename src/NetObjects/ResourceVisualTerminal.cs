@@ -33,22 +33,22 @@ namespace NetObjects
         {
             get
             {
-                INewTerminalState newTerminalState = new ResourceVisualTerminal.Unbroken(this);
-                INewTerminalState newTerminalState2 = new ResourceVisualTerminal.Damaged(this);
-                INewTerminalState newTerminalState3 = new ResourceVisualTerminal.Broken(this);
+                INewTerminalState unbroken = new ResourceVisualTerminal.Unbroken(this);
+                INewTerminalState damaged = new ResourceVisualTerminal.Damaged(this);
+                INewTerminalState broken = new ResourceVisualTerminal.Broken(this);
                 return new Dictionary<string, INewTerminalState>
                 {
                     {
-                        newTerminalState.Id,
-                        newTerminalState
+                        unbroken.Id,
+                        unbroken
                     },
                     {
-                        newTerminalState2.Id,
-                        newTerminalState2
+                        damaged.Id,
+                        damaged
                     },
                     {
-                        newTerminalState3.Id,
-                        newTerminalState3
+                        broken.Id,
+                        broken
                     }
                 };
             }
