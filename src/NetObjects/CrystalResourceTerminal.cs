@@ -77,17 +77,17 @@ namespace NetObjects
         {
             get
             {
-                INewTerminalState newTerminalState = new CrystalResourceTerminal.SimpleCrystal(this);
-                INewTerminalState newTerminalState2 = new CrystalResourceTerminal.DarkCrystal(this);
+                INewTerminalState simpleCrystal = new CrystalResourceTerminal.SimpleCrystal(this);
+                INewTerminalState darkCrystal = new CrystalResourceTerminal.DarkCrystal(this);
                 return new Dictionary<string, INewTerminalState>
                 {
                     {
-                        newTerminalState.Id,
-                        newTerminalState
+                        simpleCrystal.Id,
+                        simpleCrystal
                     },
                     {
-                        newTerminalState2.Id,
-                        newTerminalState2
+                        darkCrystal.Id,
+                        darkCrystal
                     }
                 };
             }

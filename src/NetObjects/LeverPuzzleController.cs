@@ -58,17 +58,17 @@ namespace NetObjects
         {
             get
             {
-                NewTerminal<LeversPuzzleControllerData>.INewTerminalState newTerminalState = new LeversPuzzleController.Unsolved(this);
-                NewTerminal<LeversPuzzleControllerData>.INewTerminalState newTerminalState2 = new LeversPuzzleController.Solved(this);
+                NewTerminal<LeversPuzzleControllerData>.INewTerminalState unsolved = new LeversPuzzleController.Unsolved(this);
+                NewTerminal<LeversPuzzleControllerData>.INewTerminalState solved = new LeversPuzzleController.Solved(this);
                 return new Dictionary<string, NewTerminal<LeversPuzzleControllerData>.INewTerminalState>
                 {
                     {
-                        newTerminalState.Id,
-                        newTerminalState
+                        unsolved.Id,
+                        unsolved
                     },
                     {
-                        newTerminalState2.Id,
-                        newTerminalState2
+                        solved.Id,
+                        solved
                     }
                 };
             }

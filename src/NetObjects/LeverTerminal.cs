@@ -45,17 +45,17 @@ namespace NetObjects
         {
             get
             {
-                NewTerminal<NewTerminalData>.INewTerminalState newTerminalState = new LeverTerminal.Raised(this);
-                NewTerminal<NewTerminalData>.INewTerminalState newTerminalState2 = new LeverTerminal.Lowered(this);
+                NewTerminal<NewTerminalData>.INewTerminalState raised = new LeverTerminal.Raised(this);
+                NewTerminal<NewTerminalData>.INewTerminalState lowered = new LeverTerminal.Lowered(this);
                 return new Dictionary<string, NewTerminal<NewTerminalData>.INewTerminalState>
                 {
                     {
-                        newTerminalState.Id,
-                        newTerminalState
+                        raised.Id,
+                        raised
                     },
                     {
-                        newTerminalState2.Id,
-                        newTerminalState2
+                        lowered.Id,
+                        lowered
                     }
                 };
             }
