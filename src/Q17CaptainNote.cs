@@ -78,17 +78,17 @@ public class Q17CaptainNote : NewTerminal, INoteTerminal
 	{
 		get
 		{
-			INewTerminalState nS = new NotReaded(this);
-			INewTerminalState nS2 = new Readed(this);
+			INewTerminalState notReaded = new NotReaded(this);
+			INewTerminalState readed = new Readed(this);
 			return new Dictionary<string, INewTerminalState>
 			{
 				{
-					nS.Id,
-					nS
+					notReaded.Id,
+					notReaded
 				},
 				{
-					nS2.Id,
-					nS2
+					readed.Id,
+					readed
 				}
 			};
 		}

@@ -69,17 +69,17 @@ public class Q17CaveBlockade : NewTerminal
 	{
 		get
 		{
-			INewTerminalState nS = new Intact(this);
-			INewTerminalState nS2 = new Ruined(this);
+			INewTerminalState intact = new Intact(this);
+			INewTerminalState ruined = new Ruined(this);
 			return new Dictionary<string, INewTerminalState>
 			{
 				{
-					nS.Id,
-					nS
+					intact.Id,
+					intact
 				},
 				{
-					nS2.Id,
-					nS2
+					ruined.Id,
+					ruined
 				}
 			};
 		}

@@ -148,22 +148,22 @@ public class Q17Periscope : NewTerminal<Q17PeriscopeData>
 	{
 		get
 		{
-			INewTerminalState nS = new PowerOff(this);
-			INewTerminalState nS2 = new PowerOn(this);
-			INewTerminalState nS3 = new TargetLocked(this);
+			INewTerminalState powerOff = new PowerOff(this);
+			INewTerminalState powerOn = new PowerOn(this);
+			INewTerminalState targetLocked = new TargetLocked(this);
 			return new Dictionary<string, INewTerminalState>
 			{
 				{
-					nS.Id,
-					nS
+					powerOff.Id,
+					powerOff
 				},
 				{
-					nS2.Id,
-					nS2
+					powerOn.Id,
+					powerOn
 				},
 				{
-					nS3.Id,
-					nS3
+					targetLocked.Id,
+					targetLocked
 				}
 			};
 		}

@@ -126,17 +126,17 @@ public class Q17PowerGenerator : NewTerminal
 	{
 		get
 		{
-			INewTerminalState nS = new Broken(this);
-			INewTerminalState nS2 = new Restarted(this);
+			INewTerminalState broken = new Broken(this);
+			INewTerminalState restarted = new Restarted(this);
 			return new Dictionary<string, INewTerminalState>
 			{
 				{
-					nS.Id,
-					nS
+					broken.Id,
+					broken
 				},
 				{
-					nS2.Id,
-					nS2
+					restarted.Id,
+					restarted
 				}
 			};
 		}

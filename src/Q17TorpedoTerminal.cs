@@ -166,27 +166,27 @@ public class Q17TorpedoTerminal : NewTerminal<Q17TorpedoTerminalData>
 	{
 		get
 		{
-			INewTerminalState nS = new PowerOff(this);
-			INewTerminalState nS2 = new EmptyTube(this);
-			INewTerminalState nS3 = new ChargingAndShooting(this);
-			INewTerminalState nS4 = new ShotOut(this);
+			INewTerminalState powerOff = new PowerOff(this);
+			INewTerminalState emptyTube = new EmptyTube(this);
+			INewTerminalState chargingAndShooting = new ChargingAndShooting(this);
+			INewTerminalState shotOut = new ShotOut(this);
 			return new Dictionary<string, INewTerminalState>
 			{
 				{
-					nS.Id,
-					nS
+					powerOff.Id,
+					powerOff
 				},
 				{
-					nS2.Id,
-					nS2
+					emptyTube.Id,
+					emptyTube
 				},
 				{
-					nS3.Id,
-					nS3
+					chargingAndShooting.Id,
+					chargingAndShooting
 				},
 				{
-					nS4.Id,
-					nS4
+					shotOut.Id,
+					shotOut
 				}
 			};
 		}
