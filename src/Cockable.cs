@@ -21,17 +21,17 @@ public class Cockable : NetBehaviourWithoutData, ICookable
 
 	private void CookCommandHandler(ObjectCookCmd cmd)
 	{
-		IItemModel component = GetComponent<IItemModel>();
+		IItemModel itemModel = GetComponent<IItemModel>();
 		// Objects without a BurningSystem recipe are left untouched.
-		if (component == null || component.Id == null || !BurningSystem.instance.burneds.ContainsKey(component.Id))
+		if (itemModel == null || itemModel.Id == null || !BurningSystem.instance.burneds.ContainsKey(itemModel.Id))
 		{
 			return;
 		}
-		Rigidbody component2 = GetComponent<Rigidbody>();
-		string resultId = BurningSystem.instance.burneds[component.Id].resultId;
+		Rigidbody rigidbody = GetComponent<Rigidbody>();
+		string resultId = BurningSystem.instance.burneds[itemModel.Id].resultId;
 		// The result keeps the stack count, position, rotation and current velocity of the
 		// original.
-		ItemModel<ItemModelData>.Throw(base.Locator.ObjectCreator, new Item(resultId, (int)component.Item.Count), base.transform.position, base.transform.rotation, KeyValueStorage.UID.Invalid, false, (!(component2 != null)) ? Vector3.zero : component2.velocity);
+		ItemModel<ItemModelData>.Throw(base.Locator.ObjectCreator, new Item(resultId, (int)itemModel.Item.Count), base.transform.position, base.transform.rotation, KeyValueStorage.UID.Invalid, false, (!(rigidbody != null)) ? Vector3.zero : rigidbody.velocity);
 		Identity.Remove();
 	}
 }

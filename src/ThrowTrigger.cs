@@ -154,24 +154,24 @@ public class ThrowTrigger : NetBehaviour<ThrowTriggerData>
 
 	private void AuthHit(Transform other, bool isCollision)
 	{
-		NetIdentity component = other.GetComponent<NetIdentity>();
-		IItemModel component2 = GetComponent<IItemModel>();
-		UID sender = component2.Sender;
-		if (component == null)
+		NetIdentity otherIdentity = other.GetComponent<NetIdentity>();
+		IItemModel itemModel = GetComponent<IItemModel>();
+		UID sender = itemModel.Sender;
+		if (otherIdentity == null)
 		{
 			AuthDestroyItem();
 			return;
 		}
-		if ((uint)component.UID == sender)
+		if ((uint)otherIdentity.UID == sender)
 		{
 			return;
 		}
-		if (component2 != null)
+		if (itemModel != null)
 		{
-			component2.AuthThrowHit(Weapon.Has(component2.Id) ? Weapon.Info(component2.Id).throwDbFailCost : 1f);
+			itemModel.AuthThrowHit(Weapon.Has(itemModel.Id) ? Weapon.Info(itemModel.Id).throwDbFailCost : 1f);
 		}
 		Player player = Locator.ObjectCreator.Get<Player>(sender);
-		if (player != null && ((!player.Creatures.FriendlyFire && player.Creatures.Creature != null && (uint)component.UID == (uint)player.Creatures.Creature.UID) || (!Locator.GameInfo.FriendlyFire && Locator.ObjectCreator.Get<Player>(component.UID) != null)))
+		if (player != null && ((!player.Creatures.FriendlyFire && player.Creatures.Creature != null && (uint)otherIdentity.UID == (uint)player.Creatures.Creature.UID) || (!Locator.GameInfo.FriendlyFire && Locator.ObjectCreator.Get<Player>(otherIdentity.UID) != null)))
 		{
 			AuthDestroyItem();
 			return;
@@ -181,9 +181,9 @@ public class ThrowTrigger : NetBehaviour<ThrowTriggerData>
 			SendCommand(new ObjModelThrowHitCmd
 			{
 				Receiver = sender,
-				HitReceiver = component.UID,
-				Point = component2.Position,
-				ItemId = component2.Id
+				HitReceiver = otherIdentity.UID,
+				Point = itemModel.Position,
+				ItemId = itemModel.Id
 			});
 		}
 		AuthDestroyItem();

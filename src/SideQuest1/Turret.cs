@@ -466,19 +466,19 @@ namespace SideQuest1
 		public void ManualShot(Vector3 hitPoint, bool l_ShotFlag, bool l_Sync = true)
 		{
 			this.m_Sound.CmdPlay("TurretShot", 20f, true, false);
-			Vector3 vector;
-			Vector3 vector2;
+			Vector3 leftDirection;
+			Vector3 toHitPoint;
 			if (l_ShotFlag)
 			{
 				// When l_Sync is false only the flash and particles play; no bullet is spawned.
 				if (l_Sync)
 				{
-					float x = base.transform.forward.x;
-					vector2 = hitPoint - this.m_LeftBulletPoint.position;
+					float forwardX = base.transform.forward.x;
+					toHitPoint = hitPoint - this.m_LeftBulletPoint.position;
 					// Horizontal direction comes from the turret's facing; only the vertical part
 					// comes from the aim point.
-					vector = new Vector3(x, vector2.normalized.y, base.transform.forward.z);
-					ItemModel<ItemModelData>.Throw(Locator.ObjectCreator, new Item("TurretBullet", 1), this.m_LeftBulletPoint.position, Quaternion.identity, this.UID, true, vector * this.m_BulletSpeed);
+					leftDirection = new Vector3(forwardX, toHitPoint.normalized.y, base.transform.forward.z);
+					ItemModel<ItemModelData>.Throw(Locator.ObjectCreator, new Item("TurretBullet", 1), this.m_LeftBulletPoint.position, Quaternion.identity, this.UID, true, leftDirection * this.m_BulletSpeed);
 				}
 				base.StartCoroutine(this.Blink(this.m_LeftLight));
 				this.m_LeftParts.Play();
@@ -487,10 +487,10 @@ namespace SideQuest1
 			{
 				if (l_Sync)
 				{
-					float x2 = base.transform.forward.x;
-					vector2 = hitPoint - this.m_RightBulletPoint.position;
-					Vector3 vector3 = new Vector3(x2, vector2.normalized.y, base.transform.forward.z);
-					ItemModel<ItemModelData>.Throw(Locator.ObjectCreator, new Item("TurretBullet", 1), this.m_RightBulletPoint.position, Quaternion.identity, this.UID, true, vector3 * this.m_BulletSpeed);
+					float forwardX = base.transform.forward.x;
+					toHitPoint = hitPoint - this.m_RightBulletPoint.position;
+					Vector3 rightDirection = new Vector3(forwardX, toHitPoint.normalized.y, base.transform.forward.z);
+					ItemModel<ItemModelData>.Throw(Locator.ObjectCreator, new Item("TurretBullet", 1), this.m_RightBulletPoint.position, Quaternion.identity, this.UID, true, rightDirection * this.m_BulletSpeed);
 				}
 				base.StartCoroutine(this.Blink(this.m_RightLight));
 				this.m_RightParts.Play();
@@ -522,19 +522,19 @@ namespace SideQuest1
 				{
 					// Picks the nearest target that is not dead. If every target is dead, the
 					// first entry is kept. Re-evaluated every 0.5 s.
-					GameObject gameObject = this.m_Targets[0];
-					this.activeTarget = gameObject;
-					float num = Vector3.Distance(base.transform.position, this.m_Targets[0].transform.position);
-					foreach (GameObject gameObject2 in this.m_Targets)
+					GameObject nearest = this.m_Targets[0];
+					this.activeTarget = nearest;
+					float nearestDistance = Vector3.Distance(base.transform.position, this.m_Targets[0].transform.position);
+					foreach (GameObject target in this.m_Targets)
 					{
-						if (!gameObject2.GetComponent<IObjectModel>().Dead)
+						if (!target.GetComponent<IObjectModel>().Dead)
 						{
-							float num2 = Vector3.Distance(base.transform.position, gameObject2.transform.position);
-							if (num > num2)
+							float distance = Vector3.Distance(base.transform.position, target.transform.position);
+							if (nearestDistance > distance)
 							{
-								num = num2;
-								gameObject = gameObject2;
-								this.activeTarget = gameObject2;
+								nearestDistance = distance;
+								nearest = target;
+								this.activeTarget = target;
 							}
 						}
 					}
