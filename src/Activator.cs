@@ -144,14 +144,14 @@ public class Activator : Terminal<ActivatorData>
     {
         // Entries are expected to implement IActivatableTerminal, which OnValidate enforces. A
         // null or invalid entry would throw here.
-        foreach (MonoBehaviour item in _shouldActivate)
+        foreach (MonoBehaviour toActivate in _shouldActivate)
         {
-            (item as IActivatableTerminal).CmdActivate(true);
+            (toActivate as IActivatableTerminal).CmdActivate(true);
         }
 
-        foreach (MonoBehaviour item2 in _shouldDeactivate)
+        foreach (MonoBehaviour toDeactivate in _shouldDeactivate)
         {
-            (item2 as IActivatableTerminal).CmdActivate(false);
+            (toDeactivate as IActivatableTerminal).CmdActivate(false);
         }
 
         // Broken is final. Only CleanUpActivators returns the activator to NonActive.
@@ -193,19 +193,19 @@ public class Activator : Terminal<ActivatorData>
     protected override void OnDrawGizmosSelected()
     {
         base.OnDrawGizmosSelected();
-        foreach (MonoBehaviour item in _shouldActivate)
+        foreach (MonoBehaviour toActivate in _shouldActivate)
         {
-            if (item != null)
+            if (toActivate != null)
             {
-                DebugExtension.DrawArrow(base.transform.position, item.transform.position - base.transform.position, Color.green, 0.3f);
+                DebugExtension.DrawArrow(base.transform.position, toActivate.transform.position - base.transform.position, Color.green, 0.3f);
             }
         }
 
-        foreach (MonoBehaviour item2 in _shouldDeactivate)
+        foreach (MonoBehaviour toDeactivate in _shouldDeactivate)
         {
-            if (item2 != null)
+            if (toDeactivate != null)
             {
-                DebugExtension.DrawArrow(base.transform.position, item2.transform.position - base.transform.position, Color.red, 0.3f);
+                DebugExtension.DrawArrow(base.transform.position, toDeactivate.transform.position - base.transform.position, Color.red, 0.3f);
             }
         }
     }

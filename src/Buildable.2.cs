@@ -317,13 +317,13 @@ public class Buildable<T> : ObjectModel<T>, IBuildable, IObjectModel, IStatHolde
 
 	private void SetMaterial(Material material)
 	{
-		foreach (MeshRenderer item in ((Component)CurrentAnimator).GetComponentsInChildren<MeshRenderer>())
+		foreach (MeshRenderer meshRenderer in ((Component)CurrentAnimator).GetComponentsInChildren<MeshRenderer>())
 		{
-			((Renderer)item).material = material;
+			((Renderer)meshRenderer).material = material;
 		}
-		foreach (SkinnedMeshRenderer item2 in ((Component)CurrentAnimator).GetComponentsInChildren<SkinnedMeshRenderer>())
+		foreach (SkinnedMeshRenderer skinnedMeshRenderer in ((Component)CurrentAnimator).GetComponentsInChildren<SkinnedMeshRenderer>())
 		{
-			((Renderer)item2).material = material;
+			((Renderer)skinnedMeshRenderer).material = material;
 		}
 	}
 

@@ -812,10 +812,10 @@ public class KeyBindManager : MonoBehaviour
 				}
 			}
 			{
-				foreach (InputAction item in list)
+				foreach (InputAction boundAction in list)
 				{
-					PlayerPrefs.SetInt(PlayerPrefsKeyKeyboard(item), VirtualKeyCode.None.IntCode);
-					m_MainKeyboardKeys[item] = VirtualKeyCode.None;
+					PlayerPrefs.SetInt(PlayerPrefsKeyKeyboard(boundAction), VirtualKeyCode.None.IntCode);
+					m_MainKeyboardKeys[boundAction] = VirtualKeyCode.None;
 				}
 				PlayerPrefs.SetInt(PlayerPrefsKeyKeyboard(action), code.IntCode);
 				m_MainKeyboardKeys[action] = code;
@@ -844,11 +844,11 @@ public class KeyBindManager : MonoBehaviour
 						list.Add(mainXBoxKey.Key);
 					}
 				}
-				foreach (InputAction item2 in list)
+				foreach (InputAction boundAction in list)
 				{
 					// Gamepad keys use PlayerPrefsKeyGamePad, which LoadKeyCode reads.
-					PlayerPrefs.SetInt(PlayerPrefsKeyGamePad(gpType, item2), VirtualKeyCode.None.IntCode);
-					m_MainXBoxKeys[item2] = VirtualKeyCode.None;
+					PlayerPrefs.SetInt(PlayerPrefsKeyGamePad(gpType, boundAction), VirtualKeyCode.None.IntCode);
+					m_MainXBoxKeys[boundAction] = VirtualKeyCode.None;
 				}
 				PlayerPrefs.SetInt(PlayerPrefsKeyGamePad(gpType, action), code.IntCode);
 				m_MainXBoxKeys[action] = code;
@@ -864,10 +864,10 @@ public class KeyBindManager : MonoBehaviour
 						list.Add(mainDShockKey.Key);
 					}
 				}
-				foreach (InputAction item3 in list)
+				foreach (InputAction boundAction in list)
 				{
-					PlayerPrefs.SetInt(PlayerPrefsKeyGamePad(gpType, item3), VirtualKeyCode.None.IntCode);
-					m_MainDShockKeys[item3] = VirtualKeyCode.None;
+					PlayerPrefs.SetInt(PlayerPrefsKeyGamePad(gpType, boundAction), VirtualKeyCode.None.IntCode);
+					m_MainDShockKeys[boundAction] = VirtualKeyCode.None;
 				}
 				PlayerPrefs.SetInt(PlayerPrefsKeyGamePad(gpType, action), code.IntCode);
 				m_MainDShockKeys[action] = code;
