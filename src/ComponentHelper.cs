@@ -48,41 +48,41 @@ public static class ComponentHelper
 		{
 		case SeekPriority.ChildrenFirst:
 		{
-			foreach (Transform item in ChildSequence(t))
+			foreach (Transform child in ChildSequence(t))
 			{
-				yield return item;
+				yield return child;
 			}
-			foreach (Transform item2 in ParentSequence(t))
+			foreach (Transform parent in ParentSequence(t))
 			{
-				yield return item2;
+				yield return parent;
 			}
 			break;
 		}
 		case SeekPriority.ParentFirst:
 		{
-			foreach (Transform item3 in ParentSequence(t))
+			foreach (Transform parent in ParentSequence(t))
 			{
-				yield return item3;
+				yield return parent;
 			}
-			foreach (Transform item4 in ChildSequence(t))
+			foreach (Transform child in ChildSequence(t))
 			{
-				yield return item4;
+				yield return child;
 			}
 			break;
 		}
 		case SeekPriority.ParentOnly:
 		{
-			foreach (Transform item5 in ParentSequence(t))
+			foreach (Transform parent in ParentSequence(t))
 			{
-				yield return item5;
+				yield return parent;
 			}
 			break;
 		}
 		case SeekPriority.ChildrenOnly:
 		{
-			foreach (Transform item6 in ChildSequence(t))
+			foreach (Transform child in ChildSequence(t))
 			{
-				yield return item6;
+				yield return child;
 			}
 			break;
 		}

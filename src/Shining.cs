@@ -82,13 +82,13 @@ public class Shining : MonoBehaviour
             return;
         }
 
-        foreach (var item in renderers)
+        foreach (var renderer in renderers)
         {
             // Renderer.materials returns per-renderer instances, named with " (Instance)", which
             // the ignore check matches.
-            foreach (var item1 in item.materials)
+            foreach (var material in renderer.materials)
             {
-                allMaterials.Add(item1);
+                allMaterials.Add(material);
             }
         }
 

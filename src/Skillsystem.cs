@@ -71,11 +71,11 @@ public class SkillSystem : ScriptableObject
 
 	public Skill FindSkill(string id)
 	{
-		foreach (SkillTree item in trees)
+		foreach (SkillTree tree in trees)
 		{
-			foreach (SkillBranch item2 in item)
+			foreach (SkillBranch branch in tree)
 			{
-				Skill[] skills = item2.skills;
+				Skill[] skills = branch.skills;
 				foreach (Skill skill in skills)
 				{
 					if (skill.id == id)
