@@ -78,17 +78,17 @@ public class AutoKitchen : NetBehaviourWithoutData
   {
     if (!this.isEnoughIngredients || this.currentRecipe == null)
       return;
-    int num1 = 0;
+    int activeSpiceCount = 0;
     List<KitchenSpice> usedSpices = new List<KitchenSpice>();
     foreach (KitchenSpice spice in this.spices)
     {
       if (spice.isActive)
       {
-        ++num1;
+        ++activeSpiceCount;
         usedSpices.Add(spice);
       }
     }
-    Item _item = new Item(this.currentRecipe.id + (num1 > 0 ? num1.ToString() : ""), 1);
+    Item _item = new Item(this.currentRecipe.id + (activeSpiceCount > 0 ? activeSpiceCount.ToString() : ""), 1);
     _item.health = (ObscuredFloat) Mathf.Round((float) _item.healthMax * visitor.GetStat(StatType.ItemDurability).value / 100f);
     _item.Count = (ObscuredInt) 1;
     PlayerInventory playerInventory = visitor.Inventory;

@@ -19,11 +19,11 @@ public class EasyTabsCorrection : MonoBehaviour
   {
     if (!this.AutoUpdate)
       return;
-    float num1 = Mathf.Clamp01((float) (this.backgroundTransparencyPercents / 100.0));
+    float backgroundAlpha = Mathf.Clamp01((float) (this.backgroundTransparencyPercents / 100.0));
     foreach (Image background in this.Backgrounds)
-      background.color = new Color(background.color.r, background.color.g, background.color.b, num1);
-    float num2 = Mathf.Clamp01((float) (this.linesTransparencyPercents / 100.0));
+      background.color = new Color(background.color.r, background.color.g, background.color.b, backgroundAlpha);
+    float linesAlpha = Mathf.Clamp01((float) (this.linesTransparencyPercents / 100.0));
     foreach (Image line in this.Lines)
-      line.color = new Color(line.color.r, line.color.g, line.color.b, num2);
+      line.color = new Color(line.color.r, line.color.g, line.color.b, linesAlpha);
   }
 }

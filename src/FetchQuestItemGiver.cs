@@ -53,22 +53,22 @@ public class FetchQuestItemGiver : NetBehaviourWithoutData
     public void GiveItem(string inItemId)
     {
         // Throws KeyNotFoundException for an item id not in the table.
-        int num = m_TierByItem[inItemId];
+        int tier = m_TierByItem[inItemId];
         // Weighted pick: with scores 50,30,20 a roll in 0..99 of 60 passes the first (60-50=10)
         // and selects the second.
-        int num2 = Random.Range(0, m_TierModifiers.Aggregate(0, (int acc, TierModifier x) => acc + x.Score));
+        int roll = Random.Range(0, m_TierModifiers.Aggregate(0, (int acc, TierModifier x) => acc + x.Score));
         foreach (TierModifier tierModifier in m_TierModifiers)
         {
-            if (tierModifier.Score > num2)
+            if (tierModifier.Score > roll)
             {
                 // The result is clamped to the lowest and highest tiers present; a tier missing in
                 // between would still fail the lookup below.
-                num = Mathf.Clamp(num + tierModifier.Modifier, m_RewardsByTier.Keys.Min(), m_RewardsByTier.Keys.Max());
+                tier = Mathf.Clamp(tier + tierModifier.Modifier, m_RewardsByTier.Keys.Min(), m_RewardsByTier.Keys.Max());
                 break;
             }
-            num2 -= tierModifier.Score;
+            roll -= tierModifier.Score;
         }
-        string[] array = m_RewardsByTier[num];
+        string[] array = m_RewardsByTier[tier];
         string inID = array[Random.Range(0, array.Length)];
         // Thrown half a unit above the giver with a small random sideways push.
         ItemModel<ItemModelData>.Throw(Locator.ObjectCreator, new Item(inID, 1), base.transform.position + Vector3.up * 0.5f, Quaternion.identity, UID, false, new Vector3(Random.Range(-0.25f, 0.25f), 0f, Random.Range(0.25f, 0.35f)));

@@ -91,27 +91,27 @@ public class MapControllerData : NetData
         this.Deserialized = true;
 
         // Reading CommonOpenedTiles
-        uint num1 = reader.ReadPackedUInt32();
-        for (int index = 0; (long) index < (long) num1; ++index)
+        uint commonTileCount = reader.ReadPackedUInt32();
+        for (int index = 0; (long) index < (long) commonTileCount; ++index)
         {
-            Index index1 = Index.Deserialize(reader);
+            Index tile = Index.Deserialize(reader);
             // Tiles are only ever added, never removed, so a tile missing from the server list
             // stays open locally.
-            if (!this.CommonOpenedTiles.Contains(index1))
+            if (!this.CommonOpenedTiles.Contains(tile))
             {
-                this.CommonOpenedTiles.Add(index1);
-                this.m_Cache.ChangedCommonTiles.Add(index1);
+                this.CommonOpenedTiles.Add(tile);
+                this.m_Cache.ChangedCommonTiles.Add(tile);
             }
         }
 
         // Reading LocalOpenedTiles
         this.ReadUIDListIntoCache(reader);
-        uint num2 = reader.ReadPackedUInt32();
+        uint ownerCount = reader.ReadPackedUInt32();
         // The UID list holds the owner of each tile set, in the same order as the sets that
         // follow.
-        this.ThrowIfDictCountsDontMatch(this.m_Cache.UIDList.Count, (int) num2);
+        this.ThrowIfDictCountsDontMatch(this.m_Cache.UIDList.Count, (int) ownerCount);
 
-        for (int index = 0; (long) index < (long) num2; ++index)
+        for (int index = 0; (long) index < (long) ownerCount; ++index)
         {
             UID key = this.m_Cache.UIDList[index];
             DeltaHashSet<Index> deltaHashSet;
@@ -122,14 +122,14 @@ public class MapControllerData : NetData
             HashSet<Index> indexSet;
             if (!this.m_Cache.ChangedLocalTiles.TryGetValue(key, out indexSet))
                 this.m_Cache.ChangedLocalTiles[key] = indexSet = new HashSet<Index>((IEqualityComparer<Index>) Index.Comparer);
-            uint num3 = reader.ReadPackedUInt32();
-            for (int index1 = 0; (long) index1 < (long) num3; ++index1)
+            uint tileCount = reader.ReadPackedUInt32();
+            for (int index1 = 0; (long) index1 < (long) tileCount; ++index1)
             {
-                Index index2 = Index.Deserialize(reader);
-                if (!deltaHashSet.Contains(index2))
+                Index tile = Index.Deserialize(reader);
+                if (!deltaHashSet.Contains(tile))
                 {
-                    deltaHashSet.Add(index2);
-                    indexSet.Add(index2);
+                    deltaHashSet.Add(tile);
+                    indexSet.Add(tile);
                 }
             }
         }
