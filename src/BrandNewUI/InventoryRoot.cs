@@ -508,8 +508,8 @@ namespace BrandNewUI
 					{
 						base.Player.Inventory.TryTransactionWithSelfSimple(delegate
 						{
-							Item item3 = base.Player.Inventory.AuthRemoveFullSlot(base.Player.Inventory.ActiveSlot);
-							playerSecondUsableCmd.PerformWithItem(base.Player.UID, item3);
+							Item removedItem = base.Player.Inventory.AuthRemoveFullSlot(base.Player.Inventory.ActiveSlot);
+							playerSecondUsableCmd.PerformWithItem(base.Player.UID, removedItem);
 						});
 						m_DropItemHoldTime = -1f;
 					}
@@ -790,19 +790,19 @@ namespace BrandNewUI
 				Item item = holdedInventoryController.AuthPopItem(m_HoldedSlot);
 				Item first = sCtrl.AuthPopItem(SelectedSlot);
 				TryStackItems(ref item, ref first);
-				bool flag = true;
-				bool flag2 = true;
+				bool putToSelected = true;
+				bool putToHolded = true;
 				if (item != null)
 				{
-					flag = sCtrl.AuthPutItem(SelectedSlot, item);
+					putToSelected = sCtrl.AuthPutItem(SelectedSlot, item);
 				}
 				if (first != null)
 				{
-					flag2 = holdedInventoryController.AuthPutItem(m_HoldedSlot, first);
+					putToHolded = holdedInventoryController.AuthPutItem(m_HoldedSlot, first);
 				}
 				// If either put is refused, each slot is popped again and the other value is put
 				// back, to undo the swap.
-				if (!flag || !flag2)
+				if (!putToSelected || !putToHolded)
 				{
 					sCtrl.AuthPopItem(SelectedSlot);
 					holdedInventoryController.AuthPopItem(m_HoldedSlot);
@@ -839,15 +839,15 @@ namespace BrandNewUI
 			m_HoldedSlot.ActivateHoldBorder(false);
 			m_HoldedSlot.OnDeselect();
 			m_HoldedSlot = null;
-			foreach (InventorySlotUI item in m_HoldedInventoryController)
+			foreach (InventorySlotUI slot in m_HoldedInventoryController)
 			{
-				item.ActivatePlaceButton(false);
-				item.ActivateSwapButton(false);
+				slot.ActivatePlaceButton(false);
+				slot.ActivateSwapButton(false);
 			}
-			foreach (InventorySlotUI item2 in SelectedInventoryController)
+			foreach (InventorySlotUI slot in SelectedInventoryController)
 			{
-				item2.ActivatePlaceButton(false);
-				item2.ActivateSwapButton(false);
+				slot.ActivatePlaceButton(false);
+				slot.ActivateSwapButton(false);
 			}
 			PlayerUIRoot.InventoryRoot.Root.AltLeftEvent -= OnMoveWithHold;
 			PlayerUIRoot.InventoryRoot.Root.AltRightEvent -= OnMoveWithHold;
@@ -870,9 +870,9 @@ namespace BrandNewUI
 			InventorySlotUI selectedSlot = SelectedSlot;
 			m_HoldedSlot.ItemTransform.position = selectedSlot.transform.position;
 			m_HoldedSlot.OnSelect();
-			Item item = SelectedInventoryController.GetItem(selectedSlot);
-			Item item2 = m_HoldedInventoryController.GetItem(m_HoldedSlot);
-			if (!selectedSlot.Equals(m_HoldedSlot) && item != null && !CanStack(item, item2))
+			Item selectedItem = SelectedInventoryController.GetItem(selectedSlot);
+			Item holdedItem = m_HoldedInventoryController.GetItem(m_HoldedSlot);
+			if (!selectedSlot.Equals(m_HoldedSlot) && selectedItem != null && !CanStack(selectedItem, holdedItem))
 			{
 				m_HoldedSlot.ActivateSwapButton(true);
 				m_HoldedSlot.ActivatePlaceButton(false);
@@ -990,17 +990,17 @@ namespace BrandNewUI
 					Item item = originInventoryController.AuthPopItem(slot);
 					Item first = componentInParent.AuthPopItem(destSlot);
 					TryStackItems(ref item, ref first);
-					bool flag = true;
-					bool flag2 = true;
+					bool putToDest = true;
+					bool putToOrigin = true;
 					if (item != null)
 					{
-						flag = componentInParent.AuthPutItem(destSlot, item);
+						putToDest = componentInParent.AuthPutItem(destSlot, item);
 					}
 					if (first != null)
 					{
-						flag2 = originInventoryController.AuthPutItem(slot, first);
+						putToOrigin = originInventoryController.AuthPutItem(slot, first);
 					}
-					if (!flag || !flag2)
+					if (!putToDest || !putToOrigin)
 					{
 						originInventoryController.AuthPopItem(slot);
 						componentInParent.AuthPopItem(destSlot);
@@ -1092,13 +1092,13 @@ namespace BrandNewUI
 		{
 			if (CanStack(toItem, fromItem))
 			{
-				int num = toItem.GetMaxAmount(base.Player) - (int)toItem.Count;
-				int num2 = (((int)fromItem.Count > num) ? num : ((int)fromItem.Count));
+				int space = toItem.GetMaxAmount(base.Player) - (int)toItem.Count;
+				int amount = (((int)fromItem.Count > space) ? space : ((int)fromItem.Count));
 				Item item = fromItem.CopyItem();
-				item.Count = num2;
+				item.Count = amount;
 				toItem = Item.StackItems(toItem, item);
 				Item obj = fromItem;
-				obj.Count -= num2;
+				obj.Count -= amount;
 				if ((int)fromItem.Count <= 0)
 				{
 					fromItem = null;
