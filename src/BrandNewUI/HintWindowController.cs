@@ -189,8 +189,8 @@ namespace BrandNewUI
         private Sprite GetIcon(string iconID)
         {
             InputAction inputAction = InputAction.None;
-            InputAction[] array = (InputAction[])Enum.GetValues(typeof(InputAction));
-            foreach (InputAction obj in array)
+            InputAction[] inputActions = (InputAction[])Enum.GetValues(typeof(InputAction));
+            foreach (InputAction obj in inputActions)
             {
                 if (obj.ToString() == iconID)
                 {
@@ -204,8 +204,8 @@ namespace BrandNewUI
                 return MappingController.GetHintIcon(inputAction);
             }
             CustomIconType customType = CustomIconType.None;
-            CustomIconType[] array2 = (CustomIconType[])Enum.GetValues(typeof(CustomIconType));
-            foreach (CustomIconType customIconType in array2)
+            CustomIconType[] customIconTypes = (CustomIconType[])Enum.GetValues(typeof(CustomIconType));
+            foreach (CustomIconType customIconType in customIconTypes)
             {
                 if (customIconType.ToString() == iconID)
                 {
@@ -249,63 +249,63 @@ namespace BrandNewUI
                 UnityEngine.Object.Destroy(createdObject);
             }
             m_CreatedObjects.Clear();
-            string[] array = StringExtention.Split(StringExtention.T(localizationKey), "|enter|");
-            for (int j = 0; j < array.Length; j++)
+            string[] rowTexts = StringExtention.Split(StringExtention.T(localizationKey), "|enter|");
+            for (int j = 0; j < rowTexts.Length; j++)
             {
                 // Instantiate clones the template; the template object itself stays in the scene
                 // root.
-                GameObject gameObject = UnityEngine.Object.Instantiate(new GameObject
+                GameObject row = UnityEngine.Object.Instantiate(new GameObject
                 {
                     name = "Row" + (j + 1)
                 }, m_TextRoot);
-                RectTransform rectTransform = gameObject.AddComponent<RectTransform>();
-                HorizontalLayoutGroup horizontalLayoutGroup = gameObject.AddComponent<HorizontalLayoutGroup>();
+                RectTransform rectTransform = row.AddComponent<RectTransform>();
+                HorizontalLayoutGroup horizontalLayoutGroup = row.AddComponent<HorizontalLayoutGroup>();
                 horizontalLayoutGroup.spacing = m_RowSpacing;
                 horizontalLayoutGroup.childAlignment = TextAnchor.MiddleLeft;
                 horizontalLayoutGroup.childForceExpandWidth = false;
                 horizontalLayoutGroup.childForceExpandHeight = false;
                 horizontalLayoutGroup.childControlHeight = true;
                 horizontalLayoutGroup.childControlWidth = true;
-                m_CreatedObjects.Add(gameObject);
+                m_CreatedObjects.Add(row);
                 // Markers become rich-text bold and colour tags using m_HighlightColor, e.g.
                 // "|color|Wood|/color|" becomes "<b><color=#RRGGBBAA>Wood</color></b>".
-                array[j] = array[j].Replace("|color|", $"<b><color=#{m_HighlightColor.ToStringRGBA()}>").Replace("|/color|", "</color></b>");
+                rowTexts[j] = rowTexts[j].Replace("|color|", $"<b><color=#{m_HighlightColor.ToStringRGBA()}>").Replace("|/color|", "</color></b>");
                 // The capture group keeps bracket tokens in the result, e.g. "Press [Use] now"
                 // splits into "Press ", "[Use]", " now".
-                string[] array2 = Regex.Split(array[j], "(\\[[a-zA-Z]*\\])");
-                foreach (string text in array2)
+                string[] parts = Regex.Split(rowTexts[j], "(\\[[a-zA-Z]*\\])");
+                foreach (string part in parts)
                 {
-                    if (string.IsNullOrEmpty(text))
+                    if (string.IsNullOrEmpty(part))
                     {
                         continue;
                     }
-                    if (text.Contains("["))
+                    if (part.Contains("["))
                     {
-                        GameObject gameObject2 = UnityEngine.Object.Instantiate(new GameObject
+                        GameObject icon = UnityEngine.Object.Instantiate(new GameObject
                         {
                             name = "Icon"
                         }, rectTransform);
-                        Image image = gameObject2.AddComponent<Image>();
-                        LayoutElement layoutElement = gameObject2.AddComponent<LayoutElement>();
+                        Image image = icon.AddComponent<Image>();
+                        LayoutElement layoutElement = icon.AddComponent<LayoutElement>();
                         layoutElement.minWidth = m_IconSize.x;
                         layoutElement.minHeight = m_IconSize.y;
                         layoutElement.preferredWidth = m_IconSize.x;
                         layoutElement.preferredHeight = m_IconSize.y;
                         // Strips the brackets: "[Use]" gives "Use".
-                        string iconID = text.Substring(1, text.Length - 2);
+                        string iconID = part.Substring(1, part.Length - 2);
                         image.sprite = GetIcon(iconID);
                     }
                     else
                     {
-                        Text text2 = UnityEngine.Object.Instantiate(new GameObject
+                        Text label = UnityEngine.Object.Instantiate(new GameObject
                         {
                             name = "Text"
                         }, rectTransform).AddComponent<Text>();
-                        text2.font = m_Font;
-                        text2.fontSize = m_FontSize;
-                        text2.alignment = TextAnchor.MiddleLeft;
+                        label.font = m_Font;
+                        label.fontSize = m_FontSize;
+                        label.alignment = TextAnchor.MiddleLeft;
                         // Text is upper-cased, which also upper-cases rich-text tag contents.
-                        text2.text = text.ToUpper();
+                        label.text = part.ToUpper();
                     }
                 }
             }

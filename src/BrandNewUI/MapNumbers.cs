@@ -44,16 +44,16 @@ namespace BrandNewUI
 			{
 				for (int i = 0; i < size; i++)
 				{
-					Text text = Object.Instantiate(m_TextPrefab, m_LayoutGroup.transform);
-					text.text = i.ToString();
+					Text label = Object.Instantiate(m_TextPrefab, m_LayoutGroup.transform);
+					label.text = i.ToString();
 				}
 			}
 			else
 			{
 				for (int num = size - 1; num >= 0; num--)
 				{
-					Text text2 = Object.Instantiate(m_TextPrefab, m_LayoutGroup.transform);
-					text2.text = num.ToString();
+					Text label = Object.Instantiate(m_TextPrefab, m_LayoutGroup.transform);
+					label.text = num.ToString();
 				}
 			}
 		}

@@ -53,22 +53,22 @@ namespace BrandNewUI
 		protected override void OnUpdate()
 		{
 			UpdateAlpha();
-			float num = m_TimeFillerImage.fillAmount;
-			float num2 = 0f;
+			float fill = m_TimeFillerImage.fillAmount;
+			float targetFill = 0f;
 			float a = 0f;
 			NearDeathState nearDeathState = RemotePlayer.States.CurrentState as NearDeathState;
 			if (nearDeathState != null && nearDeathState.NormalizedTime > 0f)
 			{
-				num2 = nearDeathState.NormalizedTime;
+				targetFill = nearDeathState.NormalizedTime;
 			}
 			// The step is proportional to the gap, so the fill eases toward the target: a gap of
 			// 0.5 at 60 fps moves about 0.017 in a frame.
-			a = Mathf.Abs(num2 - num) * Time.deltaTime * 2f;
-			num = Mathf.MoveTowards(num, num2, a);
-			m_TimeFillerImage.fillAmount = num;
+			a = Mathf.Abs(targetFill - fill) * Time.deltaTime * 2f;
+			fill = Mathf.MoveTowards(fill, targetFill, a);
+			m_TimeFillerImage.fillAmount = fill;
 			// Hides once the eased fill drains, which also happens after the remote player leaves
 			// the downed state.
-			if (num <= 0.01f)
+			if (fill <= 0.01f)
 			{
 				SetActive(value: false);
 			}
