@@ -505,10 +505,10 @@ public class Burner : Building<BurnerData>
 
     private void UpdateVisualView()
     {
-        float num = healthPercent;
+        float health = healthPercent;
         if (m_FireParticles != null)
         {
-            m_FireParticles.transform.localPosition = Vector3.up * m_MaxFireHeight * num;
+            m_FireParticles.transform.localPosition = Vector3.up * m_MaxFireHeight * health;
         }
         else if (!IsFireplace)
         {
@@ -516,10 +516,10 @@ public class Burner : Building<BurnerData>
         }
         // Light never fully fades: at zero health intensity is 1/2.25, about 44 percent of the
         // maximum.
-        float num2 = num + (1f - num) / 2.25f;
+        float lightFactor = health + (1f - health) / 2.25f;
         if (m_Light != null)
         {
-            m_Light.intensity = m_MaxLightIntensity * num2;
+            m_Light.intensity = m_MaxLightIntensity * lightFactor;
         }
         else if (!IsFireplace)
         {
@@ -527,11 +527,11 @@ public class Burner : Building<BurnerData>
         }
         // Smoke goes linearly from m_MinSmokeIntensity at zero health to full colour at full
         // health.
-        float num3 = m_MinSmokeIntensity + num * (1f - m_MinSmokeIntensity);
+        float smokeFactor = m_MinSmokeIntensity + health * (1f - m_MinSmokeIntensity);
         if (m_SmokeParticles != null)
         {
             ParticleSystem.MainModule main = m_SmokeParticles.main;
-            main.startColor = m_SmokeColor * num3;
+            main.startColor = m_SmokeColor * smokeFactor;
         }
         else if (!IsFurnace && !IsFireplace)
         {

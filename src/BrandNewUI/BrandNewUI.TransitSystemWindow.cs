@@ -88,20 +88,20 @@ namespace BrandNewUI
 		{
 			foreach (SubwayStationUI subwayStationUI in this.m_Subways)
 			{
-				bool flag = !Locator.TransitSystem.IsActive(subwayStationUI.Station);
-				bool flag2 = this.m_StationTerminal.Station == subwayStationUI.Station;
-				bool flag3 = this.m_CurrentDestination == subwayStationUI.Station;
+				bool isOffline = !Locator.TransitSystem.IsActive(subwayStationUI.Station);
+				bool isPlayerHere = this.m_StationTerminal.Station == subwayStationUI.Station;
+				bool isDestination = this.m_CurrentDestination == subwayStationUI.Station;
 				// Priority: the player's own station, then the chosen destination, then offline,
 				// then default.
-				if (flag2)
+				if (isPlayerHere)
 				{
 					subwayStationUI.SetAsPlayerIsHere();
 				}
-				else if (flag3)
+				else if (isDestination)
 				{
 					subwayStationUI.SetSelectedAsCurrent();
 				}
-				else if (flag)
+				else if (isOffline)
 				{
 					subwayStationUI.SetOffline();
 				}
