@@ -648,41 +648,41 @@ public class Item : IItemInternal
 	/// and temperature become averages weighted by count. Example: 2 at health 10 plus 1 at health
 	/// 40 gives 3 at health 20.
 	/// </summary>
-	public static Item StackItems(Item item1, Item item2)
+	public static Item StackItems(Item toItem, Item fromItem)
 	{
-		if (item1 == null && item2 == null)
+		if (toItem == null && fromItem == null)
 		{
 			Debug.LogError("Trying to stack null");
 			return null;
 		}
 
-		if (item2 == null && item1 != null)
+		if (fromItem == null && toItem != null)
 		{
-			return item1.CopyItem();
+			return toItem.CopyItem();
 		}
 
-		if (item1 == null && item2 != null)
+		if (toItem == null && fromItem != null)
 		{
-			return item2.CopyItem();
+			return fromItem.CopyItem();
 		}
 
-		if (item1.id != item2.id)
+		if (toItem.id != fromItem.id)
 		{
 			Debug.LogError("Trying to stack items with different id");
 			return null;
 		}
 
-		Item newItem = item1.CopyItem();
-		newItem.Count = item1.Count + item2.Count;
+		Item newItem = toItem.CopyItem();
+		newItem.Count = toItem.Count + fromItem.Count;
 		// This early return avoids dividing by zero in the averages below.
 		if (newItem.Count == 0)
 			return newItem;
 
-		newItem.health = (item1.health * item1.Count + item2.health * item2.Count) / (item1.Count + item2.Count);
-		newItem.Freshness = (item1.Freshness * item1.Count + item2.Freshness * item2.Count) /
-		                    (item1.Count + item2.Count);
-		newItem.Temperature = (item1.Temperature * item1.Count + item2.Temperature * item2.Count) /
-		                      (item1.Count + item2.Count);
+		newItem.health = (toItem.health * toItem.Count + fromItem.health * fromItem.Count) / (toItem.Count + fromItem.Count);
+		newItem.Freshness = (toItem.Freshness * toItem.Count + fromItem.Freshness * fromItem.Count) /
+		                    (toItem.Count + fromItem.Count);
+		newItem.Temperature = (toItem.Temperature * toItem.Count + fromItem.Temperature * fromItem.Count) /
+		                      (toItem.Count + fromItem.Count);
 
 		return newItem;
 	}

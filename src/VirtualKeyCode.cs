@@ -42,26 +42,26 @@ public abstract class VirtualKeyCode
 	/// so are BoxDPadUp and DShockDPadUp (both 401). Equals and GetHashCode are not overridden, so
 	/// dictionaries and HashSets still compare by reference.
 	/// </summary>
-	public static bool operator ==(VirtualKeyCode obj1, VirtualKeyCode obj2)
+	public static bool operator ==(VirtualKeyCode left, VirtualKeyCode right)
 	{
 		// Catches both-null and same-instance before either side is dereferenced.
-		if (System.Object.ReferenceEquals(obj1, obj2))
+		if (System.Object.ReferenceEquals(left, right))
 		{
 			return true;
 		}
 
 		// Casting to object stops this check from recursing into this operator.
-		if (((object)obj1 == null) || ((object)obj2 == null))
+		if (((object)left == null) || ((object)right == null))
 		{
 			return false;
 		}
 
-		return obj1.IntCode == obj2.IntCode;
+		return left.IntCode == right.IntCode;
 	}
 
-	public static bool operator !=(VirtualKeyCode obj1, VirtualKeyCode obj2)
+	public static bool operator !=(VirtualKeyCode left, VirtualKeyCode right)
 	{
-		return !(obj1 == obj2);
+		return !(left == right);
 	}
 
 	/// <summary>
