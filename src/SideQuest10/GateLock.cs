@@ -86,14 +86,14 @@ namespace SideQuest10
 		private IEnumerator UpdateArea()
 		{
 			yield return new WaitForSeconds(1.5f);
-			NavMeshObstacle[] array = updateArea;
-			foreach (NavMeshObstacle navMeshObstacle in array)
+			NavMeshObstacle[] obstacles = updateArea;
+			foreach (NavMeshObstacle navMeshObstacle in obstacles)
 			{
 				navMeshObstacle.gameObject.layer = LayerMask.NameToLayer("Default");
 				navMeshObstacle.enabled = false;
 			}
-			BoxCollider[] array2 = updateBoxArea;
-			foreach (BoxCollider boxCollider in array2)
+			BoxCollider[] boxColliders = updateBoxArea;
+			foreach (BoxCollider boxCollider in boxColliders)
 			{
 				boxCollider.gameObject.layer = LayerMask.NameToLayer("Default");
 				boxCollider.enabled = false;

@@ -478,10 +478,10 @@ namespace Transport {
                     var objects = saveLoad.LoadStore(gameData);
                     foreach (var o in m_Store)
                     {
-                        var obj = o as KVObject;
-                        var saved = (objects as IEnumerable<KVObject>)?.FirstOrDefault(obj1 => obj1.UID == obj.UID);
+                        var liveObject = o as KVObject;
+                        var saved = (objects as IEnumerable<KVObject>)?.FirstOrDefault(savedObject => savedObject.UID == liveObject.UID);
                         if (saved != null)
-                            obj.Data = saved.Data;
+                            liveObject.Data = saved.Data;
                     }
                 });
         }
