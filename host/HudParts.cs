@@ -1,4 +1,4 @@
-// The HUD's remaining parts (issue 43): the tinkering controller, whose Back or right action cancels a running search
+// The HUD's remaining parts: the tinkering controller, whose Back or right action cancels a running search
 // (a snow pile's), the camera's drunk effect (off until an effect's "Drunk" action turns it on) and the black screen
 // that covers the world while the client director is not ready (WindowType.BlackScreen_ClientDirector). Their art is
 // missing.
