@@ -359,10 +359,10 @@ namespace BrandNewUI
                 m_CurrentSave.GameMode, m_FFToggle.IsOn, m_CurrentSave.Seed, m_CurrentSave.SelectedCharacters, m_CurrentSave.LastWriteTime, m_CurrentSave.PlayerID,
                 m_CurrentSave.FilePath, m_CurrentSave.Progress);
 
-            // Online saves go through a lobby on port 8888. Offline saves host directly with the
+            // Online saves go through a lobby on TransportUtility.Port. Offline saves host directly with the
             // player name "Player".
             if (HasConnection) 
-                MainMenuManager.CreateLoadLobby(info, 8888, action);
+                MainMenuManager.CreateLoadLobby(info, Transport.TransportUtility.Port, action);
             else 
 			{
                 var config = new NetManager.HostLoadConfig(info, new Transport.DirectServerDirections(), "Player");
@@ -395,7 +395,7 @@ namespace BrandNewUI
                 }
 
                 MainMenuManager.CreateLobby(m_ServerNameInput.Text, m_ServerPasswordInput.Text, RegionMM.NA, SelectedVisibility, SelectedGameMode, 
-					m_FFToggle.IsOn, 8888, m_Seed, action);
+					m_FFToggle.IsOn, Transport.TransportUtility.Port, m_Seed, action);
             }
             else 
 			{

@@ -170,7 +170,7 @@ namespace Transport
             // if we are in the same LAN, the router will kick us out
             // so then we want to connect using the local IP
             if (externalIP != "")
-                StartDirectConnection(externalIP, localIP, 8888);
+                StartDirectConnection(externalIP, localIP, TransportUtility.Port);
         }
 
         private NetworkMatch.DataResponseDelegate<MatchInfo> OnMatchJoin(ulong guid, string externalIP, string localIP)

@@ -13,10 +13,10 @@ namespace Transport
         }
 
         /// <summary>
-        /// 8888, the same value as TransportUtility.Port.
+        /// On TransportUtility.Port.
         /// </summary>
         public DirectServerDirections()
-            : this(8888)
+            : this(TransportUtility.Port)
         {
         }
 
