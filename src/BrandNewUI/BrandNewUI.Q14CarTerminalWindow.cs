@@ -77,7 +77,7 @@ namespace BrandNewUI
 					{
 						// The loop variable i is captured by the lambda, which runs inside
 						// FirstOrDefault before i changes.
-						PlayerInfo playerInfo = ((IEnumerable<PlayerInfo>)Locator.ObjectCreator.DirectorReplica.PlayerInfos).FirstOrDefault((PlayerInfo p) => p.PlayerUID == this.m_Car.Passengers[i]);
+						PlayerInfo playerInfo = Locator.ObjectCreator.DirectorReplica.PlayerInfos.FirstOrDefault((PlayerInfo p) => p.PlayerUID == this.m_Car.Passengers[i]);
 						this.m_Passengers[i].SetAsPlayer(playerInfo.PlayerCharacter, playerInfo.PlayerId.ToNickname());
 					}
 					else

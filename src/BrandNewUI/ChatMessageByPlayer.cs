@@ -56,7 +56,7 @@ namespace BrandNewUI
     private void OnDestroy()
     {
       // The window may already be destroyed during teardown, so the unsubscribe is guarded.
-      if (!((Object) this.m_ChatWindow != (Object) null))
+      if (!(this.m_ChatWindow != null))
         return;
       this.m_ChatWindow.ActiveChanged -= new System.Action<bool>(this.OnChatActiveChanged);
     }
@@ -73,7 +73,7 @@ namespace BrandNewUI
       else
         this.m_PlayerNicknameText.text = sender;
       if (senderIsUIOwner)
-        this.m_PlayerNicknameText.text += string.Format(" ({0})", (object) ("Simple:You").T((System.Collections.Generic.Dictionary<string, System.Func<string>>) null, (System.Func<string, string>) null));
+        this.m_PlayerNicknameText.text += string.Format(" ({0})", ("Simple:You").T((System.Collections.Generic.Dictionary<string, System.Func<string>>) null, null));
       this.m_MessageText.text = message;
     }
 
@@ -91,7 +91,7 @@ namespace BrandNewUI
       // Lifetime counts down even while the window is open, so closing it hides lines that have
       // expired.
       this.m_CurrentLifeTime -= Time.deltaTime;
-      if ((double) this.m_CurrentLifeTime > 0.0 || this.m_ChatWindow.IsActive)
+      if (this.m_CurrentLifeTime > 0.0 || this.m_ChatWindow.IsActive)
         return;
       // Clamping to zero keeps OnChatActiveChanged treating the line as expired.
       this.m_CurrentLifeTime = 0.0f;
@@ -108,9 +108,9 @@ namespace BrandNewUI
       while (this.Alpha != to)
       {
         this.Alpha = Mathf.MoveTowards(this.Alpha, to, Time.deltaTime * speed);
-        yield return (object) null;
+        yield return null;
       }
-      this.m_FadeCoroutine = (Coroutine) null;
+      this.m_FadeCoroutine = null;
     }
 
     private void OnChatActiveChanged(bool active)
@@ -118,7 +118,7 @@ namespace BrandNewUI
       if (active)
         this.Alpha = 1f;
       else
-        this.Alpha = (double) this.m_CurrentLifeTime <= 0.0 ? 0.0f : 1f;
+        this.Alpha = this.m_CurrentLifeTime <= 0.0 ? 0.0f : 1f;
     }
   }
 }

@@ -15,7 +15,7 @@ namespace BrandNewUI
     /// <summary>
     /// Starts with an empty handler so raising the event never needs a null check.
     /// </summary>
-    public event Action<bool> ActiveChanged = (Action<bool>) (a => { });
+    public event Action<bool> ActiveChanged = a => { };
 
     [SerializeField]
     [Header("Prefabs")]
@@ -43,8 +43,8 @@ namespace BrandNewUI
     /// <summary>
     /// Shared no-op delegates so subscribe and unsubscribe pass the same instance.
     /// </summary>
-    private readonly Action<InputKeyActionType> m_EmptyCallback = (Action<InputKeyActionType>) (a => { });
-    private readonly Action<Vector2> m_EmptyValueSubscriber = (Action<Vector2>) (a => { });
+    private readonly Action<InputKeyActionType> m_EmptyCallback = a => { };
+    private readonly Action<Vector2> m_EmptyValueSubscriber = a => { };
     private const float SCROLL_HIDE_TRESHOLD = 0.5f;
     private float m_LastScrollPosition;
     private float m_UnusedScrollTime;
@@ -182,14 +182,14 @@ namespace BrandNewUI
 
     private void UpdateScrollBarVision()
     {
-      if ((double) this.m_Scroll.verticalNormalizedPosition == (double) this.m_LastScrollPosition)
+      if ((double) this.m_Scroll.verticalNormalizedPosition == this.m_LastScrollPosition)
         this.m_UnusedScrollTime += Time.deltaTime;
       else
         this.m_UnusedScrollTime = 0.0f;
       // The scrollbar hides after 0.5 seconds without scrolling and reappears on any movement.
-      if ((double) this.m_UnusedScrollTime >= 0.5 && !this.ScrollFaded)
+      if (this.m_UnusedScrollTime >= 0.5 && !this.ScrollFaded)
         this.ScrollFaded = true;
-      else if ((double) this.m_UnusedScrollTime < 0.5 && this.ScrollFaded)
+      else if (this.m_UnusedScrollTime < 0.5 && this.ScrollFaded)
         this.ScrollFaded = false;
       this.m_LastScrollPosition = this.m_Scroll.verticalNormalizedPosition;
     }
@@ -207,7 +207,7 @@ namespace BrandNewUI
 
     private void CreateMessageInstance(ChatMessage msg, float lifeTime = -1f)
     {
-      ChatMessageByPlayer chatMessageByPlayer = UnityEngine.Object.Instantiate<ChatMessageByPlayer>(this.m_ChatMessageByPlayer, (Transform) this.m_MessagesRoot);
+      ChatMessageByPlayer chatMessageByPlayer = UnityEngine.Object.Instantiate<ChatMessageByPlayer>(this.m_ChatMessageByPlayer, this.m_MessagesRoot);
       chatMessageByPlayer.Init(this);
       // The cast to uint compares the UIDs as unsigned.
       chatMessageByPlayer.SetMessage(msg.SenderNickname, msg.SenderCharacter, msg.Message, (uint) msg.SenderUID == (uint) this.Player.UID, lifeTime);
@@ -217,7 +217,7 @@ namespace BrandNewUI
 
     private void CreateInfoMessageInstance(string msg, float lifeTime = -1f)
     {
-      ChatMessageByPlayer chatMessageByPlayer = UnityEngine.Object.Instantiate<ChatMessageByPlayer>(this.m_ChatMessageByPlayer, (Transform) this.m_MessagesRoot);
+      ChatMessageByPlayer chatMessageByPlayer = UnityEngine.Object.Instantiate<ChatMessageByPlayer>(this.m_ChatMessageByPlayer, this.m_MessagesRoot);
       chatMessageByPlayer.Init(this);
       chatMessageByPlayer.SetInfoMessage(msg);
       this.m_Scroll.verticalScrollbar.value = 0.0f;
@@ -264,7 +264,7 @@ namespace BrandNewUI
           {
             if (strArray.Length == 1)
               this.CreateInfoMessageInstance("/unstuck: wrong parameter. Use \"north\", \"east\", \"south\", \"west\" or just \"n\", \"e\", \"s\", \"w\"");
-            else if ((double) this.m_UnstuckLastUse + 5.0 > (double) Time.time)
+            else if (this.m_UnstuckLastUse + 5.0 > (double) Time.time)
             {
               this.CreateInfoMessageInstance("/unstuck: wait for a 5 seconds cooldown");
             }

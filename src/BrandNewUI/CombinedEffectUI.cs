@@ -117,7 +117,7 @@ namespace BrandNewUI
             if (n == 0)
                 summ = 0;
             else
-                summ /= (float)n;
+                summ /= n;
 
             // Eases with a step proportional to the gap, slowing as it nears the target.
             m_CurrentPercent = Mathf.MoveTowards(m_CurrentPercent, summ, Mathf.Abs(summ - m_CurrentPercent) * Time.deltaTime * 4);

@@ -44,17 +44,17 @@ namespace BrandNewUI
     private bool m_CanBeSelectedByRoot = true;
     private CustomSelectableRoot m_Root;
 
-    public event Action<CustomSelectable> Selected = (Action<CustomSelectable>) (a => {});
+    public event Action<CustomSelectable> Selected = a => {};
 
-    public event Action<CustomSelectable> Submited = (Action<CustomSelectable>) (a => {});
+    public event Action<CustomSelectable> Submited = a => {};
 
-    public event Action<CustomSelectable> Deselected = (Action<CustomSelectable>) (a => {});
+    public event Action<CustomSelectable> Deselected = a => {};
 
-    public event Action<CustomSelectable> CursorEntered = (Action<CustomSelectable>) (a => {});
+    public event Action<CustomSelectable> CursorEntered = a => {};
 
-    public event Action<CustomSelectable> CursorExited = (Action<CustomSelectable>) (a => {});
+    public event Action<CustomSelectable> CursorExited = a => {};
 
-    public event Action<CustomSelectable, bool> InteractableStateChanged = (Action<CustomSelectable, bool>) ((a, b) => {});
+    public event Action<CustomSelectable, bool> InteractableStateChanged = (a, b) => {};
 
     public bool IsSelected { get; private set; }
 
@@ -64,7 +64,7 @@ namespace BrandNewUI
     {
       // The effective state also requires a parent root that is itself interactable. The setter
       // and events track only this element's own flag.
-      get => this.m_Interactable && (UnityEngine.Object) this.Root != (UnityEngine.Object) null && this.Root.Interactable;
+      get => this.m_Interactable && this.Root != null && this.Root.Interactable;
       set
       {
         if (this.m_Interactable == value)
@@ -89,7 +89,7 @@ namespace BrandNewUI
         case CustomSelectable.InteractableVisualsMode.ChangeMaterial:
           // Passing null when interactable makes ChangeMaterial fall back to the default UI
           // material, and it logs a warning each time.
-          this.ChangeMaterial(this.m_Interactable ? (Material) null : this.m_NonInteractableMaterial);
+          this.ChangeMaterial(this.m_Interactable ? null : this.m_NonInteractableMaterial);
           break;
       }
     }
@@ -102,7 +102,7 @@ namespace BrandNewUI
 
     protected virtual void ChangeMaterial(Material targetMaterial)
     {
-      if ((UnityEngine.Object) targetMaterial == (UnityEngine.Object) null)
+      if (targetMaterial == null)
       {
         targetMaterial = Graphic.defaultGraphicMaterial;
         Debug.LogWarning((object) "Target material is null, using default ui material");
@@ -121,7 +121,7 @@ namespace BrandNewUI
       {
         // An empty or unassigned serialized array is replaced by every MaskableGraphic in the
         // children, including inactive ones, and the result is cached.
-        if (this.m_Graphics != null && ((IEnumerable<MaskableGraphic>) this.m_Graphics).Any<MaskableGraphic>())
+        if (this.m_Graphics != null && this.m_Graphics.Any<MaskableGraphic>())
           return this.m_Graphics;
         return this.m_Graphics = this.GetComponentsInChildren<MaskableGraphic>(true);
       }
@@ -212,9 +212,9 @@ namespace BrandNewUI
       }
     }
 
-    public event Action<CustomSelectable> ShiftSubmited = (Action<CustomSelectable>) (a => {});
+    public event Action<CustomSelectable> ShiftSubmited = a => {};
 
-    public event Action<CustomSelectable> CtrlSubmited = (Action<CustomSelectable>) (a => {});
+    public event Action<CustomSelectable> CtrlSubmited = a => {};
 
     public void OnPointerEnter(PointerEventData eventData)
     {
@@ -229,7 +229,7 @@ namespace BrandNewUI
     {
       // Only the left button darkens the graphic. The original colour is saved first and restored
       // on release.
-      if (!this.Interactable || this.m_PointerWasDown || (UnityEngine.Object) this.m_MainGraphic == (UnityEngine.Object) null || eventData.pointerId != -1)
+      if (!this.Interactable || this.m_PointerWasDown || this.m_MainGraphic == null || eventData.pointerId != -1)
         return;
       this.m_DefaultColor = this.m_MainGraphic.color;
       this.m_PointerWasDown = true;
@@ -244,7 +244,7 @@ namespace BrandNewUI
     /// </summary>
     private void Update()
     {
-      if (!this.m_PointerWasDown || (UnityEngine.Object) this.m_MainGraphic == (UnityEngine.Object) null || Input.GetMouseButton(0))
+      if (!this.m_PointerWasDown || this.m_MainGraphic == null || Input.GetMouseButton(0))
         return;
       this.m_MainGraphic.color = this.m_DefaultColor;
       this.m_PointerWasDown = false;
@@ -252,7 +252,7 @@ namespace BrandNewUI
 
     public void OnPointerUp(PointerEventData eventData)
     {
-      if (!this.Interactable || !((UnityEngine.Object) this.m_MainGraphic != (UnityEngine.Object) null) || !this.m_PointerWasDown || eventData.pointerId != -1)
+      if (!this.Interactable || !(this.m_MainGraphic != null) || !this.m_PointerWasDown || eventData.pointerId != -1)
         return;
       this.m_MainGraphic.color = this.m_DefaultColor;
       this.m_PointerWasDown = false;
@@ -263,7 +263,7 @@ namespace BrandNewUI
       this.UpdateGraphics(true);
       // If the element was disabled mid-press, the saved colour is restored. The pressed flag
       // itself is cleared later by Update.
-      if (!((UnityEngine.Object) this.m_MainGraphic != (UnityEngine.Object) null) || !this.m_PointerWasDown)
+      if (!(this.m_MainGraphic != null) || !this.m_PointerWasDown)
         return;
       this.m_MainGraphic.color = this.m_DefaultColor;
     }
@@ -272,11 +272,11 @@ namespace BrandNewUI
     {
       get
       {
-        if (!((UnityEngine.Object) this.m_Root == (UnityEngine.Object) null))
+        if (!(this.m_Root == null))
           return this.m_Root;
         // Uses the nearest CustomSelectableRoot among ancestors, including inactive ones. A
         // missing root is looked up again on each access.
-        return this.m_Root = ((IEnumerable<CustomSelectableRoot>) this.GetComponentsInParent<CustomSelectableRoot>(true)).FirstOrDefault<CustomSelectableRoot>();
+        return this.m_Root = this.GetComponentsInParent<CustomSelectableRoot>(true).FirstOrDefault<CustomSelectableRoot>();
       }
     }
 
@@ -285,15 +285,15 @@ namespace BrandNewUI
     /// </summary>
     public void Select(bool bruteForceSelect = false, bool playSound = true)
     {
-      if ((UnityEngine.Object) this.Root == (UnityEngine.Object) null)
-        throw new NullReferenceException($"Selectable {((UnityEngine.Object) this.gameObject).name} has no root object");
+      if (this.Root == null)
+        throw new NullReferenceException($"Selectable {this.gameObject.name} has no root object");
       this.Root.Select(this, bruteForceSelect, playSound);
     }
 
     public void RequestRebuild()
     {
-      if ((UnityEngine.Object) this.Root == (UnityEngine.Object) null)
-        throw new NullReferenceException($"Selectable {((UnityEngine.Object) this.gameObject).name} has no root object");
+      if (this.Root == null)
+        throw new NullReferenceException($"Selectable {this.gameObject.name} has no root object");
       this.Root.Rebuild();
     }
 

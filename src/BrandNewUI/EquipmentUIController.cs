@@ -402,7 +402,7 @@ namespace BrandNewUI
 
         private void OnSlotDragBegan(InventorySlotUI slot, PointerEventData eventData)
         {
-			DragBegan((IInventoryUI)this, slot, eventData);
+			DragBegan(this, slot, eventData);
         }
 
         private void OnSlotDragged(InventorySlotUI slot, PointerEventData eventData)
@@ -412,7 +412,7 @@ namespace BrandNewUI
 
         private void OnSlotDragEnded(InventorySlotUI slot, PointerEventData eventData)
         {
-			DragEnded((IInventoryUI)this, slot, eventData);
+			DragEnded(this, slot, eventData);
         }
 
 		private void OnToolbarActiveСhanged(bool active)

@@ -137,7 +137,7 @@ namespace BrandNewUI
             // Grows or shrinks the slot list by the count difference, removing from the end, so
             // existing slots keep their indices. For example, 10 items and 12 slots removes slots
             // 11 and 10.
-            int diff = ((IEnumerable<Item>)Inventory).ToList().Count - m_Slots.Count;
+            int diff = Inventory.ToList().Count - m_Slots.Count;
             for (int i = 0; i < Mathf.Abs(diff); i++)
             {
                 if (diff > 0)

@@ -52,7 +52,7 @@ namespace BrandNewUI
 			RectTransform.SetParent(root);
 			RectTransform.sizeDelta = Vector2.one * m_Size;
 			RectTransform.localScale = Vector3.one;
-			RectTransform.anchoredPosition = new Vector2((float)index.x + 0.5f, (float)index.y + 0.5f) * m_Size;
+			RectTransform.anchoredPosition = new Vector2(index.x + 0.5f, index.y + 0.5f) * m_Size;
 			RectTransform.localRotation = direction.ToUIRotation();
 			if (sprite == null)
 			{

@@ -74,7 +74,7 @@ namespace BrandNewUI
             {
                 try
                 {
-                    Tiles[(int) tile.x, (int) tile.y].Open();
+                    Tiles[tile.x, tile.y].Open();
                 }
                 catch {}
             }
@@ -86,7 +86,7 @@ namespace BrandNewUI
             {
                 try
                 {
-                    Tiles[(int) tile.x, (int) tile.y].Open();
+                    Tiles[tile.x, tile.y].Open();
                 }
                 catch {}
             }
@@ -107,7 +107,7 @@ namespace BrandNewUI
             {
                 try
                 {
-                    Tiles[(int) tile.x, (int) tile.y].Open();
+                    Tiles[tile.x, tile.y].Open();
                 }
                 catch {}
             }

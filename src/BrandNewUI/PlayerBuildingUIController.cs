@@ -25,7 +25,7 @@ namespace BrandNewUI
     /// <summary>
     /// Starts with an empty handler so raising the event never needs a null check.
     /// </summary>
-    public event System.Action<bool> BuildingStateActivateChanged = (System.Action<bool>) (a => { });
+    public event System.Action<bool> BuildingStateActivateChanged = a => { };
 
     public bool BuildingStateIsActive
     {
@@ -93,7 +93,7 @@ namespace BrandNewUI
       label.Init(this.Player, this.MappingController, this.Locator, this.PlayerUIRoot);
       // The hint label hovers 2 units above the ghost and follows it.
       TransformLinker.Link(label, this.FakeBuilding.transform, Vector3.up * 2f, true, false);
-      PlayerBuildingData byId = (PlayerBuildingData) null;
+      PlayerBuildingData byId = null;
       if (this.Player.Buildings.IsUnique(buildingID))
         byId = this.m_PlayerBuildings.GetById(buildingID);
       // Unique buildings preview at their current level, zero-based, so level 1 maps to view 0;
@@ -103,10 +103,10 @@ namespace BrandNewUI
       this.FakeBuilding.transform.eulerAngles = Vector3.up * (this.Player.transform.eulerAngles.y + 180f);
       // Declared before the lambdas so the handlers capture the variables and see the sets
       // assigned below.
-      MappingSet buildMappings = (MappingSet) null;
-      MappingSet cancelMappings = (MappingSet) null;
-      MappingSet stubMappings = (MappingSet) null;
-      System.Action<InputKeyActionType> onLeftClick = (System.Action<InputKeyActionType>) (type =>
+      MappingSet buildMappings = null;
+      MappingSet cancelMappings = null;
+      MappingSet stubMappings = null;
+      System.Action<InputKeyActionType> onLeftClick = type =>
       {
         // Confirmation reacts only on key down, and only when the last position check passed.
         if (type != InputKeyActionType.Down || !this.FakeBuilding.IsCorrect)
@@ -122,46 +122,46 @@ namespace BrandNewUI
         this.Player.NewTutorial.AuthNotifyEvent(new TutorialEvent(TutorialEventType.BuildAccept, buildingID));
         // The callbacks, in order, re-enable cancelling once building starts, finish the state on
         // completion, drop the stub, and close the state on failure.
-        this.m_PlayerBuildings.AuthStartBuildingProcess(buildingID, position, rotation, (System.Action) (() => this.RegisterMapping(cancelMappings)), (System.Action) (() =>
+        this.m_PlayerBuildings.AuthStartBuildingProcess(buildingID, position, rotation, () => this.RegisterMapping(cancelMappings), () =>
         {
           this.UnregisterMapping(cancelMappings);
           this.BuildingStateIsActive = false;
           BuildingStateClosed();
-          this.Player.QuestSystem.NotifyEvent((QuestEvent) new QuestEvent.Build(buildingID));
+          this.Player.QuestSystem.NotifyEvent(new QuestEvent.Build(buildingID));
           this.Player.NewTutorial.AuthNotifyEvent(new TutorialEvent(TutorialEventType.BuildComplete, buildingID));
-        }), (System.Action) (() => this.UnregisterMapping(stubMappings)), (System.Action) (() =>
+        }, () => this.UnregisterMapping(stubMappings), () =>
         {
           this.UnregisterMapping(stubMappings);
           this.BuildingStateIsActive = false;
           BuildingStateClosed();
-        }));
+        });
         // The completion or failure callback may already have run synchronously, so the ghost is
         // checked before cleanup.
-        if (!((Object) this.FakeBuilding != (Object) null))
+        if (!(this.FakeBuilding != null))
           return;
         TransformLinker.RemoveLink(this.FakeBuilding.transform);
-        Object.Destroy((Object) this.FakeBuilding.gameObject);
-        this.FakeBuilding = (FakeBuildable) null;
-      });
+        Object.Destroy(this.FakeBuilding.gameObject);
+        this.FakeBuilding = null;
+      };
       // Cancel aborts any build in progress, removes the ghost and closes the state whether or not
       // a build had started.
-      System.Action<InputKeyActionType> OnCancel = (System.Action<InputKeyActionType>) (type =>
+      System.Action<InputKeyActionType> OnCancel = type =>
       {
         if (type != InputKeyActionType.Down)
           return;
-        this.m_PlayerBuildings.TryTransactionWithSelfSimple((System.Action) (() => this.m_PlayerBuildings.AuthCancelBuildingProcess()));
-        if ((Object) this.FakeBuilding != (Object) null)
+        this.m_PlayerBuildings.TryTransactionWithSelfSimple(() => this.m_PlayerBuildings.AuthCancelBuildingProcess());
+        if (this.FakeBuilding != null)
         {
           TransformLinker.RemoveLink(this.FakeBuilding.transform);
-          Object.Destroy((Object) this.FakeBuilding.gameObject);
-          this.FakeBuilding = (FakeBuildable) null;
+          Object.Destroy(this.FakeBuilding.gameObject);
+          this.FakeBuilding = null;
         }
         this.UnregisterMapping(buildMappings);
         this.UnregisterMapping(cancelMappings);
         this.BuildingStateIsActive = false;
         BuildingStateClosed();
         this.Player.NewTutorial.AuthNotifyEvent(new TutorialEvent(TutorialEventType.BackAction, "BuildingProcess"));
-      });
+      };
       buildMappings = new MappingSet("PlayerBuildingUI_Build", new Dictionary<InputAction, System.Action<InputKeyActionType>>()
       {
         {
@@ -181,33 +181,33 @@ namespace BrandNewUI
         },
         {
           InputAction.RightAction,
-          (System.Action<InputKeyActionType>) (type =>
+          type =>
           {
             // Right-click cancels only on keyboard and mouse, where RightAction is presumably the
             // right mouse button.
             if (this.MappingController.CurrentInputDevice != InputDeviceType.Keyboard)
               return;
             OnCancel(type);
-          })
+          }
         },
         {
           InputAction.Drop,
-          (System.Action<InputKeyActionType>) (_ => {})
+          _ => {}
         }
       });
       stubMappings = new MappingSet("PlayerBuildingUI_Stub", new Dictionary<InputAction, System.Action<InputKeyActionType>>()
       {
         {
           InputAction.Back,
-          (System.Action<InputKeyActionType>) (_ => {})
+          _ => {}
         },
         {
           InputAction.RightAction,
-          (System.Action<InputKeyActionType>) (_ => {})
+          _ => {}
         },
         {
           InputAction.Drop,
-          (System.Action<InputKeyActionType>) (_ => {})
+          _ => {}
         }
       });
       // Build and cancel are active from the start; the stub set is used only after confirming.
@@ -282,9 +282,9 @@ namespace BrandNewUI
     {
       // Matches by substring of the prefab name, so the first prefab in list order whose name
       // contains the ID wins.
-      FakeBuildable fakeBuildingPrefab = (FakeBuildable) this.m_FakeBuildablePrefabs.FirstOrDefault<FakeBuildable>((System.Func<FakeBuildable, bool>) (p => p.name.Contains(buildingID)));
-      if ((Object) fakeBuildingPrefab == (Object) null)
-        Debug.LogError((object) ("Haven't got FakeBuilding for " + buildingID));
+      FakeBuildable fakeBuildingPrefab = this.m_FakeBuildablePrefabs.FirstOrDefault<FakeBuildable>(p => p.name.Contains(buildingID));
+      if (fakeBuildingPrefab == null)
+        Debug.LogError(("Haven't got FakeBuilding for " + buildingID));
       return fakeBuildingPrefab;
     }
   }

@@ -77,7 +77,7 @@ namespace BrandNewUI
         {
             // Only drags that ended on this controller select a slot.
             if (controller == null || !controller.Equals(this)) return;
-            OnSlotSelected((CustomSelectable)(SelectablePlayerUIBehaviour)slot);
+            OnSlotSelected((CustomSelectable)slot);
         }
 
         private void OnSlotSelected(CustomSelectable s)

@@ -151,7 +151,7 @@ namespace BrandNewUI
 
 		private bool CanBeSubmitted()
 		{
-			return (RemotePlayer.Position - base.Player.Position).sqrMagnitude < (float)(m_InteractionDistance * m_InteractionDistance) && (StateCode)base.Player.States.CurrentState == StateCode.Normal;
+			return (RemotePlayer.Position - base.Player.Position).sqrMagnitude < (m_InteractionDistance * m_InteractionDistance) && (StateCode)base.Player.States.CurrentState == StateCode.Normal;
 		}
 
 		public void OnPointerEnter(PointerEventData eventData)

@@ -36,15 +36,15 @@ namespace BrandNewUI
     {
       get
       {
-        if (!(this.m_Window == (UnityEngine.Object) null))
+        if (!(this.m_Window == null))
           return this.m_Window;
         return this.m_Window = this.GetComponent<SimpleWindow>();
       }
     }
 
-    public event Action Opened = (Action) (() => {});
+    public event Action Opened = () => {};
 
-    public event Action Closed = (Action) (() => {});
+    public event Action Closed = () => {};
 
     public KeyValueStorage.UID ObjectUID { get; private set; }
 
@@ -57,8 +57,8 @@ namespace BrandNewUI
       this.ObjectUID = objectUID;
       this.m_WorkshopData = this.Player.Buildings.WorkshopInfo;
       this.m_BuildingLevel.text = this.Player.Buildings.WorkshopInfo.Level.ToString();
-      this.m_RecieptsSection.Open(this.Player, this.Root, (Func<int>) (() => this.Player.Buildings.WorkshopInfo.Level), (IBuilding) null);
-      this.m_RecieptInfoSection.Open(this.Player, (Func<int>) (() => this.m_WorkshopData.Level), (SelectableRootPlayerUIBehaviour) this, (IBuilding) null);
+      this.m_RecieptsSection.Open(this.Player, this.Root, () => this.Player.Buildings.WorkshopInfo.Level, null);
+      this.m_RecieptInfoSection.Open(this.Player, () => this.m_WorkshopData.Level, this, null);
     }
 
     protected override void OnInit()
@@ -68,30 +68,30 @@ namespace BrandNewUI
         hint.Init(this.MappingController);
       // Back closes the window only on press, only while selection movement is not blocked, and
       // only when the root has a current selectable.
-      Action<InputKeyActionType> closeAction = (Action<InputKeyActionType>) (type =>
+      Action<InputKeyActionType> closeAction = type =>
       {
-        if (type != InputKeyActionType.Down || this.BlockMoveSelection || (UnityEngine.Object) this.Root.CurrentSelectable == (UnityEngine.Object) null)
+        if (type != InputKeyActionType.Down || this.BlockMoveSelection || this.Root.CurrentSelectable == null)
           return;
         this.Window.Close();
-      });
+      };
       // Tab switching is gamepad-only. On mouse and keyboard the tabs are clicked directly.
-      Action<InputKeyActionType> previousTabAction = (Action<InputKeyActionType>) (type =>
+      Action<InputKeyActionType> previousTabAction = type =>
       {
         if (type != InputKeyActionType.Down || this.MappingController.CurrentInputDevice != InputDeviceType.GamePad)
           return;
         this.m_RecieptsSection.PreviousTab();
-      });
-      Action<InputKeyActionType> nextTabAction = (Action<InputKeyActionType>) (type =>
+      };
+      Action<InputKeyActionType> nextTabAction = type =>
       {
         if (type != InputKeyActionType.Down || this.MappingController.CurrentInputDevice != InputDeviceType.GamePad)
           return;
         this.m_RecieptsSection.NextTab();
-      });
+      };
       // Holding the stick scrolls at a speed scaled by the scrollbar handle size, which is the
       // visible fraction of the content. For example, at 60 fps with a handle size of 0.25, each
       // frame moves the position by 0.0167 * 5 * 0.25, about 0.021. That covers the visible page
       // in under a second, whatever the content length. The result is clamped to 1, the top.
-      Action<InputKeyActionType> scrollUpAction = (Action<InputKeyActionType>) (type =>
+      Action<InputKeyActionType> scrollUpAction = type =>
       {
         if (type != InputKeyActionType.Hold)
           return;
@@ -100,9 +100,9 @@ namespace BrandNewUI
         if ((double) position > 1.0)
           position = 1f;
         this.m_ScrollToSelection.ScrollRect.verticalNormalizedPosition = position;
-      });
+      };
       // Mirrors scroll-up and clamps at 0, the bottom of a normalized scroll position.
-      Action<InputKeyActionType> scrollDownAction = (Action<InputKeyActionType>) (type =>
+      Action<InputKeyActionType> scrollDownAction = type =>
       {
         if (type != InputKeyActionType.Hold)
           return;
@@ -111,10 +111,10 @@ namespace BrandNewUI
         if ((double) position < 0.0)
           position = 0.0f;
         this.m_ScrollToSelection.ScrollRect.verticalNormalizedPosition = position;
-      });
+      };
       // The directional keys are forwarded to the root's alternate navigation only when a gamepad
       // is the current device, so keyboard arrows do nothing here.
-      this.Root.MainMappings = this.Root.MainMappings.Add((IMappingSet) new MappingSet("WorkshopTabController", new Dictionary<InputAction, Action<InputKeyActionType>>()
+      this.Root.MainMappings = this.Root.MainMappings.Add(new MappingSet("WorkshopTabController", new Dictionary<InputAction, Action<InputKeyActionType>>()
       {
         {
           InputAction.RotateLeft,
@@ -134,39 +134,39 @@ namespace BrandNewUI
         },
         {
           InputAction.Up,
-          (Action<InputKeyActionType>) (t =>
+          t =>
           {
             if (this.MappingController.CurrentInputDevice != InputDeviceType.GamePad)
               return;
             this.Root.OnAltUp(t);
-          })
+          }
         },
         {
           InputAction.Down,
-          (Action<InputKeyActionType>) (t =>
+          t =>
           {
             if (this.MappingController.CurrentInputDevice != InputDeviceType.GamePad)
               return;
             this.Root.OnAltDown(t);
-          })
+          }
         },
         {
           InputAction.Right,
-          (Action<InputKeyActionType>) (t =>
+          t =>
           {
             if (this.MappingController.CurrentInputDevice != InputDeviceType.GamePad)
               return;
             this.Root.OnAltRight(t);
-          })
+          }
         },
         {
           InputAction.Left,
-          (Action<InputKeyActionType>) (t =>
+          t =>
           {
             if (this.MappingController.CurrentInputDevice != InputDeviceType.GamePad)
               return;
             this.Root.OnAltLeft(t);
-          })
+          }
         },
         {
           InputAction.Back,
@@ -212,7 +212,7 @@ namespace BrandNewUI
 
     private void OnReciptSelected(WorkshopRecieptIcon rec)
     {
-      ((Component) this.m_RecieptInfoSection).gameObject.SetActive(true);
+      this.m_RecieptInfoSection.gameObject.SetActive(true);
       this.m_RecieptInfoSection.RefreshInfo(rec);
       // Only gamepad navigation can move the selection out of view. Mouse users scroll themselves.
       if (this.MappingController.CurrentInputDevice != InputDeviceType.GamePad)
@@ -224,9 +224,9 @@ namespace BrandNewUI
     {
       // The info panel hides only when the deselected element is an inventory slot. A null or
       // non-slot deselection leaves it shown.
-      if (!((UnityEngine.Object) s != (UnityEngine.Object) null) || !((UnityEngine.Object) ((Component) s).GetComponent<InventorySlotUI>() != (UnityEngine.Object) null))
+      if (!(s != null) || !(s.GetComponent<InventorySlotUI>() != null))
         return;
-      ((Component) this.m_RecieptInfoSection).gameObject.SetActive(false);
+      this.m_RecieptInfoSection.gameObject.SetActive(false);
     }
 
     private void OnRecieptUsed(WorkshopRecieptIcon rec) => this.m_RecieptInfoSection.StartCraft();
