@@ -25,7 +25,7 @@ namespace KeyValueStorage
 			for (int i = 0; i < text.Length; i++)
 			{
 				char c = text[i];
-				num = num * 31 + (int)c;
+				num = num * 31 + c;
 			}
 			return num;
 		}

@@ -31,7 +31,7 @@ namespace KeyValueStorage
         public void Serialize(BinaryWriter writer)
         {
             writer.Write((uint)UID);
-            writer.Write((ushort)TileCode);
+            writer.Write(TileCode);
             // The length is written before the bytes because BinaryWriter.Write(byte[]) writes no
             // length.
             writer.Write(Data.Length);
@@ -47,7 +47,7 @@ namespace KeyValueStorage
         public void Serialize(NetworkWriter writer)
         {
             writer.Write((uint)UID);
-            writer.Write((ushort)TileCode);
+            writer.Write(TileCode);
             writer.WriteBytesFull(Data);
             writer.Write(PrefabId);
             writer.Write((byte)FormatVersion);
@@ -57,7 +57,7 @@ namespace KeyValueStorage
         public static KVObjectSave Deserialize(BinaryReader reader)
         {
             UID uid = (UID)reader.ReadUInt32();
-            ushort tileCode = (ushort)reader.ReadUInt16();
+            ushort tileCode = reader.ReadUInt16();
             int dataLen = reader.ReadInt32();
             byte[] data = reader.ReadBytes(dataLen);
             string prefabId = reader.ReadString();
@@ -69,7 +69,7 @@ namespace KeyValueStorage
         public static KVObjectSave Deserialize(NetworkReader reader)
         {
             UID uid = (UID)reader.ReadUInt32();
-            ushort tileCode = (ushort)reader.ReadUInt16();
+            ushort tileCode = reader.ReadUInt16();
             byte[] data = reader.ReadBytesAndSize();
             string prefabId = reader.ReadString();
             FormatVersion formatVersion = (FormatVersion)reader.ReadByte();

@@ -41,7 +41,7 @@ namespace NetObjects
 				// An empty event id means no quest event is configured for this case.
 				if (!string.IsNullOrEmpty(base.Terminal.m_TryingToUseNoPowerQuestEventId))
 				{
-					Locator.QuestSystem.NotifyEvent((QuestEvent)new QuestEvent.Custom(base.Terminal.m_TryingToUseNoPowerQuestEventId));
+					Locator.QuestSystem.NotifyEvent(new QuestEvent.Custom(base.Terminal.m_TryingToUseNoPowerQuestEventId));
 				}
 			}
 
@@ -93,13 +93,13 @@ namespace NetObjects
 			{
 				base.AuthPerformState(sender);
 				Player player = Locator.ObjectCreator.Get<Player>(sender);
-				if ((UnityEngine.Object)player == (UnityEngine.Object)null)
+				if (player == null)
 				{
-					Debug.LogError((object)("There is no player in " + (object)sender));
+					Debug.LogError(("There is no player in " + sender));
 				}
-				else if ((UnityEngine.Object)base.Terminal.m_DestinationPoint == (UnityEngine.Object)null)
+				else if (base.Terminal.m_DestinationPoint == null)
 				{
-					Debug.LogError((object)("There is no destination point at lift: " + base.Terminal.gameObject.name));
+					Debug.LogError(("There is no destination point at lift: " + base.Terminal.gameObject.name));
 				}
 				else if (!base.Terminal.Lockable.IsLocked)
 				{
@@ -107,7 +107,7 @@ namespace NetObjects
 					base.Terminal.Sound.AuthPlaySelectively(base.Terminal.m_SuccessfulLiftUsageSound, sender, 10f, true);
 					if (!string.IsNullOrEmpty(base.Terminal.m_SuccessfulUseQuestEventId))
 					{
-						Locator.QuestSystem.NotifyEvent((QuestEvent)new QuestEvent.Custom(base.Terminal.m_SuccessfulUseQuestEventId));
+						Locator.QuestSystem.NotifyEvent(new QuestEvent.Custom(base.Terminal.m_SuccessfulUseQuestEventId));
 					}
 				}
 				else if (base.Terminal.Lockable.AuthTryToSetLockStateBySender(false, sender))
@@ -121,7 +121,7 @@ namespace NetObjects
 					base.Terminal.ShowPopupViaRpc(base.Terminal.m_RequiredKeyBubbleId, 1.5f);
 					if (!string.IsNullOrEmpty(base.Terminal.m_TryingToUseLockedQuestEventId))
 					{
-						Locator.QuestSystem.NotifyEvent((QuestEvent)new QuestEvent.Custom(base.Terminal.m_TryingToUseLockedQuestEventId));
+						Locator.QuestSystem.NotifyEvent(new QuestEvent.Custom(base.Terminal.m_TryingToUseLockedQuestEventId));
 					}
 				}
 			}
@@ -145,7 +145,7 @@ namespace NetObjects
 			private void Teleport(Player player)
 			{
 				player.Windows.OpenOrQueueWindow(WindowType.BlackScreen);
-				base.Terminal.StartCoroutine((IEnumerator)this.Teleporting(player));
+				base.Terminal.StartCoroutine(this.Teleporting(player));
 			}
 
 			/// <summary>
@@ -154,10 +154,10 @@ namespace NetObjects
 			/// </summary>
 			private IEnumerator Teleporting(Player player)
 			{
-				yield return (object)new WaitForSeconds(0.8f);
+				yield return new WaitForSeconds(0.8f);
 				// The camera is reset only if a CameraMovement instance exists, so a scene without
 				// one still teleports.
-				if ((UnityEngine.Object)CameraMovement.instance != (UnityEngine.Object)null)
+				if (CameraMovement.instance != null)
 				{
 					CameraMovement.instance.ResetPosition();
 				}
@@ -169,7 +169,7 @@ namespace NetObjects
 					Rotation = player.transform.rotation
 				};
 				player.SendCommand(cmd);
-				yield return (object)new WaitForSeconds(0.8f);
+				yield return new WaitForSeconds(0.8f);
 				player.Windows.CloseOrQueueWindow(WindowType.BlackScreen);
 			}
 		}
@@ -291,11 +291,11 @@ namespace NetObjects
 				{
 					{
 						value.Id,
-						(NewTerminal<NewTerminalData>.INewTerminalState)value
+						value
 					},
 					{
 						value2.Id,
-						(NewTerminal<NewTerminalData>.INewTerminalState)value2
+						value2
 					}
 				};
 			}

@@ -205,9 +205,9 @@ namespace NetObjects
             {
                 case Axis.x:
                 case Axis.z:
-                    return ((float)reader.ReadUInt16()) * (max - min) / ushort.MaxValue + min;
+                    return (reader.ReadUInt16()) * (max - min) / ushort.MaxValue + min;
                 case Axis.y:
-                    return ((float)reader.ReadByte()) * (max - min) / byte.MaxValue + min;
+                    return (reader.ReadByte()) * (max - min) / byte.MaxValue + min;
                 default:
                     Debug.LogError("Wrong Position axis:" + axis);
                     return 0;

@@ -88,7 +88,7 @@ namespace NetObjects
 					}
 				}
 				base.Terminal.StartCoroutine(this.GeneratorStartCoroutine());
-				Locator.QuestSystem.NotifyEvent((QuestEvent)new QuestEvent.Custom("M4Generator"));
+				Locator.QuestSystem.NotifyEvent(new QuestEvent.Custom("M4Generator"));
 			}
 
 			public override void VisualPerformState(KeyValueStorage.UID sender)
@@ -103,7 +103,7 @@ namespace NetObjects
 			private IEnumerator GeneratorStartCoroutine()
 			{
 				base.Terminal.Sound.CmdPlay("GeneratorOn", 10f, true, false);
-				yield return (object)new WaitForSeconds(2f);
+				yield return new WaitForSeconds(2f);
 				base.Terminal.Sound.CmdLoop("GeneratorWork", 10f);
 			}
 		}
@@ -134,11 +134,11 @@ namespace NetObjects
 				{
 					{
 						value.Id,
-						(NewTerminal<NewTerminalData>.INewTerminalState)value
+						value
 					},
 					{
 						value2.Id,
-						(NewTerminal<NewTerminalData>.INewTerminalState)value2
+						value2
 					}
 				};
 			}

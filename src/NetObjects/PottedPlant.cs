@@ -50,7 +50,7 @@ namespace NetObjects
 			if (base.HasAuthority)
 			{
 				Player player = Locator.ObjectCreator.Get<Player>(sender);
-				if (!((Object)player == (Object)null))
+				if (!(player == null))
 				{
 					bool flag;
 					string thinkId;

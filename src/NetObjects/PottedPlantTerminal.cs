@@ -77,11 +77,11 @@ namespace NetObjects
 				{
 					{
 						value.Id,
-						(NewTerminal<NewTerminalData>.INewTerminalState)value
+						value
 					},
 					{
 						value2.Id,
-						(NewTerminal<NewTerminalData>.INewTerminalState)value2
+						value2
 					}
 				};
 			}
@@ -133,7 +133,7 @@ namespace NetObjects
 			if (base.HasAuthority)
 			{
 				Player player = Locator.ObjectCreator.Get<Player>(sender);
-				if (!((UnityEngine.Object)player == (UnityEngine.Object)null))
+				if (!(player == null))
 				{
 					// m_Bingo decides whether this plant holds the key card. The item is added to
 					// quest items and the player is notified of the pickup.

@@ -177,11 +177,11 @@ namespace NetObjects
 				{
 					{
 						value.Id,
-						(NewTerminal<NewTerminalData>.INewTerminalState)value
+						value
 					},
 					{
 						value2.Id,
-						(NewTerminal<NewTerminalData>.INewTerminalState)value2
+						value2
 					}
 				};
 			}

@@ -52,7 +52,7 @@ namespace NetObjects
 		/// </summary>
 		private void OnTriggerEnter(Collider other)
 		{
-			if (base.HasAuthority && !base.Data.Used && !((Object)other.GetComponent<Player>() == (Object)null))
+			if (base.HasAuthority && !base.Data.Used && !(other.GetComponent<Player>() == null))
 			{
 				base.Data.Used = true;
 				base.SetDirty();
@@ -84,7 +84,7 @@ namespace NetObjects
 			return from x in (from col in source
 			select col.GetComponent<T>()).Where(delegate(T obj)
 			{
-				return (Object)obj != (Object)null;
+				return obj != null;
 			})
 			select x;
 		}
@@ -96,7 +96,7 @@ namespace NetObjects
 			return from x in (from col in source
 			select col.GetComponent<T>()).Where(delegate(T obj)
 			{
-				return (Object)obj != (Object)null;
+				return obj != null;
 			})
 			select x;
 		}

@@ -41,7 +41,7 @@ namespace Transport
 
         void Require(int count)
         {
-            if ((long)m_Position + count > m_Buffer.Length)
+            if (m_Position + count > m_Buffer.Length)
                 throw new IndexOutOfRangeException("NetworkReader: reading " + count + " bytes at " + m_Position + " passes the end " + m_Buffer.Length);
         }
 

@@ -403,7 +403,7 @@ namespace Transport
             m_DirectConnections.Add(connectionId, connection);
             // Registered before the Connect handler runs, so the handler can already find the
             // connection in Connections.
-            connection.InvokeHandlerNoData((short)MsgType.Connect);
+            connection.InvokeHandlerNoData(MsgType.Connect);
         }
 
         private void HandleConnectHole(int hostId, int connectionId)
@@ -437,7 +437,7 @@ namespace Transport
             // handler should only read its identity.
             RemoveConnection(hostId, connectionId);
             Debug.LogFormat("[SERVER] Client disconnected: hostId = {0}, connId = {1}", hostId, connectionId);
-            connection.InvokeHandlerNoData((short)MsgType.Disconnect);
+            connection.InvokeHandlerNoData(MsgType.Disconnect);
         }
 
         private void HandleDisconnectHole(int hostId, int connectionId)

@@ -81,7 +81,7 @@ namespace Transport
 
         void Reserve(uint position, int count)
         {
-            var needed = (long)position + count;
+            var needed = position + count;
             if (needed <= m_Buffer.Length)
                 return;
             var size = m_Buffer.Length;

@@ -15,7 +15,7 @@ public abstract class NewTerminalVisualRpcAbstract : RpcMsgBase
         base.Serialize(writer);
 
         writer.WritePackedUInt32((uint)Sender);
-        writer.Write((string)StateID);
+        writer.Write(StateID);
     }
 
     public override void Deserialize(NetworkReader reader)

@@ -137,7 +137,7 @@ namespace Transport
         /// <summary>
         /// The cast is valid because ServerClientInfo derives from ClientInfo.
         /// </summary>
-        IEnumerable<ClientInfo> IClientCollectionReadOnly.Clients { get { return (IEnumerable<ClientInfo>)Clients; } }
+        IEnumerable<ClientInfo> IClientCollectionReadOnly.Clients { get { return Clients; } }
 
         /// <summary>
         /// Moves an existing client onto a new connection, keeping its id, players and secret, only
