@@ -96,7 +96,7 @@ public class ActorData : ObjectModelData
     {
 		// The id goes first so the reader can create the right effect from storage before reading
 		// its body.
-		writer.Write((string)effect.Id);
+		writer.Write(effect.Id);
         effect.Serialize(writer);
     }
 

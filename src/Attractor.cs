@@ -136,7 +136,7 @@ public class AttractorEnemy
             if (m_HashID == 0)
             {
                 // Cached on first use, so changing ID afterward leaves the old hash.
-                m_HashID = ((object)ID).GetHashCode();
+                m_HashID = ID.GetHashCode();
             }
 
             return m_HashID;

@@ -34,7 +34,7 @@ public class AutoKitchen : NetBehaviourWithoutData
     for (int index = 0; index < this.recipes.Count; ++index)
     {
       GameObject gameObject = Object.Instantiate<GameObject>(this.listLineObject);
-      gameObject.transform.SetParent((Transform) this.recipesListRect, false);
+      gameObject.transform.SetParent(this.recipesListRect, false);
       KitchenListLine component = gameObject.GetComponent<KitchenListLine>();
       this.recipeLines.Add(this.recipes[index], component);
       component.Initialize(this.recipes[index], this);
@@ -96,7 +96,7 @@ public class AutoKitchen : NetBehaviourWithoutData
     {
       this.Identity.UID,
       playerInventory.Identity.UID
-    }, (System.Action) (() =>
+    }, () =>
     {
       List<KitchenRecipeItem> items = this.currentRecipe.items;
       for (int index = 0; index < items.Count; ++index)
@@ -105,7 +105,7 @@ public class AutoKitchen : NetBehaviourWithoutData
         playerInventory.AuthRemove(spice.id, 1);
       playerInventory.AuthAdd(_item);
       QuestSystem.GetInstance().NotifyEvent(TaskDependency.DependencyType.Craft, this.currentRecipe.id, false, false);
-    }), null);
+    }, null);
   }
 
   public void CloseWindowButton()
@@ -117,7 +117,7 @@ public class AutoKitchen : NetBehaviourWithoutData
   {
     if (!(_id == this.myID))
       return;
-    Object.Destroy((Object) this.gameObject);
+    Object.Destroy(this.gameObject);
   }
 
   private void OnDestroy()

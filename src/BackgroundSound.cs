@@ -118,7 +118,7 @@ public class BackgroundSound : MonoBehaviour
 
     GameObject CreateAmbient()
     {
-        GameObject go = (GameObject)Instantiate(ambientPrefab);
+        GameObject go = Instantiate(ambientPrefab);
         // Parented to this object so ambients go away with it.
         go.transform.parent = transform;
 

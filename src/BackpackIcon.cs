@@ -22,7 +22,7 @@ public class BackpackIcon : MonoBehaviour
     BackgroundSound.instance.PlaySound("MouseClick", 0.0f);
     if (!this.isOpen)
     {
-      this.backpackZoneRect.sizeDelta = new Vector2(this.backpackInventoryLayout.cellSize.x * (float) this.backpackSlotsCount + this.backpackInventoryLayout.spacing.x * (float) (this.backpackSlotsCount - 1), this.backpackInventoryRect.anchoredPosition.y + this.backpackInventoryRect.sizeDelta.y);
+      this.backpackZoneRect.sizeDelta = new Vector2(this.backpackInventoryLayout.cellSize.x * this.backpackSlotsCount + this.backpackInventoryLayout.spacing.x * (this.backpackSlotsCount - 1), this.backpackInventoryRect.anchoredPosition.y + this.backpackInventoryRect.sizeDelta.y);
       this.backpackInventoryRect.gameObject.SetActive(true);
       this.isOpen = true;
     }

@@ -16,7 +16,7 @@ public class BreakItemCommand : ConsoleCommand
         var player = console.Locator.ObjectCreator.Get<Player>(console.LocalPlayer.UID);
         ItemType itemType = EnumExtensions.TryParseEnum(param[1],(ItemType) (-1));
 
-        if ((sbyte)itemType == 0)
+        if (itemType == 0)
         {
             console.Print("Can't parse item type");
             return;

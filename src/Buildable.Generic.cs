@@ -81,7 +81,7 @@ public class Buildable<T> : ObjectModel<T>, IBuildable, IObjectModel, IStatHolde
 			}
 			catch
 			{
-				Debug.LogError((object)("Index " + Index + " out of range"));
+				Debug.LogError(("Index " + Index + " out of range"));
 				return null;
 			}
 		}
@@ -93,16 +93,16 @@ public class Buildable<T> : ObjectModel<T>, IBuildable, IObjectModel, IStatHolde
 	{
 		get
 		{
-			if (m_Levels != null && ((IEnumerable<Animator>)m_Levels).Count() > 0)
+			if (m_Levels != null && m_Levels.Count() > 0)
 			{
 				return m_Levels;
 			}
 			m_Levels = (from l in GetComponentsInChildren<Animator>()
-				orderby ((Object)l).name
+				orderby (l).name
 				select l).ToArray();
 			for (int i = 1; i < m_Levels.Length; i++)
 			{
-				((Component)m_Levels[i]).gameObject.SetActive(false);
+				(m_Levels[i]).gameObject.SetActive(false);
 			}
 			return m_Levels;
 		}
@@ -115,10 +115,10 @@ public class Buildable<T> : ObjectModel<T>, IBuildable, IObjectModel, IStatHolde
 	protected override void Awake()
 	{
 		base.Awake();
-		Renderer val = (Renderer)GetComponentInChildren<MeshRenderer>();
-		if ((Object)val == (Object)null)
+		Renderer val = GetComponentInChildren<MeshRenderer>();
+		if (val == null)
 		{
-			val = (Renderer)GetComponentInChildren<SkinnedMeshRenderer>();
+			val = GetComponentInChildren<SkinnedMeshRenderer>();
 		}
 		m_BaseMaterial = val.material;
 	}
@@ -126,9 +126,9 @@ public class Buildable<T> : ObjectModel<T>, IBuildable, IObjectModel, IStatHolde
 	private void UpdateEnabled(bool enable)
 	{
 		BuildingUsable component = GetComponent<BuildingUsable>();
-		if ((Object)component != (Object)null)
+		if (component != null)
 		{
-			((Behaviour)component).enabled = enable;
+			component.enabled = enable;
 		}
 	}
 
@@ -153,7 +153,7 @@ public class Buildable<T> : ObjectModel<T>, IBuildable, IObjectModel, IStatHolde
 		});
 	}
 
-	private JobMaker Jobber => m_Jobber ?? (m_Jobber = JobMaker.CreateJobMakerWithOwner(((Object)this).name));
+	private JobMaker Jobber => m_Jobber ?? (m_Jobber = JobMaker.CreateJobMakerWithOwner(this.name));
 
 	protected override void OnEnabledAndInitialized(bool hasAuthority)
 	{
@@ -164,7 +164,7 @@ public class Buildable<T> : ObjectModel<T>, IBuildable, IObjectModel, IStatHolde
 	private IEnumerator ToggleUsable()
 	{
 		UpdateEnabled(false);
-		yield return (object)new WaitForSeconds(4f);
+		yield return new WaitForSeconds(4f);
 		UpdateEnabled(true);
 	}
 
@@ -259,7 +259,7 @@ public class Buildable<T> : ObjectModel<T>, IBuildable, IObjectModel, IStatHolde
 		}
 		catch (Exception)
 		{
-			Debug.LogErrorFormat("No animator at level {0} of building {1}", new object[2] { level, ((Object)this).name });
+			Debug.LogErrorFormat("No animator at level {0} of building {1}", new object[2] { level, this.name });
 			return null;
 		}
 	}
@@ -300,14 +300,14 @@ public class Buildable<T> : ObjectModel<T>, IBuildable, IObjectModel, IStatHolde
 	protected virtual void UpgradeView(byte fromLevel, byte toLevel)
 	{
 		Animator animator = GetAnimator(fromLevel);
-		if (!((Object)animator == (Object)null))
+		if (!(animator == null))
 		{
-			((Component)animator).gameObject.SetActive(false);
+			animator.gameObject.SetActive(false);
 			Animator animator2 = GetAnimator(toLevel);
-			if (!((Object)animator2 == (Object)null))
+			if (!(animator2 == null))
 			{
-				((Component)animator2).gameObject.SetActive(true);
-				if ((Object)animator2.runtimeAnimatorController != (Object)null)
+				animator2.gameObject.SetActive(true);
+				if (animator2.runtimeAnimatorController != null)
 				{
 					animator2.Play(0, 0, 1f);
 				}
@@ -317,21 +317,21 @@ public class Buildable<T> : ObjectModel<T>, IBuildable, IObjectModel, IStatHolde
 
 	private void SetMaterial(Material material)
 	{
-		foreach (MeshRenderer meshRenderer in ((Component)CurrentAnimator).GetComponentsInChildren<MeshRenderer>())
+		foreach (MeshRenderer meshRenderer in (CurrentAnimator).GetComponentsInChildren<MeshRenderer>())
 		{
-			((Renderer)meshRenderer).material = material;
+			meshRenderer.material = material;
 		}
-		foreach (SkinnedMeshRenderer skinnedMeshRenderer in ((Component)CurrentAnimator).GetComponentsInChildren<SkinnedMeshRenderer>())
+		foreach (SkinnedMeshRenderer skinnedMeshRenderer in (CurrentAnimator).GetComponentsInChildren<SkinnedMeshRenderer>())
 		{
-			((Renderer)skinnedMeshRenderer).material = material;
+			skinnedMeshRenderer.material = material;
 		}
 	}
 
 	public virtual void PrepareView()
 	{
-		if ((Object)Area != (Object)null)
+		if (Area != null)
 		{
-			((Collider)Area).enabled = false;
+			Area.enabled = false;
 		}
 		SetMaterial(m_PrepareMaterial);
 	}
@@ -342,15 +342,15 @@ public class Buildable<T> : ObjectModel<T>, IBuildable, IObjectModel, IStatHolde
 		SetMaterial(m_BaseMaterial);
 		if (m_AnimateBuild)
 		{
-			if ((Object)CurrentAnimator.runtimeAnimatorController != (Object)null)
+			if (CurrentAnimator.runtimeAnimatorController != null)
 			{
 				CurrentAnimator.Play(0);
 			}
-			yield return (object)new WaitForSeconds(CurrentAnimator.GetCurrentAnimatorStateInfo(0).length);
+			yield return new WaitForSeconds(CurrentAnimator.GetCurrentAnimatorStateInfo(0).length);
 		}
-		if ((Object)Area != (Object)null)
+		if (Area != null)
 		{
-			((Collider)Area).enabled = true;
+			Area.enabled = true;
 		}
 	}
 }

@@ -65,9 +65,9 @@ public class Building<T> : Buildable<T>, IBuilding, IBuildable, IObjectModel, IS
 	protected override void Awake()
 	{
 		base.Awake();
-		if ((Object)((Component)this).transform.Find("Dust") != (Object)null)
+		if (this.transform.Find("Dust") != null)
 		{
-			m_Dust = ((Component)((Component)this).transform.Find("Dust")).GetComponentInChildren<ParticleSystem>();
+			m_Dust = this.transform.Find("Dust").GetComponentInChildren<ParticleSystem>();
 		}
 	}
 
@@ -78,7 +78,7 @@ public class Building<T> : Buildable<T>, IBuilding, IBuildable, IObjectModel, IS
 		if (HasAuthority)
 		{
 			Data.CurrentUsers.Clear();
-			if ((Object)Inventory != (Object)null)
+			if (Inventory != null)
 			{
 				Inventory.AuthChangeSize(m_InventorySize);
 			}
@@ -104,7 +104,7 @@ public class Building<T> : Buildable<T>, IBuilding, IBuildable, IObjectModel, IS
 		{
 			Data.CurrentUsers.Remove(playerUID);
 			System.Collections.Generic.List<PlayerInfo> playerInfos = Locator.ObjectCreator.DirectorReplica.PlayerInfos;
-			Data.CurrentUsers.RemoveAll((KeyValueStorage.UID u) => !((System.Collections.Generic.IEnumerable<PlayerInfo>)playerInfos).First((PlayerInfo i) => i.PlayerUID == u).ClientId.IsValid());
+			Data.CurrentUsers.RemoveAll((KeyValueStorage.UID u) => !playerInfos.First((PlayerInfo i) => i.PlayerUID == u).ClientId.IsValid());
 		}
 	}
 
@@ -126,8 +126,8 @@ public class Building<T> : Buildable<T>, IBuilding, IBuildable, IObjectModel, IS
 	public void Smoke(bool visible)
 	{
 		m_IsSmokeVisible = visible;
-		ParticleSystem componentInChildren = ((Component)base.CurrentAnimator).GetComponentInChildren<ParticleSystem>();
-		if (!((Object)componentInChildren == (Object)null))
+		ParticleSystem componentInChildren = base.CurrentAnimator.GetComponentInChildren<ParticleSystem>();
+		if (!(componentInChildren == null))
 		{
 			if (visible)
 			{
@@ -142,7 +142,7 @@ public class Building<T> : Buildable<T>, IBuilding, IBuildable, IObjectModel, IS
 
 	public override IEnumerator Construction()
 	{
-		if ((Object)m_Dust != (Object)null)
+		if (m_Dust != null)
 		{
 			m_Dust.Play();
 		}

@@ -42,7 +42,7 @@ public class BurnerHint : UIHint
 		Burned value;
 		// Faded when nothing is held, the item can't be burned, or the stack is smaller than the
 		// count one burn needs.
-		if (item == null || !BurningSystem.instance.burneds.TryGetValue(item.id, out value) || (int)value.itemCount > (int)item.Count)
+		if (item == null || !BurningSystem.instance.burneds.TryGetValue(item.id, out value) || value.itemCount > (int)item.Count)
 		{
 			foreach (Graphic allGraphic in AllGraphics)
 			{

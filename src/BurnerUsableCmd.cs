@@ -20,7 +20,7 @@ public class BurnerUsableCmd : UsableCmd
         if (!base.CanBeUsedWithItemBy(sender, item))
             return false;
         Burner component = this.GetComponent<Burner>();
-        if ((UnityEngine.Object) component != (UnityEngine.Object) null && component.IsBurning && (component.CanBeRoasted(item) || item.id == "Wood"))
+        if (component != null && component.IsBurning && (component.CanBeRoasted(item) || item.id == "Wood"))
             return true;
         return false;
     }

@@ -16,7 +16,7 @@ public class ChatController : NetBehaviour<ChatData>
       foreach (ChatData.ChatMessageData message in this.Data.Messages)
       {
         ChatData.ChatMessageData msg = message;
-        PlayerInfo playerInfo = Enumerable.FirstOrDefault<PlayerInfo>((IEnumerable<PlayerInfo>) Locator.ObjectCreator.DirectorReplica.PlayerInfos, (Func<PlayerInfo, bool>) (i => (uint) i.PlayerUID == (uint) msg.Sender));
+        PlayerInfo playerInfo = Enumerable.FirstOrDefault<PlayerInfo>(Locator.ObjectCreator.DirectorReplica.PlayerInfos, i => (uint) i.PlayerUID == (uint) msg.Sender);
         if (playerInfo != null)
           yield return new ChatMessage()
           {
@@ -43,7 +43,7 @@ public class ChatController : NetBehaviour<ChatData>
 
   private void OnMessageReceived(ChatData.ChatMessageData msg)
   {
-    PlayerInfo playerInfo = Enumerable.FirstOrDefault<PlayerInfo>((IEnumerable<PlayerInfo>) Locator.ObjectCreator.DirectorReplica.PlayerInfos, (Func<PlayerInfo, bool>) (i => (uint) i.PlayerUID == (uint) msg.Sender));
+    PlayerInfo playerInfo = Enumerable.FirstOrDefault<PlayerInfo>(Locator.ObjectCreator.DirectorReplica.PlayerInfos, i => (uint) i.PlayerUID == (uint) msg.Sender);
     if (playerInfo == null || this.LocalMuttedPlayers.Contains(playerInfo.PlayerId))
       return;
     this.MessageReceived.Invoke(new ChatMessage()
@@ -59,7 +59,7 @@ public class ChatController : NetBehaviour<ChatData>
   {
     this.Data.Messages.Add(cmd.MessageData);
     this.SetDirty("ChatMessageCmdRecieved");
-    PlayerInfo playerInfo = Enumerable.FirstOrDefault<PlayerInfo>((IEnumerable<PlayerInfo>) Locator.ObjectCreator.DirectorReplica.PlayerInfos, (Func<PlayerInfo, bool>) (i => (uint) i.PlayerUID == (uint) cmd.MessageData.Sender));
+    PlayerInfo playerInfo = Enumerable.FirstOrDefault<PlayerInfo>(Locator.ObjectCreator.DirectorReplica.PlayerInfos, i => (uint) i.PlayerUID == (uint) cmd.MessageData.Sender);
     if (playerInfo == null || this.LocalMuttedPlayers.Contains(playerInfo.PlayerId))
       return;
     this.MessageReceived.Invoke(new ChatMessage()

@@ -21,7 +21,7 @@ public class ChatData : NetData
   public override void Deserialize(NetworkReader reader, KeyValueStorage.FormatVersion formatVersion)
   {
     int count = this.Messages.Count;
-    this.Messages = NetData.DeserializeList<ChatData.ChatMessageData>(reader, (NetData.Deserializer<ChatData.ChatMessageData>) (r => new ChatData.ChatMessageData(r))).ToList<ChatData.ChatMessageData>();
+    this.Messages = NetData.DeserializeList<ChatData.ChatMessageData>(reader, r => new ChatData.ChatMessageData(r)).ToList<ChatData.ChatMessageData>();
     if (count >= this.Messages.Count)
       return;
     for (int index = count; index < this.Messages.Count; ++index)
@@ -30,7 +30,7 @@ public class ChatData : NetData
 
   public override void Serialize(NetworkWriter writer)
   {
-    NetData.SerializeList<ChatData.ChatMessageData>(writer, this.Messages, (NetData.Serializer<ChatData.ChatMessageData>) ((w, m) => m.Serialize(w)));
+    NetData.SerializeList<ChatData.ChatMessageData>(writer, this.Messages, (w, m) => m.Serialize(w));
   }
 
   public class ChatMessageData

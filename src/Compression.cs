@@ -58,7 +58,7 @@ public class Compression : MonoBehaviour
 
 	public void DrawStats(GUIStyle guiStyle)
 	{
-		GUILayout.Label(string.Format("Compression: Average Ratio - {0}", (float)m_UncompressedBytes / (float)m_CompressedBytes), guiStyle);
+		GUILayout.Label(string.Format("Compression: Average Ratio - {0}", m_UncompressedBytes / m_CompressedBytes), guiStyle);
 	}
 
 	[SerializeField]

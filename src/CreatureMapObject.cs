@@ -33,7 +33,7 @@ public class CreatureMapObject : MapObject
         {
             // The getter also rewrites MapObjectType, so reading HaveToShow re-classifies the
             // creature on every check.
-            if (this.Creature.IsInHunstState && this.Creature.Target != null && (Object)Locator.ObjectCreator.Get<Player>(this.Creature.Target.uid) != (Object)null)
+            if (this.Creature.IsInHunstState && this.Creature.Target != null && Locator.ObjectCreator.Get<Player>(this.Creature.Target.uid) != null)
                 this.MapObjectType = MapObjectType.HuntingCreature;
             else if (this.Creature.HasOwner)
                 this.MapObjectType = MapObjectType.DomesticatedCreature;

@@ -373,7 +373,7 @@ public class CutScene : Terminal
             return bridge.Initialized;
         });
         // Checks reference identity of the state objects and not value equality.
-        if ((object)bridge.State == (object)bridge.BeforeBridgeDestructionState)
+        if (bridge.State == bridge.BeforeBridgeDestructionState)
         {
             bridge.CmdSetState(bridge.ReadyToBuildState);
         }

@@ -45,7 +45,7 @@ public class EffectStorage
     private void LoadFile(string path)
     {
         Debug.Log("Loading effects from " + path);
-        string dataAsText = ((TextAsset)Resources.Load<TextAsset>(path)).text;
+        string dataAsText = Resources.Load<TextAsset>(path).text;
         XmlDocument xmlDocument = new XmlDocument();
         // No resolver, so external entities and DTDs in the data are not fetched.
         xmlDocument.XmlResolver = null;

@@ -160,7 +160,7 @@ public class EndingFour : NetBehaviourWithoutData
         m_Player.Control.AuthSetBlockRotation(true);
         m_Player.Control.AuthEndingFour();
         // The client id indexes places, so there must be a slot for each possible id.
-        m_Player.transform.position = places[(int)LocalClient.MyId.Value].position;
-        m_Player.transform.rotation = places[(int)LocalClient.MyId.Value].rotation;
+        m_Player.transform.position = places[LocalClient.MyId.Value].position;
+        m_Player.transform.rotation = places[LocalClient.MyId.Value].rotation;
     }
 }

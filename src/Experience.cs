@@ -136,7 +136,7 @@ public class Experience
 			m_RealValue -= RealNext;
 			Level++;
 			Points++;
-			Debug.Log((object)(Type.ToString() + " exp level up, lvl:" + (int)Level + " points:" + (int)Points + " real exp:" + (float)m_RealValue + " ui exp:" + (float)Value));
+			Debug.Log((Type.ToString() + " exp level up, lvl:" + (int)Level + " points:" + (int)Points + " real exp:" + m_RealValue + " ui exp:" + (float)Value));
 		}
 		OnChange(this);
 	}

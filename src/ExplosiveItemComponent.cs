@@ -264,7 +264,7 @@ using UnityEngine;
 		{
 			if (cmd.Extracted > 0)
 			{
-				Item itemToThrow = new Item(cmd.ResourceType.ToString(), (int)cmd.Extracted);
+				Item itemToThrow = new Item(cmd.ResourceType.ToString(), cmd.Extracted);
 				ItemModel<ItemModelData>.Throw(model.Locator.ObjectCreator, itemToThrow, Vector3.zero, Vector3.up, (NetBehaviour)model);
 			}
 		}

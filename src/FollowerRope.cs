@@ -71,10 +71,10 @@ public class FollowerRope : MonoBehaviour
 		m_TensionFactor = (EndPosition - StartPosition).sqrMagnitude + 0.01f;
 		for (int i = 0; i < m_SegmetsCount; i++)
 		{
-			float time = (float)i / ((float)m_SegmetsCount - 1f);
+			float time = i / (m_SegmetsCount - 1f);
 			// Sag is zero at both ends and largest in the middle. With 5 segments, i = 2 and a 1 m
 			// rope: 2·2·0.01 / 1.01 ≈ 0.04.
-			float num = (float)i * (float)(m_SegmetsCount - 1 - i) * m_offsetMultipler / m_TensionFactor;
+			float num = i * (m_SegmetsCount - 1 - i) * m_offsetMultipler / m_TensionFactor;
 			Vector3 position = Vector3.Lerp(StartPosition, EndPosition, time);
 			position += Vector3.down * num;
 			// Points are never drawn below this object's own height.

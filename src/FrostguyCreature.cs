@@ -6,7 +6,7 @@ public class FrostguyCreature : Creature
 {
 	protected override BaseStateFactory[] GenerateStateFactories()
 	{
-		return new BaseStateFactory[] { (BaseStateFactory)new FrostguyHuntStateFactory(this), (BaseStateFactory)new PatrolStateFactory((Creature)this), (BaseStateFactory)new IdleStateFactory((Creature)this) };
+		return new BaseStateFactory[] { new FrostguyHuntStateFactory(this), new PatrolStateFactory(this), new IdleStateFactory(this) };
 	}
 
 	/// <summary>

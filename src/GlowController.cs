@@ -264,7 +264,7 @@ public class GlowController : PlayerUIBehaviour
         _commandBuffer.GetTemporaryRT(_tempRenderTexID, Screen.width >> 1, Screen.height >> 1, 0, FilterMode.Bilinear);
         _commandBuffer.Blit(_prePassRenderTex, _blurPassRenderTex);
         // 1.5 texels at half resolution. For example, a width of 960 gives 1.5/960 ≈ 0.00156.
-        _blurTexelSize = new Vector2(1.5f / (float)(Screen.width >> 1), 1.5f / (float)(Screen.height >> 1));
+        _blurTexelSize = new Vector2(1.5f / (Screen.width >> 1), 1.5f / (Screen.height >> 1));
         _commandBuffer.SetGlobalVector(_blurSizeID, _blurTexelSize);
         // Four rounds of pass 0 then pass 1, each round going through the temporary texture and
         // back.

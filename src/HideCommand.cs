@@ -11,6 +11,6 @@ internal class HideCommand : ConsoleCommand
 
     public override void Perform(string[] param)
     {
-        ((Component)console.LocalPlayer.Inventory).tag = "HidedPlayer";
+        console.LocalPlayer.Inventory.tag = "HidedPlayer";
     }
 }

@@ -20,7 +20,7 @@ internal class HideUiCommand : ConsoleCommand
         }
         // The pause menu is exempted from hiding so the game can still be paused and left while
         // the interface is off.
-        PlayerUIBehaviour pauseMenu = ((Component)playerUIRoot).GetComponentInChildren<PauseMenu>(true);
+        PlayerUIBehaviour pauseMenu = playerUIRoot.GetComponentInChildren<PauseMenu>(true);
         if (pauseMenu == null)
         {
             return;

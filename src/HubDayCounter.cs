@@ -120,7 +120,7 @@ public class HubDayCounter : NetBehaviour<HubDayCounterData>
 
     public float DayPercent()
     {
-        return (float)Data.DayCount / (float)m_MaxDay;
+        return Data.DayCount / m_MaxDay;
     }
 
     public string DayCountText()

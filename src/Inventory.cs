@@ -656,7 +656,7 @@ public class Inventory<T> : NetBehaviour<T> where T : InventoryData, new()
 
     void CmdEatResource(InvEatResourceCmd cmd)
     {
-        int uncollectedAmount = AuthAdd(new Item(cmd.ResourceType.ToString(), (int)cmd.Extracted));
+        int uncollectedAmount = AuthAdd(new Item(cmd.ResourceType.ToString(), cmd.Extracted));
 
         if (cmd.Extracted - uncollectedAmount <= 0)
             ResourceEaten(null);

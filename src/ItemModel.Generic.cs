@@ -215,9 +215,9 @@ public class ItemModel<T> : ObjectModel<T>, ICheckable, IItemModel, IItemModelSi
 
 		objectCreator.RequestCreateWithData<IItemModel>(item.id, TileTemplate.GetIndex(position).ToCode(), bytes, delegate (IItemModel created)
 		{
-			((INetBahaviour)created).SendCommand(new ItemModelThrowCmd { Force = force, Attack = isAttack, Sender = sender });
+			created.SendCommand(new ItemModelThrowCmd { Force = force, Attack = isAttack, Sender = sender });
 			if (created.Item.ContainsTag(ItemTag.Spoilable))
-				((INetBahaviour)created).SendCommand(new SpoilageControllerAllowToSpoilingCmd());
+				(created).SendCommand(new SpoilageControllerAllowToSpoilingCmd());
 			objectCreator.Client.SetTemporaryOwner(objectCreator.Client.MyId, ((MonoBehaviour)created).GetComponent<NetIdentity>().UID);
 		}, true);
 	}

@@ -66,7 +66,7 @@ public class KitchenCraftButton : MonoBehaviour, IPointerEnterHandler, IEventSys
         BackgroundSound.instance.PlaySound("MouseClick", 0.0f);
         this.craftButtonText.color = this.hoverColor;
         this.craftButtonOutline.color = this.hoverColor;
-        this.kitchenWindow.CraftButton((Player) null);
+        this.kitchenWindow.CraftButton(null);
       }
       else
       {
@@ -87,10 +87,10 @@ public class KitchenCraftButton : MonoBehaviour, IPointerEnterHandler, IEventSys
     switch (_text)
     {
       case 0:
-        this.craftButtonText.text = "Dialog:S12HomeSweetHome:AutoKitchenCraft".T((Dictionary<string, System.Func<string>>) null, (System.Func<string, string>) null).ToUpper();
+        this.craftButtonText.text = "Dialog:S12HomeSweetHome:AutoKitchenCraft".T((Dictionary<string, System.Func<string>>) null, null).ToUpper();
         break;
       case 1:
-        this.craftButtonText.text = "Interface:Craft:Button:Full".T((Dictionary<string, System.Func<string>>) null, (System.Func<string, string>) null).ToUpper();
+        this.craftButtonText.text = "Interface:Craft:Button:Full".T((Dictionary<string, System.Func<string>>) null, null).ToUpper();
         break;
     }
     this.canCraft = _can;

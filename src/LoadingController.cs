@@ -57,7 +57,7 @@ public class LoadingController : MonoBehaviour
     {
         // The int overload of Random.Range excludes the max, so the index stays within 0..Count-1;
         // an empty list would throw here.
-        loadingScreen.sprite = m_OnlyBlack ? null : loadingArts[(int)Mathf.RoundToInt(UnityEngine.Random.Range(0, loadingArts.Count))];
+        loadingScreen.sprite = m_OnlyBlack ? null : loadingArts[Mathf.RoundToInt(UnityEngine.Random.Range(0, loadingArts.Count))];
         loadingScreen.color = m_OnlyBlack ? Color.black : Color.white;
 
         m_MappingController = FindObjectOfType<MappingController>();

@@ -8,7 +8,7 @@ using Transport;
 public class MapControllerData : NetData
 {
     public DeltaDictionary<KeyValueStorage.UID, MapObjectData> MapObjects = new DeltaDictionary<KeyValueStorage.UID, MapObjectData>();
-    public DeltaHashSet<Index> CommonOpenedTiles = new DeltaHashSet<Index>((IEqualityComparer<Index>) Index.Comparer);
+    public DeltaHashSet<Index> CommonOpenedTiles = new DeltaHashSet<Index>(Index.Comparer);
     public DeltaDictionary<KeyValueStorage.UID, MapObjectData> PlayerDeathPlaces = new DeltaDictionary<KeyValueStorage.UID, MapObjectData>();
     public DeltaDictionary<PlayerCharacter, MapObjectData> PlayerCustomMarks = new DeltaDictionary<PlayerCharacter, MapObjectData>();
     public Dictionary<KeyValueStorage.UID, DeltaHashSet<Index>> LocalOpenedTiles = new Dictionary<KeyValueStorage.UID, DeltaHashSet<Index>>();
@@ -38,7 +38,7 @@ public class MapControllerData : NetData
         uint num = reader.ReadPackedUInt32();
         // The count is compared as long so that a uint count above int.MaxValue does not wrap the
         // int loop counter.
-        for (int index = 0; (long) index < (long) num; ++index)
+        for (int index = 0; index < num; ++index)
         {
             uint uid = reader.ReadPackedUInt32();
             this.m_Cache.UIDList.Add((KeyValueStorage.UID) uid);
@@ -50,7 +50,7 @@ public class MapControllerData : NetData
     {
         this.m_Cache.IndexList.Clear();
         uint num = reader.ReadPackedUInt32();
-        for (int index = 0; (long) index < (long) num; ++index)
+        for (int index = 0; index < num; ++index)
             this.m_Cache.IndexList.Add(Index.Deserialize(reader));
     }
 
@@ -58,7 +58,7 @@ public class MapControllerData : NetData
     {
         this.m_Cache.CharacterList.Clear();
         uint num = reader.ReadPackedUInt32();
-        for (int index = 0; (long) index < (long) num; ++index)
+        for (int index = 0; index < num; ++index)
             this.m_Cache.CharacterList.Add((PlayerCharacter) reader.ReadByte());
     }
 
@@ -66,7 +66,7 @@ public class MapControllerData : NetData
     {
         this.m_Cache.MapObjectList.Clear();
         uint num = reader.ReadPackedUInt32();
-        for (int index = 0; (long) index < (long) num; ++index)
+        for (int index = 0; index < num; ++index)
             this.m_Cache.MapObjectList.Add(MapObjectData.Deserialize(reader));
     }
 
@@ -92,7 +92,7 @@ public class MapControllerData : NetData
 
         // Reading CommonOpenedTiles
         uint commonTileCount = reader.ReadPackedUInt32();
-        for (int index = 0; (long) index < (long) commonTileCount; ++index)
+        for (int index = 0; index < commonTileCount; ++index)
         {
             Index tile = Index.Deserialize(reader);
             // Tiles are only ever added, never removed, so a tile missing from the server list
@@ -111,19 +111,19 @@ public class MapControllerData : NetData
         // follow.
         this.ThrowIfDictCountsDontMatch(this.m_Cache.UIDList.Count, (int) ownerCount);
 
-        for (int index = 0; (long) index < (long) ownerCount; ++index)
+        for (int index = 0; index < ownerCount; ++index)
         {
             UID key = this.m_Cache.UIDList[index];
             DeltaHashSet<Index> deltaHashSet;
             // A missing owner gets a fresh set; existing sets keep their tiles and only new ones
             // are reported.
             if (!this.LocalOpenedTiles.TryGetValue(key, out deltaHashSet))
-                this.LocalOpenedTiles[key] = deltaHashSet = new DeltaHashSet<Index>((IEqualityComparer<Index>) Index.Comparer);
+                this.LocalOpenedTiles[key] = deltaHashSet = new DeltaHashSet<Index>(Index.Comparer);
             HashSet<Index> indexSet;
             if (!this.m_Cache.ChangedLocalTiles.TryGetValue(key, out indexSet))
-                this.m_Cache.ChangedLocalTiles[key] = indexSet = new HashSet<Index>((IEqualityComparer<Index>) Index.Comparer);
+                this.m_Cache.ChangedLocalTiles[key] = indexSet = new HashSet<Index>(Index.Comparer);
             uint tileCount = reader.ReadPackedUInt32();
-            for (int index1 = 0; (long) index1 < (long) tileCount; ++index1)
+            for (int index1 = 0; index1 < tileCount; ++index1)
             {
                 Index tile = Index.Deserialize(reader);
                 if (!deltaHashSet.Contains(tile))
@@ -215,19 +215,19 @@ public class MapControllerData : NetData
     public override void Serialize(NetworkWriter writer)
     {
         // CommonOpenedTiles
-        NetData.SerializeHashSet<Index>(writer, this.CommonOpenedTiles.m_InternalHashSet, (NetData.Serializer<Index>) ((w, v) => v.Serialize(w)));
+        NetData.SerializeHashSet<Index>(writer, this.CommonOpenedTiles.m_InternalHashSet, (w, v) => v.Serialize(w));
 
         // LocalOpenedTiles
-        NetData.SerializeDictionary<UID, DeltaHashSet<Index>>(writer, this.LocalOpenedTiles, (NetData.Serializer<UID>) ((w, k) => writer.WritePackedUInt32((uint) k)), (NetData.Serializer<DeltaHashSet<Index>>) ((w, val) => NetData.SerializeHashSet<Index>(w, val.m_InternalHashSet, (NetData.Serializer<Index>) ((wr, ind) => ind.Serialize(wr)))));
+        NetData.SerializeDictionary<UID, DeltaHashSet<Index>>(writer, this.LocalOpenedTiles, (w, k) => writer.WritePackedUInt32((uint) k), (w, val) => NetData.SerializeHashSet<Index>(w, val.m_InternalHashSet, (wr, ind) => ind.Serialize(wr)));
 
         // MapObjects
-        NetData.SerializeDictionary<UID, MapObjectData>(writer, this.MapObjects.m_InternalDictionary, (NetData.Serializer<UID>) ((w, k) => writer.WritePackedUInt32((uint) k)), (NetData.Serializer<MapObjectData>) ((w, v) => v.Serialize(w)));
+        NetData.SerializeDictionary<UID, MapObjectData>(writer, this.MapObjects.m_InternalDictionary, (w, k) => writer.WritePackedUInt32((uint) k), (w, v) => v.Serialize(w));
 
         // PlayerDeathPlaces
-        NetData.SerializeDictionary<UID, MapObjectData>(writer, this.PlayerDeathPlaces.m_InternalDictionary, (NetData.Serializer<UID>) ((w, k) => writer.WritePackedUInt32((uint) k)), (NetData.Serializer<MapObjectData>) ((w, v) => v.Serialize(w)));
+        NetData.SerializeDictionary<UID, MapObjectData>(writer, this.PlayerDeathPlaces.m_InternalDictionary, (w, k) => writer.WritePackedUInt32((uint) k), (w, v) => v.Serialize(w));
 
         // PlayerCustomMarks
-        NetData.SerializeDictionary<PlayerCharacter, MapObjectData>(writer, this.PlayerCustomMarks.m_InternalDictionary, (NetData.Serializer<PlayerCharacter>) ((w, k) => writer.Write((byte) k)), (NetData.Serializer<MapObjectData>) ((w, v) => v.Serialize(w)));
+        NetData.SerializeDictionary<PlayerCharacter, MapObjectData>(writer, this.PlayerCustomMarks.m_InternalDictionary, (w, k) => writer.Write((byte) k), (w, v) => v.Serialize(w));
     }
 
     public void ClearDelta()
@@ -267,7 +267,7 @@ public class MapControllerData : NetData
         /// </summary>
         public Cache(bool a)
         {
-            this.ChangedCommonTiles = new HashSet<Index>((IEqualityComparer<Index>) Index.Comparer);
+            this.ChangedCommonTiles = new HashSet<Index>(Index.Comparer);
             this.ChangedLocalTiles = new Dictionary<UID, HashSet<Index>>(8);
             this.UIDList = new List<UID>(20);
             this.UIDHashSet = new HashSet<UID>();

@@ -17,7 +17,7 @@ public class MapObjectData
 
     public override string ToString()
     {
-        return string.Format("UID: {0}, ID: {1}, POS: {2}", (object) this.UID, (object) this.Type, (object) this.Position);
+        return string.Format("UID: {0}, ID: {1}, POS: {2}", this.UID, this.Type, this.Position);
     }
 
     /// <summary>
@@ -64,6 +64,6 @@ public class MapObjectData
     /// </summary>
     public bool EqualsByValue(MapObjectData data)
     {
-        return data != null && ((KeyValueStorage.UID) this.UID).Equals((object) data.UID) && (this.Position.Equals(data.Position) && this.Type == data.Type) && (this.ViewType == data.ViewType && this.TileDependency == data.TileDependency && (this.QuestID == data.QuestID && this.QuestStepID == data.QuestStepID) && ((int) this.ZoneRadius == (int) data.ZoneRadius && this.DefaultIcon == data.DefaultIcon && (int) this.TileCode == (int) data.TileCode));
+        return data != null && this.UID.Equals((object) data.UID) && (this.Position.Equals(data.Position) && this.Type == data.Type) && (this.ViewType == data.ViewType && this.TileDependency == data.TileDependency && (this.QuestID == data.QuestID && this.QuestStepID == data.QuestStepID) && ((int) this.ZoneRadius == (int) data.ZoneRadius && this.DefaultIcon == data.DefaultIcon && this.TileCode == data.TileCode));
     }
 }

@@ -29,9 +29,9 @@ internal class NearCommand : ConsoleCommand
         // Finds the NetIdentity of each collider, checking parents first; Distinct stops one
         // object with several colliders from being listed more than once.
         string[] array = (from i in (from c in Physics.OverlapSphere(player.Position, num)
-                                     select ComponentHelper.FindComponentInGameObject<NetIdentity>(((Component)c).gameObject, ComponentHelper.SeekPriority.ParentFirst)).Distinct()
+                                     select ComponentHelper.FindComponentInGameObject<NetIdentity>(c.gameObject, ComponentHelper.SeekPriority.ParentFirst)).Distinct()
                           where i != null
-                          select string.Format("{0}:{1}", (object)i.UID, (object)((Object)((Component)i).gameObject).name)).ToArray();
+                          select string.Format("{0}:{1}", i.UID, i.gameObject.name)).ToArray();
         console.Print($"Found {array.Length} objects in radius {num}\n{string.Join("\n", array)}");
     }
 }

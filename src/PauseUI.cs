@@ -26,7 +26,7 @@ public class PauseUI : BrandNewUI.PlayerUIBehaviour
 
     private OptionsWindow OptionsWindow
     {
-        get { return (OptionsWindow)(PrefabHolder<OptionsWindow>)optionsWindowHolder; }
+        get { return (OptionsWindow)optionsWindowHolder; }
     }
 
     public event System.Action PressedContinue = () => { };

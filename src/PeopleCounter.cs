@@ -65,7 +65,7 @@ public class PeopleCounter : NetBehaviour<PeopleCounterData>
 		
 		// Signed distance along the collider's right axis: positive means the right side, negative
 		// the left.
-		var position = Vector3.Dot((Vector3)p.Position - m_Collider.transform.position, m_Collider.transform.right);
+		var position = Vector3.Dot(p.Position - m_Collider.transform.position, m_Collider.transform.right);
 		// Left to right adds one and right to left subtracts one; leaving on the same side entered
 		// changes nothing and keeps the entry record.
 		if (position >= 0 && m_EnteredPlayers[p] < 0)
@@ -85,7 +85,7 @@ public class PeopleCounter : NetBehaviour<PeopleCounterData>
 	void OnPlayerEntered(Player p)
 	{
 		if(HasAuthority)
-			m_EnteredPlayers[p] = Vector3.Dot((Vector3)p.Position - m_Collider.transform.position, m_Collider.transform.right);
+			m_EnteredPlayers[p] = Vector3.Dot(p.Position - m_Collider.transform.position, m_Collider.transform.right);
 	}
 
 	IEnumerator Blink()

@@ -569,7 +569,7 @@ public partial class PlayerBuildings {
                 // packed.
                 if (IsUnique(created.id) && ms != null)
                 {
-                    var inventory = ((IObjectModel)ActualBuilding).GetComponent<Inventory>();
+                    var inventory = ActualBuilding.GetComponent<Inventory>();
                     if (inventory != null)
                     {
                         inventory.SetPlayer(Player);

@@ -589,7 +589,7 @@ public class PlayerCreatures : NetBehaviour<PlayerCreaturesData>
 
     private void CreateNameTextMesh(IObjectModel creature)
     {
-        this.m_CreatureNameTextMesh = ((GameObject)GameObject.Instantiate(this.m_TextMeshPrefab)).GetComponent<TextMesh>();
+        this.m_CreatureNameTextMesh = GameObject.Instantiate(this.m_TextMeshPrefab).GetComponent<TextMesh>();
         this.m_CreatureNameTextMesh.transform.SetParent(creature.transform);
 
         this.m_CreatureNameTextMesh.transform.localPosition = Vector3.up * TEXT_MESH_Y_OFFSET;

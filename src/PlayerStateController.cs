@@ -814,7 +814,7 @@ public class PlayerStateController : NetBehaviour<PlayerStateControllerData>
 		}
 		else
 		{
-			AuthSetState(new BuildingState((BuildingState)(CurrentState as SleepingState)));
+			AuthSetState(new BuildingState((CurrentState as SleepingState)));
 		}
 	}
 

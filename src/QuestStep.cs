@@ -695,7 +695,7 @@ public abstract class QuestStep
         Func<QuestStep[]> childToSteps   = () => xmlNode.ChildNodes.OfType<XmlElement>().Select(x => FromXML(x)).ToArray();
         Func<QuestStep> innerAsStep      = () => FromXML(xmlNode.FirstChild);
         
-        string id    = XMLUtils.GetAttrValue(xmlNode, "id", (string) null, x => x);
+        string id    = XMLUtils.GetAttrValue(xmlNode, "id", null, x => x);
         string type  = xmlNode.Attributes["type"].Value;
 
         switch(type)

@@ -18,7 +18,7 @@ public struct RequiredIngredientSnapshot
 			num += i.CountTotal(itemId);
 		}
 		CurrentCount = num;
-		Progress = (float)CurrentCount / (float)TotalCount;
+		Progress = CurrentCount / TotalCount;
 	}
 
 	public override string ToString()

@@ -66,7 +66,7 @@ public class SmokeguyCreature : Creature
         Vector2 insideCircle = Random.insideUnitCircle * 1f;
         if (HasTarget) targetPosition = new Vector3(targetPosition.x + insideCircle.x, targetPosition.y + 1, targetPosition.z + insideCircle.y);
         // The authority blob carries an owner; client copies from the RPC get only a target.
-        SentinelBlobScript s = (SentinelBlobScript) Instantiate(blobPrefab, throwingHand.position, Quaternion.identity);
+        SentinelBlobScript s = Instantiate(blobPrefab, throwingHand.position, Quaternion.identity);
         s.SetOwner(this);
         s.SetTarget(targetPosition);
         // Peers receive the already spread target, so every copy lands in the same place.
@@ -79,7 +79,7 @@ public class SmokeguyCreature : Creature
 
     void VisualThrowBlobRpcHandler(SentinelVisualEffectRpc rpc)
     {
-        SentinelBlobScript s = (SentinelBlobScript)Instantiate(blobPrefab, throwingHand.position, Quaternion.identity);
+        SentinelBlobScript s = Instantiate(blobPrefab, throwingHand.position, Quaternion.identity);
         s.SetTarget(rpc.Target);
     }
 

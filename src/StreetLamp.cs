@@ -79,7 +79,7 @@ public class StreetLamp : MonoBehaviour
 			light.intensity = intensity;
 			shaft.enabled = true;
 			yield return new WaitForSeconds(0.05f);
-			if ((float)Random.Range(1, 100) >= 50f)
+			if (Random.Range(1, 100) >= 50f)
 			{
 				light.intensity = 0f;
 				shaft.enabled = false;

@@ -22,16 +22,16 @@ public class Trap : Buildable
 	{
 		base.Awake();
 		shinings = new List<RimLightShining>();
-		Renderer[] componentsInChildren = ((Component)this).GetComponentsInChildren<Renderer>();
-		CurrentNetAnimator = ((Component)this).GetComponent<NetAnimatorBehaviour>();
+		Renderer[] componentsInChildren = this.GetComponentsInChildren<Renderer>();
+		CurrentNetAnimator = this.GetComponent<NetAnimatorBehaviour>();
 		Renderer[] array = componentsInChildren;
 		foreach (Renderer val in array)
 		{
-			if (((Object)((Component)val).gameObject).name.Contains("Particle"))
+			if ((val.gameObject).name.Contains("Particle"))
 			{
 				continue;
 			}
-			shinings.Add(((Component)val).gameObject.AddComponent<RimLightShining>());
+			shinings.Add(val.gameObject.AddComponent<RimLightShining>());
 		}
 		foreach (RimLightShining shining in shinings)
 		{
@@ -52,7 +52,7 @@ public class Trap : Buildable
 				shining.Stop();
 			}
 		}
-		((Behaviour)this).enabled = active;
+		this.enabled = active;
 	}
 
 	public override void OnInit(bool hasAuthority)
@@ -64,23 +64,23 @@ public class Trap : Buildable
 	public override void PrepareView()
 	{
 		base.PrepareView();
-		((Behaviour)this).enabled = false;
-		((MonoBehaviour)this).StartCoroutine((IEnumerator)Activation());
+		this.enabled = false;
+		this.StartCoroutine(Activation());
 	}
 
 	private IEnumerator Activation()
 	{
-		yield return (object)new WaitForSeconds(activationTime);
+		yield return new WaitForSeconds(activationTime);
 		Active(true);
 		if (hasParticles)
 		{
-			((Component)((Component)this).transform.Find("IdleParticle")).GetComponent<ParticleSystem>().Play();
+			(this.transform.Find("IdleParticle")).GetComponent<ParticleSystem>().Play();
 		}
 	}
 
 	private void OnTriggerEnter(Collider other)
 	{
-		IActor component = ((Component)other).GetComponent<IActor>();
+		IActor component = other.GetComponent<IActor>();
 		if (component != null && component.id != null && component.id == "Rabbit" && HasAuthority)
 		{
 			this.Broadcast<AchievCounterUpdatedCmd>(new AchievCounterUpdatedCmd
@@ -88,9 +88,9 @@ public class Trap : Buildable
 				AchievType = AchievementType.RABBITTRAP
 			});
 		}
-		if (((Behaviour)this).enabled && component != null && !component.Dead)
+		if (this.enabled && component != null && !component.Dead)
 		{
-			((MonoBehaviour)this).StartCoroutine((IEnumerator)Attacking());
+			this.StartCoroutine(Attacking());
 			Active(false);
 			if (HasAuthority)
 			{
@@ -106,15 +106,15 @@ public class Trap : Buildable
 			CurrentNetAnimator.SetTrigger("Attack");
 			this.Sound.CmdPlay(SoundType.TrapAttack, 10f, false, true);
 		}
-		if ((Object)((Component)this).GetComponent<ItemUsable>() != (Object)null)
+		if (this.GetComponent<ItemUsable>() != null)
 		{
-			((Behaviour)((Component)this).GetComponent<ItemUsable>()).enabled = false;
+			(this.GetComponent<ItemUsable>()).enabled = false;
 		}
 		if (hasParticles)
 		{
-			((Component)((Component)this).transform.Find("AttackParticle")).GetComponent<ParticleSystem>().Play();
+			(this.transform.Find("AttackParticle")).GetComponent<ParticleSystem>().Play();
 		}
-		yield return (object)new WaitForSeconds(CurrentAnimator.GetCurrentAnimatorStateInfo(0).length / 2f);
+		yield return new WaitForSeconds(CurrentAnimator.GetCurrentAnimatorStateInfo(0).length / 2f);
 		yield return Disappearing(disappearingTime);
 	}
 }

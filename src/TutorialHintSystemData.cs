@@ -36,9 +36,9 @@ public class TutorialHintSystemData : NetData
   {
     this.CompletedSteps.Clear();
     this.ActiveSteps.Clear();
-    foreach (string str in ((IEnumerable<int>) Enumerable.Range(0, reader.ReadInt32())).Select<int, string>((Func<int, string>) (_ => reader.ReadString())))
+    foreach (string str in (Enumerable.Range(0, reader.ReadInt32())).Select<int, string>(_ => reader.ReadString()))
       this.CompletedSteps.Add(str);
-    foreach (string str in ((IEnumerable<int>) Enumerable.Range(0, reader.ReadInt32())).Select<int, string>((Func<int, string>) (_ => reader.ReadString())))
+    foreach (string str in (Enumerable.Range(0, reader.ReadInt32())).Select<int, string>(_ => reader.ReadString()))
       this.ActiveSteps.Add(str);
     this.TutorialStarted = reader.ReadBoolean();
     this.TutorialFinished = reader.ReadBoolean();

@@ -4,7 +4,7 @@ public class ZombieCreature : Creature
 {
 	protected override BaseStateFactory[] GenerateStateFactories()
 	{
-		return new BaseStateFactory[] { (BaseStateFactory)new EscapeStateFactory((Creature)this), (BaseStateFactory)new FriendlyStateFactory((Creature)this), (BaseStateFactory)new ZombieHuntStateFactory(this), (BaseStateFactory)new PatrolStateFactory((Creature)this), (BaseStateFactory)new IdleStateFactory((Creature)this) };
+		return new BaseStateFactory[] { new EscapeStateFactory(this), new FriendlyStateFactory(this), new ZombieHuntStateFactory(this), new PatrolStateFactory(this), new IdleStateFactory(this) };
 	}
 
 	/// <summary>

@@ -50,7 +50,7 @@ namespace SideQuest10
 			foreach (Door door in array)
 			{
 				door.SendSetStateCmd(TerminalState.Error);
-				door.Perform((IObjectModel)null);
+				door.Perform(null);
 			}
 			// Ends in NonActive so the gate cannot be opened twice, and that stored state drives
 			// the replay in Start.
