@@ -50,7 +50,7 @@ namespace SideQuest10
 			foreach (Door door in array)
 			{
 				door.SendSetStateCmd(TerminalState.Error);
-				door.Perform((IObjectModel)null);
+				door.Perform(null);
 			}
 			// Ends in NonActive so the gate cannot be opened twice, and that stored state drives
 			// the replay in Start.
@@ -86,14 +86,14 @@ namespace SideQuest10
 		private IEnumerator UpdateArea()
 		{
 			yield return new WaitForSeconds(1.5f);
-			NavMeshObstacle[] array = updateArea;
-			foreach (NavMeshObstacle navMeshObstacle in array)
+			NavMeshObstacle[] obstacles = updateArea;
+			foreach (NavMeshObstacle navMeshObstacle in obstacles)
 			{
 				navMeshObstacle.gameObject.layer = LayerMask.NameToLayer("Default");
 				navMeshObstacle.enabled = false;
 			}
-			BoxCollider[] array2 = updateBoxArea;
-			foreach (BoxCollider boxCollider in array2)
+			BoxCollider[] boxColliders = updateBoxArea;
+			foreach (BoxCollider boxCollider in boxColliders)
 			{
 				boxCollider.gameObject.layer = LayerMask.NameToLayer("Default");
 				boxCollider.enabled = false;
