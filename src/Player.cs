@@ -1719,11 +1719,6 @@ public class Player : Actor<PlayerData>
     /// 10 in hand, equipped becomes 20. Arrows of a different id are swapped with the equipped
     /// ones.
     /// </summary>
-    private void EquipArrowsItem(Item equippedItem, Item activeItem)
-    {
-        EquipArrowsItem(equippedItem, activeItem, Inventory.ActiveSlot);
-    }
-
     private void EquipArrowsItem(Item equippedItem, Item activeItem, int slot)
     {
         if (equippedItem != null && equippedItem.id == activeItem.id)

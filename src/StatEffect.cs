@@ -54,24 +54,16 @@ public class StatEffect : EffectBehaviour
         get { return m_Stat = m_Stat ?? m_Actor.GetStat(Type); }
     }
 
-    private bool m_StarvationInit;
-    private StatEffect m_StarvationEffect;
     private StatEffect StarvationEffect
     {
         get
         {
             // Resolved on every access so a Starvation effect added or ended later is seen.
-            m_StarvationInit = false;
-            m_StarvationEffect = null;
-            if (!m_StarvationInit)
-            {
-                foreach (var effect in m_Actor.Effects)
-                    if (effect.Id == "Starvation")
-                        m_StarvationEffect = effect.Behaviours[0] as StatEffect;
-                m_StarvationInit = true;
-            }
-
-            return m_StarvationEffect;
+            StatEffect starvationEffect = null;
+            foreach (var effect in m_Actor.Effects)
+                if (effect.Id == "Starvation")
+                    starvationEffect = effect.Behaviours[0] as StatEffect;
+            return starvationEffect;
         }
     }
 
