@@ -26,11 +26,12 @@ namespace Game.Tests
 
         static float Parse(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 
-        // Walks towards the point with the keys held for a moment (frames): W/S along z, D/A along x.
-        internal static void StepTowards(Vector3 from, Vector3 to, int frames = 10)
+        // Walks (or runs, with the sprint key) towards the point with the keys held for a moment (frames): W/S along z,
+        // D/A along x.
+        internal static void StepTowards(Vector3 from, Vector3 to, int frames = 10, bool sprint = false)
         {
             Vector3 way = to - from;
-            string[] keys = { Math.Abs(way.z) > 0.5f ? (way.z > 0 ? "W" : "S") : null, Math.Abs(way.x) > 0.5f ? (way.x > 0 ? "D" : "A") : null };
+            string[] keys = { Math.Abs(way.z) > 0.5f ? (way.z > 0 ? "W" : "S") : null, Math.Abs(way.x) > 0.5f ? (way.x > 0 ? "D" : "A") : null, sprint ? "LeftShift" : null };
             foreach (string key in keys.Where(k => k != null))
                 Program.Command("hold " + key);
             Program.Frames(frames);
@@ -49,18 +50,20 @@ namespace Game.Tests
             Creature creature = UnityEngine.Object.FindObjectsOfType<Creature>().OrderBy(c => (c.transform.position - player.transform.position).sqrMagnitude).First();
             Assert.Contains(Seen(), l => l.StartsWith(creature.name) && (At(l) - player.transform.position).magnitude < 3f);
 
-            // The player aims at it and hits it until it dies (closing in when it runs).
+            // The player aims at it and hits it until it dies, running after it when it flees (kept alive and
+            // unwearied for the chase, which a hurt creature can draw out), and keeps on its heels through each blow.
+            player.ToggleGodeMode();
             for (int i = 0; i < 300 && !creature.Dead; i++)
             {
                 Vector3 target = creature.transform.position;
                 if ((target - player.transform.position).magnitude > 1.8f)
                 {
-                    StepTowards(player.transform.position, target);
+                    StepTowards(player.transform.position, target, sprint: true);
                     continue;
                 }
                 Program.Command(string.Format(CultureInfo.InvariantCulture, "aim {0} {1}", target.x, target.z));
                 Do("key Mouse0");
-                Program.Frames(20);
+                StepTowards(player.transform.position, target, 20, sprint: true);
             }
             Assert.True(creature.Dead);
             Vector3 died = creature.transform.position;
