@@ -83,11 +83,10 @@ namespace Game.Tests
             Assert.True(hologram == null);
 
             // The player comes back and the creature bites again: the trap is placed on the far side of the player; armed
-            // (3 s after it stands), the player goes on past it and the creature that follows walks in, caught with the
-            // trap's effect.
+            // (3 s after it stands), the player goes on past it and the creature that follows walks in (or another that
+            // the fight drew, first), caught with the trap's effect.
             player.transform.position = creature.transform.position - way * 3f;
             Until(() => (creature.transform.position - player.transform.position).magnitude < 2.5f);
-            float health = creature.Health.value;
             way = (player.transform.position - creature.transform.position).WithY(0f).normalized;
             Trap trap = PlaceFromHotBar<Trap>(player, "AdvancedTrap", way * 2f);
             // Built, it has taken the item.
@@ -95,7 +94,10 @@ namespace Game.Tests
             Assert.Equal(0, player.Inventory.GetTotalItemCount("AdvancedTrap"));
             Program.Frames(4 * 60);
             player.transform.position = trap.transform.position + way * 4f;
-            Until(() => creature.Effects.Any(e => e.Id == "AdvancedTrapActive"));
+            Func<Creature> caught = () => Object.FindObjectsOfType<Creature>().FirstOrDefault(c => c.Effects.Any(e => e.Id == "AdvancedTrapActive"));
+            Until(() => caught() != null);
+            creature = caught();
+            float health = creature.Health.value;
             Until(() => creature.Health.value < health - 20f);
             Assert.True(creature.Health.value < health - 20f);
 
