@@ -207,7 +207,7 @@ public class AIWalker<T> : Actor<T> where T : AIWalkerData, new()
             return;
         }
 
-        m_Target = new TargetParams(m_Target.Object, rotate, 0);
+        m_Target = new TargetParams(m_Target.Object, rotate, m_Target.StoppingDistance);
     }
 
     public virtual void ResetPath()
