@@ -51,9 +51,15 @@ namespace Game.Tests
             Assert.Contains(Seen(), l => l.StartsWith(creature.name) && (At(l) - player.transform.position).magnitude < 3f);
 
             // The player aims at it and hits it until it dies, running after it when it flees (kept alive and
-            // unwearied for the chase, which a hurt creature can draw out), and keeps on its heels through each blow.
+            // unwearied for the chase, which a hurt creature can draw out), and keeps on its heels through each blow. The
+            // tiles stay loaded 2.5 tiles around it (the debug settings' radius), so that the start tile's respawner is
+            // still there when the creature dies, however far the chase has led.
             player.ToggleGodeMode();
-            for (int i = 0; i < 300 && !creature.Dead; i++)
+            DebugSettings settings = player.Locator.DebugSettings;
+            float activeRadius = settings.ActiveRadius;
+            settings.ActiveRadius = 2.5f;
+            Respawner respawner = UnityEngine.Object.FindObjectsOfType<Respawner>().First(r => r.Data.RegistredCreatures.Contains(creature.uid));
+            for (int i = 0; i < 600 && !creature.Dead; i++)
             {
                 Vector3 target = creature.transform.position;
                 if ((target - player.transform.position).magnitude > 1.8f)
@@ -75,14 +81,15 @@ namespace Game.Tests
             Program.Frames(7 * 60);
             Assert.True(creature == null);
 
-            // Its tile's respawner brings it back at the end of the third day from then.
-            int creatures = UnityEngine.Object.FindObjectsOfType<Creature>().Length;
+            // Its tile's respawner brings it back at the end of the third day from then (the new one registered with it).
+            int creatures = respawner.Data.RegistredCreatures.Count;
             var control = UnityEngine.Object.FindObjectOfType<DayNightControl>();
             var dayCounted = (Action<int>)typeof(DayNightControl).GetField("DayCounted", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(control);
             for (int day = 2; day <= 4; day++)
                 dayCounted(day);
             Program.Frames(60);
-            Assert.Equal(creatures + 1, UnityEngine.Object.FindObjectsOfType<Creature>().Length);
+            Assert.Equal(creatures + 1, respawner.Data.RegistredCreatures.Count);
+            settings.ActiveRadius = activeRadius;
         }
 
         // Zone 3's tiles (9 tiles out from the centre) spawn the phantom among their creatures: hidden by day.

@@ -97,9 +97,10 @@ namespace Game.Tests
             Func<Creature> caught = () => Object.FindObjectsOfType<Creature>().FirstOrDefault(c => c.Effects.Any(e => e.Id == "AdvancedTrapActive"));
             Until(() => caught() != null);
             creature = caught();
-            float health = creature.Health.value;
-            Until(() => creature.Health.value < health - 20f);
-            Assert.True(creature.Health.value < health - 20f);
+            // It loses 20 of its health to the effect, or all that it has left if the fight had hurt it more.
+            float below = Math.Max(creature.Health.value - 20f, 1f);
+            Until(() => creature.Health.value < below);
+            Assert.True(creature.Health.value < below);
 
             // The flashlight taken into the hand runs out of charge: the hand holds an empty one.
             Do("key Alpha" + SlotOf(player, "FlashlightOn"));
