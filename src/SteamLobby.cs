@@ -543,10 +543,6 @@ public class SteamLobby
         ClearCallback(ref m_InviteLobbyDataUpdatedCallback);
 
         ClearCallback(ref m_InviteLobbyDataUpdatedCallback);
-        ClearCallback(ref m_LobbyJoinRequestedCallback);
-
-        m_LobbyJoinRequestedUserCallback = null;
-
 
         m_LobbyCreatedUserCallback.Set(null);
         m_LobbyEnteredUserCallback.Set(null);

@@ -109,18 +109,29 @@ namespace Game.Tests
                     SteamStandIn.ActiveUser = user;
                     Program.Frames(Program.SettleFrames);
                     Assert.Equal("true", SteamMatchmaking.GetLobbyMemberData(lobby, user, "ready"));
+                    // Invited into another friend's lobby, the user leaves this one for it; a later invite still reaches the user.
+                    foreach (CSteamID next in new[] { OthersLobby("Third", "Cove"), lobby })
+                    {
+                        SteamStandIn.ActiveUser = SteamMatchmaking.GetLobbyOwner(next);
+                        SteamMatchmaking.InviteUserToLobby(next, user);
+                        SteamStandIn.ActiveUser = user;
+                        Program.Frames(Program.SettleFrames);
+                        Assert.Equal(2, SteamMatchmaking.GetNumLobbyMembers(next));
+                        Assert.Contains(SteamMatchmaking.GetLobbyData(next, "name"), Screen());
+                    }
                 });
         }
 
-        // Another user of this process hosts the Public game "Harbour" in a lobby, ready; its game's lobby data.
-        static CSteamID OthersLobby()
+        // Another user of this process hosts a Public game ("Harbour") in a lobby, ready; its game's lobby data.
+        static CSteamID OthersLobby(string host = "Other", string name = "Harbour")
         {
             CSteamID user = SteamStandIn.ActiveUser;
-            SteamStandIn.ActiveUser = SteamStandIn.AddUser("Other");
+            SteamStandIn.ActiveUser = SteamStandIn.AddUser(host);
             SteamMatchmaking.CreateLobby(ELobbyType.k_ELobbyTypePublic, 8);
+            SteamMatchmaking.AddRequestLobbyListStringFilter("name", "", ELobbyComparison.k_ELobbyComparisonEqual);
             SteamMatchmaking.RequestLobbyList();
             CSteamID lobby = SteamMatchmaking.GetLobbyByIndex(0);
-            foreach (var (key, value) in new[] { ("name", "Harbour"), ("host_name", "Other"), ("version", Application.version),
+            foreach (var (key, value) in new[] { ("name", name), ("host_name", host), ("version", Application.version),
                          ("lobby_type", "Public"), ("game_mode", "EZ"), ("password", ""), ("friendly_fire", "False"), ("region", "EU") })
                 SteamMatchmaking.SetLobbyData(lobby, key, value);
             SteamMatchmaking.SetLobbyMemberData(lobby, "ready", "true");
