@@ -48,7 +48,8 @@ namespace BrandNewUI
             m_EditSelectable.Accepted += OnEditAccepted;
             m_EditSelectable.InputValueChanged += OnInputValueChanged;
 
-            // The mapping set is built here but is not registered in this class.
+            // Registered in OnEnable and unregistered in OnDisable, so the stick scrolls only the
+            // shown tab.
             m_ScrollMappings = new MappingSet("FindServer_Scroll",
                     new Dictionary<InputAction, Action<InputKeyActionType>>
                     {
@@ -67,10 +68,12 @@ namespace BrandNewUI
             // OnInputValueChanged.
             m_EditSelectable.Text = string.Empty;
             OnInputValueChanged(m_EditSelectable.Text);
+            MappingController?.RegisterMapping(m_ScrollMappings);
         }
 
         void OnDisable()
         {
+            MappingController?.UnregisterMapping(m_ScrollMappings);
             ClearLines();
         }
 

@@ -56,6 +56,8 @@ namespace BrandNewUI
         {
             // Hidden on enable so no stale message shows before the first refresh returns.
             m_NoServersText.gameObject.SetActive(false);
+            // The stick scrolls this tab's list only while it is shown; OnEnable can run before Init.
+            MappingController?.RegisterMapping(m_ScrollMappings);
         }
 
         private void Update()
@@ -67,6 +69,7 @@ namespace BrandNewUI
 
         protected void OnDisable()
         {
+            MappingController?.UnregisterMapping(m_ScrollMappings);
             ClearLines();
         }
 

@@ -54,6 +54,8 @@ namespace BrandNewUI
         {
             // Hides the message until the first refresh result decides whether it is needed.
             m_NoServersText.gameObject.SetActive(false);
+            // The stick scrolls this tab's list only while it is shown; OnEnable can run before Init.
+            MappingController?.RegisterMapping(m_ScrollMappings);
         }
 
         private void Update()
@@ -65,6 +67,7 @@ namespace BrandNewUI
 
         private void OnDisable()
         {
+            MappingController?.UnregisterMapping(m_ScrollMappings);
             ClearLines();
         }
 

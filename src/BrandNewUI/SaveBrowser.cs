@@ -61,7 +61,10 @@ namespace BrandNewUI
             base.OnEnable();
 
             if (Root.MappingController != null)
+            {
+                Root.MappingController.RegisterMapping(m_ScrollMappings);
                 Root.MappingController.CurrentInputDeviceChanged += OnCurrentInputDeviceChanged;
+            }
 
             m_LoadButton.Submited += OnLoadSubmitted;
             m_DeleteButton.Submited += OnDeleteSubmitted;
@@ -74,7 +77,10 @@ namespace BrandNewUI
             base.OnDisable();
 
             if (Root.MappingController != null)
+            {
+                Root.MappingController.UnregisterMapping(m_ScrollMappings);
                 Root.MappingController.CurrentInputDeviceChanged -= OnCurrentInputDeviceChanged;
+            }
 
 			m_LoadButton.Submited -= OnLoadSubmitted;
 			m_DeleteButton.Submited -= OnDeleteSubmitted;

@@ -58,6 +58,36 @@ namespace Game.Tests
                 Drive();
         }
 
+        // The right stick, held down, scrolls the shown list: of each of the server browser's tabs in turn (then the
+        // first again), and of the saves.
+        [Fact]
+        public void RightStickScrollsTheShownListOfServersOrSaves()
+        {
+            using (new TempHome())
+            {
+                Program.Start();
+                var controller = UnityEngine.Object.FindObjectOfType<BrandNewUI.MappingController>();
+                void StickScrolls(string list)
+                {
+                    var scroll = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.ScrollRect>().Single(s => s.name == list && s.gameObject.activeInHierarchy);
+                    float before = scroll.verticalNormalizedPosition;
+                    controller.GetMappingsOnAction(BrandNewUI.InputAction.RightStickDown).First().Action(BrandNewUI.InputKeyActionType.Hold);
+                    Assert.True(scroll.verticalNormalizedPosition < before, list);
+                }
+
+                Do("dclick StartButton");
+                Do("dclick MultiplayerButton");
+                foreach (string tab in new[] { "FindServer", "RecentServers", "FriendsServers", "FindServer" })
+                {
+                    Do("dclick " + tab + "TabButton");
+                    StickScrolls("ServerList");
+                }
+                Do("key Escape");
+                Do("dclick LoadButton");
+                StickScrolls("SaveList");
+            }
+        }
+
         static void Drive()
         {
             Program.Start();
