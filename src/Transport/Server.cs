@@ -777,7 +777,17 @@ namespace Transport {
 
                 handlers.RegisterHandler(
                     (short)msgType,
-                    WrapHandler<T>((msg, info) => cmdHandler(msg)));
+                    WrapHandler<T>((msg, info) => {
+                        // a chat message is said by the player of the connection it came from, whatever
+                        // sender the client wrote in it
+                        var chat = msg as SendChatMessageCmd;
+                        if (chat != null) {
+                            var player = Server.m_ServerDirector.PlayerInfos.FirstOrDefault(i => i.ClientId == info.Id);
+                            if (player == null) return;
+                            chat.MessageData.Sender = player.PlayerUID;
+                        }
+                        cmdHandler(msg);
+                    }));
 
                 // deliverable commands and resend requests use universal form
                 m_SerializedCmdHandlers[msgType] = serializedCmd => {
