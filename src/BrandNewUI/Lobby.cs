@@ -145,8 +145,8 @@ namespace BrandNewUI
 
         private void OnReadySubmited(CustomSelectable a)
         {
-            // The "ready" member data is a string. Convert.ToBoolean treats null as false, so a
-            // member with no value yet becomes ready on the first press.
+            // The "ready" member data is a string; SteamLobby.OnLobbyEnter sets it to "false" for
+            // every guest before this screen opens, so it is "true" or "false" here.
             if (Convert.ToBoolean(SteamMatchmaking.GetLobbyMemberData(m_LobbyID, m_MyID, "ready")))
             {
                 SteamMatchmaking.SetLobbyMemberData(m_LobbyID, "ready", "false");

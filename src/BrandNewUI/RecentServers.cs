@@ -112,8 +112,8 @@ namespace BrandNewUI
 
         private void ClearLines()
         {
-            // Clears the recents data along with the rows, then resets the selection since its
-            // line is about to be destroyed.
+            // Ends the recents search (the stored list of recent servers stays) along with the rows,
+            // then resets the selection since its line is about to be destroyed.
             MainMenuManager.ClearRecents();
             SelectedServer = null;
             foreach (var line in m_Lines)
