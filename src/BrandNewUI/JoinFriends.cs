@@ -71,6 +71,8 @@ namespace BrandNewUI
         {
             MappingController?.UnregisterMapping(m_ScrollMappings);
             ClearLines();
+            // The hidden tab's lines are gone, so its pick is dropped and no other tab joins it.
+            SelectedServer = null;
         }
 
         private void Refresh()
@@ -116,7 +118,8 @@ namespace BrandNewUI
             // Also ends the friends search each time lines are cleared, including at the start of
             // every refresh.
             MainMenuManager.ClearFriendsSearch();
-            // SelectedServer is not reset here, so it can still point at a removed line's match.
+            // SelectedServer is kept here, so a refresh, which lists the same servers again, leaves
+            // the pick joinable; OnDisable drops it.
             foreach (var line in m_Lines)
             {
                 line.Selectable.Selected -= OnLineSelected;

@@ -85,6 +85,26 @@ namespace Game.Tests
                 });
         }
 
+        // A friend's game picked on the friends' tab is not joined from another tab, where nothing is picked.
+        [Fact]
+        public void FriendsServerPickedOnItsTabIsDroppedWhenTheTabIsLeft()
+        {
+            using (var home = new TempHome())
+                LoggedOn(home, () =>
+                {
+                    Program.Start();
+                    OthersLobby();
+                    Do("dclick StartButton");
+                    Do("dclick MultiplayerButton");
+                    Do("dclick FriendsServersTabButton");
+                    Assert.Contains("[ServerLine(Clone)] Harbour", Screen());
+                    Do("click ServerLine(Clone)");
+                    Do("dclick FindServerTabButton");
+                    Do("dclick JoinGameButton");
+                    Assert.False(Shown("Lobby"));
+                });
+        }
+
         // A friend in a lobby invites the user through Steam's overlay: the user's game joins the lobby and shows it.
         [Fact]
         public void OverlayInviteTakesTheUserIntoTheFriendsLobby()
