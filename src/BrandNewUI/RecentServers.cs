@@ -54,6 +54,8 @@ namespace BrandNewUI
         {
             // Hides the message until the first refresh result decides whether it is needed.
             m_NoServersText.gameObject.SetActive(false);
+            // The stick scrolls this tab's list only while it is shown; OnEnable can run before Init.
+            MappingController?.RegisterMapping(m_ScrollMappings);
         }
 
         private void Update()
@@ -65,6 +67,7 @@ namespace BrandNewUI
 
         private void OnDisable()
         {
+            MappingController?.UnregisterMapping(m_ScrollMappings);
             ClearLines();
         }
 
@@ -109,8 +112,8 @@ namespace BrandNewUI
 
         private void ClearLines()
         {
-            // Clears the recents data along with the rows, then resets the selection since its
-            // line is about to be destroyed.
+            // Ends the recents search (the stored list of recent servers stays) along with the rows,
+            // then resets the selection since its line is about to be destroyed.
             MainMenuManager.ClearRecents();
             SelectedServer = null;
             foreach (var line in m_Lines)
