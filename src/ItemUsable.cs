@@ -70,14 +70,17 @@ public class ItemUsable : NetObjects.NetBehaviourWithoutData, IUsable
 
 	private void HandlePickupRequestCmd(PickupItemRequestCmd cmd)
 	{
-		cmd.Item.Count = Mathf.Max(0, Mathf.Min(m_Model.Item.Count, cmd.Item.Count));
-		m_Model.Item.Count -= cmd.Item.Count;
+		// The item given is the model's own, as Use picks it; only the count comes from the request.
+		var item = m_Model.Id.Contains("BerriesFake") ? new Item("Berries", 1)
+			: m_Model.Id == "GeneratorMainQuest" ? new Item("Generator", 1) : m_Model.Item.CopyItem();
+		item.Count = Mathf.Max(0, Mathf.Min(m_Model.Item.Count, cmd.Item.Count));
+		m_Model.Item.Count -= item.Count;
 		m_Model.AuthUpdateItem(m_Model.Item);
 		SendCommand(new PickupItemResponseCmd
 		{
 			Receiver = (uint)cmd.Sender,
 			ItemModelVisible = m_Model.Item.Count > 0,
-			Item = cmd.Item.Count > 0 ? cmd.Item : null,
+			Item = item.Count > 0 ? item : null,
 			ItemModelUID = UID
 		});
 		if (m_Model.Item.Count <= 0)
