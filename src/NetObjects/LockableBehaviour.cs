@@ -288,7 +288,10 @@ namespace NetObjects
 
         private void RecieveSetLockCmd(LockableTerminalSetLockCmd cmd)
         {
-            AuthSetLockState(cmd.Locked);
+            // The authority's own command (run here, so the server stamped no key) sets the lock; one from another
+            // peer must meet the configured conditions.
+            if (cmd.CmdServerKey == 0) AuthSetLockState(cmd.Locked);
+            else AuthTryToSetLockStateBySender(cmd.Locked, UID.Invalid);
         }
 
         private void RecieveSetLockRpc(LockableTerminalSetLockRpc rpc)

@@ -256,7 +256,10 @@ namespace NetObjects
 
         private void RequestSetLockCmd(LockableTerminalSetLockCmd cmd)
         {
-            AuthSetLockState(cmd.Locked);
+            // The authority's own terminals (their command runs here, so the server stamped no key) set the lock;
+            // a command from another peer must meet the configured conditions.
+            if (cmd.CmdServerKey == 0) AuthSetLockState(cmd.Locked);
+            else AuthTryToSetLockedBySender(cmd.Locked, UID.Invalid);
         }
 
         private void RequestSetLockRpc(LockableTerminalSetLockRpc rpc)
