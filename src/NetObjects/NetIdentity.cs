@@ -411,8 +411,8 @@ namespace NetObjects {
 			}
 
 			public override void TryTransactionWithSelf(Action onSuccess, Action onFailure = null) {
-				onSuccess();
 				m_Waiters++;
+				onSuccess();
 			}
 			public override void FinishTransactionWithSelf() {
 				m_Waiters--;

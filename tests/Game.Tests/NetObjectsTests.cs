@@ -70,5 +70,23 @@ namespace Game.Tests
             Assert.Contains("Broadcaster", report);
             Assert.False(NetBehaviour.HasOrderDuplicates(behaviours));
         }
+
+        // A simple transaction asked for while another holder has the granted one runs and finishes without releasing it.
+        [Fact]
+        public void ASimpleTransactionInsideAGrantedOneLeavesItHeld()
+        {
+            var identity = new GameObject("held").AddComponent<NetIdentity>();
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            var active = System.Activator.CreateInstance(typeof(NetIdentity).GetNestedType("ActiveTransactionState", flags),
+                identity, (ushort)5, 1);
+            var state = typeof(NetIdentity).GetField("m_TransactionState", flags);
+            state.SetValue(identity, active);
+
+            bool ran = false;
+            identity.TryTransactionWithSelfSimple(() => ran = true);
+
+            Assert.True(ran);
+            Assert.Same(active, state.GetValue(identity));
+        }
     }
 }
