@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Transport;
 using UnityEngine;
 
 
@@ -18,6 +19,20 @@ namespace M4Lab
         }
         public int MutantsSpawnedCount;
         public float SpawnTime;
+
+        public override void Serialize(NetworkWriter writer)
+        {
+            base.Serialize(writer);
+            writer.Write(MutantsSpawnedCount);
+            writer.Write(SpawnTime);
+        }
+
+        public override void Deserialize(NetworkReader reader, KeyValueStorage.FormatVersion formatVersion)
+        {
+            base.Deserialize(reader, formatVersion);
+            MutantsSpawnedCount = reader.ReadInt32();
+            SpawnTime = reader.ReadSingle();
+        }
     }
     public class MutantSpawner : NewTerminal<MutantSpawnerData>
     {

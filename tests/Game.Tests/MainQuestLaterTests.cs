@@ -166,6 +166,13 @@ namespace Game.Tests
                     Program.Frames(60);
                 }
                 Assert.True(quests.IsTaskCompleted("M5TeleporterRoom", "M5HoldOut"));
+                // Each spawner's record (what a save or a new authority reads) keeps its count: the wave is not sent again.
+                foreach (var spawner in Object.FindObjectsOfType<M4Lab.MutantSpawner>())
+                {
+                    var stored = new M4Lab.MutantSpawnerData();
+                    NetData.DeserializeObject(new System.Collections.Generic.List<NetData> { stored }, spawner.Identity.Object.Data, spawner.Identity.Object.FormatVersion, false);
+                    Assert.Equal(2, stored.MutantsSpawnedCount);
+                }
                 var door = Object.FindObjectsOfType<NewDoor>().Single(d => d.name == "ChamberDoor");
                 Assert.True(door.IsOpened);
 
