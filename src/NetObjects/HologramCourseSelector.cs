@@ -57,7 +57,7 @@ namespace NetObjects
 			public override void AuthPerformState(UID sender)
 			{
 				base.AuthPerformState(sender);
-				Terminal.Sound.CmdPlay(Terminal.m_SwitchCourseSoundId, 10f, loop: true);
+				Terminal.Sound.CmdPlay(Terminal.m_SwitchCourseSoundId, 10f);
 				// The confirm panel returns the new course's description key, which is broadcast
 				// by RPC; it may be null if the panel is in an unknown state.
 				string hintText = Terminal.m_CourseConfirmPanel.CmdSwitchToNextState();

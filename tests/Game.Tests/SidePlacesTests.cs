@@ -75,9 +75,12 @@ namespace Game.Tests
             var course = Object.FindObjectOfType<HologramObstacleCourse>();
             SideQuestTests2.UseAt(player, panel);
             Assert.Equal("Inactive", course.State.Id);
-            SideQuestTests2.UseAt(player, Object.FindObjectOfType<HologramCourseSelector>());
-            SideQuestTests2.UseAt(player, Object.FindObjectOfType<HologramCourseSelector>());
+            var selector = Object.FindObjectOfType<HologramCourseSelector>();
+            SideQuestTests2.UseAt(player, selector);
+            SideQuestTests2.UseAt(player, selector);
             Until(() => panel.State.Id == "Course3");
+            // The switch sound is a one-shot: no loop is left playing.
+            Assert.False(selector.GetComponent<Sound>().IsPlayingLooped);
             SideQuestTests2.UseAt(player, panel);
             Until(() => quests.IsTaskCompleted("S16Hawaii", "S16StartTheObstacleCourse"));
             // The course's creatures hunt the player: the two mutant holograms, then the werewolves.
