@@ -54,21 +54,23 @@ namespace TutorialUI
         }
 
         /// <summary>
-        /// Subscribes to the receipt's Selected event instead. base.Awake is not called, so the
-        /// selectable's events are not hooked here.
+        /// Subscribes to the receipt's Selected and Submited events instead; base.Awake is not
+        /// called.
         /// </summary>
         protected override void Awake()
         {
             Receipt.Selected += OnSelected;
+            Receipt.Submited += OnSubmited;
         }
 
         /// <summary>
-        /// The receipt handler is removed first, then the base unsubscribes and destroys this
+        /// The receipt handlers are removed first, then the base unsubscribes and destroys this
         /// component.
         /// </summary>
         protected override void DeleteUnusedComponent()
         {
             Receipt.Selected -= OnSelected;
+            Receipt.Submited -= OnSubmited;
             base.DeleteUnusedComponent();
         }
     }

@@ -91,6 +91,9 @@ namespace Game.Tests
             Enter(player, workshop);
             Tip("CRAFT A |STONE AXE|");
             CraftTests.Craft("StoneAxe");
+            // The recipe's submit completes the hint system's craft step too.
+            Until(() => player.Tutorial.ClickCraftAxeStep.IsComplete);
+            Assert.True(player.Tutorial.ClickCraftAxeStep.IsComplete);
             Tip("PACK UP THE |SHELTER| AND THE");
             Do("dclick PackupButton");
             Until(() => player.Buildings.GetById("Workshop").IsPacked);
