@@ -17,7 +17,6 @@ public class HUBReactorWindow : MonoBehaviour
     Hub.HubMainGeneratorTerminal myTerminal;
     HubDayCounter hubCounter;
 
-    [System.Obsolete("Needs to assign in via Locator")]
     DayNightControl dayNightControl;
 
     void Start()
@@ -28,6 +27,8 @@ public class HUBReactorWindow : MonoBehaviour
     public void SetData(Hub.HubMainGeneratorTerminal _terminal)
     {
         myTerminal = _terminal;
+        dayNightControl = _terminal.Locator.DayNightControl;
+        hubCounter = dayNightControl.HubCounter;
 
         // Day counts at or past the limit, or a negative limit, are treated as invalid data and
         // put every field into an error state.
