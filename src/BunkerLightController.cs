@@ -108,7 +108,7 @@ public class BunkerLightController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// On sets intensity to 0 and off restores the saved value, so "on" darkens the lights here.
+	/// On restores the intensity saved at Start and off sets it to 0.
 	/// </summary>
 	private void TurnTheLights(LightProperty[] p_LightProperties, bool p_On)
 	{
@@ -118,7 +118,7 @@ public class BunkerLightController : MonoBehaviour
 			LightProperty lightProperty = array[i];
 			if (lightProperty.Light != null)
 			{
-				lightProperty.Light.intensity = (p_On ? 0f : lightProperty.Intensity);
+				lightProperty.Light.intensity = (p_On ? lightProperty.Intensity : 0f);
 			}
 		}
 	}
