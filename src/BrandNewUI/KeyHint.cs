@@ -46,12 +46,11 @@ namespace BrandNewUI {
         }
         
         /// <summary>
-        /// The action is set after the base Init has already drawn the view, so the view shows the
-        /// old action until the next device or language change.
+        /// The base Init draws the view first; SetInputAction then redraws it with the new action.
         /// </summary>
         public void Init(MappingController mappingController, InputAction action) {
             Init(mappingController);
-            m_Action = action;
+            SetInputAction(action);
         }
 
         public void SetInputAction(InputAction action) {
