@@ -69,7 +69,7 @@ namespace WildMap
 
 		public void FocusOnPlayer()
 		{
-			Vector3 playerPos = Vector3.zero;
+			Vector3 playerPos = FindObjectOfType<NetManager>().LocalPlayerServiceLocator.LocalPlayer.Position;
 			// The map position is negated so that the point moves to the centre of the view under
 			// a centred pivot.
 			Vector2 coordPos = -IconsCreator.instance.GetMapPosition(playerPos);
