@@ -650,8 +650,8 @@ public abstract class VirtualKeyCode
 	public static SimpleKeyCode DShockTouchpadClick	= new SimpleKeyCode(KeyCode.JoystickButton13);
 
 	/// <summary>
-	/// The numbers match the Box set, so a code saved from a DShock direction loads back through
-	/// Get as the Box direction on the GP axis.
+	/// The numbers match the Box set, so Get alone resolves them to the Box direction; KeyBindManager
+	/// looks a saved pad code up among that pad's own defaults first.
 	/// </summary>
 	public static AxisKeyCode DShockDPadUp		= new AxisKeyCode(401, AxisKeyCode.AxisDirection.Positive,	"DSDPadVertical",		"D. PAD UP");
 	public static AxisKeyCode DShockDPadDown	= new AxisKeyCode(402, AxisKeyCode.AxisDirection.Negative,	"DSDPadVertical",		"D. PAD DOWN");
