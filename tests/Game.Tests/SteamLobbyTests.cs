@@ -67,6 +67,13 @@ namespace Game.Tests
 
                     Do("dclick StartButton");
                     Do("dclick MultiplayerButton");
+                    // A friend's game picked on the friends' tab is not joined from the find tab, where nothing is picked.
+                    Do("dclick FriendsServersTabButton");
+                    Assert.Contains("[ServerLine(Clone)] Harbour", Screen());
+                    Do("click ServerLine(Clone)");
+                    Do("dclick FindServerTabButton");
+                    Do("dclick JoinGameButton");
+                    Assert.False(Shown("Lobby"));
                     Do("dclick EditSelectable");
                     Do("type Harbour");
                     Do("dclick FindButton");
@@ -82,26 +89,6 @@ namespace Game.Tests
                     Do("dclick RecentServersTabButton");
                     Program.Frames(Program.SettleFrames);
                     Assert.Contains("[ServerLine(Clone)] Harbour", Screen());
-                });
-        }
-
-        // A friend's game picked on the friends' tab is not joined from another tab, where nothing is picked.
-        [Fact]
-        public void FriendsServerPickedOnItsTabIsDroppedWhenTheTabIsLeft()
-        {
-            using (var home = new TempHome())
-                LoggedOn(home, () =>
-                {
-                    Program.Start();
-                    OthersLobby();
-                    Do("dclick StartButton");
-                    Do("dclick MultiplayerButton");
-                    Do("dclick FriendsServersTabButton");
-                    Assert.Contains("[ServerLine(Clone)] Harbour", Screen());
-                    Do("click ServerLine(Clone)");
-                    Do("dclick FindServerTabButton");
-                    Do("dclick JoinGameButton");
-                    Assert.False(Shown("Lobby"));
                 });
         }
 
