@@ -40,6 +40,9 @@ namespace Game.Tests
         {
             using var home = new TempHome();
             Player player = NewGameTests.EnterWorld(skipTutorial: true);
+            // The creatures are gone: a wolf of the tiles around may come and kill the player while it grows hungry.
+            foreach (Creature creature in UnityEngine.Object.FindObjectsOfType<Creature>())
+                creature.LocalClient.RequestDelete(creature.UID, null, true);
             string screen = Screen();
             Assert.DoesNotContain("[SkipButton]", screen);
             int satiety = ValueAfter(screen, "Satiety");
