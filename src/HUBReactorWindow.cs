@@ -19,11 +19,6 @@ public class HUBReactorWindow : MonoBehaviour
 
     DayNightControl dayNightControl;
 
-    void Start()
-    {
-        hubCounter = dayNightControl.HubCounter;
-    }
-
     public void SetData(Hub.HubMainGeneratorTerminal _terminal)
     {
         myTerminal = _terminal;

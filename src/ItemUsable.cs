@@ -44,23 +44,30 @@ public class ItemUsable : NetObjects.NetBehaviourWithoutData, IUsable
 		}
 
 		BackgroundSound.instance.PlaySound("MouseClick");
-		Item item;
-		if (m_Model.Id.Contains("BerriesFake"))
+		if (m_Model.Id == "GeneratorMainQuest")
 		{
-			item = new Item("Berries", 1);
-		}
-		else if (m_Model.Id == "GeneratorMainQuest")
-		{
-			item = new Item("Generator", 1);
 			Locator.QuestSystem.NotifyEvent(new QuestEvent.Custom("PickUpGeneratorMainQuest"));
 		}
-		else
-		{
-			item = m_Model.Item;
-		}
 
-		player.Pickup(UID, item);
+		player.Pickup(UID, PickedItem());
 		return true;
+	}
+
+	/// <summary>
+	/// The item that picking this model up gives: berries from the fake bush, the generator for the
+	/// main quest's model, else the model's own item.
+	/// </summary>
+	private Item PickedItem()
+	{
+		if (m_Model.Id.Contains("BerriesFake"))
+		{
+			return new Item("Berries", 1);
+		}
+		if (m_Model.Id == "GeneratorMainQuest")
+		{
+			return new Item("Generator", 1);
+		}
+		return m_Model.Item;
 	}
 
 	public bool UseWithItem(Player sender, Item item)
@@ -70,9 +77,8 @@ public class ItemUsable : NetObjects.NetBehaviourWithoutData, IUsable
 
 	private void HandlePickupRequestCmd(PickupItemRequestCmd cmd)
 	{
-		// The item given is the model's own, as Use picks it; only the count comes from the request.
-		var item = m_Model.Id.Contains("BerriesFake") ? new Item("Berries", 1)
-			: m_Model.Id == "GeneratorMainQuest" ? new Item("Generator", 1) : m_Model.Item.CopyItem();
+		// The item given is the one Use picks, not the request's; only the count comes from the request.
+		var item = PickedItem().CopyItem();
 		item.Count = Mathf.Max(0, Mathf.Min(m_Model.Item.Count, cmd.Item.Count));
 		m_Model.Item.Count -= item.Count;
 		m_Model.AuthUpdateItem(m_Model.Item);
