@@ -159,8 +159,9 @@ namespace BrandNewUI
 
         private void OnQuickStart(InputKeyActionType type)
         {
-            // Only the release fires, so one press does not start the match twice.
-            if (type != InputKeyActionType.Up) return;
+            // Only the release fires, so one press does not start the match twice; like the start
+            // button, it starts the match only once every member is ready.
+            if (type != InputKeyActionType.Up || !m_StartButton.Interactable) return;
 
             LobbyStart();
         }

@@ -32,11 +32,17 @@ namespace Game.Tests
                     Assert.Contains("[StartButton] Start", Screen());
 
                     CSteamID host = SteamStandIn.ActiveUser;
-                    SteamStandIn.ActiveUser = SteamStandIn.AddUser("Guest");
+                    CSteamID guest = SteamStandIn.ActiveUser = SteamStandIn.AddUser("Guest");
                     SteamMatchmaking.AddRequestLobbyListStringFilter("name", "Island", ELobbyComparison.k_ELobbyComparisonEqual);
                     SteamMatchmaking.RequestLobbyList();
                     CSteamID lobby = SteamMatchmaking.GetLobbyByIndex(0);
                     SteamMatchmaking.JoinLobby(lobby);
+                    SteamMatchmaking.SetLobbyMemberData(lobby, "ready", "false");
+                    // While the guest is not ready, the gamepad's Menu button starts nothing, as Start cannot be pressed.
+                    SteamStandIn.ActiveUser = host;
+                    Do("key JoystickButton7");
+                    Assert.True(Shown("Lobby"));
+                    SteamStandIn.ActiveUser = guest;
                     SteamMatchmaking.SetLobbyMemberData(lobby, "ready", "true");
                     byte[] hello = Encoding.UTF8.GetBytes("hello");
                     SteamMatchmaking.SendLobbyChatMsg(lobby, hello, hello.Length);
