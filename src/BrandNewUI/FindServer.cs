@@ -90,6 +90,10 @@ namespace BrandNewUI
             if (string.IsNullOrEmpty(filter)) return;
             MainMenuManager.ListMatches(delegate (bool success, IEnumerable<IMatchInfoSnapshot> matches)
             {
+                // The picked server, listed again, is picked again below; its line gets the focus back
+                // if a line had it.
+                var picked = SelectedServer as SteamMatchInfoSnapshot;
+                var focused = m_Lines.Exists(l => l.Selectable.IsSelected);
                 // Old lines are cleared even when the request fails, so a failed search leaves an
                 // empty list.
                 ClearLines();
@@ -112,6 +116,11 @@ namespace BrandNewUI
                     line.Selectable.Submited += OnLineSubmited;
 
                     m_Lines.Add(line);
+                    if (picked != null && (match as SteamMatchInfoSnapshot)?.LobbyID == picked.LobbyID)
+                    {
+                        if (focused) line.Selectable.Select(false, false);
+                        else SelectedServer = match;
+                    }
                 }
 
                 // The "no servers" text only shows after a search that succeeded while the tab was

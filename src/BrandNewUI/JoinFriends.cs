@@ -79,7 +79,9 @@ namespace BrandNewUI
         {
             MainMenuManager.ListFriendsMatches(delegate (bool success, IEnumerable<IMatchInfoSnapshot> matches)
             {
-                // Every refresh rebuilds the list, so the selection on a line is lost each period.
+                // Every refresh rebuilds the list; the line that had the focus is selected again
+                // below, as the line of the same lobby.
+                var focused = m_Lines.Find(l => l.Selectable.IsSelected)?.MatchInfo as SteamMatchInfoSnapshot;
                 ClearLines();
 
                 if (!success) return;
@@ -96,6 +98,8 @@ namespace BrandNewUI
                     line.Selectable.Submited += OnLineSubmited;
 
                     m_Lines.Add(line);
+                    if (focused != null && (match as SteamMatchInfoSnapshot)?.LobbyID == focused.LobbyID)
+                        line.Selectable.Select(false, false);
                 }
 
                 m_NoServersText.gameObject.SetActive(m_Lines.Count == 0);

@@ -75,6 +75,10 @@ namespace BrandNewUI
         {
             MainMenuManager.ListRecentsMatches(delegate (bool success, IEnumerable<IMatchInfoSnapshot> matches)
             {
+                // The picked server, listed again, is picked again below; its line gets the focus back
+                // if a line had it.
+                var picked = SelectedServer as SteamMatchInfoSnapshot;
+                var focused = m_Lines.Exists(l => l.Selectable.IsSelected);
                 // Clearing first means a failed request empties the list rather than keeping stale
                 // rows.
                 ClearLines();
@@ -93,6 +97,11 @@ namespace BrandNewUI
                     line.Selectable.Submited += OnLineSubmited;
 
                     m_Lines.Add(line);
+                    if (picked != null && (match as SteamMatchInfoSnapshot)?.LobbyID == picked.LobbyID)
+                    {
+                        if (focused) line.Selectable.Select(false, false);
+                        else SelectedServer = match;
+                    }
                 }
 
                 m_NoServersText.gameObject.SetActive(m_Lines.Count == 0);

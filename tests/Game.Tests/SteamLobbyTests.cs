@@ -61,7 +61,8 @@ namespace Game.Tests
         }
 
         // Another user hosts a Public game; the user finds it by name in the server browser and joins it, the lobby
-        // screen shows both, and the game is listed among the recent servers.
+        // screen shows both, and the game is listed among the recent servers, from which it is joined again
+        // with the gamepad, as from the friends' tab.
         [Fact]
         public void BrowserFindsAnotherUsersLobbyAndJoinsIt()
         {
@@ -85,6 +86,8 @@ namespace Game.Tests
                     Do("dclick FindButton");
                     Assert.Contains("[ServerLine(Clone)] Harbour", Screen());
                     Do("click ServerLine(Clone)");
+                    // The pick holds through the search's repeat every 5 s.
+                    Program.Frames(6 * 60);
                     Do("dclick JoinGameButton");
                     Assert.True(Shown("Lobby"));
                     string screen = Screen();
@@ -95,6 +98,22 @@ namespace Game.Tests
                     Do("dclick RecentServersTabButton");
                     Program.Frames(Program.SettleFrames);
                     Assert.Contains("[ServerLine(Clone)] Harbour", Screen());
+                    // With the gamepad (its Y button, unused here, takes the menu to it and focuses the line), the game is joined
+                    // though the list is refreshed (every 5 s) on the way: here between A (from the line to Join) and A (join),
+                    // on the friends' tab while the line has the focus.
+                    Do("key JoystickButton3");
+                    Do("key JoystickButton0");
+                    Program.Frames(6 * 60);
+                    Do("key JoystickButton0");
+                    Assert.True(Shown("Lobby"));
+                    Do("key Escape");
+                    Do("dclick FriendsServersTabButton");
+                    Assert.Contains("[ServerLine(Clone)] Harbour", Screen());
+                    Do("key JoystickButton3");
+                    Program.Frames(6 * 60);
+                    Do("key JoystickButton0");
+                    Do("key JoystickButton0");
+                    Assert.True(Shown("Lobby"));
                 });
         }
 
