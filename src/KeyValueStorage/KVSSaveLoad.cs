@@ -213,11 +213,12 @@ namespace KeyValueStorage
 
 		/// <summary>
 		/// Rebuilds one old folder save (Config.byte, World.byte, Quests.byte, Player.byte) into a
-		/// new key-value store and saves it. The finally block deletes the folder whether
-		/// conversion succeeds or fails, so a failed conversion is not retried.
+		/// new key-value store and saves it. The finally block deletes the folder once the new store
+		/// has gone to SaveStore; a failed conversion keeps it, so the next start offers it again.
 		/// </summary>
 		void ConvertOldSave(string path, TextAsset globalQuestsXML, TextAsset localQuestsXML)
 		{
+			bool converted = false;
 			try
 			{
 				// OLD SAVE READ
@@ -908,6 +909,7 @@ namespace KeyValueStorage
 				}
 				//store new save to location.
 				SaveStore(createNewServerKVS.GetSaveData("Player", mapSeed, 0f));
+				converted = true;
 				return;
 				#endregion player save creation
 			}
@@ -918,7 +920,7 @@ namespace KeyValueStorage
 			}
 			finally
 			{
-				if (Directory.Exists(path))
+				if (converted && Directory.Exists(path))
 					Directory.Delete(path, true);
 			}
 		}

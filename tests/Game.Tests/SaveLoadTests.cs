@@ -145,6 +145,23 @@ namespace Game.Tests
             Assert.Empty(Directory.GetFiles(SaveFolder));
         }
 
+        // An old folder save (of the format before the .save files) that conversion cannot read, here a Config.byte that
+        // ends early: the start offers to convert it, Convert fails, and the folder stays for the next start's offer.
+        [Fact]
+        public void OldSaveThatFailsToConvertIsKept()
+        {
+            string oldSave = Path.Combine(SaveFolder, "2017-05-01-10-00-00 Anna");
+            Directory.CreateDirectory(oldSave);
+            File.WriteAllBytes(Path.Combine(oldSave, "Config.byte"), BitConverter.GetBytes(1));
+
+            Program.Start();
+            Do("dclick PositiveButton");
+            NewGameTests.Until(() => Shown("MainScreen"));
+
+            Assert.True(Directory.Exists(oldSave));
+            Assert.Empty(Directory.GetFiles(SaveFolder));
+        }
+
         // Until the local player is in and its UI set up (NetManager's LocalPlayerServiceLocator).
         static void WaitForPlayer() =>
             NewGameTests.Until(() => UnityEngine.Object.FindObjectOfType<NetManager>()?.LocalPlayerServiceLocator != null);
