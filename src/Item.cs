@@ -16,8 +16,8 @@ public class Item : IItemInternal
 	#region Constants
 	
 	/// <summary>
-	/// Item ids in the "Items" prefab group, loaded once on the first Init and shared by every
-	/// item. Exist reads it without loading, so Exist needs some Init to have run first.
+	/// Item ids in the "Items" prefab group, loaded once by the first Init or Exist and shared by
+	/// every item.
 	/// </summary>
 	static List<string> ids;
 
@@ -715,6 +715,8 @@ public class Item : IItemInternal
 	#region Static Wrappers
 	public static bool Exist(string id)
 	{
+		if (ids == null)
+			ids = PrefabStorage.GetGroupIds("Items");
 		return ids.Contains(id);
 	}
 
