@@ -84,6 +84,12 @@ public class PlayerListUI : MonoBehaviour
         PlayerListUILine uiLine = newPlayerListLine.GetComponent<PlayerListUILine>();
         uiLine.netId = netId;
         uiLine.connId = connId;
+        uiLine.SetPlayer(_name, null);
+        uiLine.SetDays(_days);
+        if (_isDead)
+        {
+            uiLine.Death();
+        }
         // The local player never gets a kick button for its own line.
         if (isClient || Player.localId.Value == netId)
         {

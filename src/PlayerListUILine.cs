@@ -27,11 +27,17 @@ public class PlayerListUILine : MonoBehaviour
     public string playerName;
     public int ping;
 
+    /// <summary>
+    /// A null avatar keeps the line's current one.
+    /// </summary>
     public void SetPlayer(string _name, Sprite _avatar)
     {
         playerName = _name;
         nameText.text = _name;
-        avatar.sprite = _avatar;
+        if (_avatar != null)
+        {
+            avatar.sprite = _avatar;
+        }
     }
 
     /// <summary>
