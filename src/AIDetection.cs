@@ -186,7 +186,7 @@ public class AIDetection : MonoBehaviour, IEnumerable<Attractor>
         {
             return;
         }
-        // Draws the two edges of the view cone, 5 units long, only for player detection.
+        // Draws the two edges of the view cone, 5 units long, only for vision detection.
         var v = new Vector3(Mathf.Sin(FieldOfView * Mathf.Deg2Rad / 2), 0, Mathf.Cos(FieldOfView * Mathf.Deg2Rad / 2)).normalized * 5;
         Gizmos.DrawLine(model.transform.position, model.transform.TransformPoint(v));
         Gizmos.DrawLine(model.transform.position, model.transform.TransformPoint(v.WithX(-v.x)));
