@@ -537,6 +537,14 @@ public abstract class QuestStep
             foreach (QuestStep step in Steps)
                 step.NotifyEvent(evt, result);
         }
+
+        public override void GetCurrentSteps(List<QuestStep> xs)
+        {
+            xs.Add(this);
+
+            foreach (QuestStep step in Steps)
+                step.GetCurrentSteps(xs);
+        }
     }
 
 

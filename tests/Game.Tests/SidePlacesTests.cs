@@ -157,6 +157,10 @@ namespace Game.Tests
             SideQuestTests.Reach<Q8CentralTerminal>(player, "SideQuest-8");
             Do("key Space");
             Until(() => quests.IsTaskCompleted("S8DarkMatter", "S8StartTheTimer"));
+            // While the timer runs, the journal's tasks list both ends of the experiment: the timer and the vent.
+            var tasks = quests.GetQuestById("S8DarkMatter").GetProgress().Select(s => s.ID).ToArray();
+            Assert.Contains("S8WaitForTheTimer", tasks);
+            Assert.Contains("S8ActivateTheVent", tasks);
 
             quests.AddQuestItem(new Item("KeyCardDM", 1));
             SideQuestTests2.UseAt(player, vent);
