@@ -50,10 +50,10 @@ public class TerminalDoorKey : Terminal
         Data.WithItem = false;
         SetDirty();
 
-        // The quest item is removed once per door.
+        // The quest item is removed once, whatever the number of doors.
+        Locator.QuestSystem.RemoveQuestItem(m_ItemKeyID);
         foreach (var item in m_Doors)
         {
-            Locator.QuestSystem.RemoveQuestItem(m_ItemKeyID);
             item.SendSetStateCmd(TerminalState.Error);
             item.AuthPerform();
         }
