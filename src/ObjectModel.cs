@@ -207,7 +207,7 @@ public class ObjectModel<T> : StatHolder<T>, IObjectModel where T : ObjectModelD
     /// </summary>
     protected void SendGetHitCmd(ObjModelHitCmd cmd, string itemId, List<HitEffect> attackEffects)
     {
-        var crit = GetCrit(cmd.Point);
+        var crit = GetCrit(cmd.Point, cmd.HitReceiver);
         // A crit roll on a target that cannot receive crits still counts as a normal hit, but the
         // crit multiplier stays in the damage.
         var isCrit = crit > 1 && cmd.CanReceiveCriticalHit;
@@ -257,7 +257,7 @@ public class ObjectModel<T> : StatHolder<T>, IObjectModel where T : ObjectModelD
         }
         // Thrown damage is the weapon's random tmin to tmax roll, scaled by crit and by this
         // object's damage stats; an unknown item gives 0 and no hit is sent.
-        var crit = GetCrit(cmd.Point);
+        var crit = GetCrit(cmd.Point, cmd.HitReceiver);
         float damage = 0;
         if (Weapon.Has(cmd.ItemId))
         {
@@ -289,7 +289,7 @@ public class ObjectModel<T> : StatHolder<T>, IObjectModel where T : ObjectModelD
     /// Returns the damage multiplier: 1 normally, or CritModifier/100 on a successful roll; e.g.
     /// CritChance 20 gives a 0.2 chance, 0.4 on a backstab, and CritModifier 150 gives 1.5.
     /// </summary>
-    protected float GetCrit(Vector3 hitPosition) 
+    protected float GetCrit(Vector3 hitPosition, UID hitReceiver) 
     {
         var statCrit = GetStat(StatType.CritChance);
 
@@ -299,8 +299,9 @@ public class ObjectModel<T> : StatHolder<T>, IObjectModel where T : ObjectModelD
         }
 
         var critProb = statCrit.value/100;
+        var reciever = Locator.ObjectCreator.Get(hitReceiver);
 
-        if (IsBackstabHit(hitPosition))
+        if (reciever != null && IsBackstabHit(hitPosition, reciever.transform.forward))
         {
             critProb *= 2;
         }
@@ -334,12 +335,13 @@ public class ObjectModel<T> : StatHolder<T>, IObjectModel where T : ObjectModelD
         return UnityEngine.Random.Range(min, max) * mod;
     }
 
-    protected virtual bool IsBackstabHit(Vector3 reciever)
+    protected virtual bool IsBackstabHit(Vector3 hitPosition, Vector3 recieverForward)
     {
-        var vec = transform.position - reciever;
+        var vec = (transform.position - hitPosition).WithY(0);
 
-        // Angle in degrees between the vectors; under 40 counts as a backstab.
-        var rotcos = UnityEngine.Mathf.Acos(UnityEngine.Vector3.Dot(vec, -reciever)/(vec.magnitude*-reciever.magnitude));
+        // Angle in degrees, on the ground, between the way from the hit point back to this attacker and the
+        // receiver's back; under 40 counts as a backstab.
+        var rotcos = UnityEngine.Mathf.Acos(UnityEngine.Vector3.Dot(vec, -recieverForward)/(vec.magnitude*recieverForward.magnitude));
         var rot = rotcos*180/UnityEngine.Mathf.PI;
 
         return rot < 40;

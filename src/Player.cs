@@ -1915,7 +1915,7 @@ public class Player : Actor<PlayerData>
 
         // The damage value here is only used for experience and the dummy notification. The actual
         // hit was sent above with SendGetHitCmd.
-        float dmg = GetDamage(cmd.Strong) * GetCrit(cmd.Point);
+        float dmg = GetDamage(cmd.Strong) * GetCrit(cmd.Point, cmd.HitReceiver);
        
         var baseResource = Locator.ObjectCreator.Get<IBaseResource>(cmd.HitReceiver);
         if (baseResource != null)
@@ -1965,7 +1965,7 @@ public class Player : Actor<PlayerData>
             effects.Add("BowMaster");
         }
 
-        float dmg = GetCrit(cmd.Point) * GetDamage(false);
+        float dmg = GetCrit(cmd.Point, cmd.HitReceiver) * GetDamage(false);
         
         var baseResource = Locator.ObjectCreator.Get<IBaseResource>(cmd.HitReceiver);
         var actor = Locator.ObjectCreator.Get<IActor>(cmd.HitReceiver);

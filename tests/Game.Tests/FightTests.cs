@@ -92,6 +92,41 @@ namespace Game.Tests
             settings.ActiveRadius = activeRadius;
         }
 
+        // A new game whose player, kept alive, waits until the start tile's creature has come to it.
+        static (Player, Creature) KeptAliveBesideTheCreature()
+        {
+            Player player = NewGameTests.EnterWorld(skipTutorial: true);
+            player.ToggleGodeMode();
+            NewGameTests.Until(() => (Nearest(player).transform.position - player.transform.position).magnitude < 2f);
+            return (player, Nearest(player));
+        }
+
+        // A blow at a creature's back doubles the player's chance of a crit: at 50 every blow at its back crits, while
+        // those at its face do not all. The player stands 1.2 m behind the creature (turned east), facing its way a
+        // little askew, or before it, facing it, and swings: the blow lands where its palm is. The crit's modifier is
+        // raised to ten times the 5 to 10 of a blow, and the creature's health to 1000, so that each blow is told apart.
+        [Fact]
+        public void ABlowAtTheCreaturesBackCritsTwiceAsOften()
+        {
+            using var home = new TempHome();
+            (Player player, Creature creature) = KeptAliveBesideTheCreature();
+            player.GetStat(StatType.CritChance).value = 50f;
+            player.GetStat(StatType.CritModifier).value = 1000f;
+            creature.HealthMax.value = 1000f;
+            Transform palm = player.GetComponentsInChildren<Transform>().Single(t => t.name == "PalmRight");
+            bool Crits(bool atItsBack)
+            {
+                creature.Health.value = 1000f;
+                creature.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+                player.transform.rotation = Quaternion.Euler(0f, atItsBack ? 100f : 270f, 0f);
+                player.transform.position = creature.transform.position + (atItsBack ? Vector3.left : Vector3.right) * 1.2f;
+                player.Hit(creature, palm.position);
+                return creature.Health.value < 1000f - 20f;
+            }
+            Assert.True(Enumerable.Range(0, 20).All(_ => Crits(true)));
+            Assert.False(Enumerable.Range(0, 20).All(_ => Crits(false)));
+        }
+
         // Zone 3's tiles (9 tiles out from the centre) spawn the phantom among their creatures: hidden by day.
         [Fact]
         public void AFarTileSpawnsThePhantomOfItsZone()
