@@ -1472,8 +1472,8 @@ public class Creature : AIWalker<CreatureHolderData>
         {
             bcu.Sound.CmdPlayAmbient(SoundType.Hunt, temporaryEnemyDuration);
 
-            // The first buffered attacker that is not the owner is preferred when it is alive and
-            // attackable. Otherwise the preferred easy enemy is used.
+            // The first buffered attacker that is still a temporary enemy (not the owner) is
+            // preferred when it is alive and attackable. Otherwise the preferred easy enemy is used.
             IObjectModel target = FindNextValidTarget();
             bcu.AuthSetTarget(target, true, bcu.attackRange.value);
 
@@ -1579,8 +1579,9 @@ public class Creature : AIWalker<CreatureHolderData>
                 return false;
             }
             // Entries whose reference no longer resolves can throw here. Only a null key is
-            // filtered out before this line.
-            return enemy.Key.AsReference().uid != bcu.OwnerUID;
+            // filtered out before this line. An attacker counts only while it is a temporary
+            // enemy (hit or seen within the last 10 s), and never for an owned creature.
+            return enemy.Key.AsReference().uid != bcu.OwnerUID && bcu.TemporaryEnemiesTargetType(enemy.Key.AsReference()) != TargetType.Neutral;
         }
     }
 

@@ -127,6 +127,40 @@ namespace Game.Tests
             Assert.False(Enumerable.Range(0, 20).All(_ => Crits(false)));
         }
 
+        // A creature hunts the player who hit it for 10 s from the blow (or from when it last saw the player): the player
+        // who hit it and keeps out of its sight for longer is not hunted, and the hologram placed beside it draws its bites.
+        [Fact]
+        public void TheCreatureHitMoreThanTenSecondsAgoOutOfSightGoesForTheHologramBesideIt()
+        {
+            using var home = new TempHome();
+            (Player player, Creature creature) = KeptAliveBesideTheCreature();
+            // The player hits it with the hand.
+            float health = creature.Health.value;
+            NewGameTests.Until(() =>
+            {
+                AimAt(creature);
+                Do("key Mouse0");
+                return creature.Health.value < health;
+            });
+            Assert.True(creature.Health.value < health, "health " + creature.Health.value);
+            // The blow's hurt is healed (so that it does not flee), and the player keeps 25 m from it, out of its sight,
+            // for 12 s.
+            creature.Health.value = health;
+            for (int second = 0; second < 12; second++)
+            {
+                Vector3 away = (player.transform.position - creature.transform.position).WithY(0f);
+                if (away.magnitude < 25f)
+                    player.transform.position = creature.transform.position + away.normalized * 25f;
+                Program.Frames(60);
+            }
+            player.Buildings.AuthStartBuildingProcess(GearObjects.Hologram + "Active", creature.transform.position + creature.transform.forward * 1.5f, Quaternion.identity);
+            NewGameTests.Until(() => UnityEngine.Object.FindObjectOfType<NetObjects.HologramTrap>() != null);
+            NetObjects.HologramTrap hologram = UnityEngine.Object.FindObjectOfType<NetObjects.HologramTrap>();
+            NewGameTests.Until(() => hologram == null || hologram.Health.value < 30f, 20);
+            Assert.True(hologram == null || hologram.Health.value < 30f);
+            Assert.True((creature.transform.position - player.transform.position).magnitude > 15f);
+        }
+
         // Zone 3's tiles (9 tiles out from the centre) spawn the phantom among their creatures: hidden by day.
         [Fact]
         public void AFarTileSpawnsThePhantomOfItsZone()
