@@ -92,6 +92,75 @@ namespace Game.Tests
             settings.ActiveRadius = activeRadius;
         }
 
+        // A new game whose player, kept alive, waits until the start tile's creature has come to it.
+        static (Player, Creature) KeptAliveBesideTheCreature()
+        {
+            Player player = NewGameTests.EnterWorld(skipTutorial: true);
+            player.ToggleGodeMode();
+            NewGameTests.Until(() => (Nearest(player).transform.position - player.transform.position).magnitude < 2f);
+            return (player, Nearest(player));
+        }
+
+        // A blow at a creature's back doubles the player's chance of a crit: at 50 every blow at its back crits, while
+        // those at its face do not all. The player stands 1.2 m behind the creature (turned east), facing its way a
+        // little askew, or before it, facing it, and swings: the blow lands where its palm is. The crit's modifier is
+        // raised to ten times the 5 to 10 of a blow, and the creature's health to 1000, so that each blow is told apart.
+        [Fact]
+        public void ABlowAtTheCreaturesBackCritsTwiceAsOften()
+        {
+            using var home = new TempHome();
+            (Player player, Creature creature) = KeptAliveBesideTheCreature();
+            player.GetStat(StatType.CritChance).value = 50f;
+            player.GetStat(StatType.CritModifier).value = 1000f;
+            creature.HealthMax.value = 1000f;
+            Transform palm = player.GetComponentsInChildren<Transform>().Single(t => t.name == "PalmRight");
+            bool Crits(bool atItsBack)
+            {
+                creature.Health.value = 1000f;
+                creature.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+                player.transform.rotation = Quaternion.Euler(0f, atItsBack ? 100f : 270f, 0f);
+                player.transform.position = creature.transform.position + (atItsBack ? Vector3.left : Vector3.right) * 1.2f;
+                player.Hit(creature, palm.position);
+                return creature.Health.value < 1000f - 20f;
+            }
+            Assert.True(Enumerable.Range(0, 20).All(_ => Crits(true)));
+            Assert.False(Enumerable.Range(0, 20).All(_ => Crits(false)));
+        }
+
+        // A creature hunts the player who hit it for 10 s from the blow (or from when it last saw the player): the player
+        // who hit it and keeps out of its sight for longer is not hunted, and the hologram placed beside it draws its bites.
+        [Fact]
+        public void TheCreatureHitMoreThanTenSecondsAgoOutOfSightGoesForTheHologramBesideIt()
+        {
+            using var home = new TempHome();
+            (Player player, Creature creature) = KeptAliveBesideTheCreature();
+            // The player hits it with the hand.
+            float health = creature.Health.value;
+            NewGameTests.Until(() =>
+            {
+                AimAt(creature);
+                Do("key Mouse0");
+                return creature.Health.value < health;
+            });
+            Assert.True(creature.Health.value < health, "health " + creature.Health.value);
+            // The blow's hurt is healed (so that it does not flee), and the player keeps 25 m from it, out of its sight,
+            // for 12 s.
+            creature.Health.value = health;
+            for (int second = 0; second < 12; second++)
+            {
+                Vector3 away = (player.transform.position - creature.transform.position).WithY(0f);
+                if (away.magnitude < 25f)
+                    player.transform.position = creature.transform.position + away.normalized * 25f;
+                Program.Frames(60);
+            }
+            player.Buildings.AuthStartBuildingProcess(GearObjects.Hologram + "Active", creature.transform.position + creature.transform.forward * 1.5f, Quaternion.identity);
+            NewGameTests.Until(() => UnityEngine.Object.FindObjectOfType<NetObjects.HologramTrap>() != null);
+            NetObjects.HologramTrap hologram = UnityEngine.Object.FindObjectOfType<NetObjects.HologramTrap>();
+            NewGameTests.Until(() => hologram == null || hologram.Health.value < 30f, 20);
+            Assert.True(hologram == null || hologram.Health.value < 30f);
+            Assert.True((creature.transform.position - player.transform.position).magnitude > 15f);
+        }
+
         // Zone 3's tiles (9 tiles out from the centre) spawn the phantom among their creatures: hidden by day.
         [Fact]
         public void AFarTileSpawnsThePhantomOfItsZone()
