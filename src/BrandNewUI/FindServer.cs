@@ -116,11 +116,7 @@ namespace BrandNewUI
                     line.Selectable.Submited += OnLineSubmited;
 
                     m_Lines.Add(line);
-                    if (picked != null && (match as SteamMatchInfoSnapshot)?.LobbyID == picked.LobbyID)
-                    {
-                        if (focused) line.Selectable.Select(false, false);
-                        else SelectedServer = match;
-                    }
+                    PickAgain(line, picked, focused);
                 }
 
                 // The "no servers" text only shows after a search that succeeded while the tab was

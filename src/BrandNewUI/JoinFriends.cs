@@ -98,8 +98,7 @@ namespace BrandNewUI
                     line.Selectable.Submited += OnLineSubmited;
 
                     m_Lines.Add(line);
-                    if (focused != null && (match as SteamMatchInfoSnapshot)?.LobbyID == focused.LobbyID)
-                        line.Selectable.Select(false, false);
+                    PickAgain(line, focused, true);
                 }
 
                 m_NoServersText.gameObject.SetActive(m_Lines.Count == 0);

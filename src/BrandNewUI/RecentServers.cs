@@ -97,11 +97,7 @@ namespace BrandNewUI
                     line.Selectable.Submited += OnLineSubmited;
 
                     m_Lines.Add(line);
-                    if (picked != null && (match as SteamMatchInfoSnapshot)?.LobbyID == picked.LobbyID)
-                    {
-                        if (focused) line.Selectable.Select(false, false);
-                        else SelectedServer = match;
-                    }
+                    PickAgain(line, picked, focused);
                 }
 
                 m_NoServersText.gameObject.SetActive(m_Lines.Count == 0);

@@ -28,6 +28,17 @@ namespace BrandNewUI
 			ServerSubmited();
 		}
 
+		/// <summary>
+		/// After a refresh rebuilds the lines, the line of the lobby that was picked before is
+		/// focused again if a line had the focus, else picked again.
+		/// </summary>
+		protected void PickAgain(ServerLine line, Transport.SteamMatchInfoSnapshot picked, bool focused)
+		{
+			if (picked == null || (line.MatchInfo as Transport.SteamMatchInfoSnapshot)?.LobbyID != picked.LobbyID) return;
+			if (focused) line.Selectable.Select(false, false);
+			else SelectedServer = line.MatchInfo;
+		}
+
 		public virtual void Init(MappingController controller, MainMenuManager manager)
 		{
 			MappingController = controller;
